@@ -1,0 +1,21 @@
+/*
+ * Completion source keeping the typed prefix; its Bind override ignores both the context and the
+ * descriptor.
+ */
+using UnityEngine;
+using BepInEx;
+using App.MemberSearch;
+
+namespace App.MemberSearch
+{
+	class MemberListResolver : Completion.StringCompletionSource
+	{
+			private string prefix;
+
+			protected override void Bind(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 descriptor)
+			{
+			}
+	}
+
+
+}

@@ -1,0 +1,132 @@
+/*
+ * Builds a console model node that adds a bound expression to its control tree when its controls
+ * are built. It resolves the member named by DefaultName on the current type and places the
+ * expression under an expanded header node and body node in X2C4wJpbE90, then defers to the base
+ * class. Operand processing sends one attribute slot to yZG4wcXRZbY and passes every other slot to
+ * the base. A pending flag triggers cjtaocVBZgf, and releasing resources can clear X2C4wJpbE90.
+ */
+using System.Runtime.CompilerServices;
+using App.Tree;
+using App.Visitors;
+using Compilation;
+using Emit.Expressions;
+using IlEmit;
+using HrPCc1TyuJdlOR1vNAA;
+using MKmLKB4jnYidXbNdYEW;
+using O1ijN5Tl4jIwuC7wf63;
+using gOvvgJTdYY2XTYm8bVf;
+using deAGXGyztDnnCg6w7SE;
+using aM5DDRT31cmk8KmBW29;
+using GXtabuksCql51AuWvFM;
+using ypvblnHxKaEo7Dx59A4;
+using RshyRysgjUuL2GLkcA7;
+
+namespace App.Model
+{
+    public class ModelNode : DescriptorBase
+    {
+        private static readonly string[] Aliases;
+
+        public static readonly string DefaultName;
+
+        static ModelNode()
+        {
+            // Initializer.o8M6idpzc5XXK runs before either string-table lookup, so both static
+            // fields are filled only after it, once per type.
+            Initializer.o8M6idpzc5XXK();
+            Aliases = new string[] {
+                Messages.StringTable.XXj41KveaYT(19080) };
+            DefaultName = Messages.StringTable.XXj41KveaYT(147920);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void AcceptVisitor(NodeVisitor a)
+            { a.Visit(this); }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void ProcessOperands(EmitSupport.EmitContext a, Metadata2.AttributeBuilderSource b, byte[] c, AttributeEmission.AttributeRegistry e)
+        {
+            // Only the slot equal to e.AttributeSlot09 is handled here; any other slot goes to the
+            // base and returns early, so yZG4wcXRZbY never runs for it.
+            if (a.swqH7Nq0Kw != e.AttributeSlot09)
+                { base.ProcessOperands(a, b, c, e); return; }
+            yZG4wcXRZbY();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override bool ApplyPendingFlags()
+        {
+            // The bitwise test runs cjtaocVBZgf only when the Pending bit is set in XM38zvBRQT,
+            // and the method returns true either way.
+            if ((XM38zvBRQT & MemberModel.CacheBackend.XBGXMRMtp3aFcgnFg1W.Pending) != 0)
+                cjtaocVBZgf();
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool TryReleaseResources()
+        {
+            // The base result is ignored and this override always reports true; X2C4wJpbE90 is
+            // cleared only when the chained Odu4e0NJDB8 check holds.
+            base.TryReleaseResources();
+
+            if (WQja61UN5vD().rt1nCyjQKH().Odu4e0NJDB8)
+                X2C4wJpbE90 = null;
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void BuildControls()
+        {
+            Descriptors2.TypeInfo typeInfo = J2qWb4f34A.V5RZZ0yZya().QeJe7AMrSK();
+            // If the type info or WOTagagJ3bF() is null, no node is added and only the base
+            // controls are built.
+            if (typeInfo == null || WOTagagJ3bF() == null)
+            {
+                base.BuildControls();
+                return;
+            }
+
+            // The field access for DefaultName is bound in declared mode against the resolved type
+            // info, and the result is cast with as.
+            Metadata2.AttributeBuilderSource source = BindingContext.KZH4laMyV7E(typeInfo,
+                    new FieldAccess(DefaultName, 0, TypeKind.Destructor, null, null),
+                    BindingMode.Declared) as Metadata2.AttributeBuilderSource;
+            Expressions2.ExpressionNode expression = Expressions2.ExpressionNode.Tng7l9Mw66(source, typeInfo, irVa6s446EH());
+            expression.VjNfUrHync = new ExpressionEmitter(
+                    typeInfo, irVa6s446EH());
+
+            // The header takes its key and text from X2C4wJpbE90, while the body uses
+            // irVa6s446EH() for both; each is expanded so its content shows at once.
+            EmitNodeType header = new EmitNodeType((LayoutNode) X2C4wJpbE90, X2C4wJpbE90.Key, X2C4wJpbE90.Text);
+            header.SetExpanded(true);
+            EmitNodeType body = new EmitNodeType((LayoutNode) X2C4wJpbE90, irVa6s446EH(), irVa6s446EH());
+            body.SetExpanded(true);
+            body.AppendChild(new ValueWrapper(new BindingNode(expression, new NodeList(0)), Context.SourceLocation.gtw43pt4v0B));
+
+            // The header is passed twice, once inside the EmitNode and once as the second
+            // argument.
+            X2C4wJpbE90.uMi4CpfNZOP(new EmitNode(header, body, irVa6s446EH()), header);
+
+            // The base controls are built after the new node is added.
+            base.BuildControls();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override string Describe()
+            { return J2qWb4f34A.VjeaM38mrsI() + Messages.StringTable.XXj41KveaYT(147904) + J2qWb4f34A.KyJ8v4JUUG().S4Y8a7J9gE + Messages.StringTable.XXj41KveaYT(147912); }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override bool LoadState()
+        {
+            // Copies HkO4KD7DopU into LihWrgMHvn and always returns true.
+            LihWrgMHvn = WQja61UN5vD().G7lnXCPPq9().HkO4KD7DopU;
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [SpecialName]
+        public override string[] GetAliases()
+            { return Aliases; }
+    }
+}

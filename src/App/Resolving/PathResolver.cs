@@ -1,0 +1,23 @@
+/*
+ * Completion source keeping an expression, typed prefix and type group for path suggestions.
+ */
+using UnityEngine;
+using BepInEx;
+using App.Resolving;
+
+namespace App.Resolving
+{
+	class PathResolver : Completion.StringCompletionSource
+	{
+			private Trees2.Expression2 inner;
+			private string prefix;
+			private CodeModel2.TypeGroup typeGroup;
+
+			/// <summary>
+			/// Drops the first prefix.Length characters, so z must be at least that long.
+			/// </summary>
+			private string StripPrefix(string z) => z.Substring(prefix.Length);
+	}
+
+
+}

@@ -1,0 +1,67 @@
+/*
+ * Wraps one layout node and sends generation, matching and transforming straight to RetryTarget.
+ * Only the applicability check changes state. It may first call t9wyhRGnKn with the context and
+ * Target, then sets an option flag for the length of the wrapped check.
+ */
+namespace App.Retrying
+{
+    public class RetryingScopedDelegate : CodeModel.CodeNode
+    {
+        /// <summary>
+        /// Gets every forwarded call; it is never null-checked.
+        /// </summary>
+        public App.Tree.LayoutNode RetryTarget;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override bool CanApply(Visitation.EmitContext a)
+        {
+            // The t9wyhRGnKn call runs only when AsTargetNode returns a node, and always before
+            // the flag is set.
+            if (a.AsTargetNode() != null)
+            {
+                Trees2.Expression2.t9wyhRGnKn(a, Target);
+            }
+            // Set takes no value argument here; the returned scope is disposed after
+            // RetryTarget.CanApply returns.
+            using (Data.Options.OptionSet.FlagScope b = a.Set(Data.Options.OptionSet.OptionFlags.AXxgAnwDFim))
+            {
+                return RetryTarget.CanApply(a);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void EmitBody(ILWriter a)
+        {
+            // No emit flag is applied during generation.
+            RetryTarget.Generate(a);
+        }
+        
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override bool TryMatch(Visitation2.CanHandleContext a)
+        {
+            return RetryTarget.ace4gn2BOff(a);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override ExpressionNode Transform(ExpressionNode a)
+        {
+            // The base pass runs before RetryTarget supplies the returned node.
+            base.Transform(a);
+            return RetryTarget.Transform(a);
+        }
+        
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void CopyTo(CloneContext a, CodeModel.CodeNode b)
+        {
+            ((RetryingScopedDelegate)b).RetryTarget = a.Xd6nrmuMkb(RetryTarget);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override object Accept(App.Visitors.NodeVisitor a)
+        {
+            // this has the static type RetryingScopedDelegate, so overload resolution picks the
+            // visitor's most specific Visit overload.
+            return a.Visit(this);
+        }
+    }
+}

@@ -1,0 +1,376 @@
+/*
+ * Models a class emitted at runtime for a scripting compiler. FindMember resolves a name in three
+ * steps: the zero-arity member table, then a member built from the base type, then the module
+ * registry. Default-binding, zero-arity answers are cached by name. Sealed, frozen and hidden
+ * state share one flags field. TypeWrapper answers the same queries for another ArrayType, without
+ * a cache. ContainsMember reports a cyclic dependency when a symbol is absent, and DerivesFrom
+ * walks the parent chain.
+ */
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace Emit.Generated
+{
+	/// <summary>
+	/// A data structure that contains the information to define and construct an object
+	/// represents a class.
+	/// </summary>
+	public abstract partial class ProxyTypeBase : ApJBE7dUI6rwduyLZNQ.ArrayType, EMWBtC2Ae10MjWSPnUc.FieldSource, e2FVNPMyeKI2MNVgxT8.ICustomAttributes
+	{
+		/// <summary>
+		/// Fills the two static name tables once per process. "void" appears in both ModifierNames
+		/// and SpecialNames.
+		/// </summary>
+		static ProxyTypeBase()
+		{
+			ModifierNames = new string[] {
+				"void"
+			};
+
+			SpecialNames = new string[] {
+				"void",
+				"task"
+			};
+		}
+
+		public virtual bool CanOverride() => false;
+
+		public override string GetDisplayName()
+		{
+			return "class";
+		}
+
+		/// <summary>
+		/// Forwards each query to the wrapped ArrayType. Member lookups that the wrapped type's
+		/// member table cannot answer fall back to its module registry.
+		/// </summary>
+		public struct TypeWrapper : Reflection2.VisitContext, LAGbpMl7ehLMrm3ihES.BindingContext
+		{
+			// The class being wrapped.
+			private ApJBE7dUI6rwduyLZNQ.ArrayType wrapped;
+
+			public TypeWrapper(ApJBE7dUI6rwduyLZNQ.ArrayType cls)
+			{
+				wrapped = cls;
+			}
+
+			public Collections2.Binder GetContext()
+			{
+				return wrapped.WQja61UN5vD();
+			}
+
+			public Descriptors2.TypeInfo GetBaseType()
+			{
+				return wrapped.V5RZZ0yZya().GetBaseType();
+			}
+
+			public TypeEmit.TypeParameterSet GetMemberTable()
+			{
+				return wrapped.V5RZZ0yZya().GetMemberTable();
+			}
+
+			public MemberModel.CacheBackend GetWrapped()
+			{
+				return wrapped;
+			}
+
+			public bool IsComplete()
+			{
+				return wrapped.IsComplete();
+			}
+
+			public bool IsLoaded()
+			{
+				return wrapped.IsLoaded();
+			}
+
+			public bool IsReady()
+			{
+				return wrapped.IsReady();
+			}
+
+			public Metadata3.EmitContext GetOwner()
+			{
+				return wrapped.GetOwner();
+			}
+
+			public string GetName()
+			{
+				return wrapped.GetName();
+			}
+
+			public MethodDispatch.CallContext CreateLookup(string name, int paramCount)
+			{
+				return null;
+			}
+
+			public Syntax.ExpressionNode LookupType(string name)
+			{
+				return wrapped.ModuleRegistry.LookupType(name);
+			}
+
+			/// <summary>
+			/// Works like the class's own FindMember, but keeps no cache and tries no runtime
+			/// member. The caller's location is carried into the TypeLookup it returns.
+			/// </summary>
+			public Syntax.ExpressionNode FindMember(string name, int paramCount, j6VVsVlo6UJid3AEUkK.BindingKind kind, Context.SourceLocation location)
+			{
+				// Only zero-arity names can match the member table, so any other arity goes
+				// straight to the registry.
+				if (paramCount != 0)
+				{
+					return wrapped.ModuleRegistry.FindMember(name, paramCount, kind, location);
+				}
+
+				TypeEmit.TypeParameterSet parameters = GetMemberTable();
+
+				if (parameters == null)
+				{
+					return wrapped.ModuleRegistry.FindMember(name, paramCount, kind, location);
+				}
+
+				DNSL3I6YNCPckk6vM2G.CallNode call = parameters.FindByName(name);
+
+				if (call == null)
+				{
+					return wrapped.ModuleRegistry.FindMember(name, paramCount, kind, location);
+				}
+
+				return new Metadata.Helpers.TypeLookup(call, location);
+			}
+		}
+
+		/// <summary>
+		/// Mark the type as sealed.
+		/// </summary>
+		public void MarkSealed()
+		{
+			flags |= MemberFlags.Sealed;
+		}
+
+		/// <summary>
+		/// Mark the type as frozen.
+		/// </summary>
+		public void MarkFrozen()
+		{
+			flags |= MemberFlags.Frozen;
+		}
+
+		/// <returns>Is the type a sealed declaration?</returns>
+		public bool IsSealed()
+		{
+			return (flags & MemberFlags.Sealed) != 0;
+		}
+
+		/// <returns>Has the type been frozen?</returns>
+		public bool IsFrozen()
+		{
+			return (flags & MemberFlags.Frozen) != 0;
+		}
+
+		/// <returns>Is the type hidden?</returns>
+		public bool IsHidden()
+		{
+			return (flags & MemberFlags.Hidden) != 0;
+		}
+
+		/// <summary>
+		/// Sets or clears only the Hidden bit and leaves Sealed and Frozen as they were.
+		/// </summary>
+		public void SetHidden(bool value)
+		{
+			if (value)
+				flags |= MemberFlags.Hidden;
+			else
+				flags &= ~MemberFlags.Hidden;
+		}
+
+		public override void Accept(ModuleArchive.ModuleArchive2 gcx)
+		{
+			// When WPWeh8w8sV() is true the visitor stops here and childNodes are not visited.
+			if (WPWeh8w8sV())
+				return;
+
+			foreach (MemberModel.CacheBackend node in childNodes)
+				node.Accept(gcx);
+		}
+
+		public override bool IsResolved()
+		{
+			// When WPWeh8w8sV() is true, resolution is taken from V5RZZ0yZya() instead of the base
+			// implementation.
+			if (WPWeh8w8sV())
+				return V5RZZ0yZya().IsResolved();
+
+			return base.IsResolved();
+		}
+
+		bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b target)
+		{
+			return GetOwner().my345nNXEd4() == target;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool ContainsMember(agZypmd0NLwhnKu75fo.AttributeSpec symbol)
+		{
+			// Searches the member list and one level of nested members, comparing each by
+			// reference to the symbol's QrtW4sVE6j.
+			Descriptors2.TypeInfo[] members = V5RZZ0yZya().OCkexVVWaS();
+
+			if (members != null)
+			{
+				// Is it in this type; a member?
+				foreach (Descriptors2.TypeInfo member in members)
+				{
+					if (member == symbol.QrtW4sVE6j)
+					{
+						return true;
+					}
+
+					if (member == null)
+					{
+						return true;
+					}
+
+					IList<Descriptors2.TypeInfo> nested = member.ODGaqpOqIZP();
+
+					if (nested != null)
+					{
+						foreach (Descriptors2.TypeInfo nestedMember in nested)
+						{
+							if (nestedMember == symbol.QrtW4sVE6j)
+							{
+								return true;
+							}
+						}
+					}
+				}
+			}
+
+			// Reached only when no match was found. The symbol's QrtW4sVE6j is passed to
+			// BbP4BXOnDa0, then error 540 is reported with both symbols' VjeaM38mrsI() values.
+			this.Tkx8iTinMg().BbP4BXOnDa0(symbol.QrtW4sVE6j);
+
+			this.Tkx8iTinMg().h494BMUOpMm(540,
+				symbol.irVa6s446EH(),
+				"Cyclic dependency involving",
+				symbol.VjeaM38mrsI(),
+				symbol.QrtW4sVE6j.VjeaM38mrsI()
+			);
+
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool DerivesFrom(Descriptors2.TypeInfo other)
+		{
+			// Discontinue the search when the actual
+			// declarations are not found.
+			if (Builder == null)
+			{
+				return false;
+			}
+
+			// Walk the 'super' chain, checking to see if we 
+			//  are a subtype of the other type
+			Descriptors2.TypeInfo temp = Parent;
+			// The search starts at Parent, not this type, and compares AMN4uXapeNY() values. For C
+			// : B : A, DerivesFrom(A) checks B, then A, and returns true.
+			do
+			{
+				if (temp.AMN4uXapeNY() == other.AMN4uXapeNY())
+				{
+					return true;
+				}
+
+				// Moves one step up the chain. The loop ends when eIwaqfFtswQ() returns null.
+				temp = temp.eIwaqfFtswQ();
+			}
+			while (temp != null);
+
+			return false;
+		}
+
+		/// <summary>
+		/// Get a symbol by name, type parameters, and relationship.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override Syntax.ExpressionNode FindMember(string name, int paramCount, j6VVsVlo6UJid3AEUkK.BindingKind relationship, Context.SourceLocation context)
+		{
+			Syntax.ExpressionNode symbol;
+
+			// Is the symbol cached?
+			if (paramCount == 0 && memberCache.TryGetValue(name, out symbol) && relationship != j6VVsVlo6UJid3AEUkK.BindingKind.Direct)
+			{
+				// Direct lookups bypass the cache. A cached null is returned as a hit, so a name
+				// that once failed is not searched again.
+				return symbol;
+			}
+
+			symbol = null;
+
+			if (paramCount == 0)
+			{
+				// Zero-arity names are first matched against the member table, with the default
+				// source location.
+				TypeEmit.TypeParameterSet parameters = GetMemberTable();
+
+				if (parameters != null)
+				{
+					DNSL3I6YNCPckk6vM2G.CallNode call = parameters.FindByName(name);
+
+					if (call != null)
+						symbol = new Metadata.Helpers.TypeLookup(call, Context.SourceLocation.gtw43pt4v0B);
+				}
+			}
+
+			if (symbol == null)
+			{
+				// If the base type yields a member, it is used when SNd0JRjn3N(this) accepts it or
+				// the binding is Direct. Otherwise the registry is asked.
+				Descriptors2.TypeInfo member = CreateRuntimeMember(name, paramCount);
+
+				if (member != null && (member.SNd0JRjn3N(this) || relationship == j6VVsVlo6UJid3AEUkK.BindingKind.Direct))
+				{
+					symbol = new Rewriting.PassthroughNode(member, Context.SourceLocation.gtw43pt4v0B);
+				}
+				else
+				{
+					// The value is read before and after the registry lookup. If it changed, the
+					// result is returned without being cached.
+					int version = WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y();
+
+					symbol = ModuleRegistry.FindMember(name, paramCount, relationship, context);
+
+					if (version != WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y())
+					{
+						return symbol;
+					}
+				}
+			}
+
+			// Only zero-arity Default lookups are stored, and null results are stored too.
+			if (paramCount == 0 && relationship == j6VVsVlo6UJid3AEUkK.BindingKind.Default)
+			{
+				memberCache[name] = symbol;
+			}
+
+			return symbol;
+		}
+
+		/// <summary>
+		/// Builds the member from V5RZZ0yZya().GetBaseType(), passing false as the last argument.
+		/// </summary>
+		private Descriptors2.TypeInfo CreateRuntimeMember(string name, int paramCount)
+		{
+			return O1ijN5Tl4jIwuC7wf63.BindingContext.Yya4lPSbq2y(V5RZZ0yZya().GetBaseType(), name, paramCount, false);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void SetMember(Descriptors2.TypeInfo symbol, bool throwErrorOnNoMemRep, ref O1ijN5Tl4jIwuC7wf63.BindingContext gen)
+		{
+			// Every call throws, and the type's name is included in the message.
+			throw new System.NotSupportedException("Not a runtime type: " + GetName());
+		}
+	}
+}

@@ -1,0 +1,416 @@
+/*
+ * Checks each constraint entry of a generic type parameter and merges the accepted ones into the
+ * owner's type node. A processor is built over a span, a list of entry expressions and a location.
+ * MergeEntries walks the entries once and, for each, reports diagnostics through the context's
+ * reporter chain and then skips it, records it as a tree node in a collected list, or passes it to
+ * the target's jXoagfuD5O1. The isMerging and isMerged flags stop repeated or reentrant merges.
+ * MatchNodes, IsCompatible and ReportMismatch compare base types, and ApplyChanges and
+ * ReportOrphans run later passes over the entries that are still non-null.
+ */
+using System;
+using System.Collections.Generic;
+
+namespace EntityMerge
+{
+    /// <summary>
+    /// MergeEntries changes entries in place by setting placeholder slots to null, so every later
+    /// pass over the list must skip null slots.
+    /// </summary>
+    public class MergeProcessor
+    {
+        private readonly e3qSG4MMuHUi5heuXuq.SourceSpan span;
+        private readonly List<Syntax.ExpressionNode> entries;
+        private readonly Context.SourceLocation location;
+        /// <summary>
+        /// Becomes true only after MergeEntries finishes its walk, so later calls return at once
+        /// without repeating diagnostics.
+        /// </summary>
+        private bool isMerged;
+        /// <summary>
+        /// Is true only while MergeEntries is walking the entries, so a call that reaches the same
+        /// processor again during that walk returns false.
+        /// </summary>
+        private bool isMerging;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public MergeProcessor(e3qSG4MMuHUi5heuXuq.SourceSpan span, List<Syntax.ExpressionNode> entries, Context.SourceLocation location)
+        {
+            RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+            this.span = span;
+            this.entries = entries;
+            this.location = location;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public List<Syntax.ExpressionNode> Entries()
+        {
+            return entries;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Context.SourceLocation Reporter()
+        {
+            return location;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public e3qSG4MMuHUi5heuXuq.SourceSpan Context()
+        {
+            return span;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static bool MatchNodes(object node, object baseType, object context, Context.SourceLocation loc)
+        {
+            // When the node is selected and the base type passes dLo4u4liC63, diagnostic 455 is
+            // reported with a fixed string in place of a second type name, and no compatibility
+            // check runs. The node object must pass the TreeNode, ArrayNode and TypeInfo casts, or
+            // an InvalidCastException is thrown.
+            if (((TreeModel.TreeNode)node).IsSelected() && ((Descriptors2.TypeInfo)baseType).dLo4u4liC63())
+            {
+                ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62().V744BhMujCt(455, loc, Messages.StringTable.XXj41KveaYT(128230),
+                    new string[]
+                    {
+                        ((Storage2.ArrayNode)node).NdwaPBBGKFe(),
+                        Messages.StringTable.XXj41KveaYT(40896),
+                        ((Storage2.ArrayNode)baseType).VjeaM38mrsI(),
+                    });
+                return false;
+            }
+
+            // Otherwise the node's own eIwaqfFtswQ() is compared with baseType, and any mismatch
+            // is reported inside IsCompatible.
+            return IsCompatible(node, ((Descriptors2.TypeInfo)node).eIwaqfFtswQ(), baseType, context, loc);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static bool IsCompatible(object node, object first, object second, object context, Context.SourceLocation loc)
+        {
+            // Identical references match at once, without calling euk4aFneaEN.
+            if (first == second)
+            {
+                return true;
+            }
+
+            // euk4aFneaEN is tried in both argument orders, so the check is symmetric: the pair
+            // passes if either type is accepted against the other.
+            if (Descriptors2.TypeInfo.euk4aFneaEN(first, second, false))
+            {
+                return true;
+            }
+
+            if (Descriptors2.TypeInfo.euk4aFneaEN(second, first, false))
+            {
+                return true;
+            }
+
+            // Reached only when all three tests fail, so a false result always comes with a
+            // diagnostic already reported.
+            ReportMismatch(context, node, first, second, loc);
+            return false;
+        }
+
+        /// <summary>
+        /// Uses the same code 455 and message as MatchNodes, but lists both type names instead of
+        /// the fixed string.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static void ReportMismatch(object context, object node, object first, object second, Context.SourceLocation loc)
+        {
+            ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62().V744BhMujCt(455, loc, Messages.StringTable.XXj41KveaYT(128230),
+                new string[]
+                {
+                    ((Storage2.ArrayNode)node).NdwaPBBGKFe(),
+                    ((Storage2.ArrayNode)first).VjeaM38mrsI(),
+                    ((Storage2.ArrayNode)second).VjeaM38mrsI(),
+                });
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void ApplyChanges(Reflection2.VisitContext context, bool visitDescendants)
+        {
+            // Null slots are placeholders that MergeEntries removed. Entries with no Type are
+            // skipped as well.
+            foreach (var entry in entries)
+            {
+                if (entry == null)
+                {
+                    continue;
+                }
+
+                var type = entry.Type;
+                if (type == null)
+                {
+                    continue;
+                }
+
+                // The descendant visit runs before the value write, and both receive the entry's
+                // own m7vyGV3LWM() location.
+                if (visitDescendants)
+                {
+                    type.TSfa6ljLiSx(context, entry.m7vyGV3LWM());
+                }
+
+                Oh7nT86IkwfsKFZpAiy.ValueWriter.TuF4Ya0wxYJ(context, type, entry.m7vyGV3LWM());
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public bool MergeEntries(Reflection2.VisitContext context, DNSL3I6YNCPckk6vM2G.CallNode owner)
+        {
+            // Order matters: the finished check comes first, so a completed merge always returns
+            // true even if it is called again.
+            if (isMerged)
+            {
+                return true;
+            }
+
+            if (isMerging)
+            {
+                return false;
+            }
+
+            isMerging = true;
+
+            TreeModel.TreeNode target = owner.Type;
+            List<TreeModel.TreeNode> collected = null;
+            bool hasInterface = false;
+            // Seeds the target with NiO4qtMor7T before any entry is looked at. Accepted entries
+            // are later passed to the same method.
+            target.jXoagfuD5O1(context.HhBaotKT1xM().WQja61UN5vD().G7lnXCPPq9().NiO4qtMor7T);
+
+            for (var index = 0; index < entries.Count; index++)
+            {
+                var entry = entries[index];
+                // Placeholder entries only OR their Handler() bits into the target's flags, then
+                // clear their slot so ApplyChanges and ReportOrphans skip them.
+                if (entry is Visitors4.PlaceholderVisitor)
+                {
+                    target.sXezJP93up(target.Flags() | ((Visitors4.PlaceholderVisitor)(object)entry).Handler());
+                    if (target.IsExpanded())
+                    {
+                        target.jXoagfuD5O1(context.HhBaotKT1xM().WQja61UN5vD().G7lnXCPPq9().pBA4qUbktL1);
+                    }
+
+                    entries[index] = null;
+                    continue;
+                }
+
+                // An entry that resolves to null is skipped here without any diagnostic.
+                Descriptors2.TypeInfo resolved = entry.Resolve(context, false);
+                if (resolved == null)
+                {
+                    continue;
+                }
+
+                // The && short-circuits, so the ConstructedType cast runs only when ahua6BB3Rod()
+                // is above zero.
+                if (resolved.ahua6BB3Rod() > 0 && ((TypeResolution.ConstructedType)(object)resolved).ContainsUnresolvedType())
+                {
+                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(1968, entry.m7vyGV3LWM(),
+                        Messages.StringTable.XXj41KveaYT(128372), resolved.VjeaM38mrsI());
+                    continue;
+                }
+
+                // This branch has no continue, so the type is still checked below. The diagnostic
+                // uses the processor's location, not the entry's.
+                if (!context.otqaoqdLy6d().Ve18GRh5m7(resolved))
+                {
+                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(resolved);
+                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(703, location,
+                        Messages.StringTable.XXj41KveaYT(128466), resolved.VjeaM38mrsI(), context.VjeaM38mrsI());
+                }
+
+                // These types only set hasInterface and are never passed to jXoagfuD5O1 at the end
+                // of the loop. If JmHaqcaPcqO rejects one, 405 is reported first.
+                if (resolved.PsY4ast5FQX())
+                {
+                    if (!target.JmHaqcaPcqO(resolved))
+                    {
+                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
+                            Messages.StringTable.XXj41KveaYT(128628), resolved.VjeaM38mrsI(), span.zrD8sYEBXN);
+                    }
+
+                    hasInterface = true;
+                    continue;
+                }
+
+                var node = resolved as TreeModel.TreeNode;
+                if (node != null)
+                {
+                    // The first tree node creates the list and cannot be a duplicate. For entries
+                    // [A, A], the second A reports 405 and is skipped.
+                    if (collected == null)
+                    {
+                        collected = new List<TreeModel.TreeNode>(2);
+                    }
+                    else if (collected.Contains(node))
+                    {
+                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
+                            Messages.StringTable.XXj41KveaYT(128628), resolved.VjeaM38mrsI(), span.zrD8sYEBXN);
+                        continue;
+                    }
+
+                    if (owner.jgDorbutA7())
+                    {
+                        // ~0 sets every EmitFlags bit.
+                        Resolution5.Resolver.Resolve(resolved, ~(JsGdx7KuSjImLkxCiUQ.EmitFlags)0, context);
+                    }
+
+                    // A node whose AMN4uXapeNY() is a CallNode that fails DQxo3YafGO reports 454
+                    // and is not collected.
+                    DNSL3I6YNCPckk6vM2G.CallNode call = node.AMN4uXapeNY() as DNSL3I6YNCPckk6vM2G.CallNode;
+                    if (call != null && !call.DQxo3YafGO(context))
+                    {
+                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(454, entry.m7vyGV3LWM(),
+                            Messages.StringTable.XXj41KveaYT(128734), node.GetName(), owner.VjeaM38mrsI());
+                        continue;
+                    }
+
+                    if (node.IsActive())
+                    {
+                        // When the target is active or expanded, the node's base is checked with
+                        // MatchNodes. Otherwise it is checked against each active node already
+                        // collected. The collected list is never null here, because it was created
+                        // above.
+                        if (target.IsActive() || target.IsExpanded())
+                        {
+                            if (!MatchNodes(target, node.eIwaqfFtswQ(), context, entry.m7vyGV3LWM()))
+                            {
+                                continue;
+                            }
+                        }
+                        else
+                        {
+                            for (var y = 0; y < collected.Count; y++)
+                            {
+                                if (!collected[y].IsActive())
+                                {
+                                    continue;
+                                }
+
+                                if (!IsCompatible(target, collected[y].eIwaqfFtswQ(), node.eIwaqfFtswQ(), context, entry.m7vyGV3LWM()))
+                                {
+                                    // This break leaves only the inner loop. The mismatch is
+                                    // already reported, and the node still goes on to the later
+                                    // checks and can still be collected.
+                                    break;
+                                }
+                            }
+                        }
+                    }
+
+                    if (node.Links() != null)
+                    {
+                        Descriptors2.TypeInfo clone = node.CloneTree();
+                        // This break leaves the whole entry loop, so the remaining entries are not
+                        // examined. The collected nodes are still applied, and the processor is
+                        // still marked as merged.
+                        if (clone != null && !IsCompatible(target, clone, target.eIwaqfFtswQ(), context, entry.m7vyGV3LWM()))
+                        {
+                            break;
+                        }
+                    }
+
+                    // Expanded nodes report 456 and are left out of the collected list.
+                    if (node.IsExpanded())
+                    {
+                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(456, entry.m7vyGV3LWM(),
+                            Messages.StringTable.XXj41KveaYT(128850), node.GetName(), owner.VjeaM38mrsI());
+                        continue;
+                    }
+
+                    collected.Add(node);
+                    continue;
+                }
+
+                if (hasInterface || target.IsActive())
+                {
+                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(406, entry.m7vyGV3LWM(),
+                        Messages.StringTable.XXj41KveaYT(129046), resolved.VjeaM38mrsI());
+                }
+
+                if (target.IsExpanded() || target.IsSelected())
+                {
+                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(450, entry.m7vyGV3LWM(),
+                        Messages.StringTable.XXj41KveaYT(129346), resolved.VjeaM38mrsI());
+                }
+
+                var typeCode = resolved.gnNagUfJ3hF();
+                // The listed type codes report 702 and Dynamic reports 1967 with no type name, and
+                // all of these are skipped. Any other code falls through to the checks below.
+                switch (typeCode)
+                {
+                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Object:
+                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.ValueType:
+                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Enum:
+                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Delegate:
+                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.MulticastDelegate:
+                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Array:
+                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(702, entry.m7vyGV3LWM(),
+                            Messages.StringTable.XXj41KveaYT(129518), resolved.VjeaM38mrsI());
+                        continue;
+
+                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Dynamic:
+                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().t754Bqt9pBo(1967, entry.m7vyGV3LWM(),
+                            Messages.StringTable.XXj41KveaYT(129606));
+                        continue;
+                }
+
+                // Reports 701 at the processor's location, not the entry's, and skips the type.
+                if (resolved.ln84ak3yTuK() || !resolved.YlP4aRMsmrR())
+                {
+                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(701, location,
+                        Messages.StringTable.XXj41KveaYT(129688), resolved.VjeaM38mrsI());
+                    continue;
+                }
+
+                // Reports 717, but the type is still added below.
+                if (resolved.Cwo0KLkCE7())
+                {
+                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(717, entry.m7vyGV3LWM(),
+                        Messages.StringTable.XXj41KveaYT(129904), resolved.VjeaM38mrsI());
+                }
+
+                // Only entries that passed every skipping check above reach this call.
+                target.jXoagfuD5O1(resolved);
+            }
+
+            // Collected nodes are applied once, as an array, after the loop. If there were no
+            // tree-node entries, the call is not made.
+            if (collected != null)
+            {
+                target.oXdzl7RLg2(collected.ToArray());
+            }
+
+            // Both flags are set only after a complete walk, so the next call takes the early true
+            // return.
+            isMerging = false;
+            isMerged = true;
+            return true;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void ReportOrphans(hgb86JoUD9vGxfuxEGe.DiagnosticSink sink)
+        {
+            // Null placeholder slots are skipped. For each remaining entry whose Type fails
+            // ojL0dB1h9b(), the Type is passed to BbP4BXOnDa0 and then 3024 is reported at the
+            // processor's location.
+            foreach (var entry in entries)
+            {
+                if (entry == null)
+                {
+                    continue;
+                }
+
+                if (entry.Type.ojL0dB1h9b())
+                {
+                    continue;
+                }
+
+                sink.BbP4BXOnDa0(entry.Type);
+                sink.ltw4BFKZkYI(3024, 1, location, Messages.StringTable.XXj41KveaYT(130062), entry.Type.VjeaM38mrsI());
+            }
+        }
+    }
+}

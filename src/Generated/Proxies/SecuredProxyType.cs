@@ -1,0 +1,382 @@
+/*
+ * Builds a sealed delegate-style type from a return type expression and a parameter signature.
+ * CanEmitMembers runs first: it declares a two-argument constructor, checks every parameter type
+ * and the return type, and creates the invoke method named by ProxyMethodName. Unless QYw8tyPwQi()
+ * is true, it also creates begin and end methods through DefineAsyncMethods. WriteMemberDetails
+ * sends return-value attributes to a lazily created constant writer and gathers declarative
+ * security into a dictionary, which ApplyMethodSettings later adds to the builder before marking
+ * each generated method as runtime-implemented. ValidateSignature, CompleteBuild,
+ * ApplyMethodSettings and the constant writer all read invokeMethod, so they rely on
+ * CanEmitMembers having returned true.
+ */
+namespace Generated.Proxies {
+    public class SecuredProxyType : Emit.Generated.ProxyTypeBase, n7jxa9MkwWSyvkNBnLK.IAttributeSource, zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource {
+        /// <summary>
+        /// Expression for the delegate's return type: CanEmitMembers resolves it, and
+        /// ApplyMethodSettings reads its Type.
+        /// </summary>
+        private Syntax.ExpressionNode typeExpression;
+        /// <summary>
+        /// Parameter list shared by the invoke method; DefineAsyncMethods copies its entries into
+        /// the begin and end signatures.
+        /// </summary>
+        private readonly Signatures.MethodSignature signature;
+        /// <summary>
+        /// Constructor definition created in CanEmitMembers; ApplyMethodSettings marks its builder
+        /// as runtime-implemented.
+        /// </summary>
+        private AttributeModel.BindingOptions constructorOptions;
+        private FJWQYbT1qJ2ZAB99GZ8.MethodBody invokeMethod;
+        /// <summary>
+        /// Null when DefineAsyncMethods did not run or returned early; endInvokeMethod is assigned
+        /// in the same pass, so checks of this field cover both.
+        /// </summary>
+        private FJWQYbT1qJ2ZAB99GZ8.MethodBody beginInvokeMethod;
+        private FJWQYbT1qJ2ZAB99GZ8.MethodBody endInvokeMethod;
+        private static readonly string[] AliasNames;
+        public static readonly string ProxyMethodName;
+        private Trees2.Expression2 handler;
+        private ConstantEmit.ConstantAttributeWriter constantWriter;
+        /// <summary>
+        /// Filled only through the ref argument in WriteMemberDetails, so it stays null when no
+        /// security data arrives.
+        /// </summary>
+        private System.Collections.Generic.Dictionary<System.Security.Permissions.SecurityAction, System.Security.PermissionSet> declarativeSecurity;
+
+        /// <summary>
+        /// Returns the resolved return type, not the built type, and is null until typeExpression
+        /// has been resolved.
+        /// </summary>
+        public Descriptors2.TypeInfo GetBuiltType() {
+            return typeExpression.Type;
+        }
+
+        public QaTqLB1EvvyuDneDeVP.ContextHandle GetParameterList() {
+            return signature;
+        }
+
+        public Syntax.ExpressionNode GetTypeBuilder() {
+            return typeExpression;
+        }
+
+        public override void Accept(App.Visitors.NodeVisitor visitor) {
+            visitor.Visit(this);
+        }
+
+        public override void WriteMemberDetails(EmitSupport.EmitContext context, Metadata2.AttributeBuilderSource source, byte[] data, AttributeEmission.AttributeRegistry registry) {
+            // Return-value attributes go to the constant writer, which is tied to the invoke
+            // method's builder; this must not run before CanEmitMembers sets invokeMethod.
+            if (context.JNRHTe3QXm == System.AttributeTargets.ReturnValue) {
+                GetConstantWriter().Write(context, source, data, registry);
+                return;
+            }
+            if (context.XoX9mFyYpX()) {
+                // Passed by ref so the callee can create or extend the dictionary across several
+                // calls.
+                context.gokHlqX6ni(source, ref declarativeSecurity);
+                return;
+            }
+            base.WriteMemberDetails(context, source, data, registry);
+        }
+
+        public override System.AttributeTargets GetAttributeTargets() {
+            return System.AttributeTargets.Delegate;
+        }
+
+        private ConstantEmit.ConstantAttributeWriter GetConstantWriter() {
+            // Created once on first use and reused afterwards, so every later write targets the
+            // same invoke-method builder.
+            return constantWriter ?? (constantWriter = new ConstantEmit.ConstantAttributeWriter(this, invokeMethod.rFA4wTAJSrr(), irVa6s446EH()));
+        }
+
+        protected override bool CanEmitMembers() {
+            // The pipeline stage supplies the two constructor parameter types and the extra begin
+            // parameter type.
+            Pipeline.Stages.PipelineStage stage = WQja61UN5vD().G7lnXCPPq9();
+            yQSiTq12uwquu6rRWQX.Argument[] constructorArguments = new yQSiTq12uwquu6rRWQX.Argument[] {
+                new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(stage.StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH()),
+                new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(stage.StageNodeAa, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(19080), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH())
+            };
+            Descriptors2.TypeInfo[] constructorTypes = new n6MksB2BatufYlATurg.FieldDescriptor[] {stage.StageNodeA, stage.StageNodeAa};
+            Signatures.MethodSignature constructorSignature = Signatures.MethodSignature.FromArrays(constructorArguments, constructorTypes);
+            // The constructor is set up before any parameter or return type check, so it exists
+            // even when this method returns false.
+            constructorOptions = new AttributeModel.BindingOptions(this, AttributeModel.BindingOptions.bBN4VDSnwgN, ModifierFlags.ModifierFlags.PUBLIC, null, constructorSignature, irVa6s446EH());
+            constructorOptions.iQYaoXkXj2g();
+
+            Signatures.MethodSignature invokeSignature = signature;
+            // A failed modifier binding stops the build before any types are checked.
+            if (!invokeSignature.TryBindModifiers(this)) {
+                return false;
+            }
+
+            Descriptors2.TypeInfo[] parameterTypes = invokeSignature.vDN49BcqYP9();
+            // A bad parameter type is reported with code 59 but does not stop the loop or the
+            // method, so every bad parameter gets reported and building goes on.
+            for (int index = 0; index < parameterTypes.Length; index++) {
+                Descriptors2.TypeInfo parameterType = parameterTypes[index];
+                if (Ve18GRh5m7(parameterType)) {
+                    continue;
+                }
+                Tkx8iTinMg().BbP4BXOnDa0(parameterType);
+                Tkx8iTinMg().h494BMUOpMm(59, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(73422), parameterType.MapName(), GetName());
+            }
+
+            // A null result ends the build without any message from this method.
+            Descriptors2.TypeInfo returnType = typeExpression.Resolve(this, false);
+            if (returnType == null) {
+                return false;
+            }
+            // An invalid return type is reported with code 58 and, unlike parameters, fails the
+            // build.
+            if (!Ve18GRh5m7(returnType)) {
+                Tkx8iTinMg().BbP4BXOnDa0(returnType);
+                Tkx8iTinMg().t754Bqt9pBo(58, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(38906) + returnType.MapName() + Messages.StringTable.XXj41KveaYT(73600) + GetName() + Messages.StringTable.XXj41KveaYT(29008));
+                return false;
+            }
+            y258TWXZKX();
+            // The return type is rejected only when both its own check and the option flag hold;
+            // kqm4wRnXY1m receives the reporter for the message.
+            if (returnType.SEo4aokW5gO() && WQja61UN5vD().rt1nCyjQKH().YVo4eTpwL8U) {
+                HrPCc1TyuJdlOR1vNAA.DescriptorBase.kqm4wRnXY1m(irVa6s446EH(), returnType, Tkx8iTinMg());
+                return false;
+            }
+
+            Resolution5.Resolver.Resolve(returnType, (JsGdx7KuSjImLkxCiUQ.EmitFlags)1, this);
+            Rewriting.PassthroughNode returnNode = new Rewriting.PassthroughNode(returnType, irVa6s446EH());
+            // Public and virtual, with the return type wrapped as a node and the original
+            // signature reused unchanged.
+            invokeMethod = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new eDFXroMjh9sgJBrG4ao.CacheOptions(ProxyMethodName), invokeSignature, (ItemRegistry.ItemCollection)null);
+            invokeMethod.iQYaoXkXj2g();
+            // The returned node is shared so that the end method gets the same return type as the
+            // invoke method.
+            if (!QYw8tyPwQi()) {
+                DefineAsyncMethods(returnNode);
+            }
+            return true;
+        }
+
+        private void DefineAsyncMethods(Rewriting.PassthroughNode returnNode) {
+            Resolution3.LazySymbol asyncResultSymbol = GetCursor().LUD45EsaD0V().umg4Kuup0Aj;
+            Resolution3.LazySymbol asyncCallbackSymbol = GetCursor().LUD45EsaD0V().k1x4K2HZ2Qj;
+            // If either symbol cannot be resolved, no begin or end method exists, and later steps
+            // skip them through the null beginInvokeMethod.
+            if (!asyncResultSymbol.TryResolve()) {
+                return;
+            }
+            if (!asyncCallbackSymbol.TryResolve()) {
+                return;
+            }
+
+            Signatures.MethodSignature beginSignature;
+            // Each parameter is copied with a fresh type node, its name, its binding kind masked
+            // with 6 and a Copy of its YtjaM8i0P6B value when present.
+            if (GetParameterList().iqp494qclif() != 0) {
+                yQSiTq12uwquu6rRWQX.Argument[] beginArguments = new yQSiTq12uwquu6rRWQX.Argument[GetParameterList().iqp494qclif()];
+                for (int index = 0; index < beginArguments.Length; index++) {
+                    yQSiTq12uwquu6rRWQX.Argument parameter = signature[index];
+                    beginArguments[index] = new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(signature.vDN49BcqYP9()[index], irVa6s446EH()), parameter.NdwaPBBGKFe(), (yQSiTq12uwquu6rRWQX.Argument.BindingKind)((byte)parameter.y09agIGNjhf() & 6), parameter.YtjaM8i0P6B() == null ? null : parameter.YtjaM8i0P6B().Copy(), irVa6s446EH());
+                }
+                beginSignature = new Signatures.MethodSignature(beginArguments);
+            } else {
+                beginSignature = Signatures.MethodSignature.Empty;
+            }
+            // Two arguments are added to the copied parameters: one typed by the callback symbol
+            // and one typed by the stage's StageNodeA. For (int a, ref string b) the begin method
+            // therefore has four parameters.
+            beginSignature = Signatures.MethodSignature.CreateWithArguments(WQja61UN5vD(), beginSignature, false, new yQSiTq12uwquu6rRWQX.Argument[] {
+                new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(asyncCallbackSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73676), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH()),
+                new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(WQja61UN5vD().G7lnXCPPq9().StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH())
+            }, new Descriptors2.TypeInfo[] {asyncCallbackSymbol.GetTarget(), WQja61UN5vD().G7lnXCPPq9().StageNodeA});
+            // Returns the async-result symbol's type.
+            beginInvokeMethod = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(this, (Syntax.ExpressionNode)new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(73696)), beginSignature, (ItemRegistry.ItemCollection)null);
+            beginInvokeMethod.iQYaoXkXj2g();
+
+            // Only parameters whose binding kind intersects RefOutMask become end parameters; for
+            // (int a, ref string b), byRefCount is 1 and only b is kept.
+            int byRefCount = 0;
+            t2KvS81kgVPyGwF8pFO.TypeReference[] parameters = GetParameterList().nC649l0R7qc();
+            for (int index = 0; index < parameters.Length; index++) {
+                if ((((yQSiTq12uwquu6rRWQX.Argument)(object)parameters[index]).y09agIGNjhf() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) != 0) {
+                    byRefCount++;
+                }
+            }
+
+            Signatures.MethodSignature endSignature;
+            if (byRefCount > 0) {
+                yQSiTq12uwquu6rRWQX.Argument[] endArguments = new yQSiTq12uwquu6rRWQX.Argument[byRefCount];
+                int position = 0;
+                for (int index = 0; index < GetParameterList().nC649l0R7qc().Length; index++) {
+                    yQSiTq12uwquu6rRWQX.Argument parameter = signature[index];
+                    if ((parameter.y09agIGNjhf() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) == 0) {
+                        continue;
+                    }
+                    // position advances only for kept parameters, so endArguments is filled
+                    // densely up to byRefCount.
+                    endArguments[position++] = new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(parameter.Type, irVa6s446EH()), parameter.NdwaPBBGKFe(), (yQSiTq12uwquu6rRWQX.Argument.BindingKind)((byte)parameter.y09agIGNjhf() & 6), parameter.YtjaM8i0P6B() == null ? null : parameter.YtjaM8i0P6B().Copy(), irVa6s446EH());
+                }
+                endSignature = new Signatures.MethodSignature(endArguments);
+            } else {
+                endSignature = Signatures.MethodSignature.Empty;
+            }
+            // One argument typed by the async-result symbol is added to the kept by-ref
+            // parameters.
+            endSignature = Signatures.MethodSignature.CreateWithModifier(WQja61UN5vD(), endSignature, false, new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73722), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH()), asyncResultSymbol.GetTarget());
+            // Shares returnNode with the invoke method, so both return the same type.
+            endInvokeMethod = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(73738)), endSignature, (ItemRegistry.ItemCollection)null);
+            endInvokeMethod.iQYaoXkXj2g();
+        }
+
+        public override void CompleteBuild() {
+            // When the bit selected by 16 is set in XM38zvBRQT, none of the generated methods are
+            // completed.
+            if ((XM38zvBRQT & (MemberModel.CacheBackend.XBGXMRMtp3aFcgnFg1W)16) != 0) {
+                return;
+            }
+            invokeMethod.opPaoHAa3kZ();
+            if (beginInvokeMethod == null) {
+                return;
+            }
+            // Begin and end get IiRWVZ13Q6(null) before their own opPaoHAa3kZ call; the invoke
+            // method gets no such step.
+            beginInvokeMethod.IiRWVZ13Q6(null);
+            endInvokeMethod.IiRWVZ13Q6(null);
+            beginInvokeMethod.opPaoHAa3kZ();
+            endInvokeMethod.opPaoHAa3kZ();
+        }
+
+        public override void ApplyMethodSettings() {
+            // The base settings are applied first, then the collected declarative security is
+            // added to the type builder.
+            base.ApplyMethodSettings();
+            if (declarativeSecurity != null) {
+                foreach (System.Collections.Generic.KeyValuePair<System.Security.Permissions.SecurityAction, System.Security.PermissionSet> entry in declarativeSecurity) {
+                    Builder.AddDeclarativeSecurity(entry.Key, entry.Value);
+                }
+            }
+
+            Descriptors2.TypeInfo type = typeExpression.Type;
+            if (type != null) {
+                // At most one of these three branches runs, tried in this order; the hOd4ahUSikJ
+                // check below is independent of them. Each uses the constant writer's builder,
+                // creating the writer if needed.
+                if (type.TypeCode() == (n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode)17) {
+                    GetCursor().e4Y45ycTSXG().ModuleEmitter.pAJB2WAa1q(GetConstantWriter().CurrentBuilder());
+                } else if (type.Fyf4aKG1S52()) {
+                    GetCursor().e4Y45ycTSXG().ModuleEmitter.oFCByxFf6g(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
+                } else if ((object)type is RoobOa7Jji3kwQ5Cibt.CachedByRefTypeProxy) {
+                    GetCursor().e4Y45ycTSXG().AttributeSlot44.pAJB2WAa1q(GetConstantWriter().CurrentBuilder());
+                }
+                if (type.hOd4ahUSikJ()) {
+                    GetCursor().e4Y45ycTSXG().Ma4BbibM4K.jwoBUZN7Yr(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
+                }
+                Oh7nT86IkwfsKFZpAiy.ValueWriter.TuF4Ya0wxYJ(this, typeExpression.Type, typeExpression.m7vyGV3LWM());
+            }
+
+            // Runtime implementation means the runtime supplies these method bodies, so no IL is
+            // emitted for the constructor, invoke, begin or end methods.
+            constructorOptions.BYdag5B9DMN().DVH49PioloY(this, constructorOptions.Qt04VdaBpyx);
+            constructorOptions.Qt04VdaBpyx.SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
+            signature.EmitParameterTypes(this);
+            // The invoke builder is configured with the signature only after EmitParameterTypes
+            // has run.
+            signature.DVH49PioloY(this, invokeMethod.rFA4wTAJSrr());
+            invokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
+            // No async methods were defined, so only the constructor and invoke method are
+            // configured.
+            if (beginInvokeMethod == null) {
+                return;
+            }
+            beginInvokeMethod.BYdag5B9DMN().DVH49PioloY(this, beginInvokeMethod.rFA4wTAJSrr());
+            endInvokeMethod.BYdag5B9DMN().DVH49PioloY(this, endInvokeMethod.rFA4wTAJSrr());
+            beginInvokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
+            endInvokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
+        }
+
+        protected override Descriptors2.TypeInfo[] ResolveEnclosingType(out Syntax.ExpressionNode enclosing) {
+            // The owner always comes from the stage's StageNodeT, and no enclosing expression or
+            // types are returned.
+            Owner = WQja61UN5vD().G7lnXCPPq9().StageNodeT;
+            enclosing = null;
+            return null;
+        }
+
+        protected override System.Reflection.TypeAttributes GetTypeAttributes() {
+            // Class and Sealed are always added to whatever the base returns.
+            return base.GetTypeAttributes() | System.Reflection.TypeAttributes.Class | System.Reflection.TypeAttributes.Sealed;
+        }
+
+        public override string[] GetAliasNames() {
+            return AliasNames;
+        }
+
+        protected override bool ValidateSignature() {
+            if (!base.ValidateSignature()) {
+                return false;
+            }
+            signature.VisitAll(this);
+            // A failed check reports diagnostic 3002 but still returns true, so it never fails
+            // validation.
+            if (!invokeMethod.zceao9qtbu6().ojL0dB1h9b()) {
+                Tkx8iTinMg().ltw4BFKZkYI(3002, 1, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(73760), GetName());
+            }
+            return true;
+        }
+
+        public static Metadata2.AttributeBuilderSource ToRuntimeHandle(object target) {
+            // Binds target with mode 2, using the field access from mLQ4leCUtB8(null).
+            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(null), (aM5DDRT31cmk8KmBW29.BindingMode)2);
+        }
+
+        public static Metadata2.AttributeBuilderSource InvokeNamedMember(object target) {
+            // Looks up the member named ProxyMethodName with argument 0, the name the invoke
+            // method was created with in CanEmitMembers.
+            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(ProxyMethodName, 0, null, null), (aM5DDRT31cmk8KmBW29.BindingMode)2);
+        }
+
+        public static QaTqLB1EvvyuDneDeVP.ContextHandle GetMemberOwner(object target) {
+            return InvokeNamedMember(target).KQba6DhrOSg();
+        }
+
+        public static bool AreEquivalent(object context, object left, object right) {
+            // Objects are compared by reference here, so identical references always match before
+            // any cast is made.
+            if (left == right) {
+                return true;
+            }
+            // Under access mode 1, distinct references are never treated as equivalent. The cast
+            // requires context to be an OptionSet.
+            if (((Data.Options.OptionSet)context).GetCursor().WQja61UN5vD().rt1nCyjQKH().v414edgTefe == (Vd4EEQomnBJ4JPcA7wn.AccessMode)1) {
+                return false;
+            }
+            // Reaching this line means the references differ, so when both types pass ftl4aUBG524
+            // the result is false.
+            if (((Descriptors2.TypeInfo)left).ftl4aUBG524() && ((Descriptors2.TypeInfo)right).ftl4aUBG524()) {
+                return left == right;
+            }
+            return BindingSupport.ExpressionBuilder.AreEquivalent2(left, right);
+        }
+
+        public static string GetNameWithoutSuffix(object target) {
+            // Removes every occurrence of the table string from the formatted reference; nothing
+            // else is changed.
+            return TypeAnalysis.TypeHelpers.FormatReference(target).Replace(Messages.StringTable.XXj41KveaYT(73846), "");
+        }
+
+        public Trees2.Expression2 GetHandler() {
+            return handler;
+        }
+
+        public void SetHandler(Trees2.Expression2 value) {
+            handler = value;
+        }
+
+        static SecuredProxyType() {
+            // The initializer runs before the string table is read for the two aliases and the
+            // invoke method name.
+            RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+            AliasNames = new string[] {Messages.StringTable.XXj41KveaYT(30920), Messages.StringTable.XXj41KveaYT(19036)};
+            ProxyMethodName = Messages.StringTable.XXj41KveaYT(40266);
+        }
+    }
+}

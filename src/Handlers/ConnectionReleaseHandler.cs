@@ -1,0 +1,36 @@
+/*
+ * Resolves through the base statement first, then, if its component is a generic parameter
+ * reference with a declaration, clears that declaration's bound state and returns the base result
+ * unchanged.
+ */
+using System.Runtime.CompilerServices;
+using Statements;
+using Trees2;
+using Generics;
+using Data.Options;
+
+namespace Handlers
+{
+    internal class ConnectionReleaseHandler : Statement
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override Expression2 Resolve(OptionSet options)
+        {
+            // Base resolution runs before unbinding, so the parameter stays bound while the inner
+            // result resolves.
+            Expression2 result = base.Resolve(options);
+            GenericParamRef paramRef = Component as GenericParamRef;
+            if (paramRef != null && paramRef.GetDeclaration() != null)
+            {
+                paramRef.GetDeclaration().SetBound(false);
+            }
+            return result;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetInnerResult(Expression2 value)
+        {
+            Inner = value;
+        }
+    }
+}

@@ -1,0 +1,160 @@
+/*
+ * An expression node that dispatches an operator on a receiver expression. GetMethods resolves the
+ * candidates again through the stored call context, using the operator name and the operand's
+ * argument count. RewriteNode binds the receiver and puts it first in the argument list. It then
+ * runs the base rewrite with this node as the default visitor and restores the call context
+ * afterwards. As a visitor, it rejects every conversion and applicability check and turns each
+ * mismatch into a string-operator error.
+ */
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace Interception {
+	internal class ProxyInterceptor
+		: Expressions2.ExpressionNode
+		, kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor
+	{
+		/// <summary>
+		/// GetMethods overwrites this field. RewriteNode saves it and restores it so that anything
+		/// resolved during a rewrite is not kept.
+		/// </summary>
+		private MethodDispatch.CallContext callContext;
+		public Trees2.Expression2 CurrentNode;
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		[SpecialName]
+		public override bool CanIntercept() { return true; }
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override IList<Storage2.ArrayNode> GetMethods(Descriptors2.TypeInfo type) {
+			// Without a context there is nothing to resolve, so null stands for "no candidates".
+			if (callContext == null) {
+				return null;
+			}
+
+			// Without an Operand the call is resolved with zero arguments. An operand reporting 2
+			// arguments resolves with 2.
+			int dividerNthOccurrence = 0;
+			if (Operand != null) {
+				dividerNthOccurrence = Operand.GetArgumentCount();
+			}
+
+			// The field is replaced by the result. If ResolveCall returns null, later calls also
+			// return null until RewriteNode restores the saved context.
+			callContext = callContext.Container.ResolveCall(callContext.GetTarget(), GetOperatorName(), dividerNthOccurrence, callContext.GetPosition());
+
+			if (callContext == null) {
+				return null;
+			}
+
+			// Builds a new list. Cast throws InvalidCastException if any element is not an
+			// ArrayNode.
+			return callContext.Methods.Cast<Storage2.ArrayNode>().ToList();
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool ValuesEqual(object left, object right) {
+			// Reference equality, which is also true when both are null. The tests after it run
+			// from cheapest to broadest.
+			if (left == right) {
+				return true;
+			} else if (StructuralComparers.ArrayEquality.AreEqual(left, right)) {
+				return true;
+			} else if (BindingSupport.ExpressionBuilder.AreEquivalent(left, right, false)) {
+				return true;
+			}
+
+			// Last resort: the values count as equal when a conversion between them is found.
+			return null != BindingSupport.ExpressionBuilder.FindConversion(null, left, right);
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override void EmitTrace(Data.Options.OptionSet options, MLXyVAiHFi9DUA91Lsu.DiagnosticInfo info) {
+			// Always reports error 8093 and produces no output.
+			options.GetSiblingCursor().ReportError(8093, info.GetLocation(), "Not Implemented");
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override Expressions2.ExpressionNode CreateChild(Data.Options.OptionSet options) { return null; }
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override Expressions2.ExpressionNode RewriteNode(Data.Options.OptionSet options, ref Compilation.NodeList arguments,
+		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor visitor,
+		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.VisitMode mode) {
+			MethodDispatch.CallContext savedContext = null;
+
+			// A new list is created so the receiver always has a place to go.
+			if (arguments == null) {
+				arguments = new Compilation.NodeList(1);
+			}
+
+			// If binding fails, the method returns before the argument list is touched.
+			CurrentNode = CurrentNode.Bind(options);
+
+			if (CurrentNode == null) {
+				return null;
+			}
+
+			savedContext = callContext;
+			Ast.ListItem.ArgumentKind kind = IsByReference()
+				? Ast.ListItem.ArgumentKind.InstanceByReference
+				: Ast.ListItem.ArgumentKind.Instance;
+			// The receiver goes in slot 0. It is marked by-reference when IsByReference is true.
+			arguments.InsertAt(0, new Ast.ListItem(CurrentNode, kind));
+
+            // When no visitor is given, this node's explicit interface methods handle conversions
+            // and mismatches.
+            var result = base.RewriteNode(options, ref arguments, visitor ?? this, mode);
+            
+            // Restored before result is checked, so both return paths leave the pre-rewrite
+            // context.
+            callContext = savedContext;
+
+            if(result == null) {
+                // Removes the inserted receiver so the caller's list is as it was before.
+                arguments.RemoveAt(0);
+                return null;
+            }
+
+            P228XmisICvLpRiCwRd.Comparer comparer = (object)CurrentNode as P228XmisICvLpRiCwRd.Comparer;
+
+			if (comparer != null) {
+				comparer.Prepare(options, null);
+				yAsoH6ih9w2Nnn0lVnG.ComponentBase component = (object)comparer as yAsoH6ih9w2Nnn0lVnG.ComponentBase;
+				if (component != null) {
+					component.GetOwner().GetRegistry().Invalidate();
+				}
+			}
+
+			// Clears the cached value so it is worked out again after the rewrite.
+			CachedValue = null;
+			return this;
+        }
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.TryConvert(Data.Options.OptionSet options, Storage2.ArrayNode source,
+		                                                                      Storage2.ArrayNode destination) { return false; }
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.ReportMismatch(Data.Options.OptionSet options, Storage2.ArrayNode method, Ast.ListItem argument, int reason) {
+			options.GetSiblingCursor().MarkUsed(method);
+
+			// A nonzero reason gives error 1928. Zero gives 1929, which also names the method's
+			// return value type.
+			if (reason != 0) {
+				options.GetSiblingCursor().ReportErrorFormat(1928, Location, "The String Operator Is Not Defined", new string[]{DeclaringType.GetName(), GetOperatorName(), method.GetName()});
+			} else {
+				options.GetSiblingCursor().ReportErrorFormat(1929, Location, "The Type Expected For String Operator Is Not Suitable", new string[]{DeclaringType.GetName(), GetOperatorName(), method.GetName(), ((Metadata2.AttributeBuilderSource)(object)method).GetReturnInfo().GetValueType().GetName()});
+			}
+			// Returning true means the mismatch has been reported.
+			return true;
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.IsApplicable(Data.Options.OptionSet options, Storage2.ArrayNode method) { return false; }
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.IsExpanded(Data.Options.OptionSet options, Storage2.ArrayNode method) { return false; }
+	}
+}

@@ -1,0 +1,102 @@
+/*
+ * Binds a TNode lazily from a LazySymbol's resolved type and an access description, rebuilding
+ * that access with type arguments from an optional factory. Get tries silently and caches the
+ * node. ReportFailure retries with error reporting and emits a code 656 diagnostic when binding
+ * still fails.
+ */
+using System;
+using System.Runtime.CompilerServices;
+using SIL = Metadata3;
+using Resolution3;
+
+namespace LazyBindings
+{
+    internal class LazyBinding<TNode> where TNode : Storage2.ArrayNode
+    {
+        private readonly SIL::EmitContext context;
+        private TNode node;
+        private Descriptors2.TypeInfo target;
+        private readonly LazySymbol symbol;
+        private gOvvgJTdYY2XTYm8bVf.FieldAccess access;
+        private readonly Func<Descriptors2.TypeInfo[]> typeArgumentsFactory;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public TNode Get()
+        {
+            if (this.node != null)
+                return this.node;
+            // A symbol whose TryResolve failed is never retried, so every later Get returns null.
+            if (target == null)
+                if (!symbol.TryResolve())
+                    return null;
+                else
+                    target = symbol.GetTarget();
+            if (typeArgumentsFactory != null)
+            {
+                Descriptors2.TypeInfo[] typeArguments = typeArgumentsFactory.Invoke();
+                // A Field-kind access gets only the first type argument and a null handle. Other
+                // kinds get a MethodSignature built from all type arguments and keep mGp4lNDFCPg.
+                if (access.Atr4lFXmici == deAGXGyztDnnCg6w7SE.TypeKind.Field)
+                    this.access = new gOvvgJTdYY2XTYm8bVf.FieldAccess(access.Nui4lWqrBrP, this.access.bsy4l67jcbJ, this.access.Atr4lFXmici, (QaTqLB1EvvyuDneDeVP.ContextHandle)null,
+                        typeArguments[0]);
+                else
+                    this.access = new gOvvgJTdYY2XTYm8bVf.FieldAccess(access.Nui4lWqrBrP, this.access.bsy4l67jcbJ, this.access.Atr4lFXmici,
+                        Signatures.MethodSignature.CreateFromTypes(typeArguments), this.access.mGp4lNDFCPg);
+            }
+
+            // Binding uses mode 2; the as cast yields null when the result is not a TNode.
+            this.node = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(this.target, this.access, (aM5DDRT31cmk8KmBW29.BindingMode)2) as TNode;
+                if (this.node == null)
+                    return null;
+                // SNd0JRjn3N must accept the context, otherwise the caller gets null.
+                if (!this.node.SNd0JRjn3N(context))
+                    return null;
+                return this.node;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public TNode ReportFailure(Context.SourceLocation location)
+        {
+            if (Get() != null)
+                return node;
+            // GetOrResolveTarget reports its own lookup errors; a still-missing type ends here
+            // without a second report.
+            if (target == null && symbol.GetOrResolveTarget() == null)
+                return null;
+            if (this.typeArgumentsFactory != null)
+                access = new gOvvgJTdYY2XTYm8bVf.FieldAccess(access.Nui4lWqrBrP, access.bsy4l67jcbJ, access.Atr4lFXmici,
+                    Signatures.MethodSignature.CreateFromTypes(this.typeArgumentsFactory.Invoke()), access.mGp4lNDFCPg);
+            String signature = null;
+            // The signature text stays null when the access carries no dLI4lCdp2hS.
+            if (this.access.dLI4lCdp2hS != null)
+                signature = this.access.dLI4lCdp2hS.Ve74bLaDPPq();
+            context.WQja61UN5vD().O2unWMou62().V744BhMujCt(656, location, Messages.StringTable.XXj41KveaYT(200630), new string[] { target.VjeaM38mrsI(),
+                access.Nui4lWqrBrP, signature });
+            return null;
+        }
+
+        /// <summary>
+        /// ResolveAll matches Func&lt;TypeInfo[]&gt;, and its array keeps the order of items.
+        /// </summary>
+        private sealed class ArrayResolver
+        {
+            public LazySymbol[] items;
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            internal Descriptors2.TypeInfo[] ResolveAll()
+            {
+                Descriptors2.TypeInfo[] result = new Descriptors2.TypeInfo[items.Length];
+                for (int index = 0; index < result.Length; index++)
+                {
+                    LazySymbol item = items[index];
+                    // The first item that fails to resolve makes the whole result null, discarding
+                    // the entries already filled.
+                    if (!item.TryResolve())
+                        return null;
+                    result[index] = item.GetTarget();
+                }
+                return result;
+            }
+        }
+    }
+}

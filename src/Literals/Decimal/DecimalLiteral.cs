@@ -1,0 +1,29 @@
+using App.Visitors;
+using Context;
+using Dynamic.Conversion;
+using IL.Constants;
+using Pipeline.Stages;
+using RshyRysgjUuL2GLkcA7;
+using tfsRsOyIeb1aivushmC;
+
+namespace Literals.Decimal
+{
+	internal class DecimalLiteral : DecimalConstant, IVisitable
+	{
+		public DecimalLiteral(PipelineStage stage, decimal value, SourceLocation location)
+			: base(stage, value, location)
+		{
+			Initializer.o8M6idpzc5XXK();
+		}
+
+		public override bool IsWrapper()
+		{
+			return true;
+		}
+
+		public override object Accept(NodeVisitor visitor)
+		{
+			return visitor.Visit((ValueNode)this);
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using App.Visitors;
+using Context;
+using Dynamic.Conversion;
+using IL.Strings;
+using Pipeline.Stages;
+using RshyRysgjUuL2GLkcA7;
+using tfsRsOyIeb1aivushmC;
+
+namespace Literals.String
+{
+	internal class StringLiteral : StringConstant, IVisitable
+	{
+		public StringLiteral(PipelineStage stage, string value, SourceLocation location)
+			: base(stage, value, location)
+		{
+			Initializer.o8M6idpzc5XXK();
+		}
+
+		public override bool IsWrapper()
+		{
+			return true;
+		}
+
+		public override object Accept(NodeVisitor visitor)
+		{
+			return visitor.Visit((ValueNode)this);
+		}
+	}
+}

@@ -1,0 +1,44 @@
+/*
+ * Lets a node hold a TypeImporter and lets a nested rule resolve a type through the importer of
+ * the nearest qualifying ancestor.
+ */
+using System.Runtime.CompilerServices;
+namespace Navigation {
+	public class
+		NodeView:
+
+		mDvI0T37XgQ8ipJaN4f.ConstructorBuilder2 {
+		protected Metadata.Importers.TypeImporter host;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public Metadata.Importers.TypeImporter GetHost() {
+			return host;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void SetHost(Metadata.Importers.TypeImporter value) {
+			host = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public NodeView FindRoot() {
+			{for(ApJBE7dUI6rwduyLZNQ.ArrayType node = this; node != null; node = node.HIY8SilY7q)if(node.NraaoRYj7Nw() != null)return node as NodeView;}
+			return null;
+		}
+
+		public sealed class HostRule: AttributeRecords.AccessorMethod {
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			protected override bool CanLoadHost() {
+				if(base.CanLoadHost()) {
+					// The direct cast throws if J2qWb4f34A is not a NodeView.
+					NodeView root = ((NodeView)J2qWb4f34A).FindRoot();
+					if(root != null && root.GetHost() != null)
+						LihWrgMHvn = root.GetHost().ImportType(zceao9qtbu6());
+					// Still true when there is no root or importer, leaving LihWrgMHvn unchanged;
+					// only the base check can fail.
+					return true;
+				}
+				return false;
+			}
+		}}
+}

@@ -1,0 +1,24 @@
+namespace Nodes
+{
+	/// <summary>
+	/// Boolean literal node that is always constant and reaches visitors through their ValueNode
+	/// overload of Visit rather than a type-specific one.
+	/// </summary>
+	internal class BoolLiteralNode : KOZgCNjBL8i7Q9LD7BG.BoolNodeBase, tfsRsOyIeb1aivushmC.IVisitable
+	{
+		public BoolLiteralNode(Pipeline.Stages.PipelineStage stage, bool value, Context.SourceLocation location)
+			: base(stage, value, location)
+		{
+		}
+
+		public override bool IsConstant()
+		{
+			return true;
+		}
+
+		public override object Accept(App.Visitors.NodeVisitor visitor)
+		{
+			return visitor.Visit((Dynamic.Conversion.ValueNode)this);
+		}
+	}
+}

@@ -1,0 +1,121 @@
+/*
+ * Emits a property's accessor methods on a generated type and extends the base access check.
+ * EmitAccessorBody takes the name and signature from a source when one is given. Otherwise it
+ * derives them from the prefix, where a leading 's' marks a setter with a trailing value
+ * parameter, and passes the resulting member to Tkx8iTinMg().
+ */
+using System;
+using System.Runtime.CompilerServices;
+
+namespace PropertyAccessors
+{
+    public abstract class AccessorEmitterBase : agZypmd0NLwhnKu75fo.AttributeSpec
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected AccessorEmitterBase(Emit.Generated.ProxyTypeBase declaringType, Syntax.ExpressionNode expression,
+            ModifierFlags.ModifierFlags modifiers, ModifierFlags.ModifierFlags accessModifiers,
+            eDFXroMjh9sgJBrG4ao.CacheOptions cacheOptions, ItemRegistry.ItemCollection items)
+            : base(declaringType, expression, modifiers, accessModifiers, cacheOptions, items)
+        {
+            RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+        }
+
+        /// <summary>
+        /// The prefix must be non-empty when no source is given, since its first character tells a
+        /// setter ('s') from a getter.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected void EmitAccessorBody(string prefix, Metadata2.AttributeBuilderSource source)
+        {
+            string name;
+            QaTqLB1EvvyuDneDeVP.ContextHandle signature;
+            Storage2.ArrayNode member;
+            t2KvS81kgVPyGwF8pFO.TypeReference[] parameters;
+            Descriptors2.TypeInfo[] parameterTypes;
+
+            // A supplied source fixes both name and signature, so the prefix and all setter logic
+            // below are skipped.
+            if (source != null)
+            {
+                name = source.NdwaPBBGKFe();
+                signature = source.KQba6DhrOSg();
+            }
+            else
+            {
+                name = prefix + tYOgkbDfED();
+                // When pnegz459GQ is set, the VNC81qbyLr value of KyJ8v4JUUG() and a table string
+                // are put in front of the name.
+                if (pnegz459GQ)
+                {
+                    name = string.Concat(KyJ8v4JUUG().VNC81qbyLr, Messages.StringTable.XXj41KveaYT(25006),
+                        name);
+                }
+
+                // For an EmitHelper a getter keeps the helper's signature unchanged; only a setter
+                // is rebuilt from it.
+                if (this is DSvpcJoWOVZRIasehkH.EmitHelper)
+                {
+                    signature = ((DSvpcJoWOVZRIasehkH.EmitHelper)(object)this).pgr4X8ntQfu();
+                    if (prefix[0] == 's')
+                    {
+                        // With a helper signature of two parameters, both arrays get length 3:
+                        // indexes 0 and 1 are copied, and index 2 takes the value argument typed
+                        // LihWrgMHvn.
+                        parameters = new t2KvS81kgVPyGwF8pFO.TypeReference[signature.iqp494qclif() + 1];
+                        Array.Copy(signature.nC649l0R7qc(), parameters, parameters.Length - 1);
+                        parameters[parameters.Length - 1] = new tpIQrD1U0APuiNkN2GE.ArgumentInfo(
+                            Messages.StringTable.XXj41KveaYT(51178),
+                            (yQSiTq12uwquu6rRWQX.Argument.BindingKind)0);
+
+                        parameterTypes = new Descriptors2.TypeInfo[parameters.Length];
+                        Array.Copy(signature.vDN49BcqYP9(), parameterTypes, parameters.Length - 1);
+                        parameterTypes[parameters.Length - 1] = LihWrgMHvn;
+                        signature = new xhewEX1ehA5SDgdhDrd.UlgOTi1cP5UyHDlQlM4(parameters, parameterTypes, false);
+                    }
+                }
+                else if (prefix[0] != 's')
+                {
+                    // Without a helper, a getter takes no parameters and a setter takes exactly
+                    // one, of type LihWrgMHvn.
+                    signature = Signatures.MethodSignature.Empty;
+                }
+                else
+                {
+                    signature = Signatures.MethodSignature.CreateFromTypes(
+                        new Descriptors2.TypeInfo[] { LihWrgMHvn });
+                }
+            }
+
+            member = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(J2qWb4f34A.kweelg6FpS(),
+                new gOvvgJTdYY2XTYm8bVf.FieldAccess(name, 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, signature,
+                    null), (aM5DDRT31cmk8KmBW29.BindingMode)10);
+            // Only a non-null member is handed to Tkx8iTinMg() and then reported with code 82.
+            if (member != null)
+            {
+                Tkx8iTinMg().BbP4BXOnDa0(member);
+                Tkx8iTinMg().QtI4BKvky1N(82, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(140712),
+                    member.VjeaM38mrsI());
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override bool CheckMemberAccess()
+        {
+            if (!base.CheckMemberAccess())
+            {
+                return false;
+            }
+
+            // A false ojL0dB1h9b() is reported with code 3003 and level 1 but does not fail the
+            // check; only a failing base check returns false.
+            if (!zceao9qtbu6().ojL0dB1h9b())
+            {
+                Tkx8iTinMg().ltw4BFKZkYI(3003, 1, irVa6s446EH(),
+                    Messages.StringTable.XXj41KveaYT(126234),
+                    VjeaM38mrsI());
+            }
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+namespace Resolution2
+{
+	/// <summary>
+	/// Int32 literal node that is always constant and is visited as a ValueNode.
+	/// </summary>
+	internal class IntLiteralNode : Hi8H1sjmYQ4Heigl8Gv.Int32Constant, tfsRsOyIeb1aivushmC.IVisitable
+	{
+		public IntLiteralNode(Pipeline.Stages.PipelineStage stage, int value, Context.SourceLocation location)
+			: base(stage, value, location)
+		{
+		}
+
+		public override Dynamic.Conversion.ValueNode Resolve(Descriptors2.TypeInfo type)
+		{
+			// Only zero targeting a wrapped type is special. For example, 5 goes to the base,
+			// while 0 against a wrapped type resolves against its target and is then wrapped in a
+			// CompositeNode.
+			if (Value != 0 || !type.IsWrapped())
+			{
+				return base.Resolve(type);
+			}
+
+			Dynamic.Conversion.ValueNode inner = Resolve(Wrappers.TargetHolder.GetTargetOf(type));
+			if (inner == null)
+			{
+				return null;
+			}
+
+			return new qxRBtpW89jxRHqw9ots.CompositeNode(inner, type);
+		}
+
+		public override bool IsConstant()
+		{
+			return true;
+		}
+
+		public override object Accept(App.Visitors.NodeVisitor visitor)
+		{
+			return visitor.Visit((Dynamic.Conversion.ValueNode)this);
+		}
+	}
+}

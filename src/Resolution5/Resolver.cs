@@ -1,0 +1,66 @@
+/*
+ * Walks a tree node or a type and passes sign-like EmitFlags down through it. At a node, it calls
+ * Apply on the node's declaration when the flags disagree with the node's own owner flag. At a
+ * type, it recurses into each child type, and for an array proxy into its inner type.
+ */
+using System.Runtime.CompilerServices;
+
+namespace Resolution5
+{
+    
+    #nullable disable
+    public class Resolver
+    {
+        private EmitFlags kind;
+    
+        private Context.SourceLocation target;
+    
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public EmitFlags Kind() => this.kind;
+    
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Context.SourceLocation Target() => this.target;
+    
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static EmitFlags Resolve(
+          object source,
+          EmitFlags flags,
+          object context)
+        {
+            TreeModel.TreeNode node = source as TreeModel.TreeNode;
+            if (node != null)
+            {
+                EmitFlags owner = node.Owner();
+                // Apply runs when flags are None but the owner is not, or when flags and owner are
+                // the opposite Positive and Negative values; the incoming flags are returned
+                // unchanged either way.
+                if ((flags == EmitFlags.None && owner != EmitFlags.None)
+                    || (flags == EmitFlags.Positive && owner == EmitFlags.Negative)
+                    || (flags == EmitFlags.Negative && owner == EmitFlags.Positive))
+                    ((CallNode) (object) node.Declaration()).Apply((Reflection2.VisitContext) context, flags);
+                return flags;
+            }
+            Descriptors2.TypeInfo type = (Descriptors2.TypeInfo) source;
+            // A type with no members that is not an array proxy yields None; an array proxy is
+            // resolved through its inner type with the same flags.
+            if (type.Members().Length == 0)
+            {
+                ArrayTypeProxies.ArrayTypeProxy proxy = source as ArrayTypeProxies.ArrayTypeProxy;
+                if (proxy == null)
+                    return EmitFlags.None;
+                return Resolve(proxy.Inner(), flags, context);
+            }
+            TreeModel.TreeNode[] nodes = type.Declaration().Nodes();
+            Descriptors2.TypeInfo[] children = TypeAnalysis.TypeHelpers.GetChildren(source);
+            for (int index = 0; index < children.Length; ++index)
+            {
+                EmitFlags childOwner = nodes[index].Owner();
+                // Each child is paired with the declaration node at the same index and gets the
+                // product of that node's owner value and the incoming flags; the children's
+                // results are discarded.
+                Resolve(children[index], (EmitFlags) ((int) childOwner * (int) flags), context);
+            }
+            return flags;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+/*
+ * Resolve returns the stored type as is, with no lookup or diagnostics.
+ */
+using System.Runtime.CompilerServices;
+using Descriptors2;
+using Reflection2;
+using Typing;
+
+namespace Rewriting
+{
+	public class PassthroughNode : TypedNode
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public sealed override TypeInfo Resolve(VisitContext context, bool allowUnbound = false)
+		{
+			return type;
+		}
+	}
+}

@@ -1,0 +1,27 @@
+/*
+ * A string template that always reports itself as a leaf, so StringTemplate.Resolve marks it
+ * nested without reading its first child.
+ */
+using System.Runtime.CompilerServices;
+using Compilation;
+using Context;
+using RshyRysgjUuL2GLkcA7;
+using Serialization3;
+
+namespace Templates
+{
+   internal class TextLiteral : StringTemplate
+   {
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      public TextLiteral(string text, NodeList arguments, SourceLocation location) : base(text, arguments, location)
+      {
+         Initializer.o8M6idpzc5XXK();
+      }
+
+      [MethodImpl(MethodImplOptions.NoInlining)]
+      public override bool IsLeaf()
+      {
+         return true;
+      }
+   }
+}

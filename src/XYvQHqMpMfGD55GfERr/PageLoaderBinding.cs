@@ -1,0 +1,28 @@
+/*
+ * Keeps the page that its Loader expression resolves to, so it can be read later through GetPage.
+ */
+using Descriptors2;
+using Syntax;
+using Reflection2;
+using yQSiTq12uwquu6rRWQX;
+
+namespace XYvQHqMpMfGD55GfERr
+{
+    internal class PageLoaderBinding
+    {
+        public readonly Argument.BindingKind Token;
+
+        public ExpressionNode Loader;
+
+        private TypeInfo page;
+
+        public TypeInfo GetPage() => this.page;
+
+        /// <summary>
+        /// Each call re-resolves with false and replaces the earlier page; before any call, GetPage
+        /// returns null.
+        /// </summary>
+        public void SetSource(VisitContext context)
+            => this.page = this.Loader.Resolve(context, false);
+    }
+}

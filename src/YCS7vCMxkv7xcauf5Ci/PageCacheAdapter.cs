@@ -1,0 +1,81 @@
+/*
+ * Resolves page names against the page set in the cached options, falling back to the backend's
+ * HIY8SilY7q resolver. Most queries forward straight to the backend. Only ResolvePage with arity
+ * zero consults the cached set. On a name match it passes the entry's index to VXroRmk60F on the
+ * entry's Type and returns a TypeLookup.
+ */
+using System;
+using Descriptors2;
+using Syntax;
+using LAGbpMl7ehLMrm3ihES;
+using MethodDispatch;
+using TypeEmit;
+using Metadata.Helpers;
+using Reflection2;
+using Metadata3;
+using j6VVsVlo6UJid3AEUkK;
+using MemberModel;
+using eDFXroMjh9sgJBrG4ao;
+using Context;
+using DNSL3I6YNCPckk6vM2G;
+
+namespace YCS7vCMxkv7xcauf5Ci
+{
+    internal sealed class PageCacheAdapter : VisitContext, BindingContext
+    {
+        private readonly CacheBackend backend;
+        private CacheOptions options;
+
+        public TypeInfo GetHandle() => this.backend.GetHandle();
+
+        public TypeParameterSet GetPages() => this.options.P9a8uqBte9;
+
+        public CacheBackend GetBackend() => this.backend.GetBackend();
+
+        /// <summary>
+        /// Always reports the adapter as open, whatever state the backend is in.
+        /// </summary>
+        public bool IsClosed() => false;
+
+        public bool IsAvailable() => this.backend.CanRead();
+
+        public bool CanRead() => this.backend.CanRead();
+
+        public EmitContext GetState() => this.backend.GetState();
+
+        public string GetName() => this.backend.GetName();
+
+        public CallContext FindPage(string name, int arity)
+        {
+            return null;
+        }
+
+        public ExpressionNode ResolvePage(string name, int arity, BindingKind kind,
+            SourceLocation location)
+        {
+            // Only arity-zero requests search the cached set; any other arity goes straight to the
+            // backend.
+            if (arity != 0)
+                return backend.HIY8SilY7q.ResolvePage(name, arity, kind, location);
+            TypeParameterSet members = this.GetPages();
+            // A null set also defers to the backend.
+            if (members == null)
+                return backend.HIY8SilY7q.ResolvePage(name, arity, kind, location);
+            // The first entry whose NdwaPBBGKFe() equals the name wins, so later duplicates are
+            // never reached.
+            for (int num = 0; num < members.Count; ++num)
+            {
+                CallNode t = members[num];
+                if (t.NdwaPBBGKFe() != name)
+                    continue;
+                // Records the matching index on the entry's Type before building the lookup; a
+                // match at index 2 passes 2.
+                t.Type.VXroRmk60F(num);
+                return new TypeLookup(t, location);
+            }
+
+            // When no entry matches, the backend resolves the request.
+            return backend.HIY8SilY7q.ResolvePage(name, arity, kind, location);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+/*
+ * A deferred rewrite whose resolved type is narrowed to its first type argument, and whose
+ * emission calls a member of the node's type on the node returned by giDf5CNhND.
+ */
+using System.Runtime.CompilerServices;
+
+#pragma warning disable 109
+namespace wool4b71rbh88agmPFC
+{
+	internal class DeferredRewriter : zKMewuijJm6wTtcb1wB.Pya1ACidUhmViEW0WpR
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public DeferredRewriter(Trees2.Expression2 a) : base(a)
+		{
+			RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override Trees2.Expression2 ResolveDeferred(Data.Options.OptionSet a)
+		{
+			base.ResolveDeferred(a);
+			// After base resolution, a non-null gQSyyqMeb0 is replaced by its first type argument,
+			// so it must be a constructed type for this step to succeed.
+			if (gQSyyqMeb0 != null)
+			{
+				gQSyyqMeb0 = ReflectionHelpers.BindingHelpers.GetFirstArgument(gQSyyqMeb0);
+			}
+			return this;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override void EmitDeferred(DQt3pIdq8jZQtE08W4t.ILWriter a)
+		{
+			CallEmission.MethodCallEmitter emitter = default(CallEmission.MethodCallEmitter);
+			emitter.receiver = giDf5CNhND();
+			emitter.EmitCore(a, ReflectionHelpers.BindingHelpers.CastToCall(giDf5CNhND().Type), null, false, default(Context.SourceLocation?));
+		}
+	}
+}

@@ -1,0 +1,30 @@
+/*
+ * An exception exposing a list of messages and a detail string through read-only properties.
+ */
+using System;
+
+namespace y5lotm2WBY9Bo6PSTC6
+{
+	internal class MultiMessageException : Exception
+	{
+		public string[] Messages
+		{
+			get
+			{
+				return this.messages;
+			}
+		}
+
+		public string Detail
+		{
+			get
+			{
+				return this.detail;
+			}
+		}
+
+		private string[] messages;
+
+		private string detail;
+	}
+}
