@@ -156,9 +156,10 @@ namespace UnityEngine
             Input.mousePosition = Vector3.zero;
         }
 
+        /// <summary>Lines of a multi-line text go on indented under the first.</summary>
         internal static void Record(string line)
         {
-            output.Add(Indent() + line);
+            output.Add(Indent() + line.TrimEnd('\n').Replace("\n", "\n" + Indent() + "    "));
         }
 
         internal static string Indent()

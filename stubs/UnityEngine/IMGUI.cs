@@ -144,7 +144,7 @@ namespace UnityEngine
 
         public static string TextArea(string text, params GUILayoutOption[] options)
         {
-            GameLoop.Record("text area \"" + text.Replace("\n", "\n" + GameLoop.Indent() + "   ") + "\"");
+            GameLoop.Record("text area \"" + text + "\"");
             return text;
         }
 

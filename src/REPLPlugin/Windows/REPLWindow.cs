@@ -32,6 +32,7 @@ namespace REPLPlugin.Windows
 
         private void DrawWindow(int id)
         {
+            GUI.color = Color.white;
             GUILayout.TextArea(output.ToString(), GUILayout.Height(380f));
             input = GUILayout.TextField(input);
             if (GUILayout.Button("Run") && input.Trim().Length > 0)
