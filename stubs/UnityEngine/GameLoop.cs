@@ -159,7 +159,7 @@ namespace UnityEngine
         /// <summary>Lines of a multi-line text go on indented under the first.</summary>
         internal static void Record(string line)
         {
-            output.Add(Indent() + line.TrimEnd('\n').Replace("\n", "\n" + Indent() + "    "));
+            output.Add(Indent() + line.Replace("\n", "\n" + Indent() + "    "));
         }
 
         internal static string Indent()

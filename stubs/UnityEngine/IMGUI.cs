@@ -120,7 +120,7 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
-            GameLoop.Record("label \"" + text + "\"" + ColorNote());
+            GameLoop.Record("label \"" + text.TrimEnd('\n') + "\"" + ColorNote());
         }
 
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
@@ -144,7 +144,7 @@ namespace UnityEngine
 
         public static string TextArea(string text, params GUILayoutOption[] options)
         {
-            GameLoop.Record("text area \"" + text + "\"");
+            GameLoop.Record("text area \"" + text.TrimEnd('\n') + "\"");
             return text;
         }
 
