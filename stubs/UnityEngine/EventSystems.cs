@@ -90,7 +90,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public float distance;
     }
 
     public abstract class AbstractEventData

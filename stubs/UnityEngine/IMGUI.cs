@@ -47,19 +47,15 @@ namespace UnityEngine
         {
             normal.textColor = other.normal.textColor;
             alignment = other.alignment;
-            wordWrap = other.wordWrap;
         }
 
         public GUIStyleState normal { get; set; } = new GUIStyleState();
         public TextAnchor alignment { get; set; }
-        public bool wordWrap { get; set; }
     }
 
     public sealed class GUISkin
     {
         public GUIStyle window { get; set; } = new GUIStyle();
-        public GUIStyle label { get; set; } = new GUIStyle();
-        public GUIStyle button { get; set; } = new GUIStyle();
     }
 
     public sealed class GUILayoutOption
@@ -150,11 +146,6 @@ namespace UnityEngine
 
         public static void Space(float pixels)
         {
-        }
-
-        public static GUILayoutOption Width(float width)
-        {
-            return new GUILayoutOption();
         }
 
         public static GUILayoutOption Height(float height)

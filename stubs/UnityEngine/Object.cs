@@ -139,11 +139,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public bool activeSelf
-        {
-            get { return true; }
-        }
-
         /// <summary>Finds a live object by name, wherever it stands in the tree.</summary>
         public static GameObject Find(string name)
         {
@@ -239,15 +234,6 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return owner.GetComponents<T>();
-        }
     }
 
     public class Behaviour : Component
@@ -267,11 +253,6 @@ namespace UnityEngine
                 _enabled = value;
                 GameLoop.Send(this, value ? "OnEnable" : "OnDisable");
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return _enabled && !destroyed; }
         }
     }
 

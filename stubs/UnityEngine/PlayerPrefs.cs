@@ -61,22 +61,12 @@ namespace UnityEngine
             return Read(key) is byte[] bytes ? Encoding.UTF8.GetString(bytes).TrimEnd('\0') : defaultValue;
         }
 
-        public static bool HasKey(string key)
-        {
-            return Read(key) != null;
-        }
-
         public static void DeleteKey(string key)
         {
             using (RegistryKey prefs = Registry.CurrentUser.CreateSubKey(RegistryKeyPath))
             {
                 prefs.DeleteValue(ValueName(key), false);
             }
-        }
-
-        public static void DeleteAll()
-        {
-            Registry.CurrentUser.DeleteSubKeyTree(RegistryKeyPath, false);
         }
 
         /// <summary>Values are written as they are set, so there is nothing left to flush.</summary>

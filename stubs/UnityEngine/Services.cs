@@ -99,11 +99,6 @@ namespace UnityEngine
         }
 
         /// <summary>Each frame of the stand-in lasts a sixtieth of a second.</summary>
-        public static float deltaTime
-        {
-            get { return 1f / 60f; }
-        }
-
         public static float time
         {
             get { return GameLoop.frameCount / 60f; }

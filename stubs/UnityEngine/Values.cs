@@ -153,8 +153,6 @@ namespace UnityEngine
         public static Color black { get { return new Color(0f, 0f, 0f); } }
         public static Color white { get { return new Color(1f, 1f, 1f); } }
         public static Color green { get { return new Color(0f, 1f, 0f); } }
-        public static Color red { get { return new Color(1f, 0f, 0f); } }
-        public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f); } }
 
         public static bool operator ==(Color a, Color b)
         {
@@ -182,8 +180,6 @@ namespace UnityEngine
             if (this == black) return "black";
             if (this == white) return "white";
             if (this == green) return "green";
-            if (this == red) return "red";
-            if (this == yellow) return "yellow";
             return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
         }
     }
@@ -203,7 +199,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; set; }
-        public Vector3 point { get; set; }
     }
 
     public class Collider : Component
