@@ -31,16 +31,17 @@ namespace DevConsoleLoader.Tests.C1
         }
 
         [Fact]
-        public void DisposeKeepsBitsChangedOutsideTheScope()
+        public void DisposeOutOfOrderKeepsBitsChangedOutsideTheScope()
         {
             BitFlags flags = new BitFlags();
             BitFlags.FlagScope outer = flags.ApplyFlag(F.Fourth, true);
-            // Left open: its Fourth stays after the inner scope over Fifth is disposed.
-            flags.ApplyFlag(F.Fifth, true).Dispose();
-            Assert.True(flags.HasFlag(F.Fourth));
-            Assert.False(flags.HasFlag(F.Fifth));
+            BitFlags.FlagScope inner = flags.ApplyFlag(F.Fifth, true);
             outer.Dispose();
             Assert.False(flags.HasFlag(F.Fourth));
+            Assert.True(flags.HasFlag(F.Fifth));
+            inner.Dispose();
+            Assert.False(flags.HasFlag(F.Fourth));
+            Assert.False(flags.HasFlag(F.Fifth));
         }
     }
 }
