@@ -2,6 +2,14 @@ using System;
 using DevConsole;
 using UnityEngine;
 using UnityEngine.UI;
+using Syntax.Statements;
+using Syntax.Checks;
+using Syntax.Loops;
+using Syntax.Literals;
+using Syntax.Values;
+using Syntax.Identifiers;
+using Syntax.Integers;
+using Syntax.Qualified;
 
 namespace Compilation.Errors
 {
