@@ -7,6 +7,7 @@
  * second overwrites everything.
  */
 using System;
+using EMWBtC2Ae10MjWSPnUc;
 
 public sealed partial class FieldDescriptor : Descriptors2.TypeInfo
 {

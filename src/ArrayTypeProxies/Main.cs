@@ -14,6 +14,7 @@ using System.Reflection.Emit;
 using System.Text;
 using ByRefTypeProxies;
 using Forwarding;
+using TypeKind = deAGXGyztDnnCg6w7SE.TypeKind;
 
 namespace ArrayTypeProxies
 {
@@ -25,7 +26,7 @@ namespace ArrayTypeProxies
 		/// Arrays report the type arguments of their resolved target, while the by-ref and pointer
 		/// proxies below report null.
 		/// </summary>
-		public override IList<Descriptors2.TypeInfo> GetTypeArguments () {
+		public override Descriptors2.TypeInfo[] GetTypeArguments () {
 			return Resolved ().GetTypeArguments ();
 		}
 
@@ -207,7 +208,7 @@ namespace ByRefTypeProxies
 {
 	[DebuggerDisplay ("{DisplayDebugInfo()}")]
 	internal partial class ByRefTypeProxy : ForwardingDescriptor {
-		public override IList<Descriptors2.TypeInfo> GetTypeArguments () {
+		public override Descriptors2.TypeInfo[] GetTypeArguments () {
 			return null;
 		}
 
@@ -283,7 +284,7 @@ namespace CachedByRefTypeProxies
 namespace PointerTypeProxies
 {
 	internal partial class PointerTypeProxy : ForwardingDescriptor {
-		public override IList<Descriptors2.TypeInfo> GetTypeArguments () {
+		public override Descriptors2.TypeInfo[] GetTypeArguments () {
 			return null;
 		}
 

@@ -30,7 +30,7 @@ using RshyRysgjUuL2GLkcA7;
 using Serialization;
 using Signatures;
 using StringAttributeWriters;
-using aM5DDRT31cmk8KmBW29;
+using Bindings;
 using deAGXGyztDnnCg6w7SE;
 using gOvvgJTdYY2XTYm8bVf;
 
@@ -99,6 +99,8 @@ namespace AttributeEmission
         public readonly CustomAttributeBase AttributeSlot54;
         public readonly CustomAttributeBase AttributeSlot55;
         public readonly CustomAttributeBase AttributeSlot56;
+        public readonly EmitServices.WellKnownMember DefaultMember = new EmitServices.WellKnownMember();
+        public readonly CustomAttributeBase Host;
     }
 }
 
@@ -129,19 +131,31 @@ namespace ComparisonSupport
         public AttributeBuilderSource GetAttributeType() { return AttributeType; }
 
         /// <summary>
+        /// Whether the attribute type can be found among the referenced assemblies.
+        /// </summary>
+        public bool IsInteractive() { return TryResolve(); }
+
+        /// <summary>
+        /// The attribute type's full name, for messages.
+        /// </summary>
+        public string GetDescription() { return GetFullName(); }
+
+        /// <summary>
         /// True only when the resolved symbol of pa is non-null and is the same reference as type;
         /// pa must be a LazySymbol or the cast throws.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        public static bool op_Equality(object type, object pa) { return type == (object)((LazySymbol)pa).resolved && ((LazySymbol)pa).resolved != null; }
+        public static bool op_Equality(object type, object pa) { return type == (object)((CustomAttributeBase)pa).resolved && ((CustomAttributeBase)pa).resolved != null; }
         /// <summary>
         /// Compares by reference only, returning true whenever type is not the resolved symbol of
         /// pa.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        public static bool op_Inequality(object type, object pa) { return !(type == (object)((LazySymbol)pa).resolved); }
+        public static bool op_Inequality(object type, object pa) { return !(type == (object)((CustomAttributeBase)pa).resolved); }
+        public static bool operator ==(Descriptors2.TypeInfo type, CustomAttributeBase pa) { return op_Equality(type, pa); }
+        public static bool operator !=(Descriptors2.TypeInfo type, CustomAttributeBase pa) { return op_Inequality(type, pa); }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override int GetHashCode() { return base.GetHashCode(); }
         /// <summary>

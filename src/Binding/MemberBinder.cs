@@ -12,7 +12,7 @@ using System.Runtime.CompilerServices;
 
 namespace Binding
 {
-    public class MemberBinder : Trees2.Expression2
+    public partial class MemberBinder : Trees2.Expression2
     {
         /// <summary>
         /// Keyed by the type passed to ResolveInternal; a failed bind is stored as
@@ -132,7 +132,7 @@ namespace Binding
         /// summary error after the per-parameter errors.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected bool ValidateArguments(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type, Handles.ContextHandle handle)
+        protected bool ValidateArguments(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type, QaTqLB1EvvyuDneDeVP.ContextHandle handle)
         {
             if (CheckArgumentTypes(options, cursor, type, handle, options.IsDeferred()))
                 return true;
@@ -152,7 +152,7 @@ namespace Binding
         /// before returning false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected bool CheckArgumentTypes(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type, Handles.ContextHandle handle, bool quiet)
+        protected bool CheckArgumentTypes(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type, QaTqLB1EvvyuDneDeVP.ContextHandle handle, bool quiet)
         {
             // A count mismatch ends the check at once, since the loop below reads both parameter
             // lists at the same index.
@@ -169,23 +169,23 @@ namespace Binding
             bool failed = false;
             for (int index = 0; index < GetOwnerType().GetParameterCount(); index++)
             {
-                Invocation.Argument.BindingKind kind = handle.GetParameters()[index].GetBindingKind();
+                yQSiTq12uwquu6rRWQX.Argument.BindingKind kind = handle.GetParameters()[index].GetBindingKind();
                 // A target parameter of kind PARAMS matches any owner kind. If the target kind is
                 // non-default, error 1676 names the target's kind; if it is the default, error
                 // 1677 names the owner's kind. Positions in messages are one-based, so index 0
                 // prints as 1.
-                if (GetOwnerType().GetParameters()[index].GetBindingKind() != kind && kind != Invocation.Argument.BindingKind.PARAMS)
+                if (GetOwnerType().GetParameters()[index].GetBindingKind() != kind && kind != yQSiTq12uwquu6rRWQX.Argument.BindingKind.PARAMS)
                 {
                     if (quiet)
                         return false;
 
-                    if (kind != default(Invocation.Argument.BindingKind))
+                    if (kind != default(yQSiTq12uwquu6rRWQX.Argument.BindingKind))
                     {
-                        options.GetSiblingCursor().ReportError(1676, GetOwnerType()[index].GetLocation(), Messages.StringTable.Get(4740), (index + 1).ToString(), Invocation.Argument.Describe(kind));
+                        options.GetSiblingCursor().ReportError(1676, GetOwnerType()[index].GetLocation(), Messages.StringTable.Get(4740), (index + 1).ToString(), yQSiTq12uwquu6rRWQX.Argument.Describe(kind));
                     }
                     else
                     {
-                        options.GetSiblingCursor().ReportError(1677, GetOwnerType()[index].GetLocation(), Messages.StringTable.Get(4614), (index + 1).ToString(), Invocation.Argument.Describe(GetOwnerType()[index].GetBindingKind()));
+                        options.GetSiblingCursor().ReportError(1677, GetOwnerType()[index].GetLocation(), Messages.StringTable.Get(4614), (index + 1).ToString(), yQSiTq12uwquu6rRWQX.Argument.Describe(GetOwnerType()[index].GetBindingKind()));
                     }
                     failed = true;
                 }
@@ -201,8 +201,8 @@ namespace Binding
                 if (cursor != null)
                     parameterType = cursor.MapType(options, parameterType);
 
-                // Types must be equal under ArrayEquality.AreEqual.
-                if (!StructuralComparers.ArrayEquality.AreEqual(parameterType, GetOwnerType().GetParameterTypes()[index]))
+                // Types must be equal under ArrayEquality.TypesEqual.
+                if (!StructuralComparers.ArrayEquality.TypesEqual(parameterType, GetOwnerType().GetParameterTypes()[index]))
                 {
                     if (quiet)
                         return false;
@@ -242,7 +242,7 @@ namespace Binding
                     return false;
             }
 
-            Handles.ContextHandle handle = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
+            QaTqLB1EvvyuDneDeVP.ContextHandle handle = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
             if (handle.GetParameterCount() != GetOwnerType().GetParameterCount())
                 return false;
 
@@ -397,14 +397,14 @@ namespace Binding
                 else
                 {
                     result = emitter.Accept(options);
-                    // When the emitter hoisted a field, a deferred StaticFieldHoister bind is
+                    // When the body reduces to a method group (the emitter's node), a deferred StaticFieldHoister bind is
                     // tried with a CountingListener swapped in. Its result replaces the accepted
                     // one only if it is non-null and no diagnostic was counted.
-                    if (emitter.GetHoistedField() != null)
+                    if (emitter.GetNode() != null)
                     {
                         Reporting.Counting.CountingListener counter = new Reporting.Counting.CountingListener();
                         Reporting.DiagnosticListener previous = options.GetSiblingCursor().SwapListener(counter);
-                        Lowering.StaticFieldHoister hoister = new Lowering.StaticFieldHoister(callable, emitter.GetHoistedField(), Location);
+                        Lowering.StaticFieldHoister hoister = new Lowering.StaticFieldHoister(callable, emitter.GetNode(), Location);
                         hoister.IsDeferred = true;
                         Trees2.Expression2 hoisted = hoister.Bind(options);
                         options.GetSiblingCursor().SwapListener(previous);
@@ -415,7 +415,7 @@ namespace Binding
                     }
                 }
             }
-            catch (Errors.MultiMessageException)
+            catch (y5lotm2WBY9Bo6PSTC6.MultiMessageException)
             {
                 // MultiMessageException and ValidationException propagate unchanged; any other
                 // exception is wrapped in a ConfigurationException carrying this node's Location.
@@ -476,7 +476,7 @@ namespace Binding
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual Signatures.MethodSignature CollectParameters(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type)
         {
-            Handles.ContextHandle handle = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
+            QaTqLB1EvvyuDneDeVP.ContextHandle handle = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
             if (GetOwnerType() != Signatures.MethodSignature.Unset)
             {
                 if (ValidateArguments(options, cursor, type, handle))
@@ -485,12 +485,12 @@ namespace Binding
                 return null;
             }
 
-            Invocation.Argument[] arguments = new Invocation.Argument[handle.GetParameterCount()];
+            yQSiTq12uwquu6rRWQX.Argument[] arguments = new yQSiTq12uwquu6rRWQX.Argument[handle.GetParameterCount()];
             for (int index = 0; index < handle.GetParameterCount(); index++)
             {
                 // The test is bitwise, so any kind containing the OUT bit aborts with null; the
                 // detail is reported only outside deferred mode.
-                if ((handle.GetParameters()[index].GetBindingKind() & Invocation.Argument.BindingKind.OUT) != 0)
+                if ((handle.GetParameters()[index].GetBindingKind() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.OUT) != 0)
                 {
                     if (!options.IsDeferred())
                     {
@@ -499,7 +499,7 @@ namespace Binding
                     return null;
                 }
 
-                arguments[index] = new Invocation.Argument(new Rewriting.PassthroughNode(handle.GetParameterTypes()[index], Location), null, handle.GetParameters()[index].GetBindingKind(), null, Location);
+                arguments[index] = new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(handle.GetParameterTypes()[index], Location), null, handle.GetParameters()[index].GetBindingKind(), null, Location);
             }
 
             return Signatures.MethodSignature.FromArrays(arguments, handle.GetParameterTypes());
@@ -523,27 +523,28 @@ namespace Binding
             if (options.HasAny(Data.Options.OptionSet.OptionFlags.CapturesLocals | Data.Options.OptionSet.OptionFlags.CapturesThis)
                 && options.GetStringTable().ModuleRegistry.GetCurrentModule().GetClosureType() != null)
             {
-                Attributes.AttributeTarget owner = options.GetReferenceInfo().Context.GetOwner();
-                if (!ReferenceEquals(Host.GetOwner(), owner))
+                Targets.AttributeTarget owner = options.GetReferenceInfo().Context.GetEmitter();
+                Targets.AttributeTarget previous = Host.GetEmitter();
+                if (!ReferenceEquals(previous, owner))
                 {
                     App.Tree.LayoutNode node = Host;
                     // Climbs from Host to the node whose parent is the host's owner, or to the
                     // owner itself, then reparents that node under the new owner. Host's owner
                     // must be on Host's parent chain for this loop to end.
-                    while (!ReferenceEquals(node.Parent, Host.GetOwner()) && !ReferenceEquals(node, Host.GetOwner()))
+                    while (!ReferenceEquals(node.Parent, previous) && !ReferenceEquals(node, previous))
                     {
                         node = node.Parent;
                     }
 
                     node.Parent = owner;
-                    owner.Attach(Host, Host.GetOwner());
+                    owner.Attach(Host, previous);
                     node.Context.Include(owner);
                 }
             }
 
             // State and ResultType are assigned before CanBindTo, so they stay set even when it
             // fails and null is returned.
-            State = States.EmitState.Bound;
+            State = Trees2.EmitState.Bound;
             ResultType = Descriptors.TypeDescriptor.Primary;
             if (!CanBindTo(options))
                 return null;
@@ -564,7 +565,7 @@ namespace Binding
         /// Writes no IL for this node itself.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Visit(ILWriting.ILWriter writer)
+        public override void Visit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
         }
 
@@ -614,7 +615,7 @@ namespace Binding
             {
                 Descriptors2.TypeInfo target = targetType;
                 if (target != null
-                    && target.Kind != TypeSystem.TypeKind.Void
+                    && target.Kind != deAGXGyztDnnCg6w7SE.TypeKind.Void
                     && target != options.GetCursor().GetModule().Types.GetObjectType()
                     && !target.IsReferenceType())
                 {
@@ -645,7 +646,7 @@ namespace Binding
         /// binders do not share it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void RemapHost(Cloning.CloneContext context, Trees2.Expression2 target)
+        protected override void RemapHost(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
         {
             MemberBinder copy = (MemberBinder)target;
             copy.Host = (Hosting.EmitterHost)context.Clone(Host);
@@ -661,7 +662,7 @@ namespace Binding
         /// Wraps the result of a lifted rewrite. Binding forwards to the inner expression, and the
         /// fallback passes the inner fallback as the single argument of a named call.
         /// </summary>
-        private class CachedMemberBinder : Visiting.ExpressionVisitor
+        private class CachedMemberBinder : Trees2.ExpressionVisitor
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             public CachedMemberBinder(Trees2.Expression2 inner)

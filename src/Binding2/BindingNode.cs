@@ -9,7 +9,7 @@ using System.Runtime.CompilerServices;
 using App.Trees.Leaves;
 using Context;
 using Descriptors2;
-using j6VVsVlo6UJid3AEUkK;
+using Lookup;
 using Messages;
 using Reflection2;
 using Syntax;
@@ -21,6 +21,12 @@ namespace Binding2
 	internal class BindingNode : ExpressionNode
 	{
 		private readonly LookupScope inner;
+
+		public BindingNode(LookupScope inner, SourceLocation loc)
+		{
+			this.inner = inner;
+			location = loc;
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[SpecialName]
@@ -126,7 +132,7 @@ namespace Binding2
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ExpressionNode Wrap(VisitContext context, string name, int arity, BindingKind kind, SourceLocation loc)
 		{
-			return inner.LookupTypeOrNamespace(context, name, arity, kind, loc);
+			return inner.iVw4DfbZ4Zp(context, name, arity, kind, loc);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,18 +8,31 @@ using System;
 using System.Linq;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using AccessModes;
+using Modes;
 namespace Binding3
 {
     internal class ReferenceBinder : CodeEmission2.MethodEmitterBase
     {
         public Compilation.NodeList boundMember;
 
+        /// <summary>
+        /// A delegate of the given type made from its single argument (a method group, a lambda
+        /// or another delegate), at location.
+        /// </summary>
+        public ReferenceBinder(Descriptors2.TypeInfo type, Compilation.NodeList arguments, Context.SourceLocation location)
+        {
+            this.type = type;
+            boundMember = arguments;
+            this.location = location;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override Trees2.Expression2 PrepareCall(Data.Options.OptionSet options)
         {
             // A missing list, zero members or several members all report error 149 and abort
             // preparation.
-            if (boundMember == null || boundMember.Count() != 1)
+            if (boundMember == null || boundMember.Count != 1)
             {
                 options.GetSiblingCursor().ReportError(149, location, Messages.StringTable.Get(75254));
                 return null;
@@ -27,14 +40,14 @@ namespace Binding3
             Ast.ListItem item = boundMember[0];
             if (!item.TryBind(options))
                 return null;
-            Trees2.Expression2 target = item.Value;
+            Trees2.Expression2 target = item.Expr;
             Binding.MemberBinder binder = (object)target as Binding.MemberBinder;
             if (binder != null && options.GetCursor().GetScope().GetFrame().Mode != AccessMode.Reference)
             {
                 target = binder.ResolveInternal(options, resultType);
                 if (target == null)
                     return null;
-                return target.Prepare(options);
+                return target.Resolve(options);
             }
             slot = (object)target as Expressions2.ExpressionNode;
             if (slot != null)

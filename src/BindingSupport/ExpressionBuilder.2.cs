@@ -12,6 +12,8 @@ using System;
 using UnityEngine;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using Bindings;
+using Instructions;
 
 namespace BindingSupport
 {

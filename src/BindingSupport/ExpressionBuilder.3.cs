@@ -18,18 +18,17 @@ using ConditionalNodes;
 using Constants;
 using Data.Options;
 using Descriptors;
-using EmitStates;
-using FieldDescriptors;
 using Handlers;
-using Int32Constants;
-using Int64Constants;
+using Hi8H1sjmYQ4Heigl8Gv;
+using A0LKVwjnHfDp1L4Dg8q;
 using Nodes.Sequence;
 using Nodes.Wrapping;
 using PointerTypeProxies;
 using StructuralComparers;
 using Templating;
 using TypeCheckSamples;
-using TypeKinds;
+using Trees2;
+using deAGXGyztDnnCg6w7SE;
 
 namespace BindingSupport
 {
@@ -385,7 +384,7 @@ namespace BindingSupport
                 return true;
             }
 
-            return sourceType.IsArray() && ArrayEquality.AreEqual(sourceType, targetType);
+            return sourceType.IsArray() && ArrayEquality.TypesEqual(sourceType, targetType);
         }
 
         /// <summary>

@@ -7,9 +7,11 @@
  * conversion was found. ResolveWithCache tries TryResolve first and, on failure, has the
  * expression Generate against the target.
  */
-using AkCBjlWoD2TMinokonE;
+using AccessModes;
+using ArraySymbols;
 using Ast;
 using Binding;
+using Bindings;
 using Compilation;
 using Configuration;
 using Context;
@@ -17,7 +19,6 @@ using Data.Options;
 using deAGXGyztDnnCg6w7SE;
 using Descriptors;
 using Descriptors2;
-using dvEt9rWwQElGcNWckxG;
 using Dynamic.Conversion;
 using Emit.Operands.Identity;
 using eXL4UJMq26cbZcgfogk;
@@ -27,7 +28,6 @@ using iM3j7Xl65TXE6DOkduV;
 using LHFEVwHMr3S8fns1YEw;
 using Lowering;
 using Messages;
-using n6MksB2BatufYlATurg;
 using Nodes.Sequence;
 using PointerTypeProxies;
 using rbPg50MzwGYFdSGX7B1;
@@ -36,9 +36,7 @@ using Rewriting;
 using Storage2;
 using StructuralComparers;
 using Templating;
-using TJ9j7ljPiDiViDywLn5;
 using Trees2;
-using Vd4EEQomnBJ4JPcA7wn;
 
 namespace BindingSupport
 {
@@ -213,12 +211,12 @@ namespace BindingSupport
             }
 
             if (sourceType == TypeDescriptor.Secondary
-                && targetType == opts.GetCursor().GetWellKnownTypes().SecondaryEntry.ToTypeInfo())
+                && targetType == opts.GetCursor().GetWellKnownTypes().SecondaryEntry)
                 return source;
 
             // Equal array types keep the source only when they are the same reference. Otherwise
             // the source is bound to the target.
-            if (sourceType.IsArray() && ArrayEquality.AreEqual(sourceType, targetType))
+            if (sourceType.IsArray() && ArrayEquality.TypesEqual(sourceType, targetType))
             {
                 if (sourceType == targetType)
                     return source;
@@ -231,8 +229,8 @@ namespace BindingSupport
             if (composite == null)
                 return null;
 
-            if (targetType == opts.GetCursor().GetWellKnownTypes().CollectionEntry.ToTypeInfo()
-                || targetType == opts.GetCursor().GetWellKnownTypes().SequenceEntry.ToTypeInfo())
+            if (targetType == opts.GetCursor().GetWellKnownTypes().CollectionEntry
+                || targetType == opts.GetCursor().GetWellKnownTypes().SequenceEntry)
                 return composite.Resolve(opts, target);
 
             return null;

@@ -10,11 +10,10 @@
 using System.Runtime.CompilerServices;
 using Data.Options;
 using Descriptors2;
-using dvEt9rWwQElGcNWckxG;
-using EnW16yWq6CSFaGwPMqV;
+using Bindings;
 using OpCodeRewriting;
 using Trees2;
-using Code = n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode;
+using Code = FieldDescriptor.FieldTypeCode;
 using Kind = OpCodeRewriting.ConvertInstruction.ConversionKind;
 
 namespace BindingSupport

@@ -6,6 +6,10 @@
  * so moving a rule changes results. AreEquivalent runs CompareCore with no expression as a yes/no
  * test, and CompareCore calls it again for array elements and covariant generic arguments.
  */
+using deAGXGyztDnnCg6w7SE;
+using ExactMatching;
+using JsGdx7KuSjImLkxCiUQ;
+
 namespace BindingSupport
 {
   internal static partial class ExpressionBuilder
@@ -258,7 +262,7 @@ namespace BindingSupport
         {
           // Identical arguments pass whatever the parameter's variance, so an invariant parameter
           // only ends the loop when its arguments differ.
-          if(StructuralComparers.ArrayEquality.AreSame(sourceArguments[index], targetArguments[index]))
+          if(StructuralComparers.ArrayEquality.TypesEqual(sourceArguments[index], targetArguments[index]))
           {
             continue;
           }

@@ -25,11 +25,11 @@ namespace BindingSupport
 				{
 					return result;
 				}
-				if (((Descriptors2.TypeInfo)targetType).TypeCode() == Descriptors.FieldDescriptor.FieldTypeCode.Single)
+				if (((Descriptors2.TypeInfo)targetType).TypeCode() == FieldDescriptor.FieldTypeCode.Single)
 				{
 					return new Instructions.ConvertInstruction((Trees2.Expression2)expression, (Descriptors2.TypeInfo)targetType, OpCodes.Conv_R4);
 				}
-				if (((Descriptors2.TypeInfo)targetType).TypeCode() == Descriptors.FieldDescriptor.FieldTypeCode.Double)
+				if (((Descriptors2.TypeInfo)targetType).TypeCode() == FieldDescriptor.FieldTypeCode.Double)
 				{
 					return new Instructions.ConvertInstruction((Trees2.Expression2)expression, (Descriptors2.TypeInfo)targetType, OpCodes.Conv_R8);
 				}
@@ -53,7 +53,7 @@ namespace BindingSupport
 					return null;
 				}
 
-				if (sourceType.TypeCode() == Descriptors.FieldDescriptor.FieldTypeCode.Null)
+				if (sourceType.TypeCode() == FieldDescriptor.FieldTypeCode.Null)
 				{
 					return new Conversions.NullableConversion((Trees2.Expression2)expression, (Descriptors2.TypeInfo)targetType);
 				}

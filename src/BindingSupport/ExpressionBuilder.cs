@@ -13,12 +13,11 @@ using Bindings;
 using Constants;
 using Diagnostics;
 using ExactMatching;
-using FieldDescriptors;
 using Forwarding;
 using InexactMatching;
 using StructuralComparers;
 using TreeModel;
-using TypeKinds;
+using deAGXGyztDnnCg6w7SE;
 using TypeInfo = Descriptors2.TypeInfo;
 using Expression2 = Trees2.Expression2;
 
@@ -133,7 +132,7 @@ namespace BindingSupport
             TypeInfo clone = ((TreeNode)c).CloneTree();
 
             // Either array equality or compatibility between the cloned tree and b is enough.
-            if (!ArrayEquality.AreEqual(clone, b) && !TypeInfo.AreCompatible(clone, b, false)) return null;
+            if (!ArrayEquality.TypesEqual(clone, b) && !TypeInfo.AreCompatible(clone, b, false)) return null;
 
             if (a == null) return OperandBase.Terminal;
             return new ExactMatch((Expression2)a, (TypeInfo)c);
@@ -149,7 +148,7 @@ namespace BindingSupport
             if (type.Kind == TypeKind.TypeParameter) return ResolveMatch(a, type, b);
 
             var writer = a as DiagnosticWriter;
-            if (writer != null) return writer.Bind((TypeInfo)b);
+            if (writer != null) return writer.FindConversion((TypeInfo)b);
 
             if (!AreEquivalent2(type, b)) return null;
             // When c is true, a binding is built through BindingFactory; otherwise the expression

@@ -6,10 +6,11 @@
 namespace Bindings2
 {
     using Context;
+    using LfCKQxlS38jLdna0WE4;
     using System.Runtime.CompilerServices;
     using Trees2;
 
-    internal partial class Binding4 {
+    public partial class Binding4 {
         private string name;
         private Expression2 source;
         private SourceLocation kind;

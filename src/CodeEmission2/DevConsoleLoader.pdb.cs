@@ -10,7 +10,7 @@
  */
 namespace CodeEmission2
 {
-    internal abstract class MethodEmitterBase : Trees2.Expression2, Resolution.CollectionNode.IExpressionVisitor
+    internal abstract class MethodEmitterBase : Trees2.Expression2, kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor
     {
         /// <summary>
         /// Null until PrepareCall runs; EmitBody passes it to Newobj, so EmitBody must not run
@@ -57,18 +57,18 @@ namespace CodeEmission2
         {
             // The list is sized to the parameter count, and each iteration adds exactly one
             // placeholder in parameter order.
-            Compilation.NodeList arguments = new Compilation.NodeList(((Handles.ContextHandle)parameters).GetCount());
-            for (int i = 0; i < ((Handles.ContextHandle)parameters).GetCount(); i++)
+            Compilation.NodeList arguments = new Compilation.NodeList(((QaTqLB1EvvyuDneDeVP.ContextHandle)parameters).GetCount());
+            for (int i = 0; i < ((QaTqLB1EvvyuDneDeVP.ContextHandle)parameters).GetCount(); i++)
             {
                 // Masking with RefOutMask keeps only the ref/out bits; any other combination of
                 // modifiers falls through to ArgumentKind.None.
-                Arguments.Argument.BindingKind binding = ((Handles.ContextHandle)parameters).GetParameters()[i].GetModifiers() & Arguments.Argument.BindingKind.RefOutMask;
+                yQSiTq12uwquu6rRWQX.Argument.BindingKind binding = ((QaTqLB1EvvyuDneDeVP.ContextHandle)parameters).GetParameters()[i].GetModifiers() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask;
                 Ast.ListItem.ArgumentKind kind;
-                if (binding == Arguments.Argument.BindingKind.REF)
+                if (binding == yQSiTq12uwquu6rRWQX.Argument.BindingKind.REF)
                 {
                     kind = Ast.ListItem.ArgumentKind.Ref;
                 }
-                else if (binding == Arguments.Argument.BindingKind.OUT)
+                else if (binding == yQSiTq12uwquu6rRWQX.Argument.BindingKind.OUT)
                 {
                     kind = Ast.ListItem.ArgumentKind.Out;
                 }
@@ -82,7 +82,7 @@ namespace CodeEmission2
                 Descriptors2.TypeInfo type = (Descriptors2.TypeInfo)((object[])types)[i];
                 // A dynamic parameter type is replaced with the selection's object type, so
                 // resolution matches against a concrete type.
-                if (type.TypeCode() == Fields.FieldDescriptor.FieldTypeCode.Dynamic)
+                if (type.TypeCode() == FieldDescriptor.FieldTypeCode.Dynamic)
                 {
                     type = ((Data.Options.OptionSet)options).GetSelection().ObjectType;
                 }
@@ -101,7 +101,7 @@ namespace CodeEmission2
             // The first argument wraps the delegate type; the second is the receiver, or a
             // DiagnosticWriter at this location when the group has no instance.
             Compilation.NodeList arguments = new Compilation.NodeList(2);
-            arguments.Add(new Ast.ListItem(new Wrapping.ArgumentWrapper(type, location)));
+            arguments.Add(new Ast.ListItem(new ArgumentWrappers.ArgumentWrapper(type, location)));
             if (this.slot.Instance != null)
             {
                 arguments.Add(new Ast.ListItem(this.slot.Instance));
@@ -124,9 +124,9 @@ namespace CodeEmission2
             }
             else
             {
-                target = new Conditions.ConditionalNode(
-                    new Conditions.ConditionalNode(
-                        new Operators.BinaryNode(Messages.StringTable.Get(6600), Messages.StringTable.Get(978), location),
+                target = new ConditionalNodes.ConditionalNode(
+                    new ConditionalNodes.ConditionalNode(
+                        new BinaryNodes.BinaryNode(Messages.StringTable.Get(6600), Messages.StringTable.Get(978), location),
                         Messages.StringTable.Get(73864), location),
                     Messages.StringTable.Get(73884), location);
                 arguments.Add(new Ast.ListItem(this.slot.ResolveTarget(options)));
@@ -179,7 +179,7 @@ namespace CodeEmission2
             // Passing this as the visitor routes resolution failures to ArgumentMismatch or
             // NoArgumentMatch below. A null result means a failure was already reported, so
             // PrepareCall stops without reporting again.
-            this.slot = this.slot.RewriteNode(options, ref arguments, this, Resolution.CollectionNode.RewriteMode.Covariant);
+            this.slot = this.slot.RewriteNode(options, ref arguments, this, kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.Covariant);
             if (this.slot == null)
             {
                 return null;
@@ -216,7 +216,7 @@ namespace CodeEmission2
             // A dynamic candidate return type is compared as object. On a mismatch, ReportMismatch
             // receives the method's declared return type, not this substituted one.
             Descriptors2.TypeInfo returnType = this.slot.GetCandidateReturnType();
-            if (returnType.TypeCode() == Fields.FieldDescriptor.FieldTypeCode.Dynamic)
+            if (returnType.TypeCode() == FieldDescriptor.FieldTypeCode.Dynamic)
             {
                 returnType = options.GetSelection().ObjectType;
             }
@@ -231,7 +231,7 @@ namespace CodeEmission2
             if (this.slot.IsConditionallyExcluded())
             {
                 options.GetSiblingCursor().AddRelatedSymbol(method);
-                Members.DescriptorBase definition = method.GetDefinition() as Members.DescriptorBase;
+                HrPCc1TyuJdlOR1vNAA.DescriptorBase definition = method.GetDefinition() as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
                 if (definition != null && definition.IsPartialDefinition())
                 {
                     options.GetSiblingCursor().Error(762, location, Messages.StringTable.Get(74258), method.GetName());
@@ -255,16 +255,16 @@ namespace CodeEmission2
                     ReportMismatch(options, method, null);
                 }
 
-                this.slot.Instance = new Conversions.InexactMatch(instance, options.GetSelection().ObjectType);
+                this.slot.Instance = new InexactMatching.InexactMatch(instance, options.GetSelection().ObjectType);
             }
 
             // Returning this makes the node itself the resolved expression, so EmitBody emits it.
-            state = States.EmitState.Value;
+            state = Trees2.EmitState.Value;
             return this;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void EmitBody(Writers.ILWriter writer)
+        public override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
             Metadata2.AttributeBuilderSource method;
             ArgumentEmission.ArgumentLoader loader;
@@ -333,7 +333,7 @@ namespace CodeEmission2
 
             // In Legacy mode error 410 is always used, with the method's declared return type,
             // whatever returnType was passed.
-            if (options.GetCursor().GetCompiler().GetSettings().Version == Settings.AccessMode.Legacy)
+            if (options.GetCursor().GetCompiler().GetSettings().Version == AccessModes.AccessMode.Legacy)
             {
                 options.GetSiblingCursor().Error(410, location,
                     Messages.StringTable.Get(74530), new string[]
@@ -357,7 +357,7 @@ namespace CodeEmission2
 
             // A by-ref invoke return type gets its own error, 8189, before the general return-type
             // error.
-            if (invokeMethod.GetReturnType().Kind == Kinds.TypeKind.ByRef)
+            if (invokeMethod.GetReturnType().Kind == deAGXGyztDnnCg6w7SE.TypeKind.ByRef)
             {
                 options.GetSiblingCursor().Error(8189, location,
                     Messages.StringTable.Get(74928),
@@ -387,7 +387,7 @@ namespace CodeEmission2
             Compilation.NodeList arguments = BuildArgumentList(options, invokeMethod.GetParameterList(),
                 invokeMethod.GetParameterList().GetTypes(), ((Trees2.Expression2)group).GetLocation());
             group = ((Expressions2.ExpressionNode)group).RewriteNode((Data.Options.OptionSet)options, ref arguments, null,
-                Resolution.CollectionNode.RewriteMode.Covariant | Resolution.CollectionNode.RewriteMode.ProbingOnly);
+                kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.Covariant | kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.ProbingOnly);
             if (group == null)
             {
                 return false;
@@ -398,7 +398,7 @@ namespace CodeEmission2
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool Resolution.CollectionNode.IExpressionVisitor.AmbiguousCandidates(
+        bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.L2Pa6QuuGP9(
             Data.Options.OptionSet options,
             Storage2.ArrayNode best,
             Storage2.ArrayNode ambiguous)
@@ -409,7 +409,7 @@ namespace CodeEmission2
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool Resolution.CollectionNode.IExpressionVisitor.ArgumentMismatch(
+        bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.jNDa6P162NW(
             Data.Options.OptionSet options,
             Storage2.ArrayNode best,
             Ast.ListItem argument, int index)
@@ -421,7 +421,7 @@ namespace CodeEmission2
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool Resolution.CollectionNode.IExpressionVisitor.NoArgumentMatch(
+        bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.dCWa6M96cDU(
             Data.Options.OptionSet options,
             Storage2.ArrayNode best)
         {
@@ -430,7 +430,7 @@ namespace CodeEmission2
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool Resolution.CollectionNode.IExpressionVisitor.TypeInferenceFailed(
+        bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.PPva6o2hSif(
             Data.Options.OptionSet options,
             Storage2.ArrayNode best)
         {

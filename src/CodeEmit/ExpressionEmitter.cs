@@ -38,6 +38,18 @@ namespace CodeEmit
       private Expressions2.ExpressionNode node;
       
       [MethodImpl(MethodImplOptions.NoInlining)]
+      public ExpressionEmitter(Signatures.MethodSignature signature, Hosting.EmitterHost host, Descriptors2.TypeInfo targetType, Descriptors2.TypeInfo delegateType, Context.SourceLocation location) : base(host, targetType, location)
+      {
+         OwnerScope = signature;
+         Type = delegateType;
+      }
+      
+      // The static field that caches the delegate of a lambda that captures nothing.
+      public AttributeRecords.AccessorMethod GetHoistedField()
+      {
+         return cacheField;
+      }
+      
       public override string ReadLabel()
       {
          return Messages.StringTable.GetString(4084);
@@ -114,12 +126,12 @@ namespace CodeEmit
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      private Expressions.Compilation.ExpressionRewriter.ClosureBuilder BuildClosure(Writers.ILWriter writer)
+      private Expressions.Compilation.ExpressionRewriter.ClosureBuilder BuildClosure(DQt3pIdq8jZQtE08W4t.ILWriter writer)
       {
          ModifierFlags.ModifierFlags modifiers;
          Emit.Generated.ProxyTypeBase host = null;
          TypeEmit.TypeParameterSet typeParameters = null;
-         NodeTypes.EmitNodeType root = GetContext().GetOwner().Root;
+         EmitNodes.EmitNodeType root = GetContext().GetOwner().Root;
          // This branch is for lambdas that need an instance, either because they use this or
          // because they capture variables.
          if (root.UsesThis() || root.HasCaptures())
@@ -137,7 +149,7 @@ namespace CodeEmit
             }
             else
             {
-               Attributes.AttributeTarget declaringTarget = root.Context.GetDeclaringTarget();
+               Targets.AttributeTarget declaringTarget = root.Context.GetDeclaringTarget();
                Scopes.EmitScope declaringScope = declaringTarget.GetScope();
                if (root.HasCaptures())
                {
@@ -157,7 +169,7 @@ namespace CodeEmit
                      // falls back to the root proxy type.
                      declaringTarget.AddPending(root);
                   }
-                  else if (scope.Kind == Kinds.TypeKind.Struct)
+                  else if (scope.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Struct)
                   {
                      // In a struct scope the method goes on the registry's proxy type with the
                      // struct's type parameters, and target stays null.
@@ -205,10 +217,10 @@ namespace CodeEmit
          // 3, so the next lambda on that proxy gets 3.
          proxy.SetLambdaCount(lambdaIndex + 1);
          string name = Naming.ConstructorBuilder2.MakeName(prefix, Messages.StringTable.GetString(6332), null, lambdaIndex);
-         Caching.CacheOptions cacheOptions;
+         eDFXroMjh9sgJBrG4ao.CacheOptions cacheOptions;
          if (typeParameters == null)
          {
-            cacheOptions = new Caching.CacheOptions(name, GetSpan());
+            cacheOptions = new eDFXroMjh9sgJBrG4ao.CacheOptions(name, GetSpan());
          }
          else
          {
@@ -219,7 +231,7 @@ namespace CodeEmit
             {
                clonedParameters.Add(typeParameters[index].Clone(null));
             }
-            cacheOptions = new Caching.CacheOptions(name, clonedParameters, GetSpan());
+            cacheOptions = new eDFXroMjh9sgJBrG4ao.CacheOptions(name, clonedParameters, GetSpan());
          }
          return new Expressions.Compilation.ExpressionRewriter.ClosureBuilder(host, this, target, new Rewriting.PassthroughNode(TargetType, GetSpan()), modifiers, cacheOptions, OwnerScope);
       }
@@ -231,12 +243,12 @@ namespace CodeEmit
          {
             return null;
          }
-         State = States.EmitState.Resolved;
+         State = Trees2.EmitState.Resolved;
          return this;
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      public override void EmitIl(Writers.ILWriter writer)
+      public override void EmitIl(DQt3pIdq8jZQtE08W4t.ILWriter writer)
       {
          // Building happens once, so later EmitIl calls reuse the same generated method.
          if (closure == null)
@@ -260,7 +272,7 @@ namespace CodeEmit
                proxy,
                new Rewriting.PassthroughNode(fieldType, Location),
                ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.STATIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED,
-               new Caching.CacheOptions(Naming.ConstructorBuilder2.MakeName(null, Messages.StringTable.GetString(6338), Messages.StringTable.GetString(6344), cacheIndex), Location),
+               new eDFXroMjh9sgJBrG4ao.CacheOptions(Naming.ConstructorBuilder2.MakeName(null, Messages.StringTable.GetString(6338), Messages.StringTable.GetString(6344), cacheIndex), Location),
                null);
             cacheField.Define();
             proxy.AddMember(cacheField);

@@ -48,7 +48,7 @@ namespace Codegen
 				&& !(GetOwnerType().GetParameters()[0] is DefaultValueEmit.DefaultValueParameter);
 		}
 
-		protected override Signatures.MethodSignature CollectParameters(Data.Options.OptionSet options, RlbPFQ6bwheOArEjEIg.FieldCursor cursor, Descriptors2.TypeInfo type)
+		protected override Signatures.MethodSignature CollectParameters(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type)
 		{
 			if (!type.IsCallable())
 			{
@@ -103,7 +103,7 @@ namespace Codegen
 			return GetOwnerType();
 		}
 
-		protected override CodeEmit.ExpressionEmitter CreateResult(Descriptors2.TypeInfo sourceType, Descriptors2.TypeInfo resultType, Signatures.MethodSignature signature, K0xm2I4M6xsTcI9edCo.EmitterHost host)
+		protected override CodeEmit.ExpressionEmitter CreateResult(Descriptors2.TypeInfo sourceType, Descriptors2.TypeInfo resultType, Signatures.MethodSignature signature, Hosting.EmitterHost host)
 		{
 			return new Delegation.StubEmitter(signature, host, sourceType, resultType, Location);
 		}

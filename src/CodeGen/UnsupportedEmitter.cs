@@ -11,6 +11,11 @@ namespace CodeGen
 {
     internal class UnsupportedEmitter : Trees2.Expression2
     {
+        public UnsupportedEmitter(Trees2.Expression2 inner)
+        {
+            location = inner.GetLocation();
+        }
+
         #region Indirect Callers
 
         [MethodImpl(MethodImplOptions.NoInlining)]

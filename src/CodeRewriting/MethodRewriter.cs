@@ -1,7 +1,7 @@
 /*
  * Pairs one inner layout node with an ordered instruction list and a source location, which goes
  * to the base rewriter. The constructor sets all state, the accessors only read it, and
- * AcceptVisitor passes this node to a visitor.
+ * Accept passes this node to a visitor.
  */
 namespace CodeRewriting
 {
@@ -64,7 +64,56 @@ namespace CodeRewriting
 
         [System.Runtime.CompilerServices.MethodImpl(
             System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override object AcceptVisitor(
+        public override bool CanApply(Visitation.EmitContext context)
+        {
+            bool ok = innerRewriter.CanApply(context);
+            foreach (global::Instructions.Instruction handler in instructions)
+            {
+                ok &= handler.CanApply(context);
+            }
+            return ok;
+        }
+
+        // Inside a try-finally the enclosing region already opened the exception block.
+        protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            if (!isTopLevel)
+            {
+                writer.BeginExceptionBlock();
+            }
+            innerRewriter.Generate(writer);
+            foreach (global::Instructions.Instruction handler in instructions)
+            {
+                handler.Generate(writer);
+            }
+            if (!isTopLevel)
+            {
+                writer.EndExceptionBlock();
+            }
+        }
+
+        protected override bool TryMatch(Visitation2.CanHandleContext context)
+        {
+            bool ok = innerRewriter.Match(context);
+            foreach (global::Instructions.Instruction handler in instructions)
+            {
+                ok &= handler.Match(context);
+            }
+            return ok;
+        }
+
+        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeModel.CodeNode target)
+        {
+            MethodRewriter copy = (MethodRewriter)target;
+            copy.innerRewriter = (App.Tree.LayoutNode)innerRewriter.Clone(cloneContext);
+            copy.instructions = new System.Collections.Generic.List<global::Instructions.Instruction>(instructions.Count);
+            foreach (global::Instructions.Instruction handler in instructions)
+            {
+                copy.instructions.Add((global::Instructions.Instruction)handler.Clone(cloneContext));
+            }
+        }
+
+        public override object Accept(
             App.Visitors.NodeVisitor visitor)
 
         {

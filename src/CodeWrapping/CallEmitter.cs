@@ -36,6 +36,14 @@ using SingleLiterals;
 using TreeModel;
 using TypeAnalysis;
 using Wrappers;
+using DQt3pIdq8jZQtE08W4t;
+using Binder = Binding.Binder;
+using JsGdx7KuSjImLkxCiUQ;
+using O5tjZ3WUbmD2l2lhOuF;
+using ObjectFactories;
+using Generics;
+using qxRBtpW89jxRHqw9ots;
+using Hi8H1sjmYQ4Heigl8Gv; using hwndnSjVGsCWxKd2B7r; using A0LKVwjnHfDp1L4Dg8q; using PCZLO7jzGFGj8i7qmIH; using Int16Literals; using UInt16Literals; using SByteLiterals; using ByteLiterals; using m00Ci1jh3hrJamRrtFy; using KOZgCNjBL8i7Q9LD7BG; using CallResolution; using ArgumentWrappers;
 
 namespace CodeWrapping
 {
@@ -58,6 +66,8 @@ namespace CodeWrapping
         /// and emission then uses initobj instead of a call.
         /// </summary>
         protected Metadata2.AttributeBuilderSource TargetMethod;
+
+        public CallEmitter(Trees2.Expression2 resolved, NodeList inner, Context.SourceLocation location) { this.Resolved = resolved; this.Inner = inner; this.location = location; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NodeList GetInner()
@@ -131,7 +141,7 @@ namespace CodeWrapping
             }
             if (((Descriptors2.TypeInfo) type).IsNullable())
             {
-                return NodeFactory.Create(type, location);
+                return Trees2.NodeFactory.Create(type, location);
             }
             return null;
         }
@@ -190,7 +200,7 @@ namespace CodeWrapping
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 ResolveTarget(OptionSet options)
+        public override Trees2.Expression2 ResolveTarget(OptionSet options)
         {
             // A HeaderMatcher type expression only draws a warning; resolution goes on.
             if (this.Resolved is HeaderParsing.HeaderMatcher)
@@ -205,7 +215,7 @@ namespace CodeWrapping
             }
             // State becomes Resolved before the abstract, static and interface checks, so it stays
             // Resolved on those error returns.
-            this.State = EmitState.Resolved;
+            this.State = Trees2.EmitState.Resolved;
             if (this.ResultType.IsAbstract())
             {
                 options.GetSiblingCursor().ReportError(1919, this.Location, Messages.StringTable.Get(114308), this.ResultType.GetName());
@@ -235,7 +245,7 @@ namespace CodeWrapping
                 {
                     options.GetSiblingCursor().ReportError(304, this.Location, Messages.StringTable.Get(114442), this.ResultType.GetName());
                 }
-                if (this.Inner != null && this.Inner.Count() != 0)
+                if (this.Inner != null && this.Inner.Count != 0)
                 {
                     options.GetSiblingCursor().ReportError(417, this.Location, Messages.StringTable.Get(114642), this.ResultType.GetName());
                 }
@@ -328,7 +338,7 @@ namespace CodeWrapping
                     // the site address is pushed.
                     spillArguments = false;
                 }
-                site.EmitSegment(writer, EmitFlags.Address);
+                site.EmitWithTarget(writer, EmitFlags.Address);
             }
             else if (paramRef != null && paramRef.IsRef)
             {
@@ -413,7 +423,7 @@ namespace CodeWrapping
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void EmitSegment(ILWriter writer, EmitFlags flags)
+        public void EmitWithTarget(ILWriter writer, EmitFlags flags)
         {
             // Discards the temporary that EmitSegmentCore returns.
             this.EmitSegmentCore(writer, flags);
@@ -454,7 +464,7 @@ namespace CodeWrapping
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void CopyStateTo(CloneContext context, Trees2.Expression2 target)
+        protected override void CopyStateTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
         {
             // Only Resolved and Inner are copied here, and Inner is converted with the same clone
             // context when present.

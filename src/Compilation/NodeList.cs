@@ -8,12 +8,13 @@
  */
 using System.Collections.Generic;
 using System.Reflection.Emit;
-using Annotations;
 using Arguments;
 using Ast;
 using Blocks;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using CodeGen;
+using DQt3pIdq8jZQtE08W4t;
+using ConditionalNodes;
 using Context;
 using Data.Options;
 using Deferral;
@@ -22,9 +23,8 @@ using Descriptors2;
 using Dynamic.Conversion;
 using ExpressionRewriting;
 using Expressions2;
-using Fields;
+using deAGXGyztDnnCg6w7SE;
 using Flags;
-using Kinds;
 using Literals.String;
 using Markers;
 using Messages;
@@ -159,7 +159,7 @@ namespace Compilation
                 arguments.Add(new ListItem(flags));
                 arguments.Add(new ListItem(new StringLiteral(options.GetSelection(), name, location)));
 
-                block.Add(new Invocations.BindingNode(
+                block.Add(new Bindings.BindingNode(
                     new ConditionalNode(new ConditionalNode(root, StringTable.Get(7880), location), StringTable.Get(7920), location),
                     arguments));
             }
@@ -182,6 +182,22 @@ namespace Compilation
         /// The extra expressions come first and nulls among them are dropped. The source items
         /// follow, and an item is dropped when its Bind returns null. A null source yields only the
         /// extras. Capacity is sized for the worst case of nothing dropped.
+        /// </summary>
+        public static NodeList Combine(object options, object source, params Expression2[] extra)
+        {
+            return CreateBound(options, source, extra);
+        }
+
+        /// <summary>
+        /// The same list as CreateBound: extras first, then the bound source items.
+        /// </summary>
+        public static NodeList Create(object options, object source, params Expression2[] extra)
+        {
+            return CreateBound(options, source, extra);
+        }
+
+        /// <summary>
+        /// The expression-tree argument list: as described above.
         /// </summary>
         public static NodeList CreateBound(object options, object source, params Expression2[] extra)
         {
@@ -522,7 +538,7 @@ namespace Compilation
         {
             hasDynamic = false;
 
-            List<Members.BindingNode> scanned = null;
+            List<BindingNodes.BindingNode> scanned = null;
 
             foreach (ListItem item in items)
             {
@@ -548,7 +564,7 @@ namespace Compilation
                 {
                     if (scanned == null)
                     {
-                        scanned = new List<Members.BindingNode>();
+                        scanned = new List<BindingNodes.BindingNode>();
                     }
 
                     scanned.Add(scan.GetBinding());

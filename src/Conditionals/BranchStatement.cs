@@ -13,7 +13,7 @@ using App.Visitors;
 using App.Tree;
 using BitSets;
 using Data.Options;
-using K0xm2I4M6xsTcI9edCo;
+using Hosting;
 namespace Conditionals
 {
     public abstract class BranchStatement : CodeNode

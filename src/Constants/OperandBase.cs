@@ -14,9 +14,9 @@ using App.Visitors;
 using Trees2;
 using Descriptors;
 using Descriptors2;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using Modes;
-using ILGeneration;
+using DQt3pIdq8jZQtE08W4t;
 using Flags;
 using System;
 
@@ -53,6 +53,15 @@ namespace Constants
         /// </summary>
         public static readonly OperandBase ProxyOperand = new CallOperand(TypeDescriptor.Quinary);
 
+        public OperandBase(TypeInfo a)
+        {
+            type = a;
+        }
+
+        protected OperandBase()
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void VisitNode(CloneContext a, Expression2 b)
         {
@@ -73,7 +82,7 @@ namespace Constants
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Resolve(OptionSet a)
+        public override Expression2 Resolve(OptionSet a)
         {
             // Resolution returns the same instance, so a shared singleton is never replaced by a
             // resolved copy.

@@ -8,7 +8,7 @@ namespace Delegation
 {
 	internal class StubEmitter : CodeEmit.ExpressionEmitter
 	{
-		public StubEmitter(Signatures.MethodSignature signature, K0xm2I4M6xsTcI9edCo.EmitterHost host, Descriptors2.TypeInfo sourceType, Descriptors2.TypeInfo resultType, Context.SourceLocation location)
+		public StubEmitter(Signatures.MethodSignature signature, Hosting.EmitterHost host, Descriptors2.TypeInfo sourceType, Descriptors2.TypeInfo resultType, Context.SourceLocation location)
 			: base(signature, host, sourceType, resultType, location)
 		{
 		}
@@ -24,7 +24,7 @@ namespace Delegation
 
 		public override Trees2.Expression2 EnterScope(Data.Options.OptionSet options)
 		{
-			Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, (MKmLKB4jnYidXbNdYEW.EmitNodeType)GetContext(), TargetType);
+			Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, (EmitNodes.EmitNodeType)GetContext(), TargetType);
 			Trees2.Expression2 boundArguments = OwnerScope.BindArguments(context, Location);
 			Trees2.Expression2 target = GetContext().Evaluate(options);
 			// A null target aborts the whole invocation rather than building it with a missing

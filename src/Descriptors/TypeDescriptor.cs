@@ -6,6 +6,8 @@
  * IsKnown checks whether a value is one of a particular subset of these singletons.
  */
 using System;
+using e2FVNPMyeKI2MNVgxT8;
+using EMWBtC2Ae10MjWSPnUc;
 using TreeModel;
 
 namespace Descriptors

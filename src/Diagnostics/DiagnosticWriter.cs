@@ -7,6 +7,10 @@ namespace Diagnostics
 	/// </summary>
 	internal class DiagnosticWriter : AHvW0olaB7owHWxTtMC.LogWriterBase
 	{
+		public DiagnosticWriter(Context.SourceLocation location) : base(Descriptors.TypeDescriptor.Quaternary, location)
+		{
+		}
+
 		public override void WriteDiagnostics(Data.Options.OptionSet options, Descriptors2.TypeInfo type, bool strict)
 		{
 			if (type.IsRestricted())

@@ -18,7 +18,7 @@ namespace Diagnostics2
 			// empty.
 			if (((ObsoleteAttribute)attribute).IsError)
 			{
-				Diagnostics.DiagnosticSink diagnosticSink = (Diagnostics.DiagnosticSink)sink;
+				Sinks.DiagnosticSink diagnosticSink = (Sinks.DiagnosticSink)sink;
 				int code = 619;
 				Context.SourceLocation source = location;
 				string id = Messages.StringTable.Get(20726);
@@ -30,10 +30,10 @@ namespace Diagnostics2
 			// Null and empty messages both lead to the warning without a message.
 			if (string.IsNullOrEmpty(((ObsoleteAttribute)attribute).Message))
 			{
-				((Diagnostics.DiagnosticSink)sink).WarningWithoutMessage(612, 1, location, Messages.StringTable.Get(20778), (string)memberName);
+				((Sinks.DiagnosticSink)sink).WarningWithoutMessage(612, 1, location, Messages.StringTable.Get(20778), (string)memberName);
 				return;
 			}
-			((Diagnostics.DiagnosticSink)sink).Warning(618, 2, location, Messages.StringTable.Get(20726), (string)memberName, ((ObsoleteAttribute)attribute).Message);
+			((Sinks.DiagnosticSink)sink).Warning(618, 2, location, Messages.StringTable.Get(20726), (string)memberName, ((ObsoleteAttribute)attribute).Message);
 		}
 	}
 }

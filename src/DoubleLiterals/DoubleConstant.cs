@@ -19,6 +19,16 @@ namespace DoubleLiterals
         /// </summary>
         public readonly double RawValue;
 
+        public DoubleConstant(Descriptors2.TypeInfo type, double value, Context.SourceLocation location) : base(location)
+        {
+            this.type = type;
+            RawValue = value;
+        }
+
+        public DoubleConstant(Pipeline.Stages.PipelineStage stage, double value, Context.SourceLocation location) : this(stage.Double, value, location)
+        {
+        }
+
         /// <summary>
         /// Writes RawValue as a double; the other arguments are not read.
         /// </summary>
@@ -33,7 +43,7 @@ namespace DoubleLiterals
         /// ldc.r8 carries the full double, the same value that EmitPush writes.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void EmitLoadConstant(CodeGeneration.ILWriter il)
+        public override void EmitLoadConstant(DQt3pIdq8jZQtE08W4t.ILWriter il)
         {
             il.EmitDouble(OpCodes.Ldc_R8, this.RawValue);
         }
@@ -52,7 +62,7 @@ namespace DoubleLiterals
         /// locale.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override string ToInvariantString()
+        public override string FormatValue()
         {
             return this.RawValue.ToString(CultureInfo.InvariantCulture);
         }
@@ -97,7 +107,7 @@ namespace DoubleLiterals
         {
             switch (targetType.TypeCode())
             {
-                case Descriptors.FieldDescriptor.FieldTypeCode.Byte:
+                case FieldDescriptor.FieldTypeCode.Byte:
                     // The explicit IsNaN test is needed because NaN fails every comparison and
                     // would otherwise slip past the bounds.
                     if (isChecked && (this.RawValue < 0.0 || this.RawValue > (double)byte.MaxValue || double.IsNaN(this.RawValue)))
@@ -105,68 +115,68 @@ namespace DoubleLiterals
                         throw new OverflowException();
                     }
                     return new ByteLiterals.ByteConstant(targetType, (byte)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Sbyte:
+                case FieldDescriptor.FieldTypeCode.Sbyte:
                     if (isChecked && (this.RawValue < -128.0 || this.RawValue > (double)sbyte.MaxValue || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
                     return new SByteLiterals.SByteConstant(targetType, (sbyte)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Short:
+                case FieldDescriptor.FieldTypeCode.Short:
                     if (isChecked && (this.RawValue < -32768.0 || this.RawValue > 32767.0 || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
                     return new Int16Literals.Int16Constant(targetType, (short)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Ushort:
+                case FieldDescriptor.FieldTypeCode.Ushort:
                     if (isChecked && (this.RawValue < 0.0 || this.RawValue > (double)ushort.MaxValue || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
                     return new UInt16Literals.UInt16Constant(targetType, (ushort)this.RawValue, this.GetSource());
                 // Char uses the ushort bounds and is cast through ushort.
-                case Descriptors.FieldDescriptor.FieldTypeCode.Char:
+                case FieldDescriptor.FieldTypeCode.Char:
                     if (isChecked && (this.RawValue < 0.0 || this.RawValue > (double)ushort.MaxValue || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
-                    return new CharLiterals.CharConstant(targetType, (char)(ushort)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Int:
+                    return new m00Ci1jh3hrJamRrtFy.CharConstant(targetType, (char)(ushort)this.RawValue, this.GetSource());
+                case FieldDescriptor.FieldTypeCode.Int:
                     if (isChecked && (this.RawValue < -2147483648.0 || this.RawValue > 2147483647.0 || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
-                    return new Int32Literals.Int32Constant(targetType, (int)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Uint:
+                    return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(targetType, (int)this.RawValue, this.GetSource());
+                case FieldDescriptor.FieldTypeCode.Uint:
                     if (isChecked && (this.RawValue < 0.0 || this.RawValue > 4294967295.0 || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
-                    return new UInt32Literals.UInt32Constant(targetType, (uint)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Long:
+                    return new hwndnSjVGsCWxKd2B7r.UInt32Constant(targetType, (uint)this.RawValue, this.GetSource());
+                case FieldDescriptor.FieldTypeCode.Long:
                     // The long and ulong bounds are written as double literals because the
                     // comparison is done in double.
                     if (isChecked && (this.RawValue < -9.223372036854776E+18 || this.RawValue > 9.223372036854776E+18 || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
-                    return new Int64Literals.Int64Constant(targetType, (long)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Ulong:
+                    return new A0LKVwjnHfDp1L4Dg8q.Int64Constant(targetType, (long)this.RawValue, this.GetSource());
+                case FieldDescriptor.FieldTypeCode.Ulong:
                     if (isChecked && (this.RawValue < 0.0 || this.RawValue > 1.8446744073709552E+19 || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
-                    return new UInt64Literals.UInt64Constant(targetType, (ulong)this.RawValue, this.GetSource());
+                    return new PCZLO7jzGFGj8i7qmIH.UInt64Constant(targetType, (ulong)this.RawValue, this.GetSource());
                 // Narrowing has no range test. A value too large for float becomes infinity, and
                 // smaller differences are rounded, so 0.1 becomes the nearest float to 0.1.
-                case Descriptors.FieldDescriptor.FieldTypeCode.Float:
+                case FieldDescriptor.FieldTypeCode.Float:
                     return new SingleLiterals.FloatConstant(targetType, (float)this.RawValue, this.GetSource());
                 // A double target is the same type as this node, so null is returned and no copy
                 // is made.
-                case Descriptors.FieldDescriptor.FieldTypeCode.Double:
+                case FieldDescriptor.FieldTypeCode.Double:
                     return null;
                 // This case is also unchecked, because the decimal cast throws OverflowException
                 // by itself for NaN, infinity or values beyond the decimal range.
-                case Descriptors.FieldDescriptor.FieldTypeCode.Decimal:
+                case FieldDescriptor.FieldTypeCode.Decimal:
                     return new IL.Constants.DecimalConstant(targetType, (decimal)this.RawValue, this.GetSource());
                 // Type codes not listed above give null.
                 default:

@@ -11,20 +11,20 @@ using System.Runtime.CompilerServices;
 using App.Visitors;
 using Data.Options;
 using eDFXroMjh9sgJBrG4ao;
-using hgb86JoUD9vGxfuxEGe;
+using Sinks;
 using KOXnEBKewMiGJULmyJa;
-using n6MksB2BatufYlATurg;
+using Context;
 using Naming;
-using oLsFFwKLFodIQnGkPRN;
+using Checksums;
 using Pipeline;
 using Resolution4;
 using Rewriting;
-using SCXQDdl4FVRJKnLagnm;
-using tUPp61ymv96lBUKmCVC;
-using VQerSwMaMJfW5CNPRSv;
-using xbduhHsGNJIEEdRBSty;
-using ximJQ8Mi3iinalhE74c;
-using zNxK25TfcFuBiQjJEwy;
+using Storage2;
+using MemberModel;
+using Dynamic.Conversion;
+using Messages;
+using Reflection2;
+
 
 namespace DynamicEmit
 {
@@ -80,7 +80,7 @@ namespace DynamicEmit
                 // Each extra descriptor gets its own emitter that shares the same type node.
                 // Virtual is cleared from its modifiers, its reference is renamed to the
                 // descriptor's name, and it is defined and added to the list straight away.
-                ProxyTypeEmitter emitter = new ProxyTypeEmitter(J2qWb4f34A, passthrough, gFT8yvuNrQ() & ~ModifierFlags.Virtual, new CacheOptions(descriptor.va6AEbhY2A().zrD8sYEBXN, descriptor.va6AEbhY2A().wPE8chgu44), YtjaM8i0P6B());
+                ProxyTypeEmitter emitter = new ProxyTypeEmitter(J2qWb4f34A, passthrough, gFT8yvuNrQ() & ~ModifierFlags.ModifierFlags.Virtual, new CacheOptions(descriptor.va6AEbhY2A().zrD8sYEBXN, descriptor.va6AEbhY2A().wPE8chgu44), YtjaM8i0P6B());
                 emitter.hPHkrQkWYt = descriptor.TeDAU6Txl7();
                 ((NamedReference)emitter.hPHkrQkWYt).Name = descriptor.va6AEbhY2A().zrD8sYEBXN;
                 emitter.DefineMembers();
@@ -105,7 +105,7 @@ namespace DynamicEmit
             ValueNode value = ((ValueHolder)ygQk5B3QK1).Value as ValueNode;
             if (value.Type.TypeCode() == FieldDescriptor.FieldTypeCode.Decimal)
             {
-                HhBaotKT1xM().e4Y45ycTSXG().k65BZFbtwm.gAvB0r9lFt(uowkVyfRrC, (decimal)value.GetValue(), value.m7vyGV3LWM());
+                WQja61UN5vD().e4Y45ycTSXG().DecimalConstantEmitter.ApplyDecimalConstantToField(uowkVyfRrC, (decimal)value.GetValue(), value.m7vyGV3LWM());
             }
             else
             {
@@ -120,7 +120,7 @@ namespace DynamicEmit
             DiagnosticSink diagnostics = (DiagnosticSink)sink;
             // This check on the field chooses which of two diagnostics is reported, and both carry
             // the field's display text.
-            if (((HQnreD2PZ65Zsc8mP8t.TypeInfo)field).ftl4aUBG524())
+            if (((Descriptors2.TypeInfo)field).ftl4aUBG524())
             {
                 diagnostics.QtI4BKvky1N(1959, location, StringTable.XXj41KveaYT(42590), ((ArrayNode)field).VjeaM38mrsI());
             }
@@ -131,7 +131,7 @@ namespace DynamicEmit
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void AcceptVisitor(NodeVisitor visitor)
+        public override void Accept(NodeVisitor visitor)
         {
             visitor.Visit(this);
         }

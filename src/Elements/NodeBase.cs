@@ -7,7 +7,6 @@
  */
 using System.Runtime.CompilerServices;
 using Abstractions;
-using AkCBjlWoD2TMinokonE;
 using Ast;
 using Compilation;
 using Constants;
@@ -15,7 +14,6 @@ using Data.Options;
 using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 using Visitors3;
-using u3JZkpMmrkBh8PcQy4K;
 
 namespace Elements
 {
@@ -27,6 +25,14 @@ namespace Elements
       /// </summary>
       private Expression2 builtExpression;
       private NodeList elements;
+
+      protected NodeBase()
+      {
+      }
+
+      protected NodeBase(NodeList arguments, Context.SourceLocation location) : base(arguments, location)
+      {
+      }
 
       protected abstract Expression2 BuildElements(OptionSet options, NodeList arguments, bool isDeferred);
 
@@ -41,7 +47,7 @@ namespace Elements
       {
          // Copies the children in order and puts the value last; for example, three children give
          // a list of four with the value at index 3.
-         NodeList list = new NodeList(TPlIKUj5DC().Count() + 1);
+         NodeList list = new NodeList(TPlIKUj5DC().Count + 1);
          list.AppendList(TPlIKUj5DC());
          list.Add(new ListItem(value));
          return list;

@@ -24,7 +24,7 @@ using Trees2;
 using Wrappers;
 using qxRBtpW89jxRHqw9ots;
 using TypeInfo = Descriptors2.TypeInfo;
-using FieldTypeCode = n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode;
+using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
 namespace Emission
 {
@@ -144,7 +144,7 @@ namespace Emission
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override TypeInfo[] GetRequiredTypes(out ExpressionNode baseResolver)
+		protected override TypeInfo[] GetInterfaces(out ExpressionNode baseResolver)
 		{
 			// Sets the base type to the built-in Enum type and requests no other base types.
 			Owner = GetModule().GetBuiltinTypes().EnumType;
@@ -153,9 +153,9 @@ namespace Emission
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override bool ShouldEmitMethod()
+		protected override bool ValidateMembers()
 		{
-			if (!base.ShouldEmitMethod())
+			if (!base.ValidateMembers())
 			{
 				return false;
 			}
@@ -186,6 +186,13 @@ namespace Emission
 			private readonly ProxyBuilder previous;
 
 			private readonly ProxyBuilder current;
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public ProxyEnumerator(ProxyBuilder current, ProxyBuilder previous)
+			{
+				this.current = current;
+				this.previous = previous;
+			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public override bool HasNext()

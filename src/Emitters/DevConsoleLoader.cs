@@ -12,11 +12,11 @@ using System.Runtime.CompilerServices;
 using App.Visitors;
 using Arguments;
 using Binding;
-using BindingFactories;
+using Bindings;
 using BindingSupport;
 using Calls;
 using CodeGen;
-using Comparison;
+using P228XmisICvLpRiCwRd;
 using Compilation;
 using Components;
 using Constants;
@@ -25,22 +25,21 @@ using Data.Options;
 using Descriptors;
 using Descriptors2;
 using Expressions.Wrapping;
-using Fields;
 using Matching;
 using Messages;
 using MLXyVAiHFi9DUA91Lsu;
-using NodeFactories;
 using Nodes.Composite;
 using Nodes.Sequence;
 using Nodes.Visiting;
 using ObjectFactories;
 using PropertyBinding;
-using Sources;
-using States;
+using lmYIY1tvMo1dUvNlCfK;
+using InexactMatching; using ArgumentWrappers;
 using Symbols;
 using Trees2;
 using TypeAnalysis;
 using TypeResolution;
+using DQt3pIdq8jZQtE08W4t;
 
 namespace Emitters
 {
@@ -54,7 +53,7 @@ namespace Emitters
     private List<SymbolEntry> items;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public ListIndexEmitter(TypeReference a, List<SymbolEntry> b, SourceLocation c)
+    public ListIndexEmitter(Syntax.ExpressionNode a, List<SymbolEntry> b, SourceLocation c)
       : base(a, c)
     {
       SetItems(b);
@@ -140,13 +139,13 @@ namespace Emitters
       object value,
       object target)
     {
-      // A value that is a ConstantSource becomes an OperandBase of its type and no call node is
-      // built; otherwise target and value form a CallNode at the value's location, rewritten with
+      // A value that is a ConstantSource becomes an OperandBase of its type and no assignment is
+      // built; otherwise target and value form an assignment at the value's location, rewritten with
       // the same options.
       if (value is ConstantSource)
         return new OperandBase(((Expression2)value).Type);
       else
-        return new CallNode((Expression2)target, (Expression2)value, ((Expression2)value).GetLocation()).Rewrite((OptionSet)context);
+        return new Indexing.IndexNode((Expression2)target, (Expression2)value, ((Expression2)value).GetLocation()).Rewrite((OptionSet)context);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -218,16 +217,18 @@ namespace Nodes.Composite
     /// nothing.
     /// </summary>
     protected Expression2[] children;
-    private TypeReference context;
+    private Syntax.ExpressionNode context;
+
+    protected CompositeNodeBase(Syntax.ExpressionNode context, SourceLocation location) { SetContext(context); this.location = location; }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public TypeReference Context()
+    public Syntax.ExpressionNode Context()
     {
       return context;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void SetContext(TypeReference value)
+    private void SetContext(Syntax.ExpressionNode value)
     {
       context = value;
     }
@@ -280,7 +281,7 @@ namespace Expressions.Boxing
       NodeList arguments = NodeList.Create(options, null, new Expression2[2]
       {
         inner.Visit(options),
-        new ArgumentWrapper(targetType, location)
+        new ArgumentWrapper(parentType, location)
       });
       return BuildCall(options, StringTable.Get(105952), arguments);
     }
@@ -302,7 +303,7 @@ namespace Expressions.Boxing
       if (ResolveOperand(options) == null)
         return null;
 
-      resolvedType = targetType;
+      resolvedType = parentType;
       emitState = EmitState.Resolved;
       TypeInfo sourceType = inner.Type;
 
@@ -326,7 +327,7 @@ namespace Expressions.Boxing
       if (!TypeInfo.AllowsNull(resolvedType) && !resolvedType.IsConstructed())
       {
         if (TypeHelpers.IsFinalized(resolvedType))
-          options.GetSiblingCursor().ReportError(413, location, StringTable.Get(106146), targetType.ToDisplayString());
+          options.GetSiblingCursor().ReportError(413, location, StringTable.Get(106146), parentType.ToDisplayString());
         else
           options.GetSiblingCursor().ReportError(77, location, StringTable.Get(106410), resolvedType.ToDisplayString());
         return null;

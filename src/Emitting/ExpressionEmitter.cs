@@ -10,12 +10,23 @@ using System.Runtime.CompilerServices;
 using App.Rewriting2;
 using Compilation;
 using Data.Options;
+using Ast;
+using BinaryNodes;
+using Bindings;
+using ConditionalNodes;
+using Context;
+using eXL4UJMq26cbZcgfogk;
+using Messages;
+using Trees2;
+using ArgumentWrappers; using Visitors3;
 
 namespace Emitting
 {
 	internal partial class ExpressionEmitter : Annotation, IVisitable
 	{
 		private readonly string accessorName;
+
+		private ExpressionEmitter(string accessorName, NodeList members, SourceLocation location) : base(members, location) { this.accessorName = accessorName; }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static ExpressionEmitter CreateForGetter(object options, object members, SourceLocation location)

@@ -10,6 +10,7 @@ namespace Errors
     {
         public LoadException() { }
         public LoadException(string message, System.Exception innerException) : base(message, innerException) { }
+        public LoadException(string format, object[] args) : base(string.Format(format, args)) { }
     }
 }
 namespace Serialization2

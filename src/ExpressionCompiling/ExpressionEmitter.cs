@@ -11,11 +11,12 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
+using DQt3pIdq8jZQtE08W4t;
 using App.Dynamic.Expressions;
 using Ast;
-using Binders;
+using Binding;
 using CallEmission;
-using CodeWriting;
+using kQ6lLEiph6qBvDDEKMl;
 using Compilation;
 using Context;
 using Conversions;
@@ -24,13 +25,14 @@ using Descriptors;
 using Descriptors2;
 using ExpressionRewriting;
 using ExpressionWrappers;
-using Factories;
+using KOZgCNjBL8i7Q9LD7BG;
+using Hi8H1sjmYQ4Heigl8Gv;
 using Flags;
 using Generics;
 using Metadata2;
 using Nodes;
-using OperatorBinding;
-using Overloads;
+using ConditionalNodes;
+using ConstantNodes;
 using ReflectionHelpers;
 using Storage2;
 using Trees2;
@@ -47,6 +49,12 @@ namespace ExpressionCompiling
     internal class ExpressionEmitter : Expression2
     {
         public BinaryExpression Operation { get; private set; }
+
+        public ExpressionEmitter(BinaryExpression operation)
+        {
+            Operation = operation;
+            location = operation.GetLocation();
+        }
 
         public Expression2 Left { get; set; }
 
@@ -139,13 +147,13 @@ namespace ExpressionCompiling
                 // Resolve takes the argument list by ref, so it may replace it.
                 if (Left.Type.TypeCode() == FieldDescriptor.FieldTypeCode.Object)
                 {
-                    IList<ArrayNode> candidates = BindingContext.GetOperatorMethods(Left.Type,
+                    IList<ArrayNode> candidates = O1ijN5Tl4jIwuC7wf63.BindingContext.GetOperatorMethods(Left.Type,
                         BinaryExpression.GetPrecedence(Operation.GetOperation()), false);
                     var arguments = new NodeList(2);
                     arguments.Add(new ListItem(Left));
                     arguments.Add(new ListItem(Right));
                     var lookup = new CollectionNode(candidates, CollectionNode.LookupKind.BinaryOperator, Location);
-                    Conversion = lookup.Resolve(options, ref arguments);
+                    Conversion = lookup.Resolve(options, ref arguments) as AttributeBuilderSource;
                 }
             }
             else
@@ -193,7 +201,7 @@ namespace ExpressionCompiling
                 type = BindingHelpers.InvokeMethod(options.GetCursor(), type);
             }
 
-            return ConversionExpression.Create(operand, type);
+            return Nullables.NullableWrapper.Create(operand, type);
         }
 
         public override void EmitTo(ILWriter writer)

@@ -7,12 +7,14 @@
  * the handled set raises a ConfigurationException.
  */
 using System.Reflection.Emit;
+using DQt3pIdq8jZQtE08W4t;
 using Configuration;
 using Constants;
 using Descriptors2;
 using Emitting;
 using Flags;
-using FieldTypeCode = Fields.FieldDescriptor.FieldTypeCode;
+using Hi8H1sjmYQ4Heigl8Gv;
+using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
 namespace ExpressionRewriting
 {

@@ -19,6 +19,7 @@ using ReflectionHelpers;
 using Binding;
 using Trees2;
 using Visitors3;
+using LAGbpMl7ehLMrm3ihES;
 
 namespace ExpressionRewriting
 {

@@ -13,9 +13,8 @@ using Constants;
 using Data.Options;
 using Descriptors;
 using Descriptors2;
-using EmitStates;
 using Flags;
-using Matching;
+using ExactMatching;
 using Metadata2;
 using StructuralComparers;
 using System;
@@ -111,7 +110,7 @@ namespace ExpressionRewriting
                     // A null result means no conversion was found, and the whole resolution
                     // returns null. Otherwise the field is overwritten, so later steps see the
                     // converted operand and its new type.
-                    converted = ExpressionBuilder.ResolveWithCache(options, rightOperand, leftType, span);
+                    converted = ExpressionBuilder.ResolveWithCache(options, rightOperand, leftType, location);
                     if (converted == null)
                     {
                         return null;
@@ -123,7 +122,7 @@ namespace ExpressionRewriting
                     || (object)leftType == (object)TypeDescriptor.Primary
                     || (object)leftType == (object)TypeDescriptor.Quaternary)
                 {
-                    converted = ExpressionBuilder.ResolveWithCache(options, leftOperand, rightType, span);
+                    converted = ExpressionBuilder.ResolveWithCache(options, leftOperand, rightType, location);
                     if (converted == null)
                     {
                         return null;
@@ -147,18 +146,18 @@ namespace ExpressionRewriting
             // straight to the fallback at the end.
             if (operatorKind == BinaryOperator.Addition)
             {
-                method = options.GetCursor().GetOperators().Addition.Find(span);
+                method = options.GetCursor().GetOperators().Addition.Find(location);
             }
             else if (operatorKind == BinaryOperator.Subtraction)
             {
-                method = options.GetCursor().GetOperators().Subtraction.Find(span);
+                method = options.GetCursor().GetOperators().Subtraction.Find(location);
             }
 
             if (method != null)
             {
                 // Binding is deferred: BindWithContext is handed over to bind the found method to
                 // the two-item argument list later. The result is tagged with the left type.
-                return new ExactMatch(new DeferredExpression(method, arguments, new Func<OptionSet, Expression2, Expression2>(BindWithContext), span), leftType);
+                return new ExactMatch(new DeferredExpression(method, arguments, new Func<OptionSet, Expression2, Expression2>(BindWithContext), location), leftType);
             }
             // With no method found, the result wraps the option set's current selection rather
             // than the two operands.

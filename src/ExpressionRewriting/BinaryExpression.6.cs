@@ -7,14 +7,12 @@
  * and rightOperand in place, and a null return means no rewrite applies.
  */
 using System.Runtime.CompilerServices;
-using BindingCreation;
+using Bindings;
 using BindingSupport;
 using Data.Options;
 using Descriptors2;
 using ExpressionCompiling;
 using ExpressionWrappers;
-using FieldDescriptors;
-using NodeBuilding;
 using ReflectionHelpers;
 using Resolution3;
 using Trees2;
@@ -60,16 +58,16 @@ namespace ExpressionRewriting
                     return this;
 
                 emitter = new ExpressionEmitter(this);
-                emitter.Left(leftOperand);
-                emitter.Right(rightOperand);
-                return emitter.Emit(options);
+                emitter.Left = leftOperand;
+                emitter.Right = rightOperand;
+                return emitter.Resolve(options);
             }
 
             // Only a non-constructed operand is converted directly. On success the node itself is
             // reused with that operand replaced.
             if (toRightType && !leftType.IsConstructed())
             {
-                converted = ExpressionBuilder.Convert(options, leftOperand, rightType, conversionOptions);
+                converted = ExpressionBuilder.Convert(options, leftOperand, rightType, location);
                 if (converted != null)
                 {
                     leftOperand = converted;
@@ -78,7 +76,7 @@ namespace ExpressionRewriting
             }
             else if (toLeftType && !rightType.IsConstructed())
             {
-                converted = ExpressionBuilder.Convert(options, rightOperand, leftType, conversionOptions);
+                converted = ExpressionBuilder.Convert(options, rightOperand, leftType, location);
                 if (converted != null)
                 {
                     rightOperand = converted;
@@ -101,11 +99,11 @@ namespace ExpressionRewriting
                 // are lifted to Nullable<T>, and the right operand is converted only if the left
                 // conversion succeeded.
                 ConstructedType liftedType = nullableDefinition.MakeGeneric(options.GetCursor(), new TypeInfo[] { rightType });
-                converted = ExpressionBuilder.Convert(options, leftOperand, liftedType, conversionOptions);
+                converted = ExpressionBuilder.Convert(options, leftOperand, liftedType, location);
                 if (converted != null)
                 {
                     leftOperand = converted;
-                    rightOperand = ExpressionBuilder.Convert(options, rightOperand, liftedType, conversionOptions);
+                    rightOperand = ExpressionBuilder.Convert(options, rightOperand, liftedType, location);
                 }
 
                 if (bitwise)
@@ -125,9 +123,9 @@ namespace ExpressionRewriting
                     return null;
 
                 emitter = new ExpressionEmitter(this);
-                emitter.Left(converted);
-                emitter.Right(rightOperand);
-                return emitter.Emit(options);
+                emitter.Left = converted;
+                emitter.Right = rightOperand;
+                return emitter.Resolve(options);
             }
 
             // Lift both operands to the nullable form of the left operand's type
@@ -136,11 +134,11 @@ namespace ExpressionRewriting
                 // Same as the lift above with the roles swapped: the right operand is lifted to
                 // Nullable of leftType first.
                 ConstructedType liftedType = nullableDefinition.MakeGeneric(options.GetCursor(), new TypeInfo[] { leftType });
-                converted = ExpressionBuilder.Convert(options, rightOperand, liftedType, conversionOptions);
+                converted = ExpressionBuilder.Convert(options, rightOperand, liftedType, location);
                 if (converted != null)
                 {
                     rightOperand = converted;
-                    leftOperand = ExpressionBuilder.Convert(options, leftOperand, liftedType, conversionOptions);
+                    leftOperand = ExpressionBuilder.Convert(options, leftOperand, liftedType, location);
                 }
 
                 if (bitwise)
@@ -157,9 +155,9 @@ namespace ExpressionRewriting
                     return null;
 
                 emitter = new ExpressionEmitter(this);
-                emitter.Left(leftOperand);
-                emitter.Right(converted);
-                return emitter.Emit(options);
+                emitter.Left = leftOperand;
+                emitter.Right = converted;
+                return emitter.Resolve(options);
             }
 
             // When either operand reports HasValue, the outcome is chosen in a fixed order. A
@@ -190,7 +188,7 @@ namespace ExpressionRewriting
                 {
                     // The left operand is converted to the enum argument itself, not to rightType.
                     // Bitwise operators still take the constructed rightType as their result.
-                    converted = ExpressionBuilder.Convert(options, leftOperand, BindingHelpers.GetFirstArgument(rightType), conversionOptions);
+                    converted = ExpressionBuilder.Convert(options, leftOperand, BindingHelpers.GetFirstArgument(rightType), location);
                     if (converted == null)
                         return null;
                     if (bitwise)
@@ -201,10 +199,10 @@ namespace ExpressionRewriting
                     return null;
 
                 emitter = new ExpressionEmitter(this);
-                emitter.Left(converted);
-                emitter.Right(rightOperand);
-                emitter.SecondaryTarget(rightWrapper);
-                return emitter.Emit(options);
+                emitter.Left = converted;
+                emitter.Right = rightOperand;
+                emitter.SecondaryTarget = rightWrapper;
+                return emitter.Resolve(options);
             }
 
             // Only a left type constructed over an enum is left to handle, and anything else has
@@ -232,7 +230,7 @@ namespace ExpressionRewriting
             }
             else
             {
-                converted = ExpressionBuilder.Convert(options, rightOperand, BindingHelpers.GetFirstArgument(leftType), conversionOptions);
+                converted = ExpressionBuilder.Convert(options, rightOperand, BindingHelpers.GetFirstArgument(leftType), location);
                 if (converted == null)
                     return null;
                 if (bitwise)
@@ -243,10 +241,10 @@ namespace ExpressionRewriting
                 return null;
 
             emitter = new ExpressionEmitter(this);
-            emitter.Left(leftOperand);
-            emitter.PrimaryTarget(leftWrapper);
-            emitter.Right(converted);
-            return emitter.Emit(options);
+            emitter.Left = leftOperand;
+            emitter.PrimaryTarget = leftWrapper;
+            emitter.Right = converted;
+            return emitter.Resolve(options);
         }
 
         /// <summary>

@@ -9,6 +9,7 @@
  */
 using System.Runtime.CompilerServices;
 using Binding;
+using Bindings;
 using BindingSupport;
 using Conversions;
 using Data.Options;
@@ -19,13 +20,14 @@ using ExpressionCompiling;
 using Lookup;
 using Messages;
 using Metadata.Descriptors;
-using Metadata.Fields;
+using InexactMatching;
 using Nodes;
 using OpCodeRewriting;
 using ReflectionHelpers;
+using qxRBtpW89jxRHqw9ots;
 using TreeModel;
 using Trees2;
-using TypeSystem;
+using deAGXGyztDnnCg6w7SE;
 using Visitors3;
 using Wrappers;
 
@@ -223,9 +225,9 @@ namespace ExpressionRewriting
                     || (rightType.IsNullable() && leftOperand.IsNullLiteral()))
                 {
                     var emitter = new ExpressionEmitter(this);
-                    emitter.Left(leftOperand);
-                    emitter.Right(rightOperand);
-                    return emitter.Emit(options);
+                    emitter.Left = leftOperand;
+                    emitter.Right = rightOperand;
+                    return emitter.Resolve(options);
                 }
             }
 
@@ -252,7 +254,7 @@ namespace ExpressionRewriting
             if (leftType.TypeCode() == FieldDescriptor.FieldTypeCode.String
                 || leftType.TypeCode() == FieldDescriptor.FieldTypeCode.Delegate
                 || leftType.IsDelegate()
-                || BindingContext.FindOperator(leftType, ElementDescriptor.NodeKind.EqualityOperator, false) != null)
+                || O1ijN5Tl4jIwuC7wf63.BindingContext.FindOperator(leftType, ElementDescriptor.NodeKind.EqualityOperator, false) != null)
             {
                 options.GetSiblingCursor().Report(253, 2, location, StringTable.GetString(108838), leftType.GetName());
             }
@@ -260,7 +262,7 @@ namespace ExpressionRewriting
             if (rightType.TypeCode() == FieldDescriptor.FieldTypeCode.String
                 || rightType.TypeCode() == FieldDescriptor.FieldTypeCode.Delegate
                 || rightType.IsDelegate()
-                || BindingContext.FindOperator(rightType, ElementDescriptor.NodeKind.EqualityOperator, false) != null)
+                || O1ijN5Tl4jIwuC7wf63.BindingContext.FindOperator(rightType, ElementDescriptor.NodeKind.EqualityOperator, false) != null)
             {
                 options.GetSiblingCursor().Report(252, 2, location, StringTable.GetString(109086), rightType.GetName());
             }

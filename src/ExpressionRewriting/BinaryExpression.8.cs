@@ -9,13 +9,15 @@
  */
 using App.Rewriting2;
 using App.Visitors;
+using ArgumentWrappers;
 using Arguments;
 using Ast;
 using BinaryNodes;
 using Bindings;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
+using DQt3pIdq8jZQtE08W4t;
 using Compilation;
-using Composites;
+using qxRBtpW89jxRHqw9ots;
 using Conditionals;
 using Configuration;
 using Constants;
@@ -24,6 +26,7 @@ using Descriptors2;
 using Dynamic.Conversion;
 using Emitting;
 using Flags;
+using eXL4UJMq26cbZcgfogk;
 using Lookup;
 using Messages;
 using Nodes;
@@ -31,6 +34,8 @@ using Resolution2;
 using Rewriting;
 using Trees2;
 using Visitors3;
+using ConditionalNodes;
+using ConstantNodes;
 
 namespace ExpressionRewriting
 {
@@ -171,19 +176,19 @@ namespace ExpressionRewriting
             {
                 case BinaryOperator.Addition:
                     // Float result types always keep the unchecked name. For example, Addition
-                    // with Checked set, no context and a non-float ResolvedType picks the first
+                    // with Checked set, no context and a non-float Type picks the first
                     // name, while passing a context picks the second.
-                    methodName = useChecked && !IsFloatType(ResolvedType)
+                    methodName = useChecked && !IsFloatType(Type)
                         ? StringTable.GetString(109866)
                         : StringTable.GetString(107168);
                     break;
                 case BinaryOperator.Subtraction:
-                    methodName = useChecked && !IsFloatType(ResolvedType)
+                    methodName = useChecked && !IsFloatType(Type)
                         ? StringTable.GetString(109958)
                         : StringTable.GetString(107734);
                     break;
                 case BinaryOperator.Multiply:
-                    methodName = useChecked && !IsFloatType(ResolvedType)
+                    methodName = useChecked && !IsFloatType(Type)
                         ? StringTable.GetString(109924)
                         : StringTable.GetString(107622);
                     break;

@@ -22,6 +22,7 @@ namespace ExpressionRewriting
 	using ReflectionHelpers;
 	using Trees2;
 	using Visitors3;
+	using Bindings;
 
 	public partial class BinaryExpression : Expression2, IVisitable
 	{
@@ -29,7 +30,7 @@ namespace ExpressionRewriting
 		public Expression2 BindBinary(OptionSet options)
 		{
 			// Set before any early return, so even a null result leaves the node marked active.
-			emitState = EmitState.Active;
+			State = EmitState.Active;
 			TypeInfo leftType = leftOperand.Type;
 			TypeInfo rightType = rightOperand.Type;
 			bool primitiveOperands = false;
@@ -43,7 +44,7 @@ namespace ExpressionRewriting
 				// Shift operators skip the comparability check and leave primitiveOperands false.
 				if ((operatorKind & BinaryOperator.ShiftMask) == 0)
 				{
-					if (!CanComparePrimitives(options))
+					if (!PromoteOperands(options))
 					{
 						return null;
 					}
@@ -117,7 +118,7 @@ namespace ExpressionRewriting
 					}
 					else if (leftType.IsString() || rightType.IsString())
 					{
-						result = BindStringOperation(options, leftType, rightType);
+						result = ResolveOperatorCall(options, leftType, rightType);
 						if (result != null)
 						{
 							return result;
@@ -232,7 +233,7 @@ namespace ExpressionRewriting
 			// When both sides qualify, only the left target type is named, so each node reports a
 			// single error.
 			TypeInfo targetType = leftConversion != null ? leftConversion.GetTargetType() : rightConversion.GetTargetType();
-			options.GetSiblingCursor().ReportError(675, 3, errorLocation, StringTable.GetString(107856), targetType.GetName());
+			options.GetSiblingCursor().ReportError(675, 3, location, StringTable.GetString(107856), targetType.GetName());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

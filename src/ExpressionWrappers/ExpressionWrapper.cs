@@ -162,7 +162,7 @@ namespace ExpressionWrappers
 			{
 				return;
 			}
-			if (inner is l8vNRmHIr9jDWuLHvYD.GenericParamRef)
+			if (inner is Generics.GenericParamRef)
 			{
 				return;
 			}
@@ -180,7 +180,7 @@ namespace ExpressionWrappers
 				analyzed.Emit(a);
 				return;
 			}
-			if (inner is l8vNRmHIr9jDWuLHvYD.GenericParamRef)
+			if (inner is Generics.GenericParamRef)
 			{
 				inner.Emit(a);
 				return;
@@ -195,7 +195,7 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void EmitWithTarget(DQt3pIdq8jZQtE08W4t.ILWriter a, Bm7S8VW7AQTKwHiUUnK.EmitFlags b)
+		public void EmitWithTarget(DQt3pIdq8jZQtE08W4t.ILWriter a, JsGdx7KuSjImLkxCiUQ.EmitFlags b)
 		{
 			O5tjZ3WUbmD2l2lhOuF.BoxingSite site;
 			// An analyzed node that is not itself a boxing site is emitted first into a fresh
@@ -206,7 +206,7 @@ namespace ExpressionWrappers
 				site = analyzed as O5tjZ3WUbmD2l2lhOuF.BoxingSite;
 				if (site == null)
 				{
-					T5UXoiJ76UHapH8bNGg.Binder boxer = new T5UXoiJ76UHapH8bNGg.Binder(analyzed.Type);
+					Binding.Binder boxer = new Binding.Binder(analyzed.Type);
 					analyzed.Emit(a);
 					boxer.ITJrITZwGT(a);
 					site = boxer;
@@ -214,7 +214,7 @@ namespace ExpressionWrappers
 			}
 			else
 			{
-				site = inner as l8vNRmHIr9jDWuLHvYD.GenericParamRef;
+				site = inner as Generics.GenericParamRef;
 			}
 			if (site == null)
 			{
@@ -226,20 +226,20 @@ namespace ExpressionWrappers
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[SpecialName]
-		private T5UXoiJ76UHapH8bNGg.Binder GetBinder()
+		private Binding.Binder GetBinder()
 		{
 			// Gives null if analyzed was set before any binder existed; every caller checks
 			// analyzed first, so they do not reach that case.
 			if (binder == null && analyzed == null)
 			{
-				binder = new T5UXoiJ76UHapH8bNGg.Binder(inner.Type);
+				binder = new Binding.Binder(inner.Type);
 			}
 			return binder;
 		}
 
 		private Trees2.Expression2 inner;
 
-		private T5UXoiJ76UHapH8bNGg.Binder binder;
+		private Binding.Binder binder;
 
 		private Trees2.Expression2 analyzed;
 

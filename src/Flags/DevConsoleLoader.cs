@@ -19,7 +19,17 @@ namespace Flags
             Second = 0x2,
             Third = 0x4,
             Fourth = 0x8,
-            Fifth = 0x10
+            Fifth = 0x10,
+            Checked = 0x20,
+            CheckOverflow = Checked,
+            Optimize = 0x40,
+            Scoped = 0x80,
+            SpillArguments = 0x100,
+            Callvirt = 0x200,
+            ResultDiscarded = 0x400,
+            UsesBodyEmitter = 0x800,
+            NoDebugInfo = 0x1000,
+            If4XWJlJjqkAFKKYdZt = 0x2000
         }
 
         protected EmitFlag currentFlags;

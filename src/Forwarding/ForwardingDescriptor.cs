@@ -9,8 +9,11 @@
  */
 using System;
 using System.Collections.Generic;
+using e2FVNPMyeKI2MNVgxT8;
+using EMWBtC2Ae10MjWSPnUc;
 using Metadata.Importers;
 using TreeModel;
+using BindingContext = O1ijN5Tl4jIwuC7wf63.BindingContext;
 
 namespace Forwarding
 {
@@ -20,6 +23,11 @@ namespace Forwarding
         /// Assigned only through SetInner, which this class calls only on the copy made in Accept.
         /// </summary>
         private Descriptors2.TypeInfo inner;
+
+        protected ForwardingDescriptor(Descriptors2.TypeInfo inner)
+        {
+            this.inner = inner;
+        }
 
         public Descriptors2.TypeInfo Inner()
         {
@@ -106,7 +114,7 @@ namespace Forwarding
             // inner type is reused.
             ForwardingDescriptor copy = (ForwardingDescriptor)MemberwiseClone();
             copy.SetInner(imported);
-            copy.cache = null;
+            copy.cachedType = null;
             return copy;
         }
 

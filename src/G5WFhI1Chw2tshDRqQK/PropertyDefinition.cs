@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 
 namespace G5WFhI1Chw2tshDRqQK
 {
-    public class PropertyDefinition : Storage2.ArrayNode, zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource
+    public partial class PropertyDefinition : Storage2.ArrayNode, zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource
     {
         private PropertyInfo propertyInfo;
         private Descriptors2.TypeInfo ownerType;
@@ -68,9 +68,9 @@ namespace G5WFhI1Chw2tshDRqQK
         [SpecialName]
         public PropertyInfo GetPropertyInfo()
         {
-            // A set 4096 flag in DhO0amruNE makes the PropertyInfo unavailable, so the call throws
+            // A set 4096 flag in State makes the PropertyInfo unavailable, so the call throws
             // NotSupportedException.
-            if ((DhO0amruNE & (Storage2.ArrayNode.TPdVUvMKV1A8nJYIdNh)4096) != 0)
+            if ((State & (Storage2.ArrayNode.NodeState)4096) != 0)
                 throw new NotSupportedException();
             return propertyInfo;
         }
@@ -81,11 +81,11 @@ namespace G5WFhI1Chw2tshDRqQK
             => ownerType;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Storage2.ArrayNode mila6YwDjIC(Metadata.Signatures.MethodSignature signature)
+        public override Storage2.ArrayNode Substitute(Metadata.Signatures.MethodSignature signature)
         {
             // The base result is cast back, so it must be a PropertyDefinition; its owner is then
             // resolved through the given signature.
-            var self = (PropertyDefinition)base.mila6YwDjIC(signature);
+            var self = (PropertyDefinition)base.Substitute(signature);
             self.ownerType = signature.ResolveType(ownerType);
             return self;
         }

@@ -13,8 +13,12 @@ namespace Handlers
 {
     internal class ConnectionReleaseHandler : Statement
     {
+        public ConnectionReleaseHandler(Expression2 target, Expression2 source, Context.SourceLocation location) : base(target, source, location)
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Resolve(OptionSet options)
+        public override Expression2 Resolve(OptionSet options)
         {
             // Base resolution runs before unbinding, so the parameter stays bound while the inner
             // result resolves.
@@ -25,6 +29,15 @@ namespace Handlers
                 paramRef.GetDeclaration().SetBound(false);
             }
             return result;
+        }
+
+        /// <summary>
+        /// Emits the assignment and leaves the assigned value on the stack (the value a wrapping
+        /// constructor call takes).
+        /// </summary>
+        public void KJjaMNQJrV6(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            Emit(writer);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -11,6 +11,7 @@ namespace HeaderParsing
     using CodeModel2;
     using Context;
     using Descriptors2;
+    using Trees2;
     using HeaderValues;
     using Messages;
     using Reflection2;
@@ -46,7 +47,7 @@ namespace HeaderParsing
             this.State = EmitState.Resolved;
             // The scope parameter at position count - 1 supplies the type for a group of count
             // elements: for three elements it reads Parameters[2].
-            TypeInfo elementType = context.GetCompiler().CurrentScope().Parameters[count - 1].GetTypeInfo();
+            TypeInfo elementType = context.GetCursor().CurrentScope().Parameters[count - 1].GetTypeInfo();
             if (elementType == null) {
                 return null;
             }
@@ -58,7 +59,7 @@ namespace HeaderParsing
             if (this.names == null || !this.ValidateNames(context) || this.ResolvedType == null) {
                 return this.ResolvedType;
             }
-            this.ResolvedType = HeaderValueSet.Create(context.GetCompiler(), this.ResolvedType, this.names);
+            this.ResolvedType = HeaderValueSet.Create(context.GetCursor(), this.ResolvedType, this.names);
             return this.ResolvedType;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -73,7 +74,7 @@ namespace HeaderParsing
                     continue;
                 }
                 if (IsReservedName(name)) {
-                    context.GetCompiler().GetEnvironment()
+                    context.GetCursor().GetEnvironment()
                      .GetDiagnostics().ReportError(
                         8126,
                         this.Location,
@@ -100,7 +101,7 @@ namespace HeaderParsing
                         out number) &&
                         number != index + 1
                     ) {
-                        context.GetCompiler().GetEnvironment()
+                        context.GetCursor().GetEnvironment()
                          .GetDiagnostics().ReportErrorDetail(
                             8125,
                             this.Location,
@@ -120,7 +121,7 @@ namespace HeaderParsing
                 // and cleared, and the first is kept.
                 for (int other = first; other < index; other++) {
                     if (name == this.names[other]) {
-                        context.GetCompiler().GetEnvironment()
+                        context.GetCursor().GetEnvironment()
                          .GetDiagnostics().ReportError(
                             8127,
                             this.Location,
@@ -152,7 +153,7 @@ namespace HeaderParsing
             ST.StringBuilder builder = new ST.StringBuilder();
             for (int index = 0; index < this.group.GetCount(); index++) {
                 builder.Append(
-                    this.group.get_Slots()[index]
+                    this.group.Slots[index]
                      .ToString3()
                 );
                 if (this.names[index] != null) {

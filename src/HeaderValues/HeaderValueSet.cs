@@ -7,7 +7,10 @@
  */
 namespace HeaderValues
 {
+    using Bindings;
     using Context;
+    using gOvvgJTdYY2XTYm8bVf;
+    using O1ijN5Tl4jIwuC7wf63;
     using Descriptors2;
     using Messages;
     using Reflection2;
@@ -69,7 +72,7 @@ namespace HeaderValues
                 }
                 // A name that matches but cannot be bound as a field of the wrapped type is
                 // reported with diagnostic 8128, naming the item and the wrapped type.
-                context.GetCompiler().GetEnvironment()
+                context.GetCursor().GetEnvironment()
                  .GetDiagnostics().ReportErrorDetail(
                     8128,
                     location,
@@ -111,9 +114,9 @@ namespace HeaderValues
             object second) {
             // Both arguments must implement IAttributeSource. The loop runs over the second
             // signature's parameter count and stops at the first parameter whose names differ.
-            TypeInfo[] secondTypes = ((IAttributeSource)second).GetSignature().GetParameterTypes();
-            TypeInfo[] firstTypes = ((IAttributeSource)first).GetSignature().GetParameterTypes();
-            for (int index = 0; index < ((IAttributeSource)second).GetSignature().GetParameterCount(); index++) {
+            TypeInfo[] secondTypes = ((IAttributeSource)second).GetContext().GetParameterTypes();
+            TypeInfo[] firstTypes = ((IAttributeSource)first).GetContext().GetParameterTypes();
+            for (int index = 0; index < ((IAttributeSource)second).GetContext().GetParameterCount(); index++) {
                 if (!AreNamesEqual(firstTypes[index],
                     secondTypes[index])) {
                     return false;

@@ -28,6 +28,27 @@ using Rewriting;
 using Signatures;
 using TreeModel;
 using TypeResolution;
+using deAGXGyztDnnCg6w7SE;
+using Trees2;
+using Arguments;
+using eDFXroMjh9sgJBrG4ao;
+using Bindings;
+using Checksums;
+using Components;
+using DQt3pIdq8jZQtE08W4t;
+using EMWBtC2Ae10MjWSPnUc;
+using FJWQYbT1qJ2ZAB99GZ8;
+using gOvvgJTdYY2XTYm8bVf;
+using O1ijN5Tl4jIwuC7wf63;
+using qthUJsKbGN9FWN4iZfm;
+using Scopes;
+using Targets;
+using Wrappers;
+using Hosting;
+using yQSiTq12uwquu6rRWQX;
+using JsGdx7KuSjImLkxCiUQ;
+using t2KvS81kgVPyGwF8pFO;
+using tpIQrD1U0APuiNkN2GE;
 
 namespace ILWeaving
 {
@@ -52,7 +73,7 @@ namespace ILWeaving
 		private Metadata2.AttributeBuilderSource _setExceptionMethod;
 		private Metadata2.AttributeBuilderSource _createMethod;
 		private Metadata2.AttributeBuilderSource _startMethod;
-		private TaskProperty _taskProperty;
+		private PropertyDefinition _taskProperty;
 		private int _hoistedFieldCount;
 		/// <summary>
 		/// Pools of hoisted fields keyed by the TypeMap-mapped type; created on the first
@@ -112,7 +133,7 @@ namespace ILWeaving
 			}
 		}
 
-		public TaskProperty Task
+		public PropertyDefinition Task
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
@@ -121,15 +142,12 @@ namespace ILWeaving
 			}
 		}
 
-		protected override System.Reflection.TypeAttributes Attributes
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override System.Reflection.TypeAttributes GetTypeAttributes()
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get
-			{
-				// Clearing the SequentialLayout bit leaves the layout bits at auto layout (zero),
-				// unless the base attributes set explicit layout.
-				return base.Attributes & ~System.Reflection.TypeAttributes.SequentialLayout;
-			}
+			// Clearing the SequentialLayout bit leaves the layout bits at auto layout (zero),
+			// unless the base attributes set explicit layout.
+			return base.GetTypeAttributes() & ~System.Reflection.TypeAttributes.SequentialLayout;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -268,7 +286,7 @@ namespace ILWeaving
 				FieldAccess setStateMachineAccess = FieldAccess.Method(Messages.StringTable.Get(16056), 0, MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[] { stateMachineInterface.GetTarget() }), stage.StageNodeU);
 				setStateMachine = new LazyBinding<Metadata2.AttributeBuilderSource>(GetEmitContext(), builderType, setStateMachineAccess).ReportFailure(GetLocation());
 				FieldAccess taskAccess = FieldAccess.Property(Messages.StringTable.Get(16090), (object)_returnType.GetDefinition() as Descriptors2.TypeInfo);
-				_taskProperty = new LazyBinding<TaskProperty>(GetEmitContext(), builderType, taskAccess).ReportFailure(GetLocation());
+				_taskProperty = new LazyBinding<PropertyDefinition>(GetEmitContext(), builderType, taskAccess).ReportFailure(GetLocation());
 				// Any member that failed to bind (ReportFailure gave null) makes the type
 				// unemittable.
 				if (_setResultMethod == null || _setExceptionMethod == null || _createMethod == null || _startMethod == null || setStateMachine == null || _taskProperty == null)
@@ -352,7 +370,7 @@ namespace ILWeaving
 				setStateMachine = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(builderType, setStateMachine);
 				if (_taskProperty != null)
 				{
-					_taskProperty = BindingContext.GetMember<TaskProperty>(builderType, _taskProperty);
+					_taskProperty = BindingContext.GetMember<PropertyDefinition>(builderType, _taskProperty);
 				}
 			}
 			_builderField = AddField(Messages.StringTable.Get(16342), new PassthroughNode(builderType, GetLocation()));
@@ -425,7 +443,7 @@ namespace ILWeaving
 				// cannot be resolved.
 				throw new NotImplementedException();
 			}
-			Binder criticalAwaiter = new Binder(criticalSymbol.GetTarget());
+			Binding.Binder criticalAwaiter = new Binding.Binder(criticalSymbol.GetTarget());
 			Label criticalLabel = writer.DefineLabel();
 			Label endLabel = writer.DefineLabel();
 			awaiter.Generate(writer);
@@ -435,7 +453,7 @@ namespace ILWeaving
 			criticalAwaiter.EmitStore(writer);
 			criticalAwaiter.Generate(writer);
 			writer.EmitBranch(OpCodes.Brtrue_S, criticalLabel);
-			Binder notifyAwaiter = new Binder(GetEmitContext().GetWellKnownTypes().NotifyCompletion.GetTarget());
+			Binding.Binder notifyAwaiter = new Binding.Binder(GetEmitContext().GetWellKnownTypes().NotifyCompletion.GetTarget());
 			awaiter.Generate(writer);
 			// On the plain path the awaiter must implement the notify-completion interface;
 			// castclass throws at run time otherwise.
@@ -560,7 +578,7 @@ namespace ILWeaving
 			// builder field, then Start called with the state machine by reference.
 			LocalSlot stateMachine = (LocalSlot)(object)ThisSlot;
 			CallbackHandle builderField = _builderField.GetFieldHandle();
-			if (GetGenericParameters().GetCount() > 0)
+			if (GetGenericParameters().Count > 0)
 			{
 				// In a generic state machine the field handle must come from the constructed
 				// state-machine type, not the open definition.
@@ -599,7 +617,7 @@ namespace ILWeaving
 				return;
 			}
 			Metadata2.AttributeBuilderSource taskGetter = Task.Get;
-			if (GetGenericParameters().GetCount() > 0)
+			if (GetGenericParameters().Count > 0)
 			{
 				// The task getter is rebound onto the type that owns the builder field, which in
 				// the generic case is the constructed state machine.

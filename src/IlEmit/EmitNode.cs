@@ -42,6 +42,13 @@ namespace IlEmit
 		private Label? entryLabel;
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public EmitNode(CodeModel.CodeNode inner, EmitNodes.EmitNodeType body, Context.SourceLocation location)
+		{
+			Inner = inner;
+			this.body = body;
+			Target = location;
+		}
+
 		public EmitNodes.EmitNodeType Inner2()
 		{
 			return body;
@@ -90,7 +97,7 @@ namespace IlEmit
 		/// registered only for branches emitted inside that window.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override void EmitBody(IlWriting.ILWriter writer)
+		protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
 		{
 			if (!body.RequiresDispatch())
 			{
@@ -118,7 +125,7 @@ namespace IlEmit
 		/// Dispatching regions return false here rather than use the base completion.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override bool CompleteEmit(IlWriting.ILWriter writer)
+		protected override bool CompleteEmit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
 		{
 			if (body.RequiresDispatch())
 			{
@@ -133,14 +140,14 @@ namespace IlEmit
 		/// otherwise control reaches the label and the exit switch.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override void EmitEntry(IlWriting.ILWriter writer)
+		public override void EmitEntry(DQt3pIdq8jZQtE08W4t.ILWriter writer)
 		{
 			if (!body.RequiresDispatch())
 			{
 				body.Generate(writer);
 				return;
 			}
-			Fields.FieldDescriptor temp = writer.GetMethod().ReturnType;
+			Descriptors2.TypeInfo temp = writer.GetMethod().ReturnType;
 			writer.EmitDefault(temp);
 			LocalBuilder locObj = writer.DeclareLocal(temp);
 			writer.EmitLocal(OpCodes.Stloc, locObj);
@@ -190,7 +197,7 @@ namespace IlEmit
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static Label FindOrCreateLabel(object writer, object emitter, Label label, object target, bool flag)
 		{
-			IlWriting.ILWriter ilWriter = (IlWriting.ILWriter)writer;
+			DQt3pIdq8jZQtE08W4t.ILWriter ilWriter = (DQt3pIdq8jZQtE08W4t.ILWriter)writer;
 			int index;
 			if (target == null)
 			{
@@ -239,7 +246,7 @@ namespace IlEmit
 		/// that first scope emits the store of the index.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void RegisterExit(IlWriting.ILWriter writer, Label label, MethodBodyRewriting.MethodBodyEmitter emitter, bool isFirst, bool flag)
+		private void RegisterExit(DQt3pIdq8jZQtE08W4t.ILWriter writer, Label label, MethodBodyRewriting.MethodBodyEmitter emitter, bool isFirst, bool flag)
 		{
 			LabelMatcher matcher = new LabelMatcher();
 			matcher.Target = label;
@@ -262,7 +269,7 @@ namespace IlEmit
 			}
 			if (isFirst)
 			{
-				Constants.Int32Constant constant = new Constants.Int32Constant(emitter.GetHandlerTable().Type, num, Context.SourceLocation.None);
+				Hi8H1sjmYQ4Heigl8Gv.Int32Constant constant = new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(emitter.GetHandlerTable().Type, num, Context.SourceLocation.None);
 				emitter.GetHandlerTable().EmitAssign(writer, constant, false, false);
 			}
 		}
@@ -273,7 +280,7 @@ namespace IlEmit
 		/// gives the table [L0, R, S], where S leaves to X.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void EmitDispatch(IlWriting.ILWriter writer)
+		private void EmitDispatch(DQt3pIdq8jZQtE08W4t.ILWriter writer)
 		{
 			if (exitLabels == null)
 			{
@@ -285,9 +292,9 @@ namespace IlEmit
 			for (int num = 0; num < defaultLabels.Length; num++)
 			{
 				Tuples.Pair<Label, bool> exit = exitLabels[num];
-				if (!exit.Second)
+				if (!exit.get_Second())
 				{
-					defaultLabels[num] = exit.First;
+					defaultLabels[num] = exit.get_First();
 					continue;
 				}
 				if (list == null)
@@ -295,7 +302,7 @@ namespace IlEmit
 					list = new List<Tuples.Pair<Label, Label>>();
 				}
 				Label value = writer.DefineLabel();
-				list.Add(TupleFactories.TupleFactory.Create(value, exit.First));
+				list.Add(TupleFactories.TupleFactory.Create(value, exit.get_First()));
 				defaultLabels[num] = value;
 			}
 			writer.EmitSwitch(OpCodes.Switch, defaultLabels);
@@ -303,8 +310,8 @@ namespace IlEmit
 			{
 				foreach (Tuples.Pair<Label, Label> leave in list)
 				{
-					writer.MarkLabel(leave.First);
-					writer.EmitBranch(OpCodes.Leave, leave.Second);
+					writer.MarkLabel(leave.get_First());
+					writer.EmitBranch(OpCodes.Leave, leave.get_Second());
 				}
 			}
 			// Index 0 lands after the Leave stubs and continues past the region.
@@ -312,7 +319,7 @@ namespace IlEmit
 		}
 
 		/// <summary>
-		/// Target and body are both matched from the same saved flags, and the non-short-circuit |
+		/// Inner and body are both matched from the same saved flags, and the non-short-circuit |
 		/// makes sure both always run. The flags left after the target are ORed back in at the end.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -321,7 +328,7 @@ namespace IlEmit
 			BitSets.BitVector saved = context.GetSavedFlags();
 			EmitNode previous = context.GetCurrentScope();
 			context.SetCurrentScope(this);
-			bool targetChanged = Target().Match(context);
+			bool targetChanged = Inner.Match(context);
 			context.SetCurrentScope(previous);
 			BitSets.BitVector afterTarget = context.GetFlags();
 			context.SetFlags(saved);
@@ -339,7 +346,7 @@ namespace IlEmit
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override Expressions.ExpressionNode VisitNode(Expressions.ExpressionNode node)
+		public override QeA0fnKvjbD54yZCTKH.ExpressionNode VisitNode(QeA0fnKvjbD54yZCTKH.ExpressionNode node)
 		{
 			// Both calls always run; their results are combined with the node type's | operator.
 			return body.Transform(node) | base.VisitNode(node);
@@ -350,7 +357,7 @@ namespace IlEmit
 		/// not copied here.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override void CloneInto(Cloning.CloneContext cloneContext, CodeModel.CodeNode target)
+		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeModel.CodeNode target)
 		{
 			EmitNode copy = (EmitNode)target;
 			copy.Inner = Inner.Clone(cloneContext);
@@ -376,7 +383,7 @@ namespace IlEmit
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			internal bool MatchesTarget(Tuples.Pair<Label, bool> pair)
 			{
-				return pair.First == Target;
+				return pair.get_First() == Target;
 			}
 		}
 	}

@@ -11,7 +11,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace Interception {
-	internal class ProxyInterceptor
+	internal partial class ProxyInterceptor
 		: Expressions2.ExpressionNode
 		, kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor
 	{
@@ -37,7 +37,7 @@ namespace Interception {
 			// arguments resolves with 2.
 			int dividerNthOccurrence = 0;
 			if (Operand != null) {
-				dividerNthOccurrence = Operand.GetArgumentCount();
+				dividerNthOccurrence = Operand.GetCount();
 			}
 
 			// The field is replaced by the result. If ResolveCall returns null, later calls also
@@ -59,7 +59,7 @@ namespace Interception {
 			// from cheapest to broadest.
 			if (left == right) {
 				return true;
-			} else if (StructuralComparers.ArrayEquality.AreEqual(left, right)) {
+			} else if (StructuralComparers.ArrayEquality.TypesEqual(left, right)) {
 				return true;
 			} else if (BindingSupport.ExpressionBuilder.AreEquivalent(left, right, false)) {
 				return true;
@@ -70,7 +70,7 @@ namespace Interception {
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void EmitTrace(Data.Options.OptionSet options, MLXyVAiHFi9DUA91Lsu.DiagnosticInfo info) {
+		public override void EmitTrace(Data.Options.OptionSet options, LookupModes.AccessSite info) {
 			// Always reports error 8093 and produces no output.
 			options.GetSiblingCursor().ReportError(8093, info.GetLocation(), "Not Implemented");
 		}
@@ -81,7 +81,7 @@ namespace Interception {
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override Expressions2.ExpressionNode RewriteNode(Data.Options.OptionSet options, ref Compilation.NodeList arguments,
 		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor visitor,
-		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.VisitMode mode) {
+		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk mode) {
 			MethodDispatch.CallContext savedContext = null;
 
 			// A new list is created so the receiver always has a place to go.
@@ -121,9 +121,9 @@ namespace Interception {
 
 			if (comparer != null) {
 				comparer.Prepare(options, null);
-				yAsoH6ih9w2Nnn0lVnG.ComponentBase component = (object)comparer as yAsoH6ih9w2Nnn0lVnG.ComponentBase;
+				Components.ComponentBase component = (object)comparer as Components.ComponentBase;
 				if (component != null) {
-					component.GetOwner().GetRegistry().Invalidate();
+					component.GetTarget().MarkUsed();
 				}
 			}
 
@@ -133,11 +133,11 @@ namespace Interception {
         }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.TryConvert(Data.Options.OptionSet options, Storage2.ArrayNode source,
+		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.L2Pa6QuuGP9(Data.Options.OptionSet options, Storage2.ArrayNode source,
 		                                                                      Storage2.ArrayNode destination) { return false; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.ReportMismatch(Data.Options.OptionSet options, Storage2.ArrayNode method, Ast.ListItem argument, int reason) {
+		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.jNDa6P162NW(Data.Options.OptionSet options, Storage2.ArrayNode method, Ast.ListItem argument, int reason) {
 			options.GetSiblingCursor().MarkUsed(method);
 
 			// A nonzero reason gives error 1928. Zero gives 1929, which also names the method's
@@ -152,9 +152,9 @@ namespace Interception {
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.IsApplicable(Data.Options.OptionSet options, Storage2.ArrayNode method) { return false; }
+		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.dCWa6M96cDU(Data.Options.OptionSet options, Storage2.ArrayNode method) { return false; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.IsExpanded(Data.Options.OptionSet options, Storage2.ArrayNode method) { return false; }
+		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.PPva6o2hSif(Data.Options.OptionSet options, Storage2.ArrayNode method) { return false; }
 	}
 }

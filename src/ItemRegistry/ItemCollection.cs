@@ -8,12 +8,14 @@
  */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using ApJBE7dUI6rwduyLZNQ;
 using ComparisonSupport;
 using EmitSupport;
 using EventHandling;
 using Hosting;
 using Messages;
 using Reflection2;
+using Startup;
 
 namespace ItemRegistry
 {

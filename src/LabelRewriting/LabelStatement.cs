@@ -18,6 +18,10 @@ using Context;
 using Trees2;
 using CodeModel;
 using Messages;
+using LfCKQxlS38jLdna0WE4;
+using DQt3pIdq8jZQtE08W4t;
+using Emitting;
+using CallNodes;
 
 namespace LabelRewriting
 {
@@ -136,7 +140,7 @@ namespace LabelRewriting
 				this.target = new CallNode(state.GetCallTarget(), this.target, this.Target).Resolve(a);
 				return this.target != null;
 			}
-			ValueNode value = this.target.Resolve(a);
+			ValueNode value = this.target.Resolve(a) as ValueNode;
 			if (value == null)
 			{
 				return false;

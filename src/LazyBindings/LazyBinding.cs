@@ -20,6 +20,29 @@ namespace LazyBindings
         private gOvvgJTdYY2XTYm8bVf.FieldAccess access;
         private readonly Func<Descriptors2.TypeInfo[]> typeArgumentsFactory;
 
+        /// <summary>
+        /// The member that access describes, looked up on a type already known.
+        /// </summary>
+        public LazyBinding(SIL::EmitContext context, Descriptors2.TypeInfo type, gOvvgJTdYY2XTYm8bVf.FieldAccess access)
+        {
+            this.context = context;
+            this.target = type;
+            this.access = access;
+        }
+
+        /// <summary>
+        /// The member that access describes, looked up on the type symbol stands for once it is
+        /// resolved; typeArguments, when given, supplies the parameter types (or the field type)
+        /// at that time.
+        /// </summary>
+        public LazyBinding(SIL::EmitContext context, LazySymbol symbol, gOvvgJTdYY2XTYm8bVf.FieldAccess access, Func<Descriptors2.TypeInfo[]> typeArguments)
+        {
+            this.context = context;
+            this.symbol = symbol;
+            this.access = access;
+            this.typeArgumentsFactory = typeArguments;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TNode Get()
         {
@@ -45,7 +68,7 @@ namespace LazyBindings
             }
 
             // Binding uses mode 2; the as cast yields null when the result is not a TNode.
-            this.node = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(this.target, this.access, (aM5DDRT31cmk8KmBW29.BindingMode)2) as TNode;
+            this.node = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(this.target, this.access, (Bindings.BindingMode)2) as TNode;
                 if (this.node == null)
                     return null;
                 // SNd0JRjn3N must accept the context, otherwise the caller gets null.

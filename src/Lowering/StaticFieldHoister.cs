@@ -8,6 +8,7 @@
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using DQt3pIdq8jZQtE08W4t;
 namespace Lowering
 {
     internal class StaticFieldHoister : CodeEmission2.MethodEmitterBase
@@ -17,6 +18,8 @@ namespace Lowering
         /// cache check around the base body.
         /// </summary>
         private AttributeRecords.AccessorMethod hoistedField;
+
+        public StaticFieldHoister(Descriptors2.TypeInfo delegateType, Expressions2.ExpressionNode methodGroup, Context.SourceLocation location) { type = delegateType; slot = methodGroup; this.location = location; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsTreeConstant(object value)
@@ -78,7 +81,7 @@ namespace Lowering
             // Post-increment gives each hoisted field a distinct index on the shared helper type:
             // a FieldCount of 2 yields index 2 and leaves 3 for the next field.
             int index = proxyType.FieldCount++;
-            hoistedField = new AttributeRecords.AccessorMethod(proxyType, new Rewriting.PassthroughNode(resultType, location), ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.STATIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED, new CacheOptions(ConstructorBuilder2.FormatName(null, Messages.StringTable.Get(6338), Messages.StringTable.Get(75234), index), location), null);
+            hoistedField = new AttributeRecords.AccessorMethod(proxyType, new Rewriting.PassthroughNode(resultType, location), ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.STATIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED, new eDFXroMjh9sgJBrG4ao.CacheOptions(Naming.ConstructorBuilder2.MakeName(null, Messages.StringTable.Get(6338), Messages.StringTable.Get(75234), index), location), null);
             hoistedField.Define();
             proxyType.AddMember(hoistedField);
             return result;

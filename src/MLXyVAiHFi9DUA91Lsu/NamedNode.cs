@@ -66,7 +66,7 @@ namespace MLXyVAiHFi9DUA91Lsu
                 return Messages.StringTable.Get(19096);
             if (value is DSvpcJoWOVZRIasehkH.EmitHelper)
                 return Messages.StringTable.Get(86576);
-            if (value is oLsFFwKLFodIQnGkPRN.ChecksumCalculator)
+            if (value is Checksums.ChecksumCalculator)
                 return Messages.StringTable.Get(19066);
             if (value is Reflection.Descriptors.MemberDescriptor)
                 return Messages.StringTable.Get(19080);

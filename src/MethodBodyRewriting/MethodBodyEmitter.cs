@@ -11,6 +11,13 @@ using Descriptors2;
 using Emit.Generated;
 using ILWeaving;
 using App.Nodes;
+using Emitters;
+using Arguments;
+using BindingNodes;
+using Cursors;
+using DQt3pIdq8jZQtE08W4t;
+using Hosting;
+using QeA0fnKvjbD54yZCTKH;
 using Visitation;
 
 namespace MethodBodyRewriting {
@@ -58,7 +65,7 @@ namespace MethodBodyRewriting {
             EmitContext result = base.ApplyOverrideFlags(context);
             ExpressionEmitter emitter = context.Node as ExpressionEmitter;
             if (emitter != null) {
-                scope = emitter.Cdo5Jscb84();
+                scope = emitter.GetCursor();
             }
             // Set for every context, whatever the node type.
             result.Set(OptionSet.OptionFlags.OverridesBody);
@@ -74,18 +81,18 @@ namespace MethodBodyRewriting {
             // Stfld pops an object reference and a value left by the preceding writes and stores
             // the value in the field.
             writer.NQlW8PKqL2(OpCodes.Stfld, z1W4dI3k67Y.gJm4dlEdqy5().LuJkl1YVWf());
-            ((TypeEmitter)GetTarget()).tj4bAwEGmN(writer, new ArgumentBinding(binding, m7vyGV3LWM()));
+            ((TypeEmitter)GetTarget()).EmitSetException(writer, new ArgumentBinding(binding, m7vyGV3LWM()));
             // Leave exits the protected region and empties the evaluation stack.
             writer.u2OWRnvA47(OpCodes.Leave, q7T4dynqqgM);
             writer.w2BWxHEPCH();
         }
 
         protected override void EmitBeforeBody(ILWriter writer) {
-            ((TypeEmitter)GetTarget()).PMabkCxFYS(writer);
+            ((TypeEmitter)GetTarget()).EmitStart(writer);
         }
 
         public override void EmitEpilogue(ILWriter writer) {
-            ((TypeEmitter)GetTarget()).m2HbLKqEia(writer);
+            ((TypeEmitter)GetTarget()).EmitSetResult(writer);
             // Ret comes after the target's epilogue, so that code runs before the method returns.
             writer.STYW2Gyr81(OpCodes.Ret);
         }

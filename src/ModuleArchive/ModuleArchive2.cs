@@ -215,7 +215,7 @@ namespace ModuleArchive
 			}
 			foreach (ResourceIndex resourceIndex in this.resourceIndexes)
 			{
-				resourceIndex.WriteEntry(writer);
+				resourceIndex.WriteTo(writer);
 			}
 			foreach (SectionRecord section in this.sections)
 			{

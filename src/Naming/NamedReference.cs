@@ -8,15 +8,12 @@ using System.Runtime.CompilerServices;
 using App.Visitors;
 using CodeWrapping;
 using Data.Options;
-using dK10w9KUQBaJmqu7cil;
 using Dynamic.Conversion;
-using HQnreD2PZ65Zsc8mP8t;
-using kO27tGiM4Pu02y9wE9O;
-using mjEM1fWSSgwW6kjJFK2;
-using oLsFFwKLFodIQnGkPRN;
+using Descriptors2;
+using Messages;
+using Checksums;
 using Proxies2;
-using SCXQDdl4FVRJKnLagnm;
-using xbduhHsGNJIEEdRBSty;
+using Trees2;
 
 namespace Naming
 {
@@ -45,7 +42,7 @@ namespace Naming
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 ResolveTarget(OptionSet options)
+        public override Expression2 ResolveTarget(OptionSet options)
         {
             // Once a type has been recorded, the earlier result is returned, so resolution runs
             // only once.

@@ -1,6 +1,6 @@
 /*
  * Models a value-type declaration during script compilation, judging by the Struct attribute
- * target and the ValueType owner it sets. RegisterDefinitions applies marker attributes for the
+ * target and the ValueType owner it sets. ApplyMethodSettings applies marker attributes for the
  * readonly and ref modifiers, then runs the layout cycle check before base registration. The cycle
  * check follows struct-typed fields and their type arguments into other PInvokeMethod definitions
  * through CheckFieldTypeCycle, and the inTransit flag stops it from re-entering a type.
@@ -71,7 +71,7 @@ namespace NativeInterop
                     if (field == null) continue;
                     var fieldType = field.GetSpec().GetMemberType();
                     if (!fieldType.IsStruct()) continue;
-                    if (fieldType is TypeSpecs.FieldDescriptor) continue;
+                    if (fieldType is FieldDescriptor) continue;
 
                     // Type arguments are checked as well, so a field of type S<T> whose T leads
                     // back here is caught; the break reports only the first failing argument.
@@ -123,12 +123,12 @@ namespace NativeInterop
             return result;
         }
 
-        public override void RegisterDefinitions()
+        public override void ApplyMethodSettings()
         {
             if ((GetModifiers() & ModifierFlags.ModifierFlags.READONLY) != 0) GetModule().GetPredefinedAttributes().AttributeSlot44.ApplyToType(Builder);
             if ((GetModifiers() & ModifierFlags.ModifierFlags.REF) != 0) GetModule().GetPredefinedAttributes().AttributeSlot45.ApplyToType(Builder);
             CheckStructCycles();
-            base.RegisterDefinitions();
+            base.ApplyMethodSettings();
         }
 
         public bool IsMarked()
@@ -194,9 +194,9 @@ namespace NativeInterop
             return true;
         }
 
-        protected override Descriptors2.TypeInfo[] GetNestedRecords(out Syntax.ExpressionNode baseClass)
+        protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
         {
-            Descriptors2.TypeInfo[] interfaces = base.GetNestedRecords(out baseClass);
+            Descriptors2.TypeInfo[] interfaces = base.GetInterfaces(out baseClass);
             // A ref declaration that also has an interface list gets error 8343.
             if (interfaces != null && (GetModifiers() & ModifierFlags.ModifierFlags.REF) != 0)
             {

@@ -7,6 +7,10 @@ namespace NoOpNodes
 {
 	public sealed class NoOpCodeNode : CodeNode
 	{
+		public NoOpCodeNode(Context.SourceLocation location)
+		{
+			Target = location;
+		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public override bool CanApply(Visitation.EmitContext emitContext)
 		{

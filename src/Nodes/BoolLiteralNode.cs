@@ -4,7 +4,7 @@ namespace Nodes
 	/// Boolean literal node that is always constant and reaches visitors through their ValueNode
 	/// overload of Visit rather than a type-specific one.
 	/// </summary>
-	internal class BoolLiteralNode : KOZgCNjBL8i7Q9LD7BG.BoolNodeBase, tfsRsOyIeb1aivushmC.IVisitable
+	internal class BoolLiteralNode : KOZgCNjBL8i7Q9LD7BG.BoolNodeBase, Visitors3.IVisitable
 	{
 		public BoolLiteralNode(Pipeline.Stages.PipelineStage stage, bool value, Context.SourceLocation location)
 			: base(stage, value, location)

@@ -14,7 +14,7 @@ namespace OpCodeRewriting
     public partial class ConvertInstruction : EmitterBase
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Visit(OptionSet options)
+        public override Expression2 Visit(OptionSet options)
         {
             // Options are ignored and no new node is built, so callers get this same instance
             // back.

@@ -249,6 +249,29 @@ namespace Configuration
         {
             RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
         }
+
+        public ConfigurationException()
+        {
+        }
+
+        public ConfigurationException(string format, object[] args) : base(string.Format(format, args))
+        {
+        }
+
+        public ConfigurationException(Exception inner, string format, object[] args) : base(string.Format(format, args), inner)
+        {
+        }
+
+        /// <summary>
+        /// The inner exception's message is kept; the member or location only says where it arose.
+        /// </summary>
+        public ConfigurationException(MemberModel.CacheBackend member, Exception inner) : base(inner.Message, inner)
+        {
+        }
+
+        public ConfigurationException(Exception inner, Context.SourceLocation location) : base(inner.Message, inner)
+        {
+        }
     }
 }
 

@@ -20,6 +20,7 @@ using Components;
 using Visitors2;
 using Checksums;
 using Dynamic.Conversion;
+using DQt3pIdq8jZQtE08W4t;
 
 namespace Pipeline
 {
@@ -34,6 +35,11 @@ namespace Pipeline
         private int depth;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public CompositeStage(ChecksumCalculator field, Expression2 initializer, SourceLocation location) : base(new ComponentBase(field, location), initializer, location)
+        {
+            checksum = field;
+        }
+
         public int GetDepth()
         {
             return depth;
@@ -61,10 +67,10 @@ namespace Pipeline
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Resolve(OptionSet options)
+        public override Expression2 Resolve(OptionSet options)
         {
             // With no inner statement there is nothing to resolve, and handler stays null, so
-            // Visit emits nothing.
+            // EmitStatement emits nothing.
             if (this.Inner == null)
             {
                 return null;
@@ -81,7 +87,7 @@ namespace Pipeline
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Visit(ILWriter writer)
+        public override void EmitStatement(ILWriter writer)
         {
             if (this.handler == null)
             {
@@ -96,15 +102,15 @@ namespace Pipeline
                     writer.MarkLocation(this.Location);
                 }
             }
-            // Base resolution may return this stage itself, and calling handler.Visit would then
+            // Base resolution may return this stage itself, and calling handler.EmitStatement would then
             // recurse without end, so the base emit is used instead.
             if ((object)this.handler == this)
             {
-                base.Visit(writer);
+                base.EmitStatement(writer);
             }
             else
             {
-                this.handler.Visit(writer);
+                this.handler.EmitStatement(writer);
             }
         }
 
@@ -136,6 +142,10 @@ namespace Pipeline
         private sealed class CapturedSource : EmitContext
         {
             private readonly EmitNodeType nodeType;
+
+            public CapturedSource(ChecksumCalculator field, EmitContext context) : base(context)
+            {
+            }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override EmitNodeType GetSource()

@@ -6,7 +6,6 @@
  */
 using System;
 using System.Runtime.CompilerServices;
-using AkCBjlWoD2TMinokonE;
 using CodeModel2;
 using Data.Options;
 using Descriptors2;

@@ -9,12 +9,12 @@
  */
 using System.Reflection.Emit;
 using Accessors;
-using Annotations;
 using App.Symbols;
 using Arguments;
 using ArrayTypeProxies;
 using Ast;
 using Binding;
+using Bindings;
 using BitSets;
 using CallEmission;
 using Checksums;
@@ -24,24 +24,22 @@ using Compilation;
 using Components;
 using Context;
 using Data.Options;
+using deAGXGyztDnnCg6w7SE;
 using Descriptors;
 using Descriptors2;
 using Diagnostics;
-using EmitStates;
+using DQt3pIdq8jZQtE08W4t;
 using Expressions2;
 using Flags;
 using G5WFhI1Chw2tshDRqQK;
 using Generics;
 using Identifiers;
-using ILWriting;
-using Kinds;
+using kQ6lLEiph6qBvDDEKMl;
 using Lookup;
 using LookupModes;
-using MemberLookup;
 using Messages;
 using MLXyVAiHFi9DUA91Lsu;
 using Nodes;
-using SymbolReferences;
 using Trees2;
 using Visitation2;
 
@@ -125,7 +123,7 @@ namespace PropertyBinding
             {
                 return null;
             }
-            int count = argumentList == null ? 0 : argumentList.Count();
+            int count = argumentList == null ? 0 : argumentList.Count;
             if (count != emitter.Scope().Count() && count == 0)
             {
                 return null;
@@ -247,7 +245,7 @@ namespace PropertyBinding
             // emission, and it is popped afterwards.
             if (HasOwner)
             {
-                writer.PushState(new BranchState(Owner, writer.GetStackDepth()));
+                writer.PushBranch(new BranchState(Owner, writer.DefineLabel()));
             }
             EmitTarget(writer, false);
             writer.Emit(OpCodes.Ldlen);
@@ -256,7 +254,7 @@ namespace PropertyBinding
             writer.Emit(OpCodes.Conv_I4);
             if (HasOwner)
             {
-                writer.PopState(Owner);
+                writer.PopBranch(Owner);
             }
         }
 
@@ -366,11 +364,11 @@ namespace PropertyBinding
             var backingField = Member.GetBackingField() as IdentifierNode;
             if (backingField != null && backingField.GetResolved() != null)
             {
-                var reference = Target as SymbolReference;
+                var reference = Target as GenericParamRef;
                 if (reference != null)
                 {
                     var symbol = reference.GetSymbol();
-                    if (symbol != null && !context.IsAssigned(symbol, backingField.GetResolved().GetScope()))
+                    if (symbol != null && !context.IsAssigned(symbol, backingField.GetResolved().GetMemberName()))
                     {
                         context.GetDiagnostics().Report(8079, Location, StringTable.Get(98774), GetMemberName());
                         return;
@@ -402,8 +400,8 @@ namespace PropertyBinding
             if ((Member.GetModifiers() & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.VIRTUAL)) != 0
                 && !ReferenceEquals(Member.GetDeclaringType(), Target.Type))
             {
-                var lookup = new FieldAccess(Member.GetMemberName(), 0, TypeKind.Property, null, null);
-                var overriding = BindingContext.Lookup(Target.Type, lookup, BindingMode.Overrides) as PropertyDefinition;
+                var lookup = new gOvvgJTdYY2XTYm8bVf.FieldAccess(Member.GetMemberName(), 0, TypeKind.Property, null, null);
+                var overriding = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(Target.Type, lookup, BindingMode.Overrides) as PropertyDefinition;
                 if (overriding != null)
                 {
                     Owner = overriding.GetOwner();
@@ -450,7 +448,7 @@ namespace PropertyBinding
             // method fails if that lookup finds nothing.
             if (backingField == null || !ReferenceEquals(backingField.Registry.GetRoot(), options.GetStringTable().ModuleRegistry.GetRoot()))
             {
-                var declared = BindingContext.Lookup(options.GetDocumentRange(), FieldAccess.Property(Member.GetMemberName(), Member.GetOwner()), BindingMode.DeclaredOnly) as PropertyDefinition;
+                var declared = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(options.GetDocumentRange(), gOvvgJTdYY2XTYm8bVf.FieldAccess.Property(Member.GetMemberName(), Member.GetOwner()), BindingMode.DeclaredOnly) as PropertyDefinition;
                 if (declared == null)
                 {
                     return false;
@@ -520,12 +518,12 @@ namespace PropertyBinding
             {
                 return;
             }
-            var reference = Target as SymbolReference;
+            var reference = Target as GenericParamRef;
             if (reference == null || reference.GetSymbol() == null)
             {
                 return;
             }
-            context.MarkAssigned(reference.GetSymbol(), backingField.GetResolved().GetScope());
+            context.MarkAssigned(reference.GetSymbol(), backingField.GetResolved().GetMemberName());
         }
 
         /// <summary>

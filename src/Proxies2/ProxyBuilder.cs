@@ -8,7 +8,7 @@
 using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using AkCBjlWoD2TMinokonE;
+using Trees2;
 using App.Visitors;
 using CodeWrapping;
 using Data.Options;
@@ -20,12 +20,17 @@ using Resolution4;
 using Typing;
 using qxRBtpW89jxRHqw9ots;
 using TypeInfo = Descriptors2.TypeInfo;
-using FieldTypeCode = n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode;
+using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
 namespace Proxies2
 {
 	public class ProxyBuilder : ProxyTypeEmitter
 	{
+		public ProxyBuilder(ProxyType owner, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
+			: base(owner, new Rewriting.PassthroughNode(owner.Parent, name.GetLocation()), ModifierFlags.ModifierFlags.PUBLIC, name, attributes)
+		{
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static bool IsSupportedType(object type)
 		{
@@ -95,7 +100,7 @@ namespace Proxies2
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void AcceptVisitor(NodeVisitor visitor)
+		public override void Accept(NodeVisitor visitor)
 		{
 			visitor.Visit(this);
 		}
@@ -103,6 +108,12 @@ namespace Proxies2
 		private class UnderlyingTypeWrapper : TypeDelegator
 		{
 			private Type underlyingType;
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public UnderlyingTypeWrapper(Type type, Type underlyingType) : base(type)
+			{
+				this.underlyingType = underlyingType;
+			}
 
 			public override Type UnderlyingSystemType
 			{
@@ -119,9 +130,9 @@ namespace Proxies2
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public override TypeInfo Resolve(VisitContext context, bool silent)
 			{
-				resolvedType = context.GetDocumentRange();
-				state = EmitState.Type;
-				return resolvedType;
+				Type = context.GetDocumentRange();
+				State = EmitState.Type;
+				return Type;
 			}
 		}
 	}

@@ -15,7 +15,8 @@ using CallEmission;
 using Compilation;
 using Data.Options;
 using Emission;
-using ILEmit;
+using DQt3pIdq8jZQtE08W4t;
+using Trees2;
 
 
 namespace ProxyCore
@@ -33,6 +34,13 @@ namespace ProxyCore
         /// a call through it instead of initobj.
         /// </summary>
         private Metadata2.AttributeBuilderSource _source;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected ProxyBase(NodeList nodes, Context.SourceLocation location)
+        {
+            _nodes = nodes;
+            Location = location;
+        }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]

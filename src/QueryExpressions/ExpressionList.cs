@@ -81,7 +81,7 @@ namespace QueryExpressions {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Trees2.Expression2 ResolveChildren(OptionSet context, bool expandAlternation) {
-			h51x0PHfksSxyPaWocO.CompiledBlock block = new h51x0PHfksSxyPaWocO.CompiledBlock(expressions.Count, fVQyfuNfgR);
+			Blocks.CompiledBlock block = new Blocks.CompiledBlock(expressions.Count, fVQyfuNfgR);
 			foreach (Trees2.Expression2 expression in expressions) {
 				Trees2.Expression2 resolved = expression.Resolve(context);
 				// Children that resolve to null are dropped, so three children with one null
@@ -94,11 +94,11 @@ namespace QueryExpressions {
 			if (expandAlternation) {
 				return new ExpressionRewriter(block, fVQyfuNfgR);
 			}
-			return new uPjFNfHPY1XUm7ColU2.CallNode(new PassthroughNode(context.GetCursor().LUD45EsaD0V().gxm4MY9AKOV.NI14hqvgvcl(), fVQyfuNfgR), block, fVQyfuNfgR);
+			return new Calls.CallNode(new PassthroughNode(context.GetCursor().LUD45EsaD0V().gxm4MY9AKOV.NI14hqvgvcl(), fVQyfuNfgR), block, fVQyfuNfgR);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override Trees2.Expression2 Rewrite(OptionSet context) {
+		public override Trees2.Expression2 Rewrite(OptionSet context) {
 			// Holds the names seen so far; it is created only when the first item is an
 			// assignment, which is the only mode in which later items read it.
 			List<string> list = null;
@@ -116,7 +116,7 @@ namespace QueryExpressions {
 						// A positional list needs the sink type to accept the selection's type
 						// unless its type code is Any; otherwise a diagnostic is reported and the
 						// rewrite returns null.
-						if (!type.AL04aWh2qhP(context.GetSelection().NAo4KHVou6r, throwOnError: false) && type.TypeCode() != n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Any) {
+						if (!type.AL04aWh2qhP(context.GetSelection().NAo4KHVou6r, throwOnError: false) && type.TypeCode() != FieldDescriptor.FieldTypeCode.Any) {
 							context.GetSiblingCursor().V744BhMujCt(1922, fVQyfuNfgR, Messages.StringTable.XXj41KveaYT(122632), new string[] { context.Sink.MapName(), context.Sink.Type.MapName(), context.GetSelection().NAo4KHVou6r.MapName() });
 							return null;
 						}
@@ -154,22 +154,22 @@ namespace QueryExpressions {
 			if (matched && TypeHelpers.IsResolvableType(gQSyyqMeb0)) {
 				context.GetSiblingCursor().QtI4BKvky1N(1925, fVQyfuNfgR, Messages.StringTable.XXj41KveaYT(123226), gQSyyqMeb0.MapName());
 			}
-			NODyITWjuS = AkCBjlWoD2TMinokonE.EmitState.Rewritten;
+			NODyITWjuS = Trees2.EmitState.Rewritten;
 			return this;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Accept(DQt3pIdq8jZQtE08W4t.ILWriter segments) {
-			VisitChildren(segments);
+			EmitStatement(segments);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void VisitChildren(DQt3pIdq8jZQtE08W4t.ILWriter segments) {
+		public override void EmitStatement(DQt3pIdq8jZQtE08W4t.ILWriter segments) {
 			// Each item is cast to BaseHandler, so a child of any other type throws
 			// InvalidCastException.
 			foreach (Visitors2.BaseHandler item in expressions) {
 				segments.KgMWXJiaHy(item.m7vyGV3LWM());
-				item.VisitChildren(segments);
+				item.EmitStatement(segments);
 			}
 		}
 

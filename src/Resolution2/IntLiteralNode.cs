@@ -3,24 +3,24 @@ namespace Resolution2
 	/// <summary>
 	/// Int32 literal node that is always constant and is visited as a ValueNode.
 	/// </summary>
-	internal class IntLiteralNode : Hi8H1sjmYQ4Heigl8Gv.Int32Constant, tfsRsOyIeb1aivushmC.IVisitable
+	internal class IntLiteralNode : Hi8H1sjmYQ4Heigl8Gv.Int32Constant, Visitors3.IVisitable
 	{
 		public IntLiteralNode(Pipeline.Stages.PipelineStage stage, int value, Context.SourceLocation location)
 			: base(stage, value, location)
 		{
 		}
 
-		public override Dynamic.Conversion.ValueNode Resolve(Descriptors2.TypeInfo type)
+		public override Dynamic.Conversion.ValueNode FindConversion(Descriptors2.TypeInfo type)
 		{
 			// Only zero targeting a wrapped type is special. For example, 5 goes to the base,
 			// while 0 against a wrapped type resolves against its target and is then wrapped in a
 			// CompositeNode.
 			if (Value != 0 || !type.IsWrapped())
 			{
-				return base.Resolve(type);
+				return base.FindConversion(type);
 			}
 
-			Dynamic.Conversion.ValueNode inner = Resolve(Wrappers.TargetHolder.GetTargetOf(type));
+			Dynamic.Conversion.ValueNode inner = FindConversion(Wrappers.TargetHolder.GetTargetOf(type));
 			if (inner == null)
 			{
 				return null;

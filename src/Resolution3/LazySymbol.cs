@@ -12,7 +12,7 @@ using System.Runtime.CompilerServices;
 namespace Resolution3
 {
 
-    public class LazySymbol
+    public partial class LazySymbol
     {
         private readonly string name;
         private readonly string namespaceName;

@@ -3,10 +3,9 @@
  * replacing the stored expression with its resolved form.
  */
 using System.Runtime.CompilerServices;
-using AkCBjlWoD2TMinokonE;
+using Trees2;
 using Data.Options;
 using Dynamic.Conversion;
-using mjEM1fWSSgwW6kjJFK2;
 using qthUJsKbGN9FWN4iZfm;
 
 namespace Resolution4

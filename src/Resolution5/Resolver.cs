@@ -4,6 +4,7 @@
  * type, it recurses into each child type, and for an array proxy into its inner type.
  */
 using System.Runtime.CompilerServices;
+using JsGdx7KuSjImLkxCiUQ;
 
 namespace Resolution5
 {
@@ -37,20 +38,20 @@ namespace Resolution5
                 if ((flags == EmitFlags.None && owner != EmitFlags.None)
                     || (flags == EmitFlags.Positive && owner == EmitFlags.Negative)
                     || (flags == EmitFlags.Negative && owner == EmitFlags.Positive))
-                    ((CallNode) (object) node.Declaration()).Apply((Reflection2.VisitContext) context, flags);
+                    ((DNSL3I6YNCPckk6vM2G.CallNode) (object) node.Declaration()).Apply((Reflection2.VisitContext) context, flags);
                 return flags;
             }
             Descriptors2.TypeInfo type = (Descriptors2.TypeInfo) source;
-            // A type with no members that is not an array proxy yields None; an array proxy is
+            // A type with no type arguments that is not an array proxy yields None; an array proxy is
             // resolved through its inner type with the same flags.
-            if (type.Members().Length == 0)
+            if (type.GetTypeArguments().Length == 0)
             {
                 ArrayTypeProxies.ArrayTypeProxy proxy = source as ArrayTypeProxies.ArrayTypeProxy;
                 if (proxy == null)
                     return EmitFlags.None;
                 return Resolve(proxy.Inner(), flags, context);
             }
-            TreeModel.TreeNode[] nodes = type.Declaration().Nodes();
+            TreeModel.TreeNode[] nodes = type.Declaration().EwJaoAW9YEo();
             Descriptors2.TypeInfo[] children = TypeAnalysis.TypeHelpers.GetChildren(source);
             for (int index = 0; index < children.Length; ++index)
             {

@@ -11,6 +11,13 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using Diagnostics;
+using Lookup;
+using P228XmisICvLpRiCwRd;
+using Components;
+using Identifiers;
+using App.Lookup;
+using Checksums;
 
 namespace Resolvers
 {
@@ -91,7 +98,7 @@ namespace Resolvers
 					return;
 				}
 			}
-			DiagnosticSink sink = context.GetCursor().GetCompilation().GetDiagnostics();
+			Sinks.DiagnosticSink sink = context.GetCursor().GetCompilation().GetDiagnostics();
 			Syntax.ExpressionNode found = context.EvaluateQuery(Name(), Count(), BindingKind.Member, location);
 			if (found != null)
 			{
@@ -109,7 +116,7 @@ namespace Resolvers
 			}
 			// With no suggestions, the plain message is used. A ScopeWrapper context shows only
 			// the first suggestion, and other contexts show all of them joined.
-			List<string> suggestions = context.GetCursor().GetSuggester().Suggest(context, Name(), Count());
+			List<string> suggestions = context.GetCursor().GetSuggester().FindMatchingKeys(context, Name(), Count());
 			if (suggestions == null)
 			{
 				sink.Report(246, location, Messages.StringTable.Get(87088), Name());
@@ -137,7 +144,7 @@ namespace Resolvers
 			{
 				if (node.Type != null && Count() > 0)
 				{
-					if (!HasItems())
+					if (!HasItems)
 					{
 						scope.ResolveMembers(context, strict);
 						return new TypeReferenceNode(node.Type, location);
@@ -398,7 +405,7 @@ namespace Resolvers
 			if (restricted)
 			{
 				options.GetSiblingCursor().Report(841, location, Messages.StringTable.Get(87786), Name());
-				return Emit.Operands.Identity.IdentityOperand.Instance;
+				return global::Emit.Operands.Identity.IdentityOperand.Instance;
 			}
 
 			// Type arguments on a name that matches a type parameter of the current span or of any
@@ -438,7 +445,7 @@ namespace Resolvers
 				if (member != null)
 				{
 					Trees2.Expression2.ReportWarning(options, member, Messages.StringTable.Get(84816), member.GetLookupKey(), location);
-					return Emit.Operands.Identity.IdentityOperand.Instance;
+					return global::Emit.Operands.Identity.IdentityOperand.Instance;
 				}
 			}
 			else
@@ -456,7 +463,7 @@ namespace Resolvers
 			if (result == null)
 			{
 				ReportFailure(options);
-				return Emit.Operands.Identity.IdentityOperand.Instance;
+				return global::Emit.Operands.Identity.IdentityOperand.Instance;
 			}
 			// An arity mismatch is validated and reported, yet the found type is still returned.
 			if (result.Type.GetArity() != Count() && (flags & Trees2.Expression2.ExpressionFlags.AllowArityMismatch) == 0)
@@ -467,7 +474,7 @@ namespace Resolvers
 			if (!(result is Typing.TypedNode))
 			{
 				ReportFailure(options);
-				return Emit.Operands.Identity.IdentityOperand.Instance;
+				return global::Emit.Operands.Identity.IdentityOperand.Instance;
 			}
 			// A PassthroughNode is rebuilt so that it carries this reference's location.
 			if (result is Rewriting.PassthroughNode)

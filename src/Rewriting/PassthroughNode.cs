@@ -2,6 +2,7 @@
  * Resolve returns the stored type as is, with no lookup or diagnostics.
  */
 using System.Runtime.CompilerServices;
+using Context;
 using Descriptors2;
 using Reflection2;
 using Typing;
@@ -10,6 +11,12 @@ namespace Rewriting
 {
 	public class PassthroughNode : TypedNode
 	{
+		public PassthroughNode(TypeInfo type, SourceLocation location)
+		{
+			this.type = type;
+			this.location = location;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public sealed override TypeInfo Resolve(VisitContext context, bool allowUnbound = false)
 		{

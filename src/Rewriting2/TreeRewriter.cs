@@ -13,6 +13,9 @@ using Compilation;
 using Data.Options;
 using Flags;
 using QueryExpressions;
+using DQt3pIdq8jZQtE08W4t;
+using JsGdx7KuSjImLkxCiUQ;
+using O5tjZ3WUbmD2l2lhOuF;
 
 namespace Rewriting2
 {
@@ -29,12 +32,14 @@ namespace Rewriting2
         private BoxingSite emitted;
         private Annotation annotation;
 
+        public TreeRewriter(Trees2.Expression2 resolved, NodeList arguments, ExpressionList inner, Context.SourceLocation location) : base(resolved, arguments, location) { this.inner = inner; }
+
         public ExpressionList Operand()
         {
             return inner;
         }
 
-        protected override void CopyStateTo(CloneContext context, Trees2.Expression2 target)
+        protected override void CopyStateTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
         {
             base.CopyStateTo(context, target);
             ((TreeRewriter)target).inner = (ExpressionList)inner.Clone(context);
@@ -61,7 +66,7 @@ namespace Rewriting2
             return CreateCall(options, inner.IsMatched() ? Messages.StringTable.Get(123390) : Messages.StringTable.Get(123366), items);
         }
 
-        protected override Trees2.Expression2 ResolveTarget(OptionSet options)
+        public override Trees2.Expression2 ResolveTarget(OptionSet options)
         {
             Trees2.Expression2 resolved = base.ResolveTarget(options);
 
@@ -179,6 +184,8 @@ namespace Rewriting2
         {
             private TreeRewriter owner;
 
+            public PassthroughNode(TreeRewriter owner) { this.owner = owner; }
+
             /// <summary>
             /// Reads a value that has already been computed, so binding and substitution return it
             /// unchanged and rewriting is unsupported.
@@ -204,7 +211,7 @@ namespace Rewriting2
             }
 
             /// <summary>
-            /// Emit, Unwrap and Configure all forward to the owner's emitted site, so they work
+            /// Emit, Unwrap and EmitWithTarget all forward to the owner's emitted site, so they work
             /// only after EmitSegmentCore has run.
             /// </summary>
             public override void Emit(ILWriter writer)
@@ -217,9 +224,9 @@ namespace Rewriting2
                 return (Trees2.Expression2)owner.emitted;
             }
 
-            public void Configure(ILWriter writer, EmitFlags flags)
+            public void EmitWithTarget(ILWriter writer, EmitFlags flags)
             {
-                owner.emitted.Configure(writer, flags);
+                owner.emitted.EmitWithTarget(writer, flags);
             }
         }
     }

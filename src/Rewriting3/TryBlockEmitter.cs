@@ -12,6 +12,8 @@ namespace Rewriting3
 		/// </summary>
 		private Visitors2.BaseHandler handler;
 
+		public TryBlockEmitter(Trees2.Expression2 operand) : base(operand, operand.GetLocation()) { }
+
 		public override Trees2.Expression2 EmitInvoke(Data.Options.OptionSet options)
 		{
 			// By-ref operands are rejected with error 8155 instead of being evaluated.

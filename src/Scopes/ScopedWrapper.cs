@@ -11,7 +11,9 @@ using EmitNodes;
 using AttributeRecords;
 using Data.Options;
 using Arguments;
+using yQSiTq12uwquu6rRWQX;
 using Emit;
+using DQt3pIdq8jZQtE08W4t;
 using Flags;
 using Components;
 using Checksums;
@@ -23,8 +25,14 @@ namespace Scopes
         private readonly AccessorMethod accessor;
         private readonly Argument argument;
 
+        public ScopedWrapper(AccessorMethod accessor, Argument argument, Context.SourceLocation location) : base(null, null, location)
+        {
+            this.accessor = accessor;
+            this.argument = argument;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Prepare(OptionSet options)
+        public override Expression2 Prepare(OptionSet options)
         {
             this.Component = new ComponentBase((ChecksumCalculator)accessor, Location);
             // Both assignments must come before base preparation, which then sees the new

@@ -14,7 +14,7 @@ using System.Runtime.CompilerServices;
 using Dynamic.Conversion;
 using G5WFhI1Chw2tshDRqQK;
 using TypeAnalysis;
-using FieldTypeCode = Descriptors.FieldDescriptor.FieldTypeCode;
+using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
 namespace Serialization
 {
@@ -23,7 +23,7 @@ namespace Serialization
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static BinaryBufferWriter()
 		{
-			Bootstrap.Initializer.Initialize();
+			RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
 			// Prologue is four bytes: the first is 1 and the rest stay at zero from the array
 			// allocation. Nothing in this class writes it into the buffer.
 			BinaryBufferWriter.Prologue = new byte[4];
@@ -223,7 +223,7 @@ namespace Serialization
 			}
 			// An enum writes a tag followed by its type name. Any other type falls through, writes
 			// nothing at all, and is reported as Direct.
-			if (type.Kind == Metadata.TypeKind.Enum)
+			if (type.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Enum)
 			{
 				this.WriteByte(85);
 				this.WriteTypeReference(type);
@@ -252,13 +252,13 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteAssemblyName(Types.ArrayType type)
+		public void WriteAssemblyName(ApJBE7dUI6rwduyLZNQ.ArrayType type)
 		{
 			this.WriteString(type.GetName());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteField(MemberHandle member, ValueNode value)
+		public void WriteField(PropertyDefinition member, ValueNode value)
 		{
 			// The leading 16-bit 1 is a count of named entries, in the same slot where
 			// WriteMembers writes its count. The value node then appends its own bytes to this
@@ -271,7 +271,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteProperty(Callbacks.CallbackHandle handle, ValueNode value)
+		public void WriteProperty(qthUJsKbGN9FWN4iZfm.CallbackHandle handle, ValueNode value)
 		{
 			this.WriteUInt16(1);
 			this.WriteByte(83);
@@ -281,7 +281,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteMembers<TMember>(TMember[] members, ValueNode[] values) where TMember : Storage2.ArrayNode, Attributes.ICustomAttributeSource
+		public void WriteMembers<TMember>(TMember[] members, ValueNode[] values) where TMember : Storage2.ArrayNode, zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource
 		{
 			// members and values are parallel arrays: values[i] is written for members[i], so
 			// values must be at least as long. A kind other than Field or Property throws partway
@@ -290,13 +290,13 @@ namespace Serialization
 			for (int i = 0; i < members.Length; i++)
 			{
 				TMember member = members[i];
-				if (member.Kind == Metadata.TypeKind.Field)
+				if (member.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Field)
 				{
 					this.WriteByte(83);
 				}
 				else
 				{
-					if (member.Kind != Metadata.TypeKind.Property)
+					if (member.Kind != deAGXGyztDnnCg6w7SE.TypeKind.Property)
 					{
 						throw new NotImplementedException(member.Kind.ToString());
 					}

@@ -14,9 +14,8 @@ using Literals.String;
 using Messages;
 using Trees2;
 using eXL4UJMq26cbZcgfogk;
-using pSJCI4HrulW5ksK0Eax;
-using u3JZkpMmrkBh8PcQy4K;
-using ypvblnHxKaEo7Dx59A4;
+using ArgumentWrappers;
+using Bindings;
 
 namespace Serialization3
 {
@@ -41,7 +40,7 @@ namespace Serialization3
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]
-      protected override Expression2 Resolve(OptionSet options)
+      public override Expression2 Resolve(OptionSet options)
       {
          // When every bit of option flag 65536 is set, the value from an earlier call is kept,
          // which is false if none ran; the first child is read only for templates that are not

@@ -13,26 +13,22 @@ using System.Runtime.CompilerServices;
 using QaTqLB1EvvyuDneDeVP;
 using t2KvS81kgVPyGwF8pFO;
 using yQSiTq12uwquu6rRWQX;
-using HQnreD2PZ65Zsc8mP8t;
+using Descriptors2;
 using tpIQrD1U0APuiNkN2GE;
-using tUPp61ymv96lBUKmCVC;
 using Syntax;
-using xbduhHsGNJIEEdRBSty;
-using SCXQDdl4FVRJKnLagnm;
+using Context;
+using Reflection2;
+using Startup;
 using Oh7nT86IkwfsKFZpAiy;
+using AttributeEmission;
 using ArrayTypeProxies;
 using StructuralComparers;
-using ynQG23lDW9MH5LYdShJ;
-using ximJQ8Mi3iinalhE74c;
 using Data.Options;
-using HNJHfPdlFHU2BrLBp3Y;
-using JoKajtlUJnUfJ0FYLRg;
-using h51x0PHfksSxyPaWocO;
-using GXtabuksCql51AuWvFM;
-using uPjFNfHPY1XUm7ColU2;
-using JcPeSIiQEX2dZUn8VgO;
-using mjEM1fWSSgwW6kjJFK2;
-using RshyRysgjUuL2GLkcA7;
+using Blocks;
+using Trees2;
+using Messages;
+using Collections2;
+using Calls;
 namespace Signatures {
 	public partial class MethodSignature : ContextHandle {
 		public static readonly MethodSignature Empty;
@@ -195,7 +191,7 @@ namespace Signatures {
 		return new MethodSignature(ctorInfo, types){Label = source.Label};
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ResolveMembers(CacheBackend a)
+		public void ResolveMembers(MemberModel.CacheBackend a)
 		{
 		for(int i=0;i<Parameters.Length;i++)
 		{
@@ -229,7 +225,7 @@ namespace Signatures {
 		return flag;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void ApplyAttributes(CacheBackend a)
+		public void ApplyAttributes(MemberModel.CacheBackend a)
 		{
 		OptionSet options=null;
 		for(int i=0;i<Parameters.Length;i++)
@@ -277,7 +273,7 @@ namespace Signatures {
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public Expression2 BindArguments(EmitContext A_0, SourceLocation A_1)
+		public Expression2 BindArguments(Visitation.EmitContext A_0, SourceLocation A_1)
 		{
 		CompiledBlock block=new CompiledBlock(GetCount(), A_1);
 		TypeReference[]getMembers=GetParameters();

@@ -20,6 +20,16 @@ namespace SingleLiterals
         /// </summary>
         public readonly double RawValue;
 
+        public FloatConstant(Descriptors2.TypeInfo type, double value, Context.SourceLocation location) : base(location)
+        {
+            this.type = type;
+            RawValue = value;
+        }
+
+        public FloatConstant(Pipeline.Stages.PipelineStage stage, double value, Context.SourceLocation location) : this(stage.Float, value, location)
+        {
+        }
+
         /// <summary>
         /// Only a double target is handled here. It builds a DoubleConstant from RawValue rather
         /// than Value, so the widened literal keeps every digit held in RawValue. Every other
@@ -28,7 +38,7 @@ namespace SingleLiterals
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override Dynamic.Conversion.ValueNode FindConversion(Descriptors2.TypeInfo targetType)
         {
-            if (targetType.TypeCode() == Descriptors.FieldDescriptor.FieldTypeCode.Double)
+            if (targetType.TypeCode() == FieldDescriptor.FieldTypeCode.Double)
             {
                 return new DoubleLiterals.DoubleConstant(targetType, RawValue, this.Source);
             }
@@ -51,7 +61,7 @@ namespace SingleLiterals
         /// Emits ldc.r4, so the IL stack receives the same rounded Value that EmitPush writes.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void EmitLoadConstant(CodeGeneration.ILWriter il)
+        public override void EmitLoadConstant(DQt3pIdq8jZQtE08W4t.ILWriter il)
         {
             il.EmitSingle(OpCodes.Ldc_R4, this.Value);
         }
@@ -82,7 +92,7 @@ namespace SingleLiterals
         /// under.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override string ToInvariantString()
+        public override string FormatValue()
         {
             return this.Value.ToString(CultureInfo.InvariantCulture);
         }
@@ -128,7 +138,7 @@ namespace SingleLiterals
         {
             switch (targetType.TypeCode())
             {
-                case Descriptors.FieldDescriptor.FieldTypeCode.Byte:
+                case FieldDescriptor.FieldTypeCode.Byte:
                     // NaN needs its own test because every comparison with NaN is false, so
                     // without it a NaN would pass the range check.
                     if (isChecked && (this.Value < 0f || this.Value > 255f || float.IsNaN(this.Value)))
@@ -136,68 +146,68 @@ namespace SingleLiterals
                         throw new OverflowException();
                     }
                     return new ByteLiterals.ByteConstant(targetType, (byte)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Sbyte:
+                case FieldDescriptor.FieldTypeCode.Sbyte:
                     if (isChecked && (this.Value < -128f || this.Value > 127f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
                     return new SByteLiterals.SByteConstant(targetType, (sbyte)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Short:
+                case FieldDescriptor.FieldTypeCode.Short:
                     if (isChecked && (this.Value < -32768f || this.Value > 32767f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
                     return new Int16Literals.Int16Constant(targetType, (short)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Ushort:
+                case FieldDescriptor.FieldTypeCode.Ushort:
                     if (isChecked && (this.Value < 0f || this.Value > 65535f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
                     return new UInt16Literals.UInt16Constant(targetType, (ushort)this.RawValue, this.GetSource());
                 // Char shares the ushort range and is reached through a ushort cast.
-                case Descriptors.FieldDescriptor.FieldTypeCode.Char:
+                case FieldDescriptor.FieldTypeCode.Char:
                     if (isChecked && (this.Value < 0f || this.Value > 65535f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
-                    return new CharLiterals.CharConstant(targetType, (char)(ushort)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Int:
+                    return new m00Ci1jh3hrJamRrtFy.CharConstant(targetType, (char)(ushort)this.RawValue, this.GetSource());
+                case FieldDescriptor.FieldTypeCode.Int:
                     // The bounds are written as float literals because they are compared with the
                     // float Value.
                     if (isChecked && (this.Value < -2.1474836E+09f || this.Value > 2.1474836E+09f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
-                    return new Int32Literals.Int32Constant(targetType, (int)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Uint:
+                    return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(targetType, (int)this.RawValue, this.GetSource());
+                case FieldDescriptor.FieldTypeCode.Uint:
                     if (isChecked && (this.Value < 0f || this.Value > 4.2949673E+09f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
-                    return new UInt32Literals.UInt32Constant(targetType, (uint)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Long:
+                    return new hwndnSjVGsCWxKd2B7r.UInt32Constant(targetType, (uint)this.RawValue, this.GetSource());
+                case FieldDescriptor.FieldTypeCode.Long:
                     if (isChecked && (this.Value < -9.223372E+18f || this.Value > 9.223372E+18f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
-                    return new Int64Literals.Int64Constant(targetType, (long)this.RawValue, this.GetSource());
-                case Descriptors.FieldDescriptor.FieldTypeCode.Ulong:
+                    return new A0LKVwjnHfDp1L4Dg8q.Int64Constant(targetType, (long)this.RawValue, this.GetSource());
+                case FieldDescriptor.FieldTypeCode.Ulong:
                     if (isChecked && (this.Value < 0f || this.Value > 1.8446744E+19f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
-                    return new UInt64Literals.UInt64Constant(targetType, (ulong)this.RawValue, this.GetSource());
+                    return new PCZLO7jzGFGj8i7qmIH.UInt64Constant(targetType, (ulong)this.RawValue, this.GetSource());
                 // A float target is this node's own type, so no new node is made and null is
                 // returned.
-                case Descriptors.FieldDescriptor.FieldTypeCode.Float:
+                case FieldDescriptor.FieldTypeCode.Float:
                     return null;
                 // Built from RawValue, not Value, matching FindConversion.
-                case Descriptors.FieldDescriptor.FieldTypeCode.Double:
+                case FieldDescriptor.FieldTypeCode.Double:
                     return new DoubleLiterals.DoubleConstant(targetType, this.RawValue, this.GetSource());
                 // There is no isChecked test here, because the explicit double-to-decimal cast
                 // itself throws OverflowException for NaN, infinity or a magnitude beyond the
                 // decimal range.
-                case Descriptors.FieldDescriptor.FieldTypeCode.Decimal:
+                case FieldDescriptor.FieldTypeCode.Decimal:
                     return new IL.Constants.DecimalConstant(targetType, (decimal)this.RawValue, this.GetSource());
                 // Any type code not listed above yields null rather than an exception.
                 default:

@@ -4,7 +4,7 @@
  */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using HQnreD2PZ65Zsc8mP8t;
+using Descriptors2;
 
 namespace StructuralComparers
 {

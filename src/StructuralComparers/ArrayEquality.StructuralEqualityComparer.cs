@@ -11,13 +11,12 @@ using System.Runtime.CompilerServices;
 using ArrayTypeProxies;
 using BindingSupport;
 using EMWBtC2Ae10MjWSPnUc;
-using HQnreD2PZ65Zsc8mP8t;
+using Descriptors2;
 using JsGdx7KuSjImLkxCiUQ;
-using n6MksB2BatufYlATurg;
 using QaTqLB1EvvyuDneDeVP;
 using TreeModel;
 using TypeAnalysis;
-using VQerSwMaMJfW5CNPRSv;
+using Storage2;
 
 namespace StructuralComparers
 {

@@ -7,9 +7,8 @@
 using System;
 using System.Runtime.CompilerServices;
 using ArrayTypeProxies;
-using HQnreD2PZ65Zsc8mP8t;
-using n6MksB2BatufYlATurg;
-using VQerSwMaMJfW5CNPRSv;
+using Descriptors2;
+using Storage2;
 
 namespace StructuralComparers
 {

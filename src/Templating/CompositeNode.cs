@@ -65,7 +65,7 @@ namespace Templating
             {
                 // Wraps formattableType and a string-table name in a binding node over the
                 // arguments from ParseTemplate, then resolves that node through TSpy9abYHL.
-                Trees2.Expression2 result = new ypvblnHxKaEo7Dx59A4.BindingNode(new ovfToga604XySmCyLBI.ConditionalNode(new Rewriting.PassthroughNode(formattableType, fVQyfuNfgR), Messages.StringTable.XXj41KveaYT(7920), fVQyfuNfgR), arguments).TSpy9abYHL(options);
+                Trees2.Expression2 result = new Bindings.BindingNode(new ConditionalNodes.ConditionalNode(new Rewriting.PassthroughNode(formattableType, fVQyfuNfgR), Messages.StringTable.XXj41KveaYT(7920), fVQyfuNfgR), arguments).TSpy9abYHL(options);
                 // A conversion is added only when the bound type differs from targetType. A null
                 // result is returned unchanged.
                 if (result != null && result.Type != targetType)
@@ -98,10 +98,10 @@ namespace Templating
             // Without a matching format method the expansion gives null.
             if(formatMethod == null) return null;
             Trees2.Expression2 writer = new Diagnostics.DiagnosticWriter(fVQyfuNfgR);
-            // DPg50RIPXY combines the writer and an emitter for the chosen method with the
+            // CreateBound combines the writer and an emitter for the chosen method with the
             // placeholder arguments before the call is built.
-            Compilation.NodeList callArguments = Compilation.NodeList.DPg50RIPXY(options, arguments, new Trees2.Expression2[] { writer, new RSJ8ZvaYYqWOOTv8aE1.ArgumentEmitter(formatMethod, fVQyfuNfgR) });
-            return VpIyP3vBRc(options, Messages.StringTable.XXj41KveaYT(103152), callArguments);
+            Compilation.NodeList callArguments = Compilation.NodeList.CreateBound(options, arguments, new Trees2.Expression2[] { writer, new Compilation.ArgumentEmitter(formatMethod, fVQyfuNfgR) });
+            return CreateCall(options, Messages.StringTable.XXj41KveaYT(103152), callArguments);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -163,7 +163,7 @@ namespace Templating
             // Inserting at 0 puts the format string ahead of the placeholder values, the order the
             // format call takes.
             arguments.InsertAt(0, new Ast.ListItem(new Literals.String.StringLiteral(options.GetSelection(), text, startLiteral.m7vyGV3LWM())));
-            NODyITWjuS = AkCBjlWoD2TMinokonE.EmitState.Value;
+            NODyITWjuS = Trees2.EmitState.Value;
             // gQSyyqMeb0 takes the same FUE4Kln6Co9 value whose members FindFormatMethod searches.
             gQSyyqMeb0 = options.GetSelection().FUE4Kln6Co9;
             return this;

@@ -8,9 +8,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using App.Symbols;
-using l8vNRmHIr9jDWuLHvYD;
-using T5UXoiJ76UHapH8bNGg;
-using yAsoH6ih9w2Nnn0lVnG;
+using Generics;
+using Binding;
+using Components;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -20,7 +20,7 @@ using Messages;
 
 namespace TypeEmit
 {
-	public class TypeParameterSet
+	public partial class TypeParameterSet
 	{
 		/// <summary>
 		/// Order matters, because position c is matched against position c of the inherited or base

@@ -15,7 +15,7 @@ namespace TypeMapping
     /// Every cast of this.member to System.Type below assumes the base was built with the Type
     /// passed to the constructor.
     /// </summary>
-    internal class ReflectedType : Attributes.Base.MemberBase, EMWBtC2Ae10MjWSPnUc.FieldSource, e2FVNPMyeKI2MNVgxT8.ICustomAttributes
+    internal partial class ReflectedType : Attributes.Base.MemberBase, EMWBtC2Ae10MjWSPnUc.FieldSource, e2FVNPMyeKI2MNVgxT8.ICustomAttributes
     {
         /// <summary>
         /// Null until SetMembers runs; GetMemberCount reports null as zero, and MemberName strips
@@ -143,7 +143,7 @@ namespace TypeMapping
         {
             // The context must be a LAGbpMl7ehLMrm3ihES.BindingContext, or this cast throws before
             // any binding is examined; the sink is reached through a chain of calls on it.
-            hgb86JoUD9vGxfuxEGe.DiagnosticSink sink = ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62();
+            Sinks.DiagnosticSink sink = ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62();
             for(int i = 0;i < bindings.Count;i++)
             {
                 Descriptors2.TypeInfo type = bindings[i].Type;

@@ -36,7 +36,7 @@ namespace TypeReferenceEmit
 {
     public class TypeReferenceEmitter : EmitterCore.MemberEmitterBase
     {
-        public TypeReferenceEmitter(PgpyVmitftOUwp0hi9r a, SourceLocation b) : base(a, b) {
+        public TypeReferenceEmitter(ExpressionNode a, SourceLocation b) : base(a, b) {
         }
 
         public override void Resolve(BindingScope a)
@@ -67,7 +67,7 @@ namespace ItemEmit
 {
     internal class ItemEmitter : EmitterCore.MemberEmitterBase
     {
-        public ItemEmitter(PgpyVmitftOUwp0hi9r a, SourceLocation b) : base(a, b) {
+        public ItemEmitter(ExpressionNode a, SourceLocation b) : base(a, b) {
         }
 
         public override void Resolve(BindingScope a)
@@ -93,7 +93,7 @@ namespace EmitterCore
 {
     public partial class MemberEmitterBase
     {
-        private readonly PgpyVmitftOUwp0hi9r context;
+        private readonly ExpressionNode context;
         private readonly SourceLocation location;
         /// <summary>
         /// Null until Resolve runs. Subclasses overwrite or clear it, and ToString requires it to
@@ -115,7 +115,7 @@ namespace EmitterCore
             return location;
         }
 
-        public PgpyVmitftOUwp0hi9r Context()
+        public ExpressionNode Context()
         {
             return context;
         }
@@ -208,32 +208,32 @@ namespace FallbackEmit
             /// The members unrelated to lookup return null or false, so the wrapper offers no
             /// definition, parent, metadata or nesting.
             /// </summary>
-            public TypeInfo Definition()
+            public TypeInfo GetDocumentRange()
             {
                 return null;
             }
 
-            public TypeParameterSet Parent()
+            public TypeParameterSet GetSourceSpan()
             {
                 return null;
             }
 
-            public CacheBackend Metadata()
+            public CacheBackend GetStringTable()
             {
                 return null;
             }
 
-            public bool IsNested()
+            public bool IsEmpty()
             {
                 return false;
             }
 
-            public Metadata3.EmitContext Host()
+            public Metadata3.EmitContext GetCursor()
             {
                 return scope.Host();
             }
 
-            public CallContext FindField(string a, int b)
+            public CallContext LookupEntry(string a, int b)
             {
                 return null;
             }
@@ -242,7 +242,7 @@ namespace FallbackEmit
             /// The order of checks is: jIR4rGykQyc's lookup, then E6P4r2tftTg, then the enclosing
             /// chain, then bvn4rfvTZuU. The first non-null result wins.
             /// </summary>
-            public ExpressionNode LookupMember(string a, int b, j6VVsVlo6UJid3AEUkK.BindingKind c, SourceLocation e)
+            public ExpressionNode EvaluateQuery(string a, int b, Lookup.BindingKind c, SourceLocation e)
             {
                 ExpressionNode i = scope.jIR4rGykQyc().iVw4DfbZ4Zp(scope, a, b, c, e);
                 if (i != null)
@@ -270,10 +270,10 @@ namespace FallbackEmit
                 }
 
                 // This is the last resort. It yields null when bvn4rfvTZuU is null.
-                return scope.bvn4rfvTZuU?.LookupMember(a, b, c, e);
+                return scope.bvn4rfvTZuU?.EvaluateQuery(a, b, c, e);
             }
 
-            public ExpressionNode LookupType(string a)
+            public ExpressionNode FindByName(string a)
             {
                 return scope.LookupType(a);
             }
@@ -290,7 +290,7 @@ namespace AttributeEmit
         /// <summary>
         /// Exactly one of three outcomes occurs, tested in this order.
         /// </summary>
-        public override void Write(EmitSupport.EmitContext a, AttributeBuilderSource b, byte[] c, AttributeRegistry e)
+        public override void WriteDefinition(EmitSupport.EmitContext a, AttributeBuilderSource b, byte[] c, AttributeRegistry e)
         {
             if (a.ymFHueRwvt())
             {
@@ -332,8 +332,18 @@ namespace ConstantEmit
     internal class ConstantAttributeWriter : AttributeEmit.ParameterAttributeWriter
     {
         private CacheBackend cache;
+
+        /// <summary>
+        /// Writes onto the return parameter (position 0) of method; cache is the declaration whose
+        /// diagnostics are reported.
+        /// </summary>
+        public ConstantAttributeWriter(CacheBackend a, MethodBuilder b, SourceLocation c)
+        {
+            this.cache = a;
+            this.Builder = b.DefineParameter(0, System.Reflection.ParameterAttributes.Retval, null);
+        }
         
-        public override void Write(EmitSupport.EmitContext a, AttributeBuilderSource b, byte[] c, AttributeRegistry e)
+        public override void WriteDefinition(EmitSupport.EmitContext a, AttributeBuilderSource b, byte[] c, AttributeRegistry e)
         {
             // The report does not stop the write, and execution continues below.
             if (a.swqH7Nq0Kw == e.AttributeSlot10)
@@ -348,10 +358,10 @@ namespace ConstantEmit
                 return;
             }
             
-            base.Write(a, b, c, e);
+            base.WriteDefinition(a, b, c, e);
         }
         
-        public override System.AttributeTargets GetTargets()
+        public override System.AttributeTargets GetAttributeTargets()
         {
             // The attributes apply to a return value, which matches the parameter builder the base
             // writes to.

@@ -22,9 +22,9 @@ namespace Typing
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected sealed override Expression2 Rewrite(OptionSet options)
+		public sealed override Expression2 Rewrite(OptionSet options)
 		{
-			Resolve(options);
+			Resolve(options, false);
 			return this;
 		}
 

@@ -10,6 +10,15 @@ namespace Visitors4
     internal class PlaceholderVisitor : Syntax.ExpressionNode
     {
         private MemberFlags handler;
+
+        public PlaceholderVisitor(MemberFlags handler, Context.SourceLocation location)
+        {
+            this.handler = handler;
+            this.location = location;
+        }
+
+        // A modifier placeholder never names a type: no type and no error here.
+        public override Syntax.ExpressionNode Simplify(Reflection2.VisitContext context, bool allowUnbound) => null;
     
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MemberFlags Handler() => this.handler;

@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using Configuration;
 using Descriptors2;
 using Messages;
-using FieldTypeCode = n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode;
+using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
 namespace Wrappers
 {

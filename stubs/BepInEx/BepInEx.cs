@@ -29,3 +29,14 @@ namespace BepInEx
         public Version Version { get; protected set; }
     }
 }
+
+namespace BepInEx.Configuration
+{
+    /// <summary>
+    /// BepInEx's settings file. The compiler's IlEmit/EmitNode.cs imports this namespace and uses
+    /// nothing from it, so the class stands only for the namespace.
+    /// </summary>
+    public class ConfigFile
+    {
+    }
+}

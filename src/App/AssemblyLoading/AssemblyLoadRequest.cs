@@ -5,7 +5,7 @@
  */
 using System;
 using System.Reflection;
-using hgb86JoUD9vGxfuxEGe;
+using Sinks;
 
 namespace App.AssemblyLoading {
     public class AssemblyLoadRequest {

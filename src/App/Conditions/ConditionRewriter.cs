@@ -11,10 +11,11 @@ using System.Runtime.CompilerServices;
 using App.Visitors;
 using BitSets;
 using CodeModel;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using Dynamic.Conversion;
 using Expressions;
-using ILGeneration;
+using DQt3pIdq8jZQtE08W4t;
+using QeA0fnKvjbD54yZCTKH;
 using Statements;
 using Trees2;
 using Visitation;
@@ -77,7 +78,7 @@ namespace App.Conditions
 				// the first check happens before the body runs.
 				a.Emit(OpCodes.Br, a.ContinueLabel);
 				a.MarkLabel(label3);
-				this.Handler.PrepareEmit(a);
+				this.Handler.Prepare(a);
 				this.GetBody().Generate(a);
 				a.MarkLabel(a.ContinueLabel);
 				a.MarkSequencePoint(this.Target);
@@ -97,7 +98,7 @@ namespace App.Conditions
 			// By default, the exit state is a copy of the initial vector.
 			BitVector bitVector = new BitVector(a.GetInitialVector());
 			a.RestoreVector(a.GetSavedVector());
-			this.GetBody().Analyze(a);
+			this.GetBody().Match(a);
 			if (this.breakVectors != null)
 			{
 				// When breaks were collected, the exit state is their BitVector.And instead.

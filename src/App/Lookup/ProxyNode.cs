@@ -10,8 +10,11 @@ using System.Collections.Generic;
 using App.Visitors;
 using Compilation;
 using Context;
+using Components;
 using Data.Options;
 using Descriptors;
+using LfCKQxlS38jLdna0WE4;
+using DQt3pIdq8jZQtE08W4t;
 using Messages;
 using Storage2;
 using Trees2;
@@ -33,6 +36,8 @@ namespace App.Lookup
 
         private bool strict;
 
+        private Descriptors2.TypeInfo CachedType;
+
         public bool Strict
         {
             get
@@ -45,12 +50,9 @@ namespace App.Lookup
             }
         }
 
-        public override SourceLocation ResolveTarget
+        public override SourceLocation GetCurrentRoot()
         {
-            get
-            {
-                return Inner.ResolveTarget;
-            }
+            return Inner.GetCurrentRoot();
         }
 
         public override bool HasChildren()
@@ -69,7 +71,7 @@ namespace App.Lookup
             Inner = Inner.Evaluate(options);
             if (deferredMode)
             {
-                options.SetFlag(OptionSet.OptionFlags.Deferred, false);
+                options.SetFlags(OptionSet.OptionFlags.Deferred, false);
             }
             if (Inner == null)
             {
@@ -85,7 +87,7 @@ namespace App.Lookup
                 return null;
             }
 
-            if (CachedType.IsContinuation())
+            if (CachedType.IsDelegate())
             {
                 Continuation continuation = new Continuation(this, Location);
                 continuation.SetStrict(Strict);
@@ -98,7 +100,7 @@ namespace App.Lookup
                 return continuation;
             }
 
-            if (CachedType.IsBindable())
+            if (CachedType.IsDynamic())
             {
                 return Inner.Bind(options, CachedType, Context);
             }
@@ -115,7 +117,7 @@ namespace App.Lookup
                 }
             }
 
-            IList<ArrayNode> bindings = BindingContext.FindBindings(CachedType, BindingContext.Default, false);
+            IList<ArrayNode> bindings = O1ijN5Tl4jIwuC7wf63.BindingContext.FindBindings(CachedType, O1ijN5Tl4jIwuC7wf63.BindingContext.Default, false);
             // A null lookup is an error only for non-Dynamic type codes. A Dynamic type reaches
             // the enumerator with null bindings.
             if (bindings == null && CachedType.TypeCode() != FieldDescriptor.FieldTypeCode.Dynamic)
@@ -137,7 +139,7 @@ namespace App.Lookup
         {
             // Wraps the binding of Inner, together with Context, as the sole new argument of an
             // invocation.
-            NodeList arguments = NodeList.Create(options, Context, new Expression2[]
+            NodeList arguments = NodeList.CreateBound(options, Context, new Expression2[]
             {
                 Inner.CreateBinding(options)
             });

@@ -12,13 +12,12 @@ using Compilation;
 using Emit.Expressions;
 using IlEmit;
 using HrPCc1TyuJdlOR1vNAA;
-using MKmLKB4jnYidXbNdYEW;
 using O1ijN5Tl4jIwuC7wf63;
 using gOvvgJTdYY2XTYm8bVf;
 using deAGXGyztDnnCg6w7SE;
-using aM5DDRT31cmk8KmBW29;
-using GXtabuksCql51AuWvFM;
-using ypvblnHxKaEo7Dx59A4;
+using Bindings;
+using Wrappers;
+using EmitNodes;
 using RshyRysgjUuL2GLkcA7;
 
 namespace App.Model
@@ -28,6 +27,11 @@ namespace App.Model
         private static readonly string[] Aliases;
 
         public static readonly string DefaultName;
+
+        public ModelNode(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, Signatures.MethodSignature parameters, ItemRegistry.ItemCollection attributes)
+            : base(owner, returnType, modifiers, name, parameters, attributes)
+        {
+        }
 
         static ModelNode()
         {
@@ -40,16 +44,16 @@ namespace App.Model
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void AcceptVisitor(NodeVisitor a)
+        public override void Accept(NodeVisitor a)
             { a.Visit(this); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void ProcessOperands(EmitSupport.EmitContext a, Metadata2.AttributeBuilderSource b, byte[] c, AttributeEmission.AttributeRegistry e)
+        public override void WriteDefinition(EmitSupport.EmitContext a, Metadata2.AttributeBuilderSource b, byte[] c, AttributeEmission.AttributeRegistry e)
         {
             // Only the slot equal to e.AttributeSlot09 is handled here; any other slot goes to the
             // base and returns early, so yZG4wcXRZbY never runs for it.
             if (a.swqH7Nq0Kw != e.AttributeSlot09)
-                { base.ProcessOperands(a, b, c, e); return; }
+                { base.WriteDefinition(a, b, c, e); return; }
             yZG4wcXRZbY();
         }
 
@@ -64,11 +68,11 @@ namespace App.Model
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override bool TryReleaseResources()
+        public override bool ShouldEmit()
         {
             // The base result is ignored and this override always reports true; X2C4wJpbE90 is
             // cleared only when the chained Odu4e0NJDB8 check holds.
-            base.TryReleaseResources();
+            base.ShouldEmit();
 
             if (WQja61UN5vD().rt1nCyjQKH().Odu4e0NJDB8)
                 X2C4wJpbE90 = null;
@@ -76,14 +80,14 @@ namespace App.Model
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void BuildControls()
+        public override void opPaoHAa3kZ()
         {
             Descriptors2.TypeInfo typeInfo = J2qWb4f34A.V5RZZ0yZya().QeJe7AMrSK();
             // If the type info or WOTagagJ3bF() is null, no node is added and only the base
             // controls are built.
             if (typeInfo == null || WOTagagJ3bF() == null)
             {
-                base.BuildControls();
+                base.opPaoHAa3kZ();
                 return;
             }
 
@@ -109,7 +113,7 @@ namespace App.Model
             X2C4wJpbE90.uMi4CpfNZOP(new EmitNode(header, body, irVa6s446EH()), header);
 
             // The base controls are built after the new node is added.
-            base.BuildControls();
+            base.opPaoHAa3kZ();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -126,7 +130,7 @@ namespace App.Model
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        public override string[] GetAliases()
+        public override string[] GetNames()
             { return Aliases; }
     }
 }

@@ -54,6 +54,13 @@ namespace App.ResourceArchive
             }
         }
 
+        internal ResourceIndex(ModuleArchive2 archive, BinaryDataReader reader)
+        {
+            this.archive = archive;
+            Version = reader.ReadInt32();
+            position = reader.ReadInt32();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
         ResourceIndex TraceContext.EfDaP1xBsU8()
@@ -115,16 +122,16 @@ namespace App.ResourceArchive
             position = (Int32)writer.BaseStream.Position;
             // Body layout: current entry id, entry count, each entry id, record count, then each
             // record. Load reads back the same fields in this order.
-            writer.tUX4utptO4(currentEntry.Id);
-            writer.tUX4utptO4(entries != null ? entries.Count : 0);
+            writer.WriteCompactInt(currentEntry.Id);
+            writer.WriteCompactInt(entries != null ? entries.Count : 0);
             if (entries != null)
             {
                 foreach (IndexEntry entry in entries)
                 {
-                    writer.tUX4utptO4(entry.Id);
+                    writer.WriteCompactInt(entry.Id);
                 }
             }
-            writer.tUX4utptO4(records.Count);
+            writer.WriteCompactInt(records.Count);
             foreach (MessageRecord record in records)
             {
                 record.WriteTo(archive, writer);

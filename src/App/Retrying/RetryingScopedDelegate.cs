@@ -3,6 +3,9 @@
  * Only the applicability check changes state. It may first call t9wyhRGnKn with the context and
  * Target, then sets an option flag for the length of the wrapped check.
  */
+using DQt3pIdq8jZQtE08W4t;
+using LfCKQxlS38jLdna0WE4;
+using QeA0fnKvjbD54yZCTKH;
 namespace App.Retrying
 {
     public class RetryingScopedDelegate : CodeModel.CodeNode
@@ -39,7 +42,7 @@ namespace App.Retrying
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override bool TryMatch(Visitation2.CanHandleContext a)
         {
-            return RetryTarget.ace4gn2BOff(a);
+            return RetryTarget.Match(a);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

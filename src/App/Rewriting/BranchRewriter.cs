@@ -10,11 +10,12 @@ using System.Runtime.CompilerServices;
 using App.Visitors;
 using CodeGen;
 using CodeModel;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using Context;
 using Dynamic.Conversion;
 using Expressions;
-using ILGeneration;
+using DQt3pIdq8jZQtE08W4t;
+using QeA0fnKvjbD54yZCTKH;
 using Statements;
 using Trees2;
 using Visitation;
@@ -74,7 +75,7 @@ namespace App.Rewriting
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override bool IsReachable(CanHandleContext a)
 		{
-			bool flag = this.GetBody().Analyze(a);
+			bool flag = this.GetBody().Match(a);
 			this.Handler.Analyze(a);
 			// The assignment state after the loop is reset to the initial vector.
 			a.SetCurrentVector(a.GetInitialVector());

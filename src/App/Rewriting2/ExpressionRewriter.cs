@@ -35,7 +35,7 @@ namespace App.Rewriting2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Visit(OptionSet a)
+        public override Expression2 Visit(OptionSet a)
         {
             // A node that already has a type is returned unchanged, so visiting it again does not
             // redo the inference.
@@ -43,7 +43,7 @@ namespace App.Rewriting2
             {
                 return this;
             }
-            dimensions = rankSpecifier.Dimension;
+            dimensions = rankSpecifier.Rank;
             cursor = new FieldCursor();
             if (!ResolveInitializers(a))
             {
@@ -57,7 +57,7 @@ namespace App.Rewriting2
             // Error 826 is reported when no element type was found, when TypeDescriptor.IsKnown
             // flags the type, or when the argument count differs from the rank. For example, a
             // rank of 2 with a single argument fails.
-            if (elementType == null || TypeDescriptor.IsKnown(elementType) || arguments.Count != rankSpecifier.Dimension)
+            if (elementType == null || TypeDescriptor.IsKnown(elementType) || arguments.Count != rankSpecifier.Rank)
             {
                 a.GetSiblingCursor().Error(826, location, StringTable.Get(116404));
                 return null;
@@ -65,7 +65,7 @@ namespace App.Rewriting2
             // Elements are converted only after the element type has passed the checks above.
             this.UnifyElements(a);
             type = ArrayTypeProxy.GetOrCreateArrayTypeProxy(a.GetCursor(), elementType, dimensions);
-            state = EmitState.Value;
+            State = EmitState.Value;
             return this;
         }
 
@@ -84,7 +84,7 @@ namespace App.Rewriting2
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Rewrite(OptionSet a, Expression2 b)
+        public override Expression2 Rewrite(OptionSet a, Expression2 b)
         {
             b = b.ResolveExpression(a);
             // A null result adds no type, so the cursor only sees elements that resolved.

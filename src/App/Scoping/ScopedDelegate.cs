@@ -4,6 +4,9 @@
  * using block that ends once the wrapped call returns.
  */
 using System;
+using DQt3pIdq8jZQtE08W4t;
+using LfCKQxlS38jLdna0WE4;
+using QeA0fnKvjbD54yZCTKH;
 
 namespace App.Scoping
 {
@@ -41,7 +44,7 @@ namespace App.Scoping
         protected override bool TryMatch(Visitation2.CanHandleContext a)
         {
             // Matching is forwarded with no flag set.
-            return Target4.ace4gn2BOff(a);
+            return Target4.Match(a);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -10,7 +10,7 @@ using System;
 using System.Runtime.CompilerServices;
 using App.Tree;
 using App.Visitors;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using Constants;
 using Data.Options;
 using Emission;
@@ -19,18 +19,26 @@ using Expressions.Compilation;
 using Generics;
 using Handlers;
 using Messages;
-using Proxies;
+using ProxyCore;
 using Scopes;
 using SymbolModel;
 using Targets;
 using Trees2;
 using Visitation2;
-using Writers;
+using DQt3pIdq8jZQtE08W4t;
 
 namespace App.Symbols
 {
     public class BoundSymbol : GenericParamRef
     {
+        /// <summary>
+        /// The `this` reference written at location.
+        /// </summary>
+        public BoundSymbol(Context.SourceLocation location)
+        {
+            this.location = location;
+        }
+
         /// <summary>
         /// Set by Bind from the parent of the reference target. It stays null when there is no
         /// reference or no parent, and CheckAssigned then skips its check.
@@ -135,7 +143,7 @@ namespace App.Symbols
             {
                 return null;
             }
-            ScopeTarget target = a.GetTarget();
+            EmitTarget target = a.GetTarget();
             if (target == null)
             {
                 return null;
@@ -180,7 +188,7 @@ namespace App.Symbols
         {
             // State and type are set before the check, so even a failed bind leaves a typed
             // variable node.
-            state = EmitState.Variable;
+            State = EmitState.Variable;
             type = a.GetDocumentRange();
             if (!BoundSymbol.IsSymbolMatch(a, false))
             {
@@ -214,7 +222,7 @@ namespace App.Symbols
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Visit(OptionSet a)
+        public override Expression2 Visit(OptionSet a)
         {
             this.Bind(a);
             return this;
@@ -224,7 +232,7 @@ namespace App.Symbols
         public override Expression2 ResolveAssignment(OptionSet a, Expression2 b)
         {
             // Binds only if not already bound, whereas Visit rebinds every time.
-            if (state == EmitState.Unresolved)
+            if (State == EmitState.Unresolved)
             {
                 this.Bind(a);
             }

@@ -22,16 +22,15 @@ using h7ppBoK4K4SnpeCZQFp;
 using LfCKQxlS38jLdna0WE4;
 using Messages;
 using MethodBodyRewriting;
-using oLsFFwKLFodIQnGkPRN;
-using rD8PqTinx1GESDopt8j;
+using Checksums;
 using Rewriting;
-using tkC3qs4H2rhP4fT2JTi;
+using Targets;
 using Trees2;
 using Visitation;
 using Visitation2;
 using Visitors2;
-using VP9IeOJEqo5Jv6ZNvqH;
-using VtONixkrAM2Hqx8J7tK;
+using Indexing;
+using BindingNodes;
 using Weaving.Trees;
 
 namespace App.Traversal
@@ -55,6 +54,16 @@ namespace App.Traversal
         /// suppresses Resolve on the target and children.
         /// </summary>
         private TypeInfo resolvedType;
+
+        public BindingGroup(Syntax.ExpressionNode parent, BindingNode target)
+        {
+            this.parent = parent;
+            this.target = target;
+            if (target != null)
+            {
+                Target = target.GetPosition();
+            }
+        }
 
         // Methods
         public List<BinaryNode> Children()
@@ -196,7 +205,7 @@ namespace App.Traversal
                     // continues.
                     if (this.target.IsTyped() && !this.resolvedType.IsAccessible())
                     {
-                        ProxyTypeEmitter.ReportAccessError(this.resolvedType, Target, context.GetSiblingCursor());
+                        ProxyTypeEmitter.ReportField(this.resolvedType, Target, context.GetSiblingCursor());
                     }
                 }
                 if (this.resolvedType.RequiresCheck())
@@ -293,7 +302,7 @@ namespace App.Traversal
 
         /// <summary>
         /// Always writes the target and each child. Initializer code is written only while
-        /// IsActive() is false, and goes through BaseHandler.EmitEpilogue on the node ResolveMember
+        /// IsActive() is false, and goes through BaseHandler.EmitStatement on the node ResolveMember
         /// stored.
         /// </summary>
         protected override void EmitBody(ILWriter writer)
@@ -301,7 +310,7 @@ namespace App.Traversal
             this.target.Emit(writer);
             if (this.Binding() != null && !IsActive())
             {
-                ((BaseHandler)(object)this.Binding()).EmitEpilogue(writer);
+                ((BaseHandler)(object)this.Binding()).EmitStatement(writer);
             }
             if (this.children == null)
             {
@@ -317,7 +326,7 @@ namespace App.Traversal
                 // Marks the child's own position so that its initializer code maps to that child
                 // and not to the primary target.
                 writer.MarkPosition(child.GetLeft().GetPosition());
-                ((BaseHandler)(object)child.GetRight()).EmitEpilogue(writer);
+                ((BaseHandler)(object)child.GetRight()).EmitStatement(writer);
             }
         }
 
@@ -328,7 +337,7 @@ namespace App.Traversal
         {
             if (this.Binding() != null)
             {
-                this.Binding().Match(context);
+                this.Binding().Analyze(context);
             }
             if (this.children == null)
             {
@@ -340,7 +349,7 @@ namespace App.Traversal
                 {
                     continue;
                 }
-                child.GetRight().Match(context);
+                child.GetRight().Analyze(context);
             }
             return false;
         }

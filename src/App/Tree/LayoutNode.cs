@@ -9,6 +9,15 @@
  */
 using System;
 using System.Collections.Generic;
+using BindingNodes;
+using Diagnostics;
+using DQt3pIdq8jZQtE08W4t;
+using LfCKQxlS38jLdna0WE4;
+using EmitNodes;
+using Hosting;
+using QeA0fnKvjbD54yZCTKH;
+using Scopes;
+using UnaryExpressions;
 
 namespace App.Tree
 {
@@ -121,7 +130,7 @@ namespace App.Tree
 		public void ReportError(BindingNode error)
 		{
 			// Takes the text from the binding node itself and always passes false as the flag.
-			Emit(error.GetMessage(), error, false);
+			Emit(error.GetName(), error, false);
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

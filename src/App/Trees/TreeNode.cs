@@ -4,6 +4,9 @@
  * those that respond, so results reflect only children added before the call.
  */
 using System.Collections.Generic;
+using Lookup;
+using Sinks;
+using VVWfsQTRl5ZQW3oEKJ1;
 
 namespace App.Trees
 {

@@ -10,7 +10,7 @@ using App.Tree;
 using Data.Options;
 using Emission;
 using Expressions.Compilation;
-using Proxies;
+using ProxyCore;
 using Targets;
 using Trees2;
 
@@ -18,10 +18,20 @@ namespace App.Visiting
 {
     internal sealed class PassThroughVisitor : BoundSymbol
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Visit(OptionSet a)
+        /// <summary>
+        /// A compiler-made `this` of the given type (the receiver of a generated call), at
+        /// location.
+        /// </summary>
+        public PassThroughVisitor(Descriptors2.TypeInfo type, Context.SourceLocation location)
+            : base(location)
         {
-            state = EmitState.Variable;
+            this.type = type;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override Expression2 Visit(OptionSet a)
+        {
+            State = EmitState.Variable;
             LayoutNode reference = a.Reference;
             // With no reference or no target parent, the node stays a variable and keeps no
             // symbol.

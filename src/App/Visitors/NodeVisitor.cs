@@ -37,13 +37,13 @@ namespace App.Visitors
         /// base skips this descent for that node kind.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void VisitChildren(global::TypeModel.ArrayType node)
+        private void VisitChildren(global::ApJBE7dUI6rwduyLZNQ.ArrayType node)
         {
             // The sequence from GetChildren is cast explicitly. If it does not implement
             // IEnumerable<ArrayType>, the cast throws InvalidCastException before any child is
             // visited. An empty sequence makes the loop do nothing, and a null node or a null
             // sequence throws NullReferenceException.
-            foreach (global::TypeModel.ArrayType child in (IEnumerable<global::TypeModel.ArrayType>)node.GetChildren())
+            foreach (global::ApJBE7dUI6rwduyLZNQ.ArrayType child in (IEnumerable<global::ApJBE7dUI6rwduyLZNQ.ArrayType>)node.GetChildren())
             {
                 // Each child receives this same visitor, so subclass overrides and fields carry
                 // into the subtree. One child's Accept returns before the next child's starts, in
@@ -178,7 +178,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual void Visit(global::EmitHelpers.EmitHelper node)
+        public virtual void Visit(global::DSvpcJoWOVZRIasehkH.EmitHelper node)
         {
         }
 
@@ -187,7 +187,7 @@ namespace App.Visitors
         /// walk it itself from an override.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual void Visit(global::MethodBodies.MethodBody node)
+        public virtual void Visit(global::FJWQYbT1qJ2ZAB99GZ8.MethodBody node)
         {
         }
 
@@ -323,7 +323,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::EmitterBlocks.EmitterBlockBase node)
+        public virtual object Visit(global::WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase node)
         {
             return null;
         }
@@ -387,7 +387,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::EmitState.IEmitState node)
+        public virtual object Visit(global::Emitting.IEmitState node)
         {
             return null;
         }
@@ -405,7 +405,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::Sequences.SequenceNode node)
+        public virtual object Visit(global::Nodes.Sequence.SequenceNode node)
         {
             return null;
         }
@@ -417,7 +417,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::RetryScopes.RetryingScopedDelegate node)
+        public virtual object Visit(global::App.Retrying.RetryingScopedDelegate node)
         {
             return null;
         }
@@ -481,7 +481,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::BinaryOperations.BinaryNode node)
+        public virtual object Visit(global::Weaving.Trees.BinaryNode node)
         {
             return null;
         }
@@ -523,7 +523,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::Numerics.NumericNode node)
+        public virtual object Visit(global::RslFl6twdcKUfKPvZhe.NumericNode node)
         {
             return null;
         }
@@ -546,7 +546,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::Boxing.BoxingRewriter node)
+        public virtual object Visit(global::Expressions.Boxing.BoxingRewriter node)
         {
             return null;
         }
@@ -564,7 +564,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::ResolverChains.ChainedResolver node)
+        public virtual object Visit(global::iM3j7Xl65TXE6DOkduV.ChainedResolver node)
         {
             return null;
         }
@@ -606,7 +606,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::Initializers.ListInitializerNode node)
+        public virtual object Visit(global::Syntax.Initializers.ListInitializerNode node)
         {
             return null;
         }
@@ -652,7 +652,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::TypedNodes.TypedNode node)
+        public virtual object Visit(global::Typing.TypedNode node)
         {
             return null;
         }
@@ -724,7 +724,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::CompiledBlocks.CompiledBlock node)
+        public virtual object Visit(global::Blocks.CompiledBlock node)
         {
             return null;
         }

@@ -32,6 +32,8 @@ namespace CodeGen.Nodes
         /// </summary>
         private Metadata2.AttributeBuilderSource constructorSource;
 
+        public EmitNode(Trees2.Expression2 typeExpression, Trees2.Expression2 countExpression, Context.SourceLocation location) : base(location) { this.typeExpression = typeExpression; this.countExpression = countExpression; }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
         public Trees2.Expression2 GetLeft()
@@ -69,7 +71,7 @@ namespace CodeGen.Nodes
                 return null;
             }
 
-            if (countExpression.Type.TypeCode() != Fields.FieldDescriptor.FieldTypeCode.Int32)
+            if (countExpression.Type.TypeCode() != FieldDescriptor.FieldTypeCode.Int32)
             {
                 // A count of any other type, such as a long, is converted to int. If that
                 // conversion fails, the node resolves to null.
@@ -106,7 +108,7 @@ namespace CodeGen.Nodes
             // The state becomes Value after binding, even when an override of BindMember has
             // fallen back to Septenary.
             BindMember(options, elementType);
-            state = States.EmitState.Value;
+            state = Trees2.EmitState.Value;
             return this;
         }
 
@@ -117,12 +119,12 @@ namespace CodeGen.Nodes
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void EmitIl(ILGeneration.ILWriter writer)
+        public override void EmitIl(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
             // A known byte size is emitted as a constant, so an element of 4 bytes with a count of
             // 10 makes localloc reserve 40 bytes. A size of 0 falls back to the sizeof opcode at
             // run time.
-            int size = Fields.FieldDescriptor.GetByteSize(elementType);
+            int size = FieldDescriptor.GetByteSize(elementType);
             countExpression.EmitIl(writer);
 
             bool duplicated = false;
@@ -171,7 +173,7 @@ namespace CodeGen.Nodes
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void CopyTo(Cloning.CloneContext context, Trees2.Expression2 target)
+        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
         {
             // Only the two source expressions are copied. elementType and constructorSource stay
             // unset, so the copy must be resolved again.
@@ -191,7 +193,7 @@ namespace CodeGen.Nodes
         {
             // Looks only at members declared on containerType whose signature is a void pointer
             // followed by an int.
-            constructorSource = Binding.BindingContext.FindMember(containerType, Members.FieldAccess.Create(Signatures.MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[]
+            constructorSource = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(containerType, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[]
             {
                 PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(options.GetCursor(), options.GetCursor().GetCompiler().GetBuiltinTypes().VoidType),
                 options.GetCursor().GetCompiler().GetBuiltinTypes().IntType

@@ -21,6 +21,12 @@ using Flags;
 using Metadata2;
 using Trees2;
 using TypeCheckSamples;
+using DQt3pIdq8jZQtE08W4t;
+using Binding;
+using JsGdx7KuSjImLkxCiUQ;
+using O5tjZ3WUbmD2l2lhOuF;
+using Generics;
+using ParameterArrays;
 
 namespace CodeGeneration.Emit
 {
@@ -43,6 +49,12 @@ namespace CodeGeneration.Emit
 		/// for value-like types, otherwise null, followed by unbox.any for a generic parameter.
 		/// </summary>
 		private TypeInfo type;
+
+		public BranchState(TypeInfo type, Label endLabel)
+		{
+			this.type = type;
+			this.endLabel = endLabel;
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[SpecialName]
@@ -186,7 +198,7 @@ namespace CallEmission
 						writer.Emit(OpCodes.Dup);
 						// Dup leaves two receiver copies; with arguments, the top copy is stored
 						// in a temporary so it can be reloaded later and then freed.
-						if (arguments != null && arguments.Count() != 0)
+						if (arguments != null && arguments.Count != 0)
 						{
 							temp = new Binder(loader.ResolveType(writer));
 							temp.Store(writer);
@@ -236,7 +248,7 @@ namespace CallEmission
 			{
 				writer.EmitCall(opcode, method);
 			}
-			if (discardResult && method.GetReturnType().Kind != TypeKind.Void)
+			if (discardResult && method.GetReturnType().Kind != deAGXGyztDnnCg6w7SE.TypeKind.Void)
 			{
 				writer.Emit(OpCodes.Pop);
 			}
@@ -245,7 +257,7 @@ namespace CallEmission
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static Type[] GetParamArrayTypes(AttributeBuilderSource method, NodeList arguments)
 		{
-			ContextHandle parameters = method.GetParameters();
+			QaTqLB1EvvyuDneDeVP.ContextHandle parameters = method.GetParameters();
 			// With three parameters, arguments[2] must be a ParameterArraySource, or the cast
 			// throws.
 			ParameterArraySource paramArray = (ParameterArraySource)(object)arguments[parameters.Count() - 1].Expr;
@@ -388,7 +400,7 @@ namespace ArgumentEmission
 				if (nullCheck)
 				{
 					// A type parameter is boxed so brtrue tests a reference.
-					if (receiver.Type.Kind == TypeKind.TypeParameter)
+					if (receiver.Type.Kind == deAGXGyztDnnCg6w7SE.TypeKind.TypeParameter)
 					{
 						writer.EmitType(OpCodes.Box, receiver.Type);
 					}

@@ -15,21 +15,20 @@ using Data.Options;
 using Descriptors2;
 using Expressions2;
 using Interception;
-using kO27tGiM4Pu02y9wE9O;
 using kQ6lLEiph6qBvDDEKMl;
 using LfCKQxlS38jLdna0WE4;
 using Messages;
 using Metadata2;
-using ovfToga604XySmCyLBI;
+using ConditionalNodes;
 using Rewriting3;
-using RlbPFQ6bwheOArEjEIg;
+using Cursors;
 using Storage2;
 using Syntax.Checks;
 using Trees2;
 using TypeAnalysis;
 using TypeResolution;
 using yQSiTq12uwquu6rRWQX;
-using ypvblnHxKaEo7Dx59A4;
+using Bindings;
 
 namespace Compiler.Core {
 
@@ -38,6 +37,11 @@ namespace Compiler.Core {
         public ResolverBase Next;
 
         public global::Diagnostics.Reporting.ErrorReporter Owner;
+
+        protected ResolverBase(global::Diagnostics.Reporting.ErrorReporter a, Expression2 b, SourceLocation c) : base(b) {
+            Owner = a;
+            fVQyfuNfgR = c;
+        }
 
         protected abstract string GetName();
 
@@ -101,7 +105,7 @@ namespace Compiler.Core {
 
             MethodEmitter e = new MethodEmitter(fVQyfuNfgR);
 
-            Owner.GT341DOnrnP(b);
+            Owner.SetItem(b);
             e.Host = Owner;
             // The link's own expression is wrapped in a TryBlockEmitter and attached to the Owner
             // acting as host.

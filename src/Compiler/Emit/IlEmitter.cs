@@ -12,9 +12,8 @@ using DQt3pIdq8jZQtE08W4t;
 using ExpressionWrappers;
 using ReflectionHelpers;
 using RslFl6twdcKUfKPvZhe;
-using T5UXoiJ76UHapH8bNGg;
+using Binding;
 using Trees2;
-using wv7I8t729fdAB95Ti39;
 
 namespace Compiler.Emit {
 
@@ -63,7 +62,7 @@ namespace Compiler.Emit {
             a.oS7WuI0jvh(b);
             // Reached only through the Brfalse above; this node emits the value for the saved type
             // on that branch.
-            NodeFactory.Create(gQSyyqMeb0, fVQyfuNfgR).l9saMX5GiAR(a);
+            NodeFactory.Create(gQSyyqMeb0, fVQyfuNfgR).EmitTo(a);
 
             a.oS7WuI0jvh(c);
         }

@@ -12,6 +12,10 @@ namespace Compiler.Resolution {
 
     public class ResolverNode : ResolverBase {
 
+        public ResolverNode(ResolverBase a) : base(null, null, a.GetLocation()) {
+            Next = a;
+        }
+
         /// <summary>
         /// Forwards straight to Next without wrapping, so the throwing GetName is never reached.
         /// Next must therefore be set.

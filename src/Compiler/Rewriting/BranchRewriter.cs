@@ -22,6 +22,11 @@ namespace Compiler.Rewriting
             a.u2OWRnvA47(OpCodes.Br_S, label);
         }
 
+        protected override bool TryMatch(Visitation2.CanHandleContext a)
+        {
+            return true;
+        }
+
         public BranchRewriter()
         {
         }

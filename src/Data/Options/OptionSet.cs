@@ -9,7 +9,7 @@ using System;
 
 namespace Data.Options
 {
-    public partial class OptionSet : Reflection2.VisitContext, Binding.BindingContext
+    public partial class OptionSet : Reflection2.VisitContext, LAGbpMl7ehLMrm3ihES.BindingContext
     {
         /// <summary>
         /// Read by HasAll, HasAny and the Is checks; FlagScope writes it directly.
@@ -20,8 +20,8 @@ namespace Data.Options
         public App.Tree.LayoutNode Reference;
         public readonly Reflection2.VisitContext Inner;
         public Pipeline.Stages.PipelineStage GetSelection() => this.Inner.GetCursor().GetScope().GetStage();
-        public virtual Emit.EmitNodeType GetReferenceInfo() => this.Reference.Root;
-        public Owners.OwnerType AsTargetNode() => (object) this.Node as Owners.OwnerType;
+        public virtual EmitNodes.EmitNodeType GetReferenceInfo() => this.Reference.Root;
+        public MNeJ8Ly4T2iNhY6X1O5.OwnerType AsTargetNode() => (object) this.Node as MNeJ8Ly4T2iNhY6X1O5.OwnerType;
         public Descriptors2.TypeInfo GetDocumentRange() => this.Inner.GetDocumentRange();
         public TypeEmit.TypeParameterSet GetSourceSpan() => this.Inner.GetSourceSpan();
         public MemberModel.CacheBackend GetStringTable() => this.Inner.GetStringTable();
@@ -37,6 +37,7 @@ namespace Data.Options
         public bool HasChildren() => this.GetCursor().GetScope().HasChildren();
         public bool IsImmediate() => !this.IsDeferred();
         public Metadata3.EmitContext GetCursor() => this.Inner.GetCursor();
+        public Metadata3.EmitContext HhBaotKT1xM() => this.GetCursor();
         public Sinks.DiagnosticSink GetSiblingCursor() => this.GetCursor().GetScope().GetDiagnosticSink();
 
         /// <summary>

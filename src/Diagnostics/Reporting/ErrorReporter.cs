@@ -1,7 +1,7 @@
 /*
  * Turns compiler problems into numbered diagnostics, and as an EmitterHost it also hosts emitted
  * code. Attach makes this reporter a resolver's root source and registers the resolver in the
- * shared context under its key name. The two ReportMessage overloads and ReportAtLocation each
+ * shared context under its key name. The two Write overloads and WriteAt each
  * pass one message to the context's diagnostics, each with a fixed code and a string-table format.
  * SetItem and SetItems install a one- or two-argument method signature with matching bindings;
  * LoopNode calls SetItems before emitting through this reporter.
@@ -19,9 +19,8 @@ using Syntax.Integers;
 using Syntax.Qualified;
 using Context;
 using DefaultValueEmit;
-using K0xm2I4M6xsTcI9edCo;
 using Messages;
-using MK2E1IkAx0NQF5fQHwu;
+using Hosting;
 using Resolution;
 using Signatures;
 using yQSiTq12uwquu6rRWQX;
@@ -30,6 +29,24 @@ namespace Diagnostics.Reporting
 {
   public class ErrorReporter : EmitterHost
   {
+    public ErrorReporter()
+    {
+    }
+
+    /// <summary>
+    /// A block of its own spanning start to end, with no enclosing block.
+    /// </summary>
+    public ErrorReporter(SourceLocation start, SourceLocation end) : base(null, start, end)
+    {
+    }
+
+    /// <summary>
+    /// A block nested in parent that starts at start.
+    /// </summary>
+    public ErrorReporter(App.Tree.LayoutNode parent, SourceLocation start) : base(parent, start, SourceLocation.None)
+    {
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void Attach(PathResolver resolver)
     {
@@ -40,7 +57,7 @@ namespace Diagnostics.Reporting
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public override void ReportMessage(string message, DiagnosticContext context, string detail)
+    public override void Write(string message, DiagnosticContext context, string detail)
     {
       // The report is placed at the context's pending result rather than at a source location, and
       // it uses code 1931 where the two-argument overload uses 1930.
@@ -48,17 +65,17 @@ namespace Diagnostics.Reporting
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public override void ReportMessage(string message, DiagnosticContext context)
+    public override void Write(string message, DiagnosticContext context)
     {
       this.GetContext().GetDiagnostics().Report(1930, context.GetPendingResult(), StringTable.GetString(203970), (object) message);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public override void ReportAtLocation(string message, SourceLocation location)
+    public override void WriteAt(string message, SourceLocation location)
     {
-      // Unlike the ReportMessage overloads, this passes the source location itself as the place of
+      // Unlike the Write overloads, this passes the source location itself as the place of
       // the report.
-      this.GetContext().GetDiagnostics().Report(1948, (object) location, StringTable.GetString(204098), (object) message);
+      this.GetContext().GetDiagnostics().Report(1948, location, StringTable.GetString(204098), (object) message);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -100,6 +117,12 @@ namespace Diagnostics.Reporting
       public static int NextId;
       public readonly Argument Argument2;
       public readonly string label;
+
+      public ReporterState(string name, string label, Argument argument2, SourceLocation location) : base(name, location)
+      {
+        this.label = label;
+        this.Argument2 = argument2;
+      }
 
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       public static void Reset()

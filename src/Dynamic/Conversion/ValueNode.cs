@@ -28,6 +28,21 @@ using IL.Strings;
 using SingleLiterals;
 using Trees2;
 using Wrappers;
+using ArgumentWrappers;
+using DQt3pIdq8jZQtE08W4t;
+using LfCKQxlS38jLdna0WE4;
+using A0LKVwjnHfDp1L4Dg8q;
+using qxRBtpW89jxRHqw9ots;
+using AHvW0olaB7owHWxTtMC;
+using ByteLiterals;
+using Hi8H1sjmYQ4Heigl8Gv;
+using hwndnSjVGsCWxKd2B7r;
+using Int16Literals;
+using KOZgCNjBL8i7Q9LD7BG;
+using m00Ci1jh3hrJamRrtFy;
+using PCZLO7jzGFGj8i7qmIH;
+using SByteLiterals;
+using UInt16Literals;
 
 namespace Dynamic.Conversion
 {
@@ -43,6 +58,25 @@ namespace Dynamic.Conversion
         /// converts to 1.5 everywhere.
         /// </summary>
         private static readonly NumberFormatInfo InvariantNumberFormat = CultureInfo.InvariantCulture.NumberFormat;
+
+        protected ValueNode(SourceLocation location) : base(location)
+        {
+        }
+
+        public SourceLocation Source => location;
+
+        public SourceLocation GetSource() => location;
+
+        public string ToSourceText() => FormatValue();
+
+        /// <summary>
+        /// Writes the value into an attribute blob; constant kinds override EmitPush or WriteTo.
+        /// </summary>
+        public void WriteValue(object context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => EmitPush((Reflection2.VisitContext)context, writer, sourceType, targetType);
+
+        public virtual void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => WriteTo(context, writer, sourceType, targetType);
+
+        public virtual void WriteTo(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => throw new NotSupportedException(GetType().FullName);
 
 
         public abstract object GetValue();
@@ -443,7 +477,7 @@ namespace Dynamic.Conversion
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 CreateResult(OptionSet a)
+        public override Expression2 CreateResult(OptionSet a)
         {
             return this;
         }
@@ -567,7 +601,7 @@ namespace Dynamic.Conversion
         /// <summary>
         /// Defaults to false. Subclasses opt in by overriding.
         /// </summary>
-        public virtual bool IsConstant()
+        public override bool IsConstant()
         {
             return false;
         }

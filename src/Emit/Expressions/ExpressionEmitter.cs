@@ -13,7 +13,7 @@ using Data.Options;
 using App.Visitors;
 using Trees2;
 using Descriptors2;
-using ILGeneration;
+using DQt3pIdq8jZQtE08W4t;
 using Flags;
 
 namespace Emit.Expressions
@@ -24,6 +24,8 @@ namespace Emit.Expressions
         public ExpressionEmitter(SourceLocation a) : base(a)
         {
         }
+
+        public ExpressionEmitter(TypeInfo type, SourceLocation a) : base(a) { this.type = type; State = EmitState.Variable; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetDisplayName()

@@ -15,13 +15,13 @@ using Arguments;
 using Data.Options;
 using Compilation;
 using Modes;
-using States;
 using Trees2;
 using Ast;
 using ArgumentEmission;
-using ILGeneration;
+using DQt3pIdq8jZQtE08W4t;
 using Visitation2;
 using Flags;
+using ArgumentWrappers;
 
 namespace Emit.Forwarding
 {
@@ -69,7 +69,7 @@ namespace Emit.Forwarding
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Resolve(OptionSet a)
+        public override Expression2 Resolve(OptionSet a)
         {
             // The check uses the inner expression's location, so problems are reported at the
             // operand being converted.

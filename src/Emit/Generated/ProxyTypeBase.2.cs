@@ -1,5 +1,5 @@
 /*
- * Models a class emitted at runtime for a scripting compiler. FindMember resolves a name in three
+ * Models a class emitted at runtime for a scripting compiler. EvaluateQuery resolves a name in three
  * steps: the zero-arity member table, then a member built from the base type, then the module
  * registry. Default-binding, zero-arity answers are cached by name. Sealed, frozen and hidden
  * state share one flags field. TypeWrapper answers the same queries for another ArrayType, without
@@ -59,39 +59,44 @@ namespace Emit.Generated
 				return wrapped.WQja61UN5vD();
 			}
 
-			public Descriptors2.TypeInfo GetBaseType()
+			public Descriptors2.TypeInfo GetDocumentRange()
 			{
 				return wrapped.V5RZZ0yZya().GetBaseType();
 			}
 
-			public TypeEmit.TypeParameterSet GetMemberTable()
+			public TypeEmit.TypeParameterSet GetSourceSpan()
 			{
 				return wrapped.V5RZZ0yZya().GetMemberTable();
 			}
 
-			public MemberModel.CacheBackend GetWrapped()
+			public MemberModel.CacheBackend GetStringTable()
 			{
 				return wrapped;
 			}
 
-			public bool IsComplete()
+			public bool IsEmpty()
 			{
 				return wrapped.IsComplete();
 			}
 
-			public bool IsLoaded()
+			public bool IsClosed()
 			{
 				return wrapped.IsLoaded();
 			}
 
-			public bool IsReady()
+			public bool IsFinalized()
 			{
 				return wrapped.IsReady();
 			}
 
-			public Metadata3.EmitContext GetOwner()
+			public Metadata3.EmitContext GetCursor()
 			{
 				return wrapped.GetOwner();
+			}
+
+			public Metadata3.EmitContext HhBaotKT1xM()
+			{
+				return GetCursor();
 			}
 
 			public string GetName()
@@ -99,21 +104,21 @@ namespace Emit.Generated
 				return wrapped.GetName();
 			}
 
-			public MethodDispatch.CallContext CreateLookup(string name, int paramCount)
+			public MethodDispatch.CallContext LookupEntry(string name, int paramCount)
 			{
 				return null;
 			}
 
-			public Syntax.ExpressionNode LookupType(string name)
+			public Syntax.ExpressionNode FindByName(string name)
 			{
 				return wrapped.ModuleRegistry.LookupType(name);
 			}
 
 			/// <summary>
-			/// Works like the class's own FindMember, but keeps no cache and tries no runtime
+			/// Works like the class's own EvaluateQuery, but keeps no cache and tries no runtime
 			/// member. The caller's location is carried into the TypeLookup it returns.
 			/// </summary>
-			public Syntax.ExpressionNode FindMember(string name, int paramCount, j6VVsVlo6UJid3AEUkK.BindingKind kind, Context.SourceLocation location)
+			public Syntax.ExpressionNode EvaluateQuery(string name, int paramCount, Lookup.BindingKind kind, Context.SourceLocation location)
 			{
 				// Only zero-arity names can match the member table, so any other arity goes
 				// straight to the registry.
@@ -122,7 +127,7 @@ namespace Emit.Generated
 					return wrapped.ModuleRegistry.FindMember(name, paramCount, kind, location);
 				}
 
-				TypeEmit.TypeParameterSet parameters = GetMemberTable();
+				TypeEmit.TypeParameterSet parameters = GetSourceSpan();
 
 				if (parameters == null)
 				{
@@ -295,12 +300,12 @@ namespace Emit.Generated
 		/// Get a symbol by name, type parameters, and relationship.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Syntax.ExpressionNode FindMember(string name, int paramCount, j6VVsVlo6UJid3AEUkK.BindingKind relationship, Context.SourceLocation context)
+		public override Syntax.ExpressionNode EvaluateQuery(string name, int paramCount, Lookup.BindingKind relationship, Context.SourceLocation context)
 		{
 			Syntax.ExpressionNode symbol;
 
 			// Is the symbol cached?
-			if (paramCount == 0 && memberCache.TryGetValue(name, out symbol) && relationship != j6VVsVlo6UJid3AEUkK.BindingKind.Direct)
+			if (paramCount == 0 && memberCache.TryGetValue(name, out symbol) && relationship != Lookup.BindingKind.Direct)
 			{
 				// Direct lookups bypass the cache. A cached null is returned as a hit, so a name
 				// that once failed is not searched again.
@@ -320,7 +325,7 @@ namespace Emit.Generated
 					DNSL3I6YNCPckk6vM2G.CallNode call = parameters.FindByName(name);
 
 					if (call != null)
-						symbol = new Metadata.Helpers.TypeLookup(call, Context.SourceLocation.gtw43pt4v0B);
+						symbol = new Metadata.Helpers.TypeLookup(call, global::Context.SourceLocation.gtw43pt4v0B);
 				}
 			}
 
@@ -330,9 +335,9 @@ namespace Emit.Generated
 				// the binding is Direct. Otherwise the registry is asked.
 				Descriptors2.TypeInfo member = CreateRuntimeMember(name, paramCount);
 
-				if (member != null && (member.SNd0JRjn3N(this) || relationship == j6VVsVlo6UJid3AEUkK.BindingKind.Direct))
+				if (member != null && (member.SNd0JRjn3N(this) || relationship == Lookup.BindingKind.Direct))
 				{
-					symbol = new Rewriting.PassthroughNode(member, Context.SourceLocation.gtw43pt4v0B);
+					symbol = new Rewriting.PassthroughNode(member, global::Context.SourceLocation.gtw43pt4v0B);
 				}
 				else
 				{
@@ -350,7 +355,7 @@ namespace Emit.Generated
 			}
 
 			// Only zero-arity Default lookups are stored, and null results are stored too.
-			if (paramCount == 0 && relationship == j6VVsVlo6UJid3AEUkK.BindingKind.Default)
+			if (paramCount == 0 && relationship == Lookup.BindingKind.Default)
 			{
 				memberCache[name] = symbol;
 			}
@@ -367,7 +372,7 @@ namespace Emit.Generated
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void SetMember(Descriptors2.TypeInfo symbol, bool throwErrorOnNoMemRep, ref O1ijN5Tl4jIwuC7wf63.BindingContext gen)
+		public void Bind(Descriptors2.TypeInfo symbol, bool throwErrorOnNoMemRep, ref O1ijN5Tl4jIwuC7wf63.BindingContext gen)
 		{
 			// Every call throws, and the type's name is included in the message.
 			throw new System.NotSupportedException("Not a runtime type: " + GetName());

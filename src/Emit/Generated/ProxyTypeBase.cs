@@ -8,20 +8,21 @@
  */
 using System;
 using System.Collections.Generic;
-using ArrayModel;
+using ApJBE7dUI6rwduyLZNQ;
 using AttributeModel;
 using AttributeRecords;
-using AttributeSpecs;
-using Binding;
+using agZypmd0NLwhnKu75fo;
+using O1ijN5Tl4jIwuC7wf63;
 using CilModel;
 using CodeWrapping;
 using Configuration;
 using Descriptors2;
 using Dynamic.Conversion;
-using EmitOptions;
+using EMWBtC2Ae10MjWSPnUc;
 using EmitSupport;
-using FieldModel;
+using e2FVNPMyeKI2MNVgxT8;
 using InterfaceModel;
+using JsGdx7KuSjImLkxCiUQ;
 using Markers;
 using MemberModel;
 using Messages;
@@ -30,7 +31,9 @@ using Resolution5;
 using Serialization;
 using Storage2;
 using StructuralComparers;
-using TypeKinds;
+using deAGXGyztDnnCg6w7SE;
+using DSvpcJoWOVZRIasehkH;
+using MhAeYIoJigirm0NBL7v;
 using TypeResolution;
 using Wrappers;
 

@@ -14,14 +14,14 @@ namespace Emit.Wrapping {
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Emit(CodeGen.ILWriter writer) => inner.Emit(writer);
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer) => inner.Emit(writer);
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override Trees2.Expression2 VisitWrapped(Data.Options.OptionSet options) {
             // The pointer type built here is what ArrayElementEmitter later casts back to reach
             // the element type.
             type = PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(options.GetCursor(), type);
-            state = States.EmitState.Value;
+            state = Trees2.EmitState.Value;
             return this;
         }
     }

@@ -16,12 +16,12 @@ using Expressions.Builders;
 using CodeModel2;
 using Collections.Nodes;
 using Expressions.Defaults;
-using Syntax.Lists;
+using Ast;
 using Syntax.Initializers;
 using App.Visitors;
 using Arguments;
 using Compilation;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using Data.Options;
 using Resolution;
 using Context;
@@ -36,10 +36,12 @@ using Trees2;
 using Syntax;
 using Compiler.Core;
 using Messages;
-using BindingModel;
+using Bindings;
+using yQSiTq12uwquu6rRWQX;
 using Diagnostics;
 using DefaultValueEmit;
 using Emit;
+using Hosting;
 
 namespace Expressions.Builders
 {
@@ -94,9 +96,10 @@ namespace Expressions.Builders
         /// PathResolver.Resolve walks chains of such states when matching names.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Argument WrapArgument(Argument argument)
+        protected override Argument CreateChildArgument(Argument argument)
         {
-            return new Diagnostics.Reporting.ErrorReporter.ReporterState(argument.GetValue(), this.GetRootResolver());
+            PathResolver identifier = this.GetRootResolver();
+            return new Diagnostics.Reporting.ErrorReporter.ReporterState("<>__TranspIdent" + Diagnostics.Reporting.ErrorReporter.ReporterState.NextId++, identifier.GetKeyName(), argument.GetValue(), identifier.GetPendingResult());
         }
 
         private sealed partial class NamedValueWriter : ListItem
@@ -189,7 +192,7 @@ namespace Resolution
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public SourceLocation GetPendingResult()
+        public override SourceLocation GetPendingResult()
         {
             return this.pendingResult;
         }
@@ -279,6 +282,11 @@ namespace Expressions.Defaults
 {
     public class DefaultNodeBuilder : NodeBuilderBase
     {
+        public DefaultNodeBuilder(Diagnostics.Reporting.ErrorReporter block, Expression2 expression, PathResolver resolver, SourceLocation location)
+            : base(block, resolver, expression, location)
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override Expression2 Resolve(OptionSet options, Expression2 expression, Argument argument)
         {
@@ -286,16 +294,16 @@ namespace Expressions.Defaults
             // Body.
             if (this.GetCurrentNode() != null)
             {
-                this.Body = this.WrapNode(this.Body);
+                this.eFdfHgXVif = this.WrapNode(this.eFdfHgXVif);
             }
             // A null argument selects Body as the expression, which is how ResolveNode calls it.
             if (argument == null)
             {
-                expression = this.Body;
+                expression = this.eFdfHgXVif;
             }
             // The incoming argument is not passed on; a default-value parameter built from the
             // resolver's key name and pending location takes its place.
-            return this.InnerResolver.Resolve(options, expression, new DefaultValueParameter(this.Resolver.GetKeyName(), this.Resolver.GetPendingResult()));
+            return this.Next.Resolve(options, expression, new DefaultValueParameter(this.Resolver.GetKeyName(), this.Resolver.GetPendingResult()));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -313,7 +321,7 @@ namespace Expressions.Defaults
 }
 namespace Collections.Nodes
 {
-    public class CollectionNode : ResolverBase
+    public partial class CollectionNode : ResolverBase
     {
         /// <summary>
         /// The child and the reporter are cloned together, and the reporter is used only when a
@@ -339,9 +347,9 @@ namespace Collections.Nodes
                 return;
             }
             MethodEmitter emitter = new MethodEmitter(this.child.GetLocation());
-            // The reporter registers the argument's value before it becomes the emitter's host,
+            // The reporter takes the argument's value as its parameter before it becomes the emitter's host,
             // and the child is placed inside a try-block emitter under that host.
-            this.reporter.Register(argument.GetValue());
+            this.reporter.SetItem(argument.GetValue());
             emitter.Host = this.reporter;
             emitter.Host.AppendChild(new TryBlockEmitter(this.child));
             items.Add(new Ast.ListItem(emitter));
@@ -382,6 +390,13 @@ namespace Collections.Ordered
 
         private Diagnostics.Reporting.ErrorReporter lastItem;
 
+        public OrderedCollectionNode(Diagnostics.Reporting.ErrorReporter block, PathResolver resolver, Expression2 expression, Diagnostics.Reporting.ErrorReporter firstItem, Diagnostics.Reporting.ErrorReporter lastItem, SourceLocation location)
+            : base(block, resolver, expression, location)
+        {
+            this.firstItem = firstItem;
+            this.lastItem = lastItem;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Diagnostics.Reporting.ErrorReporter GetFirstItem()
         {
@@ -402,16 +417,16 @@ namespace Collections.Ordered
             items = new NodeList(4);
             if (this.GetCurrentNode() != null)
             {
-                this.Body = this.WrapNode(this.Body);
+                this.eFdfHgXVif = this.WrapNode(this.eFdfHgXVif);
             }
-            items.Add(new Ast.ListItem(this.Body));
+            items.Add(new Ast.ListItem(this.eFdfHgXVif));
             // The last reporter takes the argument's value, and the first takes a default-value
             // parameter like the one DefaultNodeBuilder builds.
-            this.lastItem.Register(argument.GetValue());
+            this.lastItem.SetItem(argument.GetValue());
             MethodEmitter emitter = new MethodEmitter(this.lastItem.Key);
             emitter.Host = this.lastItem;
             items.Add(new Ast.ListItem(emitter));
-            this.firstItem.Register(new DefaultValueParameter(this.Resolver.GetKeyName(), this.Resolver.GetPendingResult()));
+            this.firstItem.SetItem(new DefaultValueParameter(this.Resolver.GetKeyName(), this.Resolver.GetPendingResult()));
             emitter = new MethodEmitter(this.firstItem.Key);
             emitter.Host = this.firstItem;
             items.Add(new Ast.ListItem(emitter));

@@ -13,16 +13,16 @@ using Data.Options;
 using deAGXGyztDnnCg6w7SE;
 using Descriptors2;
 using DQt3pIdq8jZQtE08W4t;
+using EmitNodes;
 using FJWQYbT1qJ2ZAB99GZ8;
-using hgb86JoUD9vGxfuxEGe;
+using Sinks;
 using IlEmit;
-using IO0yNO3csdbJXSVwsbw;
-using K0xm2I4M6xsTcI9edCo;
+using Hosting;
 using Messages;
-using MKmLKB4jnYidXbNdYEW;
 using QeA0fnKvjbD54yZCTKH;
-using RlbPFQ6bwheOArEjEIg;
+using Cursors;
 using Signatures;
+using Targets;
 using TreeBuilding;
 using Visitation;
 using Visitation2;
@@ -35,7 +35,7 @@ namespace Expressions.Compilation
     /// Subclasses supply the label, the completeness test and the target, and every method here
     /// acts on the shared Context host.
     /// </summary>
-    public abstract class ExpressionRewriter : BaseHandler
+    public abstract partial class ExpressionRewriter : BaseHandler
     {
         protected readonly EmitterHost Context;
         /// <summary>
@@ -43,6 +43,20 @@ namespace Expressions.Compilation
         /// it with a delegate type.
         /// </summary>
         public TypeInfo TargetType;
+
+        /// <summary>
+        /// The type that declares the method made for this body; set when that method is built.
+        /// </summary>
+        private Emit.Generated.ProxyTypeBase proxyType;
+
+        /// <summary>
+        /// The type that declares the method made for this body (where its static delegate cache
+        /// field goes); null before the method is built.
+        /// </summary>
+        public Emit.Generated.ProxyTypeBase GetProxyType()
+        {
+            return proxyType;
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialName]
@@ -60,7 +74,42 @@ namespace Expressions.Compilation
         protected class ClosureBuilder : MethodBody
         {
             public readonly ExpressionRewriter Owner;
-            public readonly MemberTarget Source;
+            public readonly EmitTarget Source;
+
+            public ClosureBuilder(Emit.Generated.ProxyTypeBase host, ExpressionRewriter owner, EmitTarget source, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, MethodSignature signature)
+                : base(host, returnType, modifiers, name, signature, null)
+            {
+                Owner = owner;
+                Source = source;
+                if (owner != null)
+                    owner.proxyType = host;
+            }
+
+            /// <summary>
+            /// Defines the method's builder on the declaring type, once the method is defined.
+            /// </summary>
+            public void CompleteBuild()
+            {
+                iQYaoXkXj2g();
+            }
+
+            /// <summary>
+            /// The method as calls and ldftn bind it.
+            /// </summary>
+            public Metadata2.AttributeBuilderSource GetMethodSource()
+            {
+                return GetTarget();
+            }
+
+            /// <summary>
+            /// The method's own type parameters, as the type arguments of its generic instance;
+            /// null when it has none.
+            /// </summary>
+            public TreeModel.TreeNode[] GetTypeArguments()
+            {
+                TypeEmit.TypeParameterSet parameters = NraaoRYj7Nw();
+                return parameters == null ? null : parameters.ArgumentTypes;
+            }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public override ILWriter CreateBuilder(System.Reflection.Emit.ILGenerator a, TreeBuilder b)
@@ -110,7 +159,7 @@ namespace Expressions.Compilation
         [System.Runtime.CompilerServices.SpecialName]
         public abstract bool IsComplete();
         [System.Runtime.CompilerServices.SpecialName]
-        public abstract MemberTarget GetTarget();
+        public abstract EmitTarget GetTarget();
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ExpressionRewriter Rewrite(OptionSet a, ExpressionRewriter b)
@@ -148,12 +197,12 @@ namespace Expressions.Compilation
                 if (i != null)
                     i.State = c.State;
             }
-            if (e != null && e.GetDelegateInfo() != null)
+            if (e != null && e.GetCursor() != null)
             {
-                e.GetDelegateInfo().Bind(a);
+                e.GetCursor().Bind(a);
                 // Takes the first parameter type, so when the host is active a void type yields
                 // ActionType, and an int type yields FuncType made generic over int.
-                TargetType = e.GetDelegateInfo().GetParameterTypes()[0];
+                TargetType = e.GetCursor().GetParameterTypes()[0];
                 e.SetCursor(null);
                 if (Context.IsActive() && TargetType != null)
                 {
@@ -210,7 +259,7 @@ namespace Expressions.Compilation
             a.SetDefined(null);
             a.SetAssigned(null);
             a.SetCurrentNode(null);
-            Context.Prepare(a);
+            Context.Match(a);
             a.SetHost(host);
             a.SetReachable(reachable);
             a.SetAssigned(assigned);

@@ -5,10 +5,11 @@
  * Parent.
  */
 using System.Runtime.CompilerServices;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using Data.Options;
 using Descriptors2;
 using Emission;
+using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 using Visitation2;
 
@@ -25,10 +26,28 @@ namespace Expressions.Wrapping
 		/// </summary>
 		protected TypeInfo parentType;
 
+		protected DelegatingExpression(Expression2 inner, Expression2 parent, Context.SourceLocation location) : base(location)
+		{
+			this.inner = inner;
+			Parent = parent;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool IsConstant()
 		{
 			return inner.IsConstant();
+		}
+
+		// Resolves inner, then the type named by Parent; null when either fails.
+		protected Expression2 ResolveOperand(OptionSet options)
+		{
+			inner = inner.Resolve(options);
+			if (inner == null)
+			{
+				return null;
+			}
+			BindTarget(options);
+			return parentType == null ? null : this;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

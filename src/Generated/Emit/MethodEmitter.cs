@@ -7,6 +7,12 @@
  * resolved block. WriteToken runs last and hands the method token to the tree builder that
  * EmitBody created; if no body was emitted, it does nothing.
  */
+using agZypmd0NLwhnKu75fo;
+using MO1Eqt18IbyG4pjBDkK;
+using DQt3pIdq8jZQtE08W4t;
+using Targets;
+using EmitNodes;
+
 namespace Generated.Emit {
 public class MethodEmitter {
   /// <summary>
@@ -339,7 +345,7 @@ public class MethodEmitter {
     DefineMethodBuilder(container);
     // The return type is the element type of the owner's member type.
     methodBuilder.SetReturnType(this.Owner.GetMemberType().ElementType());
-    methodBuilder.SetParameters(signature.GetTypes());
+    methodBuilder.SetParameters(signature.GetSystemTypes());
     return methodBuilder;
   }
 

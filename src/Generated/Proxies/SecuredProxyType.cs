@@ -2,15 +2,15 @@
  * Builds a sealed delegate-style type from a return type expression and a parameter signature.
  * CanEmitMembers runs first: it declares a two-argument constructor, checks every parameter type
  * and the return type, and creates the invoke method named by ProxyMethodName. Unless QYw8tyPwQi()
- * is true, it also creates begin and end methods through DefineAsyncMethods. WriteMemberDetails
+ * is true, it also creates begin and end methods through DefineAsyncMethods. WriteDefinition
  * sends return-value attributes to a lazily created constant writer and gathers declarative
  * security into a dictionary, which ApplyMethodSettings later adds to the builder before marking
- * each generated method as runtime-implemented. ValidateSignature, CompleteBuild,
+ * each generated method as runtime-implemented. ValidateMembers, CompleteBuild,
  * ApplyMethodSettings and the constant writer all read invokeMethod, so they rely on
  * CanEmitMembers having returned true.
  */
 namespace Generated.Proxies {
-    public class SecuredProxyType : Emit.Generated.ProxyTypeBase, n7jxa9MkwWSyvkNBnLK.IAttributeSource, zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource {
+    public class SecuredProxyType : global::Emit.Generated.ProxyTypeBase, IAttributeSource, zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource {
         /// <summary>
         /// Expression for the delegate's return type: CanEmitMembers resolves it, and
         /// ApplyMethodSettings reads its Type.
@@ -38,7 +38,7 @@ namespace Generated.Proxies {
         private Trees2.Expression2 handler;
         private ConstantEmit.ConstantAttributeWriter constantWriter;
         /// <summary>
-        /// Filled only through the ref argument in WriteMemberDetails, so it stays null when no
+        /// Filled only through the ref argument in WriteDefinition, so it stays null when no
         /// security data arrives.
         /// </summary>
         private System.Collections.Generic.Dictionary<System.Security.Permissions.SecurityAction, System.Security.PermissionSet> declarativeSecurity;
@@ -55,6 +55,22 @@ namespace Generated.Proxies {
             return signature;
         }
 
+        QaTqLB1EvvyuDneDeVP.ContextHandle IAttributeSource.GetContext() {
+            return signature;
+        }
+
+        Descriptors2.TypeInfo IAttributeSource.GetOwner() {
+            return typeExpression.Type;
+        }
+
+        Descriptors2.TypeInfo zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource.GetOwner() {
+            return typeExpression.Type;
+        }
+
+        string zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource.Suffix() {
+            return GetName();
+        }
+
         public Syntax.ExpressionNode GetTypeBuilder() {
             return typeExpression;
         }
@@ -63,11 +79,11 @@ namespace Generated.Proxies {
             visitor.Visit(this);
         }
 
-        public override void WriteMemberDetails(EmitSupport.EmitContext context, Metadata2.AttributeBuilderSource source, byte[] data, AttributeEmission.AttributeRegistry registry) {
+        public override void WriteDefinition(EmitSupport.EmitContext context, Metadata2.AttributeBuilderSource source, byte[] data, AttributeEmission.AttributeRegistry registry) {
             // Return-value attributes go to the constant writer, which is tied to the invoke
             // method's builder; this must not run before CanEmitMembers sets invokeMethod.
             if (context.JNRHTe3QXm == System.AttributeTargets.ReturnValue) {
-                GetConstantWriter().Write(context, source, data, registry);
+                GetConstantWriter().WriteDefinition(context, source, data, registry);
                 return;
             }
             if (context.XoX9mFyYpX()) {
@@ -76,7 +92,7 @@ namespace Generated.Proxies {
                 context.gokHlqX6ni(source, ref declarativeSecurity);
                 return;
             }
-            base.WriteMemberDetails(context, source, data, registry);
+            base.WriteDefinition(context, source, data, registry);
         }
 
         public override System.AttributeTargets GetAttributeTargets() {
@@ -92,12 +108,12 @@ namespace Generated.Proxies {
         protected override bool CanEmitMembers() {
             // The pipeline stage supplies the two constructor parameter types and the extra begin
             // parameter type.
-            Pipeline.Stages.PipelineStage stage = WQja61UN5vD().G7lnXCPPq9();
+            Metadata3.CoreTypes stage = WQja61UN5vD().G7lnXCPPq9();
             yQSiTq12uwquu6rRWQX.Argument[] constructorArguments = new yQSiTq12uwquu6rRWQX.Argument[] {
                 new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(stage.StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH()),
                 new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(stage.StageNodeAa, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(19080), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH())
             };
-            Descriptors2.TypeInfo[] constructorTypes = new n6MksB2BatufYlATurg.FieldDescriptor[] {stage.StageNodeA, stage.StageNodeAa};
+            Descriptors2.TypeInfo[] constructorTypes = new Descriptors2.TypeInfo[] {stage.StageNodeA, stage.StageNodeAa};
             Signatures.MethodSignature constructorSignature = Signatures.MethodSignature.FromArrays(constructorArguments, constructorTypes);
             // The constructor is set up before any parameter or return type check, so it exists
             // even when this method returns false.
@@ -213,7 +229,7 @@ namespace Generated.Proxies {
                     }
                     // position advances only for kept parameters, so endArguments is filled
                     // densely up to byRefCount.
-                    endArguments[position++] = new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(parameter.Type, irVa6s446EH()), parameter.NdwaPBBGKFe(), (yQSiTq12uwquu6rRWQX.Argument.BindingKind)((byte)parameter.y09agIGNjhf() & 6), parameter.YtjaM8i0P6B() == null ? null : parameter.YtjaM8i0P6B().Copy(), irVa6s446EH());
+                    endArguments[position++] = new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(parameter.GetTypeInfo(), irVa6s446EH()), parameter.NdwaPBBGKFe(), (yQSiTq12uwquu6rRWQX.Argument.BindingKind)((byte)parameter.y09agIGNjhf() & 6), parameter.YtjaM8i0P6B() == null ? null : parameter.YtjaM8i0P6B().Copy(), irVa6s446EH());
                 }
                 endSignature = new Signatures.MethodSignature(endArguments);
             } else {
@@ -260,15 +276,15 @@ namespace Generated.Proxies {
                 // At most one of these three branches runs, tried in this order; the hOd4ahUSikJ
                 // check below is independent of them. Each uses the constant writer's builder,
                 // creating the writer if needed.
-                if (type.TypeCode() == (n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode)17) {
-                    GetCursor().e4Y45ycTSXG().ModuleEmitter.pAJB2WAa1q(GetConstantWriter().CurrentBuilder());
+                if (type.TypeCode() == (FieldDescriptor.FieldTypeCode)17) {
+                    GetCursor().e4Y45ycTSXG().ModuleEmitter.ApplyToParameter(GetConstantWriter().CurrentBuilder());
                 } else if (type.Fyf4aKG1S52()) {
-                    GetCursor().e4Y45ycTSXG().ModuleEmitter.oFCByxFf6g(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
-                } else if ((object)type is RoobOa7Jji3kwQ5Cibt.CachedByRefTypeProxy) {
-                    GetCursor().e4Y45ycTSXG().AttributeSlot44.pAJB2WAa1q(GetConstantWriter().CurrentBuilder());
+                    GetCursor().e4Y45ycTSXG().StringEmitter.ApplyParameterAttributes(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
+                } else if ((object)type is CachedByRefTypeProxies.CachedByRefTypeProxy) {
+                    GetCursor().e4Y45ycTSXG().AttributeSlot44.ApplyToParameter(GetConstantWriter().CurrentBuilder());
                 }
                 if (type.hOd4ahUSikJ()) {
-                    GetCursor().e4Y45ycTSXG().Ma4BbibM4K.jwoBUZN7Yr(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
+                    GetCursor().e4Y45ycTSXG().ModuleEmitter.ApplyParameterAttributes(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
                 }
                 Oh7nT86IkwfsKFZpAiy.ValueWriter.TuF4Ya0wxYJ(this, typeExpression.Type, typeExpression.m7vyGV3LWM());
             }
@@ -293,7 +309,7 @@ namespace Generated.Proxies {
             endInvokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
         }
 
-        protected override Descriptors2.TypeInfo[] ResolveEnclosingType(out Syntax.ExpressionNode enclosing) {
+        protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode enclosing) {
             // The owner always comes from the stage's StageNodeT, and no enclosing expression or
             // types are returned.
             Owner = WQja61UN5vD().G7lnXCPPq9().StageNodeT;
@@ -306,12 +322,12 @@ namespace Generated.Proxies {
             return base.GetTypeAttributes() | System.Reflection.TypeAttributes.Class | System.Reflection.TypeAttributes.Sealed;
         }
 
-        public override string[] GetAliasNames() {
+        public override string[] GetNames() {
             return AliasNames;
         }
 
-        protected override bool ValidateSignature() {
-            if (!base.ValidateSignature()) {
+        protected override bool ValidateMembers() {
+            if (!base.ValidateMembers()) {
                 return false;
             }
             signature.VisitAll(this);
@@ -325,13 +341,13 @@ namespace Generated.Proxies {
 
         public static Metadata2.AttributeBuilderSource ToRuntimeHandle(object target) {
             // Binds target with mode 2, using the field access from mLQ4leCUtB8(null).
-            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(null), (aM5DDRT31cmk8KmBW29.BindingMode)2);
+            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(null), (Bindings.BindingMode)2);
         }
 
         public static Metadata2.AttributeBuilderSource InvokeNamedMember(object target) {
             // Looks up the member named ProxyMethodName with argument 0, the name the invoke
             // method was created with in CanEmitMembers.
-            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(ProxyMethodName, 0, null, null), (aM5DDRT31cmk8KmBW29.BindingMode)2);
+            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(ProxyMethodName, 0, null, null), (Bindings.BindingMode)2);
         }
 
         public static QaTqLB1EvvyuDneDeVP.ContextHandle GetMemberOwner(object target) {
@@ -346,7 +362,7 @@ namespace Generated.Proxies {
             }
             // Under access mode 1, distinct references are never treated as equivalent. The cast
             // requires context to be an OptionSet.
-            if (((Data.Options.OptionSet)context).GetCursor().WQja61UN5vD().rt1nCyjQKH().v414edgTefe == (Vd4EEQomnBJ4JPcA7wn.AccessMode)1) {
+            if (((Data.Options.OptionSet)context).GetCursor().WQja61UN5vD().rt1nCyjQKH().v414edgTefe == (AccessModes.AccessMode)1) {
                 return false;
             }
             // Reaching this line means the references differ, so when both types pass ftl4aUBG524

@@ -19,19 +19,28 @@ using hwndnSjVGsCWxKd2B7r;
 using m00Ci1jh3hrJamRrtFy;
 using Messages;
 using Metadata2;
-using msnkNxjOZJxfCa8Mf61;
-using n6MksB2BatufYlATurg;
-using O34iwkj5UQ1jlLu4oxl;
+using SByteLiterals;
+using ByteLiterals;
 using PCZLO7jzGFGj8i7qmIH;
 using SingleLiterals;
-using u7FZqHjFocq2SueqAb1;
-using vK1F5GjRhYEWmiDuyv9;
+using Int16Literals;
+using UInt16Literals;
 
 namespace IL.Constants
 {
     internal class DecimalConstant : ValueNode
     {
         public readonly decimal DecimalValue;
+
+        public DecimalConstant(TypeInfo type, decimal value, Context.SourceLocation location) : base(location)
+        {
+            this.type = type;
+            DecimalValue = value;
+        }
+
+        public DecimalConstant(Pipeline.Stages.PipelineStage stage, decimal value, Context.SourceLocation location) : this(stage.Decimal, value, location)
+        {
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Emit(ILWriter writer)
@@ -149,7 +158,7 @@ namespace IL.Constants
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string Edma6m5BpaR()
+        public override string FormatValue()
         {
             // Invariant culture keeps the decimal point as '.' whatever the machine's locale, so
             // 1.5m is always written as 1.5 before the table suffix is appended.

@@ -8,24 +8,23 @@
  */
 using System;
 using System.Runtime.CompilerServices;
-using AkCBjlWoD2TMinokonE;
 using Ast;
 using Binding2;
+using BinaryNodes;
 using Compilation;
 using Data.Options;
 using IL.Strings;
-using l8vNRmHIr9jDWuLHvYD;
+using Generics;
 using Messages;
-using ovfToga604XySmCyLBI;
 using P228XmisICvLpRiCwRd;
 using Pipeline3;
 using PropertyBinding;
 using Resolvers;
 using Serialization3;
 using Trees2;
-using tUG0njaaG2CVr3DnDI9;
+using ConditionalNodes;
 using Typing;
-using yAsoH6ih9w2Nnn0lVnG;
+using Components;
 
 namespace IL.Resolution
 {
@@ -36,8 +35,13 @@ namespace IL.Resolution
         /// </summary>
         private readonly ScopedResolver target;
 
+        public ConstantResolver(ScopedResolver target) : base(target.GetLocation())
+        {
+            this.target = target;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 CreateResult(OptionSet options)
+        public override Expression2 CreateResult(OptionSet options)
         {
             // Results come from Bind, so this path always throws.
             throw new NotSupportedException();
@@ -162,7 +166,7 @@ namespace IL.Resolution
         public Expression2 Bind(OptionSet options, NodeList arguments)
         {
             // A null list, or any count other than one, reports through target and yields null.
-            if (arguments == null || arguments.Count() != 1)
+            if (arguments == null || arguments.Count != 1)
             {
                 target.ReportFailure(options);
                 return null;

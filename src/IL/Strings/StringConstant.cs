@@ -13,7 +13,6 @@ using Descriptors2;
 using DQt3pIdq8jZQtE08W4t;
 using Dynamic.Conversion;
 using Messages;
-using n6MksB2BatufYlATurg;
 using qthUJsKbGN9FWN4iZfm;
 using Reflection2;
 using Serialization;
@@ -26,6 +25,16 @@ namespace IL.Strings
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected StringConstant(SourceLocation location) : base(location)
+        {
+        }
+
+        public StringConstant(TypeInfo type, string value, SourceLocation location) : base(location)
+        {
+            this.type = type;
+            _value = value;
+        }
+
+        public StringConstant(Pipeline.Stages.PipelineStage stage, string value, SourceLocation location) : this(stage.String, value, location)
         {
         }
 
@@ -43,7 +52,7 @@ namespace IL.Strings
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override string Edma6m5BpaR()
+        public override string FormatValue()
         {
             // Wraps the text in the same table string on both sides; characters inside Value are
             // not escaped.

@@ -29,7 +29,7 @@ namespace Interception.Emit
             // 225 and makes resolution fail.
             if (arrayType == null || arrayType.GetRank() != 1)
             {
-                context.GetModule().GetCompiler().GetReport().Error(225, GetLocation(), Messages.StringTable.Get(153896));
+                context.GetCursor().GetCompiler().GetReport().Error(225, GetLocation(), Messages.StringTable.Get(153896));
                 return null;
             }
 
@@ -46,7 +46,7 @@ namespace Interception.Emit
 
             // False by default, so the attribute is skipped unless resolution set the flag.
             if (emitParamArrayAttribute)
-                registry.AttributeSlot01.EmitAttribute(builder);
+                registry.AttributeSlot01.ApplyToParameter(builder);
         }
     }
 }

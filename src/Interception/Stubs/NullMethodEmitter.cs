@@ -8,6 +8,11 @@ namespace Interception.Stubs
 {
     internal class NullMethodEmitter : yQSiTq12uwquu6rRWQX.Argument
     {
+        public NullMethodEmitter(Context.SourceLocation location)
+            : base(null, null, yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, location)
+        {
+        }
+
         public override void EmitBody(MethodBuilder method, ConstructorBuilder constructor, int index, AttributeEmission.AttributeRegistry registry)
         {
         }

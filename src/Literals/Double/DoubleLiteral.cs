@@ -9,10 +9,9 @@ using Descriptors2;
 using DoubleLiterals;
 using Dynamic.Conversion;
 using Messages;
-using n6MksB2BatufYlATurg;
 using Pipeline.Stages;
 using RshyRysgjUuL2GLkcA7;
-using tfsRsOyIeb1aivushmC;
+using Visitors3;
 
 namespace Literals.Double
 {

@@ -8,7 +8,7 @@ using Dynamic.Conversion;
 using Pipeline.Stages;
 using RshyRysgjUuL2GLkcA7;
 using SingleLiterals;
-using tfsRsOyIeb1aivushmC;
+using Visitors3;
 
 namespace Literals.Single
 {

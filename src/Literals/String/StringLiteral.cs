@@ -4,7 +4,7 @@ using Dynamic.Conversion;
 using IL.Strings;
 using Pipeline.Stages;
 using RshyRysgjUuL2GLkcA7;
-using tfsRsOyIeb1aivushmC;
+using Visitors3;
 
 namespace Literals.String
 {

@@ -8,7 +8,7 @@ using Dynamic.Conversion;
 using PCZLO7jzGFGj8i7qmIH;
 using Pipeline.Stages;
 using RshyRysgjUuL2GLkcA7;
-using tfsRsOyIeb1aivushmC;
+using Visitors3;
 
 namespace Literals.UInt64
 {

@@ -9,18 +9,16 @@
 using System.Runtime.CompilerServices;
 using System.Text;
 using App.Visitors;
-using HNJHfPdlFHU2BrLBp3Y;
-using HQnreD2PZ65Zsc8mP8t;
+using EmitSupport;
+using Descriptors2;
 using HrPCc1TyuJdlOR1vNAA;
 using MNeJ8Ly4T2iNhY6X1O5;
-using NjcGTvTKjGBl5cQFvdY;
+using Messages;
+using Metadata2;
 using ReflectionHelpers;
 using RshyRysgjUuL2GLkcA7;
-using VQerSwMaMJfW5CNPRSv;
-using fVlFIkdWZl55o9aeBq0;
-using n6MksB2BatufYlATurg;
-using oOEuDSJVlF3souIeHMf;
-using xbduhHsGNJIEEdRBSty;
+using Storage2;
+using ComparisonSupport;
 
 namespace Metadata.Descriptors
 {
@@ -84,7 +82,7 @@ namespace Metadata.Descriptors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void RewriteTarget(EmitContext context, AttributeBuilderSource source, byte[] data, AttributeRegistry registry)
+        public override void WriteDefinition(EmitContext context, AttributeBuilderSource source, byte[] data, AttributeEmission.AttributeRegistry registry)
         {
             // When the attribute in the context equals the registry's ninth slot, yZG4wcXRZbY
             // handles it and the base rewrite is skipped entirely. All other attributes go through
@@ -95,13 +93,13 @@ namespace Metadata.Descriptors
                 return;
             }
 
-            base.RewriteTarget(context, source, data, registry);
+            base.WriteDefinition(context, source, data, registry);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool ShouldEmit()
         {
-            zNxK25TfcFuBiQjJEwy.ModifierFlags publicStatic = zNxK25TfcFuBiQjJEwy.ModifierFlags.PUBLIC | zNxK25TfcFuBiQjJEwy.ModifierFlags.STATIC;
+            ModifierFlags.ModifierFlags publicStatic = ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC;
             // The mask test needs both flags set: a method that is public but not static still
             // fails. Diagnostic 558 is reported here, but execution continues, so the remaining
             // checks still run and can report more.
@@ -125,7 +123,7 @@ namespace Metadata.Descriptors
                 if (this.X2C4wJpbE90.dop46H9dQRZ())
                 {
                     OwnerType.Ebn4dpRc1lX(this, this.J2qWb4f34A.V5RZZ0yZya(), this.gFT8yvuNrQ());
-                    this.Cqk8fBhxIj(this.gFT8yvuNrQ() | zNxK25TfcFuBiQjJEwy.ModifierFlags.DEBUGGER_HIDDEN);
+                    this.Cqk8fBhxIj(this.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);
                 }
 
                 if (this.WQja61UN5vD().rt1nCyjQKH().Odu4e0NJDB8)

@@ -235,5 +235,9 @@ namespace Metadata.Helpers
 {
     internal class TypeLookup : Rewriting.PassthroughNode
     {
+        public TypeLookup(DNSL3I6YNCPckk6vM2G.CallNode parameter, Context.SourceLocation location)
+            : base(parameter.Type, location)
+        {
+        }
     }
 }

@@ -9,8 +9,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using AkCBjlWoD2TMinokonE;
-using aM5DDRT31cmk8KmBW29;
+using Bindings;
 using Bindings2;
 using CodeModel2;
 using Context;
@@ -33,7 +32,7 @@ using Reflection = System.Reflection;
 
 namespace Nodes.Sequence
 {
-    internal sealed class SequenceNode : Expression2
+    public sealed class SequenceNode : Expression2
     {
         /// <summary>
         /// Element bindings in source order. The constructor keeps the caller's list as given
@@ -100,7 +99,7 @@ namespace Nodes.Sequence
         }
 
         [MethodImpl (MethodImplOptions.NoInlining)]
-        protected override Expression2 Resolve (OptionSet options)
+        public override Expression2 Resolve (OptionSet options)
         {
             // Starts as an empty group and becomes null once any element fails, but the loop keeps
             // going so every later void element is still reported.
@@ -175,7 +174,7 @@ namespace Nodes.Sequence
             }
 
             value = BindingContext.KZH4laMyV7E (gQSyyqMeb0, FieldAccess.mLQ4leCUtB8 (null), BindingMode.DeclaredOnly | BindingMode.InstanceOnly) as AttributeBuilderSource;
-            writer.RoPW0xsPgn (Reflection.Emit.OpCodes.Newobj, value);
+            writer.RoPW0xsPgn (System.Reflection.Emit.OpCodes.Newobj, value);
         }
 
         [MethodImpl (MethodImplOptions.NoInlining)]

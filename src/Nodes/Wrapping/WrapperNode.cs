@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using aM5DDRT31cmk8KmBW29;
+using Bindings;
 using Context;
 using Data.Options;
 using Descriptors2;
@@ -52,7 +52,7 @@ namespace Nodes.Wrapping
         }
 
         [MethodImpl (MethodImplOptions.NoInlining)]
-        protected override Expression2 Resolve (OptionSet options)
+        public override Expression2 Resolve (OptionSet options)
         {
             throw new NotSupportedException ();
         }

@@ -14,6 +14,7 @@ namespace Query.Translation {
     using Ast;
     using BinaryNodes;
     using BindingSupport;
+    using CallResolution;
     using CodeModel;
     using Compilation;
     using Context;
@@ -30,20 +31,18 @@ namespace Query.Translation {
     using Visitation;
     using Visitation2;
     using Weaving.Trees;
+    using Wrappers;
     using DQt3pIdq8jZQtE08W4t;
-    using GXtabuksCql51AuWvFM;
     using LfCKQxlS38jLdna0WE4;
-    using MrojcoHYZRXyrRtoatp;
     using eXL4UJMq26cbZcgfogk;
-    using l8vNRmHIr9jDWuLHvYD;
-    using n6MksB2BatufYlATurg;
+    using Generics;
     using rbPg50MzwGYFdSGX7B1;
-    using VP9IeOJEqo5Jv6ZNvqH;
+    using Indexing;
     
     public partial class QueryRewriter : ScopeEmitter {
         
         /// <summary>
-        /// Owns the acquisition and the release node for this statement. CopyStateTo clones it so
+        /// Owns the acquisition and the release node for this statement. CopyTo clones it so
         /// that copies never share it.
         /// </summary>
         private ScopedRewriter rewriter;
@@ -97,8 +96,8 @@ namespace Query.Translation {
         protected override bool TryRelease(CanHandleContext a) {
             // The rewriter's flow check runs for its side effects. Only the body's result decides
             // what this method returns.
-            this.rewriter.CheckFlow(a);
-            return Inner.CheckFlow(a);
+            this.rewriter.Match(a);
+            return Inner.Match(a);
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -161,7 +160,7 @@ namespace Query.Translation {
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void CopyStateTo(CloneContext a, CodeNode b) {
+        protected override void CopyTo(CloneContext a, CodeNode b) {
             // b must be a QueryRewriter, or the cast throws. The rewriter and the body are both
             // cloned into it.
             QueryRewriter target = ((QueryRewriter)(b));
@@ -191,8 +190,13 @@ namespace Query.Translation {
             private bool active;
             
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public ScopedRewriter(Syntax.ExpressionNode a, VtONixkrAM2Hqx8J7tK.BindingNode b) : 
+            public ScopedRewriter(Syntax.ExpressionNode a, BindingNodes.BindingNode b) : 
                     base(a, b) {
+            }
+            
+            public ScopedRewriter(BindingNodes.BindingNode a, SourceLocation b) : 
+                    base(null, a) {
+                this.Target = b;
             }
             
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -230,15 +234,15 @@ namespace Query.Translation {
                 }
                 // Creates a temporary of the resolved type to hold the value. ResolveMember then
                 // binds the value into it through Target2.
-                this.target = VtONixkrAM2Hqx8J7tK.BindingNode.FromType(preRetVal.Type, a.Reference, this.Target, false);
+                this.target = BindingNodes.BindingNode.FromType(preRetVal.Type, a.Reference, this.Target, false);
                 this.Binding(this.ResolveMember(a, this.Target2(), preRetVal));
                 return preRetVal;
             }
             
             [MethodImpl(MethodImplOptions.NoInlining)]
-            protected override Expression2 ResolveMember(EmitContext a, VtONixkrAM2Hqx8J7tK.BindingNode b, Expression2 c) {
+            protected override Expression2 ResolveMember(EmitContext a, BindingNodes.BindingNode b, Expression2 c) {
                 NodeList arguments;
-                VtONixkrAM2Hqx8J7tK.BindingNode temporary;
+                BindingNodes.BindingNode temporary;
                 // Dynamic-typed bindings are first converted to the release type. A temporary of
                 // the converted type is created, and the release node targets that temporary
                 // instead of b.
@@ -253,7 +257,7 @@ namespace Query.Translation {
                     if ((c == null)) {
                         return null;
                     }
-                    temporary = VtONixkrAM2Hqx8J7tK.BindingNode.FromType(c.Type, a.Reference, this.Target, false);
+                    temporary = BindingNodes.BindingNode.FromType(c.Type, a.Reference, this.Target, false);
                     this.releaseNode = this.CreateContext(a, temporary);
                     this.releaseNode.CanApply(a);
                     // The converted value is assigned into the temporary, and the base resolution
@@ -271,7 +275,7 @@ namespace Query.Translation {
             }
             
             [MethodImpl(MethodImplOptions.NoInlining)]
-            protected virtual void EmitCheck(EmitContext a, VtONixkrAM2Hqx8J7tK.BindingNode b, Expression2 c) {
+            protected virtual void EmitCheck(EmitContext a, BindingNodes.BindingNode b, Expression2 c) {
                 TypeInfo type = b.Type;
                 // The type is accepted if any check passes: it has the Disposable type code, it
                 // converts to the release type, it is nullable, or it is TypeDescriptor.Septenary.
@@ -308,7 +312,7 @@ namespace Query.Translation {
             }
             
             [MethodImpl(MethodImplOptions.NoInlining)]
-            protected virtual CodeNode CreateContext(EmitContext a, VtONixkrAM2Hqx8J7tK.BindingNode b) {
+            protected virtual CodeNode CreateContext(EmitContext a, BindingNodes.BindingNode b) {
                 Expression2 reference = b.CreateReference(a, b.GetPosition());
                 TypeInfo type = b.Type;
                 SourceLocation location = b.GetPosition();
@@ -319,7 +323,7 @@ namespace Query.Translation {
                 // For nullable types, the reference is first passed through a CallResolver over
                 // the release type before being used as the instance.
                 call.Instance = (type.IsNullable() ? new CallResolver(new PassthroughNode(releaseType, location), reference, location).Resolve(a) : reference);
-                CodeNode preRetVal = new ValueWrapper(new ypvblnHxKaEo7Dx59A4.BindingNode(call, null), SourceLocation.None);
+                CodeNode preRetVal = new ValueWrapper(new Bindings.BindingNode(call, null), SourceLocation.None);
                 // Reference types and nullable types can hold null, so the release call is placed
                 // under an inequality test on the reference. Non-nullable value types get the call
                 // without a test.
@@ -347,7 +351,7 @@ namespace Query.Translation {
                 for (
                 ; (index >= 0); 
                 ) {
-                    BinaryNode child = this.children[index];
+                    Weaving.Trees.BinaryNode child = this.children[index];
                     ScopedRewriter nested = new ScopedRewriter(child.GetLeft(), child.GetLeft().GetPosition());
                     nested.Binding(child.GetRight());
                     nested.SetActive(true);

@@ -6,6 +6,11 @@
  */
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using agZypmd0NLwhnKu75fo;
+using JsGdx7KuSjImLkxCiUQ;
+using QaTqLB1EvvyuDneDeVP;
+using Targets;
+using zKj8YbM2EGwGjFnCjNH;
 
 namespace Reflection.Descriptors;
 
@@ -144,9 +149,9 @@ public abstract class MemberDescriptor : AttributeSpec, IAttributeSource, ICusto
 		string text = base.Describe();
 		// For example, with two generic arguments a separator and "2" are appended before the
 		// signature text.
-		if (GetGenericArguments().GetCount() > 0)
+		if (GetGenericArguments().Count > 0)
 		{
-			text = text + Messages.StringTable.Get(130752) + GetGenericArguments().GetCount().ToString();
+			text = text + Messages.StringTable.Get(130752) + GetGenericArguments().Count.ToString();
 		}
 		return text + resolver.ToSignatureString();
 	}

@@ -11,7 +11,7 @@ using Syntax.Integers;
 using Syntax.Qualified;
 using Data.Options;
 using Messages;
-using ovfToga604XySmCyLBI;
+using ConditionalNodes;
 using Trees2;
 
 namespace Semantics.References
@@ -34,7 +34,7 @@ namespace Semantics.References
       OptionSet options,
       Expression2 expression)
     {
-      options.GetSiblingCursor().Report(1947, (object) this.Location, StringTable.GetString(204258), (object) this.Name());
+      options.GetSiblingCursor().Report(1947, this.Location, StringTable.GetString(204258), (object) this.Name());
       // A null result means that no expression was produced, and the report above carries the
       // reason.
       return (Expression2) null;

@@ -29,7 +29,7 @@ namespace Syntax.Checks
   {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public TypeMismatchNode(
-      ErrorReporter reporter,
+      Diagnostics.Reporting.ErrorReporter reporter,
       Expression2 expression,
       SourceLocation location)
       : base(reporter, expression, location)
@@ -42,7 +42,7 @@ namespace Syntax.Checks
       // This is true when Target is not a ScopedResolver, including when it is null, because the
       // is-pattern fails on null. It is also true when the names differ. For example, a scoped
       // resolver named x checked against argument x gives false, and against y gives true.
-      return !((object) this.Target is ScopedResolver scopedResolver) || scopedResolver.Name() != argument.GetName();
+      return !((object) this.eFdfHgXVif is ScopedResolver scopedResolver) || scopedResolver.Name() != argument.GetName();
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

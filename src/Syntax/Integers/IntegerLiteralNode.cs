@@ -23,7 +23,7 @@ namespace Syntax.Integers
   public class IntegerLiteralNode : LiteralNode
   {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public IntegerLiteralNode(ErrorReporter reporter, Expression2 expression)
+    public IntegerLiteralNode(Diagnostics.Reporting.ErrorReporter reporter, Expression2 expression)
       : base(reporter, expression)
     {
     }

@@ -28,7 +28,7 @@ namespace Syntax.Literals
   {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public ExpressionNode(
-      ErrorReporter reporter,
+      Diagnostics.Reporting.ErrorReporter reporter,
       Expression2 expression,
       SourceLocation location)
       : base(reporter, expression, location)

@@ -39,7 +39,7 @@ namespace Syntax.Loops
   {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public LoopNode(
-      ErrorReporter reporter,
+      Diagnostics.Reporting.ErrorReporter reporter,
       PathResolver resolver,
       Expression2 expression,
       SourceLocation location)
@@ -58,29 +58,29 @@ namespace Syntax.Loops
       if (items == null)
       {
         if (this.GetCurrentNode() != null)
-          this.Target = this.WrapNode(this.Target);
+          this.eFdfHgXVif = this.WrapNode(this.eFdfHgXVif);
         base.CollectItems(options, argument.GetNext(), ref items);
       }
       PathResolver resolver = this.GetRootResolver();
       DefaultValueParameter parameter = new DefaultValueParameter(resolver.GetKeyName(), resolver.GetPendingResult());
       Expression2 expression;
-      ErrorReporter reporter;
+      Diagnostics.Reporting.ErrorReporter reporter;
       // Reusing the check node means its reporter gets the argument and parameter as a two-item
       // signature. Parent then becomes the grandparent, so the check node drops out of the chain.
-      if ((object) this.Parent is TypeMismatchNode)
+      if ((object) this.Next is TypeMismatchNode)
       {
-        expression = this.Parent.GetExpression();
-        reporter = this.Parent.Owner;
+        expression = this.Next.GetExpression();
+        reporter = this.Next.Owner;
         reporter.SetItems(argument, parameter);
-        this.Parent = this.Parent.Parent;
+        this.Next = this.Next.Next;
       }
       else
       {
         expression = NodeBuilderBase.BuildCollectionNode(options, argument, resolver, new ScopedResolver(resolver.GetKeyName(), resolver.GetPendingResult()));
-        reporter = new ErrorReporter(Positions.Start, Positions.End);
+        reporter = new Diagnostics.Reporting.ErrorReporter(this.GetLocation(), this.GetLocation());
         reporter.SetItems(argument, parameter);
       }
-      MethodEmitter emitter = new MethodEmitter(this.GetSignature());
+      MethodEmitter emitter = new MethodEmitter(this.GetLocation());
       // The reporter must become the host before Emit, because the try block is emitted through
       // Host.
       emitter.Host = reporter;

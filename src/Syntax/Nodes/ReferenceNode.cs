@@ -28,6 +28,12 @@ namespace Syntax.Nodes
     /// </summary>
     private readonly PathResolver rootResolver;
 
+    public ReferenceNode(Diagnostics.Reporting.ErrorReporter block, PathResolver resolver, Trees2.Expression2 expression, Diagnostics.Reporting.ErrorReporter firstItem, Diagnostics.Reporting.ErrorReporter lastItem, PathResolver rootResolver, Context.SourceLocation location)
+      : base(block, resolver, expression, firstItem, lastItem, location)
+    {
+      this.rootResolver = rootResolver;
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override PathResolver GetRootResolver()
     {

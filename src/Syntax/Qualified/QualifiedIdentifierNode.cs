@@ -23,7 +23,7 @@ namespace Syntax.Qualified
   public class QualifiedIdentifierNode : IdentifierNode
   {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public QualifiedIdentifierNode(ErrorReporter reporter, Expression2 expression)
+    public QualifiedIdentifierNode(Diagnostics.Reporting.ErrorReporter reporter, Expression2 expression)
       : base(reporter, expression)
     {
     }

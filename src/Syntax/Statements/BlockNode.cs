@@ -32,7 +32,7 @@ namespace Syntax.Statements
   {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public BlockNode(
-      ErrorReporter reporter,
+      Diagnostics.Reporting.ErrorReporter reporter,
       PathResolver resolver,
       Expression2 expression,
       SourceLocation location)
@@ -48,7 +48,7 @@ namespace Syntax.Statements
     {
       // This runs before the base call, so everything the base does sees the rebuilt Target rather
       // than the old one. The old Target goes in as the last argument.
-      this.Target = NodeBuilderBase.BuildCollectionNode(options, argument, this.Resolver, this.Target);
+      this.eFdfHgXVif = NodeBuilderBase.BuildCollectionNode(options, argument, this.Resolver, this.eFdfHgXVif);
       base.CollectItems(options, argument, ref items);
     }
 

@@ -22,6 +22,11 @@ namespace Syntax.Values
   /// </summary>
   public class LiteralNode : ResolverBase
   {
+    public LiteralNode(Diagnostics.Reporting.ErrorReporter reporter, Trees2.Expression2 expression)
+      : base(reporter, expression, expression.GetLocation())
+    {
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override string GetName()
     {

@@ -16,7 +16,7 @@ namespace Text.Fallback {
             type = expression.Resolve(context, false);
             if (type != null)
             {
-                state = States.EmitState.Type;
+                state = Trees2.EmitState.Type;
                 type = (useCache ? CachedByRefTypeProxies.CachedByRefTypeProxy.GetOrCreateCachedByRef(context.GetCursor(), type) : ByRefTypeProxies.ByRefTypeProxy.GetOrCreateByRef(context.GetCursor(), type));
                 return type;
             }

@@ -6,7 +6,7 @@
  * null, and the final type is stored in the inherited field.
  */
 namespace Text.Rewriting {
-    public class BlockRewriter : Typing.TypedNode {
+    public partial class BlockRewriter : Typing.TypedNode {
         private Syntax.ExpressionNode expression;
         private Text.Chaining.Fragment specifier;
 
@@ -18,7 +18,7 @@ namespace Text.Rewriting {
             {
                 return null;
             }
-            state = States.EmitState.Type;
+            state = Trees2.EmitState.Type;
             // specifier is dereferenced unconditionally, so it must never be null here.
             Text.Chaining.Fragment current = specifier;
             if (current.IsOpen())

@@ -2,8 +2,8 @@
  * Holds a binding on the left and an expression on the right. Only the right side can be replaced,
  * and only it gets a deep copy when the node is cloned.
  */
-using Bindings;
-using Cloning;
+using BindingNodes;
+using LfCKQxlS38jLdna0WE4;
 using Trees2;
 
 namespace Weaving.Trees

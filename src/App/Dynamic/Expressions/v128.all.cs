@@ -9,11 +9,14 @@ using System;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using CallEmission;
 using Compilation;
 using Context;
 using Data.Options;
 using Diagnostics;
+using DQt3pIdq8jZQtE08W4t;
 using Flags;
+using LfCKQxlS38jLdna0WE4;
 using Messages;
 using Metadata2;
 using Trees2;
@@ -55,7 +58,7 @@ namespace App.Dynamic.Expressions
 			// Without a converter, the arguments are joined with a DiagnosticWriter and an
 			// ArgumentEmitter that share this node's location, and the member call is built over
 			// that combined list.
-			NodeList nodeList = NodeList.Create(options, this.arguments, new Expression2[]
+			NodeList nodeList = NodeList.CreateBound(options, this.arguments, new Expression2[]
 			{
 				new DiagnosticWriter(this.location),
 				new ArgumentEmitter(this.owner, this.location)

@@ -16,7 +16,7 @@ namespace App.Dynamic.Reducers
 	public class TypeResolver : ExpressionVisitor
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override Expression2 ResolveTarget(OptionSet options)
+		public override Expression2 ResolveTarget(OptionSet options)
 		{
 			Expression2 expression;
 			// Disposing the scope limits the flag to this one reduction, even if Reduce throws.

@@ -13,7 +13,7 @@ using Trees2;
 using Descriptors2;
 using Emit.Forwarding;
 using Constants;
-using ILGeneration;
+using DQt3pIdq8jZQtE08W4t;
 using Flags;
 
 namespace Emit.Operands.Flags

@@ -14,7 +14,7 @@ using Trees2;
 using Descriptors2;
 using Modes;
 using Constants;
-using ILGeneration;
+using DQt3pIdq8jZQtE08W4t;
 using Flags;
 
 namespace Emit.Operands.Identity

@@ -6,12 +6,11 @@
 using System.Linq.Expressions;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
-using States;
 using Visitors2;
 using Data.Options;
 using App.Visitors;
 using Trees2;
-using ILGeneration;
+using DQt3pIdq8jZQtE08W4t;
 using Flags;
 
 namespace Emit.Operands.Nulls
@@ -38,7 +37,7 @@ namespace Emit.Operands.Nulls
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Expression2 Resolve(OptionSet a)
+        public override Expression2 Resolve(OptionSet a)
         {
             state = EmitState.Mem;
             // The type is set only here, so it stays unset until Resolve has run.

@@ -4,7 +4,7 @@
  * target was found, and otherwise processes the target's layout node.
  */
 using App.Tree;
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using CodeModel;
 using Conditionals;
 using Emitting;
@@ -19,6 +19,11 @@ namespace Weaving.Emitters.Base
         /// Target set by a subclass's Condition; null means no enclosing target was found.
         /// </summary>
         protected Emitter CurrentEmitter;
+
+        protected EmitterBase(global::Context.SourceLocation location)
+        {
+            Target = location;
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override bool CanRun()

@@ -8,13 +8,13 @@ using System.Reflection.Emit;
 using App.Tree;
 using App.Visitors;
 using Context;
-using ExpressionModel;
+using QeA0fnKvjbD54yZCTKH;
 using IlEmit;
 using MethodBodyRewriting;
 using Startup;
 using Visitation;
 using Weaving.Emitters.Base;
-using Writers;
+using DQt3pIdq8jZQtE08W4t;
 
 namespace Weaving.Emitters.Fields
 {

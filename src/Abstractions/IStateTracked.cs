@@ -1,0 +1,9 @@
+/*
+ * A node whose emit state (Trees2.EmitState) callers read to see how far it has been processed.
+ */
+namespace Abstractions
+{
+	public interface IStateTracked
+	{
+	}
+}

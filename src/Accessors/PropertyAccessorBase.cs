@@ -1,0 +1,216 @@
+/*
+ * Base of property and indexer access expressions: the member being accessed, the instance it is
+ * reached through (Target), the getter and setter of the member, and the state of a compound
+ * assignment (the value kept in a temporary, whether the access is storing). Subclasses supply the
+ * argument list and the member-specific parts of resolution and emission.
+ */
+using CallEmission;
+using Compilation;
+using Context;
+using Data.Options;
+using Descriptors2;
+using Flags;
+using DQt3pIdq8jZQtE08W4t;
+using G5WFhI1Chw2tshDRqQK;
+using LookupModes;
+using Metadata2;
+using Storage2;
+using Trees2;
+using Visitation2;
+
+namespace Accessors
+{
+    public abstract class PropertyAccessorBase<T> : Expression2 where T : PropertyDefinition
+    {
+        protected T Member;
+
+        /// <summary>
+        /// The instance the member is reached through; null for a static member.
+        /// </summary>
+        public Expression2 Target;
+
+        /// <summary>
+        /// The type the access gives, which an overriding member may narrow.
+        /// </summary>
+        protected TypeInfo Owner;
+
+        /// <summary>
+        /// Whether the access sits in a conditional access whose owner state must be kept on the
+        /// writer while it is emitted.
+        /// </summary>
+        protected bool HasOwner;
+
+        /// <summary>
+        /// The temporary that keeps the assigned value of a compound assignment.
+        /// </summary>
+        protected Binding.Binder ValueBinder;
+        protected bool KeepValue;
+        protected bool IsStoring;
+
+        private AttributeBuilderSource getter;
+        private AttributeBuilderSource setter;
+
+        protected PropertyAccessorBase(T member, SourceLocation location)
+        {
+            Member = member;
+            this.location = location;
+        }
+
+        public Expression2 VjNfUrHync
+        {
+            get { return Target; }
+        }
+
+        public AttributeBuilderSource GetGetter()
+        {
+            return getter;
+        }
+
+        public void SetGetter(AttributeBuilderSource value)
+        {
+            getter = value;
+        }
+
+        public AttributeBuilderSource GetSetter()
+        {
+            return setter;
+        }
+
+        public void SetSetter(AttributeBuilderSource value)
+        {
+            setter = value;
+        }
+
+        /// <summary>
+        /// Chooses the accessor a name lookup settled on for reading (SetGetter by its lookup name).
+        /// </summary>
+        public void SelectGetter(AttributeBuilderSource value)
+        {
+            getter = value;
+        }
+
+        /// <summary>
+        /// Chooses the accessor a name lookup settled on for writing.
+        /// </summary>
+        public void SelectSetter(AttributeBuilderSource value)
+        {
+            setter = value;
+        }
+
+        /// <summary>
+        /// Checks that the member can be used as it is reached: an instance member needs an
+        /// instance, so a static access to it is dropped to the member's own static form only when
+        /// the member is static.
+        /// </summary>
+        protected void Bind<TMember>(OptionSet options, TMember member) where TMember : ArrayNode
+        {
+            if (member.IsStatic())
+                Target = null;
+        }
+
+        /// <summary>
+        /// The flow analysis of an access looks at the instance it is reached through.
+        /// </summary>
+        public virtual void EmitCallSite(CanHandleContext context)
+        {
+            if (Target != null)
+                Target.Analyze(context);
+        }
+
+        /// <summary>
+        /// Set when the member is reached through base, so its accessors are called without a
+        /// virtual dispatch.
+        /// </summary>
+        protected bool BaseAccess;
+
+        protected bool IsBaseAccess()
+        {
+            return BaseAccess;
+        }
+
+        /// <summary>
+        /// An expression tree cannot hold a base access; building one for it stops here.
+        /// </summary>
+        protected void CheckBaseAccess(OptionSet options)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        /// <summary>
+        /// Resolves the instance the member is reached through, for reading, or for writing value.
+        /// </summary>
+        protected void RewriteTarget(OptionSet options, Expression2 value)
+        {
+            if (Target != null)
+                Target = Target.Resolve(options);
+        }
+
+        /// <summary>
+        /// Emits the instance; with leaveCopy a copy of it stays on the stack for a later store.
+        /// </summary>
+        protected void EmitTarget(ILWriter writer, bool leaveCopy)
+        {
+            if (Target == null)
+                return;
+            Target.Emit(writer);
+            if (leaveCopy)
+                writer.Emit(System.Reflection.Emit.OpCodes.Dup);
+        }
+
+        /// <summary>
+        /// Reads the property: the getter is called on the instance with the arguments. With
+        /// leaveCopy the value is duplicated so a copy stays on the stack after a later use.
+        /// </summary>
+        public virtual void EmitGetter(ILWriter writer, bool leaveCopy)
+        {
+            MethodCallEmitter call = default(MethodCallEmitter);
+            call.receiver = Target;
+            call.tailPrefix = IsBaseAccess();
+            call.Emit(writer, GetGetter(), GetArgumentList(), location);
+            if (leaveCopy)
+                writer.Emit(System.Reflection.Emit.OpCodes.Dup);
+        }
+
+        /// <summary>
+        /// Writes value to the property; with leaveCopy the written value is also the result, and
+        /// isCompound marks an assignment whose value reads the property first.
+        /// </summary>
+        public abstract void EmitAccess(ILWriter writer, Expression2 value, bool leaveCopy, bool isCompound);
+
+        /// <summary>
+        /// The expression-tree node that assigns value to the property.
+        /// </summary>
+        public abstract System.Linq.Expressions.Expression BuildPropertyAccess(BitFlags flags, Expression2 value);
+
+        public abstract string GetMemberName();
+
+        /// <summary>
+        /// Type arguments were written after the member's name; the subclass reports what that
+        /// means for its kind of member.
+        /// </summary>
+        public abstract void EmitName(OptionSet options, CodeModel2.TypeGroup group);
+
+        protected abstract NodeList GetArgumentList();
+
+        protected abstract void SetArgumentList(NodeList arguments);
+
+        protected abstract TypeInfo GetInstanceType();
+
+        public abstract bool IsReadOnly();
+
+        public abstract bool IsWritable();
+
+        public abstract string GetLookupKey();
+
+        /// <summary>
+        /// Whether the access can be replaced by something cheaper, such as its backing field, when
+        /// value is assigned.
+        /// </summary>
+        protected abstract bool CanReplace(OptionSet options, Expression2 value);
+
+        /// <summary>
+        /// Checks and records the use of the member at the given site.
+        /// </summary>
+        public abstract void EmitValue(OptionSet options, AccessSite site);
+    }
+}

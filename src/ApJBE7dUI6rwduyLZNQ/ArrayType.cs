@@ -1,0 +1,356 @@
+/*
+ * Base of declared type containers (classes, structs, interfaces and the nested types they
+ * hold): it keeps the TypeBuilder, the declared bases, the member nodes in declaration order and
+ * the enclosing container, and answers the name lookups code inside it makes (VisitContext).
+ * Partial declarations point at their primary part through V5RZZ0yZya().
+ */
+using System.Collections.Generic;
+using System.Reflection.Emit;
+using Descriptors2;
+using MemberModel;
+namespace ApJBE7dUI6rwduyLZNQ
+{
+	public abstract class ArrayType : CacheBackend, Reflection2.VisitContext
+	{
+		public TypeBuilder Builder;
+
+		// The declared base class and interfaces, null when none were written.
+		public TypeInfo[] ChildTypes;
+
+		protected List<CacheBackend> childNodes = new List<CacheBackend>();
+
+		// The resolved base class.
+		public TypeInfo Owner;
+
+		// This container's own type.
+		public TypeInfo Parent;
+
+		// The enclosing container, null at the top of a module.
+		public ArrayType HIY8SilY7q;
+
+		protected ArrayType primary;
+
+		protected TypeEmit.TypeParameterSet typeParameters;
+
+		public deAGXGyztDnnCg6w7SE.TypeKind Kind;
+
+		// The members declared here, by name, for lookups into the type while it is built.
+		protected O1ijN5Tl4jIwuC7wf63.BindingContext memberCache = new O1ijN5Tl4jIwuC7wf63.BindingContext();
+
+		public TypeBuilder jkIg5r5MKl
+		{
+			get { return Builder; }
+		}
+
+		public Metadata3.EmitContext GetOwner()
+		{
+			return module;
+		}
+
+		// Loaded: the TypeBuilder exists; ready: the type has been created.
+		public bool IsLoaded()
+		{
+			return Builder != null;
+		}
+
+		public bool IsReady()
+		{
+			return IsComplete();
+		}
+
+		public virtual string ToString2()
+		{
+			return GetName();
+		}
+
+		public virtual string MapName()
+		{
+			return GetName();
+		}
+
+		// The type being defined.
+		public TypeInfo GetDefinition()
+		{
+			return Parent;
+		}
+
+		public TypeInfo[] GetDeclaredInterfaces()
+		{
+			return ChildTypes;
+		}
+
+		public O1ijN5Tl4jIwuC7wf63.BindingContext nXfeu6NeXF()
+		{
+			return memberCache;
+		}
+
+		public O1ijN5Tl4jIwuC7wf63.BindingContext GetMemberCache()
+		{
+			return memberCache;
+		}
+
+		// The type as code inside it sees it (with its own type parameters as arguments).
+		public TypeInfo Ao0aM9IOQbc()
+		{
+			return Parent;
+		}
+
+		public TypeInfo GetCurrentType()
+		{
+			return Parent;
+		}
+
+		public TypeInfo kweelg6FpS()
+		{
+			return Parent;
+		}
+
+		public TypeInfo QeJe7AMrSK()
+		{
+			return Parent;
+		}
+
+		// The member list new declarations are added to.
+		public List<CacheBackend> YcEePfJ7lW()
+		{
+			return childNodes;
+		}
+
+		// Field initializers, run by the constructors in declaration order.
+		protected List<Pipeline.CompositeStage> initializers;
+
+		public void wgnZGRCa14(CacheBackend member, Pipeline.CompositeStage initializer)
+		{
+			if (initializers == null)
+			{
+				initializers = new List<Pipeline.CompositeStage>();
+			}
+			initializers.Add(initializer);
+		}
+
+		public List<Pipeline.CompositeStage> GetInitializers()
+		{
+			return initializers;
+		}
+
+		public ArrayType GetPartialContainer()
+		{
+			return V5RZZ0yZya();
+		}
+
+		public bool HasInstanceFields()
+		{
+			foreach (CacheBackend node in childNodes)
+			{
+				if (node is Checksums.ChecksumCalculator && !node.GetModifiers().HasFlag(ModifierFlags.ModifierFlags.STATIC))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		public void AddMember(CacheBackend member)
+		{
+			childNodes.Add(member);
+		}
+
+		public Sinks.DiagnosticSink Report()
+		{
+			return diagnostics;
+		}
+
+		// Takes the first declared base that is a class as the base type.
+		public void UpdateBaseType()
+		{
+			if (ChildTypes != null && ChildTypes.Length > 0 && ChildTypes[0] != null && ChildTypes[0].IsClass())
+			{
+				Owner = ChildTypes[0];
+			}
+		}
+
+		public List<CacheBackend> GetMembers()
+		{
+			return childNodes;
+		}
+
+		public IEnumerable<ArrayType> GetChildren()
+		{
+			foreach (CacheBackend node in childNodes)
+			{
+				ArrayType child = node as ArrayType;
+				if (child != null)
+				{
+					yield return child;
+				}
+			}
+		}
+
+		public Metadata3.EmitContext GetModule()
+		{
+			return module;
+		}
+
+		public Metadata3.EmitContext GetCompiler()
+		{
+			return module;
+		}
+
+		public Sinks.DiagnosticSink Reporter()
+		{
+			return diagnostics;
+		}
+
+		public Sinks.DiagnosticSink GetReport()
+		{
+			return diagnostics;
+		}
+
+		public Metadata3.EmitContext ModuleRegistry
+		{
+			get { return module; }
+		}
+
+		// The module, which keeps the attributes written for the assembly or module as a whole.
+		public Metadata3.EmitContext GetRegistry()
+		{
+			return module;
+		}
+
+		public Metadata3.EmitContext MemberRegistry()
+		{
+			return module;
+		}
+
+		// The primary part of a partial declaration; the container itself otherwise.
+		public ArrayType V5RZZ0yZya()
+		{
+			return primary ?? this;
+		}
+
+		// True for a secondary part of a partial declaration, which defers to its primary part.
+		public bool WPWeh8w8sV()
+		{
+			return primary != null && primary != this;
+		}
+
+		// True inside a generic type declaration.
+		public bool IsGenericContext()
+		{
+			return typeParameters != null || (HIY8SilY7q != null && HIY8SilY7q.IsGenericContext());
+		}
+
+		public TypeInfo GetBaseType()
+		{
+			return Owner;
+		}
+
+		public TypeEmit.TypeParameterSet GetMemberTable()
+		{
+			return typeParameters;
+		}
+
+		public TypeInfo[] OCkexVVWaS()
+		{
+			return ChildTypes;
+		}
+
+		// Set on the view a container is shown through; the root of a view tree carries one.
+		public object NraaoRYj7Nw()
+		{
+			return null;
+		}
+
+		public bool IsImported()
+		{
+			return Builder == null;
+		}
+
+		public bool IsComplete()
+		{
+			return Builder != null && Builder.IsCreated();
+		}
+
+		public override bool Define()
+		{
+			return true;
+		}
+
+		// Checks the members once the type is defined; containers with members override it.
+		public virtual void VerifyMembers()
+		{
+		}
+
+		public virtual bool IsResolved()
+		{
+			return Parent != null;
+		}
+
+		public virtual string GetDisplayName()
+		{
+			return GetName();
+		}
+
+		public virtual void Accept(ModuleArchive.ModuleArchive2 archive)
+		{
+			foreach (CacheBackend node in childNodes)
+			{
+				ArrayType child = node as ArrayType;
+				if (child != null)
+				{
+					child.Accept(archive);
+				}
+			}
+		}
+
+		public virtual TypeInfo GetDocumentRange()
+		{
+			return Parent;
+		}
+
+		public virtual TypeEmit.TypeParameterSet GetSourceSpan()
+		{
+			return typeParameters;
+		}
+
+		public virtual CacheBackend GetStringTable()
+		{
+			return this;
+		}
+
+		public virtual bool IsEmpty()
+		{
+			return false;
+		}
+
+		public virtual bool IsClosed()
+		{
+			return false;
+		}
+
+		public virtual bool IsFinalized()
+		{
+			return IsComplete();
+		}
+
+		public virtual Metadata3.EmitContext GetCursor()
+		{
+			return module;
+		}
+
+		public virtual MethodDispatch.CallContext LookupEntry(string name, int arity)
+		{
+			return HIY8SilY7q != null ? HIY8SilY7q.LookupEntry(name, arity) : null;
+		}
+
+		public virtual Syntax.ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)
+		{
+			return HIY8SilY7q != null ? HIY8SilY7q.EvaluateQuery(name, arity, kind, location) : null;
+		}
+
+		public virtual Syntax.ExpressionNode FindByName(string name)
+		{
+			return HIY8SilY7q != null ? HIY8SilY7q.FindByName(name) : null;
+		}
+	}
+}

@@ -1,0 +1,25 @@
+/*
+ * A use of a declared local as a value: loading it reads the local's slot. Made where the
+ * compiler itself refers to a local (a foreach variable, the exception of a generated catch).
+ */
+using BindingNodes;
+using Context;
+namespace Arguments
+{
+	public class ArgumentBinding : Trees2.Expression2
+	{
+		public readonly BindingNode Target;
+
+		public ArgumentBinding(BindingNode local, SourceLocation location)
+		{
+			Target = local;
+			this.location = location;
+			Type = local.Type;
+		}
+
+		public string Name()
+		{
+			return Target.GetName();
+		}
+	}
+}

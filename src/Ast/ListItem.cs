@@ -1,0 +1,153 @@
+/*
+ * One argument of a call: its expression and how it is passed (by value, ref, out, as the instance,
+ * or as a dynamic type name), and for named arguments the name and where it was written. Binding
+ * resolves the expression in place; analysis and emission go through the expression.
+ */
+using Context;
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using LfCKQxlS38jLdna0WE4;
+using Trees2;
+using Visitation2;
+
+namespace Ast
+{
+    public class ListItem
+    {
+        public enum ArgumentKind
+        {
+            None,
+            Ref,
+            Out,
+            Instance,
+            InstanceByReference,
+            DynamicTypeName
+        }
+
+        public Expression2 Expr;
+        public readonly ArgumentKind Kind;
+        public readonly string ItemName;
+        public readonly SourceLocation Location;
+
+        public ListItem(Expression2 expr)
+        {
+            Expr = expr;
+        }
+
+        public ListItem(Expression2 expr, ArgumentKind kind)
+        {
+            Expr = expr;
+            Kind = kind;
+        }
+
+        /// <summary>
+        /// A named argument.
+        /// </summary>
+        public ListItem(Expression2 expr, string name, SourceLocation location)
+        {
+            Expr = expr;
+            ItemName = name;
+            Location = location;
+        }
+
+        public Expression2 Ni55uFF5BU
+        {
+            get { return Expr; }
+        }
+
+        public TypeInfo Type
+        {
+            get { return Expr.Type; }
+        }
+
+        /// <summary>
+        /// Resolves the expression and keeps the result; null when it did not resolve.
+        /// </summary>
+        public Expression2 Bind(OptionSet options)
+        {
+            Expr = Expr.Resolve(options);
+            return Expr;
+        }
+
+        public bool TryBind(OptionSet options)
+        {
+            return Bind(options) != null;
+        }
+
+        /// <summary>
+        /// A dynamic argument is resolved once its expression is no longer a dynamic placeholder,
+        /// that is once it carries a type.
+        /// </summary>
+        public bool IsResolved()
+        {
+            return Expr != null && Expr.Type != null;
+        }
+
+        /// <summary>
+        /// Ref and out arguments must be assignable; that check and the others are the
+        /// expression's own, reached through its resolution.
+        /// </summary>
+        public void Validate(OptionSet options)
+        {
+            if (Expr.Type == null)
+                Expr = Expr.Resolve(options);
+        }
+
+        public void Analyze(CanHandleContext context)
+        {
+            Expr.Analyze(context);
+        }
+
+        public virtual void Emit(ILWriter writer)
+        {
+            Expr.Emit(writer);
+        }
+
+        public virtual void EmitValue(ILWriter writer)
+        {
+            Expr.Emit(writer);
+        }
+
+        /// <summary>
+        /// Emits the value into a new temporary and returns an argument that reads it back, so the
+        /// value can be used again without evaluating the expression twice. With keep the value is
+        /// also left on the stack.
+        /// </summary>
+        public virtual ListItem EmitToTemporary(ILWriter writer, bool keep)
+        {
+            Expr.Emit(writer);
+            if (keep)
+                writer.Emit(System.Reflection.Emit.OpCodes.Dup);
+            Binding.Binder temporary = new Binding.Binder(Type);
+            temporary.Store(writer);
+            return new ListItem(temporary, Kind);
+        }
+
+        /// <summary>
+        /// How the argument is named in messages: a method group by its kind, any other value by
+        /// the full name of its type.
+        /// </summary>
+        public string v0n5WZxuy8()
+        {
+            if (Expr.State == EmitState.MethodGroup)
+                return Expr.KindDescription();
+            return Expr.Type.GetFullName();
+        }
+
+        public virtual ListItem Clone(CloneContext context)
+        {
+            if (ItemName != null)
+                return new ListItem(Expr.Clone(context), ItemName, Location);
+            return new ListItem(Expr.Clone(context), Kind);
+        }
+
+        /// <summary>
+        /// Called when a second argument carries the same name as this one.
+        /// </summary>
+        protected virtual void WriteName(OptionSet options, string name)
+        {
+            options.GetSiblingCursor().ReportError(1740, Location, Messages.StringTable.Get(54682), name);
+        }
+    }
+}

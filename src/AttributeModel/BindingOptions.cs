@@ -1,0 +1,88 @@
+/*
+ * A constructor declaration: a method declaration without a return type whose builder is a
+ * ConstructorBuilder. Class and struct declarations also make one themselves when they need a
+ * default constructor.
+ */
+using System.Reflection;
+using System.Reflection.Emit;
+
+namespace AttributeModel
+{
+    public class BindingOptions : HrPCc1TyuJdlOR1vNAA.DescriptorBase
+    {
+        /// <summary>
+        /// The metadata name every instance constructor has, as member lookups ask for it.
+        /// </summary>
+        public static readonly string bBN4VDSnwgN = ConstructorInfo.ConstructorName;
+
+        public static readonly string ConstructorName = bBN4VDSnwgN;
+
+        public ConstructorBuilder Qt04VdaBpyx;
+
+        public BindingOptions(Emit.Generated.ProxyTypeBase owner, string name, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Signatures.MethodSignature parameters, Context.SourceLocation location)
+            : base(owner, null, modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(name, location), parameters, attributes)
+        {
+        }
+
+        public Signatures.MethodSignature GetParameters()
+        {
+            return vxx4w4plOsk;
+        }
+
+        public new bool IsStatic()
+        {
+            return (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0;
+        }
+
+        public ConstructorBuilder GetConstructorBuilder()
+        {
+            return Qt04VdaBpyx;
+        }
+
+        public override System.AttributeTargets GetAttributeTargets()
+        {
+            return System.AttributeTargets.Constructor;
+        }
+
+        public override void opPaoHAa3kZ()
+        {
+            if (X2C4wJpbE90 == null)
+            {
+                Qt04VdaBpyx.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
+            }
+        }
+
+        public override void Accept(App.Visitors.NodeVisitor visitor)
+        {
+            visitor.Visit(this);
+        }
+
+        public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+        {
+            Qt04VdaBpyx.SetCustomAttribute(constructor.GetConstructor(), data);
+        }
+
+        /// <summary>
+        /// Defines the ConstructorBuilder with the attributes MarkSpecialName computes plus
+        /// SpecialName and RTSpecialName.
+        /// </summary>
+        public override bool iQYaoXkXj2g()
+        {
+            if (!ShouldEmit() || !MarkSpecialName())
+            {
+                return false;
+            }
+
+            Descriptors2.TypeInfo[] parameterTypes = VRw4lzBsH2y();
+            System.Type[] clrTypes = new System.Type[parameterTypes.Length];
+            for (int i = 0; i < parameterTypes.Length; i++)
+            {
+                clrTypes[i] = parameterTypes[i].GetSystemType();
+            }
+
+            Qt04VdaBpyx = J2qWb4f34A.Builder.DefineConstructor(uyaW3PZh3w | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
+            spec.SetInfo(Qt04VdaBpyx);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,256 @@
+/*
+ * A local declared in a block: its name, type, where it was written and how it may be used (by
+ * reference, read-only, bound in a using or foreach, compiler generated). References to it are made
+ * through CreateReference; it gets its slot when it is first emitted or when a command, such as a
+ * hoisted field, takes over its storage.
+ */
+using App.Tree;
+using Context;
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using Trees2;
+
+namespace BindingNodes
+{
+    public class BindingNode : Diagnostics.DiagnosticContext, Symbols.NamedSymbol
+    {
+        [System.Flags]
+        public enum InvocationFlags
+        {
+            None = 0,
+            Bound = 1,
+            Local = 2,
+            Scoped = 4,
+            ReadOnly = 8,
+            Ref = 16,
+            Out = 32,
+            Deferred = 64,
+            DeferredBinding = 128,
+            PendingUpdate = 256,
+            Resolved = 512,
+            Inferred = 1024,
+            Constant = 2048,
+            Generated = 4096
+        }
+
+        /// <summary>
+        /// An expression that reads or writes the local; it has the local's type.
+        /// </summary>
+        public sealed class Reference : Expression2
+        {
+            private readonly BindingNode local;
+
+            public Reference(BindingNode local, SourceLocation location)
+            {
+                this.local = local;
+                this.location = location;
+                Type = local.Type;
+            }
+        }
+
+        private readonly LayoutNode scope;
+        private readonly string name;
+        private InvocationFlags flags;
+        private readonly SourceLocation position;
+        private object command;
+        private System.Reflection.Emit.LocalBuilder slot;
+        public TypeInfo Type;
+
+        /// <summary>
+        /// The definite-assignment entry of the local, made when it is resolved.
+        /// </summary>
+        public SymbolModel.SymbolEntry Info;
+
+        /// <summary>
+        /// The definite-assignment entry (Info), as the users of the block's `this` variable read it.
+        /// </summary>
+        public SymbolModel.SymbolEntry SymbolInfo
+        {
+            get { return Info; }
+        }
+
+        public BindingNode(LayoutNode scope, string name, SourceLocation position) : this(scope, name, InvocationFlags.None, position)
+        {
+        }
+
+        public BindingNode(LayoutNode scope, string name, InvocationFlags flags, SourceLocation position)
+        {
+            this.scope = scope;
+            this.name = name;
+            this.flags = flags;
+            this.position = position;
+        }
+
+        /// <summary>
+        /// A compiler-generated local of the given type, with no name of its own. Used is set when
+        /// the local counts as read already, so no unused warning is given.
+        /// </summary>
+        public static BindingNode Create(TypeInfo type, LayoutNode scope, SourceLocation position, bool used)
+        {
+            BindingNode local = new BindingNode(scope, null, InvocationFlags.Generated | (used ? InvocationFlags.Bound : InvocationFlags.None), position);
+            local.Type = type;
+            return local;
+        }
+
+        public static BindingNode CreateTemporary(TypeInfo type, LayoutNode scope, SourceLocation position, bool used)
+        {
+            return Create(type, scope, position, used);
+        }
+
+        public static BindingNode FromType(TypeInfo type, LayoutNode scope, SourceLocation position, bool used)
+        {
+            return Create(type, scope, position, used);
+        }
+
+        public static BindingNode eqK4FW5CtKA(TypeInfo type, LayoutNode scope, SourceLocation position, bool used)
+        {
+            return Create(type, scope, position, used);
+        }
+
+        public string GetName()
+        {
+            return name;
+        }
+
+        public string Name()
+        {
+            return name;
+        }
+
+        public SourceLocation GetPosition()
+        {
+            return position;
+        }
+
+        public override SourceLocation GetLocation()
+        {
+            return position;
+        }
+
+        /// <summary>
+        /// A declared local can always be referred to.
+        /// </summary>
+        public override bool IsAvailable()
+        {
+            return true;
+        }
+
+        public SourceLocation DeclaredAt()
+        {
+            return position;
+        }
+
+        public bool IsInferred()
+        {
+            return (flags & InvocationFlags.Inferred) != 0;
+        }
+
+        public bool IsConstant()
+        {
+            return (flags & InvocationFlags.Constant) != 0;
+        }
+
+        /// <summary>
+        /// A local is typed once its type is known, written or inferred.
+        /// </summary>
+        public bool IsTyped()
+        {
+            return Type != null;
+        }
+
+        public bool IsByRef()
+        {
+            return (flags & InvocationFlags.Ref) != 0;
+        }
+
+        public bool IsResolved()
+        {
+            return (flags & InvocationFlags.Resolved) != 0;
+        }
+
+        /// <summary>
+        /// Marks whether the local is bound to a value right now; a temporary is unbound once the
+        /// expression that used it is done.
+        /// </summary>
+        public void SetBound(bool value)
+        {
+            if (value)
+                flags |= InvocationFlags.Bound;
+            else
+                flags &= ~InvocationFlags.Bound;
+        }
+
+        public SymbolModel.SymbolEntry GetSymbol()
+        {
+            return Info;
+        }
+
+        /// <summary>
+        /// Prepares the flow analysis of the local: it gets the entry that tracks whether it has
+        /// been assigned.
+        /// </summary>
+        public void Resolve(Visitation.EmitContext context)
+        {
+            if (Info == null)
+                Info = new SymbolModel.SymbolEntry();
+        }
+
+        public void PrepareAnalysis(Visitation.EmitContext context)
+        {
+            Resolve(context);
+        }
+
+        public void MarkResolved()
+        {
+            flags |= InvocationFlags.Resolved;
+        }
+
+        /// <summary>
+        /// Hands the local's storage to a command, such as a field that replaces the local slot.
+        /// </summary>
+        public void SetCommand(object value)
+        {
+            command = value;
+        }
+
+        /// <summary>
+        /// A reference to this local at the given place.
+        /// </summary>
+        public override Expression2 CreateReference(OptionSet options, SourceLocation location)
+        {
+            return new Reference(this, location);
+        }
+
+        /// <summary>
+        /// Declares the local's slot in the method being written, once.
+        /// </summary>
+        public void Emit(ILWriter writer)
+        {
+            if (slot == null)
+                slot = writer.DeclareLocal(Type);
+        }
+
+        public void DeclareLocal(ILWriter writer)
+        {
+            Emit(writer);
+        }
+
+        /// <summary>
+        /// The local's slot; null until Emit has declared it.
+        /// </summary>
+        public System.Reflection.Emit.LocalBuilder GetSlot()
+        {
+            return slot;
+        }
+
+        /// <summary>
+        /// Stores the value on the stack into the local.
+        /// </summary>
+        public void PsMaMgmpL6J(ILWriter writer)
+        {
+            Emit(writer);
+            writer.Emit(System.Reflection.Emit.OpCodes.Stloc, slot);
+        }
+    }
+}

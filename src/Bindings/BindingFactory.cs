@@ -1,0 +1,30 @@
+/*
+ * Gives an expression another type without emitting any conversion: the value is emitted as it is
+ * and only the static type changes, as for a reference conversion or an integer widening that
+ * needs no opcode.
+ */
+using Descriptors2;
+using Trees2;
+
+namespace Bindings
+{
+    public class BindingFactory : Expression2
+    {
+        private readonly Expression2 child;
+
+        private BindingFactory(Expression2 child, TypeInfo type)
+        {
+            this.child = child;
+            Type = type;
+            location = child.GetLocation();
+        }
+
+        /// <summary>
+        /// Both arguments are typed object and cast here, as the conversion builders pass them.
+        /// </summary>
+        public static Expression2 Create(object expression, object targetType)
+        {
+            return new BindingFactory((Expression2)expression, (TypeInfo)targetType);
+        }
+    }
+}

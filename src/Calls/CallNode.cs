@@ -1,0 +1,172 @@
+/*
+ * Array creation with an initializer: new T[] { a, b }, new T[,] { { a, b }, { c, d } }, and the
+ * arrays the compiler builds itself (params arguments, collection values). The initializer's
+ * nesting gives the length of each dimension; every element is converted to the element type.
+ * Emit allocates the array (newarr, or the multi-dimensional constructor) and stores each
+ * element at its index.
+ */
+using System.Collections.Generic;
+using System.Reflection.Emit;
+using ArrayTypeProxies;
+using Blocks;
+using Context;
+using Data.Options;
+using Descriptors2;
+using Text.Chaining;
+using Trees2;
+
+namespace Calls
+{
+    public class CallNode : Expression2
+    {
+        /// <summary>
+        /// The element type as written; null for an implicitly typed array (new[] { .. }).
+        /// </summary>
+        protected Expression2 requestedType;
+        protected Fragment rankSpecifier;
+        protected CompiledBlock initializers;
+        protected int dimensions;
+        protected TypeInfo elementType;
+        /// <summary>
+        /// Length of each dimension, outermost first, as the initializer's nesting gives it.
+        /// </summary>
+        protected List<int> arguments;
+        /// <summary>
+        /// The initializer's elements in row-major order, after Rewrite.
+        /// </summary>
+        protected List<Expression2> elements;
+
+        public CallNode(Expression2 requestedType, Fragment rankSpecifier, CompiledBlock initializers, SourceLocation location)
+        {
+            this.requestedType = requestedType;
+            this.rankSpecifier = rankSpecifier;
+            this.initializers = initializers;
+            this.location = location;
+        }
+
+        /// <summary>
+        /// A one-dimensional array of requestedType holding the block's elements.
+        /// </summary>
+        public CallNode(Expression2 requestedType, CompiledBlock initializers, SourceLocation location)
+            : this(requestedType, Fragment.Create(1, location), initializers, location)
+        {
+        }
+
+        public override Expression2 Visit(OptionSet options)
+        {
+            if (type != null)
+            {
+                return this;
+            }
+            dimensions = rankSpecifier.Rank;
+            elementType = requestedType == null ? null : requestedType.Resolve(options, false);
+            if (elementType == null || !ResolveInitializers(options))
+            {
+                return null;
+            }
+            type = ArrayTypeProxy.GetOrCreateArrayTypeProxy(options.GetCursor(), elementType, dimensions);
+            State = EmitState.Value;
+            return this;
+        }
+
+        /// <summary>
+        /// Walks the initializer dimension by dimension, recording each dimension's length and
+        /// passing every element through Rewrite. False when a nested list is missing or when
+        /// sibling lists differ in length.
+        /// </summary>
+        protected bool ResolveInitializers(OptionSet options)
+        {
+            arguments = new List<int>();
+            elements = new List<Expression2>();
+            return initializers == null || CollectLevel(options, initializers, 0);
+        }
+
+        private bool CollectLevel(OptionSet options, CompiledBlock block, int depth)
+        {
+            if (arguments.Count == depth)
+            {
+                arguments.Add(block.Count);
+            }
+            else if (arguments[depth] != block.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < block.Count; i++)
+            {
+                if (depth + 1 < dimensions)
+                {
+                    CompiledBlock nested = block[i] as CompiledBlock;
+                    if (nested == null || !CollectLevel(options, nested, depth + 1))
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                Expression2 element = Rewrite(options, block[i]);
+                if (element == null)
+                {
+                    return false;
+                }
+                elements.Add(element);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Resolves one element and converts it to the element type.
+        /// </summary>
+        public override Expression2 Rewrite(OptionSet options, Expression2 value)
+        {
+            value = value.ResolveExpression(options);
+            if (value == null)
+            {
+                return null;
+            }
+            return BindingSupport.ExpressionBuilder.Convert(options, value, elementType, value.GetLocation());
+        }
+
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            ILGenerator il = writer.GetGenerator();
+            System.Type runtimeElement = elementType.TypeFromHandle();
+            ArrayTypeProxy arrayType = (ArrayTypeProxy)type;
+            for (int d = 0; d < dimensions; d++)
+            {
+                il.Emit(OpCodes.Ldc_I4, d < arguments.Count ? arguments[d] : 0);
+            }
+            if (dimensions == 1)
+            {
+                il.Emit(OpCodes.Newarr, runtimeElement);
+            }
+            else
+            {
+                il.Emit(OpCodes.Newobj, arrayType.GetConstructor());
+            }
+            int[] index = new int[dimensions];
+            for (int i = 0; i < elements.Count; i++)
+            {
+                il.Emit(OpCodes.Dup);
+                // Row-major position i split into one index per dimension.
+                int rest = i;
+                for (int d = dimensions - 1; d >= 0; d--)
+                {
+                    index[d] = rest % arguments[d];
+                    rest /= arguments[d];
+                }
+                for (int d = 0; d < dimensions; d++)
+                {
+                    il.Emit(OpCodes.Ldc_I4, index[d]);
+                }
+                elements[i].Emit(writer);
+                if (dimensions == 1)
+                {
+                    il.Emit(OpCodes.Stelem, runtimeElement);
+                }
+                else
+                {
+                    il.Emit(OpCodes.Call, arrayType.GetSetMethod());
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,299 @@
+/*
+ * Base of field declarations (source fields, constants, enum members and the fields the compiler
+ * adds to generated types). It holds the declared type expression, the name, the attributes, the
+ * initializer and, once defined, the FieldBuilder and the spec that member lookups find.
+ * DefineMembers resolves the field's type; Define then defines the field on the declaring type
+ * unless an override already did so.
+ */
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
+using Context;
+using Descriptors2;
+using TypeInfo = Descriptors2.TypeInfo;
+using eDFXroMjh9sgJBrG4ao;
+using Emit.Generated;
+using ItemRegistry;
+namespace Checksums
+{
+	public class ChecksumCalculator : MemberModel.CacheBackend
+	{
+		// The field spec member lookups find (a ValueHolder for constants).
+		public qthUJsKbGN9FWN4iZfm.CallbackHandle ygQk5B3QK1;
+
+		public FieldBuilder uowkVyfRrC;
+
+		// The initializer, null when the declaration has none.
+		public Trees2.Expression2 hPHkrQkWYt;
+
+		// Further declarators of the same declaration (int a, b;), null when there is one.
+		public List<KOXnEBKewMiGJULmyJa.Descriptor> v0LkbGPlTi;
+
+		protected readonly Syntax.ExpressionNode typeExpression;
+
+		protected readonly CacheOptions memberName;
+
+		protected readonly ItemCollection attributes;
+
+		protected int state;
+
+		private bool used;
+
+		private bool available;
+
+		public ChecksumCalculator(ProxyTypeBase owner, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, CacheOptions name, ItemCollection attributes)
+		{
+			J2qWb4f34A = owner;
+			typeExpression = type;
+			this.modifiers = modifiers;
+			memberName = name;
+			this.name = name.GetName();
+			location = name.GetLocation();
+			this.attributes = attributes;
+		}
+
+		protected FieldBuilder fieldBuilder
+		{
+			get { return uowkVyfRrC; }
+			set { uowkVyfRrC = value; }
+		}
+
+		protected qthUJsKbGN9FWN4iZfm.CallbackHandle spec
+		{
+			get { return ygQk5B3QK1; }
+			set { ygQk5B3QK1 = value; }
+		}
+
+		protected Trees2.Expression2 initialValue
+		{
+			get { return hPHkrQkWYt; }
+			set { hPHkrQkWYt = value; }
+		}
+
+		protected TypeInfo resolvedType
+		{
+			get { return LihWrgMHvn; }
+			set { LihWrgMHvn = value; }
+		}
+
+		public ProxyTypeBase Container
+		{
+			get { return J2qWb4f34A; }
+		}
+
+		// The declared name as written.
+		public string ynqkdDrjl4()
+		{
+			return name;
+		}
+
+		public CacheOptions GetDeclaredName()
+		{
+			return memberName;
+		}
+
+		public Syntax.ExpressionNode uNqWwtTFyI()
+		{
+			return typeExpression;
+		}
+
+		public ItemCollection YtjaM8i0P6B()
+		{
+			return attributes;
+		}
+
+		public string GetMemberName()
+		{
+			return name;
+		}
+
+		public TypeInfo GetMemberType()
+		{
+			return LihWrgMHvn;
+		}
+
+		public TypeInfo GetReturnType()
+		{
+			return LihWrgMHvn;
+		}
+
+		public TypeInfo GetOwner()
+		{
+			return J2qWb4f34A.Parent;
+		}
+
+		public qthUJsKbGN9FWN4iZfm.CallbackHandle GetSpec()
+		{
+			return ygQk5B3QK1;
+		}
+
+		public Trees2.Expression2 GetInitializer()
+		{
+			return hPHkrQkWYt;
+		}
+
+		public void SetInitializer(Trees2.Expression2 value)
+		{
+			hPHkrQkWYt = value;
+		}
+
+		public FieldInfo GetFieldInfo()
+		{
+			return uowkVyfRrC;
+		}
+
+		public FieldInfo LuJkl1YVWf()
+		{
+			return uowkVyfRrC;
+		}
+
+		public FieldInfo GetField()
+		{
+			return uowkVyfRrC;
+		}
+
+		// The field spec member lookups and emitters use.
+		public qthUJsKbGN9FWN4iZfm.CallbackHandle GetFieldHandle()
+		{
+			return ygQk5B3QK1;
+		}
+
+		// A field has no accessor body of its own.
+		public object GetImplementation()
+		{
+			return null;
+		}
+
+		public bool HasCustomAccessModifier()
+		{
+			return false;
+		}
+
+		public void MarkUsed()
+		{
+			used = true;
+		}
+
+		public void MarkUsed(Data.Options.OptionSet options, SourceLocation location)
+		{
+			used = true;
+		}
+
+		public bool IsStatic()
+		{
+			return (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0;
+		}
+
+		// Static fields belong to no instance (the option set's closed state must match).
+		public bool IsClosed()
+		{
+			return IsStatic();
+		}
+
+		public string MapName()
+		{
+			return name;
+		}
+
+		// A hoisted field of a state machine that may be handed out again.
+		public bool IsAvailable()
+		{
+			return available;
+		}
+
+		public void SetAvailable(bool value)
+		{
+			available = value;
+		}
+
+		public bool IsUsed()
+		{
+			return used;
+		}
+
+		// Resolves the declared type once; false when the type expression does not name a type.
+		public bool ResolveMemberType()
+		{
+			if (LihWrgMHvn == null && typeExpression != null)
+			{
+				LihWrgMHvn = typeExpression.Resolve(J2qWb4f34A, false);
+			}
+			return LihWrgMHvn != null;
+		}
+
+		public virtual bool DefineMembers()
+		{
+			if (!ResolveMemberType())
+			{
+				return false;
+			}
+			TypeInfo type = LihWrgMHvn;
+			if (type.RequiresCheck())
+			{
+				Check(location, name, type, Tkx8iTinMg());
+			}
+			return true;
+		}
+
+		public override bool Define()
+		{
+			if (!DefineMembers())
+			{
+				return false;
+			}
+			if (uowkVyfRrC == null)
+			{
+				uowkVyfRrC = J2qWb4f34A.Builder.DefineField(name, LihWrgMHvn.TypeFromHandle(), GetFieldAttributes());
+			}
+			return true;
+		}
+
+		protected FieldAttributes GetFieldAttributes()
+		{
+			FieldAttributes result = (modifiers & ModifierFlags.ModifierFlags.PUBLIC) != 0 ? FieldAttributes.Public : FieldAttributes.Private;
+			if ((modifiers & ModifierFlags.ModifierFlags.INTERNAL) != 0 && (modifiers & ModifierFlags.ModifierFlags.PUBLIC) == 0)
+			{
+				result = FieldAttributes.Assembly;
+			}
+			if ((modifiers & ModifierFlags.ModifierFlags.STATIC) != 0)
+			{
+				result |= FieldAttributes.Static;
+			}
+			if ((modifiers & ModifierFlags.ModifierFlags.READONLY) != 0)
+			{
+				result |= FieldAttributes.InitOnly;
+			}
+			return result;
+		}
+
+		// Writes a constant's value into the field; plain fields have none.
+		public virtual void ApplyConstantValue()
+		{
+		}
+
+		// Runs once the declaring type has been emitted.
+		public virtual void AfterEmit()
+		{
+		}
+
+		public override System.AttributeTargets GetAttributeTargets()
+		{
+			return System.AttributeTargets.Field;
+		}
+
+		public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+		{
+			uowkVyfRrC.SetCustomAttribute((ConstructorInfo)constructor.GetConstructor(), data);
+		}
+
+		// Reports a variable or field declared with a type that cannot hold values (a static
+		// class); the message is the type's name.
+		public static void Check(SourceLocation location, string name, TypeInfo type, Sinks.DiagnosticSink sink)
+		{
+			if (type.IsAbstract() && type.IsSealed())
+			{
+				sink.Report(723, location, "{0}", type.ToDisplayString());
+			}
+		}
+	}
+}

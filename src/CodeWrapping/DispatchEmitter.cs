@@ -1,0 +1,36 @@
+/*
+ * Object creation with a dynamic argument: the arguments, headed by the created type as the
+ * instance argument, go to the runtime binder, and the node is typed as the created type. It
+ * resolves to itself; emitting a runtime-binder call site is not part of this compiler, so its
+ * emission ends in the base's unsupported error.
+ */
+using Compilation;
+using Context;
+using Data.Options;
+using Descriptors2;
+
+namespace CodeWrapping
+{
+    public class DispatchEmitter : Trees2.Expression2
+    {
+        private readonly NodeList arguments;
+
+        public DispatchEmitter(TypeInfo type, NodeList arguments, SourceLocation location)
+            : base(location)
+        {
+            this.type = type;
+            this.arguments = arguments;
+        }
+
+        public NodeList GetArguments()
+        {
+            return arguments;
+        }
+
+        protected override Trees2.Expression2 ResolveNode(OptionSet options)
+        {
+            State = Trees2.EmitState.Value;
+            return this;
+        }
+    }
+}

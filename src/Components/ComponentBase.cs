@@ -1,0 +1,146 @@
+/*
+ * An access to a field: the field, and the instance it is read from or written to (none for a
+ * static field). A field of a struct that is a tracked variable takes part in definite assignment.
+ */
+using System.Reflection.Emit;
+using Checksums;
+using Context;
+using Data.Options;
+using DQt3pIdq8jZQtE08W4t;
+using Generics;
+using Trees2;
+using Visitation2;
+
+namespace Components
+{
+    public class ComponentBase : Expression2
+    {
+        private readonly ChecksumCalculator field;
+
+        /// <summary>
+        /// The instance the field is reached through; null for a static field.
+        /// </summary>
+        public Expression2 VjNfUrHync;
+
+        /// <summary>
+        /// The instance the field is reached through (VjNfUrHync under its plain name).
+        /// </summary>
+        public Expression2 Target
+        {
+            get { return VjNfUrHync; }
+            set { VjNfUrHync = value; }
+        }
+
+        public ComponentBase(ChecksumCalculator field, SourceLocation location)
+        {
+            this.field = field;
+            this.location = location;
+        }
+
+        /// <summary>
+        /// The declaration of the field being accessed.
+        /// </summary>
+        public ChecksumCalculator GetTarget()
+        {
+            return field;
+        }
+
+        /// <summary>
+        /// The type that declares the field.
+        /// </summary>
+        public Emit.Generated.ProxyTypeBase GetOwner()
+        {
+            return field.J2qWb4f34A;
+        }
+
+        /// <summary>
+        /// Whether the field is static, so no instance is needed.
+        /// </summary>
+        public bool OgWao7RXJB2()
+        {
+            return VjNfUrHync == null;
+        }
+
+        /// <summary>
+        /// Prepares the field to be assigned: the instance it is reached through is resolved.
+        /// </summary>
+        public Expression2 Prepare(OptionSet options, Expression2 value)
+        {
+            if (VjNfUrHync != null)
+                VjNfUrHync = VjNfUrHync.Resolve(options);
+            Type = field.GetMemberType();
+            return this;
+        }
+
+        /// <summary>
+        /// Read access: the instance is resolved and the access has the field's type.
+        /// </summary>
+        protected override Expression2 ResolveNode(OptionSet options)
+        {
+            if (VjNfUrHync != null)
+            {
+                VjNfUrHync = VjNfUrHync.Resolve(options);
+                if (VjNfUrHync == null)
+                    return null;
+            }
+            Type = field.GetMemberType();
+            State = EmitState.Variable;
+            return this;
+        }
+
+        /// <summary>
+        /// As the target of an assignment (the last step of the assignment chain): Prepare.
+        /// </summary>
+        public override Expression2 Rewrite(OptionSet options, Expression2 value)
+        {
+            return Prepare(options, value);
+        }
+
+        /// <summary>
+        /// Loads the field: the instance, if any, then ldfld; a static field with ldsfld.
+        /// </summary>
+        public override void Emit(ILWriter writer)
+        {
+            if (VjNfUrHync != null)
+            {
+                VjNfUrHync.Emit(writer);
+                writer.Emit(OpCodes.Ldfld, field.GetFieldInfo());
+                return;
+            }
+            writer.Emit(OpCodes.Ldsfld, field.GetFieldInfo());
+        }
+
+        /// <summary>
+        /// Stores value in the field: the instance, if any, then the value, then the store. With
+        /// leaveCopy the stored value is also left on the stack.
+        /// </summary>
+        public void EmitAccess(ILWriter writer, Expression2 value, bool leaveCopy, bool isCompound)
+        {
+            if (VjNfUrHync != null)
+                VjNfUrHync.Emit(writer);
+            value.Emit(writer);
+            if (leaveCopy)
+            {
+                writer.Emit(OpCodes.Dup);
+                Binding.Binder temporary = new Binding.Binder(value.Type);
+                temporary.Store(writer);
+                writer.Emit(VjNfUrHync == null ? OpCodes.Stsfld : OpCodes.Stfld, field.GetFieldInfo());
+                temporary.Emit(writer);
+                return;
+            }
+            writer.Emit(VjNfUrHync == null ? OpCodes.Stsfld : OpCodes.Stfld, field.GetFieldInfo());
+        }
+
+        /// <summary>
+        /// Records in the flow analysis that the field has been assigned, when it is a field of a
+        /// tracked struct variable.
+        /// </summary>
+        public void TrackAssignment(CanHandleContext context)
+        {
+            GenericParamRef variable = VjNfUrHync as GenericParamRef;
+            if (variable == null || variable.GetSymbol() == null)
+                return;
+            context.MarkAssigned(variable.GetSymbol(), field);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+/*
+ * An indexer declaration: a property reached with arguments, so besides its accessors it has a
+ * parameter list (pgr4X8ntQfu). All indexers of a type share one metadata name.
+ */
+namespace DSvpcJoWOVZRIasehkH
+{
+    public abstract class EmitHelper : MO1Eqt18IbyG4pjBDkK.CodeLengthSet
+    {
+        protected Signatures.MethodSignature parameters;
+
+        /// <summary>
+        /// The indexer's parameters.
+        /// </summary>
+        public Signatures.MethodSignature pgr4X8ntQfu()
+        {
+            return parameters;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+/*
+ * ProxyTypeEmitter's constructor and the conversion step of its value: a constant field is a
+ * field declaration whose initialiser must reduce to a constant of the field's type. Enum members
+ * override ResolveMember to keep their value enum-typed.
+ */
+using Data.Options;
+using Dynamic.Conversion;
+
+namespace DynamicEmit
+{
+    public partial class ProxyTypeEmitter
+    {
+        public ProxyTypeEmitter(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
+            : base(owner, type, modifiers, name, attributes)
+        {
+        }
+
+        /// <summary>
+        /// The constant value converted to the field's type; null when no conversion exists.
+        /// </summary>
+        public virtual ValueNode ResolveMember(OptionSet options, ValueNode value)
+        {
+            return value.GetOrCreateConversion(options, GetMemberType());
+        }
+    }
+}

@@ -1,0 +1,38 @@
+/*
+ * Base of nodes that wrap one operand and add instructions after it (conversions): the operand
+ * is kept in jkbymJGGYM, WriteTo emits it, the flow pass and cloning go through to it.
+ */
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using LfCKQxlS38jLdna0WE4;
+using Trees2;
+using Visitation2;
+
+namespace EBWHqPW0AONoywNvRLU
+{
+	public abstract class EmitterBase : Expression2
+	{
+		protected Expression2 jkbymJGGYM;
+
+		protected EmitterBase(Expression2 operand, TypeInfo type) : base(operand.GetLocation())
+		{
+			jkbymJGGYM = operand;
+			this.type = type;
+		}
+
+		public override void WriteTo(ILWriter writer)
+		{
+			jkbymJGGYM.Emit(writer);
+		}
+
+		public override void Analyze(CanHandleContext context)
+		{
+			jkbymJGGYM.Analyze(context);
+		}
+
+		protected override void CloneInto(CloneContext context, Expression2 target)
+		{
+			((EmitterBase)target).jkbymJGGYM = jkbymJGGYM.Clone(context);
+		}
+	}
+}

@@ -1,0 +1,177 @@
+/*
+ * ProxyTypeBase as the definition behind its TypeInfo (FieldSource and ICustomAttributes): a
+ * compiled declaration answers from its modifiers and base type, is never imported, nullable,
+ * an array or generic-instance element, and keeps no attribute-derived facts beyond its lookup
+ * cache, which Reset and Refresh drop.
+ */
+using System;
+using Descriptors2;
+using EMWBtC2Ae10MjWSPnUc;
+using TreeModel;
+
+namespace Emit.Generated
+{
+	public abstract partial class ProxyTypeBase
+	{
+		IDescriptor FieldSource.Descriptor()
+		{
+			return null;
+		}
+
+		bool FieldSource.IsNullable()
+		{
+			return false;
+		}
+
+		bool FieldSource.IsStatic()
+		{
+			return (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0;
+		}
+
+		bool FieldSource.IsAbstract()
+		{
+			return (modifiers & ModifierFlags.ModifierFlags.ABSTRACT) != 0;
+		}
+
+		/// <summary>
+		/// ComImport is never set on a compiled declaration.
+		/// </summary>
+		bool FieldSource.f56aoKfHBtL()
+		{
+			return false;
+		}
+
+		bool FieldSource.I2Zaox1gQlR()
+		{
+			return false;
+		}
+
+		bool FieldSource.UnjaosJJmqj()
+		{
+			return false;
+		}
+
+		bool FieldSource.sfSaoLNIOUS()
+		{
+			return false;
+		}
+
+		string FieldSource.Suffix()
+		{
+			return GetName();
+		}
+
+		int FieldSource.Rank()
+		{
+			return 0;
+		}
+
+		TreeNode[] FieldSource.Arguments()
+		{
+			return null;
+		}
+
+		TreeNode[] FieldSource.EwJaoAW9YEo()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// The base class.
+		/// </summary>
+		TypeInfo FieldSource.Parent()
+		{
+			return Owner;
+		}
+
+		TypeInfo FieldSource.ElementType()
+		{
+			return null;
+		}
+
+		string FieldSource.FullName()
+		{
+			return GetName();
+		}
+
+		AttributeUsageAttribute FieldSource.GetAttributeUsage(ComparisonSupport.CustomAttributeBase attribute)
+		{
+			return null;
+		}
+
+		bool FieldSource.IsAssignableFrom(IDescriptor descriptor)
+		{
+			return false;
+		}
+
+		NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b FieldSource.Assembly()
+		{
+			return GetOwner().my345nNXEd4();
+		}
+
+		/// <summary>
+		/// A compiled declaration's type parameters are declared on it, not read from metadata.
+		/// </summary>
+		TreeNode[] FieldSource.GetTypeParameters()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// The type this declaration builds.
+		/// </summary>
+		TypeInfo FieldSource.GetBuilderType()
+		{
+			return Parent;
+		}
+
+		/// <summary>
+		/// The interfaces the declaration lists.
+		/// </summary>
+		System.Collections.Generic.IList<TypeInfo> FieldSource.GetInterfaces()
+		{
+			return GetDeclaredInterfaces();
+		}
+
+		/// <summary>
+		/// Compiled from source.
+		/// </summary>
+		bool FieldSource.xKaa6NSYxL8()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// A compiled declaration has no module reader behind it.
+		/// </summary>
+		object FieldSource.OUAaoEJemg7()
+		{
+			return null;
+		}
+
+		bool e2FVNPMyeKI2MNVgxT8.ICustomAttributes.IsReadOnly()
+		{
+			return false;
+		}
+
+		ObsoleteAttribute e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetObsolete()
+		{
+			return null;
+		}
+
+		bool? e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetFlag()
+		{
+			return null;
+		}
+
+		void e2FVNPMyeKI2MNVgxT8.ICustomAttributes.Reset()
+		{
+			memberCache.Clear();
+		}
+
+		void e2FVNPMyeKI2MNVgxT8.ICustomAttributes.Refresh()
+		{
+			memberCache.Clear();
+		}
+	}
+}

@@ -1,0 +1,199 @@
+/*
+ * A method group: the candidate methods a name found, with the instance they are called on
+ * (Target, also reached as Instance; null for static calls). RewriteNode picks the method the
+ * arguments fit through kQ6lLEiph6qBvDDEKMl.CollectionNode and narrows the group to it; EmitCall
+ * emits the call of the chosen method on Target. The static factories make a group of one method.
+ */
+using System.Collections.Generic;
+using CallEmission;
+using Compilation;
+using Context;
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using kQ6lLEiph6qBvDDEKMl;
+using Metadata2;
+using Storage2;
+namespace Expressions2
+{
+	public class ExpressionNode : Trees2.Expression2
+	{
+		protected IList<ArrayNode> candidates;
+
+		// The type the methods were looked up in.
+		protected TypeInfo queriedType;
+
+		protected AttributeBuilderSource best;
+
+		public Trees2.Expression2 Target;
+
+		public ExpressionNode(ArrayNode member, TypeInfo queriedType, SourceLocation location) : this(new ArrayNode[] { member }, queriedType, location)
+		{
+		}
+
+		public ExpressionNode(IList<ArrayNode> candidates, TypeInfo queriedType, SourceLocation location)
+		{
+			this.candidates = candidates;
+			this.queriedType = queriedType;
+			this.location = location;
+			best = candidates.Count == 1 ? candidates[0] as AttributeBuilderSource : null;
+		}
+
+		public Trees2.Expression2 Instance
+		{
+			get { return Target; }
+			set { Target = value; }
+		}
+
+		// Explicit type arguments written with the name, null when there are none.
+		public CodeModel2.TypeGroup Operand;
+
+		// The receiver is reached through a null-conditional access (?.).
+		protected bool conditionalReceiver;
+
+		// The receiver is written as base.
+		protected bool baseAccess;
+
+		public Trees2.Expression2 CachedValue
+		{
+			get { return Target; }
+			set { Target = value; }
+		}
+
+		public TypeInfo DeclaringType
+		{
+			get { return queriedType; }
+		}
+
+		public string GetOperatorName()
+		{
+			return candidates.Count > 0 ? candidates[0].GetName() : null;
+		}
+
+		public string Name()
+		{
+			return GetOperatorName();
+		}
+
+		// The chosen method (the only candidate before a choice is made).
+		public AttributeBuilderSource GetSource()
+		{
+			return best;
+		}
+
+		public bool HasConditionalAccess()
+		{
+			return conditionalReceiver;
+		}
+
+		// Calls to a method marked conditional on an undefined symbol are dropped; no symbols are
+		// defined here, so none is excluded.
+		public bool IsConditionallyExcluded()
+		{
+			return false;
+		}
+
+		// A struct receiver is passed by address.
+		public bool NeedsAddress()
+		{
+			return Target != null && Target.Type != null && Target.Type.IsValueType();
+		}
+
+		// A call through base. runs the named method without virtual dispatch.
+		public bool IsNonVirtual()
+		{
+			return baseAccess;
+		}
+
+		public bool IsByReference()
+		{
+			return conditionalReceiver;
+		}
+
+		public Trees2.Expression2 VjNfUrHync
+		{
+			get { return Target; }
+			set { Target = value; }
+		}
+
+		public static ExpressionNode Create(ArrayNode method, TypeInfo queriedType, SourceLocation location)
+		{
+			return new ExpressionNode(method, queriedType, location);
+		}
+
+		public static ExpressionNode Call(ArrayNode method, TypeInfo queriedType, SourceLocation location)
+		{
+			return new ExpressionNode(method, queriedType, location);
+		}
+
+		public static ExpressionNode CreateCall(ArrayNode method, TypeInfo queriedType, SourceLocation location)
+		{
+			return new ExpressionNode(method, queriedType, location);
+		}
+
+		public static ExpressionNode CreateBuiltin(ArrayNode method, TypeInfo queriedType, SourceLocation location)
+		{
+			return new ExpressionNode(method, queriedType, location);
+		}
+
+		public static ExpressionNode Tng7l9Mw66(ArrayNode method, TypeInfo queriedType, SourceLocation location)
+		{
+			return new ExpressionNode(method, queriedType, location);
+		}
+
+		public AttributeBuilderSource GetBestCandidate()
+		{
+			return best;
+		}
+
+		// The return type of the chosen method, or of the only candidate before a choice is made.
+		public TypeInfo GetCandidateReturnType()
+		{
+			return best == null ? null : best.GetElementType();
+		}
+
+		// Extension method groups answer true and supply their candidates through GetMethods.
+		public virtual bool CanIntercept()
+		{
+			return false;
+		}
+
+		public virtual IList<ArrayNode> GetMethods(TypeInfo type)
+		{
+			return candidates;
+		}
+
+		// The group to try when this one has no applicable method (further extension scopes).
+		public virtual ExpressionNode CreateChild(OptionSet options)
+		{
+			return null;
+		}
+
+		// A method group cannot be traced as a value (nameof and expression trees).
+		public virtual void EmitTrace(OptionSet options, LookupModes.AccessSite site)
+		{
+		}
+
+		public virtual ExpressionNode RewriteNode(OptionSet options, ref NodeList arguments, CollectionNode.IExpressionVisitor visitor, CollectionNode.ePeMW9i0K3nAgA4cRgk mode)
+		{
+			CollectionNode resolver = new CollectionNode(GetMethods(queriedType) ?? candidates, mode, location);
+			resolver.Handler = visitor;
+			AttributeBuilderSource chosen = resolver.FQ27TVtGEc<AttributeBuilderSource>(options, ref arguments);
+			if (chosen == null)
+			{
+				ExpressionNode child = CreateChild(options);
+				return child == null ? null : child.RewriteNode(options, ref arguments, visitor, mode);
+			}
+			best = chosen;
+			Type = chosen.GetElementType();
+			return this;
+		}
+
+		public void EmitCall(ILWriter writer, NodeList arguments, bool discardResult)
+		{
+			MethodCallEmitter emitter = new MethodCallEmitter();
+			emitter.receiver = best.IsStatic() ? null : Target;
+			emitter.EmitCore(writer, best, arguments, discardResult, location);
+		}
+	}
+}

@@ -1,0 +1,152 @@
+/*
+ * The names in force in one namespace part of a source file: the namespace it declares, its using
+ * aliases, and the enclosing scope. It is a container like a type declaration, so the visitor walks
+ * the types declared in it. Lookups try the declared namespace and its parents first, then the
+ * aliases, and last the enclosing scope.
+ */
+using System.Collections.Generic;
+using ApJBE7dUI6rwduyLZNQ;
+using Context;
+using Descriptors2;
+using eDFXroMjh9sgJBrG4ao;
+using Lookup;
+using MemberModel;
+using MethodDispatch;
+using Reflection2;
+using Syntax;
+using TypeEmit;
+using VVWfsQTRl5ZQW3oEKJ1;
+
+namespace Hosting
+{
+    public class BindingScope : ArrayType
+    {
+        private readonly LookupScope declared;
+        private readonly CacheOptions name;
+        private readonly Dictionary<string, ExpressionNode> aliases = new Dictionary<string, ExpressionNode>();
+
+        /// <summary>
+        /// The scope this one is nested in; null at the top of a file.
+        /// </summary>
+        public readonly VisitContext bvn4rfvTZuU;
+
+        public BindingScope(Metadata3.EmitContext host, LookupScope declared, CacheOptions name, VisitContext parent)
+        {
+            module = host;
+            this.declared = declared;
+            this.name = name;
+            bvn4rfvTZuU = parent;
+        }
+
+        public Metadata3.EmitContext Host()
+        {
+            return module;
+        }
+
+        /// <summary>
+        /// A simple name looked up among the members that `using static` directives of the
+        /// enclosing namespace parts import. The namespace parts built here record no static
+        /// imports, so there is never such a member and the result is null.
+        /// </summary>
+        public static Trees2.Expression2 Lookup(Data.Options.OptionSet options, string name, int arity, SourceLocation location)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The namespace that this part of the file declares.
+        /// </summary>
+        public LookupScope jIR4rGykQyc()
+        {
+            return declared;
+        }
+
+        /// <summary>
+        /// The declared namespace name; each link names one more enclosing level.
+        /// </summary>
+        public CacheOptions KyJ8v4JUUG()
+        {
+            return name;
+        }
+
+        /// <summary>
+        /// The target of a using alias of that name; null when there is none.
+        /// </summary>
+        public ExpressionNode E6P4r2tftTg(string alias)
+        {
+            ExpressionNode target;
+            return aliases.TryGetValue(alias, out target) ? target : null;
+        }
+
+        /// <summary>
+        /// A type of that name, without type arguments, in the declared namespace, else through
+        /// an alias.
+        /// </summary>
+        public ExpressionNode LookupType(string typeName)
+        {
+            ExpressionNode found = declared.iVw4DfbZ4Zp(this, typeName, 0, BindingKind.Type, SourceLocation.None);
+            return found ?? E6P4r2tftTg(typeName);
+        }
+
+        /// <summary>
+        /// The extension methods of that name and arity for calls on target, searched from the
+        /// given level of enclosing namespaces outwards. No extension methods are looked up in
+        /// namespaces here, so there are none.
+        /// </summary>
+        public CallContext ResolveCall(VisitContext target, string methodName, int arity, int position)
+        {
+            return null;
+        }
+
+        // A namespace part of a file sits in no type, type parameter list or member.
+        public override TypeInfo GetDocumentRange() { return null; }
+        public override TypeParameterSet GetSourceSpan() { return null; }
+        public override CacheBackend GetStringTable() { return null; }
+        public override bool IsFinalized() { return false; }
+
+        public override string GetName()
+        {
+            return declared.GetDisplayName();
+        }
+
+        /// <summary>
+        /// No member is declared directly in a namespace part.
+        /// </summary>
+        public override CallContext LookupEntry(string entryName, int arity)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Looks the name up in the declared namespace, then among the aliases, then in each
+        /// enclosing namespace, and last in the enclosing scope.
+        /// </summary>
+        public override ExpressionNode EvaluateQuery(string lookupName, int arity, BindingKind kind, SourceLocation location)
+        {
+            ExpressionNode found = declared.iVw4DfbZ4Zp(this, lookupName, arity, kind, location) ?? E6P4r2tftTg(lookupName);
+            for (LookupScope parent = declared.b3j4DLKedSG(); found == null && parent != null; parent = parent.b3j4DLKedSG())
+                found = parent.iVw4DfbZ4Zp(this, lookupName, arity, kind, location);
+            if (found != null || bvn4rfvTZuU == null)
+                return found;
+            return bvn4rfvTZuU.EvaluateQuery(lookupName, arity, kind, location);
+        }
+
+        public override ExpressionNode FindByName(string typeName)
+        {
+            return LookupType(typeName);
+        }
+
+        /// <summary>
+        /// A namespace takes no attributes.
+        /// </summary>
+        public override System.AttributeTargets GetAttributeTargets()
+        {
+            return (System.AttributeTargets)0;
+        }
+
+        public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+        {
+            throw new System.NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,324 @@
+/*
+ * A block with parameters (a method or lambda body): it hosts the blocks nested in it, which name
+ * it as their Context. Each parameter has a ReporterBinding, the entry that stands for it among
+ * the block's names. The outermost host (a Targets.AttributeTarget, reached by GetEmitter)
+ * keeps the names and labels of the whole body and the sink that diagnostics go to.
+ */
+using System.Collections.Generic;
+using App.Tree;
+using Context;
+using Diagnostics;
+using Scopes;
+using Signatures;
+namespace Hosting
+{
+	public class EmitterHost : EmitNodes.EmitNodeType
+	{
+		/// <summary>
+		/// The entry a parameter has among the names of its block: slot Index of the host's
+		/// signature.
+		/// </summary>
+		public class ReporterBinding : DiagnosticContext
+		{
+			public readonly EmitterHost Host;
+
+			public readonly int Index;
+
+			public ReporterBinding(EmitterHost host, int index)
+			{
+				Host = host;
+				Index = index;
+			}
+
+			public yQSiTq12uwquu6rRWQX.Argument Parameter
+			{
+				get { return Host.Signature[Index]; }
+			}
+
+			public override SourceLocation GetLocation()
+			{
+				return Host.Key;
+			}
+		}
+
+		public MethodSignature Signature;
+
+		public ReporterBinding[] Bindings;
+
+		protected Sinks.DiagnosticSink reporter;
+
+		protected Targets.EmitTarget target;
+
+		private Dictionary<string, DiagnosticContext> names;
+
+		private Dictionary<string, ScopeEntry> labels;
+
+		private bool capturesThis;
+
+		private bool isAsync;
+
+		private Targets.AttributeTarget includedFrom;
+
+		// The generated type that holds this body's captured variables, null until one is made.
+		protected Scopes.EmitScope scope;
+
+		public EmitterHost() : this(null, SourceLocation.None, SourceLocation.None)
+		{
+		}
+
+		public EmitterHost(LayoutNode parent, SourceLocation start, SourceLocation end) : base(parent, start, end)
+		{
+			Context = this;
+		}
+
+		public EmitterHost(LayoutNode parent, MethodSignature signature, SourceLocation start, LayoutNode.NodeFlags flags) : base(parent, start, SourceLocation.None)
+		{
+			Context = this;
+			this.flags |= flags;
+			Signature = signature;
+			if (signature != null)
+			{
+				Bindings = new ReporterBinding[signature.GetCount()];
+				for (int i = 0; i < Bindings.Length; i++)
+				{
+					Bindings[i] = new ReporterBinding(this, i);
+				}
+			}
+		}
+
+		// The outermost host of the body, which holds its names, labels and diagnostics.
+		public Targets.AttributeTarget GetEmitter()
+		{
+			EmitterHost host = this;
+			while (host.Parent != null && host.Parent.Context != null)
+			{
+				host = host.Parent.Context;
+			}
+			return host as Targets.AttributeTarget;
+		}
+
+		public Targets.AttributeTarget GetContext()
+		{
+			return GetEmitter();
+		}
+
+		public Targets.AttributeTarget GetDeclaringTarget()
+		{
+			return GetEmitter();
+		}
+
+		public MethodSignature GetSignature()
+		{
+			return Signature;
+		}
+
+		public MethodSignature GetItems()
+		{
+			return Signature;
+		}
+
+		public Sinks.DiagnosticSink GetReporter()
+		{
+			EmitterHost top = GetEmitter();
+			return top != null ? top.reporter : reporter;
+		}
+
+		public Sinks.DiagnosticSink GetDiagnostics()
+		{
+			return GetReporter();
+		}
+
+		// Declares a local name of the body; a second declaration of the same name is reported
+		// through the declaring block's Write.
+		public void Emit(string name, DiagnosticContext variable, bool flag)
+		{
+			if (names == null)
+			{
+				names = new Dictionary<string, DiagnosticContext>();
+			}
+			if (names.ContainsKey(name))
+			{
+				Write(name, variable);
+				return;
+			}
+			names.Add(name, variable);
+		}
+
+		// Appends a statement to the body (a lambda's single return, a query clause's result).
+		public void Emit(CodeModel.CodeNode statement)
+		{
+			AppendChild(statement);
+		}
+
+		public void Register(string name, DiagnosticContext variable, bool flag)
+		{
+			Emit(name, variable, flag);
+		}
+
+		// Declares a label of the body.
+		public void Register(string name, ScopeEntry entry)
+		{
+			if (labels == null)
+			{
+				labels = new Dictionary<string, ScopeEntry>();
+			}
+			if (labels.ContainsKey(name))
+			{
+				WriteAt(name, entry.Target);
+				return;
+			}
+			labels.Add(name, entry);
+		}
+
+		// Finds the label a goto in block names; null when the body declares none of that name.
+		public ScopeEntry Lookup(string name, LayoutNode block)
+		{
+			EmitterHost top = GetEmitter() ?? this;
+			ScopeEntry entry;
+			if (top.labels != null && top.labels.TryGetValue(name, out entry))
+			{
+				return entry;
+			}
+			return null;
+		}
+
+		// Set once the body has been checked (CanApply ran).
+		public bool IsResolved()
+		{
+			return (flags & LayoutNode.NodeFlags.Checked) != 0;
+		}
+
+		// Appends a statement to the body.
+		public void Ex24CbfL2SR(CodeModel.CodeNode statement)
+		{
+			AppendChild(statement);
+		}
+
+		// The outermost block, where `this` of the member lives.
+		public Targets.AttributeTarget CreateTarget()
+		{
+			return GetEmitter();
+		}
+
+		// A body already checked is not checked again.
+		public bool IsTerminal()
+		{
+			return IsResolved();
+		}
+
+		public bool EmitScope(Visitation.EmitContext context)
+		{
+			return CanApply(context);
+		}
+
+		public QeA0fnKvjbD54yZCTKH.ExpressionNode VisitNode(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+		{
+			return Transform(state);
+		}
+
+		// True when control can reach the closing brace, so a body with a result type lacks a
+		// return there.
+		public bool RequiresValue()
+		{
+			return (flags & LayoutNode.NodeFlags.FallsThrough) != 0;
+		}
+
+		// A reference to parameter index of this body.
+		public ParameterNode GetParameter(int index, SourceLocation location)
+		{
+			return new ParameterNode(this, index, location);
+		}
+
+		public Trees2.Expression2 CreateReference(int index, SourceLocation location)
+		{
+			return GetParameter(index, location);
+		}
+
+		// The parameter slot of the given parameter of this body, null when it is not one of them.
+		public ParameterNode ForArgument(yQSiTq12uwquu6rRWQX.Argument parameter)
+		{
+			for (int i = 0; Signature != null && i < Signature.GetCount(); i++)
+			{
+				if (Signature[i] == parameter)
+				{
+					return GetParameter(i, Key);
+				}
+			}
+			return null;
+		}
+
+		// The reference to the given parameter of this body, null when it is not one of them.
+		public Trees2.Expression2 Lookup(yQSiTq12uwquu6rRWQX.Argument parameter)
+		{
+			for (int i = 0; Signature != null && i < Signature.GetCount(); i++)
+			{
+				if (Signature[i] == parameter)
+				{
+					return GetParameter(i, Key);
+				}
+			}
+			return null;
+		}
+
+		// The member body this host captures from (a lambda inside that member).
+		public void Include(Targets.AttributeTarget member)
+		{
+			includedFrom = member;
+		}
+
+		public Targets.AttributeTarget GetIncluded()
+		{
+			return includedFrom;
+		}
+
+		// A copy of the body for one trial bind of a lambda, so the original stays unbound.
+		public EmitNodes.EmitNodeType Specialize(ref HashSet<BindingNodes.BindingNode> bindings)
+		{
+			return (EmitNodes.EmitNodeType)Clone(new LfCKQxlS38jLdna0WE4.CloneContext());
+		}
+
+		// The body as an expression tree (a lambda converted to an expression type) is not built
+		// here.
+		public Trees2.Expression2 Evaluate(Data.Options.OptionSet options)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		// Building the async state machine around a lambda body is not done here.
+		public EmitterHost Rebind(Data.Options.OptionSet options, Metadata3.EmitContext module, MethodSignature signature, Descriptors2.TypeInfo targetType, Descriptors2.TypeInfo type, SourceLocation location)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public Targets.EmitTarget GetTarget()
+		{
+			return target;
+		}
+
+		public Scopes.EmitScope GetScope()
+		{
+			return scope;
+		}
+
+		// An async body needs a state machine target built around it.
+		public bool RequiresTarget()
+		{
+			return isAsync;
+		}
+
+		public void SetAsync()
+		{
+			isAsync = true;
+		}
+
+		public bool IsCapturingThis()
+		{
+			return capturesThis;
+		}
+
+		public void SetCapturingThis()
+		{
+			capturesThis = true;
+		}
+	}
+}

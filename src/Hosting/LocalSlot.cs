@@ -1,0 +1,51 @@
+/*
+ * A compiler-made local of a body used as a value (a temporary that holds a state machine's
+ * result, or the state machine itself): it declares its slot when first emitted and loads the
+ * value or, for a call on a struct, its address.
+ */
+using System.Reflection.Emit;
+using App.Tree;
+using BindingNodes;
+using Context;
+using DQt3pIdq8jZQtE08W4t;
+using JsGdx7KuSjImLkxCiUQ;
+namespace Hosting
+{
+	public class LocalSlot : Trees2.Expression2, O5tjZ3WUbmD2l2lhOuF.BoxingSite
+	{
+		private readonly BindingNode local;
+
+		public LocalSlot(BindingNode local, SourceLocation location)
+		{
+			this.local = local;
+			this.location = location;
+			Type = local.Type;
+		}
+
+		public static LocalSlot Create(Descriptors2.TypeInfo type, LayoutNode block, SourceLocation location, bool writeToSymbols)
+		{
+			return new LocalSlot(BindingNode.FromType(type, block, location, writeToSymbols), location);
+		}
+
+		public BindingNode GetLocal()
+		{
+			return local;
+		}
+
+		public void EmitLoad(ILWriter writer, EmitFlags flags)
+		{
+			local.Emit(writer);
+			writer.EmitLocal((flags & EmitFlags.Address) != 0 ? OpCodes.Ldloca : OpCodes.Ldloc, local.GetSlot());
+		}
+
+		public void EmitWithTarget(ILWriter writer, EmitFlags flags)
+		{
+			EmitLoad(writer, flags);
+		}
+
+		public override void Emit(ILWriter writer)
+		{
+			EmitLoad(writer, EmitFlags.None);
+		}
+	}
+}

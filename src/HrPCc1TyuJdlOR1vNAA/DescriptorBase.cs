@@ -1,0 +1,267 @@
+/*
+ * Base of method-like declarations (operators, constructors, compiler-declared methods): the
+ * declared return type, the parameter signature, the body block and the MethodAttributes and
+ * MethodBuilder they produce. ShouldEmit runs the checks before definition, MarkSpecialName
+ * computes the attributes, and WriteDefinition puts applied attributes on the builder.
+ */
+using System.Reflection;
+using System.Reflection.Emit;
+using TypeInfo = Descriptors2.TypeInfo;
+
+namespace HrPCc1TyuJdlOR1vNAA
+{
+    public abstract class DescriptorBase : agZypmd0NLwhnKu75fo.AttributeSpec
+    {
+        /// <summary>
+        /// The body; null for declarations without one.
+        /// </summary>
+        public Targets.AttributeTarget X2C4wJpbE90;
+
+        /// <summary>
+        /// The return type as written.
+        /// </summary>
+        protected Syntax.ExpressionNode zc0WD3uvhX;
+
+        /// <summary>
+        /// The parameters.
+        /// </summary>
+        public Signatures.MethodSignature vxx4w4plOsk;
+
+        /// <summary>
+        /// Filled by MarkSpecialName; kinds add their own bits after the base call.
+        /// </summary>
+        protected MethodAttributes uyaW3PZh3w;
+
+        protected MethodBuilder builder;
+
+        /// <summary>
+        /// This declaration as callers bind it; its MethodBase is set once the builder exists.
+        /// </summary>
+        protected Metadata2.AttributeBuilderSource spec;
+
+        public Metadata2.AttributeBuilderSource GetTarget()
+        {
+            return spec;
+        }
+
+        /// <summary>
+        /// Set when the attribute that the registry's ninth slot names was applied; that attribute
+        /// is recorded here instead of being emitted.
+        /// </summary>
+        protected bool hasSlot09Attribute;
+
+        protected DescriptorBase(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, Signatures.MethodSignature parameters, ItemRegistry.ItemCollection attributes)
+        {
+            this.J2qWb4f34A = owner;
+            this.zc0WD3uvhX = returnType;
+            this.modifiers = modifiers;
+            this.vxx4w4plOsk = parameters;
+            SetHandler(attributes);
+            this.cacheOptions = name;
+            if (name != null)
+            {
+                this.name = name.GetName();
+                this.location = name.GetLocation();
+            }
+            this.spec = new Metadata2.AttributeBuilderSource(this, parameters);
+        }
+
+        protected readonly eDFXroMjh9sgJBrG4ao.CacheOptions cacheOptions;
+
+        /// <summary>
+        /// The parameter types, in order.
+        /// </summary>
+        public TypeInfo[] VRw4lzBsH2y()
+        {
+            return vxx4w4plOsk.vDN49BcqYP9();
+        }
+
+        /// <summary>
+        /// The resolved return type.
+        /// </summary>
+        public TypeInfo Oc2agu0sYeb()
+        {
+            return zceao9qtbu6();
+        }
+
+        /// <summary>
+        /// The parameters.
+        /// </summary>
+        public Signatures.MethodSignature BYdag5B9DMN()
+        {
+            return vxx4w4plOsk;
+        }
+
+        /// <summary>
+        /// The method's own type parameters.
+        /// </summary>
+        public TypeEmit.TypeParameterSet NraaoRYj7Nw()
+        {
+            return GetGenericArguments();
+        }
+
+        /// <summary>
+        /// Replaces the body; null leaves the method without one.
+        /// </summary>
+        public void IiRWVZ13Q6(Targets.AttributeTarget block)
+        {
+            X2C4wJpbE90 = block;
+        }
+
+        /// <summary>
+        /// Emits the method. A method without a body (delegate members, extern methods) is
+        /// implemented by the runtime; kinds with bodies override this to write their IL.
+        /// </summary>
+        public virtual void opPaoHAa3kZ()
+        {
+            ApplyPendingFlags();
+            if (X2C4wJpbE90 == null && (uyaW3PZh3w & MethodAttributes.Abstract) == 0)
+            {
+                builder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
+            }
+        }
+
+        /// <summary>
+        /// Refuses a return type that may not be returned: the type is recorded as the related
+        /// symbol and the declaration is not defined.
+        /// </summary>
+        public static void kqm4wRnXY1m(Context.SourceLocation location, TypeInfo returnType, Sinks.DiagnosticSink sink)
+        {
+            sink.BbP4BXOnDa0(returnType);
+            throw new System.NotSupportedException(returnType.MapName());
+        }
+
+        /// <summary>
+        /// A declaration with neither a body nor the abstract or extern modifier: the defining
+        /// part of a partial method.
+        /// </summary>
+        public bool IsPartialDefinition()
+        {
+            return X2C4wJpbE90 == null && (modifiers & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.EXTERN)) == 0;
+        }
+
+        public MethodBuilder rFA4wTAJSrr()
+        {
+            return builder;
+        }
+
+        public void yZG4wcXRZbY()
+        {
+            hasSlot09Attribute = true;
+        }
+
+        public override System.AttributeTargets GetAttributeTargets()
+        {
+            return System.AttributeTargets.Method;
+        }
+
+        public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+        {
+            builder.SetCustomAttribute(constructor.GetConstructor(), data);
+        }
+
+        /// <summary>
+        /// Resolves the return type into LihWrgMHvn; false when it names no type. Kinds with a
+        /// fixed return type set it themselves.
+        /// </summary>
+        protected virtual bool LoadState()
+        {
+            if (LihWrgMHvn == null && zc0WD3uvhX != null)
+            {
+                LihWrgMHvn = zc0WD3uvhX.Resolve(J2qWb4f34A, false);
+            }
+            return LihWrgMHvn != null;
+        }
+
+        /// <summary>
+        /// Work left pending until emission (XM38zvBRQT's Pending flag); the base has none.
+        /// </summary>
+        protected virtual bool ApplyPendingFlags()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// The checks before definition; false leaves the declaration undefined.
+        /// </summary>
+        public virtual bool ShouldEmit()
+        {
+            return CheckMemberAccess();
+        }
+
+        /// <summary>
+        /// Computes uyaW3PZh3w from the modifiers; false when the declaration cannot be emitted.
+        /// </summary>
+        protected virtual bool MarkSpecialName()
+        {
+            MethodAttributes result = MethodAttributes.HideBySig;
+            ModifierFlags.ModifierFlags access = modifiers & ModifierFlags.ModifierFlags.AccessibilityMask;
+            if (access == ModifierFlags.ModifierFlags.PUBLIC)
+            {
+                result |= MethodAttributes.Public;
+            }
+            else if (access == ModifierFlags.ModifierFlags.PROTECTED)
+            {
+                result |= MethodAttributes.Family;
+            }
+            else if (access == ModifierFlags.ModifierFlags.INTERNAL)
+            {
+                result |= MethodAttributes.Assembly;
+            }
+            else if (access == (ModifierFlags.ModifierFlags.PROTECTED | ModifierFlags.ModifierFlags.INTERNAL))
+            {
+                result |= MethodAttributes.FamORAssem;
+            }
+            else
+            {
+                result |= MethodAttributes.Private;
+            }
+
+            if ((modifiers & ModifierFlags.ModifierFlags.STATIC) != 0)
+            {
+                result |= MethodAttributes.Static;
+            }
+
+            if ((modifiers & ModifierFlags.ModifierFlags.ABSTRACT) != 0)
+            {
+                result |= MethodAttributes.Abstract | MethodAttributes.Virtual;
+            }
+
+            uyaW3PZh3w = result;
+            return true;
+        }
+
+        /// <summary>
+        /// The member this declaration implements explicitly, also returned through owner; null
+        /// when it implements none. handled is left to the kinds that look further.
+        /// </summary>
+        protected virtual Storage2.ArrayNode ResolveOwner(out Storage2.ArrayNode owner, ref bool handled)
+        {
+            owner = IsExplicitImpl ? QrtW4sVE6j : null;
+            return owner;
+        }
+
+        /// <summary>
+        /// Defines the MethodBuilder on the declaring type's builder; false when the checks fail.
+        /// </summary>
+        public virtual bool iQYaoXkXj2g()
+        {
+            if (!LoadState() || !ShouldEmit() || !MarkSpecialName())
+            {
+                return false;
+            }
+
+            TypeInfo[] parameterTypes = VRw4lzBsH2y();
+            System.Type[] clrTypes = new System.Type[parameterTypes.Length];
+            for (int i = 0; i < parameterTypes.Length; i++)
+            {
+                clrTypes[i] = parameterTypes[i].GetSystemType();
+            }
+
+            builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
+            spec.SetInfo(builder);
+            spec.SetElementType(LihWrgMHvn);
+            return true;
+        }
+    }
+}

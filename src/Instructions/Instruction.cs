@@ -1,0 +1,119 @@
+/*
+ * A catch clause of a try statement: the exception type it catches (none means every exception),
+ * the variable the exception is stored in (optional) and the handler block. Filters written after
+ * the clause are kept as entries.
+ */
+using System.Collections.Generic;
+using System.Reflection.Emit;
+using CodeModel;
+using Context;
+using DQt3pIdq8jZQtE08W4t;
+using EmitNodes;
+namespace Instructions
+{
+	public class Instruction : CodeNode
+	{
+		private EmitNodeType block;
+
+		private Syntax.ExpressionNode typeExpression;
+
+		private Descriptors2.TypeInfo caughtType;
+
+		private BindingNodes.BindingNode binding;
+
+		private List<object> entries;
+
+		public Instruction(EmitNodeType block, SourceLocation location)
+		{
+			this.block = block;
+			Target = location;
+		}
+
+		public void SetExpression(Syntax.ExpressionNode type)
+		{
+			typeExpression = type;
+		}
+
+		public void AddBinding(BindingNodes.BindingNode variable)
+		{
+			binding = variable;
+		}
+
+		public BindingNodes.BindingNode GetBinding()
+		{
+			return binding;
+		}
+
+		public void AddEntry(object entry)
+		{
+			if (entries == null)
+			{
+				entries = new List<object>();
+			}
+			entries.Add(entry);
+		}
+
+		public override bool CanApply(Visitation.EmitContext context)
+		{
+			if (typeExpression != null)
+			{
+				caughtType = typeExpression.Resolve(context, false);
+				if (caughtType == null)
+				{
+					return false;
+				}
+				if (binding != null)
+				{
+					binding.Type = caughtType;
+				}
+			}
+			return block == null || block.CanApply(context);
+		}
+
+		// The caught exception is on the stack when the handler starts: it goes into the
+		// variable, or is dropped.
+		protected override void EmitBody(ILWriter writer)
+		{
+			if (caughtType != null)
+			{
+				writer.BeginCatchBlock(caughtType);
+			}
+			else
+			{
+				writer.BeginCatchBlock(typeof(object));
+			}
+			if (binding != null)
+			{
+				binding.Emit(writer);
+				binding.PsMaMgmpL6J(writer);
+			}
+			else
+			{
+				writer.Emit(OpCodes.Pop);
+			}
+			if (block != null)
+			{
+				block.Generate(writer);
+			}
+		}
+
+		protected override bool TryMatch(Visitation2.CanHandleContext context)
+		{
+			return block != null && block.Match(context);
+		}
+
+		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeNode target)
+		{
+			Instruction copy = (Instruction)target;
+			if (block != null)
+			{
+				copy.block = cloneContext.MapRoot(block);
+			}
+		}
+
+		public override object Accept(App.Visitors.NodeVisitor visitor)
+		{
+			return visitor.Visit(this);
+		}
+	}
+}

@@ -1,0 +1,12 @@
+/*
+ * A name written in the source, alone or after a dot, possibly with type arguments: the form that
+ * a member or type is looked up by, and that nameof takes.
+ */
+using Syntax;
+
+namespace LookupModes
+{
+    public abstract class AccessSite : ExpressionNode
+    {
+    }
+}

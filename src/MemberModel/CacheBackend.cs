@@ -1,0 +1,376 @@
+/*
+ * Base of every declared member (type, method, field, property...): its name, location,
+ * modifiers, parent declaration and bookkeeping flags, with the validation and description steps
+ * that declarations override.
+ */
+using Descriptors2;
+
+namespace MemberModel
+{
+    public abstract class CacheBackend : LAGbpMl7ehLMrm3ihES.BetL6VJug1bForuRZPv, Reflection2.VisitContext
+    {
+        /// <summary>
+        /// How a member came to be.
+        /// </summary>
+        [System.Flags]
+        public enum EntryFlags
+        {
+            None = 0,
+            Generated = 1 << 0,
+        }
+
+        /// <summary>
+        /// Facts learnt while merging declarations of the same kind.
+        /// </summary>
+        [System.Flags]
+        public enum KindFlags
+        {
+            None = 0,
+            Merged = 1 << 0,
+        }
+
+        /// <summary>
+        /// Work still to do on the member.
+        /// </summary>
+        [System.Flags]
+        public enum XBGXMRMtp3aFcgnFg1W
+        {
+            None = 0,
+            Pending = 1 << 0,
+        }
+
+        protected string name;
+        protected Context.SourceLocation location;
+        protected ModifierFlags.ModifierFlags modifiers;
+        protected KindFlags kindFlags;
+        protected TypeInfo handle;
+        public EntryFlags Flags;
+        public CacheBackend Parent;
+        /// <summary>
+        /// Work still to do on the member (Pending until its signature is checked).
+        /// </summary>
+        public XBGXMRMtp3aFcgnFg1W XM38zvBRQT;
+        /// <summary>
+        /// The generated type that declares the member.
+        /// </summary>
+        public Emit.Generated.ProxyTypeBase J2qWb4f34A;
+        /// <summary>
+        /// The member's type once resolved.
+        /// </summary>
+        public TypeInfo LihWrgMHvn;
+        /// <summary>
+        /// Compilation the member belongs to and where its diagnostics go; members without their
+        /// own take their parent's.
+        /// </summary>
+        protected Metadata3.EmitContext module;
+        protected Sinks.DiagnosticSink diagnostics;
+
+        public Metadata3.EmitContext WQja61UN5vD()
+        {
+            return module == null && Parent != null ? Parent.WQja61UN5vD() : module;
+        }
+
+        /// <summary>
+        /// The compilation (module) the member belongs to, under the names callers use.
+        /// </summary>
+        public Metadata3.EmitContext ModuleRegistry
+        {
+            get { return WQja61UN5vD(); }
+        }
+
+        /// <summary>
+        /// The binder the member's declarations are bound with: its compilation.
+        /// </summary>
+        public Collections2.Binder GetBinder()
+        {
+            return WQja61UN5vD();
+        }
+
+        /// <summary>
+        /// The compilation's current scope (it gives the pipeline stage).
+        /// </summary>
+        public Metadata3.EmitContext GetOptions()
+        {
+            return WQja61UN5vD().GetScope();
+        }
+
+        public Metadata3.PredefinedMembers fR0457L91DA()
+        {
+            return WQja61UN5vD().fR0457L91DA();
+        }
+
+        public Metadata3.EmitContext GetState()
+        {
+            return WQja61UN5vD();
+        }
+
+        public Metadata3.EmitContext GetTypeSystem()
+        {
+            return WQja61UN5vD();
+        }
+
+        public Sinks.DiagnosticSink Tkx8iTinMg()
+        {
+            return diagnostics == null && Parent != null ? Parent.Tkx8iTinMg() : diagnostics;
+        }
+
+        public Sinks.DiagnosticSink GetDiagnostics()
+        {
+            return Tkx8iTinMg();
+        }
+
+        public TypeInfo zceao9qtbu6()
+        {
+            return LihWrgMHvn;
+        }
+
+        public ModifierFlags.ModifierFlags gFT8yvuNrQ()
+        {
+            return modifiers;
+        }
+
+        public void Cqk8fBhxIj(ModifierFlags.ModifierFlags value)
+        {
+            modifiers = value;
+        }
+
+        public virtual string GetName()
+        {
+            return name;
+        }
+
+        // As a lookup context a member answers like the type that declares it; type
+        // declarations and members with type parameters override the parts they add.
+
+        private Reflection2.VisitContext DeclaringContext()
+        {
+            object outer = (object)J2qWb4f34A ?? Parent;
+            return ReferenceEquals(outer, this) ? null : outer as Reflection2.VisitContext;
+        }
+
+        public virtual TypeInfo GetDocumentRange()
+        {
+            Reflection2.VisitContext outer = DeclaringContext();
+            return outer == null ? handle : outer.GetDocumentRange();
+        }
+
+        public virtual TypeEmit.TypeParameterSet GetSourceSpan()
+        {
+            Reflection2.VisitContext outer = DeclaringContext();
+            return outer == null ? null : outer.GetSourceSpan();
+        }
+
+        public virtual CacheBackend GetStringTable()
+        {
+            return this;
+        }
+
+        public virtual bool IsEmpty()
+        {
+            Reflection2.VisitContext outer = DeclaringContext();
+            return outer != null && outer.IsEmpty();
+        }
+
+        public virtual bool IsClosed()
+        {
+            Reflection2.VisitContext outer = DeclaringContext();
+            return outer != null && outer.IsClosed();
+        }
+
+        /// <summary>
+        /// A static member has no instance to reach.
+        /// </summary>
+        public virtual bool IsFinalized()
+        {
+            return (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0;
+        }
+
+        public virtual Metadata3.EmitContext GetCursor()
+        {
+            return WQja61UN5vD();
+        }
+
+        public virtual MethodDispatch.CallContext LookupEntry(string name, int arity)
+        {
+            Reflection2.VisitContext outer = DeclaringContext();
+            return outer == null ? null : outer.LookupEntry(name, arity);
+        }
+
+        public virtual Syntax.ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)
+        {
+            Reflection2.VisitContext outer = DeclaringContext();
+            return outer == null ? null : outer.EvaluateQuery(name, arity, kind, location);
+        }
+
+        public virtual Syntax.ExpressionNode FindByName(string name)
+        {
+            Reflection2.VisitContext outer = DeclaringContext();
+            return outer == null ? null : outer.FindByName(name);
+        }
+
+        public string GetSimpleName()
+        {
+            return name;
+        }
+
+        public Context.SourceLocation GetLocation()
+        {
+            return location;
+        }
+
+        public Context.SourceLocation irVa6s446EH()
+        {
+            return location;
+        }
+
+        public ModifierFlags.ModifierFlags GetModifiers()
+        {
+            return modifiers;
+        }
+
+        public void MarkVirtual()
+        {
+            modifiers |= ModifierFlags.ModifierFlags.VIRTUAL;
+        }
+
+        /// <summary>
+        /// An abstract or extern member has no body of its own.
+        /// </summary>
+        public bool IsImplemented()
+        {
+            return (modifiers & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.EXTERN)) == 0;
+        }
+
+        public CacheBackend GetDeclaringType()
+        {
+            return Parent;
+        }
+
+        /// <summary>
+        /// The type the member stands for or belongs to.
+        /// </summary>
+        public TypeInfo GetHandle()
+        {
+            return handle;
+        }
+
+        public virtual bool IsSameKind(CacheBackend kind)
+        {
+            return kind != null && kind.GetType() == GetType();
+        }
+
+        public virtual bool Validate()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Defines the member; kinds with something to define override it.
+        /// </summary>
+        public virtual bool Define()
+        {
+            return Validate();
+        }
+
+        /// <summary>
+        /// True when type is at least as visible as the member that uses it: a public member
+        /// may only use public types.
+        /// </summary>
+        public bool Ve18GRh5m7(TypeInfo type)
+        {
+            if (type == null || (modifiers & ModifierFlags.ModifierFlags.PUBLIC) == 0)
+            {
+                return true;
+            }
+            return type.IsBuiltIn() || type.IsGenericParameter() || (type.GetModifiers() & ModifierFlags.ModifierFlags.PUBLIC) != 0;
+        }
+
+        /// <summary>
+        /// Records that the member's signature has been checked.
+        /// </summary>
+        public void y258TWXZKX()
+        {
+            XM38zvBRQT &= ~XBGXMRMtp3aFcgnFg1W.Pending;
+        }
+
+        /// <summary>
+        /// Whether the asynchronous companions of a delegate are left out; the compiler always
+        /// makes them.
+        /// </summary>
+        public bool QYw8tyPwQi()
+        {
+            return false;
+        }
+
+        public bool IsGeneric()
+        {
+            return handle != null && handle.IsGeneric();
+        }
+
+        public virtual void Accept(App.Visitors.NodeVisitor visitor)
+        {
+        }
+
+        /// <summary>
+        /// Writes the member's symbol records; members that have none (most kinds) write
+        /// nothing, and the kinds with records override this.
+        /// </summary>
+        public virtual void Accept(ModuleArchive.ModuleArchive2 archive)
+        {
+            // Nothing to record for a member without symbol records.
+        }
+
+        /// <summary>
+        /// A tree builder for the member's bodies; without a symbol index no sequence points are
+        /// recorded.
+        /// </summary>
+        public TreeBuilding.TreeBuilder CreateTreeBuilder()
+        {
+            return new TreeBuilding.TreeBuilder(null);
+        }
+
+        /// <summary>
+        /// The member's name with its parents in front, as diagnostics quote it.
+        /// </summary>
+        public virtual string Describe()
+        {
+            if (Parent == null)
+            {
+                return GetName();
+            }
+            return Parent.Describe() + Messages.StringTable.Get(25006) + GetName();
+        }
+
+        public string ToDisplayString()
+        {
+            return Describe();
+        }
+
+        public virtual string FormatDetails()
+        {
+            return Describe();
+        }
+
+        public virtual string DescribeSignature()
+        {
+            return Describe();
+        }
+
+        /// <summary>
+        /// The text diagnostics quote for the member.
+        /// </summary>
+        public string VjeaM38mrsI()
+        {
+            return Describe();
+        }
+
+        /// <summary>
+        /// What documentation ids put in front of the member's name; kinds that have one override
+        /// this.
+        /// </summary>
+        public virtual string GetPrefix()
+        {
+            return string.Empty;
+        }
+    }
+}

@@ -1,0 +1,271 @@
+/*
+ * A bound method or constructor as emission sees it: the member model of a method, holding the
+ * reflection object (MethodInfo or ConstructorInfo, a builder while the method is being emitted)
+ * that IL and custom-attribute blobs refer to.
+ */
+using System.Reflection;
+
+namespace Metadata2
+{
+    public class AttributeBuilderSource : Storage2.ArrayNode, IAttributeSource
+    {
+        /// <summary>
+        /// The MethodInfo or ConstructorInfo this method emits as; null until it is defined.
+        /// </summary>
+        protected MethodBase info;
+
+        /// <summary>
+        /// The parameter list.
+        /// </summary>
+        protected QaTqLB1EvvyuDneDeVP.ContextHandle parameters;
+
+        /// <summary>
+        /// Set when this method is a property or event accessor.
+        /// </summary>
+        protected bool isAccessor;
+
+        /// <summary>
+        /// The declaration this method was compiled from; null for imported methods.
+        /// </summary>
+        protected MemberModel.CacheBackend definition;
+
+        public AttributeBuilderSource()
+        {
+        }
+
+        public AttributeBuilderSource(MemberModel.CacheBackend definition, QaTqLB1EvvyuDneDeVP.ContextHandle parameters)
+        {
+            this.definition = definition;
+            this.parameters = parameters;
+            if (definition != null)
+            {
+                SetName(definition.GetName());
+            }
+        }
+
+        public MemberModel.CacheBackend GetDefinition()
+        {
+            return definition;
+        }
+
+        public MemberModel.CacheBackend GetMemberDefinition()
+        {
+            return definition;
+        }
+
+        public QaTqLB1EvvyuDneDeVP.ContextHandle GetContext()
+        {
+            return parameters;
+        }
+
+        /// <summary>
+        /// The return type.
+        /// </summary>
+        public Descriptors2.TypeInfo GetOwner()
+        {
+            return GetElementType();
+        }
+
+        public QaTqLB1EvvyuDneDeVP.ContextHandle GetParameters()
+        {
+            return parameters;
+        }
+
+        /// <summary>
+        /// The method as diagnostics name it.
+        /// </summary>
+        public string ToString2()
+        {
+            return VjeaM38mrsI();
+        }
+
+        /// <summary>
+        /// The name as declared, before any accessor or interface prefix.
+        /// </summary>
+        public string GetDeclaredName()
+        {
+            return GetMemberName();
+        }
+
+        public MethodBase GetMetaInfo()
+        {
+            return info;
+        }
+
+        public QaTqLB1EvvyuDneDeVP.ContextHandle KQba6DhrOSg()
+        {
+            return parameters;
+        }
+
+        public void SetParameters(QaTqLB1EvvyuDneDeVP.ContextHandle value)
+        {
+            parameters = value;
+        }
+
+        public void XsE0Z6ECSp(bool value)
+        {
+            isAccessor = value;
+        }
+
+        public bool IsAccessor()
+        {
+            return isAccessor;
+        }
+
+        public ModifierFlags.ModifierFlags kTV0r8li2E()
+        {
+            return modifiers;
+        }
+
+        /// <summary>
+        /// The emitted member, as a MethodBase; callers cast it to the kind they expect.
+        /// </summary>
+        public MethodBase NcX4wliuHOS()
+        {
+            return info;
+        }
+
+        /// <summary>
+        /// This generic method instantiated with typeArguments: same name, parameters and
+        /// modifiers, and the constructed MethodInfo. context is the generic context the
+        /// arguments are read in.
+        /// </summary>
+        public AttributeBuilderSource MakeGeneric(object context, Descriptors2.TypeInfo[] typeArguments)
+        {
+            System.Type[] types = new System.Type[typeArguments.Length];
+            for (int i = 0; i < typeArguments.Length; i++)
+            {
+                types[i] = typeArguments[i].GetSystemType();
+            }
+            AttributeBuilderSource result = (AttributeBuilderSource)MemberwiseClone();
+            result.info = ((MethodInfo)info).MakeGenericMethod(types);
+            result.typeArguments = typeArguments;
+            return result;
+        }
+
+        public void SetInfo(MethodBase value)
+        {
+            info = value;
+        }
+
+        public MethodBase GetInfo()
+        {
+            return info;
+        }
+
+        /// <summary>
+        /// The constructor SetCustomAttribute needs; throws InvalidCastException when this method
+        /// is not a constructor.
+        /// </summary>
+        public ConstructorInfo GetConstructor()
+        {
+            return (ConstructorInfo)info;
+        }
+
+        public MethodInfo GetMethod()
+        {
+            return (MethodInfo)info;
+        }
+
+        /// <summary>
+        /// The type arguments of a generic method instantiated by MakeGeneric; null otherwise.
+        /// </summary>
+        protected Descriptors2.TypeInfo[] typeArguments;
+
+        public Descriptors2.TypeInfo[] GetTypeArguments()
+        {
+            return typeArguments;
+        }
+
+        /// <summary>
+        /// A generic method, instantiated or not.
+        /// </summary>
+        public bool IsGeneric()
+        {
+            return GetCount() > 0 || typeArguments != null;
+        }
+
+        public bool IsVirtual()
+        {
+            return (modifiers & (ModifierFlags.ModifierFlags.VIRTUAL | ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.OVERRIDE)) != 0;
+        }
+
+        public QaTqLB1EvvyuDneDeVP.ContextHandle GetParameterList()
+        {
+            return parameters;
+        }
+
+        public MethodBase GetMethodBase()
+        {
+            return info;
+        }
+
+        public AttributeBuilderSource Instantiate(object context, Descriptors2.TypeInfo[] typeArguments)
+        {
+            return MakeGeneric(context, typeArguments);
+        }
+
+        /// <summary>
+        /// Whether code bound with options may call this method: public and internal methods
+        /// always (one assembly is compiled), others only from inside their declaring type.
+        /// </summary>
+        public bool IsAccessibleFrom(Data.Options.OptionSet options)
+        {
+            if ((modifiers & (ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.INTERNAL)) != 0)
+            {
+                return true;
+            }
+            return ReferenceEquals(GetDeclaringType(), options.GetDocumentRange());
+        }
+
+        /// <summary>
+        /// Reports at location the use of this method when it is marked obsolete. Only imported
+        /// methods carry readable attributes; methods being compiled are not checked here.
+        /// </summary>
+        public void Check(Data.Options.OptionSet options, Context.SourceLocation location)
+        {
+            if (info == null || info is System.Reflection.Emit.MethodBuilder || info is System.Reflection.Emit.ConstructorBuilder)
+            {
+                return;
+            }
+            System.ObsoleteAttribute obsolete = (System.ObsoleteAttribute)System.Attribute.GetCustomAttribute(info, typeof(System.ObsoleteAttribute), false);
+            if (obsolete != null)
+            {
+                Diagnostics2.ObsoleteReporter.ReportObsolete(obsolete, VjeaM38mrsI(), location, options.GetSiblingCursor());
+            }
+        }
+
+        public MethodInfo GetMethodInfo()
+        {
+            return (MethodInfo)info;
+        }
+
+        public Descriptors2.TypeInfo GetReturnType()
+        {
+            return GetElementType();
+        }
+
+        /// <summary>
+        /// The return value as a parameter-like slot: its type.
+        /// </summary>
+        public ReturnValue GetReturnInfo()
+        {
+            return new ReturnValue(GetElementType());
+        }
+
+        public sealed class ReturnValue
+        {
+            private readonly Descriptors2.TypeInfo valueType;
+
+            public ReturnValue(Descriptors2.TypeInfo valueType)
+            {
+                this.valueType = valueType;
+            }
+
+            public Descriptors2.TypeInfo GetValueType()
+            {
+                return valueType;
+            }
+        }
+    }
+}

@@ -1,0 +1,95 @@
+/*
+ * The compilation's well-known types (object, string, void, the primitives, delegates, the
+ * async and iterator interfaces...), filled in when the core library is imported and read by
+ * name wherever the compiler needs one of them.
+ */
+using Descriptors2;
+
+namespace Metadata3
+{
+    public class CoreTypes
+    {
+        public TypeInfo Object;
+        public TypeInfo Int32Type;
+        public TypeInfo EnumType;
+        public TypeInfo ValueType;
+        public TypeInfo StageNodeAa;
+        public Resolution3.LazySymbol Nullable;
+        public TypeInfo ContainerType;
+        public TypeInfo CollectionEntry;
+        public TypeInfo SecondaryEntry;
+        public TypeInfo SequenceEntry;
+        public TypeInfo Void;
+        public TypeInfo Int32;
+        public TypeInfo BoxedType;
+        public TypeInfo IntType;
+        public TypeInfo VoidType;
+        public TypeInfo ArrayBaseType;
+        public TypeInfo NiO4qtMor7T;
+        public TypeInfo pBA4qUbktL1;
+        public TypeInfo avJ4KWbGwd5;
+        public TypeInfo Bsy4KYVXMSH;
+        public FieldDescriptor FUE4Kln6Co9;
+        public TypeInfo HkO4KD7DopU;
+        public TypeInfo LUS4KdcQtlO;
+        public TypeInfo NAo4KHVou6r;
+        public TypeInfo OgT4qAG1AOe;
+        public TypeInfo Pyc4qzLrQc5;
+        public TypeInfo RJ04K9HKhE5;
+        public TypeInfo SiV4K3rNxfN;
+        public TypeInfo SkL4qL18Unc;
+        public TypeInfo StageNodeA;
+        public TypeInfo StageNodeT;
+        public TypeInfo TkN4K4He9Ca;
+        public TypeInfo UM74KJEnduU;
+        public TypeInfo VNT4qQLZ6ef;
+        public TypeInfo db14qSx8iKE;
+        public TypeInfo h6S4KXpChm4;
+        public TypeInfo ihe4qkBJdTu;
+        public TypeInfo kBQ4qpukG9W;
+        public TypeInfo mby4qojhlie;
+        public TypeInfo FunctionType;
+        public TypeInfo DynamicType;
+        public TypeInfo ActionType;
+        public TypeInfo FuncType;
+
+        /// <summary>
+        /// Types that may be missing from the referenced core library (async builders and
+        /// interfaces, formattable strings...): looked up by name on first use.
+        /// </summary>
+        public Resolution3.LazySymbol AsyncStateMachine;
+        public Resolution3.LazySymbol NotifyCompletion;
+        public Resolution3.LazySymbol CriticalNotifyCompletion;
+        public Resolution3.LazySymbol VoidMethodBuilder;
+        public Resolution3.LazySymbol TaskMethodBuilder;
+        public Resolution3.LazySymbol GenericTaskMethodBuilder;
+        public Resolution3.LazySymbol Task;
+        public Resolution3.LazySymbol mRo4KvLqH67;
+        public Resolution3.LazySymbol umg4Kuup0Aj;
+        public Resolution3.LazySymbol k1x4K2HZ2Qj;
+        public Resolution3.LazySymbol Cxv4K0lR5jT;
+        public Resolution3.LazySymbol InM4KcUSAEC;
+        public Resolution3.LazySymbol OC04K7KOf07;
+        public Resolution3.LazySymbol gxm4MY9AKOV;
+        public Resolution3.LazySymbol NIl4MZstDpi;
+
+        /// <summary>
+        /// The value tuple types of one to seven elements, by element count - 1 (a tuple type
+        /// written as a group of n elements takes Parameters[n - 1]).
+        /// </summary>
+        public Resolution3.LazySymbol[] Parameters = new Resolution3.LazySymbol[7];
+
+        public TypeInfo GetObjectType()
+        {
+            return Object;
+        }
+
+        /// <summary>
+        /// The Nullable<T> definition.
+        /// </summary>
+        public TypeInfo GetNullableType()
+        {
+            return Nullable == null ? null : Nullable.GetOrResolveTarget();
+        }
+    }
+}

@@ -1,0 +1,114 @@
+/*
+ * A member node: an expression standing for a named member (a property-like value reader) that
+ * is read through Materialize, written through Write and registered with a type group under its
+ * Caption and Identifier. Prepare and Attach set it up for one option set before it is
+ * materialized; the binder its targets share is set from outside (member initializers).
+ */
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using Trees2;
+
+namespace P228XmisICvLpRiCwRd
+{
+    public abstract class Comparer : Expression2
+    {
+        /// <summary>
+        /// Where the member is bound; new nodes built from this one keep it.
+        /// </summary>
+        protected Context.SourceLocation Binding;
+
+        /// <summary>
+        /// The temporary all targets of one initializer share.
+        /// </summary>
+        public global::Binding.Binder Binder;
+
+        public TypeInfo ResultType;
+        private OptionSet prepared;
+        private object attached;
+        private bool referenced;
+
+        public abstract string Caption();
+
+        public abstract bool CanWrite();
+
+        public abstract bool CanRead();
+
+        protected abstract TypeInfo GetSourceInfo();
+
+        public abstract Expression2 Read(OptionSet a);
+
+        protected abstract Expression2 Materialize(OptionSet a);
+
+        public abstract void Write(ILWriter a);
+
+        public abstract string Identifier();
+
+        /// <summary>
+        /// How the member is named in messages.
+        /// </summary>
+        public virtual string GetLookupKey()
+        {
+            return Identifier();
+        }
+
+        public abstract void SetState(OptionSet a, StateValue b);
+
+        public abstract void Register(OptionSet a, CodeModel2.TypeGroup b);
+
+        /// <summary>
+        /// Records the option set the node is materialized with and takes its type from the
+        /// source when none is set yet.
+        /// </summary>
+        public void Prepare(OptionSet a, Expression2 b)
+        {
+            prepared = a;
+            if (ResultType == null)
+            {
+                ResultType = GetSourceInfo();
+            }
+        }
+
+        /// <summary>
+        /// Attaches the object that backs the node (its value holder) for the prepared options.
+        /// </summary>
+        public void Attach<T>(OptionSet a, T b)
+        {
+            prepared = a;
+            attached = b;
+        }
+
+        public object GetAttached()
+        {
+            return attached;
+        }
+
+        /// <summary>
+        /// Marks the member as referenced by name from expression b (a name resolved only for
+        /// its text still counts as a use).
+        /// </summary>
+        public void VnQaq49FsoY(OptionSet a, Expression2 b)
+        {
+            referenced = true;
+        }
+
+        public bool IsReferenced()
+        {
+            return referenced;
+        }
+
+        /// <summary>
+        /// Whether member b answers the type description c: a member of type c, or any member
+        /// when c is null.
+        /// </summary>
+        public static bool jjRfRfnHsU<T>(OptionSet a, T b, TypeInfo c)
+        {
+            if (c == null)
+            {
+                return true;
+            }
+            Storage2.ArrayNode member = (object)b as Storage2.ArrayNode;
+            return member != null && ReferenceEquals(member.GetDeclaringType(), c);
+        }
+    }
+}

@@ -1,0 +1,54 @@
+/*
+ * A constant of an unsigned 64-bit integer type: keeps the value, writes it to an attribute blob
+ * (EmitPush), loads it with ldc (EmitLoadConstant) and converts it to other numeric constants with
+ * C# cast semantics (ConvertTo; checked conversions throw OverflowException).
+ */
+using System.Globalization;
+using Context;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using Dynamic.Conversion;
+
+namespace PCZLO7jzGFGj8i7qmIH
+{
+	public class UInt64Constant : ValueNode
+	{
+		public readonly ulong Value;
+
+		public UInt64Constant(TypeInfo type, ulong value, SourceLocation location) : base(location)
+		{
+			this.type = type;
+			Value = value;
+		}
+
+		public UInt64Constant(Pipeline.Stages.PipelineStage stage, ulong value, SourceLocation location) : this(stage.ULong, value, location)
+		{
+		}
+
+		public override object GetValue() { return Value; }
+
+		public override long GetLongKey() { return unchecked((long)Value); }
+
+		public override string FormatValue() { return Value.ToString(CultureInfo.InvariantCulture); }
+
+		// Zero and negative tests (IsExactType / IsNullable), as the other constant kinds answer them.
+		public override bool IsExactType() { return Value == 0; }
+
+		public override bool IsNullable() { return false; }
+
+		public override ValueNode ConvertTo(bool isChecked, TypeInfo targetType)
+		{
+			return Constants.NumericConversion.FromUInt64(Value, isChecked, targetType, location);
+		}
+
+		public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
+		{
+			writer.WriteUInt64(Value);
+		}
+
+		public override void EmitLoadConstant(ILWriter il)
+		{
+			il.EmitLong(unchecked((long)Value));
+		}
+	}
+}

@@ -1,0 +1,10 @@
+/*
+ * Something that stands for a resource index of a module archive and hands it out.
+ */
+namespace PacketData
+{
+    public interface TraceContext
+    {
+        App.ResourceArchive.ResourceIndex EfDaP1xBsU8();
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * Constructor of the pointer proxy over an element type.
+ */
+namespace PointerTypeProxies
+{
+	internal partial class PointerTypeProxy
+	{
+		public PointerTypeProxy (Descriptors2.TypeInfo elementType) : base (elementType) {
+			SetElementType (elementType);
+		}
+	}
+}

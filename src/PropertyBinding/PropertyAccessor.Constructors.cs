@@ -1,0 +1,15 @@
+/*
+ * Constructor of the property access expression.
+ */
+using Context;
+using G5WFhI1Chw2tshDRqQK;
+
+namespace PropertyBinding
+{
+    internal sealed partial class PropertyAccessor
+    {
+        public PropertyAccessor(PropertyDefinition member, SourceLocation location) : base(member, location)
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * The module's one-time set-up as the node and emitter constructors call it: forwards to
+ * Startup.Initializer, which runs once per process.
+ */
+namespace RshyRysgjUuL2GLkcA7
+{
+	public static class Initializer
+	{
+		public static void o8M6idpzc5XXK()
+		{
+			Startup.Initializer.EnsureInitialized();
+		}
+	}
+}

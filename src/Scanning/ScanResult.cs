@@ -1,0 +1,27 @@
+/*
+ * A local declared inside an argument list (an out variable declaration). It refers to the local it
+ * declares; the argument list records these so that a later use of the same local in the list can
+ * be reported.
+ */
+using BindingNodes;
+using Context;
+using Trees2;
+
+namespace Scanning
+{
+    public class ScanResult : Expression2
+    {
+        private readonly BindingNode binding;
+
+        public ScanResult(BindingNode binding, SourceLocation location)
+        {
+            this.binding = binding;
+            this.location = location;
+        }
+
+        public BindingNode GetBinding()
+        {
+            return binding;
+        }
+    }
+}

@@ -1,0 +1,144 @@
+/*
+ * A class the compiler declares for itself while emitting (closures, state machines): a class
+ * declaration with no source of its own, marked compiler-generated and never sealed by the user.
+ */
+namespace Scopes
+{
+    public abstract class EmitScope : Targets.EmitTarget
+    {
+        /// <summary>
+        /// The type parameters the generated class copies from the generic method it serves;
+        /// null when it has none.
+        /// </summary>
+        public TypeEmit.TypeParameterSet GetTypeParameters()
+        {
+            return typeParameters;
+        }
+
+        /// <summary>
+        /// The generic context code in this class is bound in: its type parameters.
+        /// </summary>
+        public TypeEmit.TypeParameterSet GetGenericContext()
+        {
+            return typeParameters;
+        }
+
+        /// <summary>
+        /// Maps the type parameters of the method this class serves onto the class's own; null
+        /// when there is nothing to map.
+        /// </summary>
+        protected Targets.TypeMap TypeMap
+        {
+            get
+            {
+                return GetTypeMap();
+            }
+        }
+
+        /// <summary>
+        /// The compilation context the generated members are bound in.
+        /// </summary>
+        public Metadata3.EmitContext GetEmitContext()
+        {
+            return GetModule();
+        }
+
+        /// <summary>
+        /// Declares a public field of the given type on this class and adds it to the members;
+        /// compilerGenerated marks it as the compiler's own.
+        /// </summary>
+        public AttributeRecords.AccessorMethod DefineField(string name, Syntax.ExpressionNode type, bool compilerGenerated)
+        {
+            ModifierFlags.ModifierFlags modifiers = ModifierFlags.ModifierFlags.PUBLIC;
+            if (compilerGenerated)
+            {
+                modifiers |= ModifierFlags.ModifierFlags.COMPILER_GENERATED;
+            }
+            AttributeRecords.AccessorMethod field = new AttributeRecords.AccessorMethod(this, type, modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(name, GetLocation()), null);
+            AddMember(field);
+            return field;
+        }
+
+        /// <summary>
+        /// Declares a hoisted-variable field (a field not marked as the compiler's own).
+        /// </summary>
+        public AttributeRecords.AccessorMethod AddField(string name, Syntax.ExpressionNode type)
+        {
+            return DefineField(name, type, false);
+        }
+
+        public Metadata3.EmitContext GetCompilation()
+        {
+            return GetModule();
+        }
+
+        /// <summary>
+        /// The TypeInfo of this generated class.
+        /// </summary>
+        public Descriptors2.TypeInfo GetSelfType()
+        {
+            return Parent;
+        }
+
+        /// <summary>
+        /// The class's type parameters; an empty set when it has none.
+        /// </summary>
+        public TypeEmit.TypeParameterSet GetGenericParameters()
+        {
+            return typeParameters ?? new TypeEmit.TypeParameterSet();
+        }
+
+        /// <summary>
+        /// The method whose body this class carries.
+        /// </summary>
+        protected FJWQYbT1qJ2ZAB99GZ8.MethodBody ownerMethod;
+
+        public FJWQYbT1qJ2ZAB99GZ8.MethodBody GetOwnerMethod()
+        {
+            return ownerMethod;
+        }
+
+        /// <summary>
+        /// The field that holds a state machine's current state; null for other generated
+        /// classes.
+        /// </summary>
+        protected AttributeRecords.AccessorMethod stateField;
+
+        public AttributeRecords.AccessorMethod gJm4dlEdqy5()
+        {
+            return stateField;
+        }
+
+        /// <summary>
+        /// Where the enclosing instance (this) is kept when the generated class needs it; null
+        /// until a body captures this.
+        /// </summary>
+        public HoistedThis ThisSlot;
+
+        public HoistedThis GetThisSlot()
+        {
+            return ThisSlot;
+        }
+
+        /// <summary>
+        /// The field of the generated class that holds the enclosing instance.
+        /// </summary>
+        public sealed class HoistedThis
+        {
+            public readonly AttributeRecords.AccessorMethod Field;
+
+            public HoistedThis(AttributeRecords.AccessorMethod field)
+            {
+                Field = field;
+            }
+        }
+
+        /// <summary>
+        /// The generated class is a private nested class.
+        /// </summary>
+        protected override System.Reflection.TypeAttributes GetTypeAttributes()
+        {
+            return System.Reflection.TypeAttributes.NestedPrivate | System.Reflection.TypeAttributes.Class;
+        }
+    }
+}

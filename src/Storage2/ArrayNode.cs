@@ -1,0 +1,205 @@
+/*
+ * A member of the compiler's model (type, property, field, method...): its kind, name, arity,
+ * modifiers, definition, declaring type, element (member) type and resolution state. TypeInfo and
+ * the member definitions derive from it; Substitute makes the copy of a member seen through a
+ * generic signature.
+ */
+using System.Collections.Generic;
+using deAGXGyztDnnCg6w7SE;
+using EMWBtC2Ae10MjWSPnUc;
+
+namespace Storage2
+{
+    public abstract class ArrayNode
+    {
+        /// <summary>
+        /// Resolution steps already done on the node.
+        /// </summary>
+        [System.Flags]
+        public enum NodeState
+        {
+            ChildrenResolved = 1 << 0,
+            /// <summary>The member has been referenced.</summary>
+            Used = 1 << 1,
+        }
+
+        protected FieldSource source;
+        protected ModifierFlags.ModifierFlags modifiers;
+        private string name;
+        private int arity;
+        private Descriptors2.TypeInfo declaringType;
+        private Descriptors2.TypeInfo elementType;
+
+        public TypeKind Kind;
+        public NodeState State;
+
+        public TypeKind EXT02dbFP2
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public ModifierFlags.ModifierFlags GetModifiers()
+        {
+            return modifiers;
+        }
+
+        public FieldSource GetSource()
+        {
+            return source;
+        }
+
+        public void SetName(string value)
+        {
+            name = value;
+        }
+
+        public string NdwaPBBGKFe()
+        {
+            return name;
+        }
+
+        public string GetMemberName()
+        {
+            return name;
+        }
+
+        public virtual string GetName()
+        {
+            return name;
+        }
+
+        /// <summary>
+        /// The member's own name, without declaring type or arguments.
+        /// </summary>
+        public virtual string Suffix()
+        {
+            return name;
+        }
+
+        /// <summary>
+        /// Number of generic parameters (or arguments) the member has.
+        /// </summary>
+        public virtual int Flags()
+        {
+            return arity;
+        }
+
+        public void SetArity(int value)
+        {
+            arity = value;
+        }
+
+        public int GetCount()
+        {
+            return Flags();
+        }
+
+        public bool op70gVYNOR()
+        {
+            return Flags() > 0;
+        }
+
+        public bool HasChildren()
+        {
+            return Flags() > 0;
+        }
+
+        public Descriptors2.TypeInfo GetDeclaringType()
+        {
+            return declaringType;
+        }
+
+        public Descriptors2.TypeInfo tAK0lwYG05()
+        {
+            return declaringType;
+        }
+
+        public void SetDeclaringType(Descriptors2.TypeInfo value)
+        {
+            declaringType = value;
+        }
+
+        public Descriptors2.TypeInfo GetElementType()
+        {
+            return elementType;
+        }
+
+        public void SetElementType(Descriptors2.TypeInfo value)
+        {
+            elementType = value;
+        }
+
+        /// <summary>
+        /// True when the member may be used from context (a VisitContext or a type): anything
+        /// not private, and private members only from inside their declaring type.
+        /// </summary>
+        public bool SNd0JRjn3N(object context)
+        {
+            if ((modifiers & ModifierFlags.ModifierFlags.PRIVATE) == 0)
+            {
+                return true;
+            }
+            Descriptors2.TypeInfo contextType = context is Reflection2.VisitContext
+                ? ((Reflection2.VisitContext)context).GetDocumentRange()
+                : context as Descriptors2.TypeInfo;
+            return contextType != null && declaringType != null
+                && ReferenceEquals(contextType.GetGenericDefinition(), declaringType.GetGenericDefinition());
+        }
+
+        public bool IsStatic()
+        {
+            return (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0;
+        }
+
+        public bool Cwo0KLkCE7()
+        {
+            return IsStatic();
+        }
+
+        public virtual string Describe(bool detailed)
+        {
+            return GetName();
+        }
+
+        public string Describe()
+        {
+            return Describe(true);
+        }
+
+        /// <summary>
+        /// The name used in diagnostics: the declaring type, then the member's own name.
+        /// </summary>
+        public string VjeaM38mrsI()
+        {
+            if (declaringType == null || ReferenceEquals(declaringType, this))
+            {
+                return Describe(true);
+            }
+            return declaringType.VjeaM38mrsI() + Messages.StringTable.Get(25006) + Describe(true);
+        }
+
+        public string DescribeSignature()
+        {
+            return VjeaM38mrsI();
+        }
+
+        public string Text()
+        {
+            return VjeaM38mrsI();
+        }
+
+        /// <summary>
+        /// The copy of this member seen through a generic signature; the base copy is shallow.
+        /// </summary>
+        public virtual ArrayNode Substitute(Metadata.Signatures.MethodSignature signature)
+        {
+            return (ArrayNode)MemberwiseClone();
+        }
+
+        public virtual List<Bindings.TypeBinding> GetAttributes(ArrayNode owner)
+        {
+            return new List<Bindings.TypeBinding>();
+        }
+    }
+}

@@ -1,0 +1,128 @@
+/*
+ * The outermost block of a member body: it holds the member's parameter list and the
+ * compilation (or resolver) it belongs to, is attached to the host that emits it, and keeps the
+ * nodes that wait for that host before they can be finished.
+ */
+using System.Collections.Generic;
+using App.Tree;
+
+namespace Targets
+{
+    public class AttributeTarget : Hosting.EmitterHost
+    {
+        private readonly object compilation;
+        private object host;
+        private object hostOwner;
+        private List<object> pending;
+        private bool isIterator;
+        /// <summary>
+        /// The block's `this` local, null when the member has none.
+        /// </summary>
+        private BindingNodes.BindingNode thisVariable;
+        /// <summary>
+        /// Child blocks that use `this`.
+        /// </summary>
+        private List<LayoutNode> thisUsers;
+
+        /// <summary>
+        /// Diagnostics go where the compilation's (or resolver's) member sends them.
+        /// </summary>
+        public AttributeTarget(object compilation, Signatures.MethodSignature parameters, global::Context.SourceLocation location, LayoutNode.NodeFlags flags)
+            : base(null, parameters, location, flags)
+        {
+            this.compilation = compilation;
+            MemberModel.CacheBackend member = compilation as MemberModel.CacheBackend;
+            if (member == null && compilation is Reflection2.VisitContext)
+            {
+                member = ((Reflection2.VisitContext)compilation).GetStringTable();
+            }
+            if (member != null)
+            {
+                reporter = member.Tkx8iTinMg();
+            }
+        }
+
+        public object GetCompilation()
+        {
+            return compilation;
+        }
+
+        /// <summary>
+        /// Resolves the body's statements for the member being compiled.
+        /// </summary>
+        public bool Resolve(Visitation.EmitContext context, Generated.Emit.IMethodData owner)
+        {
+            return CanApply(context);
+        }
+
+        /// <summary>
+        /// Writes the body's IL.
+        /// </summary>
+        public void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            Generate(writer);
+        }
+
+        public BindingNodes.BindingNode GetParent()
+        {
+            return thisVariable;
+        }
+
+        /// <summary>
+        /// Records that a child block uses `this`.
+        /// </summary>
+        public void Attach(LayoutNode block)
+        {
+            if (thisUsers == null)
+            {
+                thisUsers = new List<LayoutNode>();
+            }
+            thisUsers.Add(block);
+        }
+
+        /// <summary>
+        /// Adds a built node under its header node (or under the body itself without one).
+        /// </summary>
+        public void uMi4CpfNZOP(CodeModel.CodeNode node, LayoutNode header)
+        {
+            (header ?? this).GetChildren().Add(node);
+        }
+
+        /// <summary>
+        /// True when the body contains yield, so the member is an iterator.
+        /// </summary>
+        public bool dop46H9dQRZ()
+        {
+            return isIterator;
+        }
+
+        /// <summary>
+        /// Called for a yield statement found in the body.
+        /// </summary>
+        public void MarkIterator()
+        {
+            isIterator = true;
+        }
+
+        /// <summary>
+        /// Records the host that emits the body and the member it emits it for.
+        /// </summary>
+        public void Attach(object host, object owner)
+        {
+            this.host = host;
+            hostOwner = owner;
+        }
+
+        /// <summary>
+        /// Keeps a node that must be finished once the body is attached.
+        /// </summary>
+        public void AddPending(object node)
+        {
+            if (pending == null)
+            {
+                pending = new List<object>();
+            }
+            pending.Add(node);
+        }
+    }
+}

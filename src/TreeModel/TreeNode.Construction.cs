@@ -1,0 +1,67 @@
+/*
+ * The full constructor of a type parameter node and the type or method it belongs to (null for
+ * a root node).
+ */
+using System;
+using EMWBtC2Ae10MjWSPnUc;
+using JsGdx7KuSjImLkxCiUQ;
+using TypeInfo = Descriptors2.TypeInfo;
+
+namespace TreeModel
+{
+    public partial class TreeNode
+    {
+        private TypeInfo parent;
+
+        public TreeNode(TypeInfo parent, int index, FieldSource source, MemberFlags flags, EmitFlags owner, Type clrType)
+            : base(source, deAGXGyztDnnCg6w7SE.TypeKind.TypeParameter, default(FieldDescriptor.FieldTypeCode), clrType)
+        {
+            this.parent = parent;
+            this.index = index;
+            this.flags = flags;
+            this.owner = owner;
+        }
+
+        public TypeInfo GetParent()
+        {
+            return parent;
+        }
+
+        /// <summary>
+        /// Position of the parameter among its declaring type's (GetIndex/SetIndex).
+        /// </summary>
+        public int sCyockryal()
+        {
+            return GetIndex();
+        }
+
+        public void VXroRmk60F(int value)
+        {
+            SetIndex(value);
+        }
+
+        /// <summary>
+        /// The constraint setters under the names the constraint merger calls them by: the
+        /// effective base type (element type), the flags and the interface links.
+        /// </summary>
+        public void jXoagfuD5O1(TypeInfo value)
+        {
+            SetElementType(value);
+        }
+
+        public void sXezJP93up(MemberFlags value)
+        {
+            SetFlags(value);
+        }
+
+        public void oXdzl7RLg2(TypeInfo[] value)
+        {
+            SetLinks(value);
+        }
+
+        public bool CanLink(TypeInfo target)
+        {
+            return LinksContain(target);
+        }
+    }
+}

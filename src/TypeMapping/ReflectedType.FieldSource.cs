@@ -1,0 +1,232 @@
+/*
+ * The definition queries of a reflected type, answered from its System.Type and from the
+ * members ReflectedType already keeps (declaring and element type, members loader, attributes).
+ */
+using System;
+using System.Reflection;
+using EMWBtC2Ae10MjWSPnUc;
+using TreeModel;
+
+namespace TypeMapping
+{
+    internal partial class ReflectedType
+    {
+        private Type ReflectedSystemType()
+        {
+            return (Type)this.member;
+        }
+
+        IDescriptor FieldSource.Descriptor()
+        {
+            return new ReflectedDescriptor(ReflectedSystemType());
+        }
+
+        bool FieldSource.IsNullable()
+        {
+            return Nullable.GetUnderlyingType(ReflectedSystemType()) != null;
+        }
+
+        bool FieldSource.IsStatic()
+        {
+            return ReflectedSystemType().IsAbstract && ReflectedSystemType().IsSealed;
+        }
+
+        bool FieldSource.IsSealed()
+        {
+            return ReflectedSystemType().IsSealed;
+        }
+
+        bool FieldSource.IsAbstract()
+        {
+            return ReflectedSystemType().IsAbstract;
+        }
+
+        string FieldSource.Suffix()
+        {
+            return MemberName();
+        }
+
+        int FieldSource.Rank()
+        {
+            return ReflectedSystemType().IsArray ? ReflectedSystemType().GetArrayRank() : 0;
+        }
+
+        TreeNode[] FieldSource.Arguments()
+        {
+            return ((FieldSource)this).EwJaoAW9YEo();
+        }
+
+        /// <summary>
+        /// The type's own generic parameters as the importer models them.
+        /// </summary>
+        TreeNode[] FieldSource.EwJaoAW9YEo()
+        {
+            Type type = ReflectedSystemType();
+            if (!type.IsGenericTypeDefinition)
+            {
+                return TreeNode.EmptyNodes;
+            }
+            Type[] parameters = type.GetGenericArguments();
+            TreeNode[] nodes = new TreeNode[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                nodes[i] = this.typeResolver.GxG44xrI9t0(parameters[i]) as TreeNode;
+            }
+            return nodes;
+        }
+
+        System.Collections.Generic.IList<Descriptors2.TypeInfo> FieldSource.GetInterfaces()
+        {
+            Type[] interfaces = ReflectedSystemType().GetInterfaces();
+            Descriptors2.TypeInfo[] result = new Descriptors2.TypeInfo[interfaces.Length];
+            for (int i = 0; i < interfaces.Length; i++)
+            {
+                result[i] = this.typeResolver.GxG44xrI9t0(interfaces[i]);
+            }
+            return result;
+        }
+
+        TreeNode[] FieldSource.GetTypeParameters()
+        {
+            return ((FieldSource)this).EwJaoAW9YEo();
+        }
+
+        /// <summary>
+        /// Reflected types name no async builder the compiler can use.
+        /// </summary>
+        Descriptors2.TypeInfo FieldSource.GetBuilderType()
+        {
+            return null;
+        }
+
+        Descriptors2.TypeInfo FieldSource.Parent()
+        {
+            return GetDeclaringType();
+        }
+
+        Descriptors2.TypeInfo FieldSource.ElementType()
+        {
+            return GetElementType();
+        }
+
+        string FieldSource.FullName()
+        {
+            return ReflectedSystemType().FullName;
+        }
+
+        /// <summary>
+        /// Reflected types are imported, never compiled from source.
+        /// </summary>
+        bool FieldSource.xKaa6NSYxL8()
+        {
+            return false;
+        }
+
+        object FieldSource.OUAaoEJemg7()
+        {
+            return Assembly();
+        }
+
+        bool FieldSource.IsAssignableFrom(IDescriptor descriptor)
+        {
+            return ((FieldSource)this).Descriptor().IsCompatible(descriptor);
+        }
+
+        void FieldSource.Bind(Descriptors2.TypeInfo target, bool strict, ref O1ijN5Tl4jIwuC7wf63.BindingContext context)
+        {
+            LoadMembers(target, strict, ref context);
+        }
+
+        /// <summary>
+        /// A value type counts as read-only when all its instance fields are.
+        /// </summary>
+        bool e2FVNPMyeKI2MNVgxT8.ICustomAttributes.IsReadOnly()
+        {
+            Type type = ReflectedSystemType();
+            if (!type.IsValueType)
+            {
+                return false;
+            }
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (!field.IsInitOnly)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The conditions of an attribute class marked [Conditional].
+        /// </summary>
+        string[] e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetNames()
+        {
+            object[] conditions = ReflectedSystemType().GetCustomAttributes(typeof(System.Diagnostics.ConditionalAttribute), false);
+            if (conditions.Length == 0)
+            {
+                return null;
+            }
+            string[] names = new string[conditions.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                names[i] = ((System.Diagnostics.ConditionalAttribute)conditions[i]).ConditionString;
+            }
+            return names;
+        }
+
+        ObsoleteAttribute e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetObsolete()
+        {
+            object[] obsolete = ReflectedSystemType().GetCustomAttributes(typeof(ObsoleteAttribute), false);
+            return obsolete.Length == 0 ? null : (ObsoleteAttribute)obsolete[0];
+        }
+
+        /// <summary>
+        /// CLS compliance as declared on the type, null when it says nothing.
+        /// </summary>
+        bool? e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetFlag()
+        {
+            object[] flags = ReflectedSystemType().GetCustomAttributes(typeof(CLSCompliantAttribute), false);
+            return flags.Length == 0 ? (bool?)null : ((CLSCompliantAttribute)flags[0]).IsCompliant;
+        }
+
+        void e2FVNPMyeKI2MNVgxT8.ICustomAttributes.Reset()
+        {
+            this.attributeCache = null;
+        }
+
+        void e2FVNPMyeKI2MNVgxT8.ICustomAttributes.Refresh()
+        {
+            this.LoadAttributes();
+        }
+
+        /// <summary>
+        /// Value facts of a reflected type.
+        /// </summary>
+        private sealed class ReflectedDescriptor : IDescriptor
+        {
+            private readonly Type type;
+
+            public ReflectedDescriptor(Type type)
+            {
+                this.type = type;
+            }
+
+            public bool IsEmpty()
+            {
+                return type.IsValueType && type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Length == 0;
+            }
+
+            public bool IsPrimitive()
+            {
+                return type.IsPrimitive;
+            }
+
+            public bool IsCompatible(IDescriptor other)
+            {
+                ReflectedDescriptor reflected = other as ReflectedDescriptor;
+                return reflected != null && reflected.type.IsAssignableFrom(type);
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+/*
+ * An instance of a generic type definition over type arguments (List<int> from List<T>). It
+ * shares kind, name, members and bases with its definition and builds its runtime Type from
+ * theirs; TypeInfo.MakeGeneric creates one per argument list.
+ */
+namespace TypeResolution
+{
+    public class ConstructedType : Descriptors2.TypeInfo
+    {
+        public ConstructedType(Descriptors2.TypeInfo definition, Descriptors2.TypeInfo[] arguments)
+        {
+            SetConstruction(definition, arguments);
+        }
+
+        public static bool IsOpenType(Descriptors2.TypeInfo type)
+        {
+            return type.IsOpenType();
+        }
+
+        /// <summary>
+        /// True when an argument (at any depth) could not be resolved.
+        /// </summary>
+        public bool ContainsUnresolvedType()
+        {
+            foreach (Descriptors2.TypeInfo argument in GetTypeArguments())
+            {
+                if (IsUnresolved(argument) || argument is ConstructedType && ((ConstructedType)argument).ContainsUnresolvedType())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,109 @@
+/*
+ * The interface methods a class or struct declaration still has to implement. Create gathers the
+ * methods of every interface the declaration lists; FindInterfaceMethod looks a method up by
+ * name, parameter count and (for explicit implementations) interface, and ImplementMethod also
+ * records the match, so what remains afterwards is what the declaration failed to implement.
+ */
+using System.Collections.Generic;
+using Descriptors2;
+using Metadata2;
+
+public class TypeWrapperFactory
+{
+    private readonly List<AttributeBuilderSource> methods = new List<AttributeBuilderSource>();
+    private readonly List<AttributeBuilderSource> implemented = new List<AttributeBuilderSource>();
+
+    /// <summary>
+    /// Null when the declaration lists no interface with methods.
+    /// </summary>
+    public static TypeWrapperFactory Create(Emit.Generated.ProxyTypeBase type)
+    {
+        if (type.ChildTypes == null)
+        {
+            return null;
+        }
+        TypeWrapperFactory result = new TypeWrapperFactory();
+        foreach (TypeInfo childType in type.ChildTypes)
+        {
+            if (childType == null || !childType.IsInterface() || childType.GetMembers() == null)
+            {
+                continue;
+            }
+            foreach (Storage2.ArrayNode member in childType.GetMembers())
+            {
+                AttributeBuilderSource method = member as AttributeBuilderSource;
+                if (method != null)
+                {
+                    result.methods.Add(method);
+                }
+            }
+        }
+        return result.methods.Count == 0 ? null : result;
+    }
+
+    /// <summary>
+    /// The first pending method named name whose parameter count matches method's and, when
+    /// interfaceType is given, that belongs to it; a second match comes back in ambiguous.
+    /// optional tells whether the match was already implemented by an earlier declaration.
+    /// </summary>
+    public AttributeBuilderSource FindInterfaceMethod(string name, TypeInfo interfaceType, Generated.Emit.MethodEmitter method, out AttributeBuilderSource ambiguous, ref bool optional)
+    {
+        AttributeBuilderSource found = null;
+        ambiguous = null;
+        int count = method.Owner.GetParameters().iqp494qclif();
+        foreach (AttributeBuilderSource candidate in methods)
+        {
+            if (candidate.GetName() != name || candidate.KQba6DhrOSg().iqp494qclif() != count)
+            {
+                continue;
+            }
+            if (interfaceType != null && !ReferenceEquals(candidate.GetDeclaringType(), interfaceType))
+            {
+                continue;
+            }
+            if (found == null)
+            {
+                found = candidate;
+            }
+            else if (ambiguous == null)
+            {
+                ambiguous = candidate;
+            }
+        }
+        if (found != null && implemented.Contains(found))
+        {
+            optional = true;
+        }
+        return found;
+    }
+
+    /// <summary>
+    /// Looks the method up as FindInterfaceMethod does and records the match as implemented. An
+    /// explicit implementation only ever matches its own interface.
+    /// </summary>
+    public AttributeBuilderSource ImplementMethod(string name, TypeInfo interfaceType, Generated.Emit.MethodEmitter method, bool isExplicit, out AttributeBuilderSource ambiguous, ref bool optional)
+    {
+        AttributeBuilderSource found = FindInterfaceMethod(name, isExplicit ? interfaceType : null, method, out ambiguous, ref optional);
+        if (found != null && !implemented.Contains(found))
+        {
+            implemented.Add(found);
+        }
+        return found;
+    }
+
+    /// <summary>
+    /// The interface methods nothing implemented.
+    /// </summary>
+    public List<AttributeBuilderSource> GetMissing()
+    {
+        List<AttributeBuilderSource> missing = new List<AttributeBuilderSource>();
+        foreach (AttributeBuilderSource method in methods)
+        {
+            if (!implemented.Contains(method))
+            {
+                missing.Add(method);
+            }
+        }
+        return missing;
+    }
+}

@@ -1,0 +1,18 @@
+/*
+ * Base of expressions that may stand as statements (calls, assignments, increments, object
+ * initializers): besides emitting their value they can be emitted for their effect alone, leaving
+ * nothing on the stack. By default that emits the value and pops it.
+ */
+using System.Reflection.Emit;
+using DQt3pIdq8jZQtE08W4t;
+namespace Visitors2
+{
+	public abstract class BaseHandler : Trees2.Expression2
+	{
+		public virtual void EmitStatement(ILWriter writer)
+		{
+			this.Emit(writer);
+			writer.Emit(OpCodes.Pop);
+		}
+	}
+}

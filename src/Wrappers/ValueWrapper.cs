@@ -1,0 +1,45 @@
+/*
+ * An expression used as a statement: it runs the expression for its effects and leaves no value.
+ * Flow analysis passes through the expression, and control always continues after it.
+ */
+using CodeModel;
+using Context;
+using DQt3pIdq8jZQtE08W4t;
+using LfCKQxlS38jLdna0WE4;
+using Visitation2;
+
+namespace Wrappers
+{
+    public class ValueWrapper : CodeNode
+    {
+        private Visitors2.BaseHandler expression;
+
+        public ValueWrapper(Visitors2.BaseHandler expression)
+        {
+            this.expression = expression;
+            Target = expression.GetLocation();
+        }
+
+        public ValueWrapper(Visitors2.BaseHandler expression, SourceLocation location)
+        {
+            this.expression = expression;
+            Target = location;
+        }
+
+        protected override void EmitBody(ILWriter writer)
+        {
+            expression.EmitStatement(writer);
+        }
+
+        protected override void CopyTo(CloneContext cloneContext, CodeNode target)
+        {
+            ((ValueWrapper)target).expression = (Visitors2.BaseHandler)expression.Clone(cloneContext);
+        }
+
+        protected override bool TryMatch(CanHandleContext matchContext)
+        {
+            expression.RewriteBinary(matchContext);
+            return false;
+        }
+    }
+}

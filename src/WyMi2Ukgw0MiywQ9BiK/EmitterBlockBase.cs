@@ -1,0 +1,105 @@
+/*
+ * The return statement: an optional operand and the location it stands at. CanApply resolves the
+ * operand against the method's context (TryEmitCatch); EmitBody writes the operand and leaves
+ * the method (EmitTryBody): a ret, or, inside a protected region where IL forbids ret, a leave to
+ * the body's shared return label.
+ */
+using DQt3pIdq8jZQtE08W4t;
+
+namespace WyMi2Ukgw0MiywQ9BiK
+{
+    public class EmitterBlockBase : CodeModel.CodeNode
+    {
+        private Trees2.Expression2 operand;
+
+        /// <summary>
+        /// True while the statement sits inside a try, catch or finally block.
+        /// </summary>
+        public bool InProtectedRegion;
+
+        public EmitterBlockBase(Trees2.Expression2 operand, Context.SourceLocation location)
+        {
+            this.operand = operand;
+            Target = location;
+        }
+
+        public Trees2.Expression2 GetOperand()
+        {
+            return operand;
+        }
+
+        public void SetOperand(Trees2.Expression2 value)
+        {
+            operand = value;
+        }
+
+        public Context.SourceLocation OperandLocation
+        {
+            get { return operand != null ? operand.GetLocation() : Target; }
+        }
+
+        /// <summary>
+        /// Evaluates the operand in options (an expression-bodied use of the statement).
+        /// </summary>
+        public virtual Trees2.Expression2 EmitInvoke(Data.Options.OptionSet options)
+        {
+            return operand == null ? null : operand.Evaluate(options);
+        }
+
+        public override bool CanApply(Visitation.EmitContext emitContext)
+        {
+            return TryEmitCatch(emitContext);
+        }
+
+        /// <summary>
+        /// Binds the operand; false when it fails to bind.
+        /// </summary>
+        protected virtual bool TryEmitCatch(Visitation.EmitContext context)
+        {
+            if (operand == null)
+            {
+                return true;
+            }
+            operand = operand.Bind(context);
+            return operand != null;
+        }
+
+        protected override void EmitBody(ILWriter writer)
+        {
+            EmitTryBody(writer);
+        }
+
+        protected virtual void EmitTryBody(ILWriter writer)
+        {
+            if (operand != null)
+            {
+                operand.Emit(writer);
+            }
+            if (InProtectedRegion)
+            {
+                writer.EmitBranch(System.Reflection.Emit.OpCodes.Leave, writer.GetReturnLabel());
+            }
+            else
+            {
+                writer.Emit(System.Reflection.Emit.OpCodes.Ret);
+            }
+        }
+
+        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeModel.CodeNode target)
+        {
+            EmitterBlockBase copy = (EmitterBlockBase)target;
+            if (operand != null)
+            {
+                copy.operand = operand.Clone(cloneContext);
+            }
+        }
+
+        /// <summary>
+        /// A return ends the flow of its block; there is nothing further to match.
+        /// </summary>
+        protected override bool TryMatch(Visitation2.CanHandleContext matchContext)
+        {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,85 @@
+/*
+ * The name a declaration is written with: the identifier, its type parameters, the interface it
+ * explicitly implements and where it stands in the source. A qualified name keeps the part to its
+ * left, so A.B.C is C with left part A.B.
+ */
+using Context;
+using TypeEmit;
+namespace eDFXroMjh9sgJBrG4ao
+{
+	public class CacheOptions
+	{
+		public static readonly CacheOptions Empty = new CacheOptions(string.Empty);
+
+		public readonly string Name;
+
+		public readonly TypeParameterSet TypeParameters;
+
+		public readonly Syntax.ExpressionNode ExplicitInterface;
+
+		public readonly SourceLocation Location;
+
+		public readonly CacheOptions Left;
+
+		public CacheOptions(string name) : this(name, SourceLocation.None)
+		{
+		}
+
+		public CacheOptions(string name, SourceLocation location) : this(name, null, null, location)
+		{
+		}
+
+		public CacheOptions(string name, TypeParameterSet typeParameters, SourceLocation location) : this(name, typeParameters, null, location)
+		{
+		}
+
+		public CacheOptions(string name, TypeParameterSet typeParameters, Syntax.ExpressionNode explicitInterface, SourceLocation location)
+		{
+			Name = name;
+			TypeParameters = typeParameters;
+			ExplicitInterface = explicitInterface;
+			Location = location;
+		}
+
+		public CacheOptions(CacheOptions left, CacheOptions right) : this(right.Name, right.TypeParameters, right.ExplicitInterface, right.Location)
+		{
+			Left = left;
+		}
+
+		public string S4Y8a7J9gE
+		{
+			get { return Name; }
+		}
+
+		public TypeParameterSet P9a8uqBte9
+		{
+			get { return TypeParameters; }
+		}
+
+		public CacheOptions VNC81qbyLr
+		{
+			get { return Left; }
+		}
+
+		public string GetName()
+		{
+			return Name;
+		}
+
+		public SourceLocation GetLocation()
+		{
+			return Location;
+		}
+
+		public TypeParameterSet GetTypeParameters()
+		{
+			return TypeParameters;
+		}
+
+		// The qualified name, left parts first, separated by dots.
+		public override string ToString()
+		{
+			return Left == null ? Name : Left.ToString() + "." + Name;
+		}
+	}
+}

@@ -1,0 +1,215 @@
+/*
+ * Chooses among the candidate members of one name the one that a list of arguments fits
+ * (overload resolution). A candidate is applicable when it takes as many parameters as there are
+ * arguments and every argument converts implicitly to its parameter's type; an exact candidate
+ * (every argument already of its parameter's type) wins, otherwise the single applicable one does.
+ * Failures go to the caller's IExpressionVisitor, which may report them itself; what it declines
+ * is reported here. The chosen candidate's arguments are converted to its parameter types.
+ */
+using System.Collections.Generic;
+using Ast;
+using Compilation;
+using Context;
+using Data.Options;
+using Descriptors2;
+using Storage2;
+namespace kQ6lLEiph6qBvDDEKMl
+{
+	public class CollectionNode
+	{
+		[System.Flags]
+		public enum ePeMW9i0K3nAgA4cRgk
+		{
+			None = 0,
+			DelegateInvoke = 1,
+			ProbingOnly = 1 << 1,
+			Covariant = 1 << 2,
+			NoBaseMembers = 1 << 3,
+			BaseMembersIncluded = 1 << 4,
+			rTq3jqSFlA = 1 << 5
+		}
+
+		// Receives resolution failures; each method returns true when it has reported the failure.
+		public interface IExpressionVisitor
+		{
+			bool L2Pa6QuuGP9(OptionSet options, ArrayNode best, ArrayNode ambiguous);
+
+			bool jNDa6P162NW(OptionSet options, ArrayNode best, ListItem argument, int index);
+
+			bool dCWa6M96cDU(OptionSet options, ArrayNode best);
+
+			bool PPva6o2hSif(OptionSet options, ArrayNode best);
+		}
+
+		// Filters candidates by the instance they are called on.
+		public interface IPredicate
+		{
+			bool Matches(OptionSet options, ArrayNode member);
+		}
+
+		private readonly IList<ArrayNode> candidates;
+
+		private readonly ePeMW9i0K3nAgA4cRgk mode;
+
+		private readonly SourceLocation location;
+
+		public IExpressionVisitor Handler;
+
+		public IPredicate InstanceQualifier;
+
+		private bool allowsMissing;
+
+		public CollectionNode(IList<ArrayNode> candidates, ePeMW9i0K3nAgA4cRgk mode, SourceLocation location)
+		{
+			this.candidates = candidates;
+			this.mode = mode;
+			this.location = location;
+		}
+
+		// The value passed for an omitted optional parameter: the default of its type (an object
+		// parameter gets null).
+		public static Trees2.Expression2 CreateParameter(OptionSet options, string parameterName, TypeInfo parameterType, SourceLocation location)
+		{
+			return Trees2.NodeFactory.Create(parameterType, location).Resolve(options);
+		}
+
+		// True when the best candidate takes dynamic arguments, so binding happens at run time.
+		public bool AllowsMissing()
+		{
+			return allowsMissing;
+		}
+
+		public ArrayNode Resolve(OptionSet options, ref NodeList arguments)
+		{
+			return FQ27TVtGEc<ArrayNode>(options, ref arguments);
+		}
+
+		public T BindArguments<T>(OptionSet options, ref NodeList arguments) where T : ArrayNode
+		{
+			return FQ27TVtGEc<T>(options, ref arguments);
+		}
+
+		public T FQ27TVtGEc<T>(OptionSet options, ref NodeList arguments) where T : ArrayNode
+		{
+			int count = arguments == null ? 0 : arguments.Count;
+			T best = null;
+			T ambiguous = null;
+			T firstOfArity = null;
+			bool bestExact = false;
+			foreach (ArrayNode member in candidates)
+			{
+				T candidate = member as T;
+				if (candidate == null || (InstanceQualifier != null && !InstanceQualifier.Matches(options, candidate)))
+				{
+					continue;
+				}
+				TypeInfo[] types = GetParameterTypes(candidate);
+				if (types == null || types.Length != count)
+				{
+					continue;
+				}
+				if (firstOfArity == null)
+				{
+					firstOfArity = candidate;
+				}
+				bool exact;
+				if (!IsApplicable(options, arguments, types, out exact))
+				{
+					continue;
+				}
+				if (best == null || (exact && !bestExact))
+				{
+					best = candidate;
+					bestExact = exact;
+					ambiguous = null;
+				}
+				else if (exact == bestExact)
+				{
+					ambiguous = candidate;
+				}
+			}
+			bool probing = (mode & ePeMW9i0K3nAgA4cRgk.ProbingOnly) != 0;
+			if (best == null)
+			{
+				if (!probing)
+				{
+					ReportNoMatch(options, firstOfArity, arguments);
+				}
+				return null;
+			}
+			if (ambiguous != null && !probing && (Handler == null || !Handler.L2Pa6QuuGP9(options, best, ambiguous)))
+			{
+				options.GetSiblingCursor().Report(121, location, "{0} {1}", best.Describe(), ambiguous.Describe());
+			}
+			if (!probing)
+			{
+				TypeInfo[] types = GetParameterTypes(best);
+				for (int i = 0; i < count; i++)
+				{
+					if (arguments[i].Type != null && arguments[i].Type.IsDynamic())
+					{
+						allowsMissing = true;
+						continue;
+					}
+					arguments[i].Expr = BindingSupport.ExpressionBuilder.Convert(options, arguments[i].Expr, types[i], location);
+				}
+			}
+			return best;
+		}
+
+		private static bool IsApplicable(OptionSet options, NodeList arguments, TypeInfo[] types, out bool exact)
+		{
+			exact = true;
+			for (int i = 0; i < types.Length; i++)
+			{
+				ListItem argument = arguments[i];
+				if ((object)argument.Type == (object)types[i])
+				{
+					continue;
+				}
+				exact = false;
+				if (!BindingSupport.ExpressionBuilder.CanConvertTo(options, argument.Expr, types[i]))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		// The handler hears which argument of the nearest candidate failed; a missing one gets the
+		// generic report with the member's description.
+		private void ReportNoMatch(OptionSet options, ArrayNode nearest, NodeList arguments)
+		{
+			if (nearest != null)
+			{
+				TypeInfo[] types = GetParameterTypes(nearest);
+				for (int i = 0; i < types.Length; i++)
+				{
+					if (!BindingSupport.ExpressionBuilder.CanConvertTo(options, arguments[i].Expr, types[i]))
+					{
+						if (Handler == null || !Handler.jNDa6P162NW(options, nearest, arguments[i], i))
+						{
+							options.GetSiblingCursor().Report(1503, arguments[i].Expr.GetLocation(), "{0}", nearest.Describe());
+						}
+						return;
+					}
+				}
+			}
+			ArrayNode first = candidates.Count > 0 ? candidates[0] : null;
+			if (Handler == null || !Handler.dCWa6M96cDU(options, first))
+			{
+				options.GetSiblingCursor().Report(1501, location, "{0}", first == null ? string.Empty : first.Describe());
+			}
+		}
+
+		private static TypeInfo[] GetParameterTypes(ArrayNode member)
+		{
+			Metadata2.AttributeBuilderSource method = member as Metadata2.AttributeBuilderSource;
+			if (method != null)
+			{
+				return method.GetParameters().GetTypes();
+			}
+			return member.Flags() == 0 ? new TypeInfo[0] : null;
+		}
+	}
+}

@@ -1,0 +1,274 @@
+/*
+ * One declared parameter of a method signature: its type expression, name, binding kind (ref, out,
+ * params, this), attributes and location. MethodSignature holds these in its Parameters array.
+ * Resolving gives the parameter type, defining gives the ParameterBuilder of the method being
+ * built, and an optional parameter can carry a default value.
+ */
+using System.Reflection.Emit;
+using AttributeEmission;
+using Context;
+using Data.Options;
+using Descriptors2;
+using ItemRegistry;
+using Reflection2;
+using Syntax;
+using Trees2;
+
+namespace yQSiTq12uwquu6rRWQX
+{
+    public class Argument : t2KvS81kgVPyGwF8pFO.TypeReference
+    {
+        [System.Flags]
+        public enum BindingKind
+        {
+            NONE = 0,
+            REF = 1,
+            OUT = 2,
+            RefOutMask = REF | OUT,
+            PARAMS = 4,
+            This = 8
+        }
+
+        public ExpressionNode Type;
+        private string name;
+        private readonly BindingKind kind;
+        private readonly ItemCollection attributes;
+        private readonly SourceLocation location;
+        private int index;
+
+        /// <summary>
+        /// The parameter type once Resolve has run; null before, or when it did not resolve.
+        /// </summary>
+        protected TypeInfo ResolvedType;
+
+        /// <summary>
+        /// The parameter of the method being built, once DefineParameter has run.
+        /// </summary>
+        protected ParameterBuilder builder;
+
+        /// <summary>
+        /// The default value stored by SetDefaultValue, and the index it was last read for.
+        /// </summary>
+        protected TypeInfo iAp4bvKZo69;
+        protected int lHF4bykSdM6;
+
+        public Argument(ExpressionNode type, string name, BindingKind kind, ItemCollection attributes, SourceLocation location)
+        {
+            Type = type;
+            this.name = name;
+            this.kind = kind;
+            this.attributes = attributes;
+            this.location = location;
+        }
+
+        public string GetName()
+        {
+            return name;
+        }
+
+        public string Name
+        {
+            get { return name; }
+        }
+
+        public string NdwaPBBGKFe()
+        {
+            return name;
+        }
+
+        public void SetName(string value)
+        {
+            name = value;
+        }
+
+        public SourceLocation GetLocation()
+        {
+            return location;
+        }
+
+        /// <summary>
+        /// The CLS check of the parameter, made when its member is checked: a resolved type that
+        /// is not CLS-compliant gets warning 3001 through the context's diagnostics.
+        /// </summary>
+        public void Visit(VisitContext context)
+        {
+            if (ResolvedType == null || ResolvedType.IsClsCompliant())
+                return;
+            Sinks.DiagnosticSink sink = context.GetStringTable() == null ? null : context.GetStringTable().Tkx8iTinMg();
+            if (sink != null)
+                sink.ReportWarning(3001, 1, location, "Argument type `{0}' is not CLS-compliant", ResolvedType.GetFullName());
+        }
+
+        public BindingKind GetBindingKind()
+        {
+            return kind;
+        }
+
+        public BindingKind GetModifiers()
+        {
+            return kind;
+        }
+
+        public BindingKind y09agIGNjhf()
+        {
+            return kind;
+        }
+
+        public void SetIndex(int value)
+        {
+            index = value;
+        }
+
+        public ItemCollection GetAttributes()
+        {
+            return attributes;
+        }
+
+        public ItemCollection YtjaM8i0P6B()
+        {
+            return attributes;
+        }
+
+        public TypeInfo GetTypeInfo()
+        {
+            return ResolvedType;
+        }
+
+        /// <summary>
+        /// Only params arrays carry an attribute of their own, so only they need an option set when
+        /// the signature applies attributes.
+        /// </summary>
+        public virtual bool RequiresOptions()
+        {
+            return (kind & BindingKind.PARAMS) != 0;
+        }
+
+        /// <summary>
+        /// Resolves the attributes written on the parameter.
+        /// </summary>
+        public void ApplyAttributes(OptionSet options)
+        {
+            if (attributes != null)
+                attributes.ProcessAll(null, options);
+        }
+
+        public TypeInfo Resolve(VisitContext context, int position)
+        {
+            return ResolveMethod(context, position);
+        }
+
+        /// <summary>
+        /// Resolves the type expression and keeps the result with the parameter's position.
+        /// </summary>
+        public virtual TypeInfo ResolveMethod(VisitContext context, int position)
+        {
+            index = position;
+            ResolvedType = Type.Resolve(context);
+            return ResolvedType;
+        }
+
+        public void DefineParameter(MethodBuilder method, ConstructorBuilder constructor, int position, AttributeRegistry registry)
+        {
+            EmitBody(method, constructor, position, registry);
+        }
+
+        /// <summary>
+        /// Defines the parameter on whichever of the method or constructor is being built; position
+        /// counts from 1, since 0 is the return value. Out parameters are marked as such.
+        /// </summary>
+        public virtual void EmitBody(MethodBuilder method, ConstructorBuilder constructor, int position, AttributeRegistry registry)
+        {
+            System.Reflection.ParameterAttributes flags = (kind & BindingKind.OUT) != 0 ? System.Reflection.ParameterAttributes.Out : System.Reflection.ParameterAttributes.None;
+            if (method != null)
+                builder = method.DefineParameter(position, flags, name);
+            else if (constructor != null)
+                builder = constructor.DefineParameter(position, flags, name);
+        }
+
+        /// <summary>
+        /// Reports that an earlier parameter of the same signature already has this name.
+        /// </summary>
+        public void MarkDuplicate(Sinks.DiagnosticSink report)
+        {
+            report.Report(100, location, name);
+        }
+
+        public void Bind(Sinks.DiagnosticSink report)
+        {
+            MarkDuplicate(report);
+        }
+
+        /// <summary>
+        /// Whether the parameter may appear in the signature of member: its type must be
+        /// accessible wherever the member is. An unresolved type is not checked here.
+        /// </summary>
+        public virtual bool AcceptsAttribute(agZypmd0NLwhnKu75fo.AttributeSpec member)
+        {
+            return ResolvedType == null || ResolvedType.IsAccessible();
+        }
+
+        public virtual TypeInfo GetDefaultValue(VisitContext context, int position)
+        {
+            lHF4bykSdM6 = position;
+            return iAp4bvKZo69;
+        }
+
+        /// <summary>
+        /// The parameter taken as the value it stands for.
+        /// </summary>
+        public Argument GetValue()
+        {
+            return this;
+        }
+
+        /// <summary>
+        /// A lone parameter has no parameter after it.
+        /// </summary>
+        public virtual Argument GetNext()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// A copy with the same type expression, name, kind, attributes and location.
+        /// </summary>
+        public Argument Clone()
+        {
+            Argument copy = (Argument)MemberwiseClone();
+            copy.builder = null;
+            return copy;
+        }
+
+        public Argument os24bXy7PZP()
+        {
+            return Clone();
+        }
+
+        /// <summary>
+        /// The expression-tree variable and form of the parameter. Lambdas are not converted to
+        /// expression trees here, so there is none to give.
+        /// </summary>
+        public Expression2 GetTarget()
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public Expression2 CreateValue(object context)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public static Expression2 CreateInstanceExpression(object context, SourceLocation location)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        /// <summary>
+        /// Names a binding kind for messages: the kind's own name in lower case, "ref" for REF.
+        /// </summary>
+        public static string Describe(BindingKind kind)
+        {
+            return kind.ToString().ToLowerInvariant();
+        }
+    }
+}
