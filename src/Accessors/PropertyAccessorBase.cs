@@ -20,7 +20,7 @@ using Visitation2;
 
 namespace Accessors
 {
-    public abstract class PropertyAccessorBase<T> : Expression2 where T : PropertyDefinition
+    public abstract class PropertyAccessorBase<T> : P228XmisICvLpRiCwRd.Comparer where T : PropertyDefinition
     {
         protected T Member;
 
@@ -43,7 +43,7 @@ namespace Accessors
         /// <summary>
         /// The temporary that keeps the assigned value of a compound assignment.
         /// </summary>
-        protected Binding.Binder ValueBinder;
+        protected global::Binding.Binder ValueBinder;
         protected bool KeepValue;
         protected bool IsStoring;
 
@@ -54,6 +54,75 @@ namespace Accessors
         {
             Member = member;
             this.location = location;
+        }
+
+        // ---- the member-expression view (Comparer) of a property access ----
+
+        /// <summary>
+        /// The kind of member, as messages name it.
+        /// </summary>
+        public override string Caption()
+        {
+            return "property";
+        }
+
+        /// <summary>
+        /// Whether the property is static (reached without an instance).
+        /// </summary>
+        public override bool CanRead()
+        {
+            return Member.IsStatic();
+        }
+
+        /// <summary>
+        /// Whether the property is an instance property; the opposite of CanRead.
+        /// </summary>
+        public override bool CanWrite()
+        {
+            return !CanRead();
+        }
+
+        protected override TypeInfo GetSourceInfo()
+        {
+            return Member.GetDeclaringType();
+        }
+
+        /// <summary>
+        /// The expression-tree form of the access.
+        /// </summary>
+        public override Expression2 Read(OptionSet a)
+        {
+            return VisitCallSite(a);
+        }
+
+        protected override Expression2 Materialize(OptionSet a)
+        {
+            return Resolve(a);
+        }
+
+        public override void Write(ILWriter a)
+        {
+            Emit(a);
+        }
+
+        public override string Identifier()
+        {
+            return GetMemberName();
+        }
+
+        /// <summary>
+        /// A property access keeps no holder state, so there is nothing to hand the state to.
+        /// </summary>
+        public override void SetState(OptionSet a, P228XmisICvLpRiCwRd.StateValue b)
+        {
+        }
+
+        /// <summary>
+        /// Type arguments written after the name: EmitName reports what they mean here.
+        /// </summary>
+        public override void Register(OptionSet a, CodeModel2.TypeGroup b)
+        {
+            EmitName(a, b);
         }
 
         public Expression2 VjNfUrHync
@@ -200,7 +269,7 @@ namespace Accessors
 
         public abstract bool IsWritable();
 
-        public abstract string GetLookupKey();
+        public abstract override string GetLookupKey();
 
         /// <summary>
         /// Whether the access can be replaced by something cheaper, such as its backing field, when

@@ -57,7 +57,7 @@ namespace Bindings
         {
             if (!method.IsAccessor())
                 return false;
-            options.GetSiblingCursor().Error(571, location, "`{0}': cannot explicitly call operator or accessor", method.GetName());
+            options.GetSiblingCursor().Error(571, location, "{0}", method.GetName());
             return true;
         }
     }

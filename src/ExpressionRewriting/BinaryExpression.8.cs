@@ -136,7 +136,7 @@ namespace ExpressionRewriting
             // module's operator type.
             items.Add(new ListItem(new CompositeNode(
                 new IntLiteralNode(options.GetSelection(), (int)flags, Location),
-                options.GetCursor().GetModule().OperatorType.GetReference())));
+                options.GetCursor().GetModule().OperatorType.GetOrResolveTarget())));
             // The second argument reads a member of the target chain together with this operator's
             // description.
             items.Add(new ListItem(new ConditionalNode(
@@ -152,7 +152,7 @@ namespace ExpressionRewriting
             // order they were added.
             return new BindingNode(
                 new ConditionalNode(
-                    new PassthroughNode(options.GetCursor().GetModule().HelperType.GetReference(), Location),
+                    new PassthroughNode(options.GetCursor().GetModule().HelperType.GetOrResolveTarget(), Location),
                     StringTable.GetString(109832),
                     Location),
                 items);

@@ -227,6 +227,15 @@ namespace ExpressionRewriting
 		}
 
 		/// <summary>
+		/// The bound result of a numeric bitwise and. No further wrapping of it is known here, so
+		/// the result is used as bound.
+		/// </summary>
+		private Expression2 WrapResult(Expression2 result)
+		{
+			return result;
+		}
+
+		/// <summary>
 		/// A built-in operator entry for pointer arithmetic, where a null operand stands for the
 		/// pointer type itself.
 		/// </summary>

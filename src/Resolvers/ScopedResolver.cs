@@ -18,6 +18,8 @@ using Components;
 using Identifiers;
 using App.Lookup;
 using Checksums;
+using Tuples;
+using qthUJsKbGN9FWN4iZfm;
 
 namespace Resolvers
 {

@@ -48,7 +48,7 @@ namespace TypeCheckSamples {
                 Dynamic.Conversion.ValueNode _ => ((Trees2.Expression2)val).IsBindable(),
                 _ when IsNamedValueType(val) => false,
                 GenericParamRef paramRef => !paramRef.IsRef && !paramRef.xUAa6fyjsqF(),
-                Binder _ => true,
+                Binding.Binder _ => true,
                 ComponentBase component => component.OgWao7RXJB2() || component.VjNfUrHync is BoundSymbol,
                 _ => false
             };

@@ -1,9 +1,9 @@
 /*
  * What a member lookup asks for: a name (Nui4lWqrBrP), an arity (bsy4l67jcbJ), the kinds of
- * member that qualify (Atr4lFXmici), the signature the caller has at hand (dLI4lCdp2hS) and the member's type
- * (mGp4lNDFCPg: a field's type, a method's return type). A null name, a negative arity or kind 0
- * accepts any. mLQ4leCUtB8 asks for a constructor, iFc4lgsVNYH and Method for a method by name,
- * Property and Field for a property or field by name.
+ * member that qualify (Atr4lFXmici), the signature the caller has at hand (dLI4lCdp2hS) and the
+ * member's type (mGp4lNDFCPg: a field's type, a method's return type). A null name, a negative
+ * arity or kind 0 accepts any. mLQ4leCUtB8 asks for a constructor, iFc4lgsVNYH and Method for a
+ * method by name, Property and Field for a property or field by name.
  */
 using deAGXGyztDnnCg6w7SE;
 using Descriptors2;

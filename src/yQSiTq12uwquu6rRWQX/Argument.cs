@@ -96,7 +96,7 @@ namespace yQSiTq12uwquu6rRWQX
                 return;
             Sinks.DiagnosticSink sink = context.GetStringTable() == null ? null : context.GetStringTable().Tkx8iTinMg();
             if (sink != null)
-                sink.ReportWarning(3001, 1, location, "Argument type `{0}' is not CLS-compliant", ResolvedType.GetFullName());
+                sink.ReportWarning(3001, 1, location, "{0}", ResolvedType.GetFullName());
         }
 
         public BindingKind GetBindingKind()

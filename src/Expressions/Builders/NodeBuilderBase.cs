@@ -99,7 +99,7 @@ namespace Expressions.Builders
         protected override Argument CreateChildArgument(Argument argument)
         {
             PathResolver identifier = this.GetRootResolver();
-            return new Diagnostics.Reporting.ErrorReporter.ReporterState("<>__TranspIdent" + Diagnostics.Reporting.ErrorReporter.ReporterState.NextId++, identifier.GetKeyName(), argument.GetValue(), identifier.GetPendingResult());
+            return new Diagnostics.Reporting.ErrorReporter.ReporterState("<>__" + Diagnostics.Reporting.ErrorReporter.ReporterState.NextId++, identifier.GetKeyName(), argument.GetValue(), identifier.GetPendingResult());
         }
 
         private sealed partial class NamedValueWriter : ListItem

@@ -39,7 +39,7 @@ namespace Text.Rewriting {
                     return null;
                 }
                 Data.Options.OptionSet options = context as Data.Options.OptionSet;
-                Owners.OwnerType owner = options != null ? options.AsTargetNode() : null;
+                MNeJ8Ly4T2iNhY6X1O5.OwnerType owner = options != null ? options.AsTargetNode() : null;
                 // Owner and context errors are only reported; wrapping still goes ahead.
                 if (owner != null)
                 {
