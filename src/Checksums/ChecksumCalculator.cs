@@ -107,6 +107,12 @@ namespace Checksums
 			return name;
 		}
 
+		// The constant value converted implicitly to the field's type; null when it does not convert.
+		public Dynamic.Conversion.ValueNode E9iaqLqqj92(Data.Options.OptionSet options, Dynamic.Conversion.ValueNode value)
+		{
+			return value.FindConversion(LihWrgMHvn);
+		}
+
 		public TypeInfo GetMemberType()
 		{
 			return LihWrgMHvn;

@@ -67,21 +67,6 @@ namespace CommandRunner
         }
     }
 }
-namespace StateTransitions
-{
-    internal class StateBinder : TypedNode
-    {
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public override TypeInfo Resolve(VisitContext context, bool force)
-        {
-            State = EmitState.Resolved;
-            // Requires the context to supply a cursor, frame and owner; the owner's declared type
-            // becomes the result type.
-            ResultType = context.GetCursor().GetFrame().GetOwner().DeclaredType;
-            return ResultType;
-        }
-    }
-}
 namespace ExpressionNodes
 {
     internal class PlaceholderExpression : Expression2, IVisitable, IStateTracked, BoxingSite

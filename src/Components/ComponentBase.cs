@@ -38,6 +38,29 @@ namespace Components
         }
 
         /// <summary>
+        /// A field known by its spec alone, as the globals of earlier evaluations are: it may have
+        /// no declaration in this compilation.
+        /// </summary>
+        public ComponentBase(qthUJsKbGN9FWN4iZfm.CallbackHandle spec, SourceLocation location)
+        {
+            this.spec = spec;
+            field = spec.GetDefinition() as ChecksumCalculator;
+            this.location = location;
+        }
+
+        private readonly qthUJsKbGN9FWN4iZfm.CallbackHandle spec;
+
+        private Descriptors2.TypeInfo FieldType()
+        {
+            return field != null ? field.GetMemberType() : spec.GetMemberType();
+        }
+
+        private System.Reflection.FieldInfo FieldInfo()
+        {
+            return field != null ? field.GetFieldInfo() : spec.GetInfo();
+        }
+
+        /// <summary>
         /// The declaration of the field being accessed.
         /// </summary>
         public ChecksumCalculator GetTarget()
@@ -68,7 +91,7 @@ namespace Components
         {
             if (VjNfUrHync != null)
                 VjNfUrHync = VjNfUrHync.Resolve(options);
-            Type = field.GetMemberType();
+            Type = FieldType();
             return this;
         }
 
@@ -83,7 +106,7 @@ namespace Components
                 if (VjNfUrHync == null)
                     return null;
             }
-            Type = field.GetMemberType();
+            Type = FieldType();
             State = EmitState.Variable;
             return this;
         }
@@ -104,10 +127,10 @@ namespace Components
             if (VjNfUrHync != null)
             {
                 VjNfUrHync.Emit(writer);
-                writer.Emit(OpCodes.Ldfld, field.GetFieldInfo());
+                writer.Emit(OpCodes.Ldfld, FieldInfo());
                 return;
             }
-            writer.Emit(OpCodes.Ldsfld, field.GetFieldInfo());
+            writer.Emit(OpCodes.Ldsfld, FieldInfo());
         }
 
         /// <summary>
@@ -124,11 +147,11 @@ namespace Components
                 writer.Emit(OpCodes.Dup);
                 Binding.Binder temporary = new Binding.Binder(value.Type);
                 temporary.Store(writer);
-                writer.Emit(VjNfUrHync == null ? OpCodes.Stsfld : OpCodes.Stfld, field.GetFieldInfo());
+                writer.Emit(VjNfUrHync == null ? OpCodes.Stsfld : OpCodes.Stfld, FieldInfo());
                 temporary.Emit(writer);
                 return;
             }
-            writer.Emit(VjNfUrHync == null ? OpCodes.Stsfld : OpCodes.Stfld, field.GetFieldInfo());
+            writer.Emit(VjNfUrHync == null ? OpCodes.Stsfld : OpCodes.Stfld, FieldInfo());
         }
 
         /// <summary>

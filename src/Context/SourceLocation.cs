@@ -71,6 +71,8 @@ namespace Context
 
         public string GetFileName() => GetPath() == null ? null : Path.GetFileName(GetPath());
 
+        public string VCl43c056hp() => GetFileName();
+
         /// <summary>
         /// The same place moved back by a number of columns, as when a diagnostic points at the
         /// start of a token already read.

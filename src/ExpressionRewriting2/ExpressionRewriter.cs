@@ -10,11 +10,17 @@ namespace ExpressionRewriting2
 {
 	internal class ExpressionRewriter : Typing.TypedNode
 	{
+		public ExpressionRewriter(Descriptors2.TypeInfo operandType, Context.SourceLocation location)
+		{
+			this.operandType = operandType;
+			this.location = location;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override Descriptors2.TypeInfo Resolve(Reflection2.VisitContext a, bool b = false)
 		{
-			NODyITWjuS = AkCBjlWoD2TMinokonE.EmitState.Resolving;
-			Descriptors2.TypeInfo targetType = a.HhBaotKT1xM().LUD45EsaD0V().mRo4KvLqH67.NI14hqvgvcl();
+			NODyITWjuS = Trees2.EmitState.Resolving;
+			Descriptors2.TypeInfo targetType = a.GetCursor().LUD45EsaD0V().mRo4KvLqH67.NI14hqvgvcl();
 			if (targetType == null)
 			{
 				return null;

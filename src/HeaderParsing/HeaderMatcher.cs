@@ -51,7 +51,7 @@ namespace HeaderParsing
             if (elementType == null) {
                 return null;
             }
-            NodeMatcher matcher = new NodeMatcher(elementType, this.group, this.Location);
+            rUjBrg6GgtDCAglaCNR.NodeMatcher matcher = new rUjBrg6GgtDCAglaCNR.NodeMatcher(elementType, this.group, this.Location);
             this.ResolvedType = matcher.Resolve(context, false);
             // Names are validated only when present, and validation runs and reports its
             // diagnostics before the resolved type is checked for null. The unnamed type is

@@ -109,6 +109,37 @@ namespace HrPCc1TyuJdlOR1vNAA
         }
 
         /// <summary>
+        /// The body, as IiRWVZ13Q6 set it.
+        /// </summary>
+        public Targets.AttributeTarget WOTagagJ3bF()
+        {
+            return X2C4wJpbE90;
+        }
+
+        /// <summary>
+        /// The check left pending on the signature: each parameter type and the return type must
+        /// be at least as visible as the method. Every bad type is reported; the check is then
+        /// recorded as done.
+        /// </summary>
+        public void cjtaocVBZgf()
+        {
+            foreach (TypeInfo parameterType in VRw4lzBsH2y())
+            {
+                if (!Ve18GRh5m7(parameterType))
+                {
+                    Tkx8iTinMg().BbP4BXOnDa0(parameterType);
+                    Tkx8iTinMg().Error(51, irVa6s446EH(), "{0} {1}", parameterType.MapName(), GetName());
+                }
+            }
+            if (!Ve18GRh5m7(LihWrgMHvn))
+            {
+                Tkx8iTinMg().BbP4BXOnDa0(LihWrgMHvn);
+                Tkx8iTinMg().Error(50, irVa6s446EH(), "{0} {1}", LihWrgMHvn.MapName(), GetName());
+            }
+            y258TWXZKX();
+        }
+
+        /// <summary>
         /// Emits the method. A method without a body (delegate members, extern methods) is
         /// implemented by the runtime; kinds with bodies override this to write their IL.
         /// </summary>

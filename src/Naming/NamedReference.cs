@@ -12,7 +12,9 @@ using Dynamic.Conversion;
 using Descriptors2;
 using Messages;
 using Checksums;
+using NewArrays;
 using Proxies2;
+using Reflection2;
 using Trees2;
 
 namespace Naming

@@ -18,6 +18,11 @@ namespace NtnMs8JYFVbcWofXY8V
             return assembly.FullName;
         }
 
+        public string Location()
+        {
+            return assembly.Location;
+        }
+
         /// <summary>
         /// True for an assembly loaded from a file (a reference), false for a dynamic one being
         /// built.

@@ -60,6 +60,8 @@ namespace O1ijN5Tl4jIwuC7wf63
 
         public void Register(ArrayNode member) => Add(member);
 
+        public void BYs4lnKoHMY(ArrayNode member) => Add(member);
+
         /// <summary>
         /// Makes a member also findable under another name (the paired accessor's alias). The
         /// caller may pass its declaration; the table holds members, so a declaration that is not

@@ -78,6 +78,16 @@ namespace P228XmisICvLpRiCwRd
             attached = b;
         }
 
+        /// <summary>
+        /// Completes the member for the options it is used with: instance is the expression
+        /// written before the member, null for a simple name; original is the node it was named by.
+        /// </summary>
+        public virtual Comparer Finish(OptionSet a, Expression2 instance, Expression2 original)
+        {
+            Prepare(a, instance);
+            return this;
+        }
+
         public object GetAttached()
         {
             return attached;

@@ -149,9 +149,9 @@ namespace Resolvers
 					if (!HasItems)
 					{
 						scope.ResolveMembers(context, strict);
-						return new TypeReferenceNode(node.Type, location);
+						return new Rewriting.PassthroughNode(node.Type, location);
 					}
-					NodeMatcher matcher = new NodeMatcher(node.Type, scope, location);
+					rUjBrg6GgtDCAglaCNR.NodeMatcher matcher = new rUjBrg6GgtDCAglaCNR.NodeMatcher(node.Type, scope, location);
 					if (matcher.Resolve(context, false) != null)
 					{
 						return matcher;
@@ -267,7 +267,7 @@ namespace Resolvers
 							{
 								if (diagnosticContext != null)
 								{
-									if (member is ComponentBase || member is Pipeline3.WrappedReader || member is MethodGroup || member is PropertyBinding.PropertyAccessor)
+									if (member is ComponentBase || member is Pipeline3.WrappedReader || member is Expressions2.ExpressionNode || member is PropertyBinding.PropertyAccessor)
 									{
 										options.GetSiblingCursor().ReportDetailed(844, location, Messages.StringTable.Get(87490), Name(), member.GetName());
 										completeMember = true;
@@ -394,7 +394,7 @@ namespace Resolvers
 						Pair<CallbackHandle, System.Reflection.FieldInfo> global = options.GetCursor().GetGlobals().Find(Name());
 						if (global != null)
 						{
-							return new ComponentBase(global.First, location);
+							return new ComponentBase(global.get_First(), location);
 						}
 					}
 					arity = 0;

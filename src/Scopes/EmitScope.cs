@@ -121,6 +121,19 @@ namespace Scopes
         }
 
         /// <summary>
+        /// Declares, once, the field that holds the enclosing instance of the code being written,
+        /// for a lambda that uses this; target is the class that hosts the lambda and supplies
+        /// the value.
+        /// </summary>
+        public void AddThisReference(DQt3pIdq8jZQtE08W4t.ILWriter writer, Targets.EmitTarget target)
+        {
+            if (ThisSlot == null)
+            {
+                ThisSlot = new HoistedThis(DefineField("<>this", new Rewriting.PassthroughNode(writer.GetCurrentType(), GetLocation()), true));
+            }
+        }
+
+        /// <summary>
         /// The field of the generated class that holds the enclosing instance.
         /// </summary>
         public sealed class HoistedThis

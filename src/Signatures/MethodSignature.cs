@@ -29,6 +29,7 @@ using Trees2;
 using Messages;
 using Collections2;
 using Calls;
+using Wrappers;
 namespace Signatures {
 	public partial class MethodSignature : ContextHandle {
 		public static readonly MethodSignature Empty;
@@ -281,12 +282,12 @@ namespace Signatures {
 		{
 		Argument argument=(Argument)getMembers[i];
 		ValueWrapper value=new ValueWrapper(argument.CreateValue(A_0), SourceLocation.None);
-		if(value.Resolve(A_0))
+		if(value.CanApply(A_0))
 		{
 		// The target is stored only when the value resolves, but it is added to the block in every
 		// case.
-		A_0.Reference.Emit(new LocalAccess.Store(argument.GetTarget()));
-		A_0.Reference.Emit(value);
+		A_0.Reference.AddChild(new LocalAccess.Store(argument.GetTarget()));
+		A_0.Reference.AddChild(value);
 		}
 		block.Add(argument.GetTarget());
 		}

@@ -147,6 +147,7 @@ namespace Sinks
 
         // Warnings: those written without a level count as level 1.
         public void ReportError(int code, int level, SourceLocation location, string format, params object[] args) => WarningCore(code, level, location, format, args);
+        public void Error(int code, int level, SourceLocation location, string format, params object[] args) => WarningCore(code, level, location, format, args);
         public void Report(int code, int level, SourceLocation location, string format, params object[] args) => WarningCore(code, level, location, format, args);
         public void ReportWarning(int code, int level, SourceLocation location, string format, params object[] args) => WarningCore(code, level, location, format, args);
         public void ReportWarning(int code, SourceLocation location, string format, params object[] args) => WarningCore(code, 1, location, format, args);

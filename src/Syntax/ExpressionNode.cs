@@ -84,6 +84,15 @@ namespace Syntax
 			return null;
 		}
 
+		// Runs the checks of the type this node resolved to, where context uses it.
+		public void Execute(VisitContext context, Context.SourceLocation location)
+		{
+			if (type != null)
+			{
+				type.Execute(context, location);
+			}
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Assign(ILWriter writer)
 		{

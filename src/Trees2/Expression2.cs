@@ -35,6 +35,7 @@ namespace Trees2
 		protected EmitState emitState { get { return NODyITWjuS; } set { NODyITWjuS = value; } }
 		protected EmitState state { get { return NODyITWjuS; } set { NODyITWjuS = value; } }
 		protected TypeInfo resolvedType { get { return type; } set { type = value; } }
+		protected TypeInfo ResolvedType { get { return type; } set { type = value; } }
 		protected SourceLocation loc { get { return location; } set { location = value; } }
 		// Any object a pass attaches to the node (rewriters copy it to the node that replaces this one).
 		public object Tag;
@@ -539,6 +540,18 @@ namespace Trees2
 		public static void ReportContextError(Sinks.DiagnosticSink sink, SourceLocation loc)
 		{
 			sink.Error(214, loc, "");
+		}
+
+		// A constant of a value type is given a value that is not a constant of its type.
+		protected static void P18ISWOI38(OptionSet options, TypeInfo type, SourceLocation loc, string name)
+		{
+			options.GetSiblingCursor().Error(133, loc, "{0} {1}", name, type.GetName());
+		}
+
+		// A constant of a reference type is given something other than null.
+		protected static void OwbIkPFRbv(OptionSet options, SourceLocation loc, string name)
+		{
+			options.GetSiblingCursor().Error(134, loc, "{0}", name);
 		}
 
 		protected Expression2()

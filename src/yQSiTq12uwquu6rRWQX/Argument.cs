@@ -253,7 +253,7 @@ namespace yQSiTq12uwquu6rRWQX
             throw new System.NotSupportedException();
         }
 
-        public Expression2 CreateValue(object context)
+        public Visitors2.BaseHandler CreateValue(object context)
         {
             throw new System.NotSupportedException();
         }

@@ -1,0 +1,30 @@
+/*
+ * Moved here from CommandRunner/WtwB7tMOKKuw7jd0x5o.cs, whose command runner comes in with C7:
+ * the node a reserved simple name becomes, typed as the compilation's dynamic type.
+ */
+using System.Runtime.CompilerServices;
+using Context;
+using Descriptors2;
+using Reflection2;
+using Trees2;
+using Typing;
+
+namespace StateTransitions
+{
+    internal class StateBinder : TypedNode
+    {
+        public StateBinder(SourceLocation location)
+        {
+            this.location = location;
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public override TypeInfo Resolve(VisitContext context, bool force)
+        {
+            State = EmitState.Resolved;
+            // The type comes from the compilation the context belongs to.
+            ResultType = context.GetCursor().DynamicType;
+            return ResultType;
+        }
+    }
+}
