@@ -1,0 +1,101 @@
+// Numeric constants: conversion with and without overflow checking, and the IL a constant emits,
+// run in a DynamicMethod to read the value back.
+using System;
+using System.Reflection.Emit;
+using Context;
+using Data.Options;
+using Descriptors2;
+using DoubleLiterals;
+using Dynamic.Conversion;
+using DQt3pIdq8jZQtE08W4t;
+using SingleLiterals;
+using Xunit;
+using Code = FieldDescriptor.FieldTypeCode;
+
+namespace DevConsoleLoader.Tests.C1
+{
+    public class ConstantTests
+    {
+        static readonly TypeInfo ByteType = Type(Code.Byte, typeof(byte));
+        static readonly TypeInfo IntType = Type(Code.Int32, typeof(int));
+        static readonly TypeInfo LongType = Type(Code.Int64, typeof(long));
+        static readonly TypeInfo FloatType = Type(Code.Single, typeof(float));
+        static readonly TypeInfo DoubleType = Type(Code.Double, typeof(double));
+
+        static TypeInfo Type(Code code, System.Type clr)
+        {
+            return new TypeInfo(null, deAGXGyztDnnCg6w7SE.TypeKind.Struct, code, clr);
+        }
+
+        [Fact]
+        public void DoubleConvertsTruncatingAndThrowsOnlyWhenChecked()
+        {
+            DoubleConstant big = new DoubleConstant(DoubleType, 300.5, SourceLocation.Null);
+            Assert.Throws<OverflowException>(() => big.ConvertTo(true, ByteType));
+            Assert.Equal(Code.Byte, big.ConvertTo(false, ByteType).Type.TypeCode());
+            Assert.Throws<OverflowException>(() => new DoubleConstant(DoubleType, double.NaN, SourceLocation.Null).ConvertTo(true, IntType));
+            Assert.Equal(-2, new DoubleConstant(DoubleType, -2.9, SourceLocation.Null).ConvertTo(true, IntType).GetValue());
+            Assert.Equal(float.PositiveInfinity, new DoubleConstant(DoubleType, 1e300, SourceLocation.Null).ConvertTo(true, FloatType).GetValue());
+        }
+
+        [Fact]
+        public void TryConvertGivesNullOnOverflowOnlyUnderRetainedOptions()
+        {
+            FloatConstant value = new FloatConstant(FloatType, 1000.0, SourceLocation.Null);
+            Assert.Null(value.TryConvert(new OptionSet(null, OptionSet.OptionFlags.Retained), ByteType));
+            Assert.NotNull(value.TryConvert(new OptionSet(null), ByteType));
+            Assert.Equal(1000.0, value.TryConvert(new OptionSet(null), DoubleType).GetValue());
+        }
+
+        [Fact]
+        public void ConvertCheckedReportsOverflowAndGoesOn()
+        {
+            Listener listener = new Listener();
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ValueNode result = new DoubleConstant(DoubleType, -1.0, SourceLocation.Null).ConvertChecked(new OptionSet(module, OptionSet.OptionFlags.Retained), ByteType);
+            Assert.Equal(new[] { 221 }, listener.Codes.ToArray());
+            Assert.Same(ByteType, result.Type);
+        }
+
+        [Fact]
+        public void IntLiteralWidensImplicitlyOnly()
+        {
+            Pipeline.Stages.PipelineStage stage = new Pipeline.Stages.PipelineStage { Int = IntType, Long = LongType };
+            Resolution2.IntLiteralNode five = new Resolution2.IntLiteralNode(stage, 5, SourceLocation.Null);
+            Assert.Equal(5L, five.FindConversion(LongType).GetValue());
+        }
+
+        class Listener : Reporting.DiagnosticListener
+        {
+            public readonly System.Collections.Generic.List<int> Codes = new System.Collections.Generic.List<int>();
+
+            public override void Report(int code, SourceLocation location, string message)
+            {
+                Codes.Add(code);
+            }
+        }
+
+        [Fact]
+        public void ConstantsEmitTheirValue()
+        {
+            Assert.Equal(-7, Run(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, -7, SourceLocation.Null)));
+            Assert.Equal(5000000000L, Run(new A0LKVwjnHfDp1L4Dg8q.Int64Constant(LongType, 5000000000L, SourceLocation.Null)));
+            Assert.Equal(2.5, Run(new DoubleConstant(DoubleType, 2.5, SourceLocation.Null)));
+            Assert.Equal(0.1f, Run(new FloatConstant(FloatType, 0.1, SourceLocation.Null)));
+        }
+
+        static object Run(ValueNode constant)
+        {
+            System.Type type = constant.Type.GetSystemType();
+            DynamicMethod method = new DynamicMethod("constant", typeof(object), System.Type.EmptyTypes);
+            ILGenerator il = method.GetILGenerator();
+            constant.Emit(new ILWriter(null, il, null, null));
+            if (type.IsValueType)
+            {
+                il.Emit(OpCodes.Box, type);
+            }
+            il.Emit(OpCodes.Ret);
+            return method.Invoke(null, null);
+        }
+    }
+}
