@@ -1,23 +1,19 @@
 /*
- * A constant of a signed 64-bit integer type: keeps the value, writes it to an attribute blob
- * (EmitPush), loads it with ldc (EmitLoadConstant) and converts it to other numeric constants with
- * C# cast semantics (ConvertTo; checked conversions throw OverflowException).
+ * A constant of a signed 64-bit integer type: keeps the value and writes it to an attribute
+ * blob (EmitPush); the rest is IntegerConstant's.
  */
-using System.Globalization;
 using Context;
 using Descriptors2;
 using DQt3pIdq8jZQtE08W4t;
-using Dynamic.Conversion;
 
 namespace A0LKVwjnHfDp1L4Dg8q
 {
-	public class Int64Constant : ValueNode
+	public class Int64Constant : Constants.IntegerConstant
 	{
 		public readonly long Value;
 
-		public Int64Constant(TypeInfo type, long value, SourceLocation location) : base(location)
+		public Int64Constant(TypeInfo type, long value, SourceLocation location) : base(type, value, location)
 		{
-			this.type = type;
 			Value = value;
 		}
 
@@ -27,28 +23,11 @@ namespace A0LKVwjnHfDp1L4Dg8q
 
 		public override object GetValue() { return Value; }
 
-		public override long GetLongKey() { return Value; }
-
-		public override string FormatValue() { return Value.ToString(CultureInfo.InvariantCulture); }
-
-		// Zero and negative tests (IsExactType / IsNullable), as the other constant kinds answer them.
-		public override bool IsExactType() { return Value == 0; }
-
-		public override bool IsNullable() { return Value < 0; }
-
-		public override ValueNode ConvertTo(bool isChecked, TypeInfo targetType)
-		{
-			return Constants.NumericConversion.FromInt64((long)Value, isChecked, targetType, location);
-		}
-
 		public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
 		{
 			writer.WriteInt64(Value);
 		}
 
-		public override void EmitLoadConstant(ILWriter il)
-		{
-			il.EmitLong(Value);
-		}
+		public override void EmitLoadConstant(ILWriter il) { il.EmitLong(Value); }
 	}
 }

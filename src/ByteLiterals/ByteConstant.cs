@@ -1,23 +1,18 @@
 /*
- * A constant of an unsigned 8-bit integer type: keeps the value, writes it to an attribute blob
- * (EmitPush), loads it with ldc (EmitLoadConstant) and converts it to other numeric constants with
- * C# cast semantics (ConvertTo; checked conversions throw OverflowException).
+ * A constant of an unsigned 8-bit integer type: keeps the value and writes it to an attribute
+ * blob (EmitPush); the rest is IntegerConstant's.
  */
-using System.Globalization;
 using Context;
 using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Dynamic.Conversion;
 
 namespace ByteLiterals
 {
-	public class ByteConstant : ValueNode
+	public class ByteConstant : Constants.IntegerConstant
 	{
 		public readonly byte Value;
 
-		public ByteConstant(TypeInfo type, byte value, SourceLocation location) : base(location)
+		public ByteConstant(TypeInfo type, byte value, SourceLocation location) : base(type, value, location)
 		{
-			this.type = type;
 			Value = value;
 		}
 
@@ -27,28 +22,9 @@ namespace ByteLiterals
 
 		public override object GetValue() { return Value; }
 
-		public override long GetLongKey() { return Value; }
-
-		public override string FormatValue() { return Value.ToString(CultureInfo.InvariantCulture); }
-
-		// Zero and negative tests (IsExactType / IsNullable), as the other constant kinds answer them.
-		public override bool IsExactType() { return Value == 0; }
-
-		public override bool IsNullable() { return false; }
-
-		public override ValueNode ConvertTo(bool isChecked, TypeInfo targetType)
-		{
-			return Constants.NumericConversion.FromInt64((long)Value, isChecked, targetType, location);
-		}
-
 		public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
 		{
 			writer.WriteByte(Value);
-		}
-
-		public override void EmitLoadConstant(ILWriter il)
-		{
-			il.EmitInt(Value);
 		}
 	}
 }

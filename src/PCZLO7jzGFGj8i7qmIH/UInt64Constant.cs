@@ -1,9 +1,7 @@
 /*
- * A constant of an unsigned 64-bit integer type: keeps the value, writes it to an attribute blob
- * (EmitPush), loads it with ldc (EmitLoadConstant) and converts it to other numeric constants with
- * C# cast semantics (ConvertTo; checked conversions throw OverflowException).
+ * A constant of an unsigned 64-bit integer type: keeps the value and writes it to an attribute
+ * blob (EmitPush); the rest is IntegerConstant's.
  */
-using System.Globalization;
 using Context;
 using Descriptors2;
 using DQt3pIdq8jZQtE08W4t;
@@ -11,13 +9,12 @@ using Dynamic.Conversion;
 
 namespace PCZLO7jzGFGj8i7qmIH
 {
-	public class UInt64Constant : ValueNode
+	public class UInt64Constant : Constants.IntegerConstant
 	{
 		public readonly ulong Value;
 
-		public UInt64Constant(TypeInfo type, ulong value, SourceLocation location) : base(location)
+		public UInt64Constant(TypeInfo type, ulong value, SourceLocation location) : base(type, unchecked((long)value), location)
 		{
-			this.type = type;
 			Value = value;
 		}
 
@@ -27,12 +24,10 @@ namespace PCZLO7jzGFGj8i7qmIH
 
 		public override object GetValue() { return Value; }
 
-		public override long GetLongKey() { return unchecked((long)Value); }
-
-		public override string FormatValue() { return Value.ToString(CultureInfo.InvariantCulture); }
-
-		// Zero and negative tests (IsExactType / IsNullable), as the other constant kinds answer them.
-		public override bool IsExactType() { return Value == 0; }
+		public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
+		{
+			writer.WriteUInt64(Value);
+		}
 
 		public override bool IsNullable() { return false; }
 
@@ -41,14 +36,6 @@ namespace PCZLO7jzGFGj8i7qmIH
 			return Constants.NumericConversion.FromUInt64(Value, isChecked, targetType, location);
 		}
 
-		public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
-		{
-			writer.WriteUInt64(Value);
-		}
-
-		public override void EmitLoadConstant(ILWriter il)
-		{
-			il.EmitLong(unchecked((long)Value));
-		}
+		public override void EmitLoadConstant(ILWriter il) { il.EmitLong(unchecked((long)Value)); }
 	}
 }

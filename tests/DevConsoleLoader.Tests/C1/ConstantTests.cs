@@ -39,6 +39,19 @@ namespace DevConsoleLoader.Tests.C1
         }
 
         [Fact]
+        public void IntegerConvertsWithCastRules()
+        {
+            Hi8H1sjmYQ4Heigl8Gv.Int32Constant value = new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 300, SourceLocation.Null);
+            Assert.Throws<OverflowException>(() => value.ConvertTo(true, ByteType));
+            Assert.Equal((byte)44, value.ConvertTo(false, ByteType).GetValue());
+            PCZLO7jzGFGj8i7qmIH.UInt64Constant huge = new PCZLO7jzGFGj8i7qmIH.UInt64Constant(Type(Code.UInt64, typeof(ulong)), ulong.MaxValue, SourceLocation.Null);
+            Assert.False(huge.IsNullable());
+            Assert.Throws<OverflowException>(() => huge.ConvertTo(true, LongType));
+            Assert.Equal(-1L, huge.ConvertTo(false, LongType).GetValue());
+            Assert.Equal(1.8446744073709552E+19, huge.ConvertTo(true, DoubleType).GetValue());
+        }
+
+        [Fact]
         public void TryConvertGivesNullOnOverflowOnlyUnderRetainedOptions()
         {
             FloatConstant value = new FloatConstant(FloatType, 1000.0, SourceLocation.Null);
