@@ -27,7 +27,7 @@ namespace rUjBrg6GgtDCAglaCNR
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override TypeInfo Resolve(VisitContext context, bool allowUnbound = false)
 		{
-			if (!arguments.ResolveMembers(context, allowUnbound) || arguments.Slots == null)
+			if (!arguments.ResolveMembers(context, false) || arguments.Slots == null)
 			{
 				return null;
 			}

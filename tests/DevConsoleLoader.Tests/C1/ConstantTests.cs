@@ -75,6 +75,7 @@ namespace DevConsoleLoader.Tests.C1
         {
             Pipeline.Stages.PipelineStage stage = new Pipeline.Stages.PipelineStage { Int = IntType, Long = LongType };
             Resolution2.IntLiteralNode five = new Resolution2.IntLiteralNode(stage, 5, SourceLocation.Null);
+            Assert.Same(five, five.Resolve(new OptionSet(null)));
             Assert.Equal(5L, five.FindConversion(LongType).GetValue());
         }
 
