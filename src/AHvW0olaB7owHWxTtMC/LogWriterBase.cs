@@ -38,7 +38,13 @@ namespace AHvW0olaB7owHWxTtMC
 
         public override bool IsNullable()
         {
-            return true;
+            return false;
+        }
+
+        // The default value of the type: ldnull, or a zeroed value for a value type.
+        public override void EmitLoadConstant(DQt3pIdq8jZQtE08W4t.ILWriter il)
+        {
+            il.EmitDefault(Type);
         }
 
         public sealed override void Generate(OptionSet options, TypeInfo type, bool strict) => WriteDiagnostics(options, type, strict);

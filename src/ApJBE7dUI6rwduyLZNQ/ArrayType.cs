@@ -291,7 +291,7 @@ namespace ApJBE7dUI6rwduyLZNQ
 			return GetName();
 		}
 
-		public virtual void Accept(ModuleArchive.ModuleArchive2 archive)
+		public override void Accept(ModuleArchive.ModuleArchive2 archive)
 		{
 			foreach (CacheBackend node in childNodes)
 			{
@@ -303,52 +303,42 @@ namespace ApJBE7dUI6rwduyLZNQ
 			}
 		}
 
-		public virtual TypeInfo GetDocumentRange()
+		public override TypeInfo GetDocumentRange()
 		{
 			return Parent;
 		}
 
-		public virtual TypeEmit.TypeParameterSet GetSourceSpan()
+		public override TypeEmit.TypeParameterSet GetSourceSpan()
 		{
 			return typeParameters;
 		}
 
-		public virtual CacheBackend GetStringTable()
+		public override CacheBackend GetStringTable()
 		{
 			return this;
 		}
 
-		public virtual bool IsEmpty()
+		public override bool IsEmpty()
 		{
 			return false;
 		}
 
-		public virtual bool IsClosed()
-		{
-			return false;
-		}
-
-		public virtual bool IsFinalized()
-		{
-			return IsComplete();
-		}
-
-		public virtual Metadata3.EmitContext GetCursor()
+		public override Metadata3.EmitContext GetCursor()
 		{
 			return module;
 		}
 
-		public virtual MethodDispatch.CallContext LookupEntry(string name, int arity)
+		public override MethodDispatch.CallContext LookupEntry(string name, int arity)
 		{
 			return HIY8SilY7q != null ? HIY8SilY7q.LookupEntry(name, arity) : null;
 		}
 
-		public virtual Syntax.ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)
+		public override Syntax.ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)
 		{
 			return HIY8SilY7q != null ? HIY8SilY7q.EvaluateQuery(name, arity, kind, location) : null;
 		}
 
-		public virtual Syntax.ExpressionNode FindByName(string name)
+		public override Syntax.ExpressionNode FindByName(string name)
 		{
 			return HIY8SilY7q != null ? HIY8SilY7q.FindByName(name) : null;
 		}

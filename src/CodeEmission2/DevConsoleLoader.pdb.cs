@@ -96,7 +96,7 @@ namespace CodeEmission2
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 ResolveTarget(Data.Options.OptionSet options)
+        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
         {
             // The first argument wraps the delegate type; the second is the receiver, or a
             // DiagnosticWriter at this location when the group has no instance.

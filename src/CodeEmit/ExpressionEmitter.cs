@@ -99,7 +99,7 @@ namespace CodeEmit
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      public override Trees2.Expression2 EnterScope(Data.Options.OptionSet options)
+      public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
       {
          // Always reports error 1945 at Location and yields no expression.
          options.GetSiblingCursor().Error(1945, Location, Messages.StringTable.GetString(6200));

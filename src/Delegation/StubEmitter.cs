@@ -22,7 +22,7 @@ namespace Delegation
 		{
 		}
 
-		public override Trees2.Expression2 EnterScope(Data.Options.OptionSet options)
+		public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
 		{
 			Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, (EmitNodes.EmitNodeType)GetContext(), TargetType);
 			Trees2.Expression2 boundArguments = OwnerScope.BindArguments(context, Location);

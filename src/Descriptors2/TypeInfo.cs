@@ -663,9 +663,13 @@ namespace Descriptors2
             return IsNullable();
         }
 
+        /// <summary>
+        /// A generic type over one type argument other than a nullable one, which callers look
+        /// through for the delegate it wraps (the expression-tree form of a lambda's type).
+        /// </summary>
         public bool IsWrapped()
         {
-            return IsNullable();
+            return !IsNullable() && GetTypeArguments().Length == 1;
         }
 
         public bool IsBuiltIn()

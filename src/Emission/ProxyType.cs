@@ -201,7 +201,7 @@ namespace Emission
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public override Expression2 NextItem(OptionSet options)
+			public override Expression2 VisitCallSite(OptionSet options)
 			{
 				throw new NotSupportedException(StringTable.GetString(86532));
 			}

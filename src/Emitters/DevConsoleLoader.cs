@@ -274,13 +274,13 @@ namespace Expressions.Boxing
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override Expression2 Visit(OptionSet options)
+    public override Expression2 VisitCallSite(OptionSet options)
     {
       // Visit does not keep the cast node: it rebuilds the operand and the target type as a
       // two-argument list for a named call.
       NodeList arguments = NodeList.Create(options, null, new Expression2[2]
       {
-        inner.Visit(options),
+        inner.VisitCallSite(options),
         new ArgumentWrapper(parentType, location)
       });
       return BuildCall(options, StringTable.Get(105952), arguments);

@@ -103,12 +103,12 @@ namespace ExpressionCompiling
             return Left.IsReducible() || Right.IsReducible();
         }
 
-        public override Expression2 RewriteWith(OptionSet options)
+        public override Expression2 VisitCallSite(OptionSet options)
         {
             // Without a resolved operator method the operation binds itself.
             if (Conversion == null)
             {
-                return Operation.Bind(options);
+                return Operation.VisitCallSite(options);
             }
 
             // The deferred call gets the operation's original operands, not the possibly wrapped
@@ -117,7 +117,7 @@ namespace ExpressionCompiling
             arguments.Add(new ListItem(Operation.GetLeftOperand()));
             arguments.Add(new ListItem(Operation.GetRightOperand()));
             return new DeferredExpression(Conversion, arguments,
-                new Func<OptionSet, Expression2, Expression2>(Operation.BindWithContext), Location).VisitExpression(options);
+                new Func<OptionSet, Expression2, Expression2>(Operation.BindWithContext), Location).VisitCallSite(options);
         }
 
         protected override Expression2 VisitChildren(OptionSet options)

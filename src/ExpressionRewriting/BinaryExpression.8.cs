@@ -158,7 +158,7 @@ namespace ExpressionRewriting
                 items);
         }
 
-        public override Expression2 Bind(OptionSet options)
+        public override Expression2 VisitCallSite(OptionSet options)
         {
             return BindWithContext(options, null);
         }
@@ -255,9 +255,10 @@ namespace ExpressionRewriting
             // The list starts with room for two but grows. With a context, a comparison gets left,
             // right, a false literal and the context (four arguments), while Addition gets three.
             NodeList arguments = new NodeList(2);
-            // Both operands are bound with the same options before the call is built.
-            arguments.Add(new ListItem(leftOperand.Bind(options)));
-            arguments.Add(new ListItem(rightOperand.Bind(options)));
+            // Both operands become expression-tree nodes with the same options before the call is
+            // built.
+            arguments.Add(new ListItem(leftOperand.VisitCallSite(options)));
+            arguments.Add(new ListItem(rightOperand.VisitCallSite(options)));
             if (context != null)
             {
                 if (isComparison)

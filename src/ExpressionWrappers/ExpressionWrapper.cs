@@ -49,9 +49,9 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Trees2.Expression2 Rewrite(Data.Options.OptionSet a)
+		public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet a)
 		{
-			return inner.Rewrite(a);
+			return inner.VisitCallSite(a);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -170,6 +170,14 @@ namespace Hosting
 			labels.Add(name, entry);
 		}
 
+		// Finds a local or parameter the body declares under name; false when there is none.
+		public bool TryFindName(string name, out DiagnosticContext variable)
+		{
+			EmitterHost top = GetEmitter() ?? this;
+			variable = null;
+			return top.names != null && top.names.TryGetValue(name, out variable);
+		}
+
 		// Finds the label a goto in block names; null when the body declares none of that name.
 		public ScopeEntry Lookup(string name, LayoutNode block)
 		{

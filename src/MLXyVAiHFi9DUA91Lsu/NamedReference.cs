@@ -40,9 +40,9 @@ namespace MLXyVAiHFi9DUA91Lsu
         }
 
         /// <summary>
-        /// Resolves the name on its own, as a value.
+        /// Resolves the name on its own, as a value (the step Resolve reaches).
         /// </summary>
-        protected virtual Trees2.Expression2 ResolveValue(Data.Options.OptionSet options)
+        protected override Trees2.Expression2 ResolveValue(Data.Options.OptionSet options)
         {
             return Resolve(options, default(Trees2.Expression2.ExpressionFlags));
         }
@@ -53,6 +53,14 @@ namespace MLXyVAiHFi9DUA91Lsu
         public virtual Trees2.Expression2 ResolveAgainst(Data.Options.OptionSet options, Trees2.Expression2 target)
         {
             return ResolveValue(options);
+        }
+
+        /// <summary>
+        /// As the target of an assignment (the last step of Assign): resolved against the value.
+        /// </summary>
+        public override Trees2.Expression2 Rewrite(Data.Options.OptionSet options, Trees2.Expression2 value)
+        {
+            return ResolveAgainst(options, value);
         }
     }
 }

@@ -171,18 +171,21 @@ namespace MemberModel
             return outer != null && outer.IsEmpty();
         }
 
+        /// <summary>
+        /// A static member has no instance to reach (this and base are refused in it).
+        /// </summary>
         public virtual bool IsClosed()
         {
-            Reflection2.VisitContext outer = DeclaringContext();
-            return outer != null && outer.IsClosed();
+            return (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0;
         }
 
         /// <summary>
-        /// A static member has no instance to reach.
+        /// An unsafe context: the member, or what declares it, is marked unsafe.
         /// </summary>
         public virtual bool IsFinalized()
         {
-            return (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0;
+            Reflection2.VisitContext outer = DeclaringContext();
+            return (modifiers & ModifierFlags.ModifierFlags.UNSAFE) != 0 || outer != null && outer.IsFinalized();
         }
 
         public virtual Metadata3.EmitContext GetCursor()

@@ -67,7 +67,7 @@ namespace Pipeline2
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override Trees2.Expression2 ResolveTarget(OptionSet a)
+    public override Trees2.Expression2 VisitCallSite(OptionSet a)
     {
       a.GetSiblingCursor().Error(832, location, Messages.StringTable.Get(14118));
       throw new NotImplementedException();

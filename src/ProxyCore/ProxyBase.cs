@@ -56,7 +56,7 @@ namespace ProxyCore
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 ResolveValue(OptionSet options)
+        public override Trees2.Expression2 VisitCallSite(OptionSet options)
         {
             throw new NotSupportedException(Messages.StringTable.Get(14504));
         }

@@ -12,10 +12,10 @@ namespace Resolution2
 
 		public override Dynamic.Conversion.ValueNode FindConversion(Descriptors2.TypeInfo type)
 		{
-			// Only zero targeting a wrapped type is special. For example, 5 goes to the base,
-			// while 0 against a wrapped type resolves against its target and is then wrapped in a
-			// CompositeNode.
-			if (Value != 0 || !type.IsWrapped())
+			// Only zero targeting an enum type is special. For example, 5 goes to the base,
+			// while 0 against an enum type resolves against its underlying type and is then
+			// wrapped in a CompositeNode.
+			if (Value != 0 || !type.IsEnum())
 			{
 				return base.FindConversion(type);
 			}

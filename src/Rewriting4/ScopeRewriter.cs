@@ -30,13 +30,13 @@ namespace Rewriting4
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 Rewrite(Data.Options.OptionSet options)
+        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
         {
             // The rewritten target is appended after the existing arguments and passed to a named
             // helper call.
             Compilation.NodeList rewritten = Compilation.NodeList.Append(options, arguments, new Trees2.Expression2[]
             {
-                target.Rewrite(options),
+                target.VisitCallSite(options),
             });
             return CreateCall(options, Messages.StringTable.Get(40266), rewritten);
         }

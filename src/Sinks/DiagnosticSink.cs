@@ -48,11 +48,19 @@ namespace Sinks
         public int GetErrorCount() => errorCount;
 
         /// <summary>
-        /// The sink keeps no variable contexts, so none is found and context is left as it is.
+        /// Finds the local or parameter called name among those declared in the body of owner, a
+        /// block; context is left as it is when there is none.
         /// </summary>
         public bool TryGetContext(string name, object owner, ref Diagnostics.DiagnosticContext context)
         {
-            return false;
+            App.Tree.LayoutNode block = owner as App.Tree.LayoutNode;
+            Diagnostics.DiagnosticContext found;
+            if (block == null || block.Context == null || !block.Context.TryFindName(name, out found))
+            {
+                return false;
+            }
+            context = found;
+            return true;
         }
 
         /// <summary>

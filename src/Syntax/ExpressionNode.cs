@@ -39,7 +39,7 @@ namespace Syntax
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Expression2 Evaluate(OptionSet options)
+		public override Expression2 VisitCallSite(OptionSet options)
 		{
 			throw new NotSupportedException(StringTable.Get(14504));
 		}

@@ -92,7 +92,7 @@ namespace Templating
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 Expand(Data.Options.OptionSet options)
+        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
         {
             Metadata2.AttributeBuilderSource formatMethod = FindFormatMethod(options);
             // Without a matching format method the expansion gives null.

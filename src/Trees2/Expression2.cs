@@ -131,7 +131,7 @@ namespace Trees2
 		public virtual Expression2 Accept(OptionSet options) { return RewriteWith(options); }
 		public virtual Expression2 RewriteWith(OptionSet options) { return NextItem(options); }
 		public virtual Expression2 NextItem(OptionSet options) { return ResolveValue(options); }
-		public virtual Expression2 ResolveValue(OptionSet options) { return Transform(options); }
+		protected virtual Expression2 ResolveValue(OptionSet options) { return Transform(options); }
 		public virtual Expression2 Transform(OptionSet options) { return Expand(options); }
 		public virtual Expression2 Expand(OptionSet options) { return EnterScope(options); }
 		public virtual Expression2 EnterScope(OptionSet options) { return BindScope(options); }

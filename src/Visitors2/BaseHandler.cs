@@ -1,9 +1,8 @@
 /*
  * Base of expressions that may stand as statements (calls, assignments, increments, object
  * initializers): besides emitting their value they can be emitted for their effect alone, leaving
- * nothing on the stack. By default that emits the value and pops it.
+ * nothing on the stack (VisitVoid: by default the value is emitted and popped).
  */
-using System.Reflection.Emit;
 using DQt3pIdq8jZQtE08W4t;
 namespace Visitors2
 {
@@ -11,8 +10,7 @@ namespace Visitors2
 	{
 		public virtual void EmitStatement(ILWriter writer)
 		{
-			this.Emit(writer);
-			writer.Emit(OpCodes.Pop);
+			VisitVoid(writer);
 		}
 	}
 }

@@ -34,7 +34,7 @@ namespace Wrappers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static TypeInfo GetTargetOf(object type)
 		{
-			return ((TargetHolder)(object)((TypeInfo)type).GetDefinition()).GetTarget();
+			return ((TargetHolder)((TypeInfo)type).GetGenericDefinition()).GetTarget();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

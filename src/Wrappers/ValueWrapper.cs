@@ -12,7 +12,7 @@ namespace Wrappers
 {
     public class ValueWrapper : CodeNode
     {
-        private Visitors2.BaseHandler expression;
+        private Trees2.Expression2 expression;
 
         public ValueWrapper(Visitors2.BaseHandler expression)
         {
@@ -26,14 +26,29 @@ namespace Wrappers
             Target = location;
         }
 
+        /// <summary>
+        /// Resolves the expression; false when it does not resolve.
+        /// </summary>
+        public override bool CanApply(Visitation.EmitContext emitContext)
+        {
+            expression = expression.Resolve(emitContext);
+            return expression != null;
+        }
+
         protected override void EmitBody(ILWriter writer)
         {
-            expression.EmitStatement(writer);
+            Visitors2.BaseHandler statement = expression as Visitors2.BaseHandler;
+            if (statement != null)
+            {
+                statement.EmitStatement(writer);
+                return;
+            }
+            expression.VisitVoid(writer);
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)
         {
-            ((ValueWrapper)target).expression = (Visitors2.BaseHandler)expression.Clone(cloneContext);
+            ((ValueWrapper)target).expression = expression.Clone(cloneContext);
         }
 
         protected override bool TryMatch(CanHandleContext matchContext)

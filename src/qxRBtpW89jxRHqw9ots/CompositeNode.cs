@@ -3,7 +3,9 @@
  * value is that of the child while the expression's type is the enum. Enum member values and
  * constants converted to an enum are kept in this form.
  */
+using System.Reflection.Emit;
 using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
 using Dynamic.Conversion;
 
 namespace qxRBtpW89jxRHqw9ots
@@ -44,6 +46,23 @@ namespace qxRBtpW89jxRHqw9ots
         public override object GetValue()
         {
             return Child.GetValue();
+        }
+
+        /// <summary>
+        /// Loads the underlying constant; a nullable type then wraps it (new T?(value)).
+        /// </summary>
+        public override void EmitLoadConstant(ILWriter il)
+        {
+            Child.Emit(il);
+            if (Type.IsNullableType())
+            {
+                il.RoPW0xsPgn(OpCodes.Newobj, ReflectionHelpers.BindingHelpers.CastToExpression(Type));
+            }
+        }
+
+        public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
+        {
+            Child.EmitPush(context, writer, sourceType, targetType);
         }
 
         public override long GetLongKey()

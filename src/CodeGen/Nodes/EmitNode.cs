@@ -55,7 +55,7 @@ namespace CodeGen.Nodes
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 Transform(Data.Options.OptionSet options)
+        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
         {
             throw new NotSupportedException(Messages.StringTable.Get(14504));
         }

@@ -8,7 +8,7 @@ namespace Emit.Wrapping {
         private readonly Trees2.Expression2 inner;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 Visit(Data.Options.OptionSet options) {
+        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options) {
             ReportError(options);
             return null;
         }

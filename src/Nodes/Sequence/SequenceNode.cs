@@ -89,7 +89,7 @@ namespace Nodes.Sequence
         }
 
         [MethodImpl (MethodImplOptions.NoInlining)]
-        public override Expression2 Accept (OptionSet options)
+        public override Expression2 VisitCallSite (OptionSet options)
         {
             // Reports code 8143 at this node's location and yields IdentityOperand.Instance in
             // place of this node.

@@ -43,7 +43,7 @@ namespace Nodes.Wrapping
         }
 
         [MethodImpl (MethodImplOptions.NoInlining)]
-        public override Expression2 Accept (OptionSet options)
+        public override Expression2 VisitCallSite (OptionSet options)
         {
             // Reports code 8144 at this node's location and returns null.
             options.GetSiblingCursor().t754Bqt9pBo (8144, fVQyfuNfgR, StringTable.XXj41KveaYT (196976));

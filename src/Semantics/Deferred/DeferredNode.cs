@@ -14,7 +14,7 @@ namespace Semantics.Deferred
         /// </summary>
         protected Expression2 Target;
 
-        protected virtual Expression2 ResolveNode(OptionSet options)
+        protected override Expression2 ResolveNode(OptionSet options)
         {
             if (Target == null)
                 return null;

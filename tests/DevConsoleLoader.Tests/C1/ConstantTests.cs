@@ -77,6 +77,12 @@ namespace DevConsoleLoader.Tests.C1
             Resolution2.IntLiteralNode five = new Resolution2.IntLiteralNode(stage, 5, SourceLocation.Null);
             Assert.Same(five, five.Resolve(new OptionSet(null)));
             Assert.Equal(5L, five.FindConversion(LongType).GetValue());
+            Wrappers.TargetHolder enumType = new Wrappers.TargetHolder { Kind = deAGXGyztDnnCg6w7SE.TypeKind.Enum };
+            enumType.SetTarget(IntType);
+            Assert.Null(five.FindConversion(enumType));
+            ValueNode zero = new Resolution2.IntLiteralNode(stage, 0, SourceLocation.Null).FindConversion(enumType);
+            Assert.Same(enumType, zero.Type);
+            Assert.Equal(0, zero.GetValue());
         }
 
         class Listener : Reporting.DiagnosticListener
@@ -96,6 +102,9 @@ namespace DevConsoleLoader.Tests.C1
             Assert.Equal(5000000000L, Run(new A0LKVwjnHfDp1L4Dg8q.Int64Constant(LongType, 5000000000L, SourceLocation.Null)));
             Assert.Equal(2.5, Run(new DoubleConstant(DoubleType, 2.5, SourceLocation.Null)));
             Assert.Equal(0.1f, Run(new FloatConstant(FloatType, 0.1, SourceLocation.Null)));
+            TypeInfo dayType = new TypeInfo(null, deAGXGyztDnnCg6w7SE.TypeKind.Enum, 0, typeof(DayOfWeek));
+            Assert.Equal(DayOfWeek.Wednesday, Run(new qxRBtpW89jxRHqw9ots.CompositeNode(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 3, SourceLocation.Null), dayType)));
+            Assert.Null(Run(new AHvW0olaB7owHWxTtMC.LogWriterBase(Type(Code.String, typeof(string)), SourceLocation.Null)));
         }
 
         static object Run(ValueNode constant)

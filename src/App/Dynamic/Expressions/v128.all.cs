@@ -46,7 +46,7 @@ namespace App.Dynamic.Expressions
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Expression2 VisitExpression(OptionSet options)
+		public override Expression2 VisitCallSite(OptionSet options)
 		{
 			Func<OptionSet, Expression2, Expression2> func = this.converter;
 			if (func != null)
