@@ -653,13 +653,15 @@ namespace DQt3pIdq8jZQtE08W4t
         }
 
         /// <summary>
-        /// A temporary whose life ends with the current call; it is released at once, so the
-        /// next temporary of that type may share it after this value has been consumed.
+        /// A temporary whose value is still read later in the current statement (a receiver
+        /// spilled for its address): it is given back when the next statement starts.
         /// </summary>
         public void RegisterTemporary(LocalBuilder local, TypeInfo type)
         {
-            ReleaseLocal(local, type);
+            pendingTemporaries.Add(new KeyValuePair<LocalBuilder, TypeInfo>(local, type));
         }
+
+        private readonly List<KeyValuePair<LocalBuilder, TypeInfo>> pendingTemporaries = new List<KeyValuePair<LocalBuilder, TypeInfo>>();
 
         // ---- exception blocks ----
 
@@ -792,6 +794,11 @@ namespace DQt3pIdq8jZQtE08W4t
         /// </summary>
         public void KgMWXJiaHy(SourceLocation location)
         {
+            foreach (KeyValuePair<LocalBuilder, TypeInfo> temporary in pendingTemporaries)
+            {
+                ReleaseLocal(temporary.Key, temporary.Value);
+            }
+            pendingTemporaries.Clear();
             MarkLocation(location);
             openStatement = IsMarkingEnabled() ? (object)location : null;
         }
