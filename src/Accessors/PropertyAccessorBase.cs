@@ -169,12 +169,17 @@ namespace Accessors
         /// <summary>
         /// Checks that the member can be used as it is reached: an instance member needs an
         /// instance, so a static access to it is dropped to the member's own static form only when
-        /// the member is static.
+        /// the member is static. The access gets the type Owner names (the property's type, or the
+        /// getter's return type when the property has none recorded, unless an overriding member
+        /// set it).
         /// </summary>
         protected void Bind<TMember>(OptionSet options, TMember member) where TMember : ArrayNode
         {
             if (member.IsStatic())
                 Target = null;
+            if (Owner == null)
+                Owner = Member.GetOwner() ?? (Member.HasGetter() ? Member.Get.GetReturnType() : null);
+            Type = Owner;
         }
 
         /// <summary>

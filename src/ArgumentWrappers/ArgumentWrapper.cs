@@ -18,5 +18,14 @@ namespace ArgumentWrappers
             this.target = target;
             this.location = location;
         }
+
+        /// <summary>
+        /// Loads the type's token and turns it into its System.Type.
+        /// </summary>
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            writer.Emit(System.Reflection.Emit.OpCodes.Ldtoken, target);
+            writer.Emit(System.Reflection.Emit.OpCodes.Call, ((System.Func<System.RuntimeTypeHandle, System.Type>)System.Type.GetTypeFromHandle).Method);
+        }
     }
 }

@@ -1,6 +1,7 @@
 /*
- * A use of a declared local as a value: loading it reads the local's slot. Made where the
- * compiler itself refers to a local (a foreach variable, the exception of a generated catch).
+ * A use of a declared local as a value: loading it reads the local's storage (its slot, or the
+ * static field that holds it). Made where the compiler itself refers to a local (a foreach
+ * variable, the exception of a generated catch).
  */
 using BindingNodes;
 using Context;
@@ -20,6 +21,11 @@ namespace Arguments
 		public string Name()
 		{
 			return Target.GetName();
+		}
+
+		public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		{
+			Target.EmitLoad(writer, false);
 		}
 	}
 }

@@ -1,7 +1,8 @@
 /*
  * One argument of a call: its expression and how it is passed (by value, ref, out, as the instance,
  * or as a dynamic type name), and for named arguments the name and where it was written. Binding
- * resolves the expression in place; analysis and emission go through the expression.
+ * resolves the expression in place; analysis and emission go through the expression (by address
+ * for ref, out and by-reference instance arguments).
  */
 using Context;
 using Data.Options;
@@ -99,9 +100,17 @@ namespace Ast
             Expr.Analyze(context);
         }
 
+        /// <summary>
+        /// Ref, out and by-reference instance arguments push the address of their site; any other
+        /// argument pushes its value.
+        /// </summary>
         public virtual void Emit(ILWriter writer)
         {
-            Expr.Emit(writer);
+            O5tjZ3WUbmD2l2lhOuF.BoxingSite site = Expr as O5tjZ3WUbmD2l2lhOuF.BoxingSite;
+            if (site != null && (Kind == ArgumentKind.Ref || Kind == ArgumentKind.Out || Kind == ArgumentKind.InstanceByReference))
+                site.EmitWithTarget(writer, JsGdx7KuSjImLkxCiUQ.EmitFlags.Address);
+            else
+                Expr.Emit(writer);
         }
 
         public virtual void EmitValue(ILWriter writer)

@@ -1,8 +1,8 @@
 /*
  * A local declared in a block: its name, type, where it was written and how it may be used (by
  * reference, read-only, bound in a using or foreach, compiler generated). References to it are made
- * through CreateReference; it gets its slot when it is first emitted or when a command, such as a
- * hoisted field, takes over its storage.
+ * through CreateReference; it gets its slot when it is first emitted, unless a command, such as
+ * the static field of a console variable, has taken over its storage, which loads and stores use.
  */
 using App.Tree;
 using Context;
@@ -35,9 +35,11 @@ namespace BindingNodes
         }
 
         /// <summary>
-        /// An expression that reads or writes the local; it has the local's type.
+        /// An expression that reads or writes the local; it has the local's type, taken again when
+        /// it is resolved (an inferred local is typed after the reference is made). Its value or,
+        /// for ref and out arguments, its address is loaded from the local's storage.
         /// </summary>
-        public sealed class Reference : Expression2
+        public sealed class Reference : Expression2, O5tjZ3WUbmD2l2lhOuF.BoxingSite
         {
             private readonly BindingNode local;
 
@@ -46,6 +48,22 @@ namespace BindingNodes
                 this.local = local;
                 this.location = location;
                 Type = local.Type;
+            }
+
+            protected override Expression2 ResolveNode(OptionSet options)
+            {
+                Type = local.Type;
+                return this;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                local.EmitLoad(writer, false);
+            }
+
+            public void EmitWithTarget(ILWriter writer, JsGdx7KuSjImLkxCiUQ.EmitFlags flags)
+            {
+                local.EmitLoad(writer, (flags & JsGdx7KuSjImLkxCiUQ.EmitFlags.Address) != 0);
             }
         }
 
@@ -245,10 +263,44 @@ namespace BindingNodes
         }
 
         /// <summary>
-        /// Stores the value on the stack into the local.
+        /// The static field that holds the local when a command (the console's top-level
+        /// variables) has taken over its storage, defined on first use; null for a local slot.
+        /// </summary>
+        private System.Reflection.FieldInfo GetStaticField()
+        {
+            dVD5Ngt7n8PfV77IP5R.EmitCommand field = command as dVD5Ngt7n8PfV77IP5R.EmitCommand;
+            if (field == null)
+                return null;
+            field.Field.Define();
+            return field.Field.GetFieldInfo();
+        }
+
+        /// <summary>
+        /// Loads the local's value, or with address its address, from its static field or its slot.
+        /// </summary>
+        public void EmitLoad(ILWriter writer, bool address)
+        {
+            System.Reflection.FieldInfo field = GetStaticField();
+            if (field != null)
+            {
+                writer.Emit(address ? System.Reflection.Emit.OpCodes.Ldsflda : System.Reflection.Emit.OpCodes.Ldsfld, field);
+                return;
+            }
+            Emit(writer);
+            writer.Emit(address ? System.Reflection.Emit.OpCodes.Ldloca : System.Reflection.Emit.OpCodes.Ldloc, slot);
+        }
+
+        /// <summary>
+        /// Stores the value on the stack into the local: its static field or its slot.
         /// </summary>
         public void PsMaMgmpL6J(ILWriter writer)
         {
+            System.Reflection.FieldInfo field = GetStaticField();
+            if (field != null)
+            {
+                writer.Emit(System.Reflection.Emit.OpCodes.Stsfld, field);
+                return;
+            }
             Emit(writer);
             writer.Emit(System.Reflection.Emit.OpCodes.Stloc, slot);
         }

@@ -1,6 +1,7 @@
 /*
  * The reflection object of a method as a value, for expression trees that name the method they
- * call: it loads the method token and turns it into the method's MethodInfo.
+ * call: it loads the method token and turns it into the method's MethodInfo (the ConstructorInfo
+ * of a constructor). A method of a generic type is found through its declaring type's token too.
  */
 using Context;
 using Metadata2;
@@ -16,6 +17,22 @@ namespace Compilation
         {
             this.method = method;
             this.location = location;
+        }
+
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            System.Reflection.MethodBase info = method.GetInfo();
+            writer.Emit(System.Reflection.Emit.OpCodes.Ldtoken, info);
+            if (info.DeclaringType != null && info.DeclaringType.IsGenericType)
+            {
+                writer.Emit(System.Reflection.Emit.OpCodes.Ldtoken, info.DeclaringType);
+                writer.Emit(System.Reflection.Emit.OpCodes.Call, ((System.Func<System.RuntimeMethodHandle, System.RuntimeTypeHandle, System.Reflection.MethodBase>)System.Reflection.MethodBase.GetMethodFromHandle).Method);
+            }
+            else
+            {
+                writer.Emit(System.Reflection.Emit.OpCodes.Call, ((System.Func<System.RuntimeMethodHandle, System.Reflection.MethodBase>)System.Reflection.MethodBase.GetMethodFromHandle).Method);
+            }
+            writer.Emit(System.Reflection.Emit.OpCodes.Castclass, info is System.Reflection.ConstructorInfo ? typeof(System.Reflection.ConstructorInfo) : typeof(System.Reflection.MethodInfo));
         }
     }
 }

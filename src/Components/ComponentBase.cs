@@ -85,10 +85,21 @@ namespace Components
         }
 
         /// <summary>
-        /// Prepares the field to be assigned: the instance it is reached through is resolved.
+        /// An instance field named without an instance is reached through `this`.
+        /// </summary>
+        private void TakeThisAsInstance()
+        {
+            if (VjNfUrHync == null && field != null && !field.IsStatic())
+                VjNfUrHync = new App.Symbols.BoundSymbol(location);
+        }
+
+        /// <summary>
+        /// Prepares the field to be assigned: the instance it is reached through (`this` for an
+        /// instance field named without one) is resolved.
         /// </summary>
         public Expression2 Prepare(OptionSet options, Expression2 value)
         {
+            TakeThisAsInstance();
             if (VjNfUrHync != null)
                 VjNfUrHync = VjNfUrHync.Resolve(options);
             Type = FieldType();
@@ -96,10 +107,12 @@ namespace Components
         }
 
         /// <summary>
-        /// Read access: the instance is resolved and the access has the field's type.
+        /// Read access: the instance (`this` for an instance field named without one) is resolved
+        /// and the access has the field's type.
         /// </summary>
         protected override Expression2 ResolveNode(OptionSet options)
         {
+            TakeThisAsInstance();
             if (VjNfUrHync != null)
             {
                 VjNfUrHync = VjNfUrHync.Resolve(options);

@@ -48,9 +48,13 @@ namespace G5WFhI1Chw2tshDRqQK
             return ownerType == null ? GetName() : ownerType.GetDisplayName();
         }
 
+        /// <summary>
+        /// Whether code bound with options may use the property: its getter decides, or the
+        /// setter of a property without one.
+        /// </summary>
         public bool IsAccessible(Data.Options.OptionSet options)
         {
-            return (modifiers & ModifierFlags.ModifierFlags.PRIVATE) == 0;
+            return Get != null ? Get.IsAccessibleFrom(options) : Set == null || Set.IsAccessibleFrom(options);
         }
 
         public void MarkUsed(Data.Options.OptionSet options, Context.SourceLocation location)
@@ -59,11 +63,12 @@ namespace G5WFhI1Chw2tshDRqQK
         }
 
         /// <summary>
-        /// Without a backing field every access goes through the accessors.
+        /// Whether the property can be used only by calling its accessor methods directly (error
+        /// 1546 at each access); the properties described here are all usable as properties.
         /// </summary>
         public bool RequiresAccessorCall()
         {
-            return backingField == null;
+            return false;
         }
     }
 }

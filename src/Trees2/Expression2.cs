@@ -388,14 +388,14 @@ namespace Trees2
 			AllowArityMismatch = 128
 		}
 
-		// The members of owner called name (methods give one group node); null when there are none.
+		// The members of owner and its bases called name (methods give one group node); null when there are none.
 		public static Expression2 LookupMember(VisitContext context, bool widened, TypeInfo owner, string name, int arity, ExpressionFlags flags, SourceLocation loc)
 		{
 			if (owner == null)
 			{
 				return null;
 			}
-			System.Collections.Generic.IList<Storage2.ArrayNode> members = O1ijN5Tl4jIwuC7wf63.BindingContext.rhx4luc0fgd(owner, name, !widened);
+			System.Collections.Generic.IList<Storage2.ArrayNode> members = O1ijN5Tl4jIwuC7wf63.BindingContext.rhx4luc0fgd(owner, name, false);
 			if (members == null || members.Count == 0)
 			{
 				return null;
@@ -411,7 +411,8 @@ namespace Trees2
 		// The constructor of type that takes arguments (overload resolution may rewrite the list); null after an error.
 		public static Metadata2.AttributeBuilderSource FindConstructor(OptionSet options, TypeInfo type, ref Compilation.NodeList arguments, SourceLocation loc)
 		{
-			System.Collections.Generic.IList<Storage2.ArrayNode> constructors = O1ijN5Tl4jIwuC7wf63.BindingContext.CollectNodes(type, Bindings.BindingMode.Constructor, true);
+			// The constructors are the type's own members under the constructor name.
+			System.Collections.Generic.IList<Storage2.ArrayNode> constructors = O1ijN5Tl4jIwuC7wf63.BindingContext.rhx4luc0fgd(type, AttributeModel.BindingOptions.bBN4VDSnwgN, true);
 			if (constructors == null || constructors.Count == 0)
 			{
 				options.GetSiblingCursor().Error(1729, loc, "{0}", type.GetName());
