@@ -257,9 +257,18 @@ namespace Checksums
 		protected FieldAttributes GetFieldAttributes()
 		{
 			FieldAttributes result = (modifiers & ModifierFlags.ModifierFlags.PUBLIC) != 0 ? FieldAttributes.Public : FieldAttributes.Private;
-			if ((modifiers & ModifierFlags.ModifierFlags.INTERNAL) != 0 && (modifiers & ModifierFlags.ModifierFlags.PUBLIC) == 0)
+			ModifierFlags.ModifierFlags access = modifiers & ModifierFlags.ModifierFlags.AccessibilityMask;
+			if (access == ModifierFlags.ModifierFlags.INTERNAL)
 			{
 				result = FieldAttributes.Assembly;
+			}
+			else if (access == ModifierFlags.ModifierFlags.PROTECTED)
+			{
+				result = FieldAttributes.Family;
+			}
+			else if (access == (ModifierFlags.ModifierFlags.PROTECTED | ModifierFlags.ModifierFlags.INTERNAL))
+			{
+				result = FieldAttributes.FamORAssem;
 			}
 			if ((modifiers & ModifierFlags.ModifierFlags.STATIC) != 0)
 			{

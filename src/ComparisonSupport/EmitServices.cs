@@ -1,8 +1,8 @@
 /*
  * The emit session's well-known attribute constructors that the attribute emitters attach
  * (method, dynamic and tuple-names attributes), and the assemblies their blobs referenced. A
- * session installs itself with SetCurrent before emitting; each constructor is bound once and
- * then handed out by Get or Resolve.
+ * session may install itself with SetCurrent before emitting; otherwise one is created on first
+ * use. Each constructor is bound once and then handed out by Get or Resolve.
  */
 using System.Collections.Generic;
 using System.Reflection;
@@ -22,6 +22,10 @@ namespace ComparisonSupport
         private readonly List<Assembly> referencedAssemblies = new List<Assembly>();
         public static EmitServices Current()
         {
+            if (current == null)
+            {
+                current = new EmitServices();
+            }
             return current;
         }
 
@@ -42,9 +46,9 @@ namespace ComparisonSupport
             }
             foreach (Assembly assembly in assemblies)
             {
-                if (!current.referencedAssemblies.Contains(assembly))
+                if (!Current().referencedAssemblies.Contains(assembly))
                 {
-                    current.referencedAssemblies.Add(assembly);
+                    Current().referencedAssemblies.Add(assembly);
                 }
             }
         }

@@ -1,8 +1,9 @@
 /*
  * Type inference: one slot per type parameter being inferred (or a single slot when the element
  * type of an array initializer is wanted). Argument types are matched against parameter types to
- * collect bounds for the slots; fixing picks for each slot the bound every other bound converts
- * to. Mapping replaces inferred type parameters in a type by their fixed types.
+ * collect bounds for the slots, through array element types and type arguments; fixing picks
+ * for each slot the bound every other bound converts to. Mapping replaces inferred type
+ * parameters in a type by their fixed types.
  */
 using System.Collections.Generic;
 using Descriptors2;
@@ -58,6 +59,14 @@ namespace Cursors
 				if (!bounds[slot].Contains(source))
 				{
 					bounds[slot].Add(source);
+				}
+				return;
+			}
+			if (target.IsArray())
+			{
+				if (source.IsArray())
+				{
+					AddBounds(source.GetElementType(), target.GetElementType());
 				}
 				return;
 			}
@@ -139,7 +148,8 @@ namespace Cursors
 			return fixedTypes;
 		}
 
-		// The type with every inferred type parameter replaced by its fixed type.
+		// The type with every inferred type parameter replaced by its fixed type, in array element
+		// types and type arguments too.
 		public TypeInfo MapType(object options, TypeInfo type)
 		{
 			if (type == null)
@@ -150,6 +160,17 @@ namespace Cursors
 			if (slot >= 0)
 			{
 				return fixedTypes[slot] ?? type;
+			}
+			ArrayTypeProxies.ArrayTypeProxy array = type as ArrayTypeProxies.ArrayTypeProxy;
+			if (array != null)
+			{
+				// The array is rebuilt over the mapped element type; that needs the options' context.
+				TypeInfo element = MapType(options, array.GetElementType());
+				if ((object)element == (object)array.GetElementType() || !(options is Data.Options.OptionSet))
+				{
+					return type;
+				}
+				return ArrayTypeProxies.ArrayTypeProxy.GetOrCreateArrayTypeProxy(((Data.Options.OptionSet)options).GetCursor(), element, array.GetRank());
 			}
 			if (!type.IsGenericType())
 			{

@@ -111,13 +111,38 @@ namespace EmitSupport
         /// the blob of an argument-less attribute (prolog, no named arguments); nothing when the
         /// class did not resolve, has no such constructor or the owner takes no attributes.
         /// emitted is the map the collection checks for repeated attributes (null when there is
-        /// only one attribute).
+        /// only one attribute): the first attribute of each class is a key, and a repeat of a
+        /// class that does not allow multiple uses is added to that key's list.
         /// </summary>
         public void CollectGroups(System.Collections.Generic.Dictionary<EmitContext, System.Collections.Generic.List<EmitContext>> emitted)
         {
             if (AttributeType == null)
             {
                 return;
+            }
+            if (emitted != null)
+            {
+                EmitContext first = null;
+                foreach (EmitContext key in emitted.Keys)
+                {
+                    if (key.AttributeType == AttributeType)
+                    {
+                        first = key;
+                        break;
+                    }
+                }
+                if (first == null)
+                {
+                    emitted.Add(this, null);
+                }
+                else if (!AllowsMultiple())
+                {
+                    if (emitted[first] == null)
+                    {
+                        emitted[first] = new System.Collections.Generic.List<EmitContext>();
+                    }
+                    emitted[first].Add(this);
+                }
             }
             Metadata2.AttributeBuilderSource constructor = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(AttributeType, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(TypeInfo.EmptyTypes)), Bindings.BindingMode.DeclaredOnly) as Metadata2.AttributeBuilderSource;
             LAGbpMl7ehLMrm3ihES.BetL6VJug1bForuRZPv target = owner as LAGbpMl7ehLMrm3ihES.BetL6VJug1bForuRZPv;
@@ -142,6 +167,23 @@ namespace EmitSupport
             namedValues[name] = value;
         }
 
+        /// <summary>
+        /// The AttributeUsage of the attribute class or its nearest base that has one; without
+        /// one an attribute may be applied once.
+        /// </summary>
+        private bool AllowsMultiple()
+        {
+            for (TypeInfo type = AttributeType; type != null; type = type.GetBaseType())
+            {
+                System.AttributeUsageAttribute usage = type.GetAttributeUsage(null);
+                if (usage != null)
+                {
+                    return usage.AllowMultiple;
+                }
+            }
+            return false;
+        }
+
         private bool IsSecurityAttribute()
         {
             System.Type type = AttributeType == null ? null : AttributeType.GetClrType();
@@ -161,9 +203,12 @@ namespace EmitSupport
             return false;
         }
 
+        /// <summary>
+        /// Whether the attribute class is a security attribute.
+        /// </summary>
         public bool ymFHueRwvt()
         {
-            return XoX9mFyYpX();
+            return IsSecurityAttribute();
         }
 
         /// <summary>

@@ -106,6 +106,11 @@ namespace FJWQYbT1qJ2ZAB99GZ8
             return ReturnType != null;
         }
 
+        protected override bool LoadState()
+        {
+            return HasMoreItems();
+        }
+
         /// <summary>
         /// Ends the method, which must have asked for its return label by now.
         /// </summary>

@@ -51,18 +51,12 @@ namespace HrPCc1TyuJdlOR1vNAA
         protected bool hasSlot09Attribute;
 
         protected DescriptorBase(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, Signatures.MethodSignature parameters, ItemRegistry.ItemCollection attributes)
+            : base(owner, returnType, modifiers, 0, name, attributes)
         {
-            this.J2qWb4f34A = owner;
             this.zc0WD3uvhX = returnType;
-            this.modifiers = modifiers;
             this.vxx4w4plOsk = parameters;
             SetHandler(attributes);
             this.cacheOptions = name;
-            if (name != null)
-            {
-                this.name = name.GetName();
-                this.location = name.GetLocation();
-            }
             this.spec = new Metadata2.AttributeBuilderSource(this, parameters);
         }
 
@@ -154,12 +148,12 @@ namespace HrPCc1TyuJdlOR1vNAA
 
         /// <summary>
         /// Refuses a return type that may not be returned: the type is recorded as the related
-        /// symbol and the declaration is not defined.
+        /// symbol and the error is reported; the caller then leaves the declaration undefined.
         /// </summary>
         public static void kqm4wRnXY1m(Context.SourceLocation location, TypeInfo returnType, Sinks.DiagnosticSink sink)
         {
             sink.BbP4BXOnDa0(returnType);
-            throw new System.NotSupportedException(returnType.MapName());
+            sink.Error(1599, location, "{0}", returnType.MapName());
         }
 
         /// <summary>
@@ -258,6 +252,21 @@ namespace HrPCc1TyuJdlOR1vNAA
                 result |= MethodAttributes.Abstract | MethodAttributes.Virtual;
             }
 
+            if ((modifiers & (ModifierFlags.ModifierFlags.VIRTUAL | ModifierFlags.ModifierFlags.OVERRIDE)) != 0)
+            {
+                result |= MethodAttributes.Virtual;
+            }
+
+            if ((modifiers & (ModifierFlags.ModifierFlags.VIRTUAL | ModifierFlags.ModifierFlags.ABSTRACT)) != 0 && (modifiers & ModifierFlags.ModifierFlags.OVERRIDE) == 0)
+            {
+                result |= MethodAttributes.NewSlot;
+            }
+
+            if ((modifiers & ModifierFlags.ModifierFlags.SEALED) != 0 && (modifiers & ModifierFlags.ModifierFlags.OVERRIDE) != 0)
+            {
+                result |= MethodAttributes.Final;
+            }
+
             uyaW3PZh3w = result;
             return true;
         }
@@ -292,6 +301,9 @@ namespace HrPCc1TyuJdlOR1vNAA
             builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
             spec.SetInfo(builder);
             spec.SetElementType(LihWrgMHvn);
+            spec.SetDeclaringType(J2qWb4f34A.Parent);
+            spec.SetArity(genericArguments == null ? 0 : genericArguments.Count);
+            spec.SetModifiers(modifiers);
             return true;
         }
     }

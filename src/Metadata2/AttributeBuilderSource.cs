@@ -117,6 +117,11 @@ namespace Metadata2
             return modifiers;
         }
 
+        public void SetModifiers(ModifierFlags.ModifierFlags value)
+        {
+            modifiers = value;
+        }
+
         /// <summary>
         /// The emitted member, as a MethodBase; callers cast it to the kind they expect.
         /// </summary>

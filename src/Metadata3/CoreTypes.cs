@@ -10,7 +10,6 @@ namespace Metadata3
     public class CoreTypes
     {
         public TypeInfo Object;
-        public TypeInfo Int32Type;
         public TypeInfo EnumType;
         public TypeInfo ValueType;
         public TypeInfo StageNodeAa;
@@ -22,8 +21,6 @@ namespace Metadata3
         public TypeInfo Void;
         public TypeInfo Int32;
         public TypeInfo BoxedType;
-        public TypeInfo IntType;
-        public TypeInfo VoidType;
         public TypeInfo ArrayBaseType;
         public TypeInfo NiO4qtMor7T;
         public TypeInfo pBA4qUbktL1;
@@ -78,6 +75,27 @@ namespace Metadata3
         /// written as a group of n elements takes Parameters[n - 1]).
         /// </summary>
         public Resolution3.LazySymbol[] Parameters = new Resolution3.LazySymbol[7];
+
+        /// <summary>
+        /// Other names of Int32 and Void: one type, one field.
+        /// </summary>
+        public TypeInfo Int32Type
+        {
+            get { return Int32; }
+            set { Int32 = value; }
+        }
+
+        public TypeInfo IntType
+        {
+            get { return Int32; }
+            set { Int32 = value; }
+        }
+
+        public TypeInfo VoidType
+        {
+            get { return Void; }
+            set { Void = value; }
+        }
 
         public TypeInfo GetObjectType()
         {

@@ -182,11 +182,21 @@ namespace TypeMapping
         }
 
         /// <summary>
-        /// CLS compliance as declared on the type, null when it says nothing.
+        /// CLS compliance as declared on the type, else on its declaring types, else on its
+        /// assembly; null when none of them says anything.
         /// </summary>
         bool? e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetFlag()
         {
-            object[] flags = ReflectedSystemType().GetCustomAttributes(typeof(CLSCompliantAttribute), false);
+            object[] flags;
+            for (Type type = ReflectedSystemType(); type != null; type = type.DeclaringType)
+            {
+                flags = type.GetCustomAttributes(typeof(CLSCompliantAttribute), false);
+                if (flags.Length != 0)
+                {
+                    return ((CLSCompliantAttribute)flags[0]).IsCompliant;
+                }
+            }
+            flags = ReflectedSystemType().Assembly.GetCustomAttributes(typeof(CLSCompliantAttribute), false);
             return flags.Length == 0 ? (bool?)null : ((CLSCompliantAttribute)flags[0]).IsCompliant;
         }
 

@@ -27,6 +27,7 @@ namespace agZypmd0NLwhnKu75fo
         protected bool isGlobal;
         protected TypeEmit.TypeParameterSet genericArguments;
         private bool defined;
+        private bool defineResult;
 
         protected AttributeSpec()
         {
@@ -43,6 +44,7 @@ namespace agZypmd0NLwhnKu75fo
         {
             J2qWb4f34A = declaringType;
             Parent = declaringType;
+            this.declaringType = declaringType == null ? null : declaringType.Parent;
             this.modifiers = modifiers;
             if ((accessModifiers & ModifierFlags.ModifierFlags.AccessibilityMask) != 0)
             {
@@ -111,10 +113,11 @@ namespace agZypmd0NLwhnKu75fo
         {
             if (defined)
             {
-                return true;
+                return defineResult;
             }
             defined = true;
-            return CheckMemberAccess() && Validate();
+            defineResult = CheckMemberAccess() && Validate();
+            return defineResult;
         }
 
         protected virtual bool CheckMemberAccess()

@@ -1,9 +1,10 @@
 /*
  * What a member lookup asks for: a name (Nui4lWqrBrP), an arity (bsy4l67jcbJ), the kinds of
  * member that qualify (Atr4lFXmici), the signature the caller has at hand (dLI4lCdp2hS) and the
- * member's type (mGp4lNDFCPg: a field's type, a method's return type). A null name, a negative
- * arity or kind 0 accepts any. mLQ4leCUtB8 asks for a constructor, iFc4lgsVNYH and Method for a
- * method by name, Property and Field for a property or field by name.
+ * member's type (mGp4lNDFCPg: a field's type, a method's return type). A null name or
+ * signature, a negative arity or kind 0 accepts any. mLQ4leCUtB8 asks for a constructor,
+ * iFc4lgsVNYH and Method for a method by name, Property and Field for a property or field by
+ * name.
  */
 using deAGXGyztDnnCg6w7SE;
 using Descriptors2;
@@ -67,12 +68,15 @@ namespace gOvvgJTdYY2XTYm8bVf
         }
 
         /// <summary>
-        /// Whether a member answers this lookup by name, arity and kind. Constructor lookups take
-        /// the members whose runtime method is a constructor.
+        /// Whether a member answers this lookup by name, arity, kind and, when the lookup has a
+        /// signature, parameter types. Constructor lookups take the members whose runtime method
+        /// is a constructor.
         /// </summary>
         public bool Matches(ArrayNode member)
         {
             if (member == null)
+                return false;
+            if (dLI4lCdp2hS != null && !HasSignature(member))
                 return false;
             if (forConstructor)
             {
@@ -84,6 +88,30 @@ namespace gOvvgJTdYY2XTYm8bVf
             if (bsy4l67jcbJ >= 0 && member.Flags() != bsy4l67jcbJ)
                 return false;
             return Atr4lFXmici == 0 || (member.Kind & Atr4lFXmici) != 0;
+        }
+
+        /// <summary>
+        /// Whether the member has as many parameters as dLI4lCdp2hS and, where both types are
+        /// known, the same type at each position.
+        /// </summary>
+        private bool HasSignature(ArrayNode member)
+        {
+            IAttributeSource source = member as IAttributeSource;
+            QaTqLB1EvvyuDneDeVP.ContextHandle parameters = source == null ? null : source.GetContext();
+            if (parameters == null || parameters.GetCount() != dLI4lCdp2hS.GetCount())
+                return false;
+            TypeInfo[] wanted = dLI4lCdp2hS.GetTypes();
+            TypeInfo[] actual = parameters.GetTypes();
+            if (wanted == null || actual == null)
+                return true;
+            for (int i = 0; i < wanted.Length && i < actual.Length; i++)
+            {
+                if (wanted[i] == actual[i])
+                    continue;
+                if (wanted[i] == null || actual[i] == null || !StructuralComparers.ArrayEquality.DeepComparer.DeepEquals(wanted[i], actual[i]))
+                    return false;
+            }
+            return true;
         }
     }
 }

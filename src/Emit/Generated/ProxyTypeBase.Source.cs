@@ -118,11 +118,11 @@ namespace Emit.Generated
 		}
 
 		/// <summary>
-		/// The type this declaration builds.
+		/// A compiled declaration names no async builder type.
 		/// </summary>
 		TypeInfo FieldSource.GetBuilderType()
 		{
-			return Parent;
+			return null;
 		}
 
 		/// <summary>

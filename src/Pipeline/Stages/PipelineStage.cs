@@ -16,7 +16,6 @@ namespace Pipeline.Stages
 		public TypeInfo Byte;
 		public TypeInfo Short;
 		public TypeInfo UShort;
-		public TypeInfo Int;
 		public TypeInfo UInt;
 		public TypeInfo Long;
 		public TypeInfo ULong;
@@ -24,7 +23,6 @@ namespace Pipeline.Stages
 		public TypeInfo Double;
 		public TypeInfo Decimal;
 		public TypeInfo String;
-		public TypeInfo ObjectType;
 		public TypeInfo NullType;
 		public TypeInfo DefaultPointerType;
 		public TypeInfo Current;
@@ -45,5 +43,20 @@ namespace Pipeline.Stages
 		public object CurrentScope;
 		public ExpressionRewriting.BinaryExpression.MemberEntry[] UserDefinedOperators;
 		public ExpressionRewriting.BinaryExpression.MemberEntry[] PredefinedOperators;
+
+		/// <summary>
+		/// The core types' Int32 and Object under the names the pipeline reads them by.
+		/// </summary>
+		public TypeInfo Int
+		{
+			get { return Int32; }
+			set { Int32 = value; }
+		}
+
+		public TypeInfo ObjectType
+		{
+			get { return Object; }
+			set { Object = value; }
+		}
 	}
 }
