@@ -65,7 +65,9 @@ namespace ConditionalNodes
 
         /// <summary>
         /// Only a left side that simplifies to a namespace gives a type or namespace here; the name
-        /// is then looked up in that namespace with the written arity.
+        /// is then looked up in that namespace with the written arity (a missing name is reported
+        /// by the namespace). A type found with type arguments is constructed over them, as a
+        /// simple name is (ScopedResolver.Simplify).
         /// </summary>
         public override ExpressionNode Simplify(VisitContext context, bool allowUnbound)
         {
@@ -76,7 +78,23 @@ namespace ConditionalNodes
             if (scope == null)
                 return null;
             int arity = typeArguments == null ? 0 : typeArguments.Count;
-            return scope.Wrap(context, name, arity, BindingKind.Any, location);
+            ExpressionNode found = scope.Wrap(context, name, arity, BindingKind.Any, location);
+            if (found == null)
+            {
+                scope.BindMember(context, name, arity, location);
+                return null;
+            }
+            if (found.Type != null && arity > 0)
+            {
+                if (typeArguments.IsStrict)
+                {
+                    typeArguments.ResolveMembers(context, allowUnbound);
+                    return new Rewriting.PassthroughNode(found.Type, location);
+                }
+                rUjBrg6GgtDCAglaCNR.NodeMatcher matcher = new rUjBrg6GgtDCAglaCNR.NodeMatcher(found.Type, typeArguments, location);
+                return matcher.Resolve(context, false) != null ? matcher : null;
+            }
+            return found;
         }
     }
 }

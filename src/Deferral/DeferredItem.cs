@@ -35,10 +35,20 @@ namespace Deferral
         }
 
         /// <summary>
-        /// Remembers the temporary, so the later Emit of the call reads it back.
+        /// Remembers the temporary, so the later Emit of the call reads it back. Once the value is
+        /// in its temporary it is not computed again: the temporary is returned (and, with keep,
+        /// loaded).
         /// </summary>
         public override ListItem EmitToTemporary(ILWriter writer, bool keep)
         {
+            if (temporary != null)
+            {
+                if (keep)
+                {
+                    temporary.Emit(writer);
+                }
+                return temporary;
+            }
             temporary = base.EmitToTemporary(writer, keep);
             return temporary;
         }

@@ -55,10 +55,11 @@ namespace EmitNodes
 			return Children.Count == 0 || invalid;
 		}
 
-		// Set when code in the block refers to this, or captures a local of an enclosing body.
+		// Set when code in the block refers to this, or captures a local of an enclosing body (a
+		// use of this in an anonymous body releases the blocks around it: ExpressionRewriter.ReleaseScope).
 		public bool UsesThis()
 		{
-			return usesThis;
+			return usesThis || released;
 		}
 
 		public void SetUsesThis()

@@ -155,7 +155,7 @@ namespace Hosting
 			Emit(name, variable, flag);
 		}
 
-		// Declares a label of the body.
+		// Declares a label of the body; a second label of the same name is reported.
 		public void Register(string name, ScopeEntry entry)
 		{
 			if (labels == null)
@@ -164,7 +164,7 @@ namespace Hosting
 			}
 			if (labels.ContainsKey(name))
 			{
-				WriteAt(name, entry.Target);
+				GetReporter().Error(140, entry.Target, "{0}", name);
 				return;
 			}
 			labels.Add(name, entry);
@@ -279,10 +279,16 @@ namespace Hosting
 			return includedFrom;
 		}
 
-		// A copy of the body for one trial bind of a lambda, so the original stays unbound.
+		// A copy of the body for one trial bind of a lambda, so the original stays unbound; the
+		// enclosing blocks are not copied (the copy's parent is the original's parent).
 		public EmitNodes.EmitNodeType Specialize(ref HashSet<BindingNodes.BindingNode> bindings)
 		{
-			return (EmitNodes.EmitNodeType)Clone(new LfCKQxlS38jLdna0WE4.CloneContext());
+			LfCKQxlS38jLdna0WE4.CloneContext cloneContext = new LfCKQxlS38jLdna0WE4.CloneContext();
+			if (Parent != null)
+			{
+				cloneContext.Associate(Parent, Parent);
+			}
+			return (EmitNodes.EmitNodeType)Clone(cloneContext);
 		}
 
 		// The body as an expression tree (a lambda converted to an expression type) is not built

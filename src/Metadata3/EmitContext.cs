@@ -396,10 +396,14 @@ namespace Metadata3
         /// <summary>
         /// The arithmetic operators of an enum type: enum + underlying, underlying + enum,
         /// enum - underlying, enum - enum (giving the underlying type); all over Nullable when
-        /// lifted.
+        /// lifted (a lifted lookup may be given the nullable enum type, which is unwrapped first).
         /// </summary>
         public ExpressionRewriting.BinaryExpression.MemberEntry[] LookupOperator(TypeInfo enumType, bool lifted)
         {
+            if (lifted && enumType.IsNullable())
+            {
+                enumType = enumType.GetTypeArguments()[0];
+            }
             TypeInfo underlying = enumType.GetElementType();
             if (lifted)
             {

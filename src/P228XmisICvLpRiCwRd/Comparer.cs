@@ -23,7 +23,6 @@ namespace P228XmisICvLpRiCwRd
         /// </summary>
         public global::Binding.Binder Binder;
 
-        public TypeInfo ResultType;
         private OptionSet prepared;
         private object attached;
         private bool referenced;
@@ -57,16 +56,11 @@ namespace P228XmisICvLpRiCwRd
         public abstract void Register(OptionSet a, CodeModel2.TypeGroup b);
 
         /// <summary>
-        /// Records the option set the node is materialized with and takes its type from the
-        /// source when none is set yet.
+        /// Records the option set the node is materialized with.
         /// </summary>
         public void Prepare(OptionSet a, Expression2 b)
         {
             prepared = a;
-            if (ResultType == null)
-            {
-                ResultType = GetSourceInfo();
-            }
         }
 
         /// <summary>

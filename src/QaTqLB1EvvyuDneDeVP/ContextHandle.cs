@@ -73,9 +73,12 @@ namespace QaTqLB1EvvyuDneDeVP
             return Types;
         }
 
-        public TypeInfo[] GetArguments()
+        /// <summary>
+        /// The declared parameters (as Parameters; the signature rebuild casts them to Argument[]).
+        /// </summary>
+        public TypeReference[] GetArguments()
         {
-            return Types;
+            return Parameters;
         }
 
         public TypeInfo[] GetValues()

@@ -20,9 +20,12 @@ namespace Resolution3
             this.arity = arity;
         }
 
+        /// <summary>
+        /// The type, looked up now if it was not yet (reporting when it is missing).
+        /// </summary>
         public Descriptors2.TypeInfo v0Y4hsxxReS()
         {
-            return GetTarget();
+            return GetOrResolveTarget();
         }
 
         public Descriptors2.TypeInfo ToTypeInfo()

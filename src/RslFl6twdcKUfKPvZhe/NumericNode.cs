@@ -2,7 +2,8 @@
  * Increment or decrement of a variable (++x, --x, x++, x--): Kind bit 1 selects decrement, bit 2
  * the postfix form. Resolving the operation (jd3tbbCNwD) checks that the operand is a numeric
  * value and takes its type; the operation itself (m3MaqkO4pcM) adds or subtracts one from the
- * value on the stack. Lifted (nullable) forms override both around the unwrapped value.
+ * value on the stack, and the emit stores the result through the operand as an assignment does.
+ * Lifted (nullable) forms override both around the unwrapped value.
  */
 using System.Reflection.Emit;
 using Context;
@@ -46,13 +47,19 @@ namespace RslFl6twdcKUfKPvZhe
 			{
 				return null;
 			}
-			return jd3tbbCNwD(options);
+			Expression2 result = jd3tbbCNwD(options);
+			if (result == null && B4YtxFFHKx.Type != null)
+			{
+				ReportOperatorError(options, location, IsDecrement() ? "--" : "++", B4YtxFFHKx.Type);
+			}
+			return result;
 		}
 
-		// The operand must be numeric; the result has the operand's type.
+		// The operand must be numeric, decimal excepted (its ++ and -- are operator methods that
+		// are not looked up); the result has the operand's type.
 		protected virtual Expression2 jd3tbbCNwD(Data.Options.OptionSet options)
 		{
-			if (B4YtxFFHKx.Type == null || !B4YtxFFHKx.Type.IsNumeric())
+			if (B4YtxFFHKx.Type == null || !B4YtxFFHKx.Type.IsNumeric() || B4YtxFFHKx.Type.TypeCode() == FieldDescriptor.FieldTypeCode.Decimal)
 			{
 				return null;
 			}
@@ -60,7 +67,71 @@ namespace RslFl6twdcKUfKPvZhe
 			return this;
 		}
 
-		// Adds or subtracts one, in the operand type's width, from the value on the stack.
+		/// <summary>
+		/// The value form: the stored value (prefix) or the value before the step (postfix).
+		/// </summary>
+		public override void Emit(ILWriter writer)
+		{
+			EmitStep(writer, true);
+		}
+
+		/// <summary>
+		/// The statement form: stores the stepped value and leaves nothing.
+		/// </summary>
+		public override void VisitVoid(ILWriter writer)
+		{
+			EmitStep(writer, false);
+		}
+
+		// Stores the stepped value through the operand as an assignment does; for a postfix value
+		// the old value is kept in a temporary and loaded after the store.
+		private void EmitStep(ILWriter writer, bool leaveValue)
+		{
+			Binding.Binder old = leaveValue && IsPostfix() ? new Binding.Binder(B4YtxFFHKx.Type) : null;
+			Indexing.IndexNode store = new Indexing.IndexNode(B4YtxFFHKx, new SteppedValue(this, old), location);
+			if (leaveValue && old == null)
+			{
+				store.Emit(writer);
+			}
+			else
+			{
+				store.EmitStatement(writer);
+			}
+			if (old != null)
+			{
+				old.Emit(writer);
+			}
+		}
+
+		// The operand's value with one added or subtracted; when old is given, the value before
+		// the step is first saved in it.
+		private sealed class SteppedValue : Expression2
+		{
+			private readonly NumericNode node;
+
+			private readonly Binding.Binder old;
+
+			public SteppedValue(NumericNode node, Binding.Binder old)
+			{
+				this.node = node;
+				this.old = old;
+				Type = node.B4YtxFFHKx.Type;
+			}
+
+			public override void EmitIl(ILWriter writer)
+			{
+				node.B4YtxFFHKx.Emit(writer);
+				if (old != null)
+				{
+					writer.Emit(OpCodes.Dup);
+					old.Store(writer);
+				}
+				node.m3MaqkO4pcM(writer);
+			}
+		}
+
+		// Adds or subtracts one, in the operand type's width, from the value on the stack; a
+		// result of a type narrower than int is converted back to that type.
 		protected virtual void m3MaqkO4pcM(ILWriter writer)
 		{
 			switch (Type.TypeCode())
@@ -80,6 +151,22 @@ namespace RslFl6twdcKUfKPvZhe
 					break;
 			}
 			writer.Emit(IsDecrement() ? OpCodes.Sub : OpCodes.Add);
+			switch (Type.TypeCode())
+			{
+				case FieldDescriptor.FieldTypeCode.SByte:
+					writer.Emit(OpCodes.Conv_I1);
+					break;
+				case FieldDescriptor.FieldTypeCode.Byte:
+					writer.Emit(OpCodes.Conv_U1);
+					break;
+				case FieldDescriptor.FieldTypeCode.Int16:
+					writer.Emit(OpCodes.Conv_I2);
+					break;
+				case FieldDescriptor.FieldTypeCode.UInt16:
+				case FieldDescriptor.FieldTypeCode.Char:
+					writer.Emit(OpCodes.Conv_U2);
+					break;
+			}
 		}
 	}
 }

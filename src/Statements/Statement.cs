@@ -92,8 +92,8 @@ namespace Statements
         }
 
         /// <summary>
-        /// The target stores the source: a field, a property, a hoisted temporary or a local
-        /// temporary. Other targets cannot be stored to.
+        /// The target stores the source: a field, a property, a hoisted temporary, a local
+        /// temporary, or any other target through its Assign (the discard pops the value).
         /// </summary>
         protected void EmitAssignment(ILWriter writer, bool leaveCopy)
         {
@@ -124,7 +124,11 @@ namespace Statements
                 temporary.Store(writer);
                 return;
             }
-            throw new NotSupportedException();
+            // Any other target (the discard) stores the value through its own Assign.
+            Inner.Emit(writer);
+            if (leaveCopy)
+                writer.Emit(OpCodes.Dup);
+            Component.Assign(writer);
         }
     }
 }

@@ -28,10 +28,12 @@ namespace Trees2
         }
 
         /// <summary>
-        /// No node: the rewrite of an operator that cannot be applied to node fails here.
+        /// No node: the rewrite of an operator that cannot be applied to node fails here, after
+        /// the operator error has been reported at node.
         /// </summary>
         public static Expression2 CreateError(OptionSet options, Expression2 node)
         {
+            options.GetSiblingCursor().Error(19, node.GetLocation(), "{0}", node.GetTypeName());
             return null;
         }
     }

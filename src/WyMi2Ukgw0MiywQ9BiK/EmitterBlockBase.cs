@@ -1,8 +1,8 @@
 /*
  * The return statement: an optional operand and the location it stands at. CanApply resolves the
- * operand against the method's context (TryEmitCatch); EmitBody writes the operand and leaves
- * the method (EmitTryBody): a ret, or, inside a protected region where IL forbids ret, a leave to
- * the body's shared return label.
+ * operand against the method's context and converts it to the method's return type
+ * (TryEmitCatch); EmitBody writes the operand and leaves the method (EmitTryBody): a ret, or,
+ * inside a protected region where IL forbids ret, a leave to the body's shared return label.
  */
 using DQt3pIdq8jZQtE08W4t;
 
@@ -52,7 +52,8 @@ namespace WyMi2Ukgw0MiywQ9BiK
         }
 
         /// <summary>
-        /// Binds the operand; false when it fails to bind.
+        /// Resolves the operand and converts it to the method's return type; false when either
+        /// fails (the failure has been reported).
         /// </summary>
         protected virtual bool TryEmitCatch(Visitation.EmitContext context)
         {
@@ -60,7 +61,16 @@ namespace WyMi2Ukgw0MiywQ9BiK
             {
                 return true;
             }
-            operand = operand.Bind(context);
+            operand = operand.Resolve(context);
+            if (operand == null)
+            {
+                return false;
+            }
+            Descriptors2.TypeInfo returnType = context.GetReturnType();
+            if (returnType != null && !ReferenceEquals(operand.Type, returnType))
+            {
+                operand = BindingSupport.ExpressionBuilder.Convert(context, operand, returnType, OperandLocation);
+            }
             return operand != null;
         }
 

@@ -16,5 +16,19 @@ namespace iM3j7Xl65TXE6DOkduV
             this.typeExpression = typeExpression;
             this.location = location;
         }
+
+        /// <summary>
+        /// The type expression as a type; the result is that type's zero constant (a primitive or
+        /// enum) or its typed null, resolved. Null when the type does not resolve.
+        /// </summary>
+        protected override Expression2 ResolveNode(Data.Options.OptionSet options)
+        {
+            Descriptors2.TypeInfo type = typeExpression.ResolveAsType(options, false);
+            if (type == null)
+            {
+                return null;
+            }
+            return (CodeWrapping.CallEmitter.WrapValue(type, location) ?? NodeFactory.Create(type, location)).Resolve(options);
+        }
     }
 }

@@ -66,11 +66,11 @@ namespace kQ6lLEiph6qBvDDEKMl
 			this.location = location;
 		}
 
-		// The value passed for an omitted optional parameter: the default of its type (an object
-		// parameter gets null).
+		// The value passed for an omitted optional parameter: the default of its type (the zero of
+		// a primitive or enum, null otherwise).
 		public static Trees2.Expression2 CreateParameter(OptionSet options, string parameterName, TypeInfo parameterType, SourceLocation location)
 		{
-			return Trees2.NodeFactory.Create(parameterType, location).Resolve(options);
+			return (CodeWrapping.CallEmitter.WrapValue(parameterType, location) ?? Trees2.NodeFactory.Create(parameterType, location)).Resolve(options);
 		}
 
 		// True when the best candidate takes dynamic arguments, so binding happens at run time.

@@ -1,6 +1,6 @@
 /*
- * Creates a new value of a type from an argument list: a constructor call for classes and structs,
- * or the default value of a struct when no arguments are given.
+ * The conversion of a value to a type as its callers use it: the argument list holds the one value,
+ * which is converted to the target type (explicitly when the flags say so).
  */
 using Compilation;
 using Context;
@@ -22,6 +22,32 @@ namespace rbPg50MzwGYFdSGX7B1
             this.flags = flags;
             this.arguments = arguments;
             this.location = location;
+        }
+
+        /// <summary>
+        /// The conversion of the one argument to the target: implicit, or explicit with the
+        /// Explicit flag; a failure has been reported. A dynamic argument (or one of the null-coded
+        /// type the conversion rules hand over) would need binding at run time, which is not done:
+        /// the conversion error is reported and the result is null.
+        /// </summary>
+        protected override Expression2 ResolveNode(Data.Options.OptionSet options)
+        {
+            Expression2 argument = arguments[0].Expr.Resolve(options);
+            if (argument == null)
+            {
+                return null;
+            }
+            bool isExplicit = (flags & LookupFlags.Explicit) != 0;
+            if (argument.Type.IsDynamic() || argument.Type.TypeCode() == FieldDescriptor.FieldTypeCode.Null)
+            {
+                argument.ReportConversionError(options, target, isExplicit);
+                return null;
+            }
+            if (isExplicit)
+            {
+                return BindingSupport.ExpressionBuilder.EmitConversion(options, argument, target, location);
+            }
+            return BindingSupport.ExpressionBuilder.Convert(options, argument, target, location);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace App.Nodes
 			writer.EmitField((flags & EmitFlags.Address) != 0 ? OpCodes.Ldflda : OpCodes.Ldfld, field.GetFieldInfo());
 		}
 
-		// Stores the value on top of the stack.
+		// Stores the value on top of the stack (through a local that is given back afterwards).
 		public void EmitStore(ILWriter writer)
 		{
 			LocalBuilder value = writer.DeclareLocal(Type);
@@ -58,6 +58,7 @@ namespace App.Nodes
 			writer.Emit(OpCodes.Ldarg_0);
 			writer.EmitLocal(OpCodes.Ldloc, value);
 			writer.EmitField(OpCodes.Stfld, field.GetFieldInfo());
+			writer.ReleaseLocal(value, Type);
 		}
 
 		public void EmitAssign(ILWriter writer, Trees2.Expression2 source, bool leaveCopy, bool isCompound)
