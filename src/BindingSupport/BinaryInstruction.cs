@@ -22,6 +22,16 @@ namespace BindingSupport
             this.second = second;
             Type = type;
             location = child.GetLocation();
+            State = EmitState.Value;
+        }
+
+        /// <summary>
+        /// The value, then the two opcodes.
+        /// </summary>
+        public override void Emit(ILWriter writer)
+        {
+            child.Emit(writer);
+            EmitConversion(writer);
         }
 
         public void EmitConversion(ILWriter writer)

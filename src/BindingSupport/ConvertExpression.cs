@@ -1,8 +1,11 @@
 /*
- * A boxing conversion: a value-type value is emitted and boxed, giving an object of the target
- * reference type.
+ * A boxing or unboxing conversion: a value-type value going to a reference type (dynamic) is
+ * emitted and boxed; any other value (an object, interface or ValueType reference going to a value
+ * type or type parameter) is emitted and unboxed to the target with unbox.any.
  */
+using System.Reflection.Emit;
 using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 
 namespace BindingSupport
@@ -16,6 +19,20 @@ namespace BindingSupport
             this.child = child;
             Type = type;
             location = child.GetLocation();
+            State = EmitState.Value;
+        }
+
+        public override void Emit(ILWriter writer)
+        {
+            child.Emit(writer);
+            if (child.Type.IsValueType() && !Type.IsValueType())
+            {
+                writer.Emit(OpCodes.Box, child.Type);
+            }
+            else
+            {
+                writer.Emit(OpCodes.Unbox_Any, Type);
+            }
         }
     }
 }

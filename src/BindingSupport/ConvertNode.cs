@@ -1,9 +1,12 @@
 /*
  * A numeric conversion that no single opcode does, such as one to or from decimal or through a
  * native integer: it is carried out by a call to the conversion operator of the types involved,
- * optionally going through an intermediate type first.
+ * optionally going through an intermediate type first. The operator (op_Implicit or op_Explicit,
+ * from the child's type to the target) is looked up on the source type, then on the target.
  */
+using System.Reflection.Emit;
 using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 
 namespace BindingSupport
@@ -29,6 +32,33 @@ namespace BindingSupport
             this.isExplicit = isExplicit;
             Type = type;
             location = child.GetLocation();
+            State = EmitState.Value;
+        }
+
+        public override void Emit(ILWriter writer)
+        {
+            child.Emit(writer);
+            System.Type from = child.Type.GetSystemType();
+            System.Type to = Type.GetSystemType();
+            System.Reflection.MethodInfo method = FindOperator(sourceType.GetSystemType(), from, to) ?? FindOperator(to, from, to);
+            if (method == null)
+            {
+                ThrowUnsupported(writer);
+            }
+            writer.Emit(OpCodes.Call, method);
+        }
+
+        private static System.Reflection.MethodInfo FindOperator(System.Type owner, System.Type from, System.Type to)
+        {
+            foreach (System.Reflection.MethodInfo method in owner.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+            {
+                if ((method.Name == "op_Implicit" || method.Name == "op_Explicit") && method.ReturnType == to
+                    && method.GetParameters().Length == 1 && method.GetParameters()[0].ParameterType == from)
+                {
+                    return method;
+                }
+            }
+            return null;
         }
     }
 }

@@ -37,7 +37,7 @@ namespace BindingSupport
             TypeInfo sourceType = ((Expression2)expression).Type;
             if ((object)sourceType == targetType)
                 return (Expression2)expression;
-            return BuildConversion(expression, sourceType, targetType) ?? CompareCore(expression, sourceType, targetType);
+            return BuildConversion(expression, sourceType, targetType) ?? MatchType(expression, targetType, true);
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace BindingSupport
         {
             if ((object)sourceType == targetType)
                 return true;
-            return BuildConversion(null, sourceType, targetType) != null || CompareCore(null, sourceType, targetType) != null;
+            return BuildConversion(null, sourceType, targetType) != null || CompareTypes(sourceType, targetType, true);
         }
 
         public static bool AreEquivalent(object first, object second, bool ignoreDynamic)
@@ -132,7 +132,10 @@ namespace BindingSupport
         /// <summary>
         /// Structural type equality: the same type, arrays of the same rank with equal element
         /// types, or instances of the same generic definition with equal type arguments. With
-        /// ignoreDynamic, dynamic and object count as the same type.
+        /// ignoreDynamic, dynamic and object count as the same type, and an implicit reference
+        /// conversion also fits (AreEquivalent2): a reference type to object, to a base class or
+        /// to an interface it implements, and so an array to an array of such elements; type
+        /// arguments must still be equal (tested both ways).
         /// </summary>
         private static bool CompareTypes(object a, object b, bool ignoreDynamic)
         {
@@ -145,6 +148,9 @@ namespace BindingSupport
             if (ignoreDynamic
                 && (left.IsDynamic() && right.TypeCode() == FieldDescriptor.FieldTypeCode.Object
                     || right.IsDynamic() && left.TypeCode() == FieldDescriptor.FieldTypeCode.Object))
+                return true;
+            if (ignoreDynamic && TypeInfo.IsReferenceType(left)
+                && (right.TypeCode() == FieldDescriptor.FieldTypeCode.Object || TypeInfo.IsSubclassOf(left, right, true)))
                 return true;
             ArrayTypeProxy leftArray = left as ArrayTypeProxy;
             ArrayTypeProxy rightArray = right as ArrayTypeProxy;
@@ -162,7 +168,7 @@ namespace BindingSupport
                 return false;
             for (int i = 0; i < leftArguments.Length; i++)
             {
-                if (!CompareTypes(leftArguments[i], rightArguments[i], ignoreDynamic))
+                if (!CompareTypes(leftArguments[i], rightArguments[i], ignoreDynamic) || !CompareTypes(rightArguments[i], leftArguments[i], ignoreDynamic))
                     return false;
             }
             return true;

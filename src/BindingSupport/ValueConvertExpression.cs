@@ -1,8 +1,11 @@
 /*
  * A boxing conversion of a constant value: the constant keeps its value and is boxed to the target
- * type, so it can still be folded where a constant object is allowed.
+ * type, so it can still be folded where a constant object is allowed. The constant is emitted and
+ * boxed when its own type is a value type.
  */
+using System.Reflection.Emit;
 using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
 using Dynamic.Conversion;
 using Trees2;
 
@@ -17,6 +20,16 @@ namespace BindingSupport
             this.child = child;
             Type = type;
             location = child.GetLocation();
+            State = EmitState.Value;
+        }
+
+        public override void Emit(ILWriter writer)
+        {
+            child.Emit(writer);
+            if (child.Type.IsValueType())
+            {
+                writer.Emit(OpCodes.Box, child.Type);
+            }
         }
     }
 }

@@ -4,6 +4,7 @@
  * needs no opcode.
  */
 using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 
 namespace Bindings
@@ -17,6 +18,12 @@ namespace Bindings
             this.child = child;
             Type = type;
             location = child.GetLocation();
+            State = EmitState.Value;
+        }
+
+        public override void Emit(ILWriter writer)
+        {
+            child.Emit(writer);
         }
 
         /// <summary>

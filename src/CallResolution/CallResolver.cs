@@ -1,6 +1,8 @@
 /*
  * An explicit conversion written as (T)e: the type expression names the target type, and
- * resolving yields the converted operand.
+ * resolving yields the converted operand. A constant operand folds to a constant of the target
+ * (an overflow is reported when checked); otherwise, or when the constant does not fold, the
+ * explicit conversion rules apply.
  */
 using Context;
 using Data.Options;
@@ -29,7 +31,16 @@ namespace CallResolution
 			{
 				return null;
 			}
-			return BindingSupport.ExpressionBuilder.Convert(options, operand, target, location);
+			Dynamic.Conversion.ValueNode constant = operand as Dynamic.Conversion.ValueNode;
+			if (constant != null)
+			{
+				Dynamic.Conversion.ValueNode converted = constant.ConvertChecked(options, target);
+				if (converted != null)
+				{
+					return converted;
+				}
+			}
+			return BindingSupport.ExpressionBuilder.EmitConversion(options, operand, target, location);
 		}
 	}
 }

@@ -1,9 +1,12 @@
 /*
  * An implicit reference conversion that the runtime needs no check for: the value is emitted as it
  * is and takes the target type. For an interface target it is marked so that emission knows the
- * object is used through the interface.
+ * object is used through the interface; a type-parameter value is boxed (a no-op for a reference
+ * type argument) so that it is an object reference.
  */
+using System.Reflection.Emit;
 using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 
 namespace ExactMatching
@@ -23,6 +26,16 @@ namespace ExactMatching
             this.toInterface = toInterface;
             Type = type;
             location = child.GetLocation();
+            State = EmitState.Value;
+        }
+
+        public override void Emit(ILWriter writer)
+        {
+            child.Emit(writer);
+            if (toInterface || child.Type.IsGenericParameter())
+            {
+                writer.Emit(OpCodes.Box, child.Type);
+            }
         }
     }
 }

@@ -1,8 +1,11 @@
 /*
- * A reference conversion that the runtime must check: the value is emitted and then cast to the
- * target type, which throws when the object is not of that type.
+ * A boxing conversion of a value whose type may be a value type, such as a type-parameter value
+ * used as object, as its base class or as an interface: the value is emitted and boxed with its
+ * own type (box leaves a reference unchanged), and the result takes the target type.
  */
+using System.Reflection.Emit;
 using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 
 namespace InexactMatching
@@ -16,6 +19,13 @@ namespace InexactMatching
             this.child = child;
             Type = type;
             location = child.GetLocation();
+            State = EmitState.Value;
+        }
+
+        public override void Emit(ILWriter writer)
+        {
+            child.Emit(writer);
+            writer.Emit(OpCodes.Box, child.Type);
         }
     }
 }

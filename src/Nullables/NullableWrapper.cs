@@ -1,8 +1,11 @@
 /*
  * Wraps a value of an underlying type into the nullable type that has it, as the implicit
- * conversion from T to T? does: the result always has a value.
+ * conversion from T to T? does: the result always has a value. The value is emitted and passed to
+ * the nullable type's constructor.
  */
+using System.Reflection.Emit;
 using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 
 namespace Nullables
@@ -16,6 +19,13 @@ namespace Nullables
             this.child = child;
             Type = type;
             location = child.GetLocation();
+            State = EmitState.Value;
+        }
+
+        public override void Emit(ILWriter writer)
+        {
+            child.Emit(writer);
+            writer.RoPW0xsPgn(OpCodes.Newobj, ReflectionHelpers.BindingHelpers.CastToExpression(Type));
         }
 
         /// <summary>

@@ -3,8 +3,8 @@
  * IL stack type (I1 sbyte, U1 byte, I2 short, U2 ushort, CH char, I4 int, U4 uint, I8 long, U8
  * ulong, R4 float, R8 double), plus the result classes that operator binding records (ToChar,
  * ToBoolean, ToByte, ToInt16) and None. EmitConversion writes the unchecked conv opcode for the
- * target; a change of signedness at the same width needs no instruction, and a widening to 64 bits
- * extends by the source's sign.
+ * target; a change of signedness at the same width needs no instruction, a widening to 64 bits
+ * extends by the source's sign, and a float or double goes to ulong through conv.u8.
  */
 using System.Reflection.Emit;
 using DQt3pIdq8jZQtE08W4t;
@@ -83,7 +83,7 @@ namespace OpCodeRewriting
                     break;
                 case "U8":
                     if (source != "I8")
-                        writer.Emit(source == "U1" || source == "U2" || source == "U4" || source == "CH" ? OpCodes.Conv_U8 : OpCodes.Conv_I8);
+                        writer.Emit(source == "U1" || source == "U2" || source == "U4" || source == "CH" || source == "R4" || source == "R8" ? OpCodes.Conv_U8 : OpCodes.Conv_I8);
                     break;
                 case "R4":
                     writer.Emit(OpCodes.Conv_R4);
