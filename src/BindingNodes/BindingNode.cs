@@ -65,6 +65,19 @@ namespace BindingNodes
             {
                 local.EmitLoad(writer, (flags & JsGdx7KuSjImLkxCiUQ.EmitFlags.Address) != 0);
             }
+
+            // As an assignment target: resolved like a read.
+            public override Expression2 Assign(OptionSet options, Expression2 value)
+            {
+                Type = local.Type;
+                return this;
+            }
+
+            // As an assignment target: the value on the stack goes into the local.
+            public override void Assign(ILWriter writer)
+            {
+                local.PsMaMgmpL6J(writer);
+            }
         }
 
         private readonly LayoutNode scope;

@@ -50,7 +50,7 @@ namespace RslFl6twdcKUfKPvZhe
 			Expression2 result = jd3tbbCNwD(options);
 			if (result == null && B4YtxFFHKx.Type != null)
 			{
-				ReportOperatorError(options, location, IsDecrement() ? "--" : "++", B4YtxFFHKx.Type);
+				ReportOperatorError(options, location, Describe(), B4YtxFFHKx.Type);
 			}
 			return result;
 		}
