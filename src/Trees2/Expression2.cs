@@ -162,7 +162,9 @@ namespace Trees2
 		public Expression2 Process(OptionSet options) { return Resolve(options); }
 		public virtual Expression2 Resolve(OptionSet options, ExpressionFlags flags) { return Resolve(options); }
 
-		// The node as an expression-tree factory call; nodes without one throw.
+		// The node as an expression-tree factory call; nodes without one throw. A node's
+		// expression-tree form overrides VisitCallSite (or a name of this chain), never a name of
+		// the resolve chain above, so that Resolve does not reach it.
 		public virtual Expression2 VisitCallSite(OptionSet options) { return ResolveFallback(options); }
 		public virtual Expression2 ResolveFallback(OptionSet options) { return ResolveCall(options); }
 		public virtual Expression2 ResolveCall(OptionSet options) { return BuildArguments(options); }
@@ -173,7 +175,7 @@ namespace Trees2
 		// A constant's value when the node folds to one, else null.
 		public virtual Dynamic.Conversion.ValueNode VA3yX5L32G(OptionSet options) { return Resolve(options) as Dynamic.Conversion.ValueNode; }
 
-		// A call of the expression-tree factory method name with args (the Evaluate/VisitCallSite form of a node), resolved.
+		// A call of the expression-tree factory method name with args (the VisitCallSite form of a node), resolved.
 		protected Expression2 CreateCall(OptionSet options, string name, Compilation.NodeList args)
 		{
 			return new Bindings.BindingNode(new Resolvers.ScopedResolver(name, location), args).Resolve(options);
