@@ -14,7 +14,7 @@ namespace MLXyVAiHFi9DUA91Lsu
 
         protected CodeModel2.TypeGroup scope;
 
-        public abstract Trees2.Expression2 Resolve(
+        public abstract override Trees2.Expression2 Resolve(
             Data.Options.OptionSet options,
             Trees2.Expression2.ExpressionFlags flags);
 
