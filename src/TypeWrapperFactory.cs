@@ -90,20 +90,4 @@ public class TypeWrapperFactory
         }
         return found;
     }
-
-    /// <summary>
-    /// The interface methods nothing implemented.
-    /// </summary>
-    public List<AttributeBuilderSource> GetMissing()
-    {
-        List<AttributeBuilderSource> missing = new List<AttributeBuilderSource>();
-        foreach (AttributeBuilderSource method in methods)
-        {
-            if (!implemented.Contains(method))
-            {
-                missing.Add(method);
-            }
-        }
-        return missing;
-    }
 }

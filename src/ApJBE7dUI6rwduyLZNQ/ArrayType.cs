@@ -128,11 +128,6 @@ namespace ApJBE7dUI6rwduyLZNQ
 			initializers.Add(initializer);
 		}
 
-		public List<Pipeline.CompositeStage> GetInitializers()
-		{
-			return initializers;
-		}
-
 		public ArrayType GetPartialContainer()
 		{
 			return V5RZZ0yZya();

@@ -34,11 +34,6 @@ namespace AttributeModel
             return (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0;
         }
 
-        public ConstructorBuilder GetConstructorBuilder()
-        {
-            return Qt04VdaBpyx;
-        }
-
         public override System.AttributeTargets GetAttributeTargets()
         {
             return System.AttributeTargets.Constructor;

@@ -212,11 +212,6 @@ namespace Checksums
 			available = value;
 		}
 
-		public bool IsUsed()
-		{
-			return used;
-		}
-
 		// Resolves the declared type once; false when the type expression does not name a type.
 		public bool ResolveMemberType()
 		{

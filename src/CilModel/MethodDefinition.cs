@@ -31,15 +31,6 @@ namespace CilModel
             return primaryConstructorParameters;
         }
 
-        public void AddInitializedField(AttributeRecords.AccessorMethod field)
-        {
-            if (initializedFields == null)
-            {
-                initializedFields = new List<AttributeRecords.AccessorMethod>();
-            }
-            initializedFields.Add(field);
-        }
-
         /// <summary>
         /// Declares a parameterless constructor, public (protected for abstract classes), static
         /// when isStatic holds, and adds it to the members; the caller defines it.

@@ -129,11 +129,6 @@ namespace DQt3pIdq8jZQtE08W4t
             return parameters;
         }
 
-        public TreeBuilding.TreeBuilder GetTree()
-        {
-            return tree;
-        }
-
         /// <summary>
         /// The module being compiled, which the method's declarations belong to.
         /// </summary>
@@ -234,14 +229,6 @@ namespace DQt3pIdq8jZQtE08W4t
             return false;
         }
 
-        /// <summary>
-        /// How many null-check branches are open around the code being written.
-        /// </summary>
-        public int GetStackDepth()
-        {
-            return branches.Count;
-        }
-
         // ---- labels ----
 
         public Label DefineLabel()
@@ -275,11 +262,6 @@ namespace DQt3pIdq8jZQtE08W4t
                 returnLabel = generator.DefineLabel();
             }
             return returnLabel.Value;
-        }
-
-        public bool HasReturnLabel()
-        {
-            return returnLabel.HasValue;
         }
 
         public void MarkReturnLabel()
@@ -768,14 +750,6 @@ namespace DQt3pIdq8jZQtE08W4t
             {
                 currentLocation = location;
             }
-        }
-
-        /// <summary>
-        /// The last location recorded by MarkLocation.
-        /// </summary>
-        public SourceLocation GetCurrentLocation()
-        {
-            return currentLocation;
         }
 
         public void MarkSequencePoint(SourceLocation location)

@@ -62,19 +62,9 @@ namespace EmitNodes
 			return usesThis || released;
 		}
 
-		public void SetUsesThis()
-		{
-			usesThis = true;
-		}
-
 		public bool HasCaptures()
 		{
 			return hasCaptures;
-		}
-
-		public void SetHasCaptures()
-		{
-			hasCaptures = true;
 		}
 
 		// Marks the block as a finally body, which control may not leave by a jump.
@@ -88,11 +78,6 @@ namespace EmitNodes
 		public bool RequiresDispatch()
 		{
 			return requiresDispatch;
-		}
-
-		public void SetRequiresDispatch()
-		{
-			requiresDispatch = true;
 		}
 
 		// Set on the blocks enclosing an anonymous body whose captures have been hoisted.

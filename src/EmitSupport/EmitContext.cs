@@ -48,11 +48,6 @@ namespace EmitSupport
             this.location = location;
         }
 
-        public Syntax.ExpressionNode GetTypeExpression()
-        {
-            return typeExpression;
-        }
-
         public SourceLocation GetLocation()
         {
             return location;
@@ -160,11 +155,6 @@ namespace EmitSupport
         {
             ConstantNodes.ConstantNode value;
             return namedValues.TryGetValue(name, out value) ? value : null;
-        }
-
-        public void SetNamedValue(string name, ConstantNodes.ConstantNode value)
-        {
-            namedValues[name] = value;
         }
 
         /// <summary>

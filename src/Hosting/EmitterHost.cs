@@ -274,11 +274,6 @@ namespace Hosting
 			includedFrom = member;
 		}
 
-		public Targets.AttributeTarget GetIncluded()
-		{
-			return includedFrom;
-		}
-
 		// A copy of the body for one trial bind of a lambda, so the original stays unbound; the
 		// enclosing blocks are not copied (the copy's parent is the original's parent).
 		public EmitNodes.EmitNodeType Specialize(ref HashSet<BindingNodes.BindingNode> bindings)
@@ -320,19 +315,9 @@ namespace Hosting
 			return isAsync;
 		}
 
-		public void SetAsync()
-		{
-			isAsync = true;
-		}
-
 		public bool IsCapturingThis()
 		{
 			return capturesThis;
-		}
-
-		public void SetCapturingThis()
-		{
-			capturesThis = true;
 		}
 	}
 }

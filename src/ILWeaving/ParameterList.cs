@@ -14,10 +14,5 @@ namespace ILWeaving
 		{
 			this.hasParams = hasParams;
 		}
-
-		public bool HasParamsArray()
-		{
-			return hasParams;
-		}
 	}
 }

@@ -31,13 +31,5 @@ namespace Identifiers
         {
             return resolved;
         }
-
-        /// <summary>
-        /// Records the backing field once it has been defined.
-        /// </summary>
-        public void SetResolved(ChecksumCalculator field)
-        {
-            resolved = field;
-        }
     }
 }

@@ -126,11 +126,6 @@ namespace Metadata3
             return proxyType;
         }
 
-        public void SetProxyType(Emit.Generated.ProxyTypeBase value)
-        {
-            proxyType = value;
-        }
-
         public CoreTypes GetKnownTypes()
         {
             return G7lnXCPPq9();
@@ -168,11 +163,6 @@ namespace Metadata3
         public AttributeEmission.AttributeRegistry GetPredefinedAttributes()
         {
             return attributes;
-        }
-
-        public void SetPredefinedAttributes(AttributeEmission.AttributeRegistry value)
-        {
-            attributes = value;
         }
 
         /// <summary>
@@ -457,22 +447,12 @@ namespace Metadata3
             return resourceStrings;
         }
 
-        public void SetResourceStrings(IDictionary<string, string> value)
-        {
-            resourceStrings = value;
-        }
-
         /// <summary>
         /// The variables of the interactive session the module is compiled for; null outside one.
         /// </summary>
         public GlobalFields GetGlobals()
         {
             return globals;
-        }
-
-        public void SetGlobals(GlobalFields value)
-        {
-            globals = value;
         }
 
         /// <summary>
@@ -522,11 +502,6 @@ namespace Metadata3
         {
             App.Trees.TreeNode root;
             return aliasNamespaces.TryGetValue(alias, out root) ? root : null;
-        }
-
-        public void AddAliasNamespace(App.Trees.TreeNode root)
-        {
-            aliasNamespaces[root.GetLabel()] = root;
         }
 
         /// <summary>

@@ -82,11 +82,6 @@ namespace P228XmisICvLpRiCwRd
             return this;
         }
 
-        public object GetAttached()
-        {
-            return attached;
-        }
-
         /// <summary>
         /// Marks the member as referenced by name from expression b (a name resolved only for
         /// its text still counts as a use).

@@ -97,14 +97,6 @@ namespace Targets
         }
 
         /// <summary>
-        /// Called for a yield statement found in the body.
-        /// </summary>
-        public void MarkIterator()
-        {
-            isIterator = true;
-        }
-
-        /// <summary>
         /// Records the host that emits the body and the member it emits it for.
         /// </summary>
         public void Attach(object host, object owner)

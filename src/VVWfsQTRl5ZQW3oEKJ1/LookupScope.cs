@@ -84,22 +84,6 @@ namespace VVWfsQTRl5ZQW3oEKJ1
         }
 
         /// <summary>
-        /// Records a type declared here under its name and arity (the tables the lookups read).
-        /// </summary>
-        public void AddType(TypeInfo type, int arity)
-        {
-            string typeName = type.GetName();
-            IList<TypeInfo> list;
-            if (!types.TryGetValue(typeName, out list))
-            {
-                list = new List<TypeInfo>();
-                types.Add(typeName, list);
-            }
-            list.Add(type);
-            typesByArity[new KeyValuePair<string, int>(typeName, arity)] = type;
-        }
-
-        /// <summary>
         /// Every type declared here under the name, whatever its arity; null when there is none.
         /// </summary>
         public IList<TypeInfo> lup4DIsd3RB(string typeName)
