@@ -8,11 +8,11 @@ namespace Awaiting
 {
     public class ResultAwaiter
     {
-        private G5WFhI1Chw2tshDRqQK.UdBU6a1BmcZXthRrtyn isCompleted;
+        private G5WFhI1Chw2tshDRqQK.PropertyDefinition isCompleted;
         private Metadata2.AttributeBuilderSource result;
         private bool notifyCompletion;
 
-        public G5WFhI1Chw2tshDRqQK.UdBU6a1BmcZXthRrtyn IsCompleted
+        public G5WFhI1Chw2tshDRqQK.PropertyDefinition IsCompleted
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get

@@ -35,7 +35,7 @@ namespace CilModel
         /// Declares a parameterless constructor, public (protected for abstract classes), static
         /// when isStatic holds, and adds it to the members; the caller defines it.
         /// </summary>
-        protected AttributeModel.BindingOptions DefineDefaultConstructor(bool isStatic)
+        protected virtual AttributeModel.BindingOptions DefineDefaultConstructor(bool isStatic)
         {
             ModifierFlags.ModifierFlags access = (modifiers & ModifierFlags.ModifierFlags.ABSTRACT) != 0 ? ModifierFlags.ModifierFlags.PROTECTED : ModifierFlags.ModifierFlags.PUBLIC;
             if (isStatic)

@@ -681,6 +681,14 @@ namespace ILWeaving
 			}
 		}
 
+		/// <summary>
+		/// The async state machine keeps its state in a field (set to -1 when the body ends).
+		/// </summary>
+		protected override bool KeepsState()
+		{
+			return true;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseTypeNode)
 		{

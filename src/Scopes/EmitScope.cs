@@ -147,6 +147,48 @@ namespace Scopes
         }
 
         /// <summary>
+        /// The parameters of the method whose body this class carries, each kept in a field of
+        /// this class; null when none is kept.
+        /// </summary>
+        protected System.Collections.Generic.List<ParameterBinding.ParameterHandler> kWYwQysWoj;
+
+        /// <summary>
+        /// Writes, into the instance of this class that the code being written reaches, the value of
+        /// each kept parameter (null entries are skipped).
+        /// </summary>
+        protected virtual void AddMembers(DQt3pIdq8jZQtE08W4t.ILWriter writer, System.Collections.Generic.List<ParameterBinding.ParameterHandler> parameters)
+        {
+            foreach (ParameterBinding.ParameterHandler parameter in parameters)
+            {
+                if (parameter != null)
+                {
+                    parameter.EmitStore(writer, GetReceiver(writer));
+                }
+            }
+        }
+
+        /// <summary>
+        /// True for a state machine (an iterator or an async body), whose class keeps its current
+        /// state in an int field.
+        /// </summary>
+        protected virtual bool KeepsState()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// A state machine declares its state field before the other members are defined.
+        /// </summary>
+        protected override bool CanEmitMembers()
+        {
+            if (KeepsState() && stateField == null)
+            {
+                stateField = DefineField("<>state", new Rewriting.PassthroughNode(GetEmitContext().G7lnXCPPq9().Int32, GetLocation()), true);
+            }
+            return base.CanEmitMembers();
+        }
+
+        /// <summary>
         /// The generated class is a private nested class.
         /// </summary>
         protected override System.Reflection.TypeAttributes GetTypeAttributes()

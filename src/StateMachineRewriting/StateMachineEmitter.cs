@@ -9,19 +9,31 @@ namespace StateMachineRewriting
 {
 	public class StateMachineEmitter : FJWQYbT1qJ2ZAB99GZ8.MethodBody
 	{
-		private readonly yum0YCy1sTchB142LZP.EmitterBase emitter;
+		private readonly Emitters.EmitterBase emitter;
+
+		/// <summary>
+		/// A parameterless, compiler-generated method of the state machine class host, whose body
+		/// is emitted for emitter (null when the body does not need one); the body block starts
+		/// empty, with blockFlags.
+		/// </summary>
+		public StateMachineEmitter(Scopes.EmitScope host, Emitters.EmitterBase emitter, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, App.Tree.LayoutNode.NodeFlags blockFlags)
+			: base(host, returnType, modifiers | ModifierFlags.ModifierFlags.COMPILER_GENERATED, name, Signatures.MethodSignature.Empty, null)
+		{
+			this.emitter = emitter;
+			X2C4wJpbE90 = new Targets.AttributeTarget(host, Signatures.MethodSignature.Empty, name.GetLocation(), blockFlags);
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override DQt3pIdq8jZQtE08W4t.ILWriter CreateStateMachine(ILGenerator generator, TreeBuilding.TreeBuilder tree)
+		public override DQt3pIdq8jZQtE08W4t.ILWriter CreateBuilder(ILGenerator generator, TreeBuilding.TreeBuilder tree)
 		{
 			DQt3pIdq8jZQtE08W4t.ILWriter writer = default(DQt3pIdq8jZQtE08W4t.ILWriter);
-			writer = new DQt3pIdq8jZQtE08W4t.ILWriter(this, generator, GetBodyInfo(), tree);
+			writer = new DQt3pIdq8jZQtE08W4t.ILWriter(this, generator, GetParameters(), tree);
 			writer.Emitter = emitter;
 			// A null emitter fails this type test, so neither a null nor any other emitter type
 			// sets the flag.
 			if (emitter is MethodBodyRewriting.MethodBodyEmitter)
 			{
-				writer.ApplyFlag(Flags.BitFlags.EmitFlag.UsesBodyEmitter, true);
+				writer.ApplyFlag(global::Flags.BitFlags.EmitFlag.UsesBodyEmitter, true);
 			}
 			return writer;
 		}

@@ -15,7 +15,7 @@ namespace llLMSPyMXAnEFE43BUp
     using System.Reflection.Emit;
     using System.Runtime.CompilerServices;
 
-    internal partial class IteratorEmitScope : JrVrQUydXjRvuoBowYE.EmitScope
+    internal partial class IteratorEmitScope : Scopes.EmitScope
     {
         /// <summary>
         /// Descriptor of the iterator method. bPH4doFKo9v supplies the element type, and
@@ -72,15 +72,15 @@ namespace llLMSPyMXAnEFE43BUp
         /// Keeps every option bit the base produces and only ORs in DEBUGGER_HIDDEN.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override AttributeModel.BindingOptions Jk0aoSnibu0(bool flag)
+        protected override AttributeModel.BindingOptions DefineDefaultConstructor(bool flag)
         {
-            AttributeModel.BindingOptions options = base.Jk0aoSnibu0(flag);
+            AttributeModel.BindingOptions options = base.DefineDefaultConstructor(flag);
             options.Cqk8fBhxIj(options.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);
             return options;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Descriptors2.TypeInfo[] GetParameterTypes(out Syntax.ExpressionNode baseType)
+        protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseType)
         {
             // When x8gwqHU6Bk() is non-null, the owner's element type is mapped through it before
             // any interface is built, so all interfaces and properties share the mapped type.
@@ -124,7 +124,7 @@ namespace llLMSPyMXAnEFE43BUp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override bool EmitMembers()
+        protected override bool CanEmitMembers()
         {
             // Both accessors must exist before AddCurrentProperty runs, because each getter reads
             // the current-value field through ReadAccessor.
@@ -178,14 +178,14 @@ namespace llLMSPyMXAnEFE43BUp
                     interfaceType = new Rewriting.PassthroughNode(this.genericEnumerableType, this.irVa6s446EH());
                     eDFXroMjh9sgJBrG4ao.CacheOptions genericName = new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(136328), (TypeEmit.TypeParameterSet) null, interfaceType, Context.SourceLocation.gtw43pt4v0B);
                     AccessorBuilder genericMethod = AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.genericEnumeratorType, this.irVa6s446EH()), genericName);
-                    WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase forward = new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(new ypvblnHxKaEo7Dx59A4.BindingNode(new FieldReader(genericMethod, this.irVa6s446EH()), null), this.irVa6s446EH());
+                    WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase forward = new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(new Bindings.BindingNode(new FieldReader(genericMethod, this.irVa6s446EH()), null), this.irVa6s446EH());
                     AccessorBuilder method = AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().RJ04K9HKhE5, this.irVa6s446EH()), name, forward);
                     this.YcEePfJ7lW().Add((MemberModel.CacheBackend) method);
                     this.YcEePfJ7lW().Add((MemberModel.CacheBackend) genericMethod);
                 }
             }
             // The base runs only after every generated member has been registered.
-            return base.EmitMembers();
+            return base.CanEmitMembers();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -209,7 +209,7 @@ namespace llLMSPyMXAnEFE43BUp
             eDFXroMjh9sgJBrG4ao.CacheOptions name = new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(136358), (TypeEmit.TypeParameterSet) null, interfaceType, this.irVa6s446EH());
             // The getter is an empty generated block whose only statement is built from a
             // FieldWriter on the current-value accessor.
-            tkC3qs4H2rhP4fT2JTi.AttributeTarget getterBody = new tkC3qs4H2rhP4fT2JTi.AttributeTarget(this.WQja61UN5vD(), Signatures.MethodSignature.Empty, this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
+            Targets.AttributeTarget getterBody = new Targets.AttributeTarget(this.WQja61UN5vD(), Signatures.MethodSignature.Empty, this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
             getterBody.AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(new FieldWriter(this.ReadAccessor(), this.irVa6s446EH()), this.irVa6s446EH()));
             // The property and its getter are flagged compiler-generated, and the property is also
             // flagged debugger-hidden.
@@ -226,13 +226,13 @@ namespace llLMSPyMXAnEFE43BUp
             // is attached.
             FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody((Emit.Generated.ProxyTypeBase) this, (Syntax.ExpressionNode) new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().HkO4KD7DopU, this.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN, new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(136376), this.irVa6s446EH()), Signatures.MethodSignature.Empty, (ItemRegistry.ItemCollection) null);
             this.YcEePfJ7lW().Add((MemberModel.CacheBackend) method);
-            method.vWDagmd6Acw(new tkC3qs4H2rhP4fT2JTi.AttributeTarget(this.WQja61UN5vD(), method.BYdag5B9DMN(), this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit));
+            method.vWDagmd6Acw(new Targets.AttributeTarget(this.WQja61UN5vD(), method.BYdag5B9DMN(), this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit));
             // If the OC04K7KOf07 type cannot be resolved, the body stays empty. Otherwise its only
             // statement wraps a parameterless construction of that type.
             Descriptors2.TypeInfo thrownType = this.GetCursor().LUD45EsaD0V().OC04K7KOf07.GetOrResolveTarget();
             if (thrownType != null)
             {
-                method.WOTagagJ3bF().AppendChild(new cxip0mkqtlw78hk41ew.IFbO3RkPKDNvb99Xh0O(new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(thrownType, this.irVa6s446EH()), null, this.irVa6s446EH()), this.irVa6s446EH()));
+                method.WOTagagJ3bF().AppendChild(new Throws.ThrowNode(new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(thrownType, this.irVa6s446EH()), null, this.irVa6s446EH()), this.irVa6s446EH()));
             }
         }
 
@@ -315,8 +315,8 @@ namespace llLMSPyMXAnEFE43BUp
                     {
                         int capacity = (this.scope.kWYwQysWoj != null) ? (this.scope.Members().Count + 1) : 1;
                         list = new List<Trees2.Expression2>(capacity);
-                        Bootstrap.BootstrapProxy thisParameter = this.scope.C45wA4Mkbf;
-                        yAsoH6ih9w2Nnn0lVnG.ComponentBase thisValue = new yAsoH6ih9w2Nnn0lVnG.ComponentBase((oLsFFwKLFodIQnGkPRN.ChecksumCalculator) thisParameter.Field, this.Target);
+                        Scopes.EmitScope.HoistedThis thisParameter = this.scope.C45wA4Mkbf;
+                        Components.ComponentBase thisValue = new Components.ComponentBase((Checksums.ChecksumCalculator) thisParameter.Field, this.Target);
                         thisValue.VjNfUrHync = new App.Visiting.PassThroughVisitor(context.GetDocumentRange(), this.Target);
                         list.Add(new URmWSqaQVyEVLdbIXb9.FieldAssignment(thisParameter.Field.ynqkdDrjl4(), thisValue, this.Target));
                     }
@@ -341,7 +341,7 @@ namespace llLMSPyMXAnEFE43BUp
                             {
                                 source = parameter;
                             }
-                            yAsoH6ih9w2Nnn0lVnG.ComponentBase value = new yAsoH6ih9w2Nnn0lVnG.ComponentBase((oLsFFwKLFodIQnGkPRN.ChecksumCalculator) source.Field, this.Target);
+                            Components.ComponentBase value = new Components.ComponentBase((Checksums.ChecksumCalculator) source.Field, this.Target);
                             value.VjNfUrHync = new App.Visiting.PassThroughVisitor(context.GetDocumentRange(), this.Target);
                             list.Add(new URmWSqaQVyEVLdbIXb9.FieldAssignment(parameter.Field.ynqkdDrjl4(), value, this.Target));
                         }
@@ -410,7 +410,7 @@ namespace llLMSPyMXAnEFE43BUp
 
         private partial class InitializerBuilder : StateMachineRewriting.StateMachineEmitter
         {
-            private sealed class InitializerBody : CodeModel.CodeNode
+            private sealed partial class InitializerBody : CodeModel.CodeNode
             {
                 private MNeJ8Ly4T2iNhY6X1O5.OwnerType owner;
 
@@ -452,12 +452,12 @@ namespace llLMSPyMXAnEFE43BUp
             }
         }
 
-        private partial class FieldWriter : yAsoH6ih9w2Nnn0lVnG.ComponentBase
+        private partial class FieldWriter : Components.ComponentBase
         {
             private readonly AttributeRecords.AccessorMethod accessor;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            protected override Trees2.Expression2 ResolveTarget(Data.Options.OptionSet options)
+            public override Trees2.Expression2 ResolveTarget(Data.Options.OptionSet options)
             {
                 // HostLocator comes from the accessor's field, and the node's type is derived from
                 // that locator, before base resolution runs.

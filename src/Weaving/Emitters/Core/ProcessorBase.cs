@@ -4,11 +4,11 @@
  * Transform runs the base logic but always hands back an empty expression, and ReportDiagnostic
  * raises a fixed error against Target.
  */
-using Cloning;
+using LfCKQxlS38jLdna0WE4;
 using CodeModel;
 using Data.Options;
-using EmitStates;
-using ExpressionModel;
+using Emitting;
+using QeA0fnKvjbD54yZCTKH;
 using Messages;
 using Visitation;
 using Visitation2;
@@ -40,7 +40,7 @@ namespace Weaving.Emitters.Core
             // Runs before the fields below are assigned, so during this walk they still hold
             // values from any earlier CanApply call.
             ProcessList(context, context.GetEmitState().GetRootNode());
-            IsPending = context.HasOption((OptionSet.OptionFlags)16392);
+            IsPending = context.HasAny((OptionSet.OptionFlags)16392);
             CurrentScope = context.GetEmitState();
             return true;
         }
