@@ -337,5 +337,39 @@ namespace ApJBE7dUI6rwduyLZNQ
 		{
 			return HIY8SilY7q != null ? HIY8SilY7q.FindByName(name) : null;
 		}
+
+		// Completion names: the members declared here, the static members of the base types,
+		// then those of what encloses the type.
+		public override void u6BaovDYhPX(string prefix, List<string> results)
+		{
+			foreach (CacheBackend node in childNodes)
+			{
+				string memberName = node.GetName();
+				if (memberName != null && memberName.StartsWith(prefix, System.StringComparison.Ordinal))
+				{
+					results.Add(memberName);
+				}
+			}
+			IList<Storage2.ArrayNode> inherited = Owner == null ? null : O1ijN5Tl4jIwuC7wf63.BindingContext.CollectNodes(Owner, Bindings.BindingMode.Default, false);
+			if (inherited != null)
+			{
+				foreach (Storage2.ArrayNode member in inherited)
+				{
+					string memberName = member.GetName();
+					if (member.IsStatic() && memberName != null && memberName.StartsWith(prefix, System.StringComparison.Ordinal))
+					{
+						results.Add(memberName);
+					}
+				}
+			}
+			if (HIY8SilY7q != null)
+			{
+				HIY8SilY7q.u6BaovDYhPX(prefix, results);
+			}
+			else
+			{
+				base.u6BaovDYhPX(prefix, results);
+			}
+		}
 	}
 }

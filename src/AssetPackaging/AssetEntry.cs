@@ -183,6 +183,15 @@ namespace AssetPackaging
 			};
 		}
 
+		// The file as the compilation lists it: its name, the path read and its number among the
+		// compilation's files (the four-argument form adds the reader that opens it).
+		public AssetEntry(string name, string filePath, int revision)
+		{
+			Name = name;
+			FilePath = filePath;
+			Revision = revision;
+		}
+
 		/// <summary>
 		/// Orders spans by start only, comparing tu343vaqKUO first and IZs43ypnZE0 to break ties;
 		/// End takes no part in ordering.

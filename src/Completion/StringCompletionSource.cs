@@ -65,5 +65,10 @@ namespace Completion
         protected StringCompletionSource()
         {
         }
+
+        protected StringCompletionSource(Context.SourceLocation location)
+        {
+            this.location = location;
+        }
     }
 }

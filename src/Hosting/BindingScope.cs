@@ -137,6 +137,30 @@ namespace Hosting
         }
 
         /// <summary>
+        /// Completion names: the namespaces and types of the declared namespace and of each one
+        /// enclosing it, the aliases, then those of the enclosing scope.
+        /// </summary>
+        public override void u6BaovDYhPX(string prefix, List<string> results)
+        {
+            for (LookupScope scope = declared; scope != null; scope = scope.b3j4DLKedSG())
+            {
+                foreach (string childName in scope.GetNames())
+                {
+                    if (childName.StartsWith(prefix, System.StringComparison.Ordinal))
+                        results.Add(childName);
+                }
+            }
+            foreach (string alias in aliases.Keys)
+            {
+                if (alias.StartsWith(prefix, System.StringComparison.Ordinal))
+                    results.Add(alias);
+            }
+            CacheBackend outer = bvn4rfvTZuU as CacheBackend;
+            if (outer != null)
+                outer.u6BaovDYhPX(prefix, results);
+        }
+
+        /// <summary>
         /// A namespace takes no attributes.
         /// </summary>
         public override System.AttributeTargets GetAttributeTargets()

@@ -375,5 +375,19 @@ namespace MemberModel
         {
             return string.Empty;
         }
+
+        /// <summary>
+        /// Adds to results the names starting with prefix that code in the member can use (the
+        /// simple-name completion): a member passes on to what declares it, and type containers
+        /// and namespace parts add their own names.
+        /// </summary>
+        public virtual void u6BaovDYhPX(string prefix, System.Collections.Generic.List<string> results)
+        {
+            CacheBackend outer = (CacheBackend)J2qWb4f34A ?? Parent;
+            if (outer != null && outer != this)
+            {
+                outer.u6BaovDYhPX(prefix, results);
+            }
+        }
     }
 }

@@ -46,5 +46,18 @@ namespace PrefixCompletion
         {
             return value.Substring(Prefix.Length);
         }
+
+        // The word typed so far and where it stands.
+        public PrefixCompletionSource(string prefix, Context.SourceLocation location)
+            : base(location)
+        {
+            Prefix = prefix;
+        }
+
+        // Where the word stands: a member access completed after it (StackMachine) starts there.
+        public Context.SourceLocation GetCandidates()
+        {
+            return GetLocation();
+        }
     }
 }

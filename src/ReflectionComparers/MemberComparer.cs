@@ -208,5 +208,10 @@ namespace ReflectionComparers
         }
 
         private delegate int CompareCallback(object a, object b);
+
+        private MemberComparer(CompareCallback compareCallback)
+        {
+            this.compareCallback = compareCallback;
+        }
     }
 }

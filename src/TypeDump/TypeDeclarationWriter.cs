@@ -1255,5 +1255,15 @@ namespace TypeDump
 			}
 			return (Type[])arrayList.ToArray(typeof(Type));
 		}
+
+		// A writer of t's declaration onto writer, with the three filters WriteType reads.
+		public TypeDeclarationWriter(Type t, IndentedTextWriter writer, bool declaredOnly, bool showPrivate, bool hideObsolete)
+		{
+			this.type = t;
+			this.writer = writer;
+			this.declaredOnly = declaredOnly;
+			this.showPrivate = showPrivate;
+			this.hideObsolete = hideObsolete;
+		}
 	}
 }

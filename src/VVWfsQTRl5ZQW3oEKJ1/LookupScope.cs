@@ -139,5 +139,16 @@ namespace VVWfsQTRl5ZQW3oEKJ1
             LookupScope scope;
             return TryGetNamespace(prefix, out scope) ? scope : null;
         }
+
+        /// <summary>
+        /// The names of the child namespaces and types declared here (completion offers them).
+        /// </summary>
+        public IEnumerable<string> GetNames()
+        {
+            foreach (string childName in namespaces.Keys)
+                yield return childName;
+            foreach (string typeName in types.Keys)
+                yield return typeName;
+        }
     }
 }

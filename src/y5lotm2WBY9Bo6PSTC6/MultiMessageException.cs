@@ -26,5 +26,12 @@ namespace y5lotm2WBY9Bo6PSTC6
 		private string[] messages;
 
 		private string detail;
+
+		// detail: what the messages answer (a completion's prefix); messages: the answers.
+		public MultiMessageException(string detail, string[] messages)
+		{
+			this.detail = detail;
+			this.messages = messages;
+		}
 	}
 }

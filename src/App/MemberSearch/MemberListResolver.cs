@@ -15,6 +15,13 @@ namespace App.MemberSearch
 			protected override void Bind(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 descriptor)
 			{
 			}
+
+			// The member name typed so far after the dot (null when none) and where it stands.
+			public MemberListResolver(string prefix, Context.SourceLocation location)
+				: base(location)
+			{
+				this.prefix = prefix;
+			}
 	}
 
 

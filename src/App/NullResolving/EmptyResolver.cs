@@ -13,7 +13,7 @@ namespace App.NullResolving
 			{
 			}
 
-			protected override Trees2.Expression2 Evaluate(Data.Options.OptionSet descriptor)
+			public override Trees2.Expression2 Evaluate(Data.Options.OptionSet descriptor)
 			{
 					// Every call throws here, carrying an empty message list, so no expression is
 					// returned.
