@@ -18,6 +18,11 @@ namespace XYvQHqMpMfGD55GfERr
 
         public TypeInfo GetPage() => this.page;
 
+        public PageLoaderBinding(ExpressionNode loader)
+        {
+            this.Loader = loader;
+        }
+
         /// <summary>
         /// Each call re-resolves with false and replaces the earlier page; before any call, GetPage
         /// returns null.
