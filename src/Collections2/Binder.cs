@@ -11,12 +11,20 @@ namespace Collections2
     {
         private readonly Sinks.DiagnosticSink sink;
         private readonly CoreTypes coreTypes = new Pipeline.Stages.PipelineStage();
-        private readonly CompilerSettings settings = new CompilerSettings();
+        private readonly Diagnostics.Reporting.DispatchQueue settings;
 
-        protected Binder(Sinks.DiagnosticSink sink)
+        protected Binder(Sinks.DiagnosticSink sink) : this(sink, new Diagnostics.Reporting.DispatchQueue())
+        {
+        }
+
+        /// <summary>
+        /// A compilation run with the settings the compile command read from its arguments.
+        /// </summary>
+        protected Binder(Sinks.DiagnosticSink sink, Diagnostics.Reporting.DispatchQueue settings)
         {
             this.sink = sink;
             diagnostics = sink;
+            this.settings = settings;
         }
 
         public Sinks.DiagnosticSink O2unWMou62()
@@ -39,7 +47,7 @@ namespace Collections2
             return coreTypes;
         }
 
-        public CompilerSettings rt1nCyjQKH()
+        public Diagnostics.Reporting.DispatchQueue rt1nCyjQKH()
         {
             return settings;
         }

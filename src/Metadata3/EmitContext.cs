@@ -44,7 +44,15 @@ namespace Metadata3
         private readonly Dictionary<TypeInfo, PointerTypeProxy> pointerTypes = new Dictionary<TypeInfo, PointerTypeProxy>();
 
         public EmitContext(ModuleBuilder moduleBuilder, NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly, Sinks.DiagnosticSink sink)
-            : base(sink)
+            : this(moduleBuilder, assembly, sink, new Diagnostics.Reporting.DispatchQueue())
+        {
+        }
+
+        /// <summary>
+        /// The module of a compilation run with the given settings (the compile command's).
+        /// </summary>
+        public EmitContext(ModuleBuilder moduleBuilder, NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly, Sinks.DiagnosticSink sink, Diagnostics.Reporting.DispatchQueue settings)
+            : base(sink, settings)
         {
             this.moduleBuilder = moduleBuilder;
             this.assembly = assembly;
