@@ -148,9 +148,10 @@ namespace Checksums
 			return uowkVyfRrC;
 		}
 
-		public FieldInfo LuJkl1YVWf()
+		// The field's spec (what emitters and member lookups take), under the name generated code reads it by.
+		public qthUJsKbGN9FWN4iZfm.CallbackHandle LuJkl1YVWf()
 		{
-			return uowkVyfRrC;
+			return ygQk5B3QK1;
 		}
 
 		public FieldInfo GetField()

@@ -48,7 +48,17 @@ namespace Components
             this.location = location;
         }
 
-        private readonly qthUJsKbGN9FWN4iZfm.CallbackHandle spec;
+        private qthUJsKbGN9FWN4iZfm.CallbackHandle spec;
+
+        /// <summary>
+        /// The spec of the field accessed; a node that learns its field late sets it before it
+        /// resolves.
+        /// </summary>
+        public qthUJsKbGN9FWN4iZfm.CallbackHandle HostLocator
+        {
+            get { return spec ?? (this.field == null ? null : this.field.GetFieldHandle()); }
+            set { spec = value; }
+        }
 
         private Descriptors2.TypeInfo FieldType()
         {

@@ -39,6 +39,18 @@ namespace Expressions2
 			best = candidates.Count == 1 ? candidates[0] as AttributeBuilderSource : null;
 		}
 
+		// The candidates under the name a group filled in late sets them by; the only candidate
+		// is the chosen one until overload resolution runs.
+		protected IList<ArrayNode> bmw7Fv8KqS
+		{
+			get { return candidates; }
+			set
+			{
+				candidates = value;
+				best = candidates.Count == 1 ? candidates[0] as AttributeBuilderSource : null;
+			}
+		}
+
 		public Trees2.Expression2 Instance
 		{
 			get { return Target; }

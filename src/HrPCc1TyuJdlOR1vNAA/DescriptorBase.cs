@@ -306,5 +306,21 @@ namespace HrPCc1TyuJdlOR1vNAA
             spec.SetModifiers(modifiers);
             return true;
         }
+    
+        /// <summary>
+        /// Gives the method its body (IiRWVZ13Q6 under the name the generated members use).
+        /// </summary>
+        public void vWDagmd6Acw(Targets.AttributeTarget block)
+        {
+            IiRWVZ13Q6(block);
+        }
+
+        /// <summary>
+        /// The method's spec, as a call of it names it.
+        /// </summary>
+        public Metadata2.AttributeBuilderSource erJagXtyxlC()
+        {
+            return spec;
+        }
     }
 }

@@ -7,6 +7,39 @@ namespace MO1Eqt18IbyG4pjBDkK
 {
     public abstract class CodeLengthSet : agZypmd0NLwhnKu75fo.AttributeSpec
     {
+        /// <summary>
+        /// The type as written.
+        /// </summary>
+        protected readonly Syntax.ExpressionNode typeExpression;
+
+        /// <summary>
+        /// The get accessor; null when the member has none.
+        /// </summary>
+        public lh8yVX1hJNwu6vetZYZ Get;
+
+        protected CodeLengthSet()
+        {
+        }
+
+        protected CodeLengthSet(Emit.Generated.ProxyTypeBase parent, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
+            : base(parent, type, modifiers, 0, name, attributes)
+        {
+            typeExpression = type;
+        }
+
+        /// <summary>
+        /// The get accessor of a property: a parameterless method of the property's type, named
+        /// after the property with the CLR's getter prefix, whose body is given with vWDagmd6Acw.
+        /// </summary>
+        public class lh8yVX1hJNwu6vetZYZ : AccessorMethod
+        {
+            public lh8yVX1hJNwu6vetZYZ(CodeLengthSet property, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Context.SourceLocation location)
+                : base(property.J2qWb4f34A, property.typeExpression, modifiers | (property.GetModifiers() & ~ModifierFlags.ModifierFlags.AccessibilityMask) | ((modifiers & ModifierFlags.ModifierFlags.AccessibilityMask) != 0 ? 0 : property.GetModifiers() & ModifierFlags.ModifierFlags.AccessibilityMask), new eDFXroMjh9sgJBrG4ao.CacheOptions("get_" + property.GetName(), location), Signatures.MethodSignature.Empty, attributes)
+            {
+                X2C4wJpbE90 = new Targets.AttributeTarget(property.J2qWb4f34A, Signatures.MethodSignature.Empty, location, 0);
+            }
+        }
+
         public abstract class AccessorMethod : HrPCc1TyuJdlOR1vNAA.DescriptorBase
         {
             protected AccessorMethod(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, Signatures.MethodSignature parameters, ItemRegistry.ItemCollection attributes)

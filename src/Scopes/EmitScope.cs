@@ -121,6 +121,30 @@ namespace Scopes
         }
 
         /// <summary>
+        /// ThisSlot under the name the state machine members read it by.
+        /// </summary>
+        public HoistedThis C45wA4Mkbf
+        {
+            get { return ThisSlot; }
+        }
+
+        /// <summary>
+        /// Declares a compiler-generated field (DefineField with compilerGenerated set).
+        /// </summary>
+        public AttributeRecords.AccessorMethod hpew25RiVk(string name, Syntax.ExpressionNode type)
+        {
+            return DefineField(name, type, true);
+        }
+
+        /// <summary>
+        /// TypeMap under the name the state machine members read it by.
+        /// </summary>
+        protected Targets.TypeMap x8gwqHU6Bk()
+        {
+            return TypeMap;
+        }
+
+        /// <summary>
         /// Declares, once, the field that holds the enclosing instance of the code being written,
         /// for a lambda that uses this; target is the class that hosts the lambda and supplies
         /// the value.

@@ -47,5 +47,13 @@ namespace Targets
             }
             return result;
         }
+    
+        /// <summary>
+        /// Map under the name the iterator class maps its element type by.
+        /// </summary>
+        public TypeInfo ydQz2otHGr(TypeInfo type)
+        {
+            return Map(type);
+        }
     }
 }

@@ -272,6 +272,7 @@ namespace Trees2
 		// ---- emit: Emit runs the first of these steps; each default runs the next one (the steps
 		// callers also call on other nodes come first)
 		public virtual void Emit(ILWriter writer) { EmitTo(writer); }
+		public void l9saMX5GiAR(ILWriter writer) { Emit(writer); }
 		public void Generate(ILWriter writer) { Emit(writer); }
 		public virtual void EmitTo(ILWriter writer) { EmitIl(writer); }
 		public virtual void EmitIl(ILWriter writer) { EmitBody(writer); }

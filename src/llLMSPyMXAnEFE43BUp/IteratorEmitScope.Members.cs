@@ -17,7 +17,6 @@ namespace llLMSPyMXAnEFE43BUp
         public IteratorEmitScope(MNeJ8Ly4T2iNhY6X1O5.OwnerType owner, Emit.Generated.ProxyTypeBase host)
         {
             this.owner = owner;
-            Parent = host;
             J2qWb4f34A = host;
             module = host.WQja61UN5vD();
             diagnostics = host.Tkx8iTinMg();
@@ -74,7 +73,7 @@ namespace llLMSPyMXAnEFE43BUp
             /// </summary>
             private static string DisposeName(IteratorEmitScope host)
             {
-                return host.WQja61UN5vD().G7lnXCPPq9().h6S4KXpChm4.GetSystemType().GetMethods()[0].Name;
+                return nameof(System.IDisposable.Dispose);
             }
 
             private sealed partial class InitializerBody

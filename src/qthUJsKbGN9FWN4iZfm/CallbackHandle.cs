@@ -91,5 +91,13 @@ namespace qthUJsKbGN9FWN4iZfm
         {
             return GetName();
         }
+    
+        /// <summary>
+        /// The field's type (GetMemberType under the name a member's type is read by).
+        /// </summary>
+        public Descriptors2.TypeInfo zceao9qtbu6()
+        {
+            return GetMemberType();
+        }
     }
 }

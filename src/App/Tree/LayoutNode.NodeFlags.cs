@@ -18,7 +18,11 @@ namespace App.Tree
 			Expanded = 512,
 			Checked = 2048,
 			FinallyBlock = 16384,
-			Hidden = 32768
+			Hidden = 32768,
+			// A block the compiler made (Expanded under the name the state machine methods use).
+			Generated = 512,
+			// A generated block that flow analysis skips.
+			Implicit = 2097152
 		}
 
 		// The explicit block this block belongs to (itself for an explicit block).
