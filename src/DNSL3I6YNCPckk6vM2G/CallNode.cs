@@ -345,5 +345,11 @@ namespace DNSL3I6YNCPckk6vM2G
                 return ReferenceEquals(other, this);
             }
         }
+
+        // The type parameter's name as written.
+        public string NdwaPBBGKFe()
+        {
+            return GetSimpleName();
+        }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Resolves page names against the page set in the cached options, falling back to the backend's
- * HIY8SilY7q resolver. Most queries forward straight to the backend. Only ResolvePage with arity
+ * Parent resolver. Most queries forward straight to the backend. Only EvaluateQuery with arity
  * zero consults the cached set. On a name match it passes the entry's index to VXroRmk60F on the
  * entry's Type and returns a TypeLookup.
  */
@@ -13,7 +13,6 @@ using TypeEmit;
 using Metadata.Helpers;
 using Reflection2;
 using Metadata3;
-using j6VVsVlo6UJid3AEUkK;
 using MemberModel;
 using eDFXroMjh9sgJBrG4ao;
 using Context;
@@ -26,41 +25,47 @@ namespace YCS7vCMxkv7xcauf5Ci
         private readonly CacheBackend backend;
         private CacheOptions options;
 
-        public TypeInfo GetHandle() => this.backend.GetHandle();
+        public PageCacheAdapter(CacheBackend backend, CacheOptions options)
+        {
+            this.backend = backend;
+            this.options = options;
+        }
 
-        public TypeParameterSet GetPages() => this.options.P9a8uqBte9;
+        public TypeInfo GetDocumentRange() => this.backend.GetHandle();
 
-        public CacheBackend GetBackend() => this.backend.GetBackend();
+        public TypeParameterSet GetSourceSpan() => this.options.P9a8uqBte9;
+
+        public CacheBackend GetStringTable() => this.backend.GetStringTable();
 
         /// <summary>
         /// Always reports the adapter as open, whatever state the backend is in.
         /// </summary>
-        public bool IsClosed() => false;
+        public bool IsEmpty() => false;
 
-        public bool IsAvailable() => this.backend.CanRead();
+        public bool IsClosed() => this.backend.IsClosed();
 
-        public bool CanRead() => this.backend.CanRead();
+        public bool IsFinalized() => this.backend.IsClosed();
 
-        public EmitContext GetState() => this.backend.GetState();
+        public EmitContext GetCursor() => this.backend.GetState();
 
         public string GetName() => this.backend.GetName();
 
-        public CallContext FindPage(string name, int arity)
+        public CallContext LookupEntry(string name, int arity)
         {
             return null;
         }
 
-        public ExpressionNode ResolvePage(string name, int arity, BindingKind kind,
+        public ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind,
             SourceLocation location)
         {
             // Only arity-zero requests search the cached set; any other arity goes straight to the
             // backend.
             if (arity != 0)
-                return backend.HIY8SilY7q.ResolvePage(name, arity, kind, location);
-            TypeParameterSet members = this.GetPages();
+                return backend.Parent.EvaluateQuery(name, arity, kind, location);
+            TypeParameterSet members = this.GetSourceSpan();
             // A null set also defers to the backend.
             if (members == null)
-                return backend.HIY8SilY7q.ResolvePage(name, arity, kind, location);
+                return backend.Parent.EvaluateQuery(name, arity, kind, location);
             // The first entry whose NdwaPBBGKFe() equals the name wins, so later duplicates are
             // never reached.
             for (int num = 0; num < members.Count; ++num)
@@ -75,7 +80,11 @@ namespace YCS7vCMxkv7xcauf5Ci
             }
 
             // When no entry matches, the backend resolves the request.
-            return backend.HIY8SilY7q.ResolvePage(name, arity, kind, location);
+            return backend.Parent.EvaluateQuery(name, arity, kind, location);
         }
+
+        public ExpressionNode FindByName(string name) => this.backend.FindByName(name);
+
+        public EmitContext HhBaotKT1xM() => this.backend.GetState();
     }
 }
