@@ -214,7 +214,7 @@ namespace AssemblyResolution
 
             foreach(var pair in otherAssemblies)
             {
-                Loader.Register(pair.Second, pair.First);
+                Loader.Register(pair.get_Second(), pair.get_First());
             }
         }
     }

@@ -276,6 +276,7 @@ namespace Descriptors2
 
         public TypeInfo GetBaseType()
         {
+            SubstituteBases();
             return baseType;
         }
 
@@ -308,6 +309,7 @@ namespace Descriptors2
 
         public virtual IList<TypeInfo> GetChildren()
         {
+            SubstituteBases();
             return ChildList;
         }
 
@@ -382,6 +384,7 @@ namespace Descriptors2
                 }
             }
             TypeResolution.ConstructedType created = new TypeResolution.ConstructedType(this, arguments);
+            ((TypeInfo)created).constructionContext = context;
             instances.Add(created);
             return created;
         }
@@ -417,6 +420,38 @@ namespace Descriptors2
             baseType = definition.baseType;
             ChildList = definition.ChildList;
             Members = definition.Members;
+            basesPending = typeArguments.Length != 0;
+        }
+
+        private object constructionContext;
+        private bool basesPending;
+
+        /// <summary>
+        /// Puts the type arguments into the definition's base type and interfaces, on first use
+        /// rather than when the instance is built: a base naming the instance itself
+        /// (class A&lt;T&gt; : B&lt;A&lt;T&gt;&gt;) would otherwise build it again without end.
+        /// </summary>
+        private void SubstituteBases()
+        {
+            if (!basesPending)
+            {
+                return;
+            }
+            basesPending = false;
+            Metadata.Signatures.MethodSignature signature = new Metadata.Signatures.MethodSignature(constructionContext as LAGbpMl7ehLMrm3ihES.BindingContext, null, GetParameters(), typeArguments);
+            if (baseType != null)
+            {
+                baseType = signature.ResolveType(baseType);
+            }
+            if (ChildList != null)
+            {
+                List<TypeInfo> substituted = new List<TypeInfo>(ChildList.Count);
+                foreach (TypeInfo child in ChildList)
+                {
+                    substituted.Add(signature.ResolveType(child));
+                }
+                ChildList = substituted;
+            }
         }
 
         /// <summary>
@@ -1331,6 +1366,11 @@ namespace Descriptors2
         public override string Describe(bool detailed)
         {
             return Format(!detailed);
+        }
+
+        public void SetModifiers(ModifierFlags.ModifierFlags value)
+        {
+            modifiers = value;
         }
     }
 }

@@ -70,5 +70,21 @@ namespace G5WFhI1Chw2tshDRqQK
         {
             return false;
         }
+
+        /// <summary>
+        /// An imported property: its reflection object, declaring type, type and the accessors
+        /// that were imported.
+        /// </summary>
+        public PropertyDefinition(System.Reflection.PropertyInfo propertyInfo, Descriptors2.TypeInfo declaringType, Descriptors2.TypeInfo ownerType, Metadata2.AttributeBuilderSource getter, Metadata2.AttributeBuilderSource setter)
+        {
+            this.propertyInfo = propertyInfo;
+            this.ownerType = ownerType;
+            SetDeclaringType(declaringType);
+            if (getter != null)
+                Get = getter;
+            if (setter != null)
+                Set = setter;
+            modifiers = (getter ?? setter).kTV0r8li2E();
+        }
     }
 }

@@ -37,7 +37,8 @@ namespace Metadata3
         public Resolution3.LazySymbol HelperType;
         private readonly List<System.Reflection.Assembly> references = new List<System.Reflection.Assembly>();
         private readonly List<TypeInfo> types = new List<TypeInfo>();
-        private readonly VVWfsQTRl5ZQW3oEKJ1.LookupScope rootNamespace = new VVWfsQTRl5ZQW3oEKJ1.LookupScope();
+        // The module's namespaces and the referenced types share the global root.
+        private VVWfsQTRl5ZQW3oEKJ1.LookupScope rootNamespace { get { return globalRoot; } }
         private readonly Dictionary<ArrayTypeProxy.ArrayTypeKey, ArrayTypeProxy> arrayTypes = new Dictionary<ArrayTypeProxy.ArrayTypeKey, ArrayTypeProxy>();
         private readonly Dictionary<TypeInfo, ByRefTypeProxy> byRefTypes = new Dictionary<TypeInfo, ByRefTypeProxy>();
         private readonly Dictionary<TypeInfo, CachedByRefTypeProxy> cachedByRefTypes = new Dictionary<TypeInfo, CachedByRefTypeProxy>();
@@ -531,6 +532,14 @@ namespace Metadata3
         internal Dictionary<TypeInfo, PointerTypeProxy> PointerTypes()
         {
             return pointerTypes;
+        }
+
+        /// <summary>
+        /// The global root the references are imported under.
+        /// </summary>
+        public App.Trees.TreeNode GetRootNode()
+        {
+            return globalRoot;
         }
     }
 }

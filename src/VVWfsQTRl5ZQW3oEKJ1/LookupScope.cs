@@ -139,5 +139,20 @@ namespace VVWfsQTRl5ZQW3oEKJ1
             LookupScope scope;
             return TryGetNamespace(prefix, out scope) ? scope : null;
         }
+
+        /// <summary>
+        /// Files a type declared here under its name and arity.
+        /// </summary>
+        public void AddType(TypeInfo type)
+        {
+            IList<TypeInfo> list;
+            if (!types.TryGetValue(type.GetName(), out list))
+            {
+                list = new List<TypeInfo>();
+                types.Add(type.GetName(), list);
+            }
+            list.Add(type);
+            typesByArity[new KeyValuePair<string, int>(type.GetName(), type.ahua6BB3Rod())] = type;
+        }
     }
 }

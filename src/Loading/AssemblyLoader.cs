@@ -1,0 +1,447 @@
+/*
+ * Imports referenced assemblies into the compilation's model. Each public type of an assembly or
+ * module becomes a TypeInfo whose definition is a TypeMapping.ReflectedType, filed in its
+ * namespace under the root it is registered with; its base type and interfaces are attached when
+ * it is imported, its members when a lookup first reads them (ReflectedType.LoadMembers, which
+ * calls back the member builders here). Importing the core library (the assembly that defines
+ * System.Object) fills the module's core types: the built-in types are the FieldDescriptors of
+ * the core types, given their definitions as the library is imported.
+ */
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Descriptors2;
+using deAGXGyztDnnCg6w7SE;
+using Metadata3;
+using Storage2;
+using FieldTypeCode = FieldDescriptor.FieldTypeCode;
+using TypeInfo = Descriptors2.TypeInfo;
+
+namespace Loading
+{
+    public class AssemblyLoader : Attributes.Base.IMemberImporter
+    {
+        private readonly EmitContext module;
+        private readonly NGvR696pHg8unw12iSx.PatchInfo patchInfo;
+        private readonly Dictionary<Type, TypeInfo> types = new Dictionary<Type, TypeInfo>();
+        private readonly Dictionary<Type, FieldDescriptor> builtins = new Dictionary<Type, FieldDescriptor>();
+        private readonly HashSet<Type> incomplete = new HashSet<Type>();
+        private readonly Dictionary<Assembly, NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b> assemblies = new Dictionary<Assembly, NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b>();
+
+        public AssemblyLoader(EmitContext module)
+        {
+            this.module = module;
+            patchInfo = new NGvR696pHg8unw12iSx.PatchInfo(this);
+        }
+
+        /// <summary>
+        /// Imports the public types of the assembly under root and adds it to the module's
+        /// references.
+        /// </summary>
+        public void Register(Assembly assembly, App.Trees.TreeNode root)
+        {
+            bool coreLibrary = assembly.GetType(typeof(object).FullName) != null;
+            if (coreLibrary)
+            {
+                CreateCoreTypes(assembly);
+            }
+            ImportTypes(assembly.GetExportedTypes(), root);
+            module.l5X45lVf2kt(new List<Assembly> { assembly });
+            if (coreLibrary)
+            {
+                FillLazyCoreTypes();
+            }
+        }
+
+        public Modules.ModuleAttributes CreateModuleAttributes(Module reflectedModule, App.Trees.TreeNode root)
+        {
+            List<Type> exported = new List<Type>();
+            foreach (Type type in reflectedModule.GetTypes())
+            {
+                if (type.IsPublic)
+                {
+                    exported.Add(type);
+                }
+            }
+            ImportTypes(exported.ToArray(), root);
+            return new Modules.ModuleAttributes(reflectedModule, root);
+        }
+
+        /// <summary>
+        /// Files every top-level type first, then attaches bases and interfaces, so a type met as
+        /// a base is already known.
+        /// </summary>
+        private void ImportTypes(Type[] exported, App.Trees.TreeNode root)
+        {
+            List<Type> imported = new List<Type>();
+            foreach (Type type in exported)
+            {
+                if (type.DeclaringType != null || types.ContainsKey(type))
+                {
+                    continue;
+                }
+                TypeInfo info = CreateType(type, null);
+                root.GM24DvPV06m(type.Namespace, true).AddType(info);
+                imported.Add(type);
+            }
+            foreach (Type type in imported)
+            {
+                Me744hPfMvP(type);
+            }
+        }
+
+        public NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b sbE44KLScna(Assembly assembly)
+        {
+            NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b handle;
+            if (!assemblies.TryGetValue(assembly, out handle))
+            {
+                handle = new NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b(assembly);
+                assemblies.Add(assembly, handle);
+            }
+            return handle;
+        }
+
+        /// <summary>
+        /// The model type of a reflected type: arrays, pointers, by-reference and constructed
+        /// generic types are built over their imported parts; any other type is imported once.
+        /// </summary>
+        public TypeInfo GxG44xrI9t0(Type type)
+        {
+            if (type == null)
+            {
+                return null;
+            }
+            TypeInfo info;
+            if (types.TryGetValue(type, out info))
+            {
+                return info;
+            }
+            if (type.IsByRef)
+            {
+                return ByRefTypeProxies.ByRefTypeProxy.GetOrCreateByRef(module, GxG44xrI9t0(type.GetElementType()));
+            }
+            if (type.IsPointer)
+            {
+                return PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(module, GxG44xrI9t0(type.GetElementType()));
+            }
+            if (type.IsArray)
+            {
+                return ArrayTypeProxies.ArrayTypeProxy.GetOrCreateArrayTypeProxy(module, GxG44xrI9t0(type.GetElementType()), type.GetArrayRank());
+            }
+            if (type.IsGenericType && !type.IsGenericTypeDefinition)
+            {
+                Type[] arguments = type.GetGenericArguments();
+                TypeInfo[] imported = new TypeInfo[arguments.Length];
+                for (int i = 0; i < arguments.Length; i++)
+                {
+                    imported[i] = GxG44xrI9t0(arguments[i]);
+                }
+                return GxG44xrI9t0(type.GetGenericTypeDefinition()).MakeGeneric(module, imported);
+            }
+            if (type.IsGenericParameter)
+            {
+                TreeModel.TreeNode parameter = new TreeModel.TreeNode(null, type.GenericParameterPosition, new TypeMapping.ReflectedType(type, patchInfo), ConstraintFlags(type), Variance(type), type);
+                parameter.SetName(type.Name);
+                types.Add(type, parameter);
+                return parameter;
+            }
+            info = CreateType(type, type.DeclaringType == null ? null : GxG44xrI9t0(type.DeclaringType));
+            Me744hPfMvP(type);
+            return info;
+        }
+
+        /// <summary>
+        /// Private members are left out of imports.
+        /// </summary>
+        public bool ydJ44I3ca8Z()
+        {
+            return true;
+        }
+
+        public ArrayNode v3x44nn6tv7(Type nestedType, TypeInfo declaringType)
+        {
+            TypeInfo info;
+            return types.TryGetValue(nestedType, out info) ? info : CreateType(nestedType, declaringType);
+        }
+
+        /// <summary>
+        /// Attaches the base type and interfaces of a type filed before.
+        /// </summary>
+        public void Me744hPfMvP(Type nestedType)
+        {
+            if (!incomplete.Remove(nestedType))
+            {
+                return;
+            }
+            TypeInfo info = types[nestedType];
+            info.Attach(GxG44xrI9t0(nestedType.BaseType));
+            new TypeMapping.ReflectedType(nestedType, patchInfo).CollectInterfaces(info);
+        }
+
+        public ArrayNode RoG44FRxLTB(MethodBase method, TypeInfo declaringType)
+        {
+            Metadata2.AttributeBuilderSource result = new Metadata2.AttributeBuilderSource();
+            result.Kind = TypeKind.Method;
+            result.SetName(method.Name);
+            result.SetDeclaringType(declaringType);
+            result.SetInfo(method);
+            ModifierFlags.ModifierFlags modifiers = Access(method.Attributes & MethodAttributes.MemberAccessMask);
+            if (method.IsStatic)
+                modifiers |= ModifierFlags.ModifierFlags.STATIC;
+            if (method.IsAbstract)
+                modifiers |= ModifierFlags.ModifierFlags.ABSTRACT;
+            else if (method.IsVirtual && !method.IsFinal)
+                modifiers |= ModifierFlags.ModifierFlags.VIRTUAL;
+            result.SetModifiers(modifiers);
+            MethodInfo info = method as MethodInfo;
+            result.SetElementType(info != null ? GxG44xrI9t0(info.ReturnType) : GxG44xrI9t0(typeof(void)));
+            if (method.IsGenericMethodDefinition)
+            {
+                result.SetArity(method.GetGenericArguments().Length);
+            }
+            ParameterInfo[] parameters = method.GetParameters();
+            t2KvS81kgVPyGwF8pFO.TypeReference[] arguments = new t2KvS81kgVPyGwF8pFO.TypeReference[parameters.Length];
+            TypeInfo[] parameterTypes = new TypeInfo[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                yQSiTq12uwquu6rRWQX.Argument.BindingKind kind = yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE;
+                if (parameters[i].ParameterType.IsByRef)
+                    kind = parameters[i].IsOut ? yQSiTq12uwquu6rRWQX.Argument.BindingKind.OUT : yQSiTq12uwquu6rRWQX.Argument.BindingKind.REF;
+                else if (parameters[i].IsDefined(typeof(ParamArrayAttribute), false))
+                    kind = yQSiTq12uwquu6rRWQX.Argument.BindingKind.PARAMS;
+                arguments[i] = new tpIQrD1U0APuiNkN2GE.ArgumentInfo(parameters[i].Name, kind, parameters[i].HasDefaultValue ? parameters[i].RawDefaultValue : null);
+                parameterTypes[i] = GxG44xrI9t0(parameters[i].ParameterType);
+            }
+            result.SetParameters(new Signatures.MethodSignature(arguments, parameterTypes));
+            return result;
+        }
+
+        public AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU zMD44BvlypJ(EventInfo eventInfo, TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover)
+        {
+            AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU result = new AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU(eventInfo, declaringType, adder, remover);
+            result.SetElementType(GxG44xrI9t0(eventInfo.EventHandlerType));
+            return result;
+        }
+
+        /// <summary>
+        /// Private fields are declined, as private members are left out.
+        /// </summary>
+        public ArrayNode v8G44H9up9h(FieldInfo field, TypeInfo declaringType)
+        {
+            if (field.IsPrivate && ydJ44I3ca8Z())
+            {
+                return null;
+            }
+            ModifierFlags.ModifierFlags modifiers = Access((MethodAttributes)(int)(field.Attributes & FieldAttributes.FieldAccessMask));
+            if (field.IsStatic)
+                modifiers |= ModifierFlags.ModifierFlags.STATIC;
+            if (field.IsInitOnly)
+                modifiers |= ModifierFlags.ModifierFlags.READONLY;
+            qthUJsKbGN9FWN4iZfm.CallbackHandle result = new qthUJsKbGN9FWN4iZfm.CallbackHandle(declaringType, null, GxG44xrI9t0(field.FieldType), field, modifiers);
+            result.Kind = TypeKind.Field;
+            result.SetName(field.Name);
+            return result;
+        }
+
+        public ArrayNode SFA4462Lwic(PropertyInfo property, TypeInfo declaringType, Metadata2.AttributeBuilderSource getter, Metadata2.AttributeBuilderSource setter)
+        {
+            G5WFhI1Chw2tshDRqQK.PropertyDefinition result = new G5WFhI1Chw2tshDRqQK.PropertyDefinition(property, declaringType, GxG44xrI9t0(property.PropertyType), getter, setter);
+            result.Kind = TypeKind.Property;
+            result.SetName(property.Name);
+            return result;
+        }
+
+        /// <summary>
+        /// Files a type (a built-in one under its core-type descriptor) without its bases, which
+        /// Me744hPfMvP attaches.
+        /// </summary>
+        private TypeInfo CreateType(Type type, TypeInfo declaringType)
+        {
+            TypeMapping.ReflectedType definition = new TypeMapping.ReflectedType(type, patchInfo);
+            ModifierFlags.ModifierFlags modifiers = Modifiers(type);
+            FieldDescriptor builtin;
+            TypeInfo info;
+            if (builtins.TryGetValue(type, out builtin))
+            {
+                builtin.Configure(definition, type, modifiers);
+                info = builtin;
+            }
+            else
+            {
+                info = new TypeInfo(definition, Kind(type), default(FieldTypeCode), type);
+                info.SetModifiers(modifiers);
+            }
+            string name = type.Name;
+            int tick = name.IndexOf('`');
+            info.SetName(tick > 0 ? name.Substring(0, tick) : name);
+            info.SetArity(type.IsGenericTypeDefinition ? type.GetGenericArguments().Length : 0);
+            info.SetDeclaringType(declaringType);
+            types.Add(type, info);
+            incomplete.Add(type);
+            return info;
+        }
+
+        private static TypeKind Kind(Type type)
+        {
+            if (type == typeof(void))
+                return TypeKind.Void;
+            if (type.IsInterface)
+                return TypeKind.Interface;
+            if (type.IsEnum)
+                return TypeKind.Enum;
+            if (type.IsValueType)
+                return TypeKind.Struct;
+            if (type.BaseType == typeof(MulticastDelegate))
+                return TypeKind.Delegate;
+            return TypeKind.Class;
+        }
+
+        private static ModifierFlags.ModifierFlags Modifiers(Type type)
+        {
+            ModifierFlags.ModifierFlags modifiers;
+            switch (type.Attributes & TypeAttributes.VisibilityMask)
+            {
+                case TypeAttributes.Public:
+                case TypeAttributes.NestedPublic:
+                    modifiers = ModifierFlags.ModifierFlags.PUBLIC;
+                    break;
+                case TypeAttributes.NestedFamily:
+                    modifiers = ModifierFlags.ModifierFlags.PROTECTED;
+                    break;
+                case TypeAttributes.NestedFamORAssem:
+                    modifiers = ModifierFlags.ModifierFlags.PROTECTED | ModifierFlags.ModifierFlags.INTERNAL;
+                    break;
+                case TypeAttributes.NestedPrivate:
+                    modifiers = ModifierFlags.ModifierFlags.PRIVATE;
+                    break;
+                default:
+                    modifiers = ModifierFlags.ModifierFlags.INTERNAL;
+                    break;
+            }
+            if (type.IsAbstract && type.IsSealed)
+                modifiers |= ModifierFlags.ModifierFlags.STATIC;
+            else if (type.IsAbstract && !type.IsInterface)
+                modifiers |= ModifierFlags.ModifierFlags.ABSTRACT;
+            else if (type.IsSealed)
+                modifiers |= ModifierFlags.ModifierFlags.SEALED;
+            return modifiers;
+        }
+
+        private static ModifierFlags.ModifierFlags Access(MethodAttributes access)
+        {
+            switch (access)
+            {
+                case MethodAttributes.Public:
+                    return ModifierFlags.ModifierFlags.PUBLIC;
+                case MethodAttributes.Family:
+                    return ModifierFlags.ModifierFlags.PROTECTED;
+                case MethodAttributes.FamORAssem:
+                    return ModifierFlags.ModifierFlags.PROTECTED | ModifierFlags.ModifierFlags.INTERNAL;
+                case MethodAttributes.Private:
+                    return ModifierFlags.ModifierFlags.PRIVATE;
+                default:
+                    return ModifierFlags.ModifierFlags.INTERNAL;
+            }
+        }
+
+        private static MemberFlags ConstraintFlags(Type parameter)
+        {
+            MemberFlags flags = MemberFlags.None;
+            if ((parameter.GenericParameterAttributes & GenericParameterAttributes.DefaultConstructorConstraint) != 0)
+                flags |= MemberFlags.HasDefaultConstructor;
+            return flags;
+        }
+
+        private static JsGdx7KuSjImLkxCiUQ.EmitFlags Variance(Type parameter)
+        {
+            switch (parameter.GenericParameterAttributes & GenericParameterAttributes.VarianceMask)
+            {
+                case GenericParameterAttributes.Covariant:
+                    return JsGdx7KuSjImLkxCiUQ.EmitFlags.Covariant;
+                case GenericParameterAttributes.Contravariant:
+                    return JsGdx7KuSjImLkxCiUQ.EmitFlags.Contravariant;
+                default:
+                    return JsGdx7KuSjImLkxCiUQ.EmitFlags.None;
+            }
+        }
+
+        /// <summary>
+        /// Makes the descriptor of each core type the core library defines; importing the library
+        /// then gives each its definition.
+        /// </summary>
+        private void CreateCoreTypes(Assembly core)
+        {
+            Pipeline.Stages.PipelineStage stage = module.GetStage();
+            stage.Object = Builtin(core, typeof(object), FieldTypeCode.Object, TypeKind.Class);
+            stage.NiO4qtMor7T = stage.Object;
+            stage.StageNodeA = stage.Object;
+            stage.ValueType = Builtin(core, typeof(ValueType), FieldTypeCode.ValueType, TypeKind.Class);
+            stage.EnumType = Builtin(core, typeof(Enum), FieldTypeCode.Enum, TypeKind.Class);
+            stage.ArrayBaseType = Builtin(core, typeof(Array), FieldTypeCode.Array, TypeKind.Class);
+            stage.FunctionType = Builtin(core, typeof(Delegate), FieldTypeCode.Delegate, TypeKind.Class);
+            stage.StageNodeT = Builtin(core, typeof(MulticastDelegate), FieldTypeCode.MulticastDelegate, TypeKind.Class);
+            stage.Void = Builtin(core, typeof(void), FieldTypeCode.Void, TypeKind.Void);
+            stage.Boolean = Builtin(core, typeof(bool), FieldTypeCode.Boolean, TypeKind.Struct);
+            stage.Char = Builtin(core, typeof(char), FieldTypeCode.Char, TypeKind.Struct);
+            stage.SByte = Builtin(core, typeof(sbyte), FieldTypeCode.SByte, TypeKind.Struct);
+            stage.Byte = Builtin(core, typeof(byte), FieldTypeCode.Byte, TypeKind.Struct);
+            stage.Short = Builtin(core, typeof(short), FieldTypeCode.Int16, TypeKind.Struct);
+            stage.UShort = Builtin(core, typeof(ushort), FieldTypeCode.UInt16, TypeKind.Struct);
+            stage.Int32 = Builtin(core, typeof(int), FieldTypeCode.Int32, TypeKind.Struct);
+            stage.UInt = Builtin(core, typeof(uint), FieldTypeCode.UInt32, TypeKind.Struct);
+            stage.Long = Builtin(core, typeof(long), FieldTypeCode.Int64, TypeKind.Struct);
+            stage.ULong = Builtin(core, typeof(ulong), FieldTypeCode.UInt64, TypeKind.Struct);
+            stage.Float = Builtin(core, typeof(float), FieldTypeCode.Single, TypeKind.Struct);
+            stage.Double = Builtin(core, typeof(double), FieldTypeCode.Double, TypeKind.Struct);
+            stage.Decimal = Builtin(core, typeof(decimal), FieldTypeCode.Decimal, TypeKind.Struct);
+            stage.StageNodeAa = Builtin(core, typeof(IntPtr), FieldTypeCode.IntPtr, TypeKind.Struct);
+            Builtin(core, typeof(UIntPtr), FieldTypeCode.UIntPtr, TypeKind.Struct);
+            FieldDescriptor stringType = Builtin(core, typeof(string), FieldTypeCode.String, TypeKind.Class);
+            stage.String = stringType;
+            stage.FUE4Kln6Co9 = stringType;
+            Builtin(core, typeof(Type), FieldTypeCode.Type, TypeKind.Class);
+            stage.ReleaseType = Builtin(core, typeof(IDisposable), FieldTypeCode.Disposable, TypeKind.Interface);
+        }
+
+        private FieldDescriptor Builtin(Assembly core, Type runtimeType, FieldTypeCode code, TypeKind kind)
+        {
+            Type type = core.GetType(runtimeType.FullName);
+            if (type == null)
+            {
+                return null;
+            }
+            FieldDescriptor descriptor = new FieldDescriptor(kind, type.Namespace, type.Name, code);
+            builtins[type] = descriptor;
+            return descriptor;
+        }
+
+        /// <summary>
+        /// The core types that may be missing from the core library are looked up by name when
+        /// first used.
+        /// </summary>
+        private void FillLazyCoreTypes()
+        {
+            CoreTypes core = module.G7lnXCPPq9();
+            core.Nullable = Lazy(typeof(Nullable<>), TypeKind.Struct);
+            core.AsyncStateMachine = Lazy(typeof(System.Runtime.CompilerServices.IAsyncStateMachine), TypeKind.Interface);
+            core.NotifyCompletion = Lazy(typeof(System.Runtime.CompilerServices.INotifyCompletion), TypeKind.Interface);
+            core.CriticalNotifyCompletion = Lazy(typeof(System.Runtime.CompilerServices.ICriticalNotifyCompletion), TypeKind.Interface);
+            core.VoidMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncVoidMethodBuilder), TypeKind.Struct);
+            core.TaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder), TypeKind.Struct);
+            core.GenericTaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder<>), TypeKind.Struct);
+            core.Task = Lazy(typeof(System.Threading.Tasks.Task), TypeKind.Class);
+            Type[] tuples = { typeof(ValueTuple<>), typeof(ValueTuple<,>), typeof(ValueTuple<,,>), typeof(ValueTuple<,,,>), typeof(ValueTuple<,,,,>), typeof(ValueTuple<,,,,,>), typeof(ValueTuple<,,,,,,>) };
+            for (int i = 0; i < tuples.Length; i++)
+            {
+                core.Parameters[i] = Lazy(tuples[i], TypeKind.Struct);
+            }
+        }
+
+        private Resolution3.LazySymbol Lazy(Type type, TypeKind kind)
+        {
+            string name = type.Name;
+            int tick = name.IndexOf('`');
+            return new Resolution3.LazySymbol(module, kind, type.Namespace, tick > 0 ? name.Substring(0, tick) : name, type.IsGenericTypeDefinition ? type.GetGenericArguments().Length : 0);
+        }
+    }
+}
