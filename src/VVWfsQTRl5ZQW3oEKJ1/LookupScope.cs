@@ -141,6 +141,17 @@ namespace VVWfsQTRl5ZQW3oEKJ1
         }
 
         /// <summary>
+        /// The names of the child namespaces and types declared here (completion offers them).
+        /// </summary>
+        public IEnumerable<string> GetNames()
+        {
+            foreach (string childName in namespaces.Keys)
+                yield return childName;
+            foreach (string typeName in types.Keys)
+                yield return typeName;
+        }
+
+        /// <summary>
         /// Files a type declared here under its name and arity.
         /// </summary>
         public void AddType(TypeInfo type)
