@@ -50,6 +50,16 @@ namespace Bindings
         }
 
         /// <summary>
+        /// The expression tree of a call of method on instance (null for a static method) with the
+        /// arguments.
+        /// </summary>
+        public static System.Linq.Expressions.Expression Build(Flags.BitFlags flags, Expression2 instance, Metadata2.AttributeBuilderSource method, NodeList arguments)
+        {
+            System.Linq.Expressions.Expression instanceExpression = instance == null ? null : instance.MakeExpression(flags);
+            return System.Linq.Expressions.Expression.Call(instanceExpression, method.GetMethodInfo(), NodeList.ToExpressionArray(arguments, flags));
+        }
+
+        /// <summary>
         /// An accessor or operator may not be called by name: such a method gets error 571 and
         /// the result is true; any other method passes with false.
         /// </summary>

@@ -1,6 +1,6 @@
 /*
  * TypeGroup's constructor: a group holding the given type expressions in order, unresolved; and
- * GetCount, the Count property as a method.
+ * GetCount and qjc4Y3jOOPP, the Count property as a method.
  */
 using System.Collections.Generic;
 using Syntax;
@@ -15,6 +15,11 @@ namespace CodeModel2
 		}
 
 		public int GetCount()
+		{
+			return Count;
+		}
+
+		public int qjc4Y3jOOPP()
 		{
 			return Count;
 		}

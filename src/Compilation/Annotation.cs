@@ -40,6 +40,12 @@ namespace Compilation
 			return new ConditionalNodes.ConditionalNode(new ConditionalNodes.ConditionalNode(new BinaryNodes.BinaryNode(BinaryNodes.BinaryNode.Default, Messages.StringTable.Get(978), location), Messages.StringTable.Get(80580), location), Messages.StringTable.Get(80592), location);
 		}
 
+		// The same namespace, under the name the dynamic invocation calls it by.
+		public static ConditionalNodes.ConditionalNode lZgIjbs656(SourceLocation location)
+		{
+			return CreateRoot(location);
+		}
+
 		protected void SetArguments(NodeList list)
 		{
 			arguments = list;

@@ -443,6 +443,14 @@ namespace Compilation
             }
         }
 
+        /// <summary>
+        /// The same list as CreateBound, under the name the delegate invocation calls it by.
+        /// </summary>
+        public static NodeList Append(object options, object source, params Expression2[] extra)
+        {
+            return CreateBound(options, source, extra);
+        }
+
         public void InsertAt(int index, ListItem item)
         {
             items.Insert(index, item);

@@ -14,6 +14,9 @@ namespace EBWHqPW0AONoywNvRLU
 	{
 		protected Expression2 jkbymJGGYM;
 
+		// The operand under the name the array index cast reads it by.
+		protected Expression2 expr { get { return jkbymJGGYM; } }
+
 		protected EmitterBase(Expression2 operand, TypeInfo type) : base(operand.GetLocation())
 		{
 			jkbymJGGYM = operand;

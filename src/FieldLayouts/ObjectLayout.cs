@@ -10,7 +10,7 @@ using System;
 using Ast;
 using Binding;
 using Compilation;
-using Contexts;
+using QaTqLB1EvvyuDneDeVP;
 using Cursors;
 using Data.Options;
 using Descriptors;

@@ -21,14 +21,13 @@ using MLXyVAiHFi9DUA91Lsu;
 using Resolvers;
 using Trees2;
 using Visitors3;
-using bR4UwVaTc5iUH3YKUDv;
+using ArgumentWrappers;
+using Blocks;
+using Calls;
+using Bindings;
+using ConditionalNodes;
+using PgpyVmitftOUwp0hi9r = MLXyVAiHFi9DUA91Lsu.NamedNode;
 using eXL4UJMq26cbZcgfogk;
-using h51x0PHfksSxyPaWocO;
-using ovfToga604XySmCyLBI;
-using pSJCI4HrulW5ksK0Eax;
-using u3JZkpMmrkBh8PcQy4K;
-using uPjFNfHPY1XUm7ColU2;
-using ypvblnHxKaEo7Dx59A4;
 
 namespace Rendering
 {
@@ -71,13 +70,13 @@ namespace Rendering
          items.Add(new ListItem(new Annotation.chKBqOMQS9cVtlHCrcY(lookup, this)));
          if (hasName)
          {
-            items.Add(new ListItem(new StringLiteral(options.GetSelection(), target.Name(), target.m7vyGV3LWM())));
+            items.Add(new ListItem(new StringLiteral(options.GetSelection(), target.Name, target.m7vyGV3LWM())));
          }
          // If member resolution fails, nothing goes in this slot; the diagnostic takes the slot
          // only when a named target has no items.
-         if (target != null && target.HasItems())
+         if (target != null && target.HasItems)
          {
-            TypeGroup scope = target.Scope();
+            TypeGroup scope = target.Scope;
             if (scope.ResolveMembers(options, false))
             {
                CompiledBlock block = new CompiledBlock(scope.qjc4Y3jOOPP(), fVQyfuNfgR);

@@ -11,9 +11,13 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
+using DQt3pIdq8jZQtE08W4t;
+using kQ6lLEiph6qBvDDEKMl;
+using Trees2;
+using Bindings;
 namespace Rewriting4
 {
-    internal class ScopeRewriter : Visitors2.BaseHandler
+    internal partial class ScopeRewriter : Visitors2.BaseHandler
     {
         private readonly Trees2.Expression2 target;
         private readonly bool isWrapped;
@@ -61,7 +65,7 @@ namespace Rewriting4
             CollectionNode collection = new CollectionNode(new Storage2.ArrayNode[]
             {
                 scopeSource,
-            }, CollectionNode.ArgumentKind.Instance, location);
+            }, CollectionNode.ePeMW9i0K3nAgA4cRgk.DelegateInvoke, location);
             if (collection.BindArguments<Metadata2.AttributeBuilderSource>(options, ref arguments) == null && !collection.AllowsMissing())
                 return null;
             resultType = scopeSource.GetReturnType();

@@ -557,6 +557,17 @@ namespace Trees2
 			options.GetSiblingCursor().Error(134, loc, "{0}", name);
 		}
 
+		// The type of a member read through a null-conditional receiver: a value type that is not
+		// nullable becomes its nullable type, so that a null receiver can give null.
+		protected TypeInfo WrapType(OptionSet options, TypeInfo memberType)
+		{
+			if (!memberType.IsValueType() || memberType.IsNullableType())
+			{
+				return memberType;
+			}
+			return options.GetCursor().GetKnownTypes().Nullable.GetTarget().MakeGeneric(options.GetCursor(), new TypeInfo[] { memberType });
+		}
+
 		protected Expression2()
 		{
 		}

@@ -2,6 +2,9 @@
  * The base of nodes that stand for another expression and work through it (an interpolation
  * placeholder, a deferred call target): it keeps the wrapped expression (Qs2frgl8h5, handed out by
  * giDf5CNhND()) and its location, and a clone gets its own copy of the wrapped expression.
+ * Resolving resolves the wrapped expression and takes its type and state (ResolveDeferred, the
+ * step the subclasses extend); emitting emits it (EmitDeferred); its expression-tree form is the
+ * wrapped expression's.
  */
 using LfCKQxlS38jLdna0WE4;
 using Trees2;
@@ -21,6 +24,43 @@ namespace zKMewuijJm6wTtcb1wB
         public Expression2 giDf5CNhND()
         {
             return Qs2frgl8h5;
+        }
+
+        protected override Expression2 ParseTemplate(Data.Options.OptionSet options)
+        {
+            return ResolveDeferred(options);
+        }
+
+        protected virtual Expression2 ResolveDeferred(Data.Options.OptionSet options)
+        {
+            Qs2frgl8h5 = Qs2frgl8h5.Resolve(options);
+            if (Qs2frgl8h5 == null)
+            {
+                return null;
+            }
+            type = Qs2frgl8h5.Type;
+            NODyITWjuS = Qs2frgl8h5.NODyITWjuS;
+            return this;
+        }
+
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            EmitDeferred(writer);
+        }
+
+        public virtual void EmitDeferred(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            Qs2frgl8h5.Emit(writer);
+        }
+
+        public override Expression2 VisitCallSite(Data.Options.OptionSet options)
+        {
+            return Qs2frgl8h5.VisitCallSite(options);
+        }
+
+        public override bool IsNullLiteral()
+        {
+            return Qs2frgl8h5.IsNullLiteral();
         }
 
         protected override void TransformChildren(CloneContext context, Expression2 target)

@@ -10,7 +10,7 @@ namespace Emit.ArrayAccess {
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Emit(CodeGen.ILWriter writer) {
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer) {
             base.Emit(writer);
             writer.EmitInt(0);
             // The cast holds only once type has become a PointerTypeProxy, as VisitWrapped makes

@@ -1,35 +1,35 @@
 /*
- * ScopedEmitter runs the base visit with the CheckedScope flag set, and the using block restores
+ * ScopedEmitter builds the base expression-tree form with the CheckedScope flag set, and the using block restores
  * it when the visit returns or throws. Emit pushes expr and converts it to a native int index.
  * uint is zero-extended without a check, while long and ulong use overflow-checked conversions
  * that throw at run time if the value does not fit. Any other type code throws while code is being
  * emitted.
  */
 namespace Emit.Scoped {
-    internal class ScopedEmitter : Emitters.EmitterBase {
+    internal partial class ScopedEmitter : EBWHqPW0AONoywNvRLU.EmitterBase {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 Visit(Data.Options.OptionSet options) {
+        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options) {
             using (Data.Options.OptionSet.FlagScope scope = options.Set(Data.Options.OptionSet.OptionFlags.CheckedScope))
             {
-                return base.Visit(options);
+                return base.VisitCallSite(options);
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Emit(CodeGen.ILWriter writer) {
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer) {
             expr.Emit(writer);
             switch (expr.Type.TypeCode())
             {
             // Every uint value fits a native unsigned int, so no overflow check is needed.
-            case Fields.FieldDescriptor.FieldTypeCode.UInt:
+            case FieldDescriptor.FieldTypeCode.UInt:
                 writer.Emit(System.Reflection.Emit.OpCodes.Conv_U);
                 break;
-            case Fields.FieldDescriptor.FieldTypeCode.Long:
+            case FieldDescriptor.FieldTypeCode.Long:
                 writer.Emit(System.Reflection.Emit.OpCodes.Conv_Ovf_I);
                 break;
             // The unsigned checked form treats the source as unsigned, so a ulong of 2^63 exceeds
             // the native int maximum even on 64-bit and throws.
-            case Fields.FieldDescriptor.FieldTypeCode.ULong:
+            case FieldDescriptor.FieldTypeCode.ULong:
                 writer.Emit(System.Reflection.Emit.OpCodes.Conv_Ovf_I_Un);
                 break;
             // Int and every code not listed fall here, and the exception carries this node's type,

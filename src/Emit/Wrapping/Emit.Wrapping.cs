@@ -4,7 +4,7 @@
  * node as a value.
  */
 namespace Emit.Wrapping {
-    internal class WrapperEmitter : Trees2.Expression2 {
+    internal partial class WrapperEmitter : Trees2.Expression2 {
         private readonly Trees2.Expression2 inner;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

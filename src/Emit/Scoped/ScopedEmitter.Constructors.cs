@@ -1,0 +1,11 @@
+/*
+ * Constructor of the array index cast: an index of type uint, long or ulong, converted to the
+ * native int an array element instruction takes (the type given is int).
+ */
+namespace Emit.Scoped {
+    internal partial class ScopedEmitter {
+        public ScopedEmitter(Trees2.Expression2 expr, Descriptors2.TypeInfo returnType) : base(expr, returnType) {
+            state = Trees2.EmitState.Value;
+        }
+    }
+}

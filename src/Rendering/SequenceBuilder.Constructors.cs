@@ -1,0 +1,16 @@
+/*
+ * Constructor of the dynamic invocation: the name called (null when a value is invoked), the
+ * arguments, whether the call is the receiver of a null-conditional access, and the location.
+ */
+namespace Rendering
+{
+   internal partial class SequenceBuilder
+   {
+      public SequenceBuilder(MLXyVAiHFi9DUA91Lsu.NamedNode target, Compilation.NodeList arguments, bool isSealed, Context.SourceLocation location)
+         : base(arguments, location)
+      {
+         this.target = target;
+         this.isSealed = isSealed;
+      }
+   }
+}
