@@ -1,13 +1,14 @@
 /*
- * A text writer over another one that hands every string it writes to Rewrite first. The base
- * Rewrite returns the text unchanged; subclasses decorate it (for instance with terminal colors).
+ * Prints the compiler's diagnostics on a text writer, one line each: where it is (when it has a
+ * place), its code and its text. Every line goes through Rewrite first; the base returns it
+ * unchanged, subclasses decorate it (for instance with terminal colors).
  */
 using System.IO;
-using System.Text;
+using Context;
 
 namespace l9ocdNoZ0HDOudcDOPt
 {
-    public class RewriterBase : TextWriter
+    public class RewriterBase : Reporting.DiagnosticListener
     {
         protected readonly TextWriter Inner;
 
@@ -16,19 +17,20 @@ namespace l9ocdNoZ0HDOudcDOPt
             Inner = inner;
         }
 
-        public override Encoding Encoding => Inner.Encoding;
-
         protected virtual string Rewrite(string a)
         {
             return a;
         }
 
-        public override void Write(char value) => Inner.Write(Rewrite(value.ToString()));
-
-        public override void Write(string value) => Inner.Write(Rewrite(value));
-
-        public override void WriteLine(string value) => Inner.WriteLine(Rewrite(value));
-
-        public override void Flush() => Inner.Flush();
+        public override void Report(int code, SourceLocation location, string message)
+        {
+            string place = location.ToString();
+            string line = code + ": " + message;
+            if (place.Length > 0)
+            {
+                line = place + ": " + line;
+            }
+            Inner.WriteLine(Rewrite(line));
+        }
     }
 }

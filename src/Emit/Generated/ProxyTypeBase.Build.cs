@@ -1,0 +1,113 @@
+/*
+ * The steps that take a declared type into the emitted module, which the compile command runs in
+ * this order over every type of the module: CreateContainer defines the TypeBuilder (nested in the
+ * declaring type's, its name escaped for reflection), DefineContainer resolves the base class and
+ * interfaces, sets them on the builder and lets the kind define what it adds before the members,
+ * Define defines the members once (CanEmitMembers, then the methods' builders and PrepareRecords),
+ * Emit writes the methods and the type-level attributes and runs the declaration's checks, and
+ * CloseContainer creates the finished runtime type.
+ */
+using System.Reflection.Emit;
+using Descriptors2;
+
+namespace Emit.Generated
+{
+	public abstract partial class ProxyTypeBase
+	{
+		private bool membersDefined;
+		private bool membersDefinedResult;
+
+		public void CreateContainer(ModuleBuilder moduleBuilder)
+		{
+			string typeName = JGG6qM2tWxfHUSCmT3Y.CommandLineEscaper.EscapeArgument(GetName());
+			ProxyTypeBase outer = GetDeclaringType() as ProxyTypeBase;
+			if (outer != null && outer.Builder != null)
+			{
+				Builder = outer.Builder.DefineNestedType(typeName, GetTypeAttributes());
+			}
+			else
+			{
+				Builder = moduleBuilder.DefineType(typeName, GetTypeAttributes());
+			}
+			if (Parent == null)
+			{
+				Parent = new TypeInfo(this, Kind, default(FieldDescriptor.FieldTypeCode), Builder);
+			}
+		}
+
+		/// <summary>
+		/// The base class (when the base list names one) and the interfaces; a kind with a fixed
+		/// base sets Owner itself.
+		/// </summary>
+		public void DefineContainer()
+		{
+			Syntax.ExpressionNode baseClass;
+			TypeInfo[] interfaces = GetInterfaces(out baseClass);
+			if (baseClass != null)
+			{
+				TypeInfo resolved = baseClass.Resolve(this, false);
+				if (resolved != null)
+				{
+					Owner = resolved;
+				}
+			}
+			if (Owner != null && Kind != deAGXGyztDnnCg6w7SE.TypeKind.Interface)
+			{
+				Builder.SetParent(Owner.GetSystemType());
+			}
+			if (interfaces != null)
+			{
+				foreach (TypeInfo face in interfaces)
+				{
+					if (face != null && face.IsInterface())
+					{
+						Builder.AddInterfaceImplementation(face.GetSystemType());
+					}
+				}
+			}
+			EmitDefinitions();
+		}
+
+		public override bool Define()
+		{
+			if (membersDefined)
+			{
+				return membersDefinedResult;
+			}
+			membersDefined = true;
+			membersDefinedResult = CanEmitMembers();
+			foreach (MemberModel.CacheBackend member in childNodes)
+			{
+				HrPCc1TyuJdlOR1vNAA.DescriptorBase method = member as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
+				if (method != null && method.rFA4wTAJSrr() == null && !method.iQYaoXkXj2g())
+				{
+					membersDefinedResult = false;
+				}
+			}
+			return membersDefinedResult && PrepareRecords();
+		}
+
+		public void Emit()
+		{
+			foreach (MemberModel.CacheBackend member in childNodes)
+			{
+				HrPCc1TyuJdlOR1vNAA.DescriptorBase method = member as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
+				if (method != null && method.rFA4wTAJSrr() != null)
+				{
+					method.opPaoHAa3kZ();
+				}
+			}
+			CompleteBuild();
+			ValidateMembers();
+			VerifyMembers();
+		}
+
+		public void CloseContainer()
+		{
+			if (Builder != null && !Builder.IsCreated())
+			{
+				Builder.CreateType();
+			}
+		}
+	}
+}
