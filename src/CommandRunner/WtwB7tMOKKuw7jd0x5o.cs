@@ -17,10 +17,14 @@ using Descriptors2;
 using Diagnostics.Reporting;
 using ExpressionNodes;
 using Flags;
+using l9ocdNoZ0HDOudcDOPt;
+using O5tjZ3WUbmD2l2lhOuF;
 using Reflection2;
+using Sinks;
 using StateTransitions;
 using Trees2;
 using Typing;
+using Visitors3;
 
 namespace CommandRunner
 {
@@ -110,6 +114,12 @@ namespace ExpressionNodes
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public override System.Linq.Expressions.Expression ToLinqExpression(BitFlags flags) => System.Linq.Expressions.Expression.Convert(scope.expression, ResultType.GetClrType());
 
+        /// <summary>
+        /// The value lives only in the scope's LINQ expression, so the placeholder has no IL
+        /// value or address to emit.
+        /// </summary>
+        public void EmitWithTarget(DQt3pIdq8jZQtE08W4t.ILWriter writer, JsGdx7KuSjImLkxCiUQ.EmitFlags flags) => throw new NotSupportedException();
+
         public class ScopeInfo
         {
             public TypeInfo initialState;
@@ -130,5 +140,10 @@ namespace ExpressionReducers
             State = EmitState.Visited;
             return this;
         }
+
+        /// <summary>
+        /// The options merged from every visit so far.
+        /// </summary>
+        public OptionSet Options;
     }
 }

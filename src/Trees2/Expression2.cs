@@ -123,7 +123,7 @@ namespace Trees2
 		public virtual Expression2 Reduce(OptionSet options) { return Rewrite(options); }
 		public virtual Expression2 Rewrite(OptionSet options) { return Visit(options); }
 		public virtual Expression2 Visit(OptionSet options) { return VisitExpression(options); }
-		public virtual Expression2 VisitExpression(OptionSet options) { return ResolveTarget(options); }
+		protected virtual Expression2 VisitExpression(OptionSet options) { return ResolveTarget(options); }
 		public virtual Expression2 ResolveTarget(OptionSet options) { return Prepare(options); }
 		public virtual Expression2 Prepare(OptionSet options) { return ResolveNode(options); }
 		protected virtual Expression2 ResolveNode(OptionSet options) { return CreateResult(options); }

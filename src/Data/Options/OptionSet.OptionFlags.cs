@@ -18,6 +18,14 @@ namespace Data.Options
             this.Flags = flags;
         }
 
+        /// <summary>
+        /// The options of both sets: this set's context with the bits either set carries.
+        /// </summary>
+        public OptionSet Combine(OptionSet other)
+        {
+            return new OptionSet(this.Inner, this.Flags | other.Flags);
+        }
+
         [Flags]
         public enum OptionFlags
         {
