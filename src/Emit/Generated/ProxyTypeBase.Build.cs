@@ -1,11 +1,11 @@
 /*
  * The steps that take a declared type into the emitted module, which the compile command runs in
  * this order over every type of the module: CreateContainer defines the TypeBuilder (nested in the
- * declaring type's, its name escaped for reflection), DefineContainer resolves the base class and
- * interfaces, sets them on the builder and lets the kind define what it adds before the members,
- * Define defines the members once (CanEmitMembers, then the methods' builders and PrepareRecords),
- * Emit writes the methods and the type-level attributes and runs the declaration's checks, and
- * CloseContainer creates the finished runtime type.
+ * declaring type's, or named after its namespace; the name escaped for reflection),
+ * DefineContainer resolves the base class and interfaces, sets them on the builder and lets the
+ * kind define what it adds before the members, Define defines the members once (CanEmitMembers,
+ * then the methods' builders and PrepareRecords), Emit writes the methods and the type-level
+ * attributes and runs the declaration's checks, and CloseContainer creates the runtime type.
  */
 using System.Reflection.Emit;
 using Descriptors2;
@@ -27,6 +27,12 @@ namespace Emit.Generated
 			}
 			else
 			{
+				// A type declared in a namespace takes the namespace's name in front of its own.
+				Hosting.BindingScope scope = GetDeclaringType() as Hosting.BindingScope;
+				if (scope != null && !string.IsNullOrEmpty(scope.GetName()))
+				{
+					typeName = scope.GetName() + "." + typeName;
+				}
 				Builder = moduleBuilder.DefineType(typeName, GetTypeAttributes());
 			}
 			if (Parent == null)
