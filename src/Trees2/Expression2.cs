@@ -123,7 +123,7 @@ namespace Trees2
 		public virtual Expression2 Reduce(OptionSet options) { return Rewrite(options); }
 		public virtual Expression2 Rewrite(OptionSet options) { return Visit(options); }
 		public virtual Expression2 Visit(OptionSet options) { return VisitExpression(options); }
-		public virtual Expression2 VisitExpression(OptionSet options) { return ResolveTarget(options); }
+		protected virtual Expression2 VisitExpression(OptionSet options) { return ResolveTarget(options); }
 		public virtual Expression2 ResolveTarget(OptionSet options) { return Prepare(options); }
 		public virtual Expression2 Prepare(OptionSet options) { return ResolveNode(options); }
 		protected virtual Expression2 ResolveNode(OptionSet options) { return CreateResult(options); }
@@ -556,6 +556,17 @@ namespace Trees2
 		protected static void OwbIkPFRbv(OptionSet options, SourceLocation loc, string name)
 		{
 			options.GetSiblingCursor().Error(134, loc, "{0}", name);
+		}
+
+		// The type of a member read through a null-conditional receiver: a value type that is not
+		// nullable becomes its nullable type, so that a null receiver can give null.
+		protected TypeInfo WrapType(OptionSet options, TypeInfo memberType)
+		{
+			if (!memberType.IsValueType() || memberType.IsNullableType())
+			{
+				return memberType;
+			}
+			return options.GetCursor().GetKnownTypes().Nullable.GetTarget().MakeGeneric(options.GetCursor(), new TypeInfo[] { memberType });
 		}
 
 		protected Expression2()
