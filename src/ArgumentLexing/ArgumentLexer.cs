@@ -12,7 +12,11 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using AssetPackaging;
 using DocumentTree;
+using hoL9Lg2d2HmPguGHvIc;
+using ItemRegistry;
 using MLXyVAiHFi9DUA91Lsu;
+using Sinks;
+using TQmSH4sThUe1yHeL4Lf;
 
 namespace ArgumentLexing;
 
@@ -148,7 +152,7 @@ internal partial class ArgumentLexer : LexerBase {
         SavedState state = stateStack.Pop();
         // The reader is moved back first, so reading resumes at the character where the snapshot
         // was taken, matching the restored counters below.
-        reader.Position(state.ReaderPosition);
+        reader.Position = state.ReaderPosition;
         position = state.Position;
         lineNumber = state.LineNumber;
         columnStart = state.ColumnStart;

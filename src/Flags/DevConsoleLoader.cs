@@ -91,6 +91,18 @@ namespace Hashing
         private bool isEnabled;
         private ArgumentSpec[] rules;
 
+        /// <summary>
+        /// The tables a tokenizer of this session shares: names interned by length (up to 512
+        /// characters), and the buffers names and numbers are gathered in.
+        /// </summary>
+        public HashState()
+        {
+            Tables = new Dictionary<char[], string>[513];
+            Entries = new List<Argument>();
+            KeyChars = new char[512];
+            ValueChars = new char[512];
+        }
+
         public ValueResolver Options
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -11,6 +11,24 @@ namespace hoL9Lg2d2HmPguGHvIc
 {
     public class BufferedStreamReader : IDisposable
     {
+        /// <summary>
+        /// The first chunk size; the window holds two chunks.
+        /// </summary>
+        private const int DefaultChunkSize = 2048;
+
+        /// <summary>
+        /// Reads stream from its start in the given encoding (a byte order mark overrides it).
+        /// sharedBuffer, when large enough, becomes the window, so one session can lend the same
+        /// array to each source it reads.
+        /// </summary>
+        public BufferedStreamReader(Stream stream, System.Text.Encoding encoding, char[] sharedBuffer)
+        {
+            this.BaseStream = stream;
+            this.buffer = sharedBuffer;
+            this.Reset(DefaultChunkSize);
+            this.reader = new StreamReader(stream, encoding, true);
+        }
+
         public void Dispose()
         {
             this.reader.Dispose();
