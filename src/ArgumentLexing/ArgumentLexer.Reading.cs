@@ -32,6 +32,7 @@ namespace ArgumentLexing
         private const int TokenArrow = 344;
         private const int TokenFirstQuery = 345;
         private const int TokenLastQuery = 357;
+        private const int TokenInterrNullable = 358;
         private const int TokenInterrOperator = 365;
         private const int TokenGet = 370;
         private const int TokenSet = 371;
@@ -568,6 +569,11 @@ namespace ArgumentLexing
                         {
                             return TokenCoalescing;
                         }
+                        if (nestingLevel > 0)
+                        {
+                            // In type arguments, T? is a nullable type.
+                            return TokenInterrNullable;
+                        }
                         int next = PeekSourceChar();
                         if (next == '.')
                         {
@@ -689,6 +695,8 @@ namespace ArgumentLexing
                 nestingLevel++;
                 return TokenGenericsLessThan;
             }
+            // Counted before reading ahead, so that the > closing the list reads as its closer.
+            nestingLevel = 1;
             object value = parsedValue;
             int dimension = 0;
             PushState();
@@ -703,9 +711,9 @@ namespace ArgumentLexing
             parsedValue = value;
             if (generic)
             {
-                nestingLevel = 1;
                 return TokenGenericsLessThan;
             }
+            nestingLevel = 0;
             if (Follows('<'))
             {
                 return Follows('=') ? TokenShiftLeftAssign : TokenShiftLeft;
@@ -1012,8 +1020,8 @@ namespace ArgumentLexing
             {
                 case 'f':
                 {
-                    float value = float.Parse(text, NumberParseStyles, InvariantFormat);
-                    if (float.IsInfinity(value))
+                    float value;
+                    if (!float.TryParse(text, NumberParseStyles, InvariantFormat, out value) || float.IsInfinity(value))
                     {
                         errors.Error(594, at, "{0}", text);
                         value = 0;
@@ -1034,8 +1042,8 @@ namespace ArgumentLexing
                 }
                 default:
                 {
-                    double value = double.Parse(text, NumberParseStyles, InvariantFormat);
-                    if (double.IsInfinity(value))
+                    double value;
+                    if (!double.TryParse(text, NumberParseStyles, InvariantFormat, out value) || double.IsInfinity(value))
                     {
                         errors.Error(594, at, "{0}", text);
                         value = 0;

@@ -192,6 +192,11 @@ internal partial class ArgumentLexer : LexerBase {
             ((object[])tables)[length]=new DirectiveTable<T>[28];
         }
         int idx = ((string) name)[0] - 95;
+        // A name that no identifier can spell (the string table's "[index]" placeholders begin
+        // with '[') has no bucket; it is not filed, so looking it up fails as for any unknown word.
+        if (idx < 0 || idx >= 28) {
+            return;
+        }
         var entry = (DirectiveTable<T>)((object[])((object[])tables)[length])[idx];
         if (entry==null) {
             ((object[])((object[])tables)[length])[idx]=new DirectiveTable<T>((string) name, value);
