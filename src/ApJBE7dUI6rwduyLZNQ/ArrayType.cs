@@ -308,6 +308,11 @@ namespace ApJBE7dUI6rwduyLZNQ
 			return typeParameters;
 		}
 
+		public override TypeEmit.TypeParameterSet GetPages()
+		{
+			return typeParameters;
+		}
+
 		public override CacheBackend GetStringTable()
 		{
 			return this;

@@ -17,6 +17,10 @@ namespace AttributeModel
 
         public static readonly string ConstructorName = bBN4VDSnwgN;
 
+        // The constructor name, under which a documentation reference to the type with a
+        // parameter list looks its constructors up.
+        public static readonly string DefaultKey = bBN4VDSnwgN;
+
         public ConstructorBuilder Qt04VdaBpyx;
 
         public BindingOptions(Emit.Generated.ProxyTypeBase owner, string name, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Signatures.MethodSignature parameters, Context.SourceLocation location)

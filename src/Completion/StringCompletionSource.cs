@@ -46,7 +46,7 @@ namespace Completion
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Expression2 CreateResult(OptionSet options)
+        public override Expression2 VisitCallSite(OptionSet options)
         {
             return null;
         }

@@ -389,5 +389,32 @@ namespace MemberModel
                 outer.u6BaovDYhPX(prefix, results);
             }
         }
+
+        /// <summary>
+        /// The compilation the member is compiled in (its diagnostics and settings).
+        /// </summary>
+        public Metadata3.EmitContext GetSession()
+        {
+            return WQja61UN5vD();
+        }
+
+        /// <summary>
+        /// The documentation text written for the member, null when it has none.
+        /// </summary>
+        public string RawContent;
+
+        public string GetRawContent()
+        {
+            return RawContent;
+        }
+
+        /// <summary>
+        /// The member's own type parameters, which documentation typeparam tags name; null when it
+        /// has none.
+        /// </summary>
+        public virtual TypeEmit.TypeParameterSet GetPages()
+        {
+            return null;
+        }
     }
 }

@@ -154,7 +154,7 @@ namespace Metadata3
             return rt1nCyjQKH();
         }
 
-        public CompilerSettings GetSettings()
+        public Diagnostics.Reporting.DispatchQueue GetSettings()
         {
             return rt1nCyjQKH();
         }

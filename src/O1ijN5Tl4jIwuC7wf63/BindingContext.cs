@@ -226,6 +226,10 @@ namespace O1ijN5Tl4jIwuC7wf63
 
         public static IList<ArrayNode> FindBindings(TypeInfo type, BindingMode mode, bool declaredOnly) => CollectNodes(type, mode, declaredOnly);
 
+        public static TypeInfo Resolve(TypeInfo container, string name, int arity, bool declaredOnly) => Yya4lPSbq2y(container, name, arity, declaredOnly);
+
+        public static IList<ArrayNode> FindMembers(TypeInfo type, string name, bool declaredOnly) => rhx4luc0fgd(type, name, declaredOnly);
+
         /// <summary>
         /// The user-defined operators of a kind on the type and, unless declaredOnly, on its
         /// bases, found under the operator's metadata name. Null when there are none.

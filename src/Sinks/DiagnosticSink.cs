@@ -45,6 +45,16 @@ namespace Sinks
             return previous;
         }
 
+        public DiagnosticListener SwapReporter(DiagnosticListener listener) => SwapListener(listener);
+
+        /// <summary>
+        /// A sink of the compilation session (whose settings the reports share) with its own
+        /// listener and its own error count.
+        /// </summary>
+        public DiagnosticSink(Metadata3.EmitContext session, DiagnosticListener listener) : this(listener)
+        {
+        }
+
         public int GetErrorCount() => errorCount;
 
         /// <summary>

@@ -131,6 +131,11 @@ namespace TypeEmit
 			return null;
 		}
 
+		public CallNode FindPage(string name)
+		{
+			return FindByName(name);
+		}
+
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public string[] GetNames()
 		{

@@ -76,6 +76,18 @@ namespace eDFXroMjh9sgJBrG4ao
 			return TypeParameters;
 		}
 
+		// The part to the left (A.B of A.B.C), null for a simple name.
+		public CacheOptions Parent
+		{
+			get { return Left; }
+		}
+
+		// The number of type parameters written with the name.
+		public int GetArity()
+		{
+			return TypeParameters == null ? 0 : TypeParameters.Count;
+		}
+
 		// The qualified name, left parts first, separated by dots.
 		public override string ToString()
 		{

@@ -13,5 +13,7 @@ namespace t2KvS81kgVPyGwF8pFO
         yQSiTq12uwquu6rRWQX.Argument.BindingKind GetBindingKind();
 
         yQSiTq12uwquu6rRWQX.Argument.BindingKind y09agIGNjhf();
+
+        yQSiTq12uwquu6rRWQX.Argument.BindingKind GetFlags();
     }
 }

@@ -114,6 +114,11 @@ namespace yQSiTq12uwquu6rRWQX
             return kind;
         }
 
+        public BindingKind GetFlags()
+        {
+            return kind;
+        }
+
         public void SetIndex(int value)
         {
             index = value;
