@@ -247,6 +247,12 @@ namespace Checksums
 			{
 				uowkVyfRrC = J2qWb4f34A.Builder.DefineField(name, LihWrgMHvn.TypeFromHandle(), GetFieldAttributes());
 			}
+			// The spec that accesses of the field emit and lookups find.
+			if (ygQk5B3QK1 == null)
+			{
+				ygQk5B3QK1 = new qthUJsKbGN9FWN4iZfm.CallbackHandle(J2qWb4f34A.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
+				J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
+			}
 			return true;
 		}
 

@@ -83,7 +83,7 @@ namespace FJWQYbT1qJ2ZAB99GZ8
         /// <summary>
         /// The writer for this body, over the generator of the method being built.
         /// </summary>
-        public virtual ILWriter CreateBuilder(ILGenerator generator, TreeBuilder tree)
+        public override ILWriter CreateBuilder(ILGenerator generator, TreeBuilder tree)
         {
             return new ILWriter(this, generator, GetParameters(), tree);
         }

@@ -89,6 +89,15 @@ namespace Generics
         }
 
         /// <summary>
+        /// Pushes the value of the location (the last emit step, so a kind that writes itself
+        /// otherwise overrides an earlier one).
+        /// </summary>
+        public override void WriteIL(ILWriter writer)
+        {
+            EmitWithTarget(writer, default(EmitFlags));
+        }
+
+        /// <summary>
         /// Pushes the address of the location.
         /// </summary>
         public void EmitAddress(ILWriter writer)

@@ -144,6 +144,31 @@ namespace HrPCc1TyuJdlOR1vNAA
             {
                 builder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }
+            // The body is resolved against the method and written into its builder; a void body
+            // whose end is reached returns there.
+            Targets.AttributeTarget block = X2C4wJpbE90;
+            if (block != null && builder != null)
+            {
+                Visitation.EmitContext context = new Visitation.EmitContext(this, block, zceao9qtbu6());
+                if (block.Resolve(context, null))
+                {
+                    DQt3pIdq8jZQtE08W4t.ILWriter writer = CreateBuilder(builder.GetILGenerator(), CreateTreeBuilder());
+                    block.Emit(writer);
+                    writer.MarkReturnLabel();
+                    if (zceao9qtbu6().Kind == deAGXGyztDnnCg6w7SE.TypeKind.Void)
+                    {
+                        writer.Emit(System.Reflection.Emit.OpCodes.Ret);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The writer the body is written with, over the generator of the method being built.
+        /// </summary>
+        public virtual DQt3pIdq8jZQtE08W4t.ILWriter CreateBuilder(System.Reflection.Emit.ILGenerator generator, TreeBuilding.TreeBuilder tree)
+        {
+            return new DQt3pIdq8jZQtE08W4t.ILWriter(this as FJWQYbT1qJ2ZAB99GZ8.MethodBody, generator, vxx4w4plOsk, tree);
         }
 
         /// <summary>

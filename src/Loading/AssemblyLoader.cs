@@ -401,6 +401,12 @@ namespace Loading
             stage.FUE4Kln6Co9 = stringType;
             Builtin(core, typeof(Type), FieldTypeCode.Type, TypeKind.Class);
             stage.ReleaseType = Builtin(core, typeof(IDisposable), FieldTypeCode.Disposable, TypeKind.Interface);
+            // The names the iterator class and the keyword types read them by.
+            stage.h6S4KXpChm4 = stage.ReleaseType;
+            stage.TkN4K4He9Ca = stage.Boolean;
+            stage.HkO4KD7DopU = stage.Void;
+            stage.NAo4KHVou6r = Builtin(core, typeof(System.Collections.IEnumerable), 0, TypeKind.Interface);
+            stage.RJ04K9HKhE5 = Builtin(core, typeof(System.Collections.IEnumerator), 0, TypeKind.Interface);
         }
 
         private FieldDescriptor Builtin(Assembly core, Type runtimeType, FieldTypeCode code, TypeKind kind)
@@ -430,6 +436,9 @@ namespace Loading
             core.TaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder), TypeKind.Struct);
             core.GenericTaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder<>), TypeKind.Struct);
             core.Task = Lazy(typeof(System.Threading.Tasks.Task), TypeKind.Class);
+            core.Cxv4K0lR5jT = Lazy(typeof(System.Collections.Generic.IEnumerable<>), TypeKind.Interface);
+            core.InM4KcUSAEC = Lazy(typeof(System.Collections.Generic.IEnumerator<>), TypeKind.Interface);
+            core.OC04K7KOf07 = Lazy(typeof(NotSupportedException), TypeKind.Class);
             Type[] tuples = { typeof(ValueTuple<>), typeof(ValueTuple<,>), typeof(ValueTuple<,,>), typeof(ValueTuple<,,,>), typeof(ValueTuple<,,,,>), typeof(ValueTuple<,,,,,>), typeof(ValueTuple<,,,,,,>) };
             for (int i = 0; i < tuples.Length; i++)
             {

@@ -19,7 +19,11 @@ namespace O1ijN5Tl4jIwuC7wf63
 
         public const BindingMode Default = BindingMode.Default;
 
-        public const BindingMode DefaultMode = BindingMode.Default;
+        /// <summary>
+        /// The name the indexers of a type are filed under in its table, whatever their metadata
+        /// name.
+        /// </summary>
+        public const string DefaultMode = "<indexer>";
 
         private readonly Dictionary<string, List<ArrayNode>> byName;
 
@@ -223,6 +227,11 @@ namespace O1ijN5Tl4jIwuC7wf63
             }
             return result.Count == 0 ? null : result;
         }
+
+        /// <summary>
+        /// The members filed under name on the type and, unless declaredOnly, on its bases.
+        /// </summary>
+        public static IList<ArrayNode> CollectNodes(TypeInfo type, string name, bool declaredOnly) => rhx4luc0fgd(type, name, declaredOnly);
 
         public static IList<ArrayNode> FindBindings(TypeInfo type, BindingMode mode, bool declaredOnly) => CollectNodes(type, mode, declaredOnly);
 

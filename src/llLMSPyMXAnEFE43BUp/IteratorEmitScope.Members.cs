@@ -17,6 +17,7 @@ namespace llLMSPyMXAnEFE43BUp
         public IteratorEmitScope(MNeJ8Ly4T2iNhY6X1O5.OwnerType owner, Emit.Generated.ProxyTypeBase host)
         {
             this.owner = owner;
+            ((MemberModel.CacheBackend)this).Parent = host;
             J2qWb4f34A = host;
             module = host.WQja61UN5vD();
             diagnostics = host.Tkx8iTinMg();

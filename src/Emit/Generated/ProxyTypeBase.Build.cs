@@ -39,6 +39,12 @@ namespace Emit.Generated
 			{
 				Parent = new TypeInfo(this, Kind, default(FieldDescriptor.FieldTypeCode), Builder);
 			}
+			// Lookups on the type read the declaration's own member table, which its members
+			// join as they are defined.
+			if (Parent.Bindings == null)
+			{
+				Parent.Bindings = nXfeu6NeXF();
+			}
 		}
 
 		/// <summary>
@@ -101,6 +107,12 @@ namespace Emit.Generated
 				if (method != null && method.rFA4wTAJSrr() != null)
 				{
 					method.opPaoHAa3kZ();
+				}
+				// A property's accessor is written with the methods.
+				MO1Eqt18IbyG4pjBDkK.CodeLengthSet property = member as MO1Eqt18IbyG4pjBDkK.CodeLengthSet;
+				if (property != null && property.Get != null && property.Get.rFA4wTAJSrr() != null)
+				{
+					property.Get.opPaoHAa3kZ();
 				}
 			}
 			CompleteBuild();

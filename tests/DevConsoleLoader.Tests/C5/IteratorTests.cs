@@ -1,0 +1,111 @@
+// Iterators: the checks an iterator method passes through (OwnerType.Ebn4dpRc1lX), and the
+// iterator class made for it taken through the type steps into a runtime module.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using Xunit;
+using TypeInfo = Descriptors2.TypeInfo;
+using Iterator = MNeJ8Ly4T2iNhY6X1O5.OwnerType;
+
+namespace DevConsoleLoader.Tests.C5
+{
+    public class IteratorTests
+    {
+        class Listener : Reporting.DiagnosticListener
+        {
+            public readonly List<int> Codes = new List<int>();
+
+            public override void Report(int code, Context.SourceLocation location, string message)
+            {
+                Codes.Add(code);
+            }
+        }
+
+        // The type that declares the iterator method (class declarations are not in the build).
+        class Holder : CilModel.MethodDefinition
+        {
+            public Holder(Metadata3.EmitContext module)
+            {
+                this.module = module;
+                diagnostics = module.GetDiagnosticSink();
+                name = "Holder" + Guid.NewGuid().ToString("N");
+                modifiers = ModifierFlags.ModifierFlags.PUBLIC;
+            }
+        }
+
+        readonly Listener listener = new Listener();
+        readonly ModuleBuilder moduleBuilder;
+        readonly Loading.AssemblyLoader loader;
+        readonly Holder holder;
+
+        public IteratorTests()
+        {
+            AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("C5Iterators"), AssemblyBuilderAccess.Run);
+            moduleBuilder = assembly.DefineDynamicModule("C5Iterators");
+            Metadata3.EmitContext module = new Metadata3.EmitContext(moduleBuilder, null, new Sinks.DiagnosticSink(listener));
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new string[0]);
+            resolver.RegisterReferences(module);
+            loader = resolver.GetLoader();
+            holder = new Holder(module);
+            holder.CreateContainer(moduleBuilder);
+        }
+
+        Iterator MakeIterator(Type returnType, yQSiTq12uwquu6rRWQX.Argument.BindingKind parameterKind = 0)
+        {
+            TypeInfo type = loader.GxG44xrI9t0(returnType);
+            Syntax.ExpressionNode typeNode = new Rewriting.PassthroughNode(type, Context.SourceLocation.Null);
+            Signatures.MethodSignature parameters = new Signatures.MethodSignature(
+                new t2KvS81kgVPyGwF8pFO.TypeReference[] { new yQSiTq12uwquu6rRWQX.Argument(typeNode, "value", parameterKind, null, Context.SourceLocation.Null) },
+                new[] { type });
+            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, typeNode, ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("Items"), parameters, null);
+            method.ReturnType = type;
+            return Iterator.Ebn4dpRc1lX(method, holder, 0);
+        }
+
+        [Fact]
+        public void OnlyIteratorTypesWithoutRefParametersMakeIterators()
+        {
+            Iterator enumerable = MakeIterator(typeof(IEnumerable<string>));
+            Assert.True(enumerable.VJf4dSqii7c);
+            Assert.Same(loader.GxG44xrI9t0(typeof(string)), enumerable.bPH4doFKo9v);
+            Assert.Contains(enumerable.Storey, holder.GetChildren());
+            Iterator enumerator = MakeIterator(typeof(IEnumerator));
+            Assert.False(enumerator.VJf4dSqii7c);
+            Assert.Same(loader.GxG44xrI9t0(typeof(object)), enumerator.bPH4doFKo9v);
+            Assert.Empty(listener.Codes);
+
+            Assert.Null(MakeIterator(typeof(List<string>)));
+            Assert.Null(MakeIterator(typeof(IEnumerable<string>), yQSiTq12uwquu6rRWQX.Argument.BindingKind.REF));
+            Assert.Equal(new[] { 1624, 1623 }, listener.Codes.ToArray());
+
+            // An enumerable's class implements the enumerable interfaces before the enumerator ones.
+            enumerable.Storey.CreateContainer(moduleBuilder);
+            enumerable.Storey.DefineContainer();
+            Assert.Equal(new[] { typeof(IEnumerable), typeof(IEnumerable<string>), typeof(IEnumerator), typeof(IDisposable), typeof(IEnumerator<string>) }, enumerable.Storey.Builder.GetInterfaces());
+        }
+
+        [Fact]
+        public void EnumeratorClassIsDefinedAndEmitted()
+        {
+            Scopes.EmitScope storey = MakeIterator(typeof(IEnumerator<string>)).Storey;
+            storey.CreateContainer(moduleBuilder);
+            storey.DefineContainer();
+            Assert.Equal(new[] { typeof(IEnumerator), typeof(IDisposable), typeof(IEnumerator<string>) }, storey.Builder.GetInterfaces());
+            Assert.True(storey.Define());
+            // Current value and disposing flag fields; the two Current properties, the generic
+            // one first; Dispose; Reset (no GetEnumerator for an enumerator); the state field.
+            List<MemberModel.CacheBackend> members = storey.GetMembers();
+            Assert.Equal(7, members.Count);
+            Assert.Equal(new[] { typeof(string), typeof(bool), typeof(int) }, new[] { members[0], members[1], members[6] }.Select(m => ((Checksums.ChecksumCalculator)m).GetFieldInfo().FieldType));
+            Assert.Equal(new[] { typeof(string), typeof(object) }, members.GetRange(2, 2).Select(m => ((eWJoTp1RSBidqJiUew5.IdentifierNode)m).Get.rFA4wTAJSrr().ReturnType));
+            Assert.Equal(nameof(IDisposable.Dispose), members[4].GetName());
+            Assert.Equal(typeof(void), ((FJWQYbT1qJ2ZAB99GZ8.MethodBody)members[5]).rFA4wTAJSrr().ReturnType);
+            storey.Emit();
+            Assert.Empty(listener.Codes);
+            storey.CloseContainer();
+        }
+    }
+}
