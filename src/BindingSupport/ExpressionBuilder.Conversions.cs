@@ -4,8 +4,9 @@
  * conversion exists, structural type equality, the array-to-interface rule, and the explicit
  * conversion steps used by EmitConversion. They are built from the implicit numeric
  * (BuildConversion), explicit numeric (BuildExpression), reference (CompareCore, MatchType) and
- * general (ResolveCore) rules in the other parts. This binder looks up no user-defined conversion
- * operators, so those searches find nothing.
+ * general (ResolveCore) rules in the other parts, and the implicit boxing rules here
+ * (FindUserConversion). The user-defined conversion of an explicit cast (TryEmitUserDefinedConversion)
+ * looks up no conversion operators, so it finds nothing.
  */
 using System;
 using ArrayTypeProxies;
@@ -69,21 +70,56 @@ namespace BindingSupport
         }
 
         /// <summary>
-        /// A user-defined implicit conversion from source to target. No conversion operators are
-        /// looked up, so there is none.
+        /// The implicit boxing conversion from source to target: a value type to object, dynamic
+        /// or System.ValueType, an enum to System.Enum, a value type to an interface it
+        /// implements, and a nullable value to a reference type that its underlying type boxes to
+        /// (cast back to that type, so that the run time checks it). Without an expression the
+        /// result only tells whether the conversion exists (the Terminal marker); null when it
+        /// does not.
         /// </summary>
         private static Expression2 FindUserConversion(object expression, object sourceType, object targetType)
         {
+            TypeInfo source = (TypeInfo)sourceType;
+            TypeInfo target = (TypeInfo)targetType;
+            switch (target.TypeCode())
+            {
+                case FieldDescriptor.FieldTypeCode.Object:
+                case FieldDescriptor.FieldTypeCode.Dynamic:
+                case FieldDescriptor.FieldTypeCode.ValueType:
+                    return TypeInfo.IsValueType(source) ? Box(expression, target) : null;
+                case FieldDescriptor.FieldTypeCode.Enum:
+                    return source.IsEnum() ? Box(expression, target) : null;
+            }
+            if (source.IsNullableType())
+            {
+                if (!TypeInfo.IsReferenceType(target))
+                    return null;
+                Expression2 boxed = FindUserConversion(expression, ReflectionHelpers.BindingHelpers.GetFirstArgument(source), target);
+                if (boxed != null && expression != null)
+                    boxed = new ConvertExpression(boxed, target);
+                return boxed;
+            }
+            if (target.IsInterface() && TypeInfo.IsValueType(source) && source.Implements(target, true))
+                return Box(expression, target);
             return null;
         }
 
-        /// <summary>
-        /// Whether a user-defined implicit operator converts source to target; as no operators are
-        /// looked up, never.
-        /// </summary>
-        private static bool HasImplicitOperator(object sourceType, object targetType, bool lifted)
+        private static Expression2 Box(object expression, TypeInfo target)
         {
-            return false;
+            return expression == null ? Constants.OperandBase.Terminal : new InexactMatching.InexactMatch((Expression2)expression, target);
+        }
+
+        /// <summary>
+        /// Whether an implicit reference conversion takes source to target: for a type parameter
+        /// source the type-parameter rules (and, with referenceOnly, a source known to be a
+        /// reference type), for any other source the reference rules of AreEquivalent2.
+        /// </summary>
+        private static bool HasImplicitOperator(object sourceType, object targetType, bool referenceOnly)
+        {
+            TypeInfo source = (TypeInfo)sourceType;
+            if (source.Kind == deAGXGyztDnnCg6w7SE.TypeKind.TypeParameter)
+                return ResolveMatch(null, source, targetType) != null && (!referenceOnly || TypeInfo.IsReferenceType(source));
+            return AreEquivalent2(source, targetType);
         }
 
         /// <summary>
@@ -195,11 +231,19 @@ namespace BindingSupport
         }
 
         /// <summary>
-        /// The standard explicit conversion: any implicit conversion, or an explicit numeric one.
+        /// The standard explicit conversion: any implicit conversion, an explicit numeric one, or
+        /// (from anything but the null type) an explicit reference or unboxing conversion, which
+        /// the run time checks.
         /// </summary>
         private static Expression2 TryEmitStandardConversion(object options, object expression, object targetType, SourceLocation location)
         {
-            return ResolveCore(options, expression, targetType, location, true) ?? BuildExpression(options, expression, targetType);
+            Expression2 result = ResolveCore(options, expression, targetType, location, true) ?? BuildExpression(options, expression, targetType);
+            if (result != null)
+                return result;
+            TypeInfo sourceType = ((Expression2)expression).Type;
+            if (sourceType.TypeCode() == FieldDescriptor.FieldTypeCode.Null)
+                return null;
+            return CompareCore(expression, sourceType, targetType);
         }
 
         /// <summary>
@@ -219,7 +263,7 @@ namespace BindingSupport
         /// </summary>
         private static Expression2 TryEmitUserDefinedConversion(object options, object expression, object targetType, SourceLocation location)
         {
-            return FindUserConversion(expression, ((Expression2)expression).Type, targetType);
+            return null;
         }
     }
 }

@@ -717,17 +717,18 @@ namespace DQt3pIdq8jZQtE08W4t
 
         /// <summary>
         /// Closes the innermost branch: marks its end label, where the null path and the normal
-        /// path meet. A non-null resultType (a value type other than the method's return type)
-        /// has the value boxed there.
+        /// path meet. With a non-null resultType (the nullable type a value type read through the
+        /// branch is lifted to) the normal path first wraps its value in it; the null path has
+        /// pushed that type's default already.
         /// </summary>
         public void PopBranch(TypeInfo resultType)
         {
             CodeGeneration.Emit.BranchState branch = branches.Pop();
-            generator.MarkLabel(branch.GetEndLabel());
             if (resultType != null)
             {
-                generator.Emit(OpCodes.Box, resultType.GetRuntimeType());
+                RoPW0xsPgn(OpCodes.Newobj, ReflectionHelpers.BindingHelpers.CastToExpression(resultType));
             }
+            generator.MarkLabel(branch.GetEndLabel());
         }
 
         // ---- debug information ----

@@ -1,8 +1,8 @@
 /*
- * An implicit reference conversion that the runtime needs no check for: the value is emitted as it
- * is and takes the target type. For an interface target it is marked so that emission knows the
- * object is used through the interface; a type-parameter value is boxed (a no-op for a reference
- * type argument) so that it is an object reference.
+ * A reference conversion checked at run time (a class cast): the value is emitted and castclass
+ * to the target type, which throws InvalidCastException for an object of another type. A value of
+ * a type parameter is boxed first; a target type parameter takes unbox.any instead of castclass;
+ * a boxed type-parameter value needs no castclass unless the cast is forced (to an interface).
  */
 using System.Reflection.Emit;
 using Descriptors2;
@@ -14,16 +14,16 @@ namespace ExactMatching
     public class ExactMatch : Expression2
     {
         private readonly Expression2 child;
-        private readonly bool toInterface;
+        private readonly bool forced;
 
         public ExactMatch(Expression2 child, TypeInfo type) : this(child, type, false)
         {
         }
 
-        public ExactMatch(Expression2 child, TypeInfo type, bool toInterface)
+        public ExactMatch(Expression2 child, TypeInfo type, bool forced)
         {
             this.child = child;
-            this.toInterface = toInterface;
+            this.forced = forced;
             Type = type;
             location = child.GetLocation();
             State = EmitState.Value;
@@ -32,10 +32,21 @@ namespace ExactMatching
         public override void Emit(ILWriter writer)
         {
             child.Emit(writer);
-            if (toInterface || child.Type.IsGenericParameter())
+            bool generic = child.Type.IsGenericParameter();
+            if (generic)
             {
                 writer.Emit(OpCodes.Box, child.Type);
             }
+            if (Type.IsGenericParameter())
+            {
+                writer.Emit(OpCodes.Unbox_Any, Type);
+                return;
+            }
+            if (generic && !forced)
+            {
+                return;
+            }
+            writer.Emit(OpCodes.Castclass, Type);
         }
     }
 }

@@ -224,7 +224,27 @@ namespace O1ijN5Tl4jIwuC7wf63
             return result.Count == 0 ? null : result;
         }
 
-        public static IList<ArrayNode> FindBindings(TypeInfo type, BindingMode mode, bool declaredOnly) => CollectNodes(type, mode, declaredOnly);
+        /// <summary>
+        /// The indexers of the type and, unless declaredOnly, of its bases: the properties whose
+        /// accessors take index parameters (what an element access on a value of the type can go
+        /// to). Null when there are none.
+        /// </summary>
+        public static IList<ArrayNode> FindBindings(TypeInfo type, BindingMode mode, bool declaredOnly)
+        {
+            IList<ArrayNode> members = CollectNodes(type, mode, declaredOnly);
+            if (members == null)
+                return null;
+            List<ArrayNode> result = new List<ArrayNode>();
+            foreach (ArrayNode member in members)
+            {
+                G5WFhI1Chw2tshDRqQK.PropertyDefinition property = member as G5WFhI1Chw2tshDRqQK.PropertyDefinition;
+                if (property == null)
+                    continue;
+                if (property.HasGetter() ? property.Get.GetParameters().GetCount() > 0 : property.HasSetter() && property.Set.GetParameters().GetCount() > 1)
+                    result.Add(member);
+            }
+            return result.Count == 0 ? null : result;
+        }
 
         /// <summary>
         /// The user-defined operators of a kind on the type and, unless declaredOnly, on its

@@ -92,8 +92,9 @@ namespace Statements
         }
 
         /// <summary>
-        /// The target stores the source: a field, a property, a hoisted temporary, a local
-        /// temporary, or any other target through its Assign (the discard pops the value).
+        /// The target stores the source: a field, a property, a hoisted temporary, an array
+        /// element, an indexer, a local temporary, or any other target through its Assign (the
+        /// discard pops the value).
         /// </summary>
         protected void EmitAssignment(ILWriter writer, bool leaveCopy)
         {
@@ -113,6 +114,18 @@ namespace Statements
             if (hoisted != null)
             {
                 hoisted.EmitAssign(writer, Inner, leaveCopy, false);
+                return;
+            }
+            App.Lookup.Continuation element = Component as App.Lookup.Continuation;
+            if (element != null)
+            {
+                element.EmitAssign(writer, Inner, leaveCopy, false);
+                return;
+            }
+            App.Lookup.Enumerator2 indexer = Component as App.Lookup.Enumerator2;
+            if (indexer != null)
+            {
+                indexer.EmitAssign(writer, Inner, leaveCopy, false);
                 return;
             }
             Binding.Binder temporary = Component as Binding.Binder;

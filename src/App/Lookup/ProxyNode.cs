@@ -22,7 +22,7 @@ using Visitation2;
 
 namespace App.Lookup
 {
-    public class ProxyNode : Expression2
+    public partial class ProxyNode : Expression2
     {
         public NodeList Context;
 
@@ -87,7 +87,7 @@ namespace App.Lookup
                 return null;
             }
 
-            if (CachedType.IsDelegate())
+            if (CachedType.IsArray())
             {
                 Continuation continuation = new Continuation(this, Location);
                 continuation.SetStrict(Strict);
@@ -100,7 +100,7 @@ namespace App.Lookup
                 return continuation;
             }
 
-            if (CachedType.IsDynamic())
+            if (CachedType.IsPointer())
             {
                 return Inner.Bind(options, CachedType, Context);
             }

@@ -1,0 +1,122 @@
+// Array elements read and written through the element access node, values boxed and unboxed,
+// and a reference cast checked at run time: each built through the compiler's nodes, emitted
+// into a DynamicMethod and run.
+using System;
+using System.Reflection.Emit;
+using App.Lookup;
+using ArrayTypeProxies;
+using Ast;
+using BindingSupport;
+using Compilation;
+using Context;
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using Trees2;
+using Xunit;
+using Code = FieldDescriptor.FieldTypeCode;
+using Kind = deAGXGyztDnnCg6w7SE.TypeKind;
+
+namespace DevConsoleLoader.Tests.C3
+{
+    public class ElementAccessTests
+    {
+        static readonly TypeInfo IntType = new TypeInfo(null, Kind.Struct, Code.Int32, typeof(int));
+        static readonly TypeInfo LongType = new TypeInfo(null, Kind.Struct, Code.Int64, typeof(long));
+        static readonly TypeInfo ObjectType = new TypeInfo(null, Kind.Class, Code.Object, typeof(object));
+        static readonly TypeInfo StringType = new TypeInfo(null, Kind.Class, Code.String, typeof(string));
+
+        static OptionSet Options()
+        {
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
+            Pipeline.Stages.PipelineStage stage = module.GetStage();
+            stage.Int = IntType;
+            stage.UInt = new TypeInfo(null, Kind.Struct, Code.UInt32, typeof(uint));
+            stage.Long = LongType;
+            stage.ULong = new TypeInfo(null, Kind.Struct, Code.UInt64, typeof(ulong));
+            return new OptionSet(module);
+        }
+
+        // The method's argument, as a node of the given type.
+        class Argument : Expression2
+        {
+            public Argument(TypeInfo type)
+            {
+                Type = type;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                writer.Emit(OpCodes.Ldarg_0);
+            }
+        }
+
+        static Func<TArg, TResult> Compile<TArg, TResult>(Action<ILWriter> body)
+        {
+            DynamicMethod method = new DynamicMethod("c3", typeof(TResult), new[] { typeof(TArg) });
+            ILGenerator il = method.GetILGenerator();
+            body(new ILWriter(null, il, null, null));
+            il.Emit(OpCodes.Ret);
+            return (Func<TArg, TResult>)method.CreateDelegate(typeof(Func<TArg, TResult>));
+        }
+
+        static ProxyNode Element(TypeInfo arrayType, Expression2 index)
+        {
+            NodeList indexes = new NodeList(1);
+            indexes.Add(new ListItem(index));
+            return new ProxyNode(new Argument(arrayType), indexes, SourceLocation.Null);
+        }
+
+        [Fact]
+        public void ArrayElementIsWrittenThenRead()
+        {
+            OptionSet options = Options();
+            TypeInfo arrayType = new ArrayTypeProxy(null, IntType, 1);
+            // a[1L] = 7 (a long index is cast to a native int), then a[2] is the result.
+            Expression2 store = new Indexing.IndexNode(Element(arrayType, new A0LKVwjnHfDp1L4Dg8q.Int64Constant(LongType, 1, SourceLocation.Null)), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 7, SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            Expression2 load = Element(arrayType, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 2, SourceLocation.Null)).Resolve(options);
+            Assert.IsType<Continuation>(load);
+            Assert.Same(IntType, load.Type);
+            Func<int[], int> run = Compile<int[], int>(writer =>
+            {
+                ((Visitors2.BaseHandler)store).EmitStatement(writer);
+                load.Emit(writer);
+            });
+            int[] array = { 10, 20, 30 };
+            Assert.Equal(30, run(array));
+            Assert.Equal(new[] { 10, 7, 30 }, array);
+            Assert.Throws<IndexOutOfRangeException>(() => run(new int[2]));
+        }
+
+        [Fact]
+        public void WrongNumberOfIndexesFailsToResolve()
+        {
+            NodeList indexes = new NodeList(2);
+            indexes.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 0, SourceLocation.Null)));
+            indexes.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 0, SourceLocation.Null)));
+            Assert.Null(new ProxyNode(new Argument(new ArrayTypeProxy(null, IntType, 1)), indexes, SourceLocation.Null).Resolve(Options()));
+        }
+
+        [Fact]
+        public void ValueIsBoxedAndUnboxed()
+        {
+            OptionSet options = Options();
+            Expression2 boxed = ExpressionBuilder.Convert(options, new Argument(IntType), ObjectType, SourceLocation.Null);
+            Assert.Same(ObjectType, boxed.Type);
+            Assert.Equal(5, Compile<int, object>(boxed.Emit)(5));
+            Expression2 unboxed = ExpressionBuilder.EmitConversion(options, new Argument(ObjectType), IntType, SourceLocation.Null);
+            Func<object, int> unbox = Compile<object, int>(unboxed.Emit);
+            Assert.Equal(42, unbox(42));
+            Assert.Throws<InvalidCastException>(() => unbox(42L));
+        }
+
+        [Fact]
+        public void ReferenceCastIsCheckedWhenRun()
+        {
+            Expression2 cast = ExpressionBuilder.EmitConversion(Options(), new Argument(ObjectType), StringType, SourceLocation.Null);
+            Func<object, string> run = Compile<object, string>(cast.Emit);
+            Assert.Equal("text", run("text"));
+            Assert.Throws<InvalidCastException>(() => run(5));
+        }
+    }
+}
