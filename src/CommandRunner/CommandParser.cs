@@ -4,7 +4,8 @@
  * source file. The options: -out:file (the assembly written), -r:a,b or -reference:a,b (referenced
  * assemblies), -unsafe[+|-], -optimize[+|-] (-o), -nostdlib[+|-], -warn:n (-w:n, the warning
  * level), -langversion:n (the language level the newer constructs are checked against) and
- * -codepage:n (the encoding the sources are read in). An option it does not know, a value it
+ * -codepage:n (the encoding the sources are read in), -doc:file (the documentation file written
+ * from the members' documentation). An option it does not know, a value it
  * can't read, or no source file at all is reported on the output and gives no settings.
  */
 using System;
@@ -95,6 +96,13 @@ namespace CommandRunner
                     break;
                 }
                 settings.References.AddRange(value.Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries));
+                return true;
+            case "doc":
+                if (string.IsNullOrEmpty(value))
+                {
+                    break;
+                }
+                settings.DocumentationFile = value;
                 return true;
             case "unsafe":
                 if (value != null)

@@ -30,6 +30,11 @@ namespace Diagnostics.Reporting
         public Encoding Encoding = Encoding.UTF8;
 
         /// <summary>
+        /// Where the documentation file is written (-doc:file); null when none is asked for.
+        /// </summary>
+        public string DocumentationFile;
+
+        /// <summary>
         /// Unsafe code is allowed; off unless asked for.
         /// </summary>
         public bool Unsafe;
