@@ -118,17 +118,21 @@ namespace ArgumentLexing
         public bool p1LGK6ukxe;
         public bool Xk7GtPHDNy;
 
-        public ArgumentLexer(BufferedStreamReader input, ResourceNode file, HashState session, DiagnosticSink report)
+        /// <summary>
+        /// A lexer over one source: input gives its text, file is the source's unit, compiler the
+        /// compilation (its core types type the literals), report takes the faults, and session
+        /// holds the tables the lexers of one compilation share.
+        /// </summary>
+        public ArgumentLexer(BufferedStreamReader input, ResourceNode file, Collections2.Binder compiler, DiagnosticSink report, HashState session)
         {
             reader = input;
             options = file;
-            factory = file.GetCompiler();
-            currentToken = file.SourceFile;
+            factory = compiler;
             errors = report;
             stringCache = session.Tables;
             buffer = session.KeyChars;
             digitBuffer = session.ValueChars;
-            mode = new ParseMode(session.Rules);
+            mode = new ParseMode();
             kind = -1;
             tempChars = new char[64];
             textBuilder = new System.Text.StringBuilder();

@@ -7,9 +7,5 @@ namespace DocumentTree
 {
     public abstract class ResourceNode : global::ApJBE7dUI6rwduyLZNQ.ArrayType
     {
-        /// <summary>
-        /// The source file this unit is read from; the tokenizer names it in its locations.
-        /// </summary>
-        public global::AssetPackaging.AssetEntry SourceFile;
     }
 }

@@ -1,37 +1,35 @@
 /*
- * A name or token as the tokenizer (ArgumentLexing.ArgumentLexer) hands it to the parser: its text
- * (null for punctuation) and the place it starts. HashState keeps the ones made for a session in
- * its Rules array so that later parses reuse them (ArgumentLexing.ParseMode hands them out).
+ * A name as the tokenizer read it (an identifier token's value): the text and the place it was
+ * written. The parser's reductions take the name from Value and the place from GetLocation
+ * (G1OReIexya and GetPosition are the same place under the names other reductions use).
+ * HashState keeps these in its Rules array.
  */
-using Context;
-
 namespace Hashing
 {
     public class ArgumentSpec
     {
-        private SourceLocation location;
+        public readonly string Value;
+        private readonly Context.SourceLocation location;
 
-        public string Value { get; private set; }
-
-        public SourceLocation GetLocation()
-        {
-            return location;
-        }
-
-        public SourceLocation G1OReIexya()
-        {
-            return location;
-        }
-
-        public SourceLocation GetPosition()
-        {
-            return location;
-        }
-
-        internal void Set(string value, SourceLocation location)
+        public ArgumentSpec(string value, Context.SourceLocation location)
         {
             Value = value;
             this.location = location;
+        }
+
+        public Context.SourceLocation GetLocation()
+        {
+            return location;
+        }
+
+        public Context.SourceLocation G1OReIexya()
+        {
+            return location;
+        }
+
+        public Context.SourceLocation GetPosition()
+        {
+            return location;
         }
     }
 }

@@ -24,25 +24,11 @@ namespace DevConsoleLoader.Tests.C7
             }
         }
 
-        class SourceUnit : DocumentTree.ResourceNode
-        {
-            public SourceUnit(Metadata3.EmitContext module)
-            {
-                this.module = module;
-            }
-
-            public override System.AttributeTargets GetAttributeTargets() => System.AttributeTargets.Assembly;
-
-            public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
-            {
-            }
-        }
-
         static List<KeyValuePair<int, object>> Lex(string text, Listener listener)
         {
             Sinks.DiagnosticSink sink = new Sinks.DiagnosticSink(listener);
             BufferedStreamReader reader = new BufferedStreamReader(new MemoryStream(Encoding.UTF8.GetBytes(text)), Encoding.UTF8, null);
-            ArgumentLexer lexer = new ArgumentLexer(reader, new SourceUnit(new Metadata3.EmitContext(null, null, sink)), new HashState(), sink);
+            ArgumentLexer lexer = new ArgumentLexer(reader, null, new Metadata3.EmitContext(null, null, sink), sink, new HashState());
             List<KeyValuePair<int, object>> tokens = new List<KeyValuePair<int, object>>();
             int code;
             while (lexer.FVUa6EU2NbJ() && (code = lexer.nG7a6xTK3Hc()) != 257)
