@@ -222,9 +222,16 @@ namespace Checksums
 			return LihWrgMHvn != null;
 		}
 
+		// The type resolution a subclass may extend (a hoisted field maps its type through the
+		// importer of its storey).
+		protected virtual bool CanLoadHost()
+		{
+			return ResolveMemberType();
+		}
+
 		public virtual bool DefineMembers()
 		{
-			if (!ResolveMemberType())
+			if (!CanLoadHost())
 			{
 				return false;
 			}

@@ -177,7 +177,7 @@ namespace EntityMerge
             bool hasInterface = false;
             // Seeds the target with NiO4qtMor7T before any entry is looked at. Accepted entries
             // are later passed to the same method.
-            target.jXoagfuD5O1(context.HhBaotKT1xM().WQja61UN5vD().G7lnXCPPq9().NiO4qtMor7T);
+            target.jXoagfuD5O1(context.GetCursor().WQja61UN5vD().G7lnXCPPq9().NiO4qtMor7T);
 
             for (var index = 0; index < entries.Count; index++)
             {
@@ -189,7 +189,7 @@ namespace EntityMerge
                     target.sXezJP93up(target.Flags() | ((Visitors4.PlaceholderVisitor)(object)entry).Handler());
                     if (target.IsExpanded())
                     {
-                        target.jXoagfuD5O1(context.HhBaotKT1xM().WQja61UN5vD().G7lnXCPPq9().pBA4qUbktL1);
+                        target.jXoagfuD5O1(context.GetCursor().WQja61UN5vD().G7lnXCPPq9().pBA4qUbktL1);
                     }
 
                     entries[index] = null;
@@ -207,18 +207,18 @@ namespace EntityMerge
                 // is above zero.
                 if (resolved.ahua6BB3Rod() > 0 && ((TypeResolution.ConstructedType)(object)resolved).ContainsUnresolvedType())
                 {
-                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(1968, entry.m7vyGV3LWM(),
+                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(1968, entry.m7vyGV3LWM(),
                         Messages.StringTable.XXj41KveaYT(128372), resolved.VjeaM38mrsI());
                     continue;
                 }
 
                 // This branch has no continue, so the type is still checked below. The diagnostic
                 // uses the processor's location, not the entry's.
-                if (!context.otqaoqdLy6d().Ve18GRh5m7(resolved))
+                if (!context.GetStringTable().Ve18GRh5m7(resolved))
                 {
-                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(resolved);
-                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(703, location,
-                        Messages.StringTable.XXj41KveaYT(128466), resolved.VjeaM38mrsI(), context.VjeaM38mrsI());
+                    context.GetCursor().WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(resolved);
+                    context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(703, location,
+                        Messages.StringTable.XXj41KveaYT(128466), resolved.VjeaM38mrsI(), context.GetName());
                 }
 
                 // These types only set hasInterface and are never passed to jXoagfuD5O1 at the end
@@ -227,7 +227,7 @@ namespace EntityMerge
                 {
                     if (!target.JmHaqcaPcqO(resolved))
                     {
-                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
+                        context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(128628), resolved.VjeaM38mrsI(), span.zrD8sYEBXN);
                     }
 
@@ -246,7 +246,7 @@ namespace EntityMerge
                     }
                     else if (collected.Contains(node))
                     {
-                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
+                        context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(128628), resolved.VjeaM38mrsI(), span.zrD8sYEBXN);
                         continue;
                     }
@@ -262,7 +262,7 @@ namespace EntityMerge
                     DNSL3I6YNCPckk6vM2G.CallNode call = node.AMN4uXapeNY() as DNSL3I6YNCPckk6vM2G.CallNode;
                     if (call != null && !call.DQxo3YafGO(context))
                     {
-                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(454, entry.m7vyGV3LWM(),
+                        context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(454, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(128734), node.GetName(), owner.VjeaM38mrsI());
                         continue;
                     }
@@ -315,7 +315,7 @@ namespace EntityMerge
                     // Expanded nodes report 456 and are left out of the collected list.
                     if (node.IsExpanded())
                     {
-                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().h494BMUOpMm(456, entry.m7vyGV3LWM(),
+                        context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(456, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(128850), node.GetName(), owner.VjeaM38mrsI());
                         continue;
                     }
@@ -326,13 +326,13 @@ namespace EntityMerge
 
                 if (hasInterface || target.IsActive())
                 {
-                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(406, entry.m7vyGV3LWM(),
+                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(406, entry.m7vyGV3LWM(),
                         Messages.StringTable.XXj41KveaYT(129046), resolved.VjeaM38mrsI());
                 }
 
                 if (target.IsExpanded() || target.IsSelected())
                 {
-                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(450, entry.m7vyGV3LWM(),
+                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(450, entry.m7vyGV3LWM(),
                         Messages.StringTable.XXj41KveaYT(129346), resolved.VjeaM38mrsI());
                 }
 
@@ -341,18 +341,18 @@ namespace EntityMerge
                 // all of these are skipped. Any other code falls through to the checks below.
                 switch (typeCode)
                 {
-                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Object:
-                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.ValueType:
-                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Enum:
-                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Delegate:
-                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.MulticastDelegate:
-                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Array:
-                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(702, entry.m7vyGV3LWM(),
+                    case FieldDescriptor.FieldTypeCode.Object:
+                    case FieldDescriptor.FieldTypeCode.ValueType:
+                    case FieldDescriptor.FieldTypeCode.Enum:
+                    case FieldDescriptor.FieldTypeCode.Delegate:
+                    case FieldDescriptor.FieldTypeCode.MulticastDelegate:
+                    case FieldDescriptor.FieldTypeCode.Array:
+                        context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(702, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(129518), resolved.VjeaM38mrsI());
                         continue;
 
-                    case n6MksB2BatufYlATurg.FieldDescriptor.FieldTypeCode.Dynamic:
-                        context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().t754Bqt9pBo(1967, entry.m7vyGV3LWM(),
+                    case FieldDescriptor.FieldTypeCode.Dynamic:
+                        context.GetCursor().WQja61UN5vD().O2unWMou62().t754Bqt9pBo(1967, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(129606));
                         continue;
                 }
@@ -360,7 +360,7 @@ namespace EntityMerge
                 // Reports 701 at the processor's location, not the entry's, and skips the type.
                 if (resolved.ln84ak3yTuK() || !resolved.YlP4aRMsmrR())
                 {
-                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(701, location,
+                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(701, location,
                         Messages.StringTable.XXj41KveaYT(129688), resolved.VjeaM38mrsI());
                     continue;
                 }
@@ -368,7 +368,7 @@ namespace EntityMerge
                 // Reports 717, but the type is still added below.
                 if (resolved.Cwo0KLkCE7())
                 {
-                    context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(717, entry.m7vyGV3LWM(),
+                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(717, entry.m7vyGV3LWM(),
                         Messages.StringTable.XXj41KveaYT(129904), resolved.VjeaM38mrsI());
                 }
 
@@ -391,7 +391,7 @@ namespace EntityMerge
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void ReportOrphans(hgb86JoUD9vGxfuxEGe.DiagnosticSink sink)
+        public void ReportOrphans(Sinks.DiagnosticSink sink)
         {
             // Null placeholder slots are skipped. For each remaining entry whose Type fails
             // ojL0dB1h9b(), the Type is passed to BbP4BXOnDa0 and then 3024 is reported at the

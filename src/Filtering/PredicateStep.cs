@@ -4,6 +4,8 @@
  */
 using System.Runtime.CompilerServices;
 using Data.Options;
+using kQ6lLEiph6qBvDDEKMl;
+using P228XmisICvLpRiCwRd;
 
 namespace Filtering
 {

@@ -49,7 +49,7 @@ namespace Loading
             module.l5X45lVf2kt(new List<Assembly> { assembly });
             if (coreLibrary)
             {
-                FillLazyCoreTypes();
+                FillCoreTypes(assembly);
             }
         }
 
@@ -376,11 +376,13 @@ namespace Loading
             stage.NiO4qtMor7T = stage.Object;
             stage.StageNodeA = stage.Object;
             stage.ValueType = Builtin(core, typeof(ValueType), FieldTypeCode.ValueType, TypeKind.Class);
+            stage.pBA4qUbktL1 = stage.ValueType;
             stage.EnumType = Builtin(core, typeof(Enum), FieldTypeCode.Enum, TypeKind.Class);
             stage.ArrayBaseType = Builtin(core, typeof(Array), FieldTypeCode.Array, TypeKind.Class);
             stage.FunctionType = Builtin(core, typeof(Delegate), FieldTypeCode.Delegate, TypeKind.Class);
             stage.StageNodeT = Builtin(core, typeof(MulticastDelegate), FieldTypeCode.MulticastDelegate, TypeKind.Class);
             stage.Void = Builtin(core, typeof(void), FieldTypeCode.Void, TypeKind.Void);
+            stage.HkO4KD7DopU = stage.Void;
             stage.Boolean = Builtin(core, typeof(bool), FieldTypeCode.Boolean, TypeKind.Struct);
             stage.Char = Builtin(core, typeof(char), FieldTypeCode.Char, TypeKind.Struct);
             stage.SByte = Builtin(core, typeof(sbyte), FieldTypeCode.SByte, TypeKind.Struct);
@@ -388,6 +390,7 @@ namespace Loading
             stage.Short = Builtin(core, typeof(short), FieldTypeCode.Int16, TypeKind.Struct);
             stage.UShort = Builtin(core, typeof(ushort), FieldTypeCode.UInt16, TypeKind.Struct);
             stage.Int32 = Builtin(core, typeof(int), FieldTypeCode.Int32, TypeKind.Struct);
+            stage.TkN4K4He9Ca = stage.Int32;
             stage.UInt = Builtin(core, typeof(uint), FieldTypeCode.UInt32, TypeKind.Struct);
             stage.Long = Builtin(core, typeof(long), FieldTypeCode.Int64, TypeKind.Struct);
             stage.ULong = Builtin(core, typeof(ulong), FieldTypeCode.UInt64, TypeKind.Struct);
@@ -401,6 +404,7 @@ namespace Loading
             stage.FUE4Kln6Co9 = stringType;
             Builtin(core, typeof(Type), FieldTypeCode.Type, TypeKind.Class);
             stage.ReleaseType = Builtin(core, typeof(IDisposable), FieldTypeCode.Disposable, TypeKind.Interface);
+            stage.h6S4KXpChm4 = stage.ReleaseType;
         }
 
         private FieldDescriptor Builtin(Assembly core, Type runtimeType, FieldTypeCode code, TypeKind kind)
@@ -416,12 +420,17 @@ namespace Loading
         }
 
         /// <summary>
-        /// The core types that may be missing from the core library are looked up by name when
+        /// The core types that are no built-in types: the untyped collection interfaces, taken
+        /// from the imported library; those that may be missing from it are looked up by name when
         /// first used.
         /// </summary>
-        private void FillLazyCoreTypes()
+        private void FillCoreTypes(Assembly library)
         {
             CoreTypes core = module.G7lnXCPPq9();
+            core.NAo4KHVou6r = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerable).FullName));
+            core.RJ04K9HKhE5 = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerator).FullName));
+            core.Cxv4K0lR5jT = Lazy(typeof(IEnumerable<>), TypeKind.Interface);
+            core.InM4KcUSAEC = Lazy(typeof(IEnumerator<>), TypeKind.Interface);
             core.Nullable = Lazy(typeof(Nullable<>), TypeKind.Struct);
             core.AsyncStateMachine = Lazy(typeof(System.Runtime.CompilerServices.IAsyncStateMachine), TypeKind.Interface);
             core.NotifyCompletion = Lazy(typeof(System.Runtime.CompilerServices.INotifyCompletion), TypeKind.Interface);

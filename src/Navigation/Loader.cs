@@ -7,7 +7,7 @@ namespace Navigation {
 	public class
 		NodeView:
 
-		mDvI0T37XgQ8ipJaN4f.ConstructorBuilder2 {
+		Naming.ConstructorBuilder2 {
 		protected Metadata.Importers.TypeImporter host;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -27,6 +27,10 @@ namespace Navigation {
 		}
 
 		public sealed class HostRule: AttributeRecords.AccessorMethod {
+			public HostRule(NodeView owner, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, string name, ItemRegistry.ItemCollection attributes, Context.SourceLocation location)
+				: base(owner, type, modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(name, location), attributes) {
+			}
+
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			protected override bool CanLoadHost() {
 				if(base.CanLoadHost()) {

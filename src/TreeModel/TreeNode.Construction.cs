@@ -63,5 +63,18 @@ namespace TreeModel
         {
             return LinksContain(target);
         }
+
+        /// <summary>
+        /// Adds an interface constraint; false when the parameter has that interface already.
+        /// </summary>
+        public new bool JmHaqcaPcqO(TypeInfo iface)
+        {
+            if (ChildList != null && ChildList.Contains(iface))
+            {
+                return false;
+            }
+            base.JmHaqcaPcqO(iface);
+            return true;
+        }
     }
 }
