@@ -1,7 +1,7 @@
 /*
  * The reflection object of a type as a value (what typeof gives), for the expression trees and
  * calls that name the type they work on: a conversion's target, a constant's type, an object
- * creation's type.
+ * creation's type. It is a value of type System.Type.
  */
 using Context;
 using Descriptors2;
@@ -17,6 +17,13 @@ namespace ArgumentWrappers
         {
             this.target = target;
             this.location = location;
+        }
+
+        protected override Expression2 ResolveNode(Data.Options.OptionSet options)
+        {
+            type = options.GetCursor().CoreTypes.SystemType;
+            state = EmitState.Value;
+            return this;
         }
 
         /// <summary>

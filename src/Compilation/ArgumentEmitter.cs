@@ -1,7 +1,8 @@
 /*
  * The reflection object of a method as a value, for expression trees that name the method they
  * call: it loads the method token and turns it into the method's MethodInfo (the ConstructorInfo
- * of a constructor). A method of a generic type is found through its declaring type's token too.
+ * of a constructor), and it is a value of that reflection type. A method of a generic type is
+ * found through its declaring type's token too.
  */
 using Context;
 using Metadata2;
@@ -17,6 +18,14 @@ namespace Compilation
         {
             this.method = method;
             this.location = location;
+        }
+
+        protected override Expression2 ResolveNode(Data.Options.OptionSet options)
+        {
+            Metadata3.CoreTypes types = options.GetCursor().CoreTypes;
+            type = (method.GetInfo() is System.Reflection.ConstructorInfo ? types.ConstructorInfoType : types.MethodInfoType).GetOrResolveTarget();
+            state = EmitState.Value;
+            return this;
         }
 
         public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)

@@ -402,7 +402,9 @@ namespace Loading
             FieldDescriptor stringType = Builtin(core, typeof(string), FieldTypeCode.String, TypeKind.Class);
             stage.String = stringType;
             stage.FUE4Kln6Co9 = stringType;
-            Builtin(core, typeof(Type), FieldTypeCode.Type, TypeKind.Class);
+            stage.SystemType = Builtin(core, typeof(Type), FieldTypeCode.Type, TypeKind.Class);
+            stage.MethodInfoType = Lazy(typeof(MethodInfo), TypeKind.Class);
+            stage.ConstructorInfoType = Lazy(typeof(ConstructorInfo), TypeKind.Class);
             stage.ReleaseType = Builtin(core, typeof(IDisposable), FieldTypeCode.Disposable, TypeKind.Interface);
             stage.h6S4KXpChm4 = stage.ReleaseType;
         }

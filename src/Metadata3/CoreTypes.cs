@@ -51,6 +51,14 @@ namespace Metadata3
         public TypeInfo FuncType;
 
         /// <summary>
+        /// System.Type, the type of a typeof value, and the reflection types of a method and of a
+        /// constructor taken as a value (expression trees name the members they call by them).
+        /// </summary>
+        public TypeInfo SystemType;
+        public Resolution3.LazySymbol MethodInfoType;
+        public Resolution3.LazySymbol ConstructorInfoType;
+
+        /// <summary>
         /// Types that may be missing from the referenced core library (async builders and
         /// interfaces, formattable strings...): looked up by name on first use.
         /// </summary>
