@@ -377,12 +377,14 @@ namespace Loading
             stage.StageNodeA = stage.Object;
             stage.ValueType = Builtin(core, typeof(ValueType), FieldTypeCode.ValueType, TypeKind.Class);
             stage.pBA4qUbktL1 = stage.ValueType;
+            stage.StageNodeB = stage.ValueType;
             stage.EnumType = Builtin(core, typeof(Enum), FieldTypeCode.Enum, TypeKind.Class);
             stage.ArrayBaseType = Builtin(core, typeof(Array), FieldTypeCode.Array, TypeKind.Class);
             stage.FunctionType = Builtin(core, typeof(Delegate), FieldTypeCode.Delegate, TypeKind.Class);
             stage.StageNodeT = Builtin(core, typeof(MulticastDelegate), FieldTypeCode.MulticastDelegate, TypeKind.Class);
             stage.Void = Builtin(core, typeof(void), FieldTypeCode.Void, TypeKind.Void);
             stage.HkO4KD7DopU = stage.Void;
+            stage.StageNodeU = stage.Void;
             stage.Boolean = Builtin(core, typeof(bool), FieldTypeCode.Boolean, TypeKind.Struct);
             stage.Char = Builtin(core, typeof(char), FieldTypeCode.Char, TypeKind.Struct);
             stage.SByte = Builtin(core, typeof(sbyte), FieldTypeCode.SByte, TypeKind.Struct);
@@ -429,6 +431,15 @@ namespace Loading
             CoreTypes core = module.G7lnXCPPq9();
             core.NAo4KHVou6r = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerable).FullName));
             core.RJ04K9HKhE5 = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerator).FullName));
+            core.ActionType = GxG44xrI9t0(library.GetType(typeof(Action).FullName));
+            core.FuncType = GxG44xrI9t0(library.GetType(typeof(Func<>).FullName));
+            Pipeline.Stages.PipelineStage stage = module.GetStage();
+            stage.StageNodeAe = GxG44xrI9t0(library.GetType(typeof(Exception).FullName));
+            // The type of null and dynamic are the compiler's own; dynamic is object at run time.
+            stage.NullType = new FieldDescriptor(TypeKind.InternalCompilerType, string.Empty, string.Empty, FieldTypeCode.Null);
+            FieldDescriptor dynamicType = new FieldDescriptor(TypeKind.InternalCompilerType, string.Empty, string.Empty, FieldTypeCode.Dynamic);
+            dynamicType.CopyFrom(stage.Object);
+            stage.DynamicType = dynamicType;
             core.Cxv4K0lR5jT = Lazy(typeof(IEnumerable<>), TypeKind.Interface);
             core.InM4KcUSAEC = Lazy(typeof(IEnumerator<>), TypeKind.Interface);
             core.Nullable = Lazy(typeof(Nullable<>), TypeKind.Struct);
@@ -439,6 +450,10 @@ namespace Loading
             core.TaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder), TypeKind.Struct);
             core.GenericTaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder<>), TypeKind.Struct);
             core.Task = Lazy(typeof(System.Threading.Tasks.Task), TypeKind.Class);
+            core.umg4Kuup0Aj = Lazy(typeof(IAsyncResult), TypeKind.Interface);
+            core.k1x4K2HZ2Qj = Lazy(typeof(AsyncCallback), TypeKind.Delegate);
+            core.OC04K7KOf07 = Lazy(typeof(NotSupportedException), TypeKind.Class);
+            core.NIl4MZstDpi = Lazy(typeof(FormattableString), TypeKind.Class);
             Type[] tuples = { typeof(ValueTuple<>), typeof(ValueTuple<,>), typeof(ValueTuple<,,>), typeof(ValueTuple<,,,>), typeof(ValueTuple<,,,,>), typeof(ValueTuple<,,,,,>), typeof(ValueTuple<,,,,,,>) };
             for (int i = 0; i < tuples.Length; i++)
             {
