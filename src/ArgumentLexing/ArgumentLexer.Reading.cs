@@ -1,7 +1,8 @@
 /*
  * The part of ArgumentLexer that the other files call but do not hold: the constructor, the token
  * scanner ReadTrackedChar (names and keywords, numbers with their suffixes, strings and characters
- * with their escapes, comments and operators, each token's value), the preprocessing directives
+ * with their escapes, interpolated strings, comments and operators, each token's value), the
+ * preprocessing directives
  * (#if, #elif, #else, #endif, #region, #endregion, #define, #undef, #error, #warning, #pragma,
  * #line), the documentation comment buffer, keyword and directive lookup, and the names the parser
  * (Scripting.Runtime.StackMachine) reads the lexer through. Token codes are the parser's.
@@ -34,6 +35,8 @@ namespace ArgumentLexing
         private const int TokenLastQuery = 357;
         private const int TokenInterrNullable = 358;
         private const int TokenInterrOperator = 365;
+        private const int TokenInterpolatedString = 367;
+        private const int TokenInterpolatedStringEnd = 368;
         private const int TokenGet = 370;
         private const int TokenSet = 371;
         private const int TokenOpenBrace = 373;
@@ -133,6 +136,9 @@ namespace ArgumentLexing
             buffer = session.KeyChars;
             digitBuffer = session.ValueChars;
             mode = new ParseMode();
+            // Rows and columns count from 1; the column advances as each character is read.
+            lineNumber = 1;
+            position = 1;
             kind = -1;
             tempChars = new char[64];
             textBuilder = new System.Text.StringBuilder();
@@ -538,9 +544,40 @@ namespace ArgumentLexing
                         errors.Error(1646, at, string.Empty);
                         return TokenError;
                     }
+                    case '$':
+                    {
+                        if (Follows('"'))
+                        {
+                            return ReadInterpolatedString(false, at);
+                        }
+                        if (Follows('@'))
+                        {
+                            if (Follows('"'))
+                            {
+                                return ReadInterpolatedString(true, at);
+                            }
+                            errors.Error(1646, at, string.Empty);
+                            return TokenError;
+                        }
+                        break;
+                    }
                     case '{':
+                        if (tokenStart > 0)
+                        {
+                            tokenLength++;
+                        }
                         return TokenOpenBrace;
                     case '}':
+                        if (tokenStart > 0)
+                        {
+                            // The } closing an interpolated string's hole takes its text up again.
+                            if (tokenLength == 0)
+                            {
+                                tokenStart--;
+                                return ReadInterpolatedString(flagStack.Pop(), at);
+                            }
+                            tokenLength--;
+                        }
                         return TokenCloseBrace;
                     case '[':
                         return TokenOpenBracket;
@@ -834,6 +871,68 @@ namespace ArgumentLexing
             }
             parsedValue = new Literals.String.StringLiteral(Stage, new string(tempChars, 0, length), at);
             return TokenLiteral;
+        }
+
+        /// <summary>
+        /// The text of an interpolated string ($"..." or $@"...") up to its next hole (code 367,
+        /// the expression's tokens follow, and the } closing the hole reads on from there) or to
+        /// its end (code 368). {{ and }} stand for braces; the value is the text read.
+        /// </summary>
+        private int ReadInterpolatedString(bool verbatim, SourceLocation at)
+        {
+            int length = 0;
+            int code = TokenInterpolatedStringEnd;
+            while (true)
+            {
+                int c = ReadLogicalChar();
+                if (c == '"')
+                {
+                    if (!verbatim || !Follows('"'))
+                    {
+                        break;
+                    }
+                }
+                else if (c == '{')
+                {
+                    if (!Follows('{'))
+                    {
+                        if (flagStack == null)
+                        {
+                            flagStack = new Stack<bool>();
+                        }
+                        flagStack.Push(verbatim);
+                        tokenStart++;
+                        tokenLength = 0;
+                        code = TokenInterpolatedString;
+                        break;
+                    }
+                }
+                else if (c == '}')
+                {
+                    if (!Follows('}'))
+                    {
+                        errors.Error(8086, GetLocation(), string.Empty);
+                    }
+                }
+                else if (c == -1 || (!verbatim && IsNewLine(c)))
+                {
+                    errors.Error(verbatim ? 1039 : 1010, at, string.Empty);
+                    break;
+                }
+                else if (c == '\\' && !verbatim)
+                {
+                    int surrogate;
+                    c = ReadEscape(c, out surrogate);
+                    if (surrogate != 0)
+                    {
+                        AppendChar(ref length, c);
+                        c = surrogate;
+                    }
+                }
+                AppendChar(ref length, c);
+            }
+            parsedValue = new Literals.String.StringLiteral(Stage, new string(tempChars, 0, length), at);
+            return code;
         }
 
         /// <summary>
@@ -1405,7 +1504,7 @@ namespace ArgumentLexing
         }
 
         /// <summary>
-        /// #line n ["file"] numbers the next line n; #line default goes back to the real
+        /// #line n ["file"] numbers the next line n (the file name is not taken); #line default goes back to the real
         /// numbering; #line hidden is taken as it is.
         /// </summary>
         private void ReadLineDirective(SourceLocation at, int line)
@@ -1421,7 +1520,8 @@ namespace ArgumentLexing
                 int number;
                 if (int.TryParse(text.Substring(0, end), NumberStyles.None, InvariantFormat, out number) && number > 0)
                 {
-                    position = number - 1;
+                    // The directive's line break has been read: the next row is number.
+                    position = number;
                     return;
                 }
             }

@@ -162,6 +162,7 @@ internal partial class ArgumentLexer : LexerBase {
         indexStack = state.IndexStack;
         nestingLevel = state.NestingLevel;
         tokenStart = state.TokenStart;
+        tokenLength = state.TokenLength;
         flagStack = state.FlagStack;
         currentState = state.CurrentState;
         parsedValue = state.ParsedValue;

@@ -22,6 +22,7 @@ namespace ArgumentLexing
             public readonly Stack<int> IndexStack;
             public readonly int NestingLevel;
             public readonly int TokenStart;
+            public readonly int TokenLength;
             public readonly Stack<bool> FlagStack;
             public readonly int CurrentState;
             public readonly object ParsedValue;
@@ -41,6 +42,7 @@ namespace ArgumentLexing
                 }
                 NestingLevel = lexer.nestingLevel;
                 TokenStart = lexer.tokenStart;
+                TokenLength = lexer.tokenLength;
                 if (lexer.flagStack != null)
                 {
                     FlagStack = new Stack<bool>(lexer.flagStack.Reverse());

@@ -24,11 +24,12 @@ namespace DevConsoleLoader.Tests.C7
             }
         }
 
-        static List<KeyValuePair<int, object>> Lex(string text, Listener listener)
+        static List<KeyValuePair<int, object>> Lex(string text, Listener listener, int block = 0)
         {
             Sinks.DiagnosticSink sink = new Sinks.DiagnosticSink(listener);
             BufferedStreamReader reader = new BufferedStreamReader(new MemoryStream(Encoding.UTF8.GetBytes(text)), Encoding.UTF8, null);
             ArgumentLexer lexer = new ArgumentLexer(reader, null, new Metadata3.EmitContext(null, null, sink), sink, new HashState());
+            lexer.Line = block;
             List<KeyValuePair<int, object>> tokens = new List<KeyValuePair<int, object>>();
             int code;
             while (lexer.FVUa6EU2NbJ() && (code = lexer.nG7a6xTK3Hc()) != 257)
@@ -80,6 +81,7 @@ namespace DevConsoleLoader.Tests.C7
             Assert.Equal(new[] { "_count", "x1", "class", "ab", "ab", "_count" }, tokens.ConvertAll(t => ((ArgumentSpec)t.Value).Value));
             Assert.Same(((ArgumentSpec)tokens[0].Value).Value, ((ArgumentSpec)tokens[5].Value).Value);
             Assert.Equal(11, ((ArgumentSpec)tokens[2].Value).GetLocation().IZs43ypnZE0());
+            Assert.Equal(1, ((ArgumentSpec)tokens[2].Value).GetLocation().tu343vaqKUO());
             Assert.Empty(listener.Codes);
         }
 
@@ -93,6 +95,10 @@ namespace DevConsoleLoader.Tests.C7
             Assert.Equal('\n', Literal(tokens[2]));
             Assert.Equal('q', Literal(tokens[3]));
             Assert.Equal("\U0001F600", Literal(tokens[4]));
+            tokens = Lex("$\"a{b}c{{d}}\\n\"", listener);
+            Assert.Equal(new[] { 367, 424, 368 }, tokens.ConvertAll(t => t.Key));
+            Assert.Equal("a", ((ValueNode)tokens[0].Value).GetValue());
+            Assert.Equal("c{d}\n", ((ValueNode)tokens[2].Value).GetValue());
             Assert.Empty(listener.Codes);
         }
 
@@ -113,6 +119,10 @@ namespace DevConsoleLoader.Tests.C7
             var tokens = Lex("a += b >> 2 ?? c => d :: e // note\n List<int?> x; p < q; a?.b /* c */ !=", listener);
             Assert.Equal(new[] { 424, 411, 424, 401, 423, 419, 424, 344, 424, 397, 424,
                 424, 420, 424, 358, 422, 424, 382, 424, 388, 424, 382, 424, 365, 379, 424, 405 }, tokens.ConvertAll(t => t.Key));
+            // Inside a block, ( is told apart by reading ahead: cast, lambda, deconstruction, group.
+            tokens = Lex("(T)x; (a) => a; (a, b) = p; (a + b);", listener, 1);
+            Assert.Equal(new[] { 426, 424, 378, 424, 382, 425, 424, 378, 344, 424, 382,
+                430, 424, 380, 424, 378, 387, 424, 382, 377, 424, 384, 424, 378, 382 }, tokens.ConvertAll(t => t.Key));
             Assert.Empty(listener.Codes);
         }
 
