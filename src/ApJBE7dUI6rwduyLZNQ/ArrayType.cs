@@ -10,7 +10,7 @@ using Descriptors2;
 using MemberModel;
 namespace ApJBE7dUI6rwduyLZNQ
 {
-	public abstract class ArrayType : CacheBackend, Reflection2.VisitContext
+	public abstract partial class ArrayType : CacheBackend, Reflection2.VisitContext
 	{
 		public TypeBuilder Builder;
 

@@ -133,6 +133,8 @@ namespace ArgumentLexing
             tempChars = new char[64];
             textBuilder = new System.Text.StringBuilder();
             stateStack = new Stack<SavedState>(2);
+            // Documentation comments are gathered only when the settings name a documentation file.
+            strict = factory.rt1nCyjQKH().DocumentationFile != null;
         }
 
         // LexerBase: the parser reads tokens through these.

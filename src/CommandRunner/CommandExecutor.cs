@@ -4,8 +4,8 @@
  * (AssemblyResolver), reads each source through BufferedStreamReader and parses it with
  * StackMachine (which tokenizes it with ArgumentLexer) into a source file of the module, then
  * runs the declared types through their steps: builders created, base types resolved, members
- * defined, bodies and attributes emitted, types closed; and saves the assembly where the
- * settings say. Errors go to the binder's report; any error stops the run before the next stage,
+ * defined, the documentation file written when the settings name one (XmlBundleWriter), bodies
+ * and attributes emitted, types closed; and saves the assembly where the settings say. Errors go to the binder's report; any error stops the run before the next stage,
  * and the answer is true only when none was reported.
  */
 using System;
@@ -76,6 +76,12 @@ namespace CommandRunner
             if (report.GetErrorCount() > 0)
             {
                 return false;
+            }
+            // The documentation file, when the settings name one, once the members are defined
+            // (its cross-references are looked up among them).
+            if (settings.DocumentationFile != null)
+            {
+                new XmlBundling.XmlBundleWriter(module).WriteBundle(output, settings.DocumentationFile);
             }
             foreach (ProxyTypeBase type in types)
             {

@@ -7,7 +7,7 @@ using Descriptors2;
 
 namespace MemberModel
 {
-    public abstract class CacheBackend : LAGbpMl7ehLMrm3ihES.BetL6VJug1bForuRZPv, Reflection2.VisitContext
+    public abstract partial class CacheBackend : LAGbpMl7ehLMrm3ihES.BetL6VJug1bForuRZPv, Reflection2.VisitContext
     {
         /// <summary>
         /// How a member came to be.
@@ -406,6 +406,20 @@ namespace MemberModel
         public string GetRawContent()
         {
             return RawContent;
+        }
+
+        /// <summary>
+        /// The documentation comment the parser gathered before the declaration (a member's, a
+        /// container's); null when there was none.
+        /// </summary>
+        public void AxsaoBtjPp8(string text)
+        {
+            RawContent = text;
+        }
+
+        public void SetText(string text)
+        {
+            RawContent = text;
         }
 
         /// <summary>

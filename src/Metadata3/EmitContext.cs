@@ -14,7 +14,7 @@ using Descriptors2;
 
 namespace Metadata3
 {
-    public class EmitContext : Collections2.Binder, LAGbpMl7ehLMrm3ihES.BindingContext
+    public partial class EmitContext : Collections2.Binder, LAGbpMl7ehLMrm3ihES.BindingContext
     {
         private readonly ModuleBuilder moduleBuilder;
         private readonly NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly;

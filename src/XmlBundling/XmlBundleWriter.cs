@@ -16,39 +16,44 @@ using Attributes;
 using Arguments;
 using AttributeModel;
 using Binding2;
-using BindingKinds;
-using Bootstrap;
-using Caching;
-using Callbacks;
+using Argument = yQSiTq12uwquu6rRWQX.Argument;
+using Startup;
+using eDFXroMjh9sgJBrG4ao;
+using qthUJsKbGN9FWN4iZfm;
 using Context;
 using Descriptors;
 using Descriptors2;
 using Diagnostics;
 using DocumentTree;
-using Events;
+using EventBinding = AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU;
+using OwnedElement = G5WFhI1Chw2tshDRqQK.PropertyDefinition;
 using G5WFhI1Chw2tshDRqQK;
 using Hashing;
 using Interception.Stubs;
-using Kinds;
-using Loading;
+using deAGXGyztDnnCg6w7SE;
+using XYvQHqMpMfGD55GfERr;
 using Lookup;
 using MemberModel;
 using Messages;
 using Metadata.Descriptors;
 using Metadata2;
 using Metadata3;
-using Paging;
-using References;
-using Reporters;
+using YCS7vCMxkv7xcauf5Ci;
+using t2KvS81kgVPyGwF8pFO;
+using IReporter = Reporting.DiagnosticListener;
+using SilentReporter = Reporting.Silent.NullListener;
 using Reporting;
 using Rewriting;
 using Scripting.Runtime;
 using Storage2;
-using Streams;
+using hoL9Lg2d2HmPguGHvIc;
 using StructuralComparers;
 using Syntax;
 using Typing;
-using Handles;
+using QaTqLB1EvvyuDneDeVP;
+using O1ijN5Tl4jIwuC7wf63;
+using Reflection2;
+using Sinks;
 
 namespace XmlBundling
 {
@@ -448,7 +453,7 @@ namespace XmlBundling
 			if (_hashState == null)
 			{
 				HashState state = new HashState();
-				state.IsEnabled(true);
+				state.IsEnabled = true;
 				_hashState = state;
 			}
 			StackMachine machine = new StackMachine(new BufferedStreamReader(stream, encoding, _hashState.Symbols), resource, diagnostics, _hashState);
@@ -590,9 +595,9 @@ namespace XmlBundling
 						{
 							foreach (ArrayNode candidate in members)
 							{
-								// Candidates are skipped when their GetHashCode differs from the
+								// Candidates are skipped when their arity differs from the
 								// target's GetArity.
-								if (GetCurrentTarget() != null && candidate.GetHashCode() != GetCurrentTarget().GetArity())
+								if (GetCurrentTarget() != null && candidate.Flags() != GetCurrentTarget().GetArity())
 								{
 									continue;
 								}
@@ -780,11 +785,11 @@ namespace XmlBundling
 			{
 				Argument argument = (Argument)arguments[index];
 				// NullMethodEmitter arguments never need a param tag.
-				if (documented.Contains(argument.Name()) || argument is NullMethodEmitter)
+				if (documented.Contains(argument.Name) || argument is NullMethodEmitter)
 				{
 					continue;
 				}
-				GetDiagnostics().Report(1573, 4, backend.GetLocation(), StringTable.Get(78002), argument.Name(), backend.GetName());
+				GetDiagnostics().Report(1573, 4, backend.GetLocation(), StringTable.Get(78002), argument.Name, backend.GetName());
 			}
 		}
 
@@ -831,6 +836,48 @@ namespace XmlBundling
 					writer.Close();
 				}
 			}
+		}
+
+		/// <summary>
+		/// The documentation of the module context. Cross-references are parsed into source files
+		/// of a second module of the same compilation (its diagnostics, settings and builders),
+		/// whose parser hands what it reads back to this writer.
+		/// </summary>
+		public XmlBundleWriter(EmitContext context)
+		{
+			_context = context;
+			_scriptContext = new EmitContext(context.GetModuleBuilder(), context.my345nNXEd4(), context.GetDiagnosticSink(), context.rt1nCyjQKH());
+			_scriptContext.SetDocumentation(this);
+			_document = new XmlDocument();
+			_document.PreserveWhitespace = false;
+			_includedDocuments = new Dictionary<string, XmlDocument>();
+		}
+
+		// What the parser's reductions hand over while a cross-reference is parsed: the parameter
+		// list, the type matched whole, the operator kind and the dotted name.
+		public void AddBindings(List<PageLoaderBinding> value)
+		{
+			SetHandlers(value);
+		}
+
+		public void AQ0v2DWMT1(List<PageLoaderBinding> value)
+		{
+			SetHandlers(value);
+		}
+
+		public void AddTarget(PassthroughNode value)
+		{
+			SetMatch(value);
+		}
+
+		public void SetKind(ElementDescriptor.NodeKind value)
+		{
+			SetOperation(value);
+		}
+
+		public void ej8vhF2t0v(CacheOptions value)
+		{
+			SetCurrentTarget(value);
 		}
 	}
 }
