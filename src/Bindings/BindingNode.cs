@@ -41,12 +41,118 @@ namespace Bindings
         }
 
         /// <summary>
-        /// Builds the call when the target is dynamic. This console binds calls statically only, so
-        /// a dynamic target cannot be called here; subclasses report their own error instead.
+        /// Resolves the call: the target (a name is looked up as something that can be invoked),
+        /// then the arguments. A dynamic target, or a method group or delegate called with a
+        /// dynamic argument, gives a dynamic call; a delegate value gives a call of its Invoke
+        /// method; a method group picks its overload and the call has that method's return type.
+        /// </summary>
+        protected override Expression2 ResolveNode(OptionSet options)
+        {
+            Expression2 member;
+            MLXyVAiHFi9DUA91Lsu.NamedNode name = target as MLXyVAiHFi9DUA91Lsu.NamedNode;
+            if (name != null)
+            {
+                member = name.Resolve(options, ExpressionFlags.Silent | ExpressionFlags.Standalone);
+                if (member != null)
+                    member = member.Resolve(options);
+            }
+            else
+            {
+                member = target.Resolve(options);
+            }
+            if (member == null)
+                return null;
+            bool dynamicArgument = false;
+            if (cqYQno7o0E != null)
+                cqYQno7o0E.ValidateTypes(options, out dynamicArgument);
+            Descriptors2.TypeInfo memberType = member.Type;
+            if (memberType != null && memberType.IsDynamic())
+                return NhRaqjhvliq(options, member);
+            kKBQqJKq39 = member as Expressions2.ExpressionNode;
+            if (kKBQqJKq39 == null)
+            {
+                if (memberType == null || !memberType.IsDelegate())
+                {
+                    ReportNotInvocable(options, member.Describe(), location);
+                    return null;
+                }
+                Expression2 invoke = new Rewriting4.ScopeRewriter(member, cqYQno7o0E, false, location).Resolve(options);
+                if (invoke == null || !dynamicArgument)
+                    return invoke;
+                return NhRaqjhvliq(options, member);
+            }
+            kKBQqJKq39 = hUAaqC2RF6k(options);
+            if (kKBQqJKq39 == null)
+                return null;
+            if (dynamicArgument)
+                return NhRaqjhvliq(options, member);
+            Metadata2.AttributeBuilderSource method = kKBQqJKq39.GetBestCandidate();
+            if (CheckSpecialMethod(options, method, location))
+                return null;
+            type = method.GetReturnType();
+            state = EmitState.Value;
+            return this;
+        }
+
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            kKBQqJKq39.EmitCall(writer, cqYQno7o0E, false);
+        }
+
+        // As a statement the call leaves nothing on the stack.
+        public override void EmitStatement(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            kKBQqJKq39.EmitCall(writer, cqYQno7o0E, true);
+        }
+
+        public override void EmitDiscard(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            EmitStatement(writer);
+        }
+
+        public override void Analyze(Visitation2.CanHandleContext context)
+        {
+            if (kKBQqJKq39 != null && kKBQqJKq39.Instance != null)
+                kKBQqJKq39.Instance.Analyze(context);
+            if (cqYQno7o0E != null)
+                cqYQno7o0E.EmitItems(context, null);
+        }
+
+        public override System.Linq.Expressions.Expression BuildExpression(Flags.BitFlags flags)
+        {
+            return Build(flags, kKBQqJKq39.Instance, kKBQqJKq39.GetBestCandidate(), cqYQno7o0E);
+        }
+
+        /// <summary>
+        /// Builds the call when the target or an argument is dynamic: a call bound at run time by
+        /// name (or an invocation of the value) with the receiver as the first argument: the
+        /// instance of a method group, its type (for a static method) or this; the target value
+        /// itself when it is not a method group. A base call cannot be bound at run time.
         /// </summary>
         protected virtual Expression2 NhRaqjhvliq(OptionSet options, Expression2 resolvedTarget)
         {
-            throw new System.NotSupportedException();
+            NodeList arguments = cqYQno7o0E ?? new NodeList(1);
+            Expression2 receiver;
+            if (kKBQqJKq39 == null)
+            {
+                receiver = resolvedTarget;
+                target = null;
+            }
+            else if (kKBQqJKq39.IsNonVirtual())
+            {
+                options.GetSiblingCursor().Error(1971, location, "{0}", kKBQqJKq39.Name());
+                return null;
+            }
+            else if (kKBQqJKq39.Instance != null)
+            {
+                receiver = kKBQqJKq39.Instance;
+            }
+            else
+            {
+                receiver = new ArgumentWrappers.ArgumentWrapper(kKBQqJKq39.DeclaringType, location).Resolve(options);
+            }
+            arguments.InsertAt(0, new Ast.ListItem(receiver));
+            return new Rendering.SequenceBuilder(target as MLXyVAiHFi9DUA91Lsu.NamedNode, arguments, false, location).Resolve(options);
         }
 
         /// <summary>

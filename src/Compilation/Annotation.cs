@@ -1,8 +1,12 @@
 /*
- * Base of expression nodes that become a call to a runtime helper over their child items
- * (templates, sequences, emitted expressions). The children stay in a NodeList; the node that
- * resolution builds for the call is kept in cM4IuD0pC8, and Render (value) and ApplyFlags (for
- * effect) emit it. KOgI2I83dG holds the lookup flags passed to the helper as its first argument.
+ * Base of the operations bound at run time (dynamic calls, member and index accesses,
+ * conversions): the child items are the operation's arguments. Resolving gives the node the
+ * dynamic type (unless a subclass set another) and builds, through the subclass, the expression
+ * that creates the run-time binder (a call of a binder factory method with the lookup flags, the
+ * names and argument descriptions); it is kept in cM4IuD0pC8. Render (value) and ApplyFlags (for
+ * effect) emit the call: a call site is created over the binder, and its target delegate is
+ * invoked with the site and the arguments. KOgI2I83dG holds the lookup flags passed to the binder
+ * factory as its first argument.
  */
 using System.Reflection.Emit;
 using Context;
@@ -67,21 +71,55 @@ namespace Compilation
 			return new Resolvers.ScopedResolver(name, loc);
 		}
 
-		// Emits the built call: for its value, or for effect only (its value popped).
-		protected static void shPInST9jI(ILWriter writer, Expression2 built, NodeList items, bool discard)
+		// The expression that creates the run-time binder of the operation over its arguments.
+		protected abstract Expression2 CreateCallSiteBinder(OptionSet options, NodeList arguments);
+
+		protected override Expression2 ResolveNode(OptionSet options)
+		{
+			if (type == null)
+			{
+				type = options.GetCursor().CoreTypes.DynamicType;
+			}
+			state = EmitState.Value;
+			Expression2 binder = CreateCallSiteBinder(options, arguments);
+			cM4IuD0pC8 = binder == null ? null : binder.Resolve(options);
+			return cM4IuD0pC8 == null ? null : this;
+		}
+
+		// Emits the call of the operation over the binder that built creates: for its value, or
+		// for effect only (the site's delegate then returns nothing). The site is a
+		// System.Runtime.CompilerServices.CallSite<D>, D taking the site, then each argument
+		// (dynamic ones as object, ref and out ones by reference), and returning the node's type.
+		protected void shPInST9jI(ILWriter writer, Expression2 built, NodeList items, bool discard)
 		{
 			if (built == null)
 			{
 				return;
 			}
-			if (discard)
+			int count = items == null ? 0 : items.Count;
+			System.Type[] signature = new System.Type[count + 2];
+			signature[0] = typeof(System.Runtime.CompilerServices.CallSite);
+			for (int i = 0; i < count; i++)
 			{
-				built.EmitDiscard(writer);
+				System.Type argumentType = items[i].Type.GetSystemType();
+				bool byReference = items[i].Kind == Ast.ListItem.ArgumentKind.Ref || items[i].Kind == Ast.ListItem.ArgumentKind.Out;
+				signature[i + 1] = byReference ? argumentType.MakeByRefType() : argumentType;
 			}
-			else
+			signature[count + 1] = discard ? typeof(void) : type.GetSystemType();
+			System.Type delegateType = System.Linq.Expressions.Expression.GetDelegateType(signature);
+			System.Type siteType = typeof(System.Runtime.CompilerServices.CallSite<>).MakeGenericType(delegateType);
+			LocalBuilder site = writer.DeclareLocal(siteType);
+			built.Emit(writer);
+			writer.Emit(OpCodes.Call, siteType.GetMethod("Create", new System.Type[] { typeof(System.Runtime.CompilerServices.CallSiteBinder) }));
+			writer.EmitLocal(OpCodes.Stloc, site);
+			writer.EmitLocal(OpCodes.Ldloc, site);
+			writer.Emit(OpCodes.Ldfld, siteType.GetField("Target"));
+			writer.EmitLocal(OpCodes.Ldloc, site);
+			if (items != null)
 			{
-				built.Emit(writer);
+				items.Emit(writer);
 			}
+			writer.Emit(OpCodes.Callvirt, delegateType.GetMethod("Invoke"));
 		}
 
 		public virtual void Render(ILWriter writer)

@@ -42,6 +42,11 @@ namespace Elements
          return BuildElements(options, arguments, false);
       }
 
+      protected override Expression2 CreateCallSiteBinder(OptionSet options, NodeList arguments)
+      {
+         return BuildElements(options, arguments, false);
+      }
+
       [MethodImpl(MethodImplOptions.NoInlining)]
       protected virtual NodeList CreateElementList(OptionSet options, Expression2 value)
       {
@@ -65,8 +70,9 @@ namespace Elements
          if (mfjI6PIW9c(options))
          {
             elements = CreateElementList(options, value);
-            // Built with isDeferred set to true, unlike the public overload, which passes false.
-            builtExpression = BuildElements(options, elements, true);
+            // Built with isDeferred set to true, unlike the public overload, which passes false,
+            // and resolved here (a failed binder lookup has been reported and leaves it null).
+            builtExpression = BuildElements(options, elements, true).Resolve(options);
          }
          NODyITWjuS = (EmitState)2;
          return this;

@@ -1,6 +1,7 @@
 /*
  * Constructor of the dynamic invocation: the name called (null when a value is invoked), the
- * arguments, whether the call is the receiver of a null-conditional access, and the location.
+ * arguments, whether the call is the receiver of a null-conditional access, and the location;
+ * its binder is the one BuildSequence builds.
  */
 namespace Rendering
 {
@@ -11,6 +12,11 @@ namespace Rendering
       {
          this.target = target;
          this.isSealed = isSealed;
+      }
+
+      protected override Trees2.Expression2 CreateCallSiteBinder(Data.Options.OptionSet options, Compilation.NodeList arguments)
+      {
+         return BuildSequence(options, arguments);
       }
    }
 }

@@ -1,0 +1,13 @@
+/*
+ * The binder of the property accessor operation bound at run time: the one BuildMembers builds.
+ */
+namespace Emitting
+{
+	internal partial class ExpressionEmitter
+	{
+		protected override Trees2.Expression2 CreateCallSiteBinder(Data.Options.OptionSet options, Compilation.NodeList arguments)
+		{
+			return BuildMembers(options, arguments);
+		}
+	}
+}
