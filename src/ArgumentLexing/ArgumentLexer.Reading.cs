@@ -91,6 +91,7 @@ namespace ArgumentLexing
         private const int TokenLiteral = 423;
         private const int TokenIdentifier = 424;
         private const int TokenGenericDimension = 427;
+        private const int TokenFirstMarker = 433;
 
         // Bits of an indexStack entry: this branch is being read, the enclosing one is, an #else
         // has been met, the entry is a #region, a branch of this #if has been read.
@@ -561,6 +562,14 @@ namespace ArgumentLexing
                         }
                         break;
                     }
+                    case 0x100000:
+                    case 0x100001:
+                    case 0x100002:
+                    case 0x100003:
+                        // A marker put back before reading starts (UnreadChar, Mode) names what the
+                        // text is: a statement, a compilation unit, using declarations, or a
+                        // documentation cross-reference.
+                        return c - 0x100000 + TokenFirstMarker;
                     case '{':
                         if (tokenStart > 0)
                         {
