@@ -48,8 +48,8 @@ namespace Sinks
         public DiagnosticListener SwapReporter(DiagnosticListener listener) => SwapListener(listener);
 
         /// <summary>
-        /// A sink of the compilation session (whose settings the reports share) with its own
-        /// listener and its own error count.
+        /// A sink for reports made within the compilation session, with its own listener and its
+        /// own error count (nothing of the session is needed to pass reports on).
         /// </summary>
         public DiagnosticSink(Metadata3.EmitContext session, DiagnosticListener listener) : this(listener)
         {
