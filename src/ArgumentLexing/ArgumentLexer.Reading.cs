@@ -1,7 +1,8 @@
 /*
  * The part of ArgumentLexer that the other files call but do not hold: the constructor, the token
  * scanner ReadTrackedChar (names and keywords, numbers with their suffixes, strings and characters
- * with their escapes, comments and operators, each token's value), the preprocessing directives
+ * with their escapes, interpolated strings, comments and operators, each token's value), the
+ * preprocessing directives
  * (#if, #elif, #else, #endif, #region, #endregion, #define, #undef, #error, #warning, #pragma,
  * #line), the documentation comment buffer, keyword and directive lookup, and the names the parser
  * (Scripting.Runtime.StackMachine) reads the lexer through. Token codes are the parser's.
@@ -34,6 +35,8 @@ namespace ArgumentLexing
         private const int TokenLastQuery = 357;
         private const int TokenInterrNullable = 358;
         private const int TokenInterrOperator = 365;
+        private const int TokenInterpolatedString = 367;
+        private const int TokenInterpolatedStringEnd = 368;
         private const int TokenGet = 370;
         private const int TokenSet = 371;
         private const int TokenOpenBrace = 373;
@@ -88,6 +91,7 @@ namespace ArgumentLexing
         private const int TokenLiteral = 423;
         private const int TokenIdentifier = 424;
         private const int TokenGenericDimension = 427;
+        private const int TokenFirstMarker = 433;
 
         // Bits of an indexStack entry: this branch is being read, the enclosing one is, an #else
         // has been met, the entry is a #region, a branch of this #if has been read.
@@ -118,21 +122,30 @@ namespace ArgumentLexing
         public bool p1LGK6ukxe;
         public bool Xk7GtPHDNy;
 
-        public ArgumentLexer(BufferedStreamReader input, ResourceNode file, HashState session, DiagnosticSink report)
+        /// <summary>
+        /// A lexer over one source: input gives its text, file is the source's unit, compiler the
+        /// compilation (its core types type the literals), report takes the faults, and session
+        /// holds the tables the lexers of one compilation share.
+        /// </summary>
+        public ArgumentLexer(BufferedStreamReader input, ResourceNode file, Collections2.Binder compiler, DiagnosticSink report, HashState session)
         {
             reader = input;
             options = file;
-            factory = file.GetCompiler();
-            currentToken = file.SourceFile;
+            factory = compiler;
             errors = report;
             stringCache = session.Tables;
             buffer = session.KeyChars;
             digitBuffer = session.ValueChars;
-            mode = new ParseMode(session.Rules);
+            mode = new ParseMode();
+            // Rows and columns count from 1; the column advances as each character is read.
+            lineNumber = 1;
+            position = 1;
             kind = -1;
             tempChars = new char[64];
             textBuilder = new System.Text.StringBuilder();
             stateStack = new Stack<SavedState>(2);
+            // Documentation comments are gathered only when the settings name a documentation file.
+            strict = factory.rt1nCyjQKH().DocumentationFile != null;
         }
 
         // LexerBase: the parser reads tokens through these.
@@ -534,9 +547,48 @@ namespace ArgumentLexing
                         errors.Error(1646, at, string.Empty);
                         return TokenError;
                     }
+                    case '$':
+                    {
+                        if (Follows('"'))
+                        {
+                            return ReadInterpolatedString(false, at);
+                        }
+                        if (Follows('@'))
+                        {
+                            if (Follows('"'))
+                            {
+                                return ReadInterpolatedString(true, at);
+                            }
+                            errors.Error(1646, at, string.Empty);
+                            return TokenError;
+                        }
+                        break;
+                    }
+                    case 0x100000:
+                    case 0x100001:
+                    case 0x100002:
+                    case 0x100003:
+                        // A marker put back before reading starts (UnreadChar, Mode) names what the
+                        // text is: a statement, a compilation unit, using declarations, or a
+                        // documentation cross-reference.
+                        return c - 0x100000 + TokenFirstMarker;
                     case '{':
+                        if (tokenStart > 0)
+                        {
+                            tokenLength++;
+                        }
                         return TokenOpenBrace;
                     case '}':
+                        if (tokenStart > 0)
+                        {
+                            // The } closing an interpolated string's hole takes its text up again.
+                            if (tokenLength == 0)
+                            {
+                                tokenStart--;
+                                return ReadInterpolatedString(flagStack.Pop(), at);
+                            }
+                            tokenLength--;
+                        }
                         return TokenCloseBrace;
                     case '[':
                         return TokenOpenBracket;
@@ -830,6 +882,68 @@ namespace ArgumentLexing
             }
             parsedValue = new Literals.String.StringLiteral(Stage, new string(tempChars, 0, length), at);
             return TokenLiteral;
+        }
+
+        /// <summary>
+        /// The text of an interpolated string ($"..." or $@"...") up to its next hole (code 367,
+        /// the expression's tokens follow, and the } closing the hole reads on from there) or to
+        /// its end (code 368). {{ and }} stand for braces; the value is the text read.
+        /// </summary>
+        private int ReadInterpolatedString(bool verbatim, SourceLocation at)
+        {
+            int length = 0;
+            int code = TokenInterpolatedStringEnd;
+            while (true)
+            {
+                int c = ReadLogicalChar();
+                if (c == '"')
+                {
+                    if (!verbatim || !Follows('"'))
+                    {
+                        break;
+                    }
+                }
+                else if (c == '{')
+                {
+                    if (!Follows('{'))
+                    {
+                        if (flagStack == null)
+                        {
+                            flagStack = new Stack<bool>();
+                        }
+                        flagStack.Push(verbatim);
+                        tokenStart++;
+                        tokenLength = 0;
+                        code = TokenInterpolatedString;
+                        break;
+                    }
+                }
+                else if (c == '}')
+                {
+                    if (!Follows('}'))
+                    {
+                        errors.Error(8086, GetLocation(), string.Empty);
+                    }
+                }
+                else if (c == -1 || (!verbatim && IsNewLine(c)))
+                {
+                    errors.Error(verbatim ? 1039 : 1010, at, string.Empty);
+                    break;
+                }
+                else if (c == '\\' && !verbatim)
+                {
+                    int surrogate;
+                    c = ReadEscape(c, out surrogate);
+                    if (surrogate != 0)
+                    {
+                        AppendChar(ref length, c);
+                        c = surrogate;
+                    }
+                }
+                AppendChar(ref length, c);
+            }
+            parsedValue = new Literals.String.StringLiteral(Stage, new string(tempChars, 0, length), at);
+            return code;
         }
 
         /// <summary>
@@ -1401,7 +1515,7 @@ namespace ArgumentLexing
         }
 
         /// <summary>
-        /// #line n ["file"] numbers the next line n; #line default goes back to the real
+        /// #line n ["file"] numbers the next line n (the file name is not taken); #line default goes back to the real
         /// numbering; #line hidden is taken as it is.
         /// </summary>
         private void ReadLineDirective(SourceLocation at, int line)
@@ -1417,7 +1531,8 @@ namespace ArgumentLexing
                 int number;
                 if (int.TryParse(text.Substring(0, end), NumberStyles.None, InvariantFormat, out number) && number > 0)
                 {
-                    position = number - 1;
+                    // The directive's line break has been read: the next row is number.
+                    position = number;
                     return;
                 }
             }

@@ -49,7 +49,7 @@ namespace Loading
             module.l5X45lVf2kt(new List<Assembly> { assembly });
             if (coreLibrary)
             {
-                FillLazyCoreTypes();
+                FillCoreTypes(assembly);
             }
         }
 
@@ -376,11 +376,15 @@ namespace Loading
             stage.NiO4qtMor7T = stage.Object;
             stage.StageNodeA = stage.Object;
             stage.ValueType = Builtin(core, typeof(ValueType), FieldTypeCode.ValueType, TypeKind.Class);
+            stage.pBA4qUbktL1 = stage.ValueType;
+            stage.StageNodeB = stage.ValueType;
             stage.EnumType = Builtin(core, typeof(Enum), FieldTypeCode.Enum, TypeKind.Class);
             stage.ArrayBaseType = Builtin(core, typeof(Array), FieldTypeCode.Array, TypeKind.Class);
             stage.FunctionType = Builtin(core, typeof(Delegate), FieldTypeCode.Delegate, TypeKind.Class);
             stage.StageNodeT = Builtin(core, typeof(MulticastDelegate), FieldTypeCode.MulticastDelegate, TypeKind.Class);
             stage.Void = Builtin(core, typeof(void), FieldTypeCode.Void, TypeKind.Void);
+            stage.HkO4KD7DopU = stage.Void;
+            stage.StageNodeU = stage.Void;
             stage.Boolean = Builtin(core, typeof(bool), FieldTypeCode.Boolean, TypeKind.Struct);
             stage.Char = Builtin(core, typeof(char), FieldTypeCode.Char, TypeKind.Struct);
             stage.SByte = Builtin(core, typeof(sbyte), FieldTypeCode.SByte, TypeKind.Struct);
@@ -388,6 +392,8 @@ namespace Loading
             stage.Short = Builtin(core, typeof(short), FieldTypeCode.Int16, TypeKind.Struct);
             stage.UShort = Builtin(core, typeof(ushort), FieldTypeCode.UInt16, TypeKind.Struct);
             stage.Int32 = Builtin(core, typeof(int), FieldTypeCode.Int32, TypeKind.Struct);
+            // The iterator class's disposing flag is typed with it: bool.
+            stage.TkN4K4He9Ca = stage.Boolean;
             stage.UInt = Builtin(core, typeof(uint), FieldTypeCode.UInt32, TypeKind.Struct);
             stage.Long = Builtin(core, typeof(long), FieldTypeCode.Int64, TypeKind.Struct);
             stage.ULong = Builtin(core, typeof(ulong), FieldTypeCode.UInt64, TypeKind.Struct);
@@ -399,14 +405,11 @@ namespace Loading
             FieldDescriptor stringType = Builtin(core, typeof(string), FieldTypeCode.String, TypeKind.Class);
             stage.String = stringType;
             stage.FUE4Kln6Co9 = stringType;
-            Builtin(core, typeof(Type), FieldTypeCode.Type, TypeKind.Class);
+            stage.SystemType = Builtin(core, typeof(Type), FieldTypeCode.Type, TypeKind.Class);
+            stage.MethodInfoType = Lazy(typeof(MethodInfo), TypeKind.Class);
+            stage.ConstructorInfoType = Lazy(typeof(ConstructorInfo), TypeKind.Class);
             stage.ReleaseType = Builtin(core, typeof(IDisposable), FieldTypeCode.Disposable, TypeKind.Interface);
-            // The names the iterator class and the keyword types read them by.
             stage.h6S4KXpChm4 = stage.ReleaseType;
-            stage.TkN4K4He9Ca = stage.Boolean;
-            stage.HkO4KD7DopU = stage.Void;
-            stage.NAo4KHVou6r = Builtin(core, typeof(System.Collections.IEnumerable), 0, TypeKind.Interface);
-            stage.RJ04K9HKhE5 = Builtin(core, typeof(System.Collections.IEnumerator), 0, TypeKind.Interface);
         }
 
         private FieldDescriptor Builtin(Assembly core, Type runtimeType, FieldTypeCode code, TypeKind kind)
@@ -422,12 +425,26 @@ namespace Loading
         }
 
         /// <summary>
-        /// The core types that may be missing from the core library are looked up by name when
+        /// The core types that are no built-in types: the untyped collection interfaces, taken
+        /// from the imported library; those that may be missing from it are looked up by name when
         /// first used.
         /// </summary>
-        private void FillLazyCoreTypes()
+        private void FillCoreTypes(Assembly library)
         {
             CoreTypes core = module.G7lnXCPPq9();
+            core.NAo4KHVou6r = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerable).FullName));
+            core.RJ04K9HKhE5 = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerator).FullName));
+            core.ActionType = GxG44xrI9t0(library.GetType(typeof(Action).FullName));
+            core.FuncType = GxG44xrI9t0(library.GetType(typeof(Func<>).FullName));
+            Pipeline.Stages.PipelineStage stage = module.GetStage();
+            stage.StageNodeAe = GxG44xrI9t0(library.GetType(typeof(Exception).FullName));
+            // The type of null and dynamic are the compiler's own; dynamic is object at run time.
+            stage.NullType = new FieldDescriptor(TypeKind.InternalCompilerType, string.Empty, string.Empty, FieldTypeCode.Null);
+            FieldDescriptor dynamicType = new FieldDescriptor(TypeKind.InternalCompilerType, string.Empty, string.Empty, FieldTypeCode.Dynamic);
+            dynamicType.CopyFrom(stage.Object);
+            stage.DynamicType = dynamicType;
+            core.Cxv4K0lR5jT = Lazy(typeof(IEnumerable<>), TypeKind.Interface);
+            core.InM4KcUSAEC = Lazy(typeof(IEnumerator<>), TypeKind.Interface);
             core.Nullable = Lazy(typeof(Nullable<>), TypeKind.Struct);
             core.AsyncStateMachine = Lazy(typeof(System.Runtime.CompilerServices.IAsyncStateMachine), TypeKind.Interface);
             core.NotifyCompletion = Lazy(typeof(System.Runtime.CompilerServices.INotifyCompletion), TypeKind.Interface);
@@ -436,9 +453,10 @@ namespace Loading
             core.TaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder), TypeKind.Struct);
             core.GenericTaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder<>), TypeKind.Struct);
             core.Task = Lazy(typeof(System.Threading.Tasks.Task), TypeKind.Class);
-            core.Cxv4K0lR5jT = Lazy(typeof(System.Collections.Generic.IEnumerable<>), TypeKind.Interface);
-            core.InM4KcUSAEC = Lazy(typeof(System.Collections.Generic.IEnumerator<>), TypeKind.Interface);
+            core.umg4Kuup0Aj = Lazy(typeof(IAsyncResult), TypeKind.Interface);
+            core.k1x4K2HZ2Qj = Lazy(typeof(AsyncCallback), TypeKind.Delegate);
             core.OC04K7KOf07 = Lazy(typeof(NotSupportedException), TypeKind.Class);
+            core.NIl4MZstDpi = Lazy(typeof(FormattableString), TypeKind.Class);
             Type[] tuples = { typeof(ValueTuple<>), typeof(ValueTuple<,>), typeof(ValueTuple<,,>), typeof(ValueTuple<,,,>), typeof(ValueTuple<,,,,>), typeof(ValueTuple<,,,,,>), typeof(ValueTuple<,,,,,,>) };
             for (int i = 0; i < tuples.Length; i++)
             {

@@ -20,8 +20,7 @@ namespace O1ijN5Tl4jIwuC7wf63
         public const BindingMode Default = BindingMode.Default;
 
         /// <summary>
-        /// The name the indexers of a type are filed under in its table, whatever their metadata
-        /// name.
+        /// The name the indexers of a type are asked for by (CollectNodes gives its indexers).
         /// </summary>
         public const string DefaultMode = "<indexer>";
 
@@ -229,11 +228,37 @@ namespace O1ijN5Tl4jIwuC7wf63
         }
 
         /// <summary>
-        /// The members filed under name on the type and, unless declaredOnly, on its bases.
+        /// The members filed under name on the type and, unless declaredOnly, on its bases; for
+        /// DefaultMode, its indexers (FindBindings).
         /// </summary>
-        public static IList<ArrayNode> CollectNodes(TypeInfo type, string name, bool declaredOnly) => rhx4luc0fgd(type, name, declaredOnly);
+        public static IList<ArrayNode> CollectNodes(TypeInfo type, string name, bool declaredOnly)
+        {
+            if (name == DefaultMode)
+                return FindBindings(type, BindingMode.Default, declaredOnly);
+            return rhx4luc0fgd(type, name, declaredOnly);
+        }
 
-        public static IList<ArrayNode> FindBindings(TypeInfo type, BindingMode mode, bool declaredOnly) => CollectNodes(type, mode, declaredOnly);
+        /// <summary>
+        /// The indexers of the type and, unless declaredOnly, of its bases: the properties whose
+        /// accessors take index parameters (what an element access on a value of the type can go
+        /// to). Null when there are none.
+        /// </summary>
+        public static IList<ArrayNode> FindBindings(TypeInfo type, BindingMode mode, bool declaredOnly)
+        {
+            IList<ArrayNode> members = CollectNodes(type, mode, declaredOnly);
+            if (members == null)
+                return null;
+            List<ArrayNode> result = new List<ArrayNode>();
+            foreach (ArrayNode member in members)
+            {
+                G5WFhI1Chw2tshDRqQK.PropertyDefinition property = member as G5WFhI1Chw2tshDRqQK.PropertyDefinition;
+                if (property == null)
+                    continue;
+                if (property.HasGetter() ? property.Get.GetParameters().GetCount() > 0 : property.HasSetter() && property.Set.GetParameters().GetCount() > 1)
+                    result.Add(member);
+            }
+            return result.Count == 0 ? null : result;
+        }
 
         public static TypeInfo Resolve(TypeInfo container, string name, int arity, bool declaredOnly) => Yya4lPSbq2y(container, name, arity, declaredOnly);
 
