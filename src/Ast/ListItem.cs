@@ -152,6 +152,22 @@ namespace Ast
         }
 
         /// <summary>
+        /// The argument expression, under the name type inference reads it by.
+        /// </summary>
+        public Expression2 Target
+        {
+            get { return Expr; }
+        }
+
+        /// <summary>
+        /// A ref or out argument: type inference takes its type exactly.
+        /// </summary>
+        public bool HasDefault()
+        {
+            return Kind == ArgumentKind.Ref || Kind == ArgumentKind.Out;
+        }
+
+        /// <summary>
         /// Called when a second argument carries the same name as this one.
         /// </summary>
         protected virtual void WriteName(OptionSet options, string name)

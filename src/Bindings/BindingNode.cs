@@ -73,7 +73,9 @@ namespace Bindings
             {
                 if (memberType == null || !memberType.IsDelegate())
                 {
-                    ReportNotInvocable(options, member.Describe(), location);
+                    // A name whose lookup failed has been reported already (the shared error operand).
+                    if (!(member is Emit.Operands.Identity.IdentityOperand))
+                        ReportNotInvocable(options, member.Describe(), location);
                     return null;
                 }
                 Expression2 invoke = new Rewriting4.ScopeRewriter(member, cqYQno7o0E, false, location).Resolve(options);

@@ -21,7 +21,7 @@ using TypeAnalysis;
 
 namespace FieldLayouts
 {
-    internal class ObjectLayout
+    internal partial class ObjectLayout
     {
         /// <summary>
         /// Running match score; each scoring step below adds to it.
@@ -61,7 +61,7 @@ namespace FieldLayouts
             // With variable arguments, last is the index of the final argument: a count of 3 gives
             // 2. Without them it equals requiredCount, so the index == last branch never runs.
             int last = context.HasVariableArguments() ? context.GetCount() - 1 : this.requiredCount;
-            TypeInfo[] types = context.GetArguments();
+            TypeInfo[] types = context.GetTypes();
             // Declared outside the loop, so items after last reuse the argument chosen at the last
             // slot.
             TypeInfo argument = null;
@@ -74,7 +74,7 @@ namespace FieldLayouts
                 }
                 if (index < last)
                 {
-                    argument = context.GetArguments()[index];
+                    argument = context.GetTypes()[index];
                 }
                 else if (index == last)
                 {
@@ -82,11 +82,11 @@ namespace FieldLayouts
                     // resolvable. Otherwise the argument is resolved through ResolveTarget first.
                     if (this.requiredCount == last + 1 && TypeHelpers.IsResolvableType(item.Type))
                     {
-                        argument = context.GetArguments()[last];
+                        argument = context.GetTypes()[last];
                     }
                     else
                     {
-                        argument = TypeHelpers.ResolveTarget(context.GetArguments()[last]);
+                        argument = TypeHelpers.ResolveTarget(context.GetTypes()[last]);
                     }
                     // The replacement is written into a fresh clone, so types holds the
                     // substituted argument and the context's array is left alone.
@@ -154,9 +154,9 @@ namespace FieldLayouts
                 // An index past the end falls back to the final type. With two types, index 3
                 // reads types[1].
                 TypeInfo type = types[(index >= types.Length) ? types.Length - 1 : index];
-                if (!type.IsProxy())
+                if (!type.IsDelegate())
                 {
-                    if (!type.IsComposite())
+                    if (!type.IsComposite() || !TypeHelpers.GetChildren(type)[0].IsDelegate())
                     {
                         continue;
                     }

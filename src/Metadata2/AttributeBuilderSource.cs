@@ -145,7 +145,80 @@ namespace Metadata2
             AttributeBuilderSource result = (AttributeBuilderSource)MemberwiseClone();
             result.info = ((MethodInfo)info).MakeGenericMethod(types);
             result.typeArguments = typeArguments;
+            // The parameter and return types take the type arguments in place of the type
+            // parameters.
+            Cursors.FieldCursor map = new Cursors.FieldCursor(GetParameterTypes(), typeArguments);
+            if (parameters != null)
+            {
+                Descriptors2.TypeInfo[] parameterTypes = parameters.GetTypes();
+                Descriptors2.TypeInfo[] mapped = new Descriptors2.TypeInfo[parameterTypes.Length];
+                for (int i = 0; i < mapped.Length; i++)
+                {
+                    mapped[i] = map.MapType(context, parameterTypes[i]);
+                }
+                result.parameters = new Signatures.MethodSignature(parameters.GetParameters(), mapped);
+            }
+            result.SetElementType(map.MapType(context, GetElementType()));
             return result;
+        }
+
+        /// <summary>
+        /// The generic method definition type inference works on: this method, as MakeGeneric
+        /// makes instances by copying it.
+        /// </summary>
+        public AttributeBuilderSource GetSignature()
+        {
+            return this;
+        }
+
+        /// <summary>
+        /// The type parameters of a generic method definition, by position, as they stand in its
+        /// parameter and return types (a type parameter that stands in none is null); none for
+        /// another method.
+        /// </summary>
+        public Descriptors2.TypeInfo[] GetParameterTypes()
+        {
+            MethodInfo method = info as MethodInfo;
+            if (method == null || !method.IsGenericMethodDefinition)
+            {
+                return Descriptors2.TypeInfo.EmptyTypes;
+            }
+            Descriptors2.TypeInfo[] result = new Descriptors2.TypeInfo[method.GetGenericArguments().Length];
+            if (parameters != null)
+            {
+                foreach (Descriptors2.TypeInfo type in parameters.GetTypes())
+                {
+                    CollectTypeParameters(type, result);
+                }
+            }
+            CollectTypeParameters(GetElementType(), result);
+            return result;
+        }
+
+        private static void CollectTypeParameters(Descriptors2.TypeInfo type, Descriptors2.TypeInfo[] result)
+        {
+            if (type == null)
+            {
+                return;
+            }
+            if (type.IsGenericParameter())
+            {
+                System.Type clrType = type.GetClrType();
+                if (clrType != null && clrType.IsGenericParameter && clrType.DeclaringMethod != null && clrType.GenericParameterPosition < result.Length)
+                {
+                    result[clrType.GenericParameterPosition] = type;
+                }
+                return;
+            }
+            Descriptors2.TypeInfo element = type.GetElementType();
+            if (element != null && (object)element != type)
+            {
+                CollectTypeParameters(element, result);
+            }
+            foreach (Descriptors2.TypeInfo argument in type.GetTypeArguments() ?? Descriptors2.TypeInfo.EmptyTypes)
+            {
+                CollectTypeParameters(argument, result);
+            }
         }
 
         public void SetInfo(MethodBase value)

@@ -1,7 +1,8 @@
 /*
  * Chooses among the candidate members of one name the one that a list of arguments fits
  * (overload resolution). A candidate is applicable when it takes as many parameters as there are
- * arguments and every argument converts implicitly to its parameter's type; an exact candidate
+ * arguments and every argument converts implicitly to its parameter's type (a generic method's
+ * type arguments are first inferred from the arguments, FieldLayouts.ObjectLayout); an exact candidate
  * (every argument already of its parameter's type) wins, otherwise the single applicable one does.
  * Failures go to the caller's IExpressionVisitor, which may report them itself; what it declines
  * is reported here. The chosen candidate's arguments are converted to its parameter types.
@@ -107,6 +108,19 @@ namespace kQ6lLEiph6qBvDDEKMl
 				if (types == null || types.Length != count)
 				{
 					continue;
+				}
+				// A generic method takes the type arguments inferred from the arguments; it is not
+				// applicable when they cannot be inferred.
+				Metadata2.AttributeBuilderSource generic = candidate as Metadata2.AttributeBuilderSource;
+				if (generic != null && generic.GetTypeArguments() == null && generic.GetParameterTypes().Length > 0)
+				{
+					TypeInfo[] inferred = new FieldLayouts.ObjectLayout(arguments).BuildLayout(options, generic);
+					if (inferred == null || System.Array.IndexOf(inferred, null) >= 0)
+					{
+						continue;
+					}
+					candidate = (T)(ArrayNode)generic.MakeGeneric(options, inferred);
+					types = GetParameterTypes(candidate);
 				}
 				if (firstOfArity == null)
 				{

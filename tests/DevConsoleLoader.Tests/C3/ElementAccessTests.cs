@@ -1,6 +1,6 @@
 // Array elements read and written through the element access node, values boxed and unboxed,
-// and a reference cast checked at run time: each built through the compiler's nodes, emitted
-// into a DynamicMethod and run.
+// a reference cast checked at run time, and a call of a generic method whose type argument is
+// inferred: each built through the compiler's nodes, emitted into a DynamicMethod and run.
 using System;
 using System.Reflection.Emit;
 using App.Lookup;
@@ -108,6 +108,23 @@ namespace DevConsoleLoader.Tests.C3
             Func<object, int> unbox = Compile<object, int>(unboxed.Emit);
             Assert.Equal(42, unbox(42));
             Assert.Throws<InvalidCastException>(() => unbox(42L));
+        }
+
+        [Fact]
+        public void GenericMethodCallInfersItsTypeArgument()
+        {
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ElementAccessTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+            TypeInfo intType = module.GetStage().Int32;
+            TypeInfo enumerable = resolver.GetLoader().GxG44xrI9t0(typeof(System.Linq.Enumerable));
+            Storage2.ArrayNode repeat = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(enumerable, new gOvvgJTdYY2XTYm8bVf.FieldAccess("Repeat", 1, Kind.Method, null, null), Bindings.BindingMode.Default);
+            NodeList arguments = new NodeList(2);
+            arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 5, SourceLocation.Null)));
+            arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 3, SourceLocation.Null)));
+            Expression2 call = new Bindings.BindingNode(Expressions2.ExpressionNode.Create(repeat, enumerable, SourceLocation.Null), arguments).Resolve(new OptionSet(module));
+            Assert.Same(intType, call.Type.GetTypeArguments()[0]);
+            Assert.Equal(new[] { 5, 5, 5 }, Compile<object, System.Collections.Generic.IEnumerable<int>>(call.Emit)(null));
         }
 
         [Fact]
