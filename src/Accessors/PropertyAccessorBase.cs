@@ -203,11 +203,12 @@ namespace Accessors
         }
 
         /// <summary>
-        /// An expression tree cannot hold a base access; building one for it stops here.
+        /// An expression tree cannot hold a base access: the error (831) is reported at the
+        /// access, and the tree is built on.
         /// </summary>
         protected void CheckBaseAccess(OptionSet options)
         {
-            throw new System.NotSupportedException();
+            options.GetSiblingCursor().Error(831, GetLocation(), string.Empty);
         }
 
         /// <summary>

@@ -286,11 +286,17 @@ namespace Hosting
 			return (EmitNodes.EmitNodeType)Clone(cloneContext);
 		}
 
-		// The body as an expression tree (a lambda converted to an expression type) is not built
-		// here.
+		// The body as an expression tree (a lambda converted to an expression type): a body of one
+		// statement gives that statement's tree; any other body cannot be one (834, through
+		// ReportError).
 		public Trees2.Expression2 Evaluate(Data.Options.OptionSet options)
 		{
-			throw new System.NotSupportedException();
+			List<CodeModel.CodeNode> statements = GetChildren();
+			if (statements.Count == 1)
+			{
+				return statements[0].ReportError(options);
+			}
+			return ReportError(options);
 		}
 
 		// Building the async state machine around a lambda body is not done here.

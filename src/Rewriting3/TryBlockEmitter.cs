@@ -23,7 +23,7 @@ namespace Rewriting3
 				return null;
 			}
 
-			return GetOperand().Evaluate(options);
+			return GetOperand().VisitCallSite(options);
 		}
 
 		protected override void EmitTryBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)

@@ -39,11 +39,18 @@ namespace WyMi2Ukgw0MiywQ9BiK
         }
 
         /// <summary>
-        /// Evaluates the operand in options (an expression-bodied use of the statement).
+        /// The statement as an expression tree. Only the return that stands for a lambda's
+        /// expression body (TryBlockEmitter) gives its operand's tree; a return statement written
+        /// in a block cannot be converted (834).
         /// </summary>
         public virtual Trees2.Expression2 EmitInvoke(Data.Options.OptionSet options)
         {
-            return operand == null ? null : operand.Evaluate(options);
+            return base.ReportError(options);
+        }
+
+        public override Trees2.Expression2 ReportError(Data.Options.OptionSet options)
+        {
+            return EmitInvoke(options);
         }
 
         public override bool CanApply(Visitation.EmitContext emitContext)

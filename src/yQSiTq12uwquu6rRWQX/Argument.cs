@@ -250,22 +250,50 @@ namespace yQSiTq12uwquu6rRWQX
         }
 
         /// <summary>
-        /// The expression-tree variable and form of the parameter. Lambdas are not converted to
-        /// expression trees here, so there is none to give.
+        /// The temporary that holds the parameter's ParameterExpression while a lambda is
+        /// converted to an expression tree; null until CreateValue has made it.
+        /// </summary>
+        private Expression2 expressionTreeVariable;
+
+        /// <summary>
+        /// The expression-tree variable of the parameter, as CreateValue made it.
         /// </summary>
         public Expression2 GetTarget()
         {
-            throw new System.NotSupportedException();
+            return expressionTreeVariable;
         }
 
+        /// <summary>
+        /// Makes the parameter's expression-tree variable in the lambda's body and gives the
+        /// assignment that fills it: the factory call Parameter(typeof(T), "name"). A ref or out
+        /// parameter cannot stand in an expression tree (1951); the assignment is made all the same.
+        /// </summary>
         public Visitors2.BaseHandler CreateValue(object context)
         {
-            throw new System.NotSupportedException();
+            Visitation.EmitContext emitContext = (Visitation.EmitContext)context;
+            if ((kind & BindingKind.RefOutMask) != 0)
+            {
+                emitContext.GetSiblingCursor().Error(1951, location, "{0}", name);
+            }
+            App.Tree.LayoutNode block = emitContext.Reference.Binder ?? emitContext.Reference;
+            expressionTreeVariable = Hosting.LocalSlot.Create(CreateInstanceExpression(context, location).Type, block, location, false).Resolve(emitContext);
+            Compilation.NodeList arguments = new Compilation.NodeList(2);
+            arguments.Add(new Ast.ListItem(new ArgumentWrappers.ArgumentWrapper(ResolvedType, location)));
+            arguments.Add(new Ast.ListItem(new IL.Strings.StringConstant(emitContext.GetSelection(), name, location)));
+            Expression2 factoryCall = new Bindings.BindingNode(new Resolvers.ScopedResolver(nameof(System.Linq.Expressions.Expression.Parameter), location), arguments);
+            return new Indexing.IndexNode(expressionTreeVariable, factoryCall, location);
         }
 
+        /// <summary>
+        /// The type of the parameters of an expression tree (ParameterExpression), as a type
+        /// expression at location; the lookup reports the type missing when the library lacks it.
+        /// </summary>
         public static Expression2 CreateInstanceExpression(object context, SourceLocation location)
         {
-            throw new System.NotSupportedException();
+            Metadata3.EmitContext module = ((OptionSet)context).GetCursor();
+            System.Type parameterExpression = typeof(System.Linq.Expressions.ParameterExpression);
+            TypeInfo type = new Resolution3.LazySymbol(module, deAGXGyztDnnCg6w7SE.TypeKind.Class, parameterExpression.Namespace, parameterExpression.Name).GetOrResolveTarget();
+            return new Rewriting.PassthroughNode(type, location);
         }
 
         /// <summary>
