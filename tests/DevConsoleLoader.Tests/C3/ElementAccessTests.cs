@@ -89,6 +89,30 @@ namespace DevConsoleLoader.Tests.C3
         }
 
         [Fact]
+        public void IndexerIsWrittenThenRead()
+        {
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ElementAccessTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+            OptionSet options = new OptionSet(module);
+            Pipeline.Stages.PipelineStage stage = module.GetStage();
+            TypeInfo builderType = resolver.GetLoader().GxG44xrI9t0(typeof(System.Text.StringBuilder));
+            // b[0] = 'J', then b[1] through the StringBuilder's indexer.
+            Expression2 store = new Indexing.IndexNode(Element(builderType, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(stage.Int32, 0, SourceLocation.Null)), new m00Ci1jh3hrJamRrtFy.CharConstant(stage, 'J', SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            Expression2 load = Element(builderType, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(stage.Int32, 1, SourceLocation.Null)).Resolve(options);
+            Assert.IsType<Enumerator2>(load);
+            Assert.Same(stage.Char, load.Type);
+            Func<System.Text.StringBuilder, char> run = Compile<System.Text.StringBuilder, char>(writer =>
+            {
+                ((Visitors2.BaseHandler)store).EmitStatement(writer);
+                load.Emit(writer);
+            });
+            System.Text.StringBuilder text = new System.Text.StringBuilder("jo");
+            Assert.Equal('o', run(text));
+            Assert.Equal("Jo", text.ToString());
+        }
+
+        [Fact]
         public void WrongNumberOfIndexesFailsToResolve()
         {
             NodeList indexes = new NodeList(2);
