@@ -16,12 +16,17 @@ using DefaultValueEmit;
 using Descriptors;
 using ExpressionRewriting;
 using Messages;
-using Pipeline2;
+//TMP using Pipeline2;
 using Rewriting;
 using Rewriting3;
 using Signatures;
 using Syntax;
 using Trees2;
+using yQSiTq12uwquu6rRWQX;
+using ArgumentSpec = Hashing.ArgumentSpec;
+using Arithmetic;
+using BindingNodes;
+using Hosting;
 
 namespace Scripting.Runtime {
 	internal partial class StackMachine {

@@ -10,10 +10,18 @@
  */
 using System.Collections.Generic;
 using Compilation;
-using EntityMerge;
+//TMP using EntityMerge;
 using ItemRegistry;
 using Signatures;
 using Syntax;
+using Hashing;
+using eDFXroMjh9sgJBrG4ao;
+using Hosting;
+using Trees2;
+using MLXyVAiHFi9DUA91Lsu;
+using Reporting;
+using e3qSG4MMuHUi5heuXuq;
+using Typing;
 
 namespace Scripting.Runtime
 {

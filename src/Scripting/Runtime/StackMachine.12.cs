@@ -19,6 +19,10 @@ using Text.Chaining;
 using Text.Rewriting;
 using TupleFactories;
 using Tuples;
+using Hashing;
+using BindingNodes;
+using BoundEntries;
+using Scopes;
 
 namespace Scripting.Runtime
 {

@@ -19,7 +19,7 @@ namespace Scripting.Runtime {
             Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop];
             // The binding carries InvocationFlags.Ref and goes to Scope.ReportError before the
             // group wraps it. The new BindingGroup replaces whatever actionQueue held before.
-            Bindings.BindingNode binding = new Bindings.BindingNode(Scope, spec.Value, Bindings.BindingNode.InvocationFlags.Ref, spec.GetLocation());
+            BindingNodes.BindingNode binding = new BindingNodes.BindingNode(Scope, spec.Value, BindingNodes.BindingNode.InvocationFlags.Ref, spec.GetLocation());
             Scope.ReportError(binding);
             actionQueue = new App.Traversal.BindingGroup((Syntax.ExpressionNode)operandStack[-1 + stackTop], binding);
         }
@@ -46,7 +46,7 @@ namespace Scripting.Runtime {
             Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop];
             // This has the same shape as SendFrame, but it needs CSharp7_2 and combines Ref with
             // ReadOnly.
-            Bindings.BindingNode binding = new Bindings.BindingNode(Scope, spec.Value, Bindings.BindingNode.InvocationFlags.Ref | Bindings.BindingNode.InvocationFlags.ReadOnly, spec.GetLocation());
+            BindingNodes.BindingNode binding = new BindingNodes.BindingNode(Scope, spec.Value, BindingNodes.BindingNode.InvocationFlags.Ref | BindingNodes.BindingNode.InvocationFlags.ReadOnly, spec.GetLocation());
             Scope.ReportError(binding);
             actionQueue = new App.Traversal.BindingGroup((Syntax.ExpressionNode)operandStack[-1 + stackTop], binding);
         }
@@ -101,7 +101,7 @@ namespace Scripting.Runtime {
             Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop];
             // The binding uses actionQueue.Target2() rather than Scope, so every child shares the
             // group's target. The right side stays null.
-            Bindings.BindingNode binding = new Bindings.BindingNode(actionQueue.Target2(), spec.Value, spec.GetLocation());
+            BindingNodes.BindingNode binding = new BindingNodes.BindingNode(actionQueue.Target2(), spec.Value, spec.GetLocation());
             Weaving.Trees.BinaryNode item = new Weaving.Trees.BinaryNode(binding, null);
             actionQueue.AddChild(item);
             Scope.ReportError(binding);
@@ -112,7 +112,7 @@ namespace Scripting.Runtime {
             // The spec sits two slots below the initializer expression on top, which becomes the
             // right side of the child.
             Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[-2 + stackTop];
-            Bindings.BindingNode binding = new Bindings.BindingNode(actionQueue.Target2(), spec.Value, spec.GetLocation());
+            BindingNodes.BindingNode binding = new BindingNodes.BindingNode(actionQueue.Target2(), spec.Value, spec.GetLocation());
             Weaving.Trees.BinaryNode item = new Weaving.Trees.BinaryNode(binding, (Trees2.Expression2)operandStack[stackTop]);
             actionQueue.AddChild(item);
             Scope.ReportError(binding);
@@ -123,7 +123,7 @@ namespace Scripting.Runtime {
             Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[-2 + stackTop];
             // Unlike the other flush steps, this one binds in Scope with InvocationFlags.Out while
             // still adding to the current group.
-            Bindings.BindingNode binding = new Bindings.BindingNode(Scope, spec.Value, Bindings.BindingNode.InvocationFlags.Out, spec.GetLocation());
+            BindingNodes.BindingNode binding = new BindingNodes.BindingNode(Scope, spec.Value, BindingNodes.BindingNode.InvocationFlags.Out, spec.GetLocation());
             Weaving.Trees.BinaryNode item = new Weaving.Trees.BinaryNode(binding, (Trees2.Expression2)operandStack[stackTop]);
             actionQueue.AddChild(item);
             Scope.ReportError(binding);

@@ -17,6 +17,13 @@ using CodeRewriting;
 using IlEmit;
 using NoOpNodes;
 using Syntax;
+using Hashing;
+using BindingNodes;
+using EmitNodes;
+using WyMi2Ukgw0MiywQ9BiK;
+using Trees2;
+using Instructions;
+using Parameters;
 
 namespace Scripting.Runtime
 {

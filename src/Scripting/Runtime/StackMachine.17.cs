@@ -15,10 +15,8 @@ using Blocks;
 using Collections.Ordered;
 using Compiler.Core;
 using Context;
-using Declarations;
 using Diagnostics.Reporting;
 using Expressions.Defaults;
-using Members;
 using Messages;
 using Metadata.Descriptors;
 using Naming;
@@ -33,8 +31,13 @@ using Syntax.Integers;
 using Syntax.Nodes;
 using Syntax.Qualified;
 using Syntax.Values;
-using Tokens;
 using Trees2;
+using yQSiTq12uwquu6rRWQX;
+using ArgumentSpec = Hashing.ArgumentSpec;
+using Targets;
+using eDFXroMjh9sgJBrG4ao;
+using Reporting;
+using XYvQHqMpMfGD55GfERr;
 
 namespace Scripting.Runtime
 {

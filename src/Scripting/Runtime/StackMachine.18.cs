@@ -9,13 +9,11 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Access;
 using App.Traversal;
 using App.Tree;
 using Arguments;
 using Attributes;
 using Binding;
-using Caching;
 using Codegen;
 using Context;
 using EmitNodes;
@@ -23,6 +21,10 @@ using Emitting;
 using Messages;
 using Signatures;
 using Trees2;
+using Hosting;
+using Hashing;
+using Targets;
+using eDFXroMjh9sgJBrG4ao;
 
 namespace Scripting.Runtime
 {

@@ -9,7 +9,7 @@
 using System.Runtime.CompilerServices;
 using Dynamic.Conversion;
 using Messages;
-using U8aV2OlNN2hS1rA6SN7;
+using Hashing;
 
 namespace Scripting.Runtime {
     internal partial class StackMachine {

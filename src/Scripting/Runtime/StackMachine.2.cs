@@ -11,6 +11,7 @@
  */
 using System;
 using System.Collections.Generic;
+using ArgumentLexing;
 using System.Runtime.CompilerServices;
 using CodeModel;
 using Diagnostics.Reporting;
@@ -31,7 +32,7 @@ namespace Scripting.Runtime
         /// method into its callers, so it always runs as its own frame.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal object Interpret(TQmSH4sThUe1yHeL4Lf.LexerBase lexer)
+        internal object Interpret(LexerBase lexer)
         {
             // limit is both the starting capacity of the two stacks and the step by which they
             // grow. A zero or negative value becomes 256, so the arrays are never empty and growth
@@ -361,7 +362,7 @@ namespace Scripting.Runtime
                         // Trees2.Expression2 fails for any other node type, while a null value
                         // passes the cast.
                         case 780:
-                            result = new l0sDG2HsEKap1bq92DY.CallTarget((Trees2.Expression2)operandStack[stackTop]);
+                            result = new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop]);
                             break;
                         case 374:
                             CreateFromValues();
@@ -604,7 +605,7 @@ namespace Scripting.Runtime
                         // PgpyVmitftOUwp0hi9r at stackTop - 1 and a Fragment at stackTop. Cases
                         // 412 and 424 pass a Syntax.ExpressionNode as the first argument instead.
                         case 414:
-                            result = new BlockRewriter((MLXyVAiHFi9DUA91Lsu.PgpyVmitftOUwp0hi9r)operandStack[-1 + stackTop], (Fragment)operandStack[stackTop]);
+                            result = new BlockRewriter((Syntax.ExpressionNode)operandStack[-1 + stackTop], (Fragment)operandStack[stackTop]);
                             break;
                         case 214:
                             XOUKCbySHc();
@@ -777,7 +778,7 @@ namespace Scripting.Runtime
                             PushWrappedValue();
                             break;
                         case 831:
-                            result = new Visitors4.PlaceholderVisitor((WHdYmKKQFdOgLDNksiP.MemberFlags)16, ResolveTarget(operandStack[stackTop]));
+                            result = new Visitors4.PlaceholderVisitor((global::MemberFlags)16, ResolveTarget(operandStack[stackTop]));
                             break;
                         case 503:
                             zL4hasU3Df();
@@ -972,7 +973,7 @@ namespace Scripting.Runtime
                         // 633 is identical. 667 and 634 build UnaryNegation, 624 OnesComplement,
                         // 623 LogicalNot and 638 AddressOf in the same way.
                         case 666:
-                            result = new b5lCaUt9jpTKOA6HstR.UnaryNode(b5lCaUt9jpTKOA6HstR.UnaryNode.UnaryOperator.UnaryPlus, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryPlus, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 828:
                             few2k8QYGR();
@@ -1136,7 +1137,7 @@ namespace Scripting.Runtime
                             result = operandStack[stackTop];
                             break;
                         case 667:
-                            result = new b5lCaUt9jpTKOA6HstR.UnaryNode(b5lCaUt9jpTKOA6HstR.UnaryNode.UnaryOperator.UnaryNegation, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryNegation, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 69:
                             tokenSource.LBNGC6Rbkc++;
@@ -1299,7 +1300,7 @@ namespace Scripting.Runtime
                             tokenSource.tYoTihGSN1(false);
                             break;
                         case 624:
-                            result = new b5lCaUt9jpTKOA6HstR.UnaryNode(b5lCaUt9jpTKOA6HstR.UnaryNode.UnaryOperator.OnesComplement, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.OnesComplement, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 1055:
                             ProcessSwitchBlock();
@@ -1338,7 +1339,7 @@ namespace Scripting.Runtime
                             state = (ExecutionState)134;
                             break;
                         case 633:
-                            result = new b5lCaUt9jpTKOA6HstR.UnaryNode(b5lCaUt9jpTKOA6HstR.UnaryNode.UnaryOperator.UnaryPlus, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryPlus, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 742:
                             CollectElements();
@@ -1485,7 +1486,7 @@ namespace Scripting.Runtime
                         // stackTop - 1 and location from stackTop - 2. Example: with stackTop 20
                         // these are slots 17, 19 and 18, and slot 20 is unused.
                         case 673:
-                            result = new Emitters.ListIndexEmitter((MLXyVAiHFi9DUA91Lsu.PgpyVmitftOUwp0hi9r)operandStack[-3 + stackTop], (List<UCTJY8tu1CTbmFfVWmW.SymbolEntry>)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+                            result = new Emitters.ListIndexEmitter((Syntax.ExpressionNode)operandStack[-3 + stackTop], (List<Symbols.SymbolEntry>)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
                             break;
                         case 517:
                             result = operandStack[stackTop];
@@ -1580,7 +1581,7 @@ namespace Scripting.Runtime
                         // the middle slot, so the node sits at the symbol between its two
                         // operands.
                         case 657:
-                            result = new aKuA5Ztr6NxUFA5e4JD.BoxingRewriter((Trees2.Expression2)operandStack[-2 + stackTop], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new Expressions.Boxing.BoxingRewriter((Trees2.Expression2)operandStack[-2 + stackTop], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 686:
                             EmitGreaterThan();
@@ -1597,7 +1598,7 @@ namespace Scripting.Runtime
                         // Replaces the default with whatever RestoreState returns for the
                         // rightmost EmitterHost. Case 615 is identical.
                         case 613:
-                            result = RestoreState((K0xm2I4M6xsTcI9edCo.EmitterHost)operandStack[stackTop]);
+                            result = RestoreState((Hosting.EmitterHost)operandStack[stackTop]);
                             break;
                         case 167:
                             nMiqULCvb8();
@@ -1719,7 +1720,7 @@ namespace Scripting.Runtime
                             oKRasr6mb6();
                             break;
                         case 638:
-                            result = new b5lCaUt9jpTKOA6HstR.UnaryNode(b5lCaUt9jpTKOA6HstR.UnaryNode.UnaryOperator.AddressOf, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.AddressOf, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 554:
                             BuildSegmentList();
@@ -2124,7 +2125,7 @@ namespace Scripting.Runtime
                         // the location from stackTop - 2. Cases 1043 and 1044 take their location
                         // from stackTop - 1 instead.
                         case 1046:
-                            result = new N8FDvb4SQVmmKZq7wor.RetryingScopedDelegate((App.Tree.LayoutNode)operandStack[stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+                            result = new App.Retrying.RetryingScopedDelegate((App.Tree.LayoutNode)operandStack[stackTop], ResolveTarget(operandStack[-2 + stackTop]));
                             break;
                         case 719:
                             EmitScopedExpression();
@@ -2354,7 +2355,7 @@ namespace Scripting.Runtime
                         // Builds an ArgumentNode with the expression at stackTop and the location
                         // from the symbol before it.
                         case 637:
-                            result = new ch9PPpt0LhaGOu9Mywu.ArgumentNode((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new ArgumentNodes.ArgumentNode((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 296:
                             result = (ElementDescriptor.NodeKind)22;
@@ -2438,7 +2439,7 @@ namespace Scripting.Runtime
                             BARMeWeIfW();
                             break;
                         case 830:
-                            result = new Visitors4.PlaceholderVisitor((WHdYmKKQFdOgLDNksiP.MemberFlags)8, ResolveTarget(operandStack[stackTop]));
+                            result = new Visitors4.PlaceholderVisitor((global::MemberFlags)8, ResolveTarget(operandStack[stackTop]));
                             break;
                         case 1014:
                             NewValueFromStack();
@@ -2756,7 +2757,7 @@ namespace Scripting.Runtime
                             jB8qwqAIUJ();
                             break;
                         case 623:
-                            result = new b5lCaUt9jpTKOA6HstR.UnaryNode(b5lCaUt9jpTKOA6HstR.UnaryNode.UnaryOperator.LogicalNot, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.LogicalNot, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 251:
                             pHoKIqmo25();
@@ -2903,7 +2904,7 @@ namespace Scripting.Runtime
                             result = operandStack[stackTop];
                             break;
                         case 634:
-                            result = new b5lCaUt9jpTKOA6HstR.UnaryNode(b5lCaUt9jpTKOA6HstR.UnaryNode.UnaryOperator.UnaryNegation, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryNegation, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 825:
                             CreateWrappedItemWithoutList();
@@ -2915,7 +2916,7 @@ namespace Scripting.Runtime
                             VcaK58RffR();
                             break;
                         case 615:
-                            result = RestoreState((K0xm2I4M6xsTcI9edCo.EmitterHost)operandStack[stackTop]);
+                            result = RestoreState((Hosting.EmitterHost)operandStack[stackTop]);
                             break;
                         case 688:
                             EmitGreaterThanOrEqual();

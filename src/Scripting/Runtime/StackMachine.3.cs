@@ -19,11 +19,9 @@ using ItemEmit;
 using ItemRegistry;
 using LocalEmit;
 using MLXyVAiHFi9DUA91Lsu;
-using SQisPsMJPw20t45xWx7;
-using tUG0njaaG2CVr3DnDI9;
 using TypeReferenceEmit;
-using U8aV2OlNN2hS1rA6SN7;
-using Vd4EEQomnBJ4JPcA7wn;
+using Hashing;
+using t2KvS81kgVPyGwF8pFO;
 
 namespace Scripting.Runtime
 {

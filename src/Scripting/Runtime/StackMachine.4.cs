@@ -8,7 +8,7 @@
  */
 using System.Collections.Generic;
 using Emission;
-using EntityMerge;
+//TMP using EntityMerge;
 using Generated.Proxies;
 using ItemRegistry;
 using Naming;
@@ -18,10 +18,9 @@ using Signatures;
 using Syntax;
 using Text.Chaining;
 using eDFXroMjh9sgJBrG4ao;
-using ovfToga604XySmCyLBI;
-using SQisPsMJPw20t45xWx7;
-using tUG0njaaG2CVr3DnDI9;
-using U8aV2OlNN2hS1rA6SN7;
+using Hashing;
+using BinaryNodes;
+using ConditionalNodes;
 
 namespace Scripting.Runtime
 {

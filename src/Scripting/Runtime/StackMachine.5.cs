@@ -18,9 +18,7 @@ using ItemRegistry;
 using Messages;
 using MLXyVAiHFi9DUA91Lsu;
 using Nodes.Sequence;
-using ovfToga604XySmCyLBI;
-using PrefixCompletion;
-using rD8PqTinx1GESDopt8j;
+//TMP using PrefixCompletion;
 using Resolvers;
 using Rewriting;
 using Syntax;
@@ -29,9 +27,11 @@ using Text.Rewriting;
 using Trees2;
 using TupleFactories;
 using Tuples;
-using tUG0njaaG2CVr3DnDI9;
 using TypeEmit;
-using U8aV2OlNN2hS1rA6SN7;
+using Hashing;
+using BinaryNodes;
+using App.Traversal;
+using ConditionalNodes;
 
 namespace Scripting.Runtime
 {
@@ -47,7 +47,7 @@ namespace Scripting.Runtime
 			// From the top down, the stack holds a TypeParameterSet, an ArgumentSpec, and an
 			// expression at stackTop - 2. The spec supplies both the name value and, through
 			// G1OReIexya, the last constructor argument.
-			this.result = new CacheOptions(spec.Value, (TypeParameterSet)this.operandStack[this.stackTop], (ExpressionNode)(PgpyVmitftOUwp0hi9r)this.operandStack[-2 + this.stackTop], spec.G1OReIexya());
+			this.result = new CacheOptions(spec.Value, (TypeParameterSet)this.operandStack[this.stackTop], (ExpressionNode)(ExpressionNode)this.operandStack[-2 + this.stackTop], spec.G1OReIexya());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -65,7 +65,7 @@ namespace Scripting.Runtime
 			this.tokenSource.HasValue = false;
 			// Uses the same fixed name as SetLiteralResult, but passes an explicit null
 			// TypeParameterSet and takes the expression from one slot below the top.
-			this.result = new CacheOptions(StringTable.XXj41KveaYT(25798), (TypeParameterSet)null, (ExpressionNode)(PgpyVmitftOUwp0hi9r)this.operandStack[-1 + this.stackTop], this.ResolveTarget(this.operandStack[this.stackTop]));
+			this.result = new CacheOptions(StringTable.XXj41KveaYT(25798), (TypeParameterSet)null, (ExpressionNode)(ExpressionNode)this.operandStack[-1 + this.stackTop], this.ResolveTarget(this.operandStack[this.stackTop]));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -93,7 +93,7 @@ namespace Scripting.Runtime
 			ArgumentSpec spec = (ArgumentSpec)this.operandStack[-2 + this.stackTop];
 			// The condition expression is the deepest operand read, at stackTop - 3, below the
 			// spec and the group.
-			this.result = new ConditionalNode((Expression2)(PgpyVmitftOUwp0hi9r)this.operandStack[-3 + this.stackTop], spec.Value, (TypeGroup)this.operandStack[-1 + this.stackTop], spec.G1OReIexya());
+			this.result = new ConditionalNode((Expression2)(ExpressionNode)this.operandStack[-3 + this.stackTop], spec.Value, (TypeGroup)this.operandStack[-1 + this.stackTop], spec.G1OReIexya());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -173,7 +173,7 @@ namespace Scripting.Runtime
 			// entry becomes a ChildWalker. Anything else passes the value below through.
 			if (this.operandStack[this.stackTop] != null)
 			{
-				this.result = new BlockRewriter((PgpyVmitftOUwp0hi9r)this.operandStack[-1 + this.stackTop], (Fragment)this.operandStack[this.stackTop]);
+				this.result = new BlockRewriter((ExpressionNode)this.operandStack[-1 + this.stackTop], (Fragment)this.operandStack[this.stackTop]);
 				return;
 			}
 			// The as cast yields null for any other type, so those values skip the name test.

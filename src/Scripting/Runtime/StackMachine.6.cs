@@ -9,13 +9,13 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using App.Dynamic.Reducers;
-using App.MemberSearch;
+//TMP using App.MemberSearch;
 using App.Resolving;
 using Compilation;
 using Emit.Expressions;
 using Literals.String;
 using Placeholders;
-using PrefixCompletion;
+//TMP using PrefixCompletion;
 using QueryExpressions;
 using Resolvers;
 using Templating;
@@ -23,6 +23,11 @@ using Binding4 = Bindings2.Binding4;
 using Expression2 = Trees2.Expression2;
 using StringTable = Messages.StringTable;
 using TypeGroup = CodeModel2.TypeGroup;
+using Hashing;
+using BinaryNodes;
+using BindingNodes;
+using ConditionalNodes;
+using URmWSqaQVyEVLdbIXb9;
 
 namespace Scripting.Runtime
 {

@@ -8,6 +8,12 @@
  */
 using System;
 using System.Collections.Generic;
+using Hashing;
+using BindingNodes;
+using Blocks;
+using ParameterArrays;
+using Scanning;
+using Markers;
 
 namespace Scripting.Runtime
 {

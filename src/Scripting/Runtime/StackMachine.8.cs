@@ -8,24 +8,24 @@
  */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using aKuA5Ztr6NxUFA5e4JD;
-using b5lCaUt9jpTKOA6HstR;
-using ch9PPpt0LhaGOu9Mywu;
 using Codegen;
 using ExpressionRewriting;
-using MrojcoHYZRXyrRtoatp;
-using QBKAX6t8rosdUA75cFi;
 using Resolvers;
 using RslFl6twdcKUfKPvZhe;
 using Syntax;
-using TpYdCGJfM5QdSyYSZoF;
-using U8aV2OlNN2hS1rA6SN7;
-using UCTJY8tu1CTbmFfVWmW;
-using Vd4EEQomnBJ4JPcA7wn;
-using VtONixkrAM2Hqx8J7tK;
-using xvFUTPKoDOPErg4Kxv3;
 using Expression2 = Trees2.Expression2;
 using StringTable = Messages.StringTable;
+using AccessModes;
+using ArgumentNodes;
+using Hashing;
+using Storage2;
+using BindingNodes;
+using Expressions.Boxing;
+using CallNodes;
+using CallResolution;
+using ConstantNodes;
+using Symbols;
+using UnaryNodes;
 
 namespace Scripting.Runtime
 {

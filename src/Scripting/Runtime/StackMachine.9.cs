@@ -195,7 +195,7 @@ namespace Scripting.Runtime
                 ReportErrorAt(ResolveTarget(operandStack[stackTop - 1]), Messages.StringTable.Get(56396));
             }
 
-            result = new tDJ1lp7ILgMYZ6Uns9V.CallExpression((Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new CallExpressions.CallExpression((Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitInvocation2()
         {
-            result = new xE9VYkHcSY4AWym8BhT.InvocationNode(new l0sDG2HsEKap1bq92DY.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 3]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 3]));
         }
 
         /// <summary>
@@ -223,8 +223,8 @@ namespace Scripting.Runtime
                 ReportErrorAt(ResolveTarget(operandStack[stackTop - 1]), Messages.StringTable.Get(56324));
             }
 
-            xvFUTPKoDOPErg4Kxv3.ArrayNode arguments = new xvFUTPKoDOPErg4Kxv3.ArrayNode((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 1]));
-            result = new xE9VYkHcSY4AWym8BhT.InvocationNode(new l0sDG2HsEKap1bq92DY.CallTarget((Trees2.Expression2)operandStack[stackTop - 5]), (Trees2.Expression2)operandStack[stackTop - 3], arguments, ResolveTarget(operandStack[stackTop - 4]));
+            Storage2.ArrayNode arguments = new Storage2.ArrayNode((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 1]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 5]), (Trees2.Expression2)operandStack[stackTop - 3], arguments, ResolveTarget(operandStack[stackTop - 4]));
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitInvocationDirect()
         {
-            result = new xE9VYkHcSY4AWym8BhT.InvocationNode(new l0sDG2HsEKap1bq92DY.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 3]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 3]));
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace Scripting.Runtime
         private void FlushAndEmitParameter()
         {
             ReportError(depth);
-            result = new xE9VYkHcSY4AWym8BhT.InvocationNode(new l0sDG2HsEKap1bq92DY.CallTarget((Trees2.Expression2)operandStack[stackTop - 3]), (Trees2.Expression2)operandStack[stackTop - 1], null, ResolveTarget(operandStack[stackTop - 2]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 3]), (Trees2.Expression2)operandStack[stackTop - 1], null, ResolveTarget(operandStack[stackTop - 2]));
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Scripting.Runtime
         private void FlushAndEmitInvocation()
         {
             ReportError(depth);
-            result = new xE9VYkHcSY4AWym8BhT.InvocationNode(new l0sDG2HsEKap1bq92DY.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], null, ResolveTarget(operandStack[stackTop - 3]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], null, ResolveTarget(operandStack[stackTop - 3]));
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace Scripting.Runtime
         private void EmitStatementSequence()
         {
             ReportError(374);
-            result = new xE9VYkHcSY4AWym8BhT.InvocationNode(new l0sDG2HsEKap1bq92DY.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], null, ResolveTarget(operandStack[stackTop - 3]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], null, ResolveTarget(operandStack[stackTop - 3]));
             tokenSource.UnreadChar(125);
         }
 
@@ -274,7 +274,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitArrayIndex()
         {
-            result = new VP9IeOJEqo5Jv6ZNvqH.IndexNode((Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Indexing.IndexNode((Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitMultiply()
         {
-            result = new yXERSoJpe3IBjh1RnbO.ArithmeticNode(BinaryExpression.BinaryOperator.Multiply, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Multiply, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitDivision()
         {
-            result = new yXERSoJpe3IBjh1RnbO.ArithmeticNode(BinaryExpression.BinaryOperator.Division, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Division, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitModulus()
         {
-            result = new yXERSoJpe3IBjh1RnbO.ArithmeticNode(BinaryExpression.BinaryOperator.Modulus, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Modulus, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -310,12 +310,12 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitAddition()
         {
-            result = new yXERSoJpe3IBjh1RnbO.ArithmeticNode(BinaryExpression.BinaryOperator.Addition, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Addition, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
         }
 
         private void EmitSubtraction()
         {
-            result = new yXERSoJpe3IBjh1RnbO.ArithmeticNode(BinaryExpression.BinaryOperator.Subtraction, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Subtraction, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
         }
     }
 }

@@ -12,26 +12,26 @@ using System.Runtime.CompilerServices;
 using AccessModes;
 using App.Rewriting2;
 using ArgumentNodes;
-using ArgumentSpecs;
 using ArgumentWrappers;
 using CallNodes;
 using CallResolution;
 using Casts;
-using ChainedResolution;
 using CodeModel2;
 using CodeWrapping;
-using CompiledBlocks;
 using ConditionalNodes;
 using Conversions;
-using ListInitializers;
-using ListItems;
 using Messages;
 using NewArrays;
 using Resolvers;
 using Syntax;
 using Text.Chaining;
 using Trees2;
-using TypedNodes;
+using Hashing;
+using iM3j7Xl65TXE6DOkduV;
+using Blocks;
+using Syntax.Initializers;
+using Ast;
+using Typing;
 
 namespace Scripting.Runtime
 {

@@ -19,6 +19,17 @@ using Emit.Generated;
 using Generated.Proxies;
 using Signatures;
 using Tuples;
+using AccessModes;
+using ApJBE7dUI6rwduyLZNQ;
+using Buffers;
+using Checksums;
+using Data.Options;
+using Hashing;
+using Matching;
+using MO1Eqt18IbyG4pjBDkK;
+using Reporting;
+using Sinks;
+using CommandRunner;
 
 namespace Scripting.Runtime
 {
