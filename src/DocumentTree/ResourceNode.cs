@@ -1,11 +1,23 @@
 /*
- * A container node of a documentation bundle, which the visitor (App.Visitors.NodeVisitor) walks
- * child by child. The files that build it are not in the build yet, so it declares no members of
- * its own.
+ * One source file as the compilation holds it: the outermost namespace part of the file (its
+ * declared namespace is the module's root namespace), which the parser starts its scopes at and
+ * adds the file's declarations to, and a container node that the visitor
+ * (App.Visitors.NodeVisitor) walks child by child.
  */
 namespace DocumentTree
 {
-    public abstract class ResourceNode : global::ApJBE7dUI6rwduyLZNQ.ArrayType
+    public class ResourceNode : global::Hosting.BindingScope
     {
+        private readonly string fileName;
+
+        public ResourceNode(Metadata3.EmitContext module, string fileName) : base(module, module.MvU458KYlWx(), null, null)
+        {
+            this.fileName = fileName;
+        }
+
+        public string GetFileName()
+        {
+            return fileName;
+        }
     }
 }

@@ -22,9 +22,14 @@ using MLXyVAiHFi9DUA91Lsu;
 using Reporting;
 using e3qSG4MMuHUi5heuXuq;
 using Typing;
+using AccessModes;
+using Messages;
+using deAGXGyztDnnCg6w7SE;
 
 namespace Scripting.Runtime
 {
+    using ModifierFlags = global::ModifierFlags.ModifierFlags;
+
     internal partial class StackMachine
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -23,6 +23,7 @@ using Hashing;
 using BindingNodes;
 using BoundEntries;
 using Scopes;
+using AccessModes;
 
 namespace Scripting.Runtime
 {

@@ -12,11 +12,11 @@ namespace Scripting.Runtime {
         {
             // Offsets count down from the newest operand. The ArgumentSpec is at stackTop, the
             // expression is at -1, and the token at -2 is used only to locate the diagnostic.
-            if (accessMode < Modes.AccessMode.CSharp7)
+            if (accessMode < AccessModes.AccessMode.CSharp7)
             {
                 ReportFeatureUnavailable(ResolveTarget(operandStack[-2 + stackTop]), Messages.StringTable.Get(47888));
             }
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop];
             // The binding carries InvocationFlags.Ref and goes to Scope.ReportError before the
             // group wraps it. The new BindingGroup replaces whatever actionQueue held before.
             BindingNodes.BindingNode binding = new BindingNodes.BindingNode(Scope, spec.Value, BindingNodes.BindingNode.InvocationFlags.Ref, spec.GetLocation());
@@ -39,11 +39,11 @@ namespace Scripting.Runtime {
 
         private void WriteChunk()
         {
-            if (accessMode < Modes.AccessMode.CSharp7_2)
+            if (accessMode < AccessModes.AccessMode.CSharp7_2)
             {
                 ReportFeatureUnavailable(ResolveTarget(operandStack[-2 + stackTop]), Messages.StringTable.Get(47940));
             }
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop];
             // This has the same shape as SendFrame, but it needs CSharp7_2 and combines Ref with
             // ReadOnly.
             BindingNodes.BindingNode binding = new BindingNodes.BindingNode(Scope, spec.Value, BindingNodes.BindingNode.InvocationFlags.Ref | BindingNodes.BindingNode.InvocationFlags.ReadOnly, spec.GetLocation());
@@ -98,7 +98,7 @@ namespace Scripting.Runtime {
 
         private void FlushRequests()
         {
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop];
             // The binding uses actionQueue.Target2() rather than Scope, so every child shares the
             // group's target. The right side stays null.
             BindingNodes.BindingNode binding = new BindingNodes.BindingNode(actionQueue.Target2(), spec.Value, spec.GetLocation());
@@ -111,7 +111,7 @@ namespace Scripting.Runtime {
         {
             // The spec sits two slots below the initializer expression on top, which becomes the
             // right side of the child.
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[-2 + stackTop];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[-2 + stackTop];
             BindingNodes.BindingNode binding = new BindingNodes.BindingNode(actionQueue.Target2(), spec.Value, spec.GetLocation());
             Weaving.Trees.BinaryNode item = new Weaving.Trees.BinaryNode(binding, (Trees2.Expression2)operandStack[stackTop]);
             actionQueue.AddChild(item);
@@ -120,7 +120,7 @@ namespace Scripting.Runtime {
 
         private void FlushBatch()
         {
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[-2 + stackTop];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[-2 + stackTop];
             // Unlike the other flush steps, this one binds in Scope with InvocationFlags.Out while
             // still adding to the current group.
             BindingNodes.BindingNode binding = new BindingNodes.BindingNode(Scope, spec.Value, BindingNodes.BindingNode.InvocationFlags.Out, spec.GetLocation());
@@ -146,12 +146,12 @@ namespace Scripting.Runtime {
 
         private void CreateLink()
         {
-            if (accessMode < Modes.AccessMode.CSharp7_2)
+            if (accessMode < AccessModes.AccessMode.CSharp7_2)
             {
                 ReportFeatureUnavailable(ResolveTarget(operandStack[-4 + stackTop]), Messages.StringTable.Get(47332));
             }
             // This mirrors CreateBinding2 but builds a ResolvedEmitNode and needs CSharp7_2.
-            result = new Resolution.ResolvedEmitNode((Trees2.Expression2)operandStack[-3 + stackTop], (Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-4 + stackTop]));
+            result = new CodeGen.ResolvedNodes.ResolvedEmitNode((Trees2.Expression2)operandStack[-3 + stackTop], (Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-4 + stackTop]));
         }
 
         private void LogAndBindTarget()
@@ -164,7 +164,7 @@ namespace Scripting.Runtime {
 
         private void CreateWrapper()
         {
-            if (accessMode < Modes.AccessMode.CSharp7)
+            if (accessMode < AccessModes.AccessMode.CSharp7)
             {
                 ReportFeatureUnavailable(ResolveTarget(operandStack[-1 + stackTop]), Messages.StringTable.Get(47888));
             }
@@ -227,7 +227,7 @@ namespace Scripting.Runtime {
             {
                 ReportMissingOperand(ResolveTarget(operandStack[stackTop]));
             }
-            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(Calls.CallTarget)operandStack[-2 + stackTop], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[-4 + stackTop]));
+            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(CallTargets.CallTarget)operandStack[-2 + stackTop], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[-4 + stackTop]));
         }
 
         private void CreateCallChain()
@@ -235,7 +235,7 @@ namespace Scripting.Runtime {
             // The node is built first. Then each of the two code slots is checked separately, so
             // two placeholders give two reports. The target is at -4, the bodies at -2 and top,
             // and the location at -6.
-            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(Calls.CallTarget)operandStack[-4 + stackTop], (CodeModel.CodeNode)operandStack[-2 + stackTop], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[-6 + stackTop]));
+            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(CallTargets.CallTarget)operandStack[-4 + stackTop], (CodeModel.CodeNode)operandStack[-2 + stackTop], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[-6 + stackTop]));
             if (operandStack[-2 + stackTop] is NoOpNodes.NoOpCodeNode)
             {
                 ReportMissingOperand(ResolveTarget(operandStack[-2 + stackTop]));
@@ -251,7 +251,7 @@ namespace Scripting.Runtime {
             ReportError(depth);
             // This path has no code operand, so null is passed as the second child after the depth
             // error is reported.
-            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(Calls.CallTarget)operandStack[-1 + stackTop], (CodeModel.CodeNode)null, ResolveTarget(operandStack[-3 + stackTop]));
+            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(CallTargets.CallTarget)operandStack[-1 + stackTop], (CodeModel.CodeNode)null, ResolveTarget(operandStack[-3 + stackTop]));
         }
 
         private void CreateInvocation()

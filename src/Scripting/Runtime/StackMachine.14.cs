@@ -27,6 +27,7 @@ using ForStatements;
 using NameReferences;
 using TypedValues;
 using UnaryExpressions;
+using AccessModes;
 
 namespace Scripting.Runtime;
 

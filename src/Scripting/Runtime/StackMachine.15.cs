@@ -24,6 +24,9 @@ using WyMi2Ukgw0MiywQ9BiK;
 using Trees2;
 using Instructions;
 using Parameters;
+using AccessModes;
+using Context;
+using Messages;
 
 namespace Scripting.Runtime
 {

@@ -40,7 +40,7 @@ namespace Scripting.Runtime
             // before the binding node is created from it.
             AttachHandler(ResolveTarget(operandStack[stackTop - 2]));
             Scope.SetExpanded(true);
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop];
             // Name and location come from the ArgumentSpec on top, and the node is flagged
             // DeferredBinding.
             BindingNodes.BindingNode bindingNode = new BindingNodes.BindingNode(Scope, spec.Value, BindingNodes.BindingNode.InvocationFlags.DeferredBinding, spec.GetLocation());
@@ -165,7 +165,7 @@ namespace Scripting.Runtime
             // The new reporter becomes Scope and stays open after this method returns; the cast on
             // Scope below depends on this line running first.
             Scope = new Diagnostics.Reporting.ErrorReporter(Scope, tokenSource.GetCurrentText());
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop - 2];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 2];
             // The path is built from the ArgumentSpec two slots below the top; the target comes
             // from stackTop-3.
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
@@ -177,7 +177,7 @@ namespace Scripting.Runtime
         private void ProcessEventSubscription()
         {
             Scope = new Diagnostics.Reporting.ErrorReporter(Scope, tokenSource.GetCurrentText());
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop - 2];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 2];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
             Expressions.Defaults.DefaultNodeBuilder builder = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 4]));
             // Same as ProcessDelegateCreation, except that a condition sits at stackTop-3, which
@@ -191,7 +191,7 @@ namespace Scripting.Runtime
         {
             // Identical in effect to ProcessDelegateCreation.
             Scope = new Diagnostics.Reporting.ErrorReporter(Scope, tokenSource.GetCurrentText());
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop - 2];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 2];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
             Expressions.Defaults.DefaultNodeBuilder item = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 3]));
             result = new Compiler.Resolution.ResolverNode(item);
@@ -202,7 +202,7 @@ namespace Scripting.Runtime
         {
             // Identical in effect to ProcessEventSubscription.
             Scope = new Diagnostics.Reporting.ErrorReporter(Scope, tokenSource.GetCurrentText());
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop - 2];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 2];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
             Expressions.Defaults.DefaultNodeBuilder builder = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 4]));
             builder.SetCondition((Syntax.ExpressionNode)operandStack[stackTop - 3]);
@@ -212,7 +212,7 @@ namespace Scripting.Runtime
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProcessResultWrap()
         {
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop - 3];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 3];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
             // The loop node is built with the inner reporter while it is still Scope, before the
             // pop below.
@@ -227,7 +227,7 @@ namespace Scripting.Runtime
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProcessPendingCall()
         {
-            Arguments.ArgumentSpec spec = (Arguments.ArgumentSpec)operandStack[stackTop - 3];
+            Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 3];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
             Syntax.Loops.LoopNode loop = new Syntax.Loops.LoopNode((Diagnostics.Reporting.ErrorReporter)Scope, path, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 5]));
             // Like ProcessResultWrap, but the condition at stackTop-4 shifts the target to

@@ -38,6 +38,7 @@ using Targets;
 using eDFXroMjh9sgJBrG4ao;
 using Reporting;
 using XYvQHqMpMfGD55GfERr;
+using O1ijN5Tl4jIwuC7wf63;
 
 namespace Scripting.Runtime
 {

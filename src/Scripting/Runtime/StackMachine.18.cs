@@ -25,6 +25,7 @@ using Hosting;
 using Hashing;
 using Targets;
 using eDFXroMjh9sgJBrG4ao;
+using AccessModes;
 
 namespace Scripting.Runtime
 {

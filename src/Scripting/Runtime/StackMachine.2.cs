@@ -32,7 +32,7 @@ namespace Scripting.Runtime
         /// method into its callers, so it always runs as its own frame.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal object Interpret(LexerBase lexer)
+        internal object Interpret(TQmSH4sThUe1yHeL4Lf.LexerBase lexer)
         {
             // limit is both the starting capacity of the two stacks and the step by which they
             // grow. A zero or negative value becomes 256, so the arrays are never empty and growth
@@ -2161,7 +2161,7 @@ namespace Scripting.Runtime
                         // Uses only the CacheOptions at stackTop - 2. The other two arguments are
                         // fixed members, not stack values.
                         case 1139:
-                            result = new eDFXroMjh9sgJBrG4ao.CacheOptions((eDFXroMjh9sgJBrG4ao.CacheOptions)operandStack[-2 + stackTop], O1ijN5Tl4jIwuC7wf63.BindingContext.f0A4lSR6mhu, Context.SourceLocation.gtw43pt4v0B);
+                            result = new eDFXroMjh9sgJBrG4ao.CacheOptions((eDFXroMjh9sgJBrG4ao.CacheOptions)operandStack[-2 + stackTop], O1ijN5Tl4jIwuC7wf63.BindingContext.Default, Context.SourceLocation.gtw43pt4v0B);
                             break;
                         case 906:
                             JJmPCstDI1();

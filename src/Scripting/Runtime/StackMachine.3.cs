@@ -22,6 +22,8 @@ using MLXyVAiHFi9DUA91Lsu;
 using TypeReferenceEmit;
 using Hashing;
 using t2KvS81kgVPyGwF8pFO;
+using AccessModes;
+using BinaryNodes;
 
 namespace Scripting.Runtime
 {

@@ -18,7 +18,7 @@ using ItemRegistry;
 using Messages;
 using MLXyVAiHFi9DUA91Lsu;
 using Nodes.Sequence;
-//TMP using PrefixCompletion;
+using PrefixCompletion;
 using Resolvers;
 using Rewriting;
 using Syntax;

@@ -9,13 +9,13 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using App.Dynamic.Reducers;
-//TMP using App.MemberSearch;
+using App.MemberSearch;
 using App.Resolving;
 using Compilation;
 using Emit.Expressions;
 using Literals.String;
 using Placeholders;
-//TMP using PrefixCompletion;
+using PrefixCompletion;
 using QueryExpressions;
 using Resolvers;
 using Templating;
@@ -28,6 +28,7 @@ using BinaryNodes;
 using BindingNodes;
 using ConditionalNodes;
 using URmWSqaQVyEVLdbIXb9;
+using AccessModes;
 
 namespace Scripting.Runtime
 {

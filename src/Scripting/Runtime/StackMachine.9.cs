@@ -190,7 +190,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitCallSequence()
         {
-            if (accessMode < Vd4EEQomnBJ4JPcA7wn.AccessMode.Calls)
+            if (accessMode < AccessModes.AccessMode.Calls)
             {
                 ReportErrorAt(ResolveTarget(operandStack[stackTop - 1]), Messages.StringTable.Get(56396));
             }
@@ -218,7 +218,7 @@ namespace Scripting.Runtime
         {
             // Below the Arrays level the error is reported, but the ArrayNode and the invocation
             // are still built.
-            if (accessMode < Vd4EEQomnBJ4JPcA7wn.AccessMode.Arrays)
+            if (accessMode < AccessModes.AccessMode.Arrays)
             {
                 ReportErrorAt(ResolveTarget(operandStack[stackTop - 1]), Messages.StringTable.Get(56324));
             }

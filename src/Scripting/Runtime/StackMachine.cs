@@ -12,6 +12,7 @@ using System.Runtime.CompilerServices;
 using App.Traversal;
 using App.Tree;
 using ArgumentLexing;
+using TQmSH4sThUe1yHeL4Lf;
 using Binding;
 using Diagnostics.Reporting;
 using DocumentTree;
@@ -29,7 +30,6 @@ using Matching;
 using MO1Eqt18IbyG4pjBDkK;
 using Reporting;
 using Sinks;
-using CommandRunner;
 
 namespace Scripting.Runtime
 {
