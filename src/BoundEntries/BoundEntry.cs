@@ -1,10 +1,14 @@
 /*
- * The node kind for an expression bound to a pending binding. The visitor (App.Visitors.NodeVisitor) has a handler for it; the
- * files that build and bind it are not in the build yet, so it declares no members of its own.
+ * A declaration the parser builds for a statement that binds one variable (its type expression and
+ * the variable's binding); it checks and emits as the declaration it is (App.Traversal.
+ * BindingGroup). The visitor (App.Visitors.NodeVisitor) has a handler for it.
  */
 namespace BoundEntries
 {
-    public abstract class BoundEntry : global::Trees2.Expression2
+    public class BoundEntry : global::App.Traversal.BindingGroup
     {
+        public BoundEntry(Syntax.ExpressionNode type, BindingNodes.BindingNode target) : base(type, target)
+        {
+        }
     }
 }

@@ -1,10 +1,26 @@
 /*
- * The node kind for an explicit cast. The visitor (App.Visitors.NodeVisitor) has a handler for it; the
- * files that build and bind it are not in the build yet, so it declares no members of its own.
+ * The node kind for a cast the parser builds around one operand: the operand and the place it was
+ * written. The visitor (App.Visitors.NodeVisitor) has a handler for it; its binding is not written
+ * yet (no file of the first commit holds it).
  */
 namespace Casts
 {
-    public abstract class CastNode : global::Trees2.Expression2
+    public class CastNode : global::Trees2.Expression2
     {
+        private readonly Trees2.Expression2 operand;
+
+        public CastNode(Trees2.Expression2 operand, Context.SourceLocation location)
+        {
+            this.operand = operand;
+            this.location = location;
+        }
+
+        /// <summary>
+        /// The expression the node applies to; null where the parser recovered from a missing one.
+        /// </summary>
+        public Trees2.Expression2 GetOperand()
+        {
+            return operand;
+        }
     }
 }

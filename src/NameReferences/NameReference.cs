@@ -1,10 +1,15 @@
 /*
- * The node kind for a reference by name. The visitor (App.Visitors.NodeVisitor) has a handler for it; the
- * files that build and bind it are not in the build yet, so it declares no members of its own.
+ * The node kind for a reference the parser builds from a place alone (no operand). The visitor
+ * (App.Visitors.NodeVisitor) has a handler for it; its binding is not written yet (no file of the
+ * first commit holds it).
  */
 namespace NameReferences
 {
-    public abstract class NameReference : global::Trees2.Expression2
+    public class NameReference : global::Trees2.Expression2
     {
+        public NameReference(Context.SourceLocation location)
+        {
+            this.location = location;
+        }
     }
 }
