@@ -23,6 +23,7 @@ using Hashing;
 using BindingNodes;
 using BoundEntries;
 using Scopes;
+using NameExpression = MLXyVAiHFi9DUA91Lsu.NamedReference;
 using AccessModes;
 
 namespace Scripting.Runtime

@@ -170,7 +170,7 @@ namespace Scripting.Runtime {
             }
             // The type expression on top is wrapped, and the preceding token at -1 supplies both
             // the version-check location and the node location.
-            result = new TypeNodes.ByRefType((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+            result = new h7ppBoK4K4SnpeCZQFp.ByRefType((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
         }
 
         private void LoadLocal()
@@ -196,7 +196,7 @@ namespace Scripting.Runtime {
             Visitors2.BaseHandler handler = operandStack[stackTop] as Visitors2.BaseHandler;
             if (handler != null)
             {
-                result = new Values.ValueWrapper(handler);
+                result = new Wrappers.ValueWrapper(handler);
                 return;
             }
             Trees2.Expression2 expression = operandStack[stackTop] as Trees2.Expression2;
@@ -208,7 +208,7 @@ namespace Scripting.Runtime {
             Trees2.Expression2 expression = (Trees2.Expression2)operandStack[stackTop];
             // The ValuePair joins the expression with the current token position. The cast lets it
             // use the same ValueWrapper constructor as WrapValue.
-            result = new Values.ValueWrapper((Visitors2.BaseHandler)new Pairs.ValuePair(expression, tokenSource.GetPosition()));
+            result = new Wrappers.ValueWrapper((Visitors2.BaseHandler)new Pairs.ValuePair(expression, tokenSource.GetPosition()));
         }
 
         private void CreateHandle()

@@ -65,9 +65,9 @@ namespace Scripting.Runtime
         private void CollectUntilSentinel()
         {
             Compilation.NodeList list = (Compilation.NodeList)operandStack[-2 + stackTop];
-            if ((int)accessMode < 72 && list[list.Count() - 1] is Sentinel)
+            if ((int)accessMode < 72 && list[list.Count - 1] is Sentinel)
             {
-                ReportSentinelNotLast((Sentinel)list[list.Count() - 1]);
+                ReportSentinelNotLast((Sentinel)list[list.Count - 1]);
             }
             list.Add((Ast.ListItem)operandStack[stackTop]);
             result = list;
@@ -83,7 +83,7 @@ namespace Scripting.Runtime
         {
             Compilation.NodeList list = (Compilation.NodeList)operandStack[-2 + stackTop];
             Sentinel sentinel = (Sentinel)operandStack[stackTop];
-            for (int i = 0; i < list.Count(); i++)
+            for (int i = 0; i < list.Count; i++)
             {
                 Sentinel existing = list[i] as Sentinel;
                 if (existing != null && existing.Name == sentinel.Name)
@@ -270,9 +270,9 @@ namespace Scripting.Runtime
         private void ProcessSegments()
         {
             Compilation.NodeList list = (Compilation.NodeList)operandStack[-2 + stackTop];
-            if ((int)accessMode < 72 && list[list.Count() - 1] is Sentinel && !(operandStack[stackTop] is Sentinel))
+            if ((int)accessMode < 72 && list[list.Count - 1] is Sentinel && !(operandStack[stackTop] is Sentinel))
             {
-                ReportSentinelNotLast((Sentinel)list[list.Count() - 1]);
+                ReportSentinelNotLast((Sentinel)list[list.Count - 1]);
             }
             list.Add((Ast.ListItem)operandStack[stackTop]);
             result = list;

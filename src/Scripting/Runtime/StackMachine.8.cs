@@ -18,7 +18,7 @@ using StringTable = Messages.StringTable;
 using AccessModes;
 using ArgumentNodes;
 using Hashing;
-using Storage2;
+using xvFUTPKoDOPErg4Kxv3;
 using BindingNodes;
 using Expressions.Boxing;
 using CallNodes;

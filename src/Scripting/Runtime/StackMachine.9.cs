@@ -223,7 +223,7 @@ namespace Scripting.Runtime
                 ReportErrorAt(ResolveTarget(operandStack[stackTop - 1]), Messages.StringTable.Get(56324));
             }
 
-            Storage2.ArrayNode arguments = new Storage2.ArrayNode((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 1]));
+            xvFUTPKoDOPErg4Kxv3.ArrayNode arguments = new xvFUTPKoDOPErg4Kxv3.ArrayNode((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 1]));
             result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 5]), (Trees2.Expression2)operandStack[stackTop - 3], arguments, ResolveTarget(operandStack[stackTop - 4]));
         }
 

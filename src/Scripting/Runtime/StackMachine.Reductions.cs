@@ -31,7 +31,7 @@ using iM3j7Xl65TXE6DOkduV;
 using Blocks;
 using Syntax.Initializers;
 using Ast;
-using Typing;
+using TypedNodes;
 
 namespace Scripting.Runtime
 {
