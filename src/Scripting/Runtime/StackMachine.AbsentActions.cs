@@ -3,12 +3,19 @@
  * commit holds: they are declared here as partial methods without a body, so each call compiles
  * away and the rule keeps the value Interpret gives it before the switch (the leftmost symbol's
  * value, or null for an empty rule), as a rule with no case does. A file that holds one of them
- * supplies its implementing declaration.
+ * supplies its implementing declaration. Before them stand the helpers of the reductions that are
+ * absent in the same way.
  */
 namespace Scripting.Runtime
 {
     internal partial class StackMachine
     {
+        // Helpers that reductions call with a place (and a parameter kind) for a side effect that
+        // no file tells; they are absent in the same way.
+        partial void llhsIvdj1E(Context.SourceLocation location);
+        partial void g1ssOen6yY(Context.SourceLocation location);
+        partial void U5msvLUTLi(Context.SourceLocation location, yQSiTq12uwquu6rRWQX.Argument.BindingKind kind);
+
         partial void AGy1iHmiec();
         partial void ApplyTemplate();
         partial void BARMeWeIfW();

@@ -166,7 +166,7 @@ namespace Scripting.Runtime
         /// Opens a declared type: it becomes a member of the current container and the container
         /// that the following members go to.
         /// </summary>
-        private void PD2sm3RiDR(ProxyType type, object unused)
+        private void PD2sm3RiDR(ProxyTypeBase type, object unused)
         {
             Owner.G2baMz8i3NU(type);
             Owner = TypeBuilderRef = type;
@@ -187,6 +187,23 @@ namespace Scripting.Runtime
         private object lEGstOIlmi()
         {
             return PopCurrentType();
+        }
+    
+        private void RegisterMember(ProxyTypeBase declaration, object unused) => PD2sm3RiDR(declaration, unused);
+
+        /// <summary>
+        /// A token value taken as it is (PassThrough under the names these reductions use).
+        /// </summary>
+        private object Unwrap(object value) => PassThrough(value);
+        private object kqksEHk5qq(object value) => PassThrough(value);
+
+        /// <summary>
+        /// A declarator of a by-reference variable written without an initializer (as ResetSource
+        /// reports for the first one), at the place the tokenizer has reached.
+        /// </summary>
+        private void ValidateTarget(SymbolModel.SymbolEntry symbol)
+        {
+            diagnostics.Report(8174, tokenSource.GetPosition(), Messages.StringTable.Get(57912));
         }
     }
 }
