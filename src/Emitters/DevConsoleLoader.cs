@@ -205,6 +205,16 @@ namespace Symbols
     {
       this.location = value;
     }
+
+      /// <summary>
+      /// The entry name = value, the name written at location.
+      /// </summary>
+      public SymbolEntry(string name, Expression2 value, SourceLocation location)
+      {
+        SetName(name);
+        SetValue(value);
+        SetLocation(location);
+      }
   }
 }
 

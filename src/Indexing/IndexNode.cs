@@ -13,5 +13,12 @@ namespace Indexing
         public IndexNode(Expression2 target, Expression2 source, SourceLocation location) : base(target, source, location)
         {
         }
+
+        /// <summary>
+        /// The assignment written where its target stands.
+        /// </summary>
+        public IndexNode(Expression2 target, Expression2 source) : this(target, source, target.GetLocation())
+        {
+        }
     }
 }

@@ -213,5 +213,14 @@ namespace LabelRewriting
 		private bool isStackSpilled;
 
 		private bool isPinned;
+
+		/// <summary>
+		/// The statement with its optional target expression and where it stands.
+		/// </summary>
+		public LabelStatement(Expression2 target, SourceLocation location)
+		{
+			this.target = target;
+			this.Target = location;
+		}
 	}
 }

@@ -144,5 +144,14 @@ namespace Naming
         {
             return visitor.Visit(this);
         }
+
+        /// <summary>
+        /// The value expression of owner (an enum member's or a constant's), written at location.
+        /// </summary>
+        public NamedReference(ChecksumCalculator owner, Expression2 inner, Context.SourceLocation location) : base(inner)
+        {
+            this.owner = owner;
+            this.location = location;
+        }
     }
 }

@@ -182,5 +182,11 @@ namespace QueryExpressions {
 				}
 			}
 		}
+
+		/// <summary>
+		/// An empty list (an initializer written with no items) at location.
+		/// </summary>
+		public ExpressionList(Context.SourceLocation location) : this(new List<Trees2.Expression2>(), location) {
+		}
 	}
 }

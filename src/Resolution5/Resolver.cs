@@ -63,5 +63,14 @@ namespace Resolution5
             }
             return flags;
         }
+
+        /// <summary>
+        /// A variance (or other sign-like flags) written at target.
+        /// </summary>
+        public Resolver(EmitFlags kind, Context.SourceLocation target)
+        {
+            this.kind = kind;
+            this.target = target;
+        }
     }
 }

@@ -98,5 +98,16 @@ namespace Statements
         {
             return visitor.Visit(this);
         }
+
+        /// <summary>
+        /// Two statements that stand as one, in their order.
+        /// </summary>
+        public CompositeStatement(CodeNode first, CodeNode second)
+        {
+            _statements = new List<CodeNode>();
+            _statements.Add(first);
+            _statements.Add(second);
+            Target = first.Target;
+        }
     }
 }

@@ -178,5 +178,16 @@ namespace App.Conditions
 		private bool hasBreak;
 
 		private List<BitVector> breakVectors;
+
+		/// <summary>
+		/// A while loop: its condition, its body (null where the parser recovered from a missing one) and
+		/// where the statement starts.
+		/// </summary>
+		public ConditionRewriter(Expression2 condition, CodeNode body, Context.SourceLocation location)
+		{
+			this.Handler = condition;
+			SetBody(body);
+			this.Target = location;
+		}
 	}
 }

@@ -17,6 +17,16 @@ namespace App.Resolving
 			/// Drops the first prefix.Length characters, so z must be at least that long.
 			/// </summary>
 			private string StripPrefix(string z) => z.Substring(prefix.Length);
+
+			/// <summary>
+			/// The expression whose members are completed, the word typed so far after it (null
+			/// when nothing is typed yet) and where the completion stands.
+			/// </summary>
+			public PathResolver(Trees2.Expression2 inner, string prefix, Context.SourceLocation location) : base(location)
+			{
+				this.inner = inner;
+				this.prefix = prefix;
+			}
 	}
 
 

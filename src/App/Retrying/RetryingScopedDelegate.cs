@@ -66,5 +66,14 @@ namespace App.Retrying
             // visitor's most specific Visit overload.
             return a.Visit(this);
         }
+
+        /// <summary>
+        /// Wraps the block retryTarget, the statement standing at location.
+        /// </summary>
+        public RetryingScopedDelegate(App.Tree.LayoutNode retryTarget, Context.SourceLocation location)
+        {
+            RetryTarget = retryTarget;
+            Target = location;
+        }
     }
 }

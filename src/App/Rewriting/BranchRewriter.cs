@@ -172,5 +172,17 @@ namespace App.Rewriting
 		private bool hasBreak;
 
 		private SourceLocation currentScope;
+
+		/// <summary>
+		/// A do-while loop: its body, its condition (null where the parser recovered from a missing one),
+		/// where the statement starts and where its condition part starts.
+		/// </summary>
+		public BranchRewriter(CodeNode body, Expression2 condition, SourceLocation location, SourceLocation conditionLocation)
+		{
+			SetBody(body);
+			this.Handler = condition;
+			this.Target = location;
+			this.currentScope = conditionLocation;
+		}
 	}
 }

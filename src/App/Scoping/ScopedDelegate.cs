@@ -69,5 +69,14 @@ namespace App.Scoping
         {
             return a.Visit(this);
         }
+
+        /// <summary>
+        /// Wraps the block target, the statement standing at location.
+        /// </summary>
+        public ScopedDelegate(App.Tree.LayoutNode target, Context.SourceLocation location)
+        {
+            Target4 = target;
+            Target = location;
+        }
     }
 }

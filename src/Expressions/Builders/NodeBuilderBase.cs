@@ -156,6 +156,16 @@ namespace Resolution
     public sealed class PathResolver : DiagnosticContext
     {
         /// <summary>
+        /// A resolver for the name written at location (the parser builds one for each simple
+        /// name it reads inside a query or a member body).
+        /// </summary>
+        public PathResolver(string keyName, SourceLocation location)
+        {
+            SetKeyName(keyName);
+            SetPendingResult(location);
+        }
+
+        /// <summary>
         /// The host at which Resolve stops climbing; it is matched by reference, not by equality.
         /// </summary>
         private LayoutNode rootSource;

@@ -25,7 +25,7 @@ using StringTable = Messages.StringTable;
 using TypeGroup = CodeModel2.TypeGroup;
 using Hashing;
 using BinaryNodes;
-using BindingNodes;
+using Bindings;
 using ConditionalNodes;
 using URmWSqaQVyEVLdbIXb9;
 using AccessModes;

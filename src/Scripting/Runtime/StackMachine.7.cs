@@ -200,7 +200,7 @@ namespace Scripting.Runtime
                 ReportUnsupportedFeature(ResolveTarget(operandStack[-3 + stackTop]), Messages.StringTable.Get(54486));
             }
             App.Lookup.ProxyNode node = new App.Lookup.ProxyNode((Trees2.Expression2)operandStack[-4 + stackTop], (Compilation.NodeList)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
-            node.Strict(true);
+            node.Strict = true;
             result = node;
         }
 

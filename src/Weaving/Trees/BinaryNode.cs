@@ -46,5 +46,14 @@ namespace Weaving.Trees
             }
             return clone;
         }
+
+        /// <summary>
+        /// A further variable of a declaration: its binding and its initializer (null when it has none).
+        /// </summary>
+        public BinaryNode(BindingNode left, Expression2 right)
+        {
+            this.left = left;
+            this.right = right;
+        }
     }
 }

@@ -51,5 +51,13 @@ namespace App.Dynamic.Reducers
 		{
 			return false;
 		}
+
+		/// <summary>
+		/// Reduces inner, the operand written at location.
+		/// </summary>
+		public TypeResolver(Expression2 inner, Context.SourceLocation location) : base(inner)
+		{
+			this.location = location;
+		}
 	}
 }
