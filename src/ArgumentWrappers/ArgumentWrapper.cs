@@ -27,5 +27,22 @@ namespace ArgumentWrappers
             writer.Emit(System.Reflection.Emit.OpCodes.Ldtoken, target);
             writer.Emit(System.Reflection.Emit.OpCodes.Call, ((System.Func<System.RuntimeTypeHandle, System.Type>)System.Type.GetTypeFromHandle).Method);
         }
+
+        private readonly Syntax.ExpressionNode typeExpression;
+
+        /// <summary>
+        /// typeof as the parser builds it, with the type as written (its resolution to the type is not
+        /// written yet: no file of the first commit holds it).
+        /// </summary>
+        public ArgumentWrapper(Syntax.ExpressionNode typeExpression, SourceLocation location)
+        {
+            this.typeExpression = typeExpression;
+            this.location = location;
+        }
+
+        public Syntax.ExpressionNode GetTypeExpression()
+        {
+            return typeExpression;
+        }
     }
 }

@@ -317,5 +317,13 @@ namespace BindingNodes
             Emit(writer);
             writer.Emit(System.Reflection.Emit.OpCodes.Stloc, slot);
         }
+
+        /// <summary>
+        /// A further variable of the declaration that first belongs to: it shares that variable's scope
+        /// and kind.
+        /// </summary>
+        public BindingNode(BindingNode first, string name, SourceLocation position) : this(first.scope, name, first.flags, position)
+        {
+        }
     }
 }

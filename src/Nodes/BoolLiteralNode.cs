@@ -20,5 +20,14 @@ namespace Nodes
 		{
 			return visitor.Visit((Dynamic.Conversion.ValueNode)this);
 		}
+
+		/// <summary>
+		/// The literal as the parser builds it, with the module's core types (the pipeline stage that
+		/// holds them).
+		/// </summary>
+		public BoolLiteralNode(Metadata3.CoreTypes types, bool value, Context.SourceLocation location)
+			: this((Pipeline.Stages.PipelineStage)types, value, location)
+		{
+		}
 	}
 }

@@ -23,5 +23,23 @@ namespace Scanning
         {
             return binding;
         }
+
+        private readonly Syntax.ExpressionNode typeExpression;
+
+        /// <summary>
+        /// The declaration as the parser builds it: the type written (var included) and the local.
+        /// </summary>
+        public ScanResult(Syntax.ExpressionNode typeExpression, BindingNode binding) : this(binding, binding.GetLocation())
+        {
+            this.typeExpression = typeExpression;
+        }
+
+        /// <summary>
+        /// The type written for the local.
+        /// </summary>
+        public Syntax.ExpressionNode GetTypeExpression()
+        {
+            return typeExpression;
+        }
     }
 }

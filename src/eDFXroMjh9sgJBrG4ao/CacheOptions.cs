@@ -81,5 +81,14 @@ namespace eDFXroMjh9sgJBrG4ao
 		{
 			return Left == null ? Name : Left.ToString() + "." + Name;
 		}
+
+		/// <summary>
+		/// name qualified by left (a dotted name, or a member named through an interface), written at
+		/// location.
+		/// </summary>
+		public CacheOptions(CacheOptions left, string name, SourceLocation location) : this(name, location)
+		{
+			Left = left;
+		}
 	}
 }
