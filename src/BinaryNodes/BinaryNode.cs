@@ -21,6 +21,7 @@ namespace BinaryNodes
         public static readonly string Default = StringTable.Get(6600);
 
         public static readonly string CCXpEu2T8c = Default;
+        public static readonly string OperatorText = Default;
 
         private readonly string alias;
         private readonly int arity;

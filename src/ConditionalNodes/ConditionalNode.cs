@@ -96,5 +96,24 @@ namespace ConditionalNodes
             }
             return found;
         }
+
+        private readonly int arity;
+
+        /// <summary>
+        /// left.Name written with an empty type argument list of arity places (an unbound generic type,
+        /// as in typeof(A.B<,>)).
+        /// </summary>
+        public ConditionalNode(Expression2 left, string name, int arity, SourceLocation location) : this(left, name, null, location)
+        {
+            this.arity = arity;
+        }
+
+        /// <summary>
+        /// The number of places of an empty type argument list written after the name; 0 when none was.
+        /// </summary>
+        public int GetArity()
+        {
+            return arity;
+        }
     }
 }

@@ -172,5 +172,81 @@ namespace Hosting
         {
             throw new System.NotSupportedException();
         }
+
+        private readonly List<BindingScope> children = new List<BindingScope>();
+        private readonly List<EmitterCore.MemberEmitterBase> usings = new List<EmitterCore.MemberEmitterBase>();
+        private readonly List<FallbackEmit.FallbackEmitter> aliasDirectives = new List<FallbackEmit.FallbackEmitter>();
+        private readonly List<ItemRegistry.ItemCollection> releasedItems = new List<ItemRegistry.ItemCollection>();
+
+        /// <summary>
+        /// A type or a nested namespace part has been declared in this part; using directives may no
+        /// longer follow.
+        /// </summary>
+        public bool HasDeclarations;
+
+        /// <summary>
+        /// Set by the parser for a namespace part written with a file-wide form.
+        /// </summary>
+        public bool jaE4rORVess;
+
+        /// <summary>
+        /// A namespace part nested in parent, declaring the namespace name below parent's.
+        /// </summary>
+        public BindingScope(CacheOptions name, BindingScope parent)
+            : this(parent.Host(), parent.declared.GM24DvPV06m(name.ToString(), true), name, parent)
+        {
+        }
+
+        /// <summary>
+        /// The namespace part this one is nested in; null at the top of a file.
+        /// </summary>
+        public new BindingScope Parent
+        {
+            get { return bvn4rfvTZuU as BindingScope; }
+        }
+
+        public void AddChild(BindingScope child)
+        {
+            children.Add(child);
+        }
+
+        public IList<BindingScope> GetChildren()
+        {
+            return children;
+        }
+
+        /// <summary>
+        /// A using directive of this part (a namespace or a static class imported).
+        /// </summary>
+        public void AddMember(EmitterCore.MemberEmitterBase directive)
+        {
+            usings.Add(directive);
+        }
+
+        /// <summary>
+        /// A using alias or extern alias directive of this part.
+        /// </summary>
+        public void AddEmitter(FallbackEmit.FallbackEmitter directive)
+        {
+            aliasDirectives.Add(directive);
+        }
+
+        public IList<EmitterCore.MemberEmitterBase> GetUsings()
+        {
+            return usings;
+        }
+
+        public IList<FallbackEmit.FallbackEmitter> GetAliasDirectives()
+        {
+            return aliasDirectives;
+        }
+
+        /// <summary>
+        /// Attributes written where this part takes none; kept with the part after they were reported.
+        /// </summary>
+        public void ReleaseItems(ItemRegistry.ItemCollection items)
+        {
+            releasedItems.Add(items);
+        }
     }
 }

@@ -75,7 +75,7 @@ namespace Scripting.Runtime {
             // goes to the general ReportError.
             if (depth == 429)
             {
-                diagnostics.Report(650, tokenSource.GetPosition(), Messages.StringTable.Get(58046));
+                diagnostics.Report(650, tokenSource.GetLocation(), Messages.StringTable.Get(58046));
             }
             else
             {
@@ -208,7 +208,7 @@ namespace Scripting.Runtime {
             Trees2.Expression2 expression = (Trees2.Expression2)operandStack[stackTop];
             // The ValuePair joins the expression with the current token position. The cast lets it
             // use the same ValueWrapper constructor as WrapValue.
-            result = new Wrappers.ValueWrapper((Visitors2.BaseHandler)new Pairs.ValuePair(expression, tokenSource.GetPosition()));
+            result = new Wrappers.ValueWrapper((Visitors2.BaseHandler)new Pairs.ValuePair(expression, tokenSource.GetLocation()));
         }
 
         private void CreateHandle()

@@ -21,7 +21,7 @@ using LocalEmit;
 using MLXyVAiHFi9DUA91Lsu;
 using TypeReferenceEmit;
 using Hashing;
-using t2KvS81kgVPyGwF8pFO;
+using TypeReference = Syntax.ExpressionNode;
 using AccessModes;
 using BinaryNodes;
 

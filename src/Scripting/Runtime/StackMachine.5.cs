@@ -143,7 +143,7 @@ namespace Scripting.Runtime
 		{
 			// Picks the diagnostic by the message name for the current depth: a match reports code
 			// 81 at the top value, and any other name goes to ReportError.
-			if (this.GetDefaultMessageName(this.depth) == StringTable.XXj41KveaYT(30920))
+			if (GetDefaultMessageName(this.depth) == StringTable.XXj41KveaYT(30920))
 			{
 				this.diagnostics.t754Bqt9pBo(81, this.ResolveTarget(this.operandStack[this.stackTop]), StringTable.XXj41KveaYT(54098));
 			}

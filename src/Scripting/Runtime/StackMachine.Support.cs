@@ -93,6 +93,7 @@ namespace Scripting.Runtime
         private void ReportUnexpected(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
         private void ReportUnsupported(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
         private void WarnUnsupported(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
+        private void ReportErrorAt(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
 
         /// <summary>
         /// A warning raised against the module, its text naming what it is about.
@@ -203,7 +204,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void ValidateTarget(SymbolModel.SymbolEntry symbol)
         {
-            diagnostics.Report(8174, tokenSource.GetPosition(), Messages.StringTable.Get(57912));
+            diagnostics.Report(8174, tokenSource.GetLocation(), Messages.StringTable.Get(57912));
         }
     }
 }
