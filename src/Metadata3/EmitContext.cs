@@ -549,5 +549,17 @@ namespace Metadata3
         {
             return globalRoot;
         }
+
+        /// <summary>
+        /// Takes over the attributes written at the top of a namespace part (the assembly and module
+        /// attributes; null when none were written).
+        /// </summary>
+        public void Register(ItemRegistry.ItemCollection items, Hosting.BindingScope scope)
+        {
+            if (items == null)
+                return;
+            foreach (EmitSupport.EmitContext attribute in items.Items)
+                Register(attribute, scope);
+        }
     }
 }

@@ -893,13 +893,5 @@ namespace TreeModel
             // Hands the node to the importer's FindParameterType and returns that result.
             return importer.FindParameterType(this);
         }
-
-        /// <summary>
-        /// Reports an extern alias that takes the reserved name of the root namespace's alias.
-        /// </summary>
-        public static void CheckReserved(Sinks.DiagnosticSink report, Context.SourceLocation location)
-        {
-            report.Report(1681, location, string.Empty);
-        }
     }
 }

@@ -102,5 +102,40 @@ namespace eDFXroMjh9sgJBrG4ao
 		{
 			Left = left;
 		}
+
+		/// <summary>
+		/// The name that stands where the parser recovered from a missing one.
+		/// </summary>
+		public static readonly CacheOptions ULU8hMV5rU = new CacheOptions(string.Empty);
+
+		public SourceLocation SHg8PiHvFy
+		{
+			get { return Location; }
+		}
+
+		/// <summary>
+		/// Whether type parameters were written with the name.
+		/// </summary>
+		public bool hAj8j8l7oE()
+		{
+			return TypeParameters != null;
+		}
+
+		/// <summary>
+		/// The name as reports show it.
+		/// </summary>
+		public string BvP8Ngd2Yt()
+		{
+			return ToString();
+		}
+
+		/// <summary>
+		/// The metadata name of name with the given type parameters: the name, and for a generic name the
+		/// arity after the CLR's arity mark.
+		/// </summary>
+		public static string uXJ86LkVg4(string name, TypeParameterSet typeParameters)
+		{
+			return typeParameters == null ? name : name + "`" + typeParameters.Count;
+		}
 	}
 }

@@ -86,5 +86,13 @@ namespace App.Trees
         {
             return _name + " (Group)";
         }
+
+        /// <summary>
+        /// Reports an extern alias that takes the reserved name of the root namespace's alias.
+        /// </summary>
+        public static void CheckReserved(Sinks.DiagnosticSink report, Context.SourceLocation location)
+        {
+            report.Report(1681, location, string.Empty);
+        }
     }
 }
