@@ -376,5 +376,21 @@ namespace ApJBE7dUI6rwduyLZNQ
 				base.u6BaovDYhPX(prefix, results);
 			}
 		}
+
+		// The attributes written on the declaration; null when none were.
+		protected ItemRegistry.ItemCollection attributes;
+
+		public ItemRegistry.ItemCollection GetItems()
+		{
+			return attributes;
+		}
+
+		/// <summary>
+		/// A type declared in this container.
+		/// </summary>
+		public void G2baMz8i3NU(ArrayType type)
+		{
+			AddMember(type);
+		}
 	}
 }

@@ -416,5 +416,13 @@ namespace MemberModel
         {
             return null;
         }
+
+        /// <summary>
+        /// Takes the documentation text written before the declaration.
+        /// </summary>
+        public void AxsaoBtjPp8(string documentation)
+        {
+            RawContent = documentation;
+        }
     }
 }

@@ -259,7 +259,7 @@ namespace Scripting.Runtime
 				ReportUnsupportedFeature(ResolveTarget(operandStack[-2 + stackTop]), Messages.StringTable.GetString(54292));
 			}
 			Pair<CodeModel2.TypeGroup, List<string>> pair = (Pair<CodeModel2.TypeGroup, List<string>>)operandStack[-1 + stackTop];
-			result = new HeaderParsing.HeaderMatcher(pair.First, pair.Second, ResolveTarget(operandStack[-2 + stackTop]));
+			result = new HeaderParsing.HeaderMatcher(pair.get_First(), pair.get_Second(), ResolveTarget(operandStack[-2 + stackTop]));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -285,9 +285,9 @@ namespace Scripting.Runtime
 			// The pair sits at -3 and is mutated in place, so every append extends the object
 			// created by StartTypeGroup.
 			Pair<CodeModel2.TypeGroup, List<string>> pair = (Pair<CodeModel2.TypeGroup, List<string>>)operandStack[-3 + stackTop];
-			pair.First.Add((ExpressionNode)operandStack[-1 + stackTop]);
+			pair.get_First().Add((ExpressionNode)operandStack[-1 + stackTop]);
 			ArgumentSpec argument = (ArgumentSpec)operandStack[stackTop];
-			pair.Second.Add(argument?.Value);
+			pair.get_Second().Add(argument?.Value);
 			result = pair;
 		}
 

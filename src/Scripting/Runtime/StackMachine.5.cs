@@ -198,11 +198,11 @@ namespace Scripting.Runtime
 			Pair<TypeGroup, List<string>> pair = (Pair<TypeGroup, List<string>>)this.operandStack[-2 + this.stackTop];
 			// A group with fewer than two expressions, such as a single key, gets diagnostic 8124,
 			// but the HeaderMatcher is still built.
-			if (pair.First.qjc4Y3jOOPP() < 2)
+			if (pair.get_First().qjc4Y3jOOPP() < 2)
 			{
 				this.diagnostics.t754Bqt9pBo(8124, this.ResolveTarget(this.operandStack[-3 + this.stackTop]), StringTable.XXj41KveaYT(54308));
 			}
-			this.result = new HeaderMatcher(pair.First, pair.Second, this.ResolveTarget(this.operandStack[-3 + this.stackTop]));
+			this.result = new HeaderMatcher(pair.get_First(), pair.get_Second(), this.ResolveTarget(this.operandStack[-3 + this.stackTop]));
 			// An optional Fragment on top wraps the matcher, just as in WrapIfPresent.
 			if (this.operandStack[this.stackTop] != null)
 			{
@@ -230,9 +230,9 @@ namespace Scripting.Runtime
 			// The pair sits three slots down, the expression one slot down, and the optional spec
 			// on top; both lists are changed in place.
 			Pair<TypeGroup, List<string>> pair = (Pair<TypeGroup, List<string>>)this.operandStack[-3 + this.stackTop];
-			pair.First.Add((ExpressionNode)this.operandStack[-1 + this.stackTop]);
+			pair.get_First().Add((ExpressionNode)this.operandStack[-1 + this.stackTop]);
 			ArgumentSpec spec = (ArgumentSpec)this.operandStack[this.stackTop];
-			pair.Second.Add((spec != null) ? spec.Value : null);
+			pair.get_Second().Add((spec != null) ? spec.Value : null);
 			this.result = pair;
 		}
 
