@@ -39,5 +39,20 @@ namespace Blocks
             get { return elements[index]; }
             set { elements[index] = value; }
         }
+
+        private App.Traversal.BindingGroup declaration;
+
+        /// <summary>
+        /// The variable declaration the initializer is written in (null outside one).
+        /// </summary>
+        public void Attach(App.Traversal.BindingGroup declaration)
+        {
+            this.declaration = declaration;
+        }
+
+        public App.Traversal.BindingGroup GetDeclaration()
+        {
+            return declaration;
+        }
     }
 }

@@ -49,5 +49,20 @@ namespace CallNodes
 				writer.Emit(OpCodes.Box, operand.Type);
 			}
 		}
+
+		private BindingNodes.BindingNode binding;
+
+		/// <summary>
+		/// The variable the pattern declares (e is T x).
+		/// </summary>
+		public void AddBinding(BindingNodes.BindingNode variable)
+		{
+			binding = variable;
+		}
+
+		public BindingNodes.BindingNode GetBinding()
+		{
+			return binding;
+		}
 	}
 }

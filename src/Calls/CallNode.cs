@@ -168,5 +168,36 @@ namespace Calls
                 }
             }
         }
+
+        /// <summary>
+        /// The sizes written in the brackets (new T[n, m] ...); null when none were. Resolving them is
+        /// not written yet (no file of the first commit holds it): the dimensions come from the
+        /// initializer.
+        /// </summary>
+        protected List<Expression2> sizes;
+        protected bool isExplicit;
+        protected bool isInferred;
+
+        public CallNode(Expression2 requestedType, List<Expression2> sizes, Fragment rankSpecifier, CompiledBlock initializers, SourceLocation location)
+            : this(requestedType, rankSpecifier, initializers, location)
+        {
+            this.sizes = sizes;
+        }
+
+        /// <summary>
+        /// Written with explicit sizes.
+        /// </summary>
+        public void SetExplicit(bool value)
+        {
+            isExplicit = value;
+        }
+
+        /// <summary>
+        /// Written with an initializer alone, its element type taken from the type written.
+        /// </summary>
+        public void SetInferred(bool value)
+        {
+            isInferred = value;
+        }
     }
 }

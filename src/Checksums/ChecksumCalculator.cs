@@ -306,5 +306,17 @@ namespace Checksums
 				sink.Report(723, location, "{0}", type.ToDisplayString());
 			}
 		}
+
+		/// <summary>
+		/// A further declarator of the declaration (int a, b = 1;).
+		/// </summary>
+		public void xPAAADhlRP(KOXnEBKewMiGJULmyJa.Descriptor declarator)
+		{
+			if (v0LkbGPlTi == null)
+			{
+				v0LkbGPlTi = new List<KOXnEBKewMiGJULmyJa.Descriptor>(2);
+			}
+			v0LkbGPlTi.Add(declarator);
+		}
 	}
 }

@@ -115,5 +115,10 @@ namespace ConditionalNodes
         {
             return arity;
         }
+
+        public SourceLocation GetPosition()
+        {
+            return GetLocation();
+        }
     }
 }

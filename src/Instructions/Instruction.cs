@@ -115,5 +115,21 @@ namespace Instructions
 		{
 			return visitor.Visit(this);
 		}
+
+		/// <summary>
+		/// A general catch clause: one written without a type.
+		/// </summary>
+		public bool IsTerminal()
+		{
+			return typeExpression == null;
+		}
+
+		/// <summary>
+		/// The clause's filter (what AddEntry took), null when it has none.
+		/// </summary>
+		public object GetNext()
+		{
+			return entries == null ? null : entries[0];
+		}
 	}
 }

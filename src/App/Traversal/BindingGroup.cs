@@ -402,5 +402,13 @@ namespace App.Traversal
         {
             return visitor.Visit(this);
         }
+
+        /// <summary>
+        /// The initializer of the primary target, as the parser reads it.
+        /// </summary>
+        public void wOW4FVcqarJ(Expression2 value)
+        {
+            Binding(value);
+        }
     }
 }

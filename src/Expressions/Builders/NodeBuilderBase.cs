@@ -148,6 +148,20 @@ namespace Expressions.Builders
                 return base.ResolveNode(options);
             }
         }
+
+        /// <summary>
+        /// The type written for the range variable (from T x in ...), under the names the parser sets it
+        /// by.
+        /// </summary>
+        public void SetCondition(ExpressionNode type)
+        {
+            SetCurrentNode(type);
+        }
+
+        public void SetExpression(ExpressionNode type)
+        {
+            SetCurrentNode(type);
+        }
     }
 }
 
@@ -326,6 +340,15 @@ namespace Expressions.Defaults
         protected override string GetName()
         {
             throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// The clause that follows a query continuation (into x ...), the next in the chain.
+        /// </summary>
+        public ResolverBase Body
+        {
+            get { return Next; }
+            set { Next = value; }
         }
     }
 }

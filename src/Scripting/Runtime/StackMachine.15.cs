@@ -30,6 +30,8 @@ using Messages;
 
 namespace Scripting.Runtime
 {
+    using ParameterBinding = global::Parameters.ParameterBinding;
+
     internal partial class StackMachine
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

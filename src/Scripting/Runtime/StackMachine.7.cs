@@ -14,6 +14,7 @@ using Blocks;
 using ParameterArrays;
 using Scanning;
 using Markers;
+using CallNode = Calls.CallNode;
 
 namespace Scripting.Runtime
 {

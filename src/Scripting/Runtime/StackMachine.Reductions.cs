@@ -32,6 +32,7 @@ using Blocks;
 using Syntax.Initializers;
 using Ast;
 using TypedNodes;
+using CallNode = Calls.CallNode;
 
 namespace Scripting.Runtime
 {
