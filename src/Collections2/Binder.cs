@@ -51,5 +51,10 @@ namespace Collections2
         {
             return settings;
         }
+
+        public CoreTypes GetBuiltins()
+        {
+            return G7lnXCPPq9();
+        }
     }
 }

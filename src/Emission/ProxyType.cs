@@ -238,5 +238,15 @@ namespace Emission
 				throw new NotSupportedException(StringTable.GetString(86532));
 			}
 		}
+
+		/// <summary>
+		/// An enum declared in owner: the underlying type as written (null when none was), modifiers,
+		/// name and attributes.
+		/// </summary>
+		public ProxyType(ApJBE7dUI6rwduyLZNQ.ArrayType owner, ExpressionNode underlyingType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
+			: base(owner, modifiers, name, attributes)
+		{
+			resolver = underlyingType;
+		}
 	}
 }

@@ -319,5 +319,34 @@ namespace Hosting
 		{
 			return capturesThis;
 		}
+
+		private bool modified;
+
+		/// <summary>
+		/// Marks the body as an async one (an async anonymous method or lambda).
+		/// </summary>
+		public void Il14Nqq4Afi(bool value)
+		{
+			isAsync = value;
+		}
+
+		/// <summary>
+		/// The state of the body this host holds, which statements that change how the body runs (an
+		/// iterator's yield break) mark modified.
+		/// </summary>
+		public EmitterHost GetState()
+		{
+			return this;
+		}
+
+		public void SetModified(bool value)
+		{
+			modified = value;
+		}
+
+		public bool IsModified()
+		{
+			return modified;
+		}
 	}
 }

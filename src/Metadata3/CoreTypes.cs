@@ -109,5 +109,11 @@ namespace Metadata3
         {
             return Nullable == null ? null : Nullable.GetOrResolveTarget();
         }
+
+        public TypeInfo ObjectType
+        {
+            get { return Object; }
+            set { Object = value; }
+        }
     }
 }

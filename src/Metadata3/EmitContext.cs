@@ -105,11 +105,6 @@ namespace Metadata3
             return G7lnXCPPq9();
         }
 
-        public CoreTypes GetBuiltins()
-        {
-            return G7lnXCPPq9();
-        }
-
         /// <summary>
         /// The global namespace, root of the namespaces declared in the module.
         /// </summary>

@@ -394,5 +394,16 @@ namespace Generated.Proxies {
             AliasNames = new string[] {Messages.StringTable.XXj41KveaYT(30920), Messages.StringTable.XXj41KveaYT(19036)};
             ProxyMethodName = Messages.StringTable.XXj41KveaYT(40266);
         }
+
+        /// <summary>
+        /// A delegate declared in owner: the return type as written, modifiers, name, parameters and
+        /// attributes.
+        /// </summary>
+        public SecuredProxyType(ApJBE7dUI6rwduyLZNQ.ArrayType owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, Signatures.MethodSignature signature, ItemRegistry.ItemCollection attributes)
+            : base(owner, modifiers, name, attributes)
+        {
+            typeExpression = returnType;
+            this.signature = signature;
+        }
     }
 }
