@@ -351,5 +351,22 @@ namespace DNSL3I6YNCPckk6vM2G
         {
             return GetSimpleName();
         }
+
+        private readonly ItemRegistry.ItemCollection attributes;
+
+        /// <summary>
+        /// A type parameter as the parser declares it: its name, its attributes and its variance as
+        /// written (null for none).
+        /// </summary>
+        public CallNode(eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes, Resolution5.Resolver variance)
+            : this(name.GetName(), name.GetLocation(), variance == null ? 0 : (int)variance.Kind(), null)
+        {
+            this.attributes = attributes;
+        }
+
+        public ItemRegistry.ItemCollection GetAttributes()
+        {
+            return attributes;
+        }
     }
 }

@@ -577,5 +577,14 @@ namespace Trees2
 		{
 			this.location = location;
 		}
+
+		/// <summary>
+		/// Reports the void type written where no type may be void (the parser's check of a type it has
+		/// just read).
+		/// </summary>
+		public static void oNEyYgbOwQ(SourceLocation location, Sinks.DiagnosticSink report)
+		{
+			report.Report(1547, location, string.Empty);
+		}
 	}
 }

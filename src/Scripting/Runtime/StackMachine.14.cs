@@ -28,6 +28,7 @@ using NameReferences;
 using TypedValues;
 using UnaryExpressions;
 using AccessModes;
+using CallSite = CallSites.CallSite;
 
 namespace Scripting.Runtime;
 
