@@ -392,5 +392,13 @@ namespace ApJBE7dUI6rwduyLZNQ
 		{
 			AddMember(type);
 		}
+
+		/// <summary>
+		/// The part that holds the declaration's shared state (itself unless partial).
+		/// </summary>
+		public ArrayType GetContainer()
+		{
+			return GetPartialContainer();
+		}
 	}
 }

@@ -424,5 +424,10 @@ namespace MemberModel
         {
             RawContent = documentation;
         }
+
+        public void SetText(string documentation)
+        {
+            AxsaoBtjPp8(documentation);
+        }
     }
 }

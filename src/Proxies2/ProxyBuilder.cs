@@ -135,5 +135,13 @@ namespace Proxies2
 				return Type;
 			}
 		}
+
+		/// <summary>
+		/// The member's value as written (= value), which resolves in the member's context.
+		/// </summary>
+		public void nY3k4e7fDW(Naming.NamedReference value)
+		{
+			SetInitializer(value);
+		}
 	}
 }

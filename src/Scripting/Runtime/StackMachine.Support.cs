@@ -206,5 +206,14 @@ namespace Scripting.Runtime
         {
             diagnostics.Report(8174, tokenSource.GetLocation(), Messages.StringTable.Get(57912));
         }
+
+        /// <summary>
+        /// The value of a rule whose helper no file of the first commit holds: the rule keeps the
+        /// value Interpret gave it before the switch, as a rule with no case does.
+        /// </summary>
+        private object GetDefaultValue()
+        {
+            return result;
+        }
     }
 }
