@@ -52,5 +52,9 @@ namespace Bindings2
         private void SetKind(SourceLocation value) {
             this.kind = value;
         }
+
+        public Expression2 GetValue() {
+            return Source();
+        }
     }
 }

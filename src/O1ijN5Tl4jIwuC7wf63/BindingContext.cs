@@ -241,5 +241,7 @@ namespace O1ijN5Tl4jIwuC7wf63
         }
 
         public static IList<ArrayNode> GetOperatorMethods(TypeInfo type, Metadata.Descriptors.ElementDescriptor.NodeKind kind, bool declaredOnly) => FindOperator(type, kind, declaredOnly);
+
+        public static ArrayNode FindConstructor(object type, FieldAccess access, BindingMode mode) => KZH4laMyV7E(type, access, mode);
     }
 }

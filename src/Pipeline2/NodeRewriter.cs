@@ -20,6 +20,15 @@ using Handlers;
 using Nodes.Sequence;
 using Syntax;
 using TypeCheckSamples;
+using DQt3pIdq8jZQtE08W4t;
+using BindingNodes;
+using Arguments;
+using ConditionalNodes;
+using Indexing;
+using Trees2;
+using O1ijN5Tl4jIwuC7wf63;
+using gOvvgJTdYY2XTYm8bVf;
+using BindingMode = Bindings.BindingMode;
 namespace Pipeline2
 {
   internal class NodeRewriter : Visitors2.BaseHandler, Abstractions.IStateTracked

@@ -113,5 +113,7 @@ namespace gOvvgJTdYY2XTYm8bVf
             }
             return true;
         }
+
+        public static FieldAccess ForParameters(object signature) => mLQ4leCUtB8(signature);
     }
 }

@@ -16,7 +16,7 @@ using DefaultValueEmit;
 using Descriptors;
 using ExpressionRewriting;
 using Messages;
-//TMP using Pipeline2;
+using Pipeline2;
 using Rewriting;
 using Rewriting3;
 using Signatures;
