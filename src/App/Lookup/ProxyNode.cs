@@ -240,16 +240,5 @@ namespace App.Lookup
         {
             return visitor.Visit(this);
         }
-
-        /// <summary>
-        /// inner applied to the argument list context (null where the parser recovered from a missing
-        /// list), written at location.
-        /// </summary>
-        public ProxyNode(Expression2 inner, NodeList context, SourceLocation location)
-        {
-            Inner = inner;
-            Context = context;
-            this.location = location;
-        }
     }
 }

@@ -10,7 +10,7 @@
  */
 using System.Collections.Generic;
 using Compilation;
-//TMP using EntityMerge;
+using EntityMerge;
 using ItemRegistry;
 using Signatures;
 using Syntax;

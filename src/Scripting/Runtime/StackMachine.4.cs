@@ -8,7 +8,7 @@
  */
 using System.Collections.Generic;
 using Emission;
-//TMP using EntityMerge;
+using EntityMerge;
 using Generated.Proxies;
 using ItemRegistry;
 using Naming;
