@@ -400,5 +400,23 @@ namespace ApJBE7dUI6rwduyLZNQ
 		{
 			return GetPartialContainer();
 		}
+
+		/// <summary>
+		/// The constraint clauses written after the declaration, each given to the type parameter it
+		/// names; a clause naming no type parameter of the declaration is reported.
+		/// </summary>
+		public void SetItems(List<EntityMerge.MergeProcessor> clauses)
+		{
+			foreach (EntityMerge.MergeProcessor clause in clauses)
+			{
+				DNSL3I6YNCPckk6vM2G.CallNode parameter = typeParameters == null ? null : typeParameters.FindByName(clause.Context().Name);
+				if (parameter == null)
+				{
+					diagnostics.Report(699, clause.Reporter(), "{0}", clause.Context().Name);
+					continue;
+				}
+				parameter.SetConstraints(clause);
+			}
+		}
 	}
 }

@@ -368,5 +368,13 @@ namespace DNSL3I6YNCPckk6vM2G
         {
             return attributes;
         }
+
+        /// <summary>
+        /// The constraint clause written for this parameter (where T : ...).
+        /// </summary>
+        public void SetConstraints(object clause)
+        {
+            constraints = clause;
+        }
     }
 }

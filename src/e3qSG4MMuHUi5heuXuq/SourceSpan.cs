@@ -20,5 +20,10 @@ namespace e3qSG4MMuHUi5heuXuq
         {
             return zrD8sYEBXN;
         }
+
+        public string Name
+        {
+            get { return zrD8sYEBXN; }
+        }
     }
 }

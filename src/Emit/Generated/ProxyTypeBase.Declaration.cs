@@ -33,6 +33,7 @@ namespace Emit.Generated
 			this.modifiers = modifiers;
 			this.name = name.GetName();
 			location = name.GetLocation();
+			typeParameters = name.GetTypeParameters();
 			this.attributes = attributes;
 		}
 

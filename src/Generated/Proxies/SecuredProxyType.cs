@@ -405,5 +405,10 @@ namespace Generated.Proxies {
             typeExpression = returnType;
             this.signature = signature;
         }
+
+        public void SOwaoGvhu1h(System.Collections.Generic.List<EntityMerge.MergeProcessor> clauses)
+        {
+            SetItems(clauses);
+        }
     }
 }
