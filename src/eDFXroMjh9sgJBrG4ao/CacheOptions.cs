@@ -137,5 +137,18 @@ namespace eDFXroMjh9sgJBrG4ao
 		{
 			return typeParameters == null ? name : name + "`" + typeParameters.Count;
 		}
+
+		/// <summary>
+		/// The members of left that the selector picks rather than a name: with
+		/// O1ijN5Tl4jIwuC7wf63.BindingContext.Default, the indexers of left (a documentation reference
+		/// written T.this[...]).
+		/// </summary>
+		public readonly Bindings.BindingMode Selector;
+
+		public CacheOptions(CacheOptions left, Bindings.BindingMode selector, SourceLocation location) : this(string.Empty, location)
+		{
+			Left = left;
+			Selector = selector;
+		}
 	}
 }
