@@ -430,18 +430,5 @@ namespace MemberModel
         {
             return null;
         }
-
-        /// <summary>
-        /// Takes the documentation text written before the declaration.
-        /// </summary>
-        public void AxsaoBtjPp8(string documentation)
-        {
-            RawContent = documentation;
-        }
-
-        public void SetText(string documentation)
-        {
-            AxsaoBtjPp8(documentation);
-        }
     }
 }
