@@ -392,7 +392,8 @@ namespace Loading
             stage.Short = Builtin(core, typeof(short), FieldTypeCode.Int16, TypeKind.Struct);
             stage.UShort = Builtin(core, typeof(ushort), FieldTypeCode.UInt16, TypeKind.Struct);
             stage.Int32 = Builtin(core, typeof(int), FieldTypeCode.Int32, TypeKind.Struct);
-            stage.TkN4K4He9Ca = stage.Int32;
+            // The iterator class's disposing flag is typed with it: bool.
+            stage.TkN4K4He9Ca = stage.Boolean;
             stage.UInt = Builtin(core, typeof(uint), FieldTypeCode.UInt32, TypeKind.Struct);
             stage.Long = Builtin(core, typeof(long), FieldTypeCode.Int64, TypeKind.Struct);
             stage.ULong = Builtin(core, typeof(ulong), FieldTypeCode.UInt64, TypeKind.Struct);

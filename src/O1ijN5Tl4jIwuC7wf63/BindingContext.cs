@@ -19,7 +19,10 @@ namespace O1ijN5Tl4jIwuC7wf63
 
         public const BindingMode Default = BindingMode.Default;
 
-        public const BindingMode DefaultMode = BindingMode.Default;
+        /// <summary>
+        /// The name the indexers of a type are asked for by (CollectNodes gives its indexers).
+        /// </summary>
+        public const string DefaultMode = "<indexer>";
 
         private readonly Dictionary<string, List<ArrayNode>> byName;
 
@@ -222,6 +225,17 @@ namespace O1ijN5Tl4jIwuC7wf63
                 }
             }
             return result.Count == 0 ? null : result;
+        }
+
+        /// <summary>
+        /// The members filed under name on the type and, unless declaredOnly, on its bases; for
+        /// DefaultMode, its indexers (FindBindings).
+        /// </summary>
+        public static IList<ArrayNode> CollectNodes(TypeInfo type, string name, bool declaredOnly)
+        {
+            if (name == DefaultMode)
+                return FindBindings(type, BindingMode.Default, declaredOnly);
+            return rhx4luc0fgd(type, name, declaredOnly);
         }
 
         /// <summary>
