@@ -376,5 +376,47 @@ namespace ApJBE7dUI6rwduyLZNQ
 				base.u6BaovDYhPX(prefix, results);
 			}
 		}
+
+		// The attributes written on the declaration; null when none were.
+		protected ItemRegistry.ItemCollection attributes;
+
+		public ItemRegistry.ItemCollection GetItems()
+		{
+			return attributes;
+		}
+
+		/// <summary>
+		/// A type declared in this container.
+		/// </summary>
+		public void G2baMz8i3NU(ArrayType type)
+		{
+			AddMember(type);
+		}
+
+		/// <summary>
+		/// The part that holds the declaration's shared state (itself unless partial).
+		/// </summary>
+		public ArrayType GetContainer()
+		{
+			return GetPartialContainer();
+		}
+
+		/// <summary>
+		/// The constraint clauses written after the declaration, each given to the type parameter it
+		/// names; a clause naming no type parameter of the declaration is reported.
+		/// </summary>
+		public void SetItems(List<EntityMerge.MergeProcessor> clauses)
+		{
+			foreach (EntityMerge.MergeProcessor clause in clauses)
+			{
+				DNSL3I6YNCPckk6vM2G.CallNode parameter = typeParameters == null ? null : typeParameters.FindByName(clause.Context().Name);
+				if (parameter == null)
+				{
+					diagnostics.Report(699, clause.Reporter(), "{0}", clause.Context().Name);
+					continue;
+				}
+				parameter.SetConstraints(clause);
+			}
+		}
 	}
 }

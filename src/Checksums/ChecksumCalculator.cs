@@ -254,6 +254,12 @@ namespace Checksums
 			{
 				uowkVyfRrC = J2qWb4f34A.Builder.DefineField(name, LihWrgMHvn.TypeFromHandle(), GetFieldAttributes());
 			}
+			// The spec that accesses of the field emit and lookups find.
+			if (ygQk5B3QK1 == null)
+			{
+				ygQk5B3QK1 = new qthUJsKbGN9FWN4iZfm.CallbackHandle(J2qWb4f34A.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
+				J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
+			}
 			return true;
 		}
 
@@ -312,6 +318,18 @@ namespace Checksums
 			{
 				sink.Report(723, location, "{0}", type.ToDisplayString());
 			}
+		}
+
+		/// <summary>
+		/// A further declarator of the declaration (int a, b = 1;).
+		/// </summary>
+		public void xPAAADhlRP(KOXnEBKewMiGJULmyJa.Descriptor declarator)
+		{
+			if (v0LkbGPlTi == null)
+			{
+				v0LkbGPlTi = new List<KOXnEBKewMiGJULmyJa.Descriptor>(2);
+			}
+			v0LkbGPlTi.Add(declarator);
 		}
 	}
 }

@@ -117,5 +117,11 @@ namespace Metadata3
         {
             return Nullable == null ? null : Nullable.GetOrResolveTarget();
         }
+
+        public TypeInfo ObjectType
+        {
+            get { return Object; }
+            set { Object = value; }
+        }
     }
 }

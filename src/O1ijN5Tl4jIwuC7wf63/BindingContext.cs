@@ -19,7 +19,10 @@ namespace O1ijN5Tl4jIwuC7wf63
 
         public const BindingMode Default = BindingMode.Default;
 
-        public const BindingMode DefaultMode = BindingMode.Default;
+        /// <summary>
+        /// The name the indexers of a type are asked for by (CollectNodes gives its indexers).
+        /// </summary>
+        public const string DefaultMode = "<indexer>";
 
         private readonly Dictionary<string, List<ArrayNode>> byName;
 
@@ -225,6 +228,17 @@ namespace O1ijN5Tl4jIwuC7wf63
         }
 
         /// <summary>
+        /// The members filed under name on the type and, unless declaredOnly, on its bases; for
+        /// DefaultMode, its indexers (FindBindings).
+        /// </summary>
+        public static IList<ArrayNode> CollectNodes(TypeInfo type, string name, bool declaredOnly)
+        {
+            if (name == DefaultMode)
+                return FindBindings(type, BindingMode.Default, declaredOnly);
+            return rhx4luc0fgd(type, name, declaredOnly);
+        }
+
+        /// <summary>
         /// The indexers of the type and, unless declaredOnly, of its bases: the properties whose
         /// accessors take index parameters (what an element access on a value of the type can go
         /// to). Null when there are none.
@@ -261,5 +275,7 @@ namespace O1ijN5Tl4jIwuC7wf63
         }
 
         public static IList<ArrayNode> GetOperatorMethods(TypeInfo type, Metadata.Descriptors.ElementDescriptor.NodeKind kind, bool declaredOnly) => FindOperator(type, kind, declaredOnly);
+
+        public static ArrayNode FindConstructor(object type, FieldAccess access, BindingMode mode) => KZH4laMyV7E(type, access, mode);
     }
 }

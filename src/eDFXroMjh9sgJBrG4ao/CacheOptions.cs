@@ -93,5 +93,62 @@ namespace eDFXroMjh9sgJBrG4ao
 		{
 			return Left == null ? Name : Left.ToString() + "." + Name;
 		}
+
+		/// <summary>
+		/// name qualified by left (a dotted name, or a member named through an interface), written at
+		/// location.
+		/// </summary>
+		public CacheOptions(CacheOptions left, string name, SourceLocation location) : this(name, location)
+		{
+			Left = left;
+		}
+
+		/// <summary>
+		/// The name that stands where the parser recovered from a missing one.
+		/// </summary>
+		public static readonly CacheOptions ULU8hMV5rU = new CacheOptions(string.Empty);
+
+		public SourceLocation SHg8PiHvFy
+		{
+			get { return Location; }
+		}
+
+		/// <summary>
+		/// Whether type parameters were written with the name.
+		/// </summary>
+		public bool hAj8j8l7oE()
+		{
+			return TypeParameters != null;
+		}
+
+		/// <summary>
+		/// The name as reports show it.
+		/// </summary>
+		public string BvP8Ngd2Yt()
+		{
+			return ToString();
+		}
+
+		/// <summary>
+		/// The metadata name of name with the given type parameters: the name, and for a generic name the
+		/// arity after the CLR's arity mark.
+		/// </summary>
+		public static string uXJ86LkVg4(string name, TypeParameterSet typeParameters)
+		{
+			return typeParameters == null ? name : name + "`" + typeParameters.Count;
+		}
+
+		/// <summary>
+		/// The members of left that the selector picks rather than a name: with
+		/// O1ijN5Tl4jIwuC7wf63.BindingContext.Default, the indexers of left (a documentation reference
+		/// written T.this[...]).
+		/// </summary>
+		public readonly Bindings.BindingMode Selector;
+
+		public CacheOptions(CacheOptions left, Bindings.BindingMode selector, SourceLocation location) : this(string.Empty, location)
+		{
+			Left = left;
+			Selector = selector;
+		}
 	}
 }

@@ -23,6 +23,12 @@ using Binding4 = Bindings2.Binding4;
 using Expression2 = Trees2.Expression2;
 using StringTable = Messages.StringTable;
 using TypeGroup = CodeModel2.TypeGroup;
+using Hashing;
+using BinaryNodes;
+using Bindings;
+using ConditionalNodes;
+using URmWSqaQVyEVLdbIXb9;
+using AccessModes;
 
 namespace Scripting.Runtime
 {

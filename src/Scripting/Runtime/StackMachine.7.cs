@@ -8,6 +8,13 @@
  */
 using System;
 using System.Collections.Generic;
+using Hashing;
+using BindingNodes;
+using Blocks;
+using ParameterArrays;
+using Scanning;
+using Markers;
+using CallNode = Calls.CallNode;
 
 namespace Scripting.Runtime
 {
@@ -59,9 +66,9 @@ namespace Scripting.Runtime
         private void CollectUntilSentinel()
         {
             Compilation.NodeList list = (Compilation.NodeList)operandStack[-2 + stackTop];
-            if ((int)accessMode < 72 && list[list.Count() - 1] is Sentinel)
+            if ((int)accessMode < 72 && list[list.Count - 1] is Sentinel)
             {
-                ReportSentinelNotLast((Sentinel)list[list.Count() - 1]);
+                ReportSentinelNotLast((Sentinel)list[list.Count - 1]);
             }
             list.Add((Ast.ListItem)operandStack[stackTop]);
             result = list;
@@ -77,7 +84,7 @@ namespace Scripting.Runtime
         {
             Compilation.NodeList list = (Compilation.NodeList)operandStack[-2 + stackTop];
             Sentinel sentinel = (Sentinel)operandStack[stackTop];
-            for (int i = 0; i < list.Count(); i++)
+            for (int i = 0; i < list.Count; i++)
             {
                 Sentinel existing = list[i] as Sentinel;
                 if (existing != null && existing.Name == sentinel.Name)
@@ -194,7 +201,7 @@ namespace Scripting.Runtime
                 ReportUnsupportedFeature(ResolveTarget(operandStack[-3 + stackTop]), Messages.StringTable.Get(54486));
             }
             App.Lookup.ProxyNode node = new App.Lookup.ProxyNode((Trees2.Expression2)operandStack[-4 + stackTop], (Compilation.NodeList)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
-            node.Strict(true);
+            node.Strict = true;
             result = node;
         }
 
@@ -264,9 +271,9 @@ namespace Scripting.Runtime
         private void ProcessSegments()
         {
             Compilation.NodeList list = (Compilation.NodeList)operandStack[-2 + stackTop];
-            if ((int)accessMode < 72 && list[list.Count() - 1] is Sentinel && !(operandStack[stackTop] is Sentinel))
+            if ((int)accessMode < 72 && list[list.Count - 1] is Sentinel && !(operandStack[stackTop] is Sentinel))
             {
-                ReportSentinelNotLast((Sentinel)list[list.Count() - 1]);
+                ReportSentinelNotLast((Sentinel)list[list.Count - 1]);
             }
             list.Add((Ast.ListItem)operandStack[stackTop]);
             result = list;
