@@ -105,11 +105,6 @@ namespace Metadata3
             return G7lnXCPPq9();
         }
 
-        public CoreTypes GetBuiltins()
-        {
-            return G7lnXCPPq9();
-        }
-
         /// <summary>
         /// The global namespace, root of the namespaces declared in the module.
         /// </summary>
@@ -548,6 +543,18 @@ namespace Metadata3
         public App.Trees.TreeNode GetRootNode()
         {
             return globalRoot;
+        }
+
+        /// <summary>
+        /// Takes over the attributes written at the top of a namespace part (the assembly and module
+        /// attributes; null when none were written).
+        /// </summary>
+        public void Register(ItemRegistry.ItemCollection items, Hosting.BindingScope scope)
+        {
+            if (items == null)
+                return;
+            foreach (EmitSupport.EmitContext attribute in items.Items)
+                Register(attribute, scope);
         }
     }
 }

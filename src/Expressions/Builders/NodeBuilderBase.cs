@@ -148,6 +148,20 @@ namespace Expressions.Builders
                 return base.ResolveNode(options);
             }
         }
+
+        /// <summary>
+        /// The type written for the range variable (from T x in ...), under the names the parser sets it
+        /// by.
+        /// </summary>
+        public void SetCondition(ExpressionNode type)
+        {
+            SetCurrentNode(type);
+        }
+
+        public void SetExpression(ExpressionNode type)
+        {
+            SetCurrentNode(type);
+        }
     }
 }
 
@@ -155,6 +169,16 @@ namespace Resolution
 {
     public sealed class PathResolver : DiagnosticContext
     {
+        /// <summary>
+        /// A resolver for the name written at location (the parser builds one for each simple
+        /// name it reads inside a query or a member body).
+        /// </summary>
+        public PathResolver(string keyName, SourceLocation location)
+        {
+            SetKeyName(keyName);
+            SetPendingResult(location);
+        }
+
         /// <summary>
         /// The host at which Resolve stops climbing; it is matched by reference, not by equality.
         /// </summary>
@@ -316,6 +340,15 @@ namespace Expressions.Defaults
         protected override string GetName()
         {
             throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// The clause that follows a query continuation (into x ...), the next in the chain.
+        /// </summary>
+        public ResolverBase Body
+        {
+            get { return Next; }
+            set { Next = value; }
         }
     }
 }

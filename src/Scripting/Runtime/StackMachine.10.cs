@@ -22,6 +22,11 @@ using Rewriting3;
 using Signatures;
 using Syntax;
 using Trees2;
+using yQSiTq12uwquu6rRWQX;
+using ArgumentSpec = Hashing.ArgumentSpec;
+using Arithmetic;
+using BindingNodes;
+using Hosting;
 
 namespace Scripting.Runtime {
 	internal partial class StackMachine {

@@ -14,9 +14,21 @@ using EntityMerge;
 using ItemRegistry;
 using Signatures;
 using Syntax;
+using Hashing;
+using eDFXroMjh9sgJBrG4ao;
+using Hosting;
+using Trees2;
+using Reporting;
+using e3qSG4MMuHUi5heuXuq;
+using TypedNodes;
+using AccessModes;
+using Messages;
+using deAGXGyztDnnCg6w7SE;
 
 namespace Scripting.Runtime
 {
+    using ModifierFlags = global::ModifierFlags.ModifierFlags;
+
     internal partial class StackMachine
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

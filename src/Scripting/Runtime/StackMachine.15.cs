@@ -17,9 +17,21 @@ using CodeRewriting;
 using IlEmit;
 using NoOpNodes;
 using Syntax;
+using Hashing;
+using BindingNodes;
+using EmitNodes;
+using WyMi2Ukgw0MiywQ9BiK;
+using Trees2;
+using Instructions;
+using Parameters;
+using AccessModes;
+using Context;
+using Messages;
 
 namespace Scripting.Runtime
 {
+    using ParameterBinding = global::Parameters.ParameterBinding;
+
     internal partial class StackMachine
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

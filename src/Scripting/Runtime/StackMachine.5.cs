@@ -18,9 +18,7 @@ using ItemRegistry;
 using Messages;
 using MLXyVAiHFi9DUA91Lsu;
 using Nodes.Sequence;
-using ovfToga604XySmCyLBI;
 using PrefixCompletion;
-using rD8PqTinx1GESDopt8j;
 using Resolvers;
 using Rewriting;
 using Syntax;
@@ -29,9 +27,11 @@ using Text.Rewriting;
 using Trees2;
 using TupleFactories;
 using Tuples;
-using tUG0njaaG2CVr3DnDI9;
 using TypeEmit;
-using U8aV2OlNN2hS1rA6SN7;
+using Hashing;
+using BinaryNodes;
+using App.Traversal;
+using ConditionalNodes;
 
 namespace Scripting.Runtime
 {
@@ -47,7 +47,7 @@ namespace Scripting.Runtime
 			// From the top down, the stack holds a TypeParameterSet, an ArgumentSpec, and an
 			// expression at stackTop - 2. The spec supplies both the name value and, through
 			// G1OReIexya, the last constructor argument.
-			this.result = new CacheOptions(spec.Value, (TypeParameterSet)this.operandStack[this.stackTop], (ExpressionNode)(PgpyVmitftOUwp0hi9r)this.operandStack[-2 + this.stackTop], spec.G1OReIexya());
+			this.result = new CacheOptions(spec.Value, (TypeParameterSet)this.operandStack[this.stackTop], (ExpressionNode)(ExpressionNode)this.operandStack[-2 + this.stackTop], spec.G1OReIexya());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -65,7 +65,7 @@ namespace Scripting.Runtime
 			this.tokenSource.HasValue = false;
 			// Uses the same fixed name as SetLiteralResult, but passes an explicit null
 			// TypeParameterSet and takes the expression from one slot below the top.
-			this.result = new CacheOptions(StringTable.XXj41KveaYT(25798), (TypeParameterSet)null, (ExpressionNode)(PgpyVmitftOUwp0hi9r)this.operandStack[-1 + this.stackTop], this.ResolveTarget(this.operandStack[this.stackTop]));
+			this.result = new CacheOptions(StringTable.XXj41KveaYT(25798), (TypeParameterSet)null, (ExpressionNode)(ExpressionNode)this.operandStack[-1 + this.stackTop], this.ResolveTarget(this.operandStack[this.stackTop]));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -93,7 +93,7 @@ namespace Scripting.Runtime
 			ArgumentSpec spec = (ArgumentSpec)this.operandStack[-2 + this.stackTop];
 			// The condition expression is the deepest operand read, at stackTop - 3, below the
 			// spec and the group.
-			this.result = new ConditionalNode((Expression2)(PgpyVmitftOUwp0hi9r)this.operandStack[-3 + this.stackTop], spec.Value, (TypeGroup)this.operandStack[-1 + this.stackTop], spec.G1OReIexya());
+			this.result = new ConditionalNode((Expression2)(ExpressionNode)this.operandStack[-3 + this.stackTop], spec.Value, (TypeGroup)this.operandStack[-1 + this.stackTop], spec.G1OReIexya());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -143,7 +143,7 @@ namespace Scripting.Runtime
 		{
 			// Picks the diagnostic by the message name for the current depth: a match reports code
 			// 81 at the top value, and any other name goes to ReportError.
-			if (this.GetDefaultMessageName(this.depth) == StringTable.XXj41KveaYT(30920))
+			if (GetDefaultMessageName(this.depth) == StringTable.XXj41KveaYT(30920))
 			{
 				this.diagnostics.t754Bqt9pBo(81, this.ResolveTarget(this.operandStack[this.stackTop]), StringTable.XXj41KveaYT(54098));
 			}
@@ -173,7 +173,7 @@ namespace Scripting.Runtime
 			// entry becomes a ChildWalker. Anything else passes the value below through.
 			if (this.operandStack[this.stackTop] != null)
 			{
-				this.result = new BlockRewriter((PgpyVmitftOUwp0hi9r)this.operandStack[-1 + this.stackTop], (Fragment)this.operandStack[this.stackTop]);
+				this.result = new BlockRewriter((ExpressionNode)this.operandStack[-1 + this.stackTop], (Fragment)this.operandStack[this.stackTop]);
 				return;
 			}
 			// The as cast yields null for any other type, so those values skip the name test.
@@ -198,11 +198,11 @@ namespace Scripting.Runtime
 			Pair<TypeGroup, List<string>> pair = (Pair<TypeGroup, List<string>>)this.operandStack[-2 + this.stackTop];
 			// A group with fewer than two expressions, such as a single key, gets diagnostic 8124,
 			// but the HeaderMatcher is still built.
-			if (pair.First.qjc4Y3jOOPP() < 2)
+			if (pair.get_First().qjc4Y3jOOPP() < 2)
 			{
 				this.diagnostics.t754Bqt9pBo(8124, this.ResolveTarget(this.operandStack[-3 + this.stackTop]), StringTable.XXj41KveaYT(54308));
 			}
-			this.result = new HeaderMatcher(pair.First, pair.Second, this.ResolveTarget(this.operandStack[-3 + this.stackTop]));
+			this.result = new HeaderMatcher(pair.get_First(), pair.get_Second(), this.ResolveTarget(this.operandStack[-3 + this.stackTop]));
 			// An optional Fragment on top wraps the matcher, just as in WrapIfPresent.
 			if (this.operandStack[this.stackTop] != null)
 			{
@@ -230,9 +230,9 @@ namespace Scripting.Runtime
 			// The pair sits three slots down, the expression one slot down, and the optional spec
 			// on top; both lists are changed in place.
 			Pair<TypeGroup, List<string>> pair = (Pair<TypeGroup, List<string>>)this.operandStack[-3 + this.stackTop];
-			pair.First.Add((ExpressionNode)this.operandStack[-1 + this.stackTop]);
+			pair.get_First().Add((ExpressionNode)this.operandStack[-1 + this.stackTop]);
 			ArgumentSpec spec = (ArgumentSpec)this.operandStack[this.stackTop];
-			pair.Second.Add((spec != null) ? spec.Value : null);
+			pair.get_Second().Add((spec != null) ? spec.Value : null);
 			this.result = pair;
 		}
 

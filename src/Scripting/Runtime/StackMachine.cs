@@ -12,6 +12,7 @@ using System.Runtime.CompilerServices;
 using App.Traversal;
 using App.Tree;
 using ArgumentLexing;
+using TQmSH4sThUe1yHeL4Lf;
 using Binding;
 using Diagnostics.Reporting;
 using DocumentTree;
@@ -19,6 +20,16 @@ using Emit.Generated;
 using Generated.Proxies;
 using Signatures;
 using Tuples;
+using AccessModes;
+using ApJBE7dUI6rwduyLZNQ;
+using Buffers;
+using Checksums;
+using Data.Options;
+using Hashing;
+using Matching;
+using MO1Eqt18IbyG4pjBDkK;
+using Reporting;
+using Sinks;
 
 namespace Scripting.Runtime
 {
