@@ -49,11 +49,11 @@ namespace Scripting.Runtime
             Resolver = MetadataBuilder;
             Options2 = Resolver.rt1nCyjQKH();
             accessMode = Options2.Version;
+            // Documentation comments are gathered only when a documentation file is written.
+            isCached = Options2.DocumentationFile != null;
             children = state.Entries;
             resolver = state.Options;
             stateStack = new Stack<object>();
-            ScopeStack = new Stack<ErrorReporter>();
-            typeStack = new Stack<SourceLocation>();
             tokenSource = new ArgumentLexer(reader, file, Resolver, diagnostics, state);
         }
 
