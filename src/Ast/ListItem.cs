@@ -63,17 +63,21 @@ namespace Ast
         }
 
         /// <summary>
-        /// Resolves the expression and keeps the result; null when it did not resolve.
+        /// The argument in an expression tree: its expression's expression-tree form (what the
+        /// expression-tree argument lists, NodeList.CreateBound, are made of); null after an error.
         /// </summary>
         public Expression2 Bind(OptionSet options)
         {
-            Expr = Expr.Resolve(options);
-            return Expr;
+            return Expr.VisitCallSite(options);
         }
 
+        /// <summary>
+        /// Resolves the expression and keeps the result; false when it did not resolve.
+        /// </summary>
         public bool TryBind(OptionSet options)
         {
-            return Bind(options) != null;
+            Expr = Expr.Resolve(options);
+            return Expr != null;
         }
 
         /// <summary>

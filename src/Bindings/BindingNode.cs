@@ -120,6 +120,16 @@ namespace Bindings
                 cqYQno7o0E.EmitItems(context, null);
         }
 
+        // The expression-tree form: a call of the chosen method on the instance (null for a static
+        // method) with the arguments.
+        public override Expression2 VisitCallSite(OptionSet options)
+        {
+            Metadata2.AttributeBuilderSource method = kKBQqJKq39.GetBestCandidate();
+            Expression2 instance = method.IsStatic() || kKBQqJKq39.Instance == null ? new Diagnostics.DiagnosticWriter(location) : kKBQqJKq39.Instance.VisitCallSite(options);
+            NodeList arguments = NodeList.CreateBound(options, cqYQno7o0E, instance, new ArgumentEmitter(method, location));
+            return CreateMemberCall(options, Messages.StringTable.Get(103152), arguments);
+        }
+
         public override System.Linq.Expressions.Expression BuildExpression(Flags.BitFlags flags)
         {
             return Build(flags, kKBQqJKq39.Instance, kKBQqJKq39.GetBestCandidate(), cqYQno7o0E);

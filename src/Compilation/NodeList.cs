@@ -180,8 +180,9 @@ namespace Compilation
 
         /// <summary>
         /// The extra expressions come first and nulls among them are dropped. The source items
-        /// follow, and an item is dropped when its Bind returns null. A null source yields only the
-        /// extras. Capacity is sized for the worst case of nothing dropped.
+        /// follow in their expression-tree form (Bind), and an item is dropped when that is null. A
+        /// null source yields only the extras. Capacity is sized for the worst case of nothing
+        /// dropped.
         /// </summary>
         public static NodeList Combine(object options, object source, params Expression2[] extra)
         {

@@ -145,6 +145,13 @@ namespace App.Lookup
             call.Apply(context);
         }
 
+        // The expression-tree form: a call of the getter on the value with the arguments.
+        public override Expression2 VisitCallSite(OptionSet options)
+        {
+            NodeList arguments = NodeList.CreateBound(options, call.Context, call.Inner.VisitCallSite(options), new ArgumentEmitter(indexer.Get, location));
+            return CreateMemberCall(options, Messages.StringTable.Get(103152), arguments);
+        }
+
         public override System.Linq.Expressions.Expression BuildExpression(Flags.BitFlags flags)
         {
             return Bindings.BindingNode.Build(flags, call.Inner, indexer.Get, call.Context);

@@ -137,11 +137,11 @@ namespace App.Lookup
 
         public override Expression2 CreateBinding(OptionSet options)
         {
-            // Wraps the binding of Inner, together with Context, as the sole new argument of an
-            // invocation.
+            // The expression-tree form of Inner comes first, then those of the Context items, as
+            // the arguments of the factory call.
             NodeList arguments = NodeList.CreateBound(options, Context, new Expression2[]
             {
-                Inner.CreateBinding(options)
+                Inner.VisitCallSite(options)
             });
             return BuildInvocation(options, StringTable.Get(119910), arguments);
         }
