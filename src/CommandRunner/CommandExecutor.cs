@@ -5,8 +5,9 @@
  * StackMachine (which tokenizes it with ArgumentLexer) into a source file of the module, then
  * runs the declared types through their steps: builders created, base types resolved, members
  * defined, the documentation file written when the settings name one (XmlBundleWriter), bodies
- * and attributes emitted, types closed; and saves the assembly where the settings say. Errors go to the binder's report; any error stops the run before the next stage,
- * and the answer is true only when none was reported.
+ * and attributes emitted, types closed; and saves the assembly where the settings say. Errors go
+ * to the binder's report; any error stops the run before the next stage, and the answer is true
+ * only when none was reported.
  */
 using System;
 using System.Collections.Generic;
