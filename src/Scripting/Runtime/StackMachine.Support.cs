@@ -9,10 +9,8 @@
 using System.Collections.Generic;
 using ArgumentLexing;
 using Context;
-using Diagnostics.Reporting;
 using DocumentTree;
 using Emit.Generated;
-using Emission;
 using hoL9Lg2d2HmPguGHvIc;
 using Hashing;
 using Markers;
