@@ -10,7 +10,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using AssetPackaging;
 using Context;
 using DocumentTree;
 using Hashing;
@@ -160,12 +159,12 @@ namespace ArgumentLexing
         }
 
         /// <summary>
-        /// The place the lexer has reached: the row (as #line numbers it) and the column of the
-        /// character read last.
+        /// The place the lexer has reached: the source's file, the row (as #line numbers it) and
+        /// the column of the character read last.
         /// </summary>
         public SourceLocation GetLocation()
         {
-            return new SourceLocation(currentToken != null ? currentToken.Name : null, position, columnStart);
+            return new SourceLocation(options.GetFileName(), position, columnStart);
         }
 
         public SourceLocation wKcTofT3h4()

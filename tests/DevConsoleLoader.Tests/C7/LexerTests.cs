@@ -28,7 +28,8 @@ namespace DevConsoleLoader.Tests.C7
         {
             Sinks.DiagnosticSink sink = new Sinks.DiagnosticSink(listener);
             BufferedStreamReader reader = new BufferedStreamReader(new MemoryStream(Encoding.UTF8.GetBytes(text)), Encoding.UTF8, null);
-            ArgumentLexer lexer = new ArgumentLexer(reader, null, new Metadata3.EmitContext(null, null, sink), sink, new HashState());
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, sink);
+            ArgumentLexer lexer = new ArgumentLexer(reader, new DocumentTree.ResourceNode(module, "a.cs"), module, sink, new HashState());
             lexer.Line = block;
             List<KeyValuePair<int, object>> tokens = new List<KeyValuePair<int, object>>();
             int code;
@@ -80,8 +81,7 @@ namespace DevConsoleLoader.Tests.C7
             Assert.Equal(new[] { 424, 424, 424, 424, 424, 424 }, tokens.ConvertAll(t => t.Key));
             Assert.Equal(new[] { "_count", "x1", "class", "ab", "ab", "_count" }, tokens.ConvertAll(t => ((ArgumentSpec)t.Value).Value));
             Assert.Same(((ArgumentSpec)tokens[0].Value).Value, ((ArgumentSpec)tokens[5].Value).Value);
-            Assert.Equal(11, ((ArgumentSpec)tokens[2].Value).GetLocation().IZs43ypnZE0());
-            Assert.Equal(1, ((ArgumentSpec)tokens[2].Value).GetLocation().tu343vaqKUO());
+            Assert.Equal("a.cs(1,11)", ((ArgumentSpec)tokens[2].Value).GetLocation().ToString());
             Assert.Empty(listener.Codes);
         }
 
