@@ -76,6 +76,13 @@ namespace Compilation
 
 		protected override Expression2 ResolveNode(OptionSet options)
 		{
+			// The run-time binder and its flags enum must be found among the references.
+			Metadata3.EmitContext module = options.GetCursor().GetModule();
+			if (module.HelperType == null || module.HelperType.GetOrResolveTarget() == null || module.OperatorType == null || module.OperatorType.GetOrResolveTarget() == null)
+			{
+				options.GetSiblingCursor().Error(1969, location, "");
+				return null;
+			}
 			if (type == null)
 			{
 				type = options.GetCursor().CoreTypes.DynamicType;
@@ -142,7 +149,7 @@ namespace Compilation
 			ApplyFlags(writer);
 		}
 
-		// The lookup flags of an annotation as the helper's int argument.
+		// The lookup flags of an annotation as the binder factory's flags argument.
 		public sealed class chKBqOMQS9cVtlHCrcY : Expression2
 		{
 			private readonly LookupFlags flags;
@@ -156,9 +163,18 @@ namespace Compilation
 
 			public override bool IsConstant() { return true; }
 
+			// A value of the binder's flags enum.
+			protected override Expression2 ResolveNode(OptionSet options)
+			{
+				type = options.GetCursor().GetModule().OperatorType.GetOrResolveTarget();
+				state = EmitState.Constant;
+				return this;
+			}
+
+			// The flags given, with those the annotation has taken since (a result discarded).
 			public override void Emit(ILWriter writer)
 			{
-				writer.EmitInt((int)flags);
+				writer.EmitInt((int)(flags | owner.KOgI2I83dG));
 			}
 		}
 	}

@@ -152,6 +152,28 @@ namespace DevConsoleLoader.Tests.C3
         }
 
         [Fact]
+        public void DynamicCallWithoutRuntimeBinderIsReported()
+        {
+            Listener listener = new Listener();
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ElementAccessTests).Assembly.Location }).RegisterReferences(module);
+            NodeList arguments = new NodeList(1);
+            arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 1, SourceLocation.Null)));
+            Assert.Null(new Bindings.BindingNode(new Argument(module.GetStage().DynamicType), arguments).Resolve(new OptionSet(module)));
+            Assert.Equal(new[] { 1969 }, listener.Codes.ToArray());
+        }
+
+        class Listener : Reporting.DiagnosticListener
+        {
+            public readonly System.Collections.Generic.List<int> Codes = new System.Collections.Generic.List<int>();
+
+            public override void Report(int code, SourceLocation location, string message)
+            {
+                Codes.Add(code);
+            }
+        }
+
+        [Fact]
         public void ReferenceCastIsCheckedWhenRun()
         {
             Expression2 cast = ExpressionBuilder.EmitConversion(Options(), new Argument(ObjectType), StringType, SourceLocation.Null);
