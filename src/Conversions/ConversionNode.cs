@@ -1,13 +1,17 @@
 /*
- * The node kind for a conversion the parser builds around one operand: the operand and the place
- * it was written. The visitor (App.Visitors.NodeVisitor) has a handler for it; its binding is not
- * written yet (no file of the first commit holds it).
+ * checked(e) as the parser builds it: the operand and the place it was written (the operand is
+ * null where the parser recovered from a missing one). The operand resolves and emits with
+ * overflow checking on: its constant folds are checked and its arithmetic and conversions emit
+ * their overflow-checking opcodes. A constant operand is the result itself.
  */
+using Data.Options;
+using DQt3pIdq8jZQtE08W4t;
+
 namespace Conversions
 {
     public class ConversionNode : global::Trees2.Expression2
     {
-        private readonly Trees2.Expression2 operand;
+        private Trees2.Expression2 operand;
 
         public ConversionNode(Trees2.Expression2 operand, Context.SourceLocation location)
         {
@@ -21,6 +25,61 @@ namespace Conversions
         public Trees2.Expression2 GetOperand()
         {
             return operand;
+        }
+
+        public override object AcceptVisitor(App.Visitors.NodeVisitor visitor)
+        {
+            return visitor.Visit(this);
+        }
+
+        protected override Trees2.Expression2 ResolveNode(OptionSet options)
+        {
+            if (operand == null)
+            {
+                return null;
+            }
+            using (options.EnterScope(OptionSet.OptionFlags.Checked, true))
+            {
+                operand = operand.Resolve(options);
+            }
+            if (operand == null || operand is Dynamic.Conversion.ValueNode)
+            {
+                return operand;
+            }
+            type = operand.Type;
+            return this;
+        }
+
+        public override void WriteIL(ILWriter writer)
+        {
+            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, true))
+            {
+                operand.Emit(writer);
+            }
+        }
+
+        public override void EmitDiscard(ILWriter writer)
+        {
+            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, true))
+            {
+                operand.EmitDiscard(writer);
+            }
+        }
+
+        public override void EmitChildren(ILWriter writer, System.Reflection.Emit.Label label, bool onTrue)
+        {
+            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, true))
+            {
+                operand.EmitBranch(writer, label, onTrue);
+            }
+        }
+
+        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        {
+            if (operand != null)
+            {
+                ((ConversionNode)target).operand = operand.Clone(context);
+            }
         }
     }
 }

@@ -1,12 +1,18 @@
 /*
- * The parser's node for the argument of an invocation written as one expression: the expression and
- * the place it was written. Its binding is not written yet (no file of the first commit holds it).
+ * The throw expression (throw e in an expression: the branch of a conditional, the right side of
+ * ??) as the parser builds it: the thrown expression and the place it was written. The value is
+ * resolved and converted to the exception type, as the throw statement (Throws.ThrowNode) does;
+ * emitting writes it and throw. A throw expression has no type of its own (it stays null): the
+ * expression it stands in decides the type, and control never goes on after it.
  */
+using Data.Options;
+using DQt3pIdq8jZQtE08W4t;
+
 namespace xvFUTPKoDOPErg4Kxv3
 {
     public class ArrayNode : global::Trees2.Expression2
     {
-        private readonly Trees2.Expression2 operand;
+        private Trees2.Expression2 operand;
 
         public ArrayNode(Trees2.Expression2 operand, Context.SourceLocation location)
         {
@@ -20,6 +26,44 @@ namespace xvFUTPKoDOPErg4Kxv3
         public Trees2.Expression2 GetOperand()
         {
             return operand;
+        }
+
+        protected override Trees2.Expression2 ResolveNode(OptionSet options)
+        {
+            if (operand == null)
+            {
+                return null;
+            }
+            operand = operand.Resolve(options);
+            if (operand == null)
+            {
+                return null;
+            }
+            Descriptors2.TypeInfo exceptionType = options.GetSelection().StageNodeAe;
+            if (exceptionType != null && !ReferenceEquals(operand.Type, exceptionType))
+            {
+                operand = BindingSupport.ExpressionBuilder.Convert(options, operand, exceptionType, location);
+            }
+            return operand == null ? null : this;
+        }
+
+        public override void WriteIL(ILWriter writer)
+        {
+            operand.Emit(writer);
+            writer.Emit(System.Reflection.Emit.OpCodes.Throw);
+        }
+
+        public override void EmitDiscard(ILWriter writer)
+        {
+            WriteIL(writer);
+        }
+
+        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        {
+            if (operand != null)
+            {
+                ((ArrayNode)target).operand = operand.Clone(context);
+            }
         }
     }
 }

@@ -1,0 +1,116 @@
+// Unary operators folded on constants and emitted on values, checked(e) and unchecked(e) around
+// a negation, explicit casts folded and emitted, and a unary operator on a type that has none:
+// each built through the compiler's nodes, emitted into a DynamicMethod and run where it emits.
+using System;
+using System.Reflection.Emit;
+using CallResolution;
+using Context;
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using Dynamic.Conversion;
+using Trees2;
+using UnaryNodes;
+using Xunit;
+using Op = UnaryNodes.UnaryNode.UnaryOperator;
+
+namespace DevConsoleLoader.Tests.C4
+{
+    public class UnaryAndCastTests
+    {
+        readonly Listener listener = new Listener();
+        readonly OptionSet options;
+        readonly Pipeline.Stages.PipelineStage stage;
+
+        public UnaryAndCastTests()
+        {
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            new AssemblyResolution.AssemblyResolver(module, new[] { typeof(UnaryAndCastTests).Assembly.Location }).RegisterReferences(module);
+            options = new OptionSet(module);
+            stage = module.GetStage();
+        }
+
+        class Listener : Reporting.DiagnosticListener
+        {
+            public readonly System.Collections.Generic.List<int> Codes = new System.Collections.Generic.List<int>();
+
+            public override void Report(int code, SourceLocation location, string message)
+            {
+                Codes.Add(code);
+            }
+        }
+
+        // The method's argument, as a node of the given type (also a written type for a cast).
+        class Argument : Expression2
+        {
+            public Argument(TypeInfo type)
+            {
+                Type = type;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                writer.Emit(OpCodes.Ldarg_0);
+            }
+        }
+
+        static Func<TArg, TResult> Compile<TArg, TResult>(Expression2 node)
+        {
+            DynamicMethod method = new DynamicMethod("c4", typeof(TResult), new[] { typeof(TArg) });
+            ILGenerator il = method.GetILGenerator();
+            node.Emit(new ILWriter(null, il, null, null));
+            il.Emit(OpCodes.Ret);
+            return (Func<TArg, TResult>)method.CreateDelegate(typeof(Func<TArg, TResult>));
+        }
+
+        object Fold(Op op, TypeInfo type, object value)
+        {
+            Expression2 result = new UnaryNode(op, ValueNode.CreateTypedNode(type, value, SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            return ((ValueNode)result).GetValue();
+        }
+
+        [Fact]
+        public void UnaryOperatorOnConstantFolds()
+        {
+            Assert.Equal(-5, Fold(Op.UnaryNegation, stage.Int32, 5));
+            Assert.Equal(false, Fold(Op.LogicalNot, stage.Boolean, true));
+            // A byte operand is promoted to int before ~.
+            Assert.Equal(~(int)7, Fold(Op.OnesComplement, stage.Byte, (byte)7));
+            // A uint negated is a long.
+            Assert.Equal(-4L, Fold(Op.UnaryNegation, stage.UInt, 4u));
+        }
+
+        [Fact]
+        public void UnaryOperatorIsEmittedAndRunInCheckedAndUncheckedContexts()
+        {
+            Expression2 negate = new UnaryNode(Op.UnaryNegation, new Argument(stage.Int32), SourceLocation.Null).Resolve(options);
+            Assert.Same(stage.Int32, negate.Type);
+            Assert.Equal(-7, Compile<int, int>(negate)(7));
+            Assert.Equal(~7u, Compile<uint, uint>(new UnaryNode(Op.OnesComplement, new Argument(stage.UInt), SourceLocation.Null).Resolve(options))(7u));
+            Func<int, int> checkedNegate = Compile<int, int>(new Conversions.ConversionNode(new UnaryNode(Op.UnaryNegation, new Argument(stage.Int32), SourceLocation.Null), SourceLocation.Null).Resolve(options));
+            Assert.Equal(-3, checkedNegate(3));
+            Assert.Throws<OverflowException>(() => checkedNegate(int.MinValue));
+            Func<int, int> uncheckedNegate = Compile<int, int>(new Casts.CastNode(new UnaryNode(Op.UnaryNegation, new Argument(stage.Int32), SourceLocation.Null), SourceLocation.Null).Resolve(options));
+            Assert.Equal(int.MinValue, uncheckedNegate(int.MinValue));
+        }
+
+        [Fact]
+        public void ExplicitCastFoldsOrIsEmittedAndRun()
+        {
+            Expression2 folded = new CallResolver(new Argument(stage.Int32), ValueNode.CreateTypedNode(stage.Double, 3.7, SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            Assert.Equal(3, ((ValueNode)folded).GetValue());
+            Expression2 truncate = new CallResolver(new Argument(stage.Int32), new Argument(stage.Double), SourceLocation.Null).Resolve(options);
+            Assert.Equal(3, Compile<double, int>(truncate)(3.7));
+            Expression2 box = new CallResolver(new Argument(stage.Object), new Argument(stage.Int32), SourceLocation.Null).Resolve(options);
+            Assert.Equal(5, Compile<int, object>(box)(5));
+        }
+
+        [Fact]
+        public void UnaryOperatorOnTypeWithoutOneIsReported()
+        {
+            Assert.Null(new UnaryNode(Op.UnaryNegation, ValueNode.CreateTypedNode(stage.String, "text", SourceLocation.Null), SourceLocation.Null).Resolve(options));
+            Assert.Null(new UnaryNode(Op.UnaryNegation, new Argument(stage.ULong), SourceLocation.Null).Resolve(options));
+            Assert.Equal(new[] { 23, 23 }, listener.Codes.ToArray());
+        }
+    }
+}
