@@ -59,12 +59,22 @@ namespace CommandRunner
             {
                 return false;
             }
+            return Build(module, assembly, output);
+        }
 
+        /// <summary>
+        /// The stages after parsing: every type declared in the module's source files is defined,
+        /// emitted and closed, and the assembly is saved at output.
+        /// </summary>
+        internal bool Build(Metadata3.EmitContext module, AssemblyBuilder assembly, string output)
+        {
+            DispatchQueue settings = binder.GetSettings();
+            DiagnosticSink report = binder.GetReport();
             List<ProxyTypeBase> types = new List<ProxyTypeBase>();
             CollectTypes(module, types);
             foreach (ProxyTypeBase type in types)
             {
-                type.CreateContainer(moduleBuilder);
+                type.CreateContainer(module.GetModuleBuilder());
             }
             foreach (ProxyTypeBase type in types)
             {
@@ -96,7 +106,7 @@ namespace CommandRunner
             {
                 type.CloseContainer();
             }
-            assembly.Save(fileName);
+            assembly.Save(Path.GetFileName(output));
             return report.GetErrorCount() == 0;
         }
 

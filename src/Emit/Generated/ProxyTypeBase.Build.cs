@@ -20,7 +20,9 @@ namespace Emit.Generated
 		public void CreateContainer(ModuleBuilder moduleBuilder)
 		{
 			string typeName = JGG6qM2tWxfHUSCmT3Y.CommandLineEscaper.EscapeArgument(GetName());
-			ProxyTypeBase outer = GetDeclaringType() as ProxyTypeBase;
+			// The container the parser declared the type in: a type, or a namespace part.
+			ApJBE7dUI6rwduyLZNQ.ArrayType container = HIY8SilY7q;
+			ProxyTypeBase outer = container as ProxyTypeBase;
 			if (outer != null && outer.Builder != null)
 			{
 				Builder = outer.Builder.DefineNestedType(typeName, GetTypeAttributes());
@@ -28,7 +30,7 @@ namespace Emit.Generated
 			else
 			{
 				// A type declared in a namespace takes the namespace's name in front of its own.
-				Hosting.BindingScope scope = GetDeclaringType() as Hosting.BindingScope;
+				Hosting.BindingScope scope = container as Hosting.BindingScope;
 				if (scope != null && !string.IsNullOrEmpty(scope.GetName()))
 				{
 					typeName = scope.GetName() + "." + typeName;

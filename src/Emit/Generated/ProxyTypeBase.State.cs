@@ -183,12 +183,12 @@ namespace Emit.Generated
 
 		/// <summary>
 		/// Visibility and nesting from the declared modifiers; kinds add their own layout and
-		/// semantics bits on top.
+		/// semantics bits on top. A type the parser declared inside another type is nested.
 		/// </summary>
 		protected virtual TypeAttributes GetTypeAttributes()
 		{
 			bool isPublic = (modifiers & ModifierFlags.ModifierFlags.PUBLIC) != 0;
-			if (GetDeclaringType() == null)
+			if (GetDeclaringType() == null && !(HIY8SilY7q is ProxyTypeBase))
 			{
 				return isPublic ? TypeAttributes.Public : TypeAttributes.NotPublic;
 			}
