@@ -84,9 +84,9 @@ namespace ExpressionRewriting
             {
                 leftType = BindingHelpers.GetFirstArgument(leftType);
             }
-            // An Object left operand needs no promotion, so both operands are left as they are and
-            // the result is still success.
-            if (leftType.TypeCode() == FieldDescriptor.FieldTypeCode.Object)
+            // A Boolean left operand needs no numeric promotion, so both operands are left as they
+            // are and the result is still success.
+            if (leftType.TypeCode() == FieldDescriptor.FieldTypeCode.Boolean)
             {
                 return true;
             }

@@ -3,7 +3,7 @@
  * through user-defined operators, then lifted ones, and falls back to plain reference comparison.
  * ResolveBinding converts each comparison operand to the other's type. ResolveType picks the
  * result type, and ClassifyResult maps a type to the conversion that narrows a value to it. The
- * methods share the instance fields leftOperand, rightOperand, activeScope, location and
+ * methods share the instance fields leftOperand, rightOperand, location and
  * operatorKind, and they replace the operands in place, so later steps see operands that earlier
  * steps have already converted or wrapped.
  */
@@ -107,9 +107,9 @@ namespace ExpressionRewriting
             Expression2 result;
             bool liftedEquality = false;
 
-            // activeScope is set before any early return, so every outcome of this method records
-            // the current scope.
-            activeScope = options.GetSelection().CurrentScope;
+            // An equality yields Boolean; the type is set before any early return, so every
+            // outcome of this method that keeps the node has it.
+            Type = options.GetSelection().Boolean;
 
             if (!skipConversions)
             {
@@ -299,10 +299,10 @@ namespace ExpressionRewriting
                 rightOperand = converted;
             }
 
-            // activeScope is updated only after both conversions succeed. A null return leaves it
-            // untouched, although a conversion that succeeded may already have replaced an
+            // A comparison yields Boolean, set only after both conversions succeed. A null return
+            // leaves it unset, although a conversion that succeeded may already have replaced an
             // operand.
-            activeScope = options.GetSelection().CurrentScope;
+            Type = options.GetSelection().Boolean;
             return this;
         }
         #endregion

@@ -1,8 +1,8 @@
 /*
  * Represents a two-operand operator node that is simplified, emitted, cloned and bound to a
  * runtime helper call. Simplify reduces a constant operand when the other operand already has a
- * type. Emit hands logical operators and overflow-checked arithmetic to the base emitter and
- * otherwise emits both operands. Binding maps the operator kind to a helper method name and passes
+ * type. EmitDiscard (emitted for effect) hands logical operators and overflow-checked arithmetic
+ * to the base emitter and otherwise emits both operands for effect. Binding maps the operator kind to a helper method name and passes
  * the bound operands, plus an optional context, to BuildCall. CompileToTree instead builds a
  * four-argument call on the module's helper type, and MemberEntry records an operator signature
  * whose constructors fill in omitted types.
@@ -48,23 +48,23 @@ namespace ExpressionRewriting
             GetRightOperand().VisitOperands(writer);
         }
 
-        public override void Emit(ILWriter writer)
+        public override void EmitDiscard(ILWriter writer)
         {
-            // Any bit in LogicalMask, or an overflow-checked multiply, add or subtract, sends
-            // emission to the base class. For example, Division with CheckOverflow set still takes
-            // the operand-only path below.
+            // Emitted for its effect only. Any bit in LogicalMask, or an overflow-checked multiply,
+            // add or subtract, sends emission to the base class (the value, then a pop). For
+            // example, Division with CheckOverflow set still takes the operand-only path below.
             if ((operatorKind & BinaryOperator.LogicalMask) != 0
                 || (writer.HasFlag(BitFlags.EmitFlag.CheckOverflow)
                     && (operatorKind == BinaryOperator.Multiply
                         || operatorKind == BinaryOperator.Addition
                         || operatorKind == BinaryOperator.Subtraction)))
             {
-                base.Emit(writer);
+                base.EmitDiscard(writer);
                 return;
             }
             // Left is emitted before right to keep operand order.
-            leftOperand.Emit(writer);
-            rightOperand.Emit(writer);
+            leftOperand.EmitDiscard(writer);
+            rightOperand.EmitDiscard(writer);
         }
 
         public override Expression2 Simplify(ILWriter writer)

@@ -7,7 +7,8 @@
  * constructor here, and OperatorRule is the pointer-arithmetic entry. EmitOperator and
  * CreateNullResult serve the expression emitter and the lifting rewrites; BindOperator picks an
  * entry of an operator set, BindFallback the first common type of a candidate list and
- * BindUserOperator a user-defined operator of the operand types.
+ * BindUserOperator a user-defined operator of the operand types. ResolveNode is the node's resolve
+ * step (operands, then BindBinary) and EmitTo writes the bound operation's value.
  */
 using System;
 using Descriptors2;
@@ -64,11 +65,6 @@ namespace ExpressionRewriting
 		/// The type the operands are brought to by RewriteBinary.
 		/// </summary>
 		private TypeInfo resultType;
-
-		/// <summary>
-		/// The scope current when the operands were last converted.
-		/// </summary>
-		private object activeScope;
 
 		public BinaryExpression(BinaryOperator op, Expression2 left, Expression2 right, NodeFlags flags)
 		{
@@ -255,6 +251,60 @@ namespace ExpressionRewriting
 				: base(operand, kind, result)
 			{
 			}
+		}
+
+		/// <summary>
+		/// The resolve step: both operands are resolved, then the operator is bound through
+		/// BindBinary, which promotes the operands (a constant operand is converted into a constant
+		/// of the promoted type) and gives the node its type. When no operator applies, diagnostic
+		/// 19 names the operator and both operand types. A bound bitwise or is checked for
+		/// sign-extended operands.
+		/// </summary>
+		protected override Expression2 ResolveNode(Data.Options.OptionSet options)
+		{
+			Expression2 left = leftOperand.Resolve(options);
+			if (left == null)
+				return null;
+			Expression2 right = rightOperand.Resolve(options);
+			if (right == null)
+				return null;
+			leftOperand = left;
+			rightOperand = right;
+			Expression2 result = BindBinary(options);
+			if (result == null)
+			{
+				ValidateOperands(options, left, right);
+				return null;
+			}
+			if (operatorKind == BinaryOperator.BitwiseOr)
+				ValidateOperands(options);
+			return result;
+		}
+
+		/// <summary>
+		/// The value of the bound operation: a logical and/or evaluates its right operand only when
+		/// the left one does not decide the result; any other operator emits both operands, then
+		/// its instruction, then the narrowing that binding recorded (cachedRule).
+		/// </summary>
+		public override void EmitTo(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		{
+			if ((operatorKind & BinaryOperator.LogicalMask) != 0)
+			{
+				System.Reflection.Emit.Label decided = writer.DefineLabel();
+				System.Reflection.Emit.Label end = writer.DefineLabel();
+				bool isOr = operatorKind == BinaryOperator.LogicalOr;
+				leftOperand.EmitBranch(writer, decided, isOr);
+				rightOperand.Emit(writer);
+				writer.EmitBranch(System.Reflection.Emit.OpCodes.Br, end);
+				writer.MarkLabel(decided);
+				writer.EmitInt(isOr ? 1 : 0);
+				writer.MarkLabel(end);
+				return;
+			}
+			leftOperand.Emit(writer);
+			rightOperand.Emit(writer);
+			EmitOperator(writer, leftOperand, rightOperand);
+			OpCodeRewriting.ConvertInstruction.EmitConversion(writer, cachedRule);
 		}
 	}
 }

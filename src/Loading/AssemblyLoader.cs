@@ -410,6 +410,23 @@ namespace Loading
             stage.ConstructorInfoType = Lazy(typeof(ConstructorInfo), TypeKind.Class);
             stage.ReleaseType = Builtin(core, typeof(IDisposable), FieldTypeCode.Disposable, TypeKind.Interface);
             stage.h6S4KXpChm4 = stage.ReleaseType;
+            // The types binary operators are promoted to and bound with: the operand types of the
+            // predefined operators from the narrowest to the widest (bool last, for its logical
+            // operators), and the predefined equality operators, each yielding bool.
+            stage.StageNodeD = stage.Int32;
+            stage.StageNodeE = stage.UInt;
+            stage.StageNodeF = stage.Long;
+            stage.StageNodeG = stage.ULong;
+            stage.StageNodeH = stage.Float;
+            stage.StageNodeI = stage.Double;
+            stage.StageNodeL = stage.Decimal;
+            stage.StageNodeM = stage.Boolean;
+            stage.StageElementsA = new TypeInfo[] { stage.Int32, stage.UInt, stage.Long, stage.ULong, stage.Float, stage.Double, stage.Decimal, stage.Boolean };
+            stage.UserDefinedOperators = new ExpressionRewriting.BinaryExpression.MemberEntry[stage.StageElementsA.Length];
+            for (int i = 0; i < stage.StageElementsA.Length; i++)
+            {
+                stage.UserDefinedOperators[i] = new ExpressionRewriting.BinaryExpression.MemberEntry(stage.StageElementsA[i], ExpressionRewriting.BinaryExpression.BinaryOperator.EqualityMask, stage.Boolean);
+            }
         }
 
         private FieldDescriptor Builtin(Assembly core, Type runtimeType, FieldTypeCode code, TypeKind kind)

@@ -33,7 +33,7 @@ namespace OpCodeRewriting
             R8_I1, R8_U1, R8_I2, R8_U2, R8_I4, R8_U4, R8_I8, R8_U8, R8_CH, R8_R4
         }
 
-        private static void EmitConversion(ILWriter writer, ConversionKind kind)
+        internal static void EmitConversion(ILWriter writer, ConversionKind kind)
         {
             string name = kind.ToString();
             if (kind == ConversionKind.None || kind == ConversionKind.ToBoolean)

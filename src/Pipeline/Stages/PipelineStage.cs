@@ -40,7 +40,6 @@ namespace Pipeline.Stages
 		public FieldDescriptor ReleaseType;
 		public TypeInfo[] StageElementsA;
 		public TypeInfo[] AllStageNodes;
-		public object CurrentScope;
 		public ExpressionRewriting.BinaryExpression.MemberEntry[] UserDefinedOperators;
 		public ExpressionRewriting.BinaryExpression.MemberEntry[] PredefinedOperators;
 

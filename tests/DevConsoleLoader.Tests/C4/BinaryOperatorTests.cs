@@ -1,0 +1,110 @@
+// Binary operators resolved through their resolve step, which binds them through BindBinary:
+// operands promoted (a constant operand becoming a constant of the promoted type), equality and
+// logical or typed bool, each emitted into a DynamicMethod and run; and an operator on operand
+// types no operator takes, reported.
+using System;
+using System.Collections.Generic;
+using System.Reflection.Emit;
+using Context;
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using ExpressionRewriting;
+using Trees2;
+using Xunit;
+using Op = ExpressionRewriting.BinaryExpression.BinaryOperator;
+
+namespace DevConsoleLoader.Tests.C4
+{
+    public class BinaryOperatorTests
+    {
+        class Listener : Reporting.DiagnosticListener
+        {
+            public readonly List<int> Codes = new List<int>();
+
+            public override void Report(int code, SourceLocation location, string message)
+            {
+                Codes.Add(code);
+            }
+        }
+
+        // The method's argument, as a node of the given type.
+        class Argument : Expression2
+        {
+            public Argument(TypeInfo type)
+            {
+                Type = type;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                writer.Emit(OpCodes.Ldarg_0);
+            }
+        }
+
+        static OptionSet Options(Listener listener)
+        {
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            new AssemblyResolution.AssemblyResolver(module, new[] { typeof(BinaryOperatorTests).Assembly.Location }).RegisterReferences(module);
+            return new OptionSet(module);
+        }
+
+        static Func<TArg, TResult> Compile<TArg, TResult>(Expression2 body)
+        {
+            DynamicMethod method = new DynamicMethod("c4", typeof(TResult), new[] { typeof(TArg) });
+            ILGenerator il = method.GetILGenerator();
+            body.Emit(new ILWriter(null, il, null, null));
+            il.Emit(OpCodes.Ret);
+            return (Func<TArg, TResult>)method.CreateDelegate(typeof(Func<TArg, TResult>));
+        }
+
+        static Expression2 Int(OptionSet options, int value)
+        {
+            return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(options.GetSelection(), value, SourceLocation.Null);
+        }
+
+        [Fact]
+        public void ConstantOperandIsPromotedToTheOtherOperandsType()
+        {
+            Listener listener = new Listener();
+            OptionSet options = Options(listener);
+            TypeInfo longType = options.GetSelection().Long;
+            // x * 3 with a long x: the int constant becomes a long constant, and the product is long.
+            BinaryExpression product = (BinaryExpression)new BinaryExpression(Op.Multiply, new Argument(longType), Int(options, 3)).Resolve(options);
+            Assert.Same(longType, product.Type);
+            A0LKVwjnHfDp1L4Dg8q.Int64Constant constant = Assert.IsType<A0LKVwjnHfDp1L4Dg8q.Int64Constant>(product.GetRightOperand());
+            Assert.Equal(3L, constant.GetValue());
+            Assert.Equal(15000000000L, Compile<long, long>(product)(5000000000L));
+            Assert.Empty(listener.Codes);
+        }
+
+        [Fact]
+        public void EqualityAndLogicalOrAreBoundAsBool()
+        {
+            Listener listener = new Listener();
+            OptionSet options = Options(listener);
+            TypeInfo intType = options.GetSelection().Int32;
+            // x == 3 || x > 10
+            Expression2 test = new BinaryExpression(Op.LogicalOr,
+                new BinaryExpression(Op.Equality, new Argument(intType), Int(options, 3)),
+                new BinaryExpression(Op.GreaterThan, new Argument(intType), Int(options, 10))).Resolve(options);
+            Assert.Same(options.GetSelection().Boolean, test.Type);
+            Func<int, bool> run = Compile<int, bool>(test);
+            Assert.True(run(3));
+            Assert.True(run(11));
+            Assert.False(run(5));
+            Assert.Empty(listener.Codes);
+        }
+
+        [Fact]
+        public void OperatorOnOperandsNoOperatorTakesIsReported()
+        {
+            Listener listener = new Listener();
+            OptionSet options = Options(listener);
+            // true + 1
+            Expression2 sum = new BinaryExpression(Op.Addition, new Nodes.BoolLiteralNode(options.GetSelection(), true, SourceLocation.Null), Int(options, 1)).Resolve(options);
+            Assert.Null(sum);
+            Assert.Equal(new[] { 19 }, listener.Codes);
+        }
+    }
+}
