@@ -66,6 +66,8 @@ namespace Emit.Generated
 			if (Owner != null && Kind != deAGXGyztDnnCg6w7SE.TypeKind.Interface)
 			{
 				Builder.SetParent(Owner.GetSystemType());
+				// The type's base, for conversions and lookups on it.
+				Parent.Attach(Owner);
 			}
 			if (interfaces != null)
 			{
@@ -74,6 +76,7 @@ namespace Emit.Generated
 					if (face != null && face.IsInterface())
 					{
 						Builder.AddInterfaceImplementation(face.GetSystemType());
+						Parent.JmHaqcaPcqO(face);
 					}
 				}
 			}
