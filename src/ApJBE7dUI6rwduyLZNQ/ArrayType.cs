@@ -150,6 +150,11 @@ namespace ApJBE7dUI6rwduyLZNQ
 			childNodes.Add(member);
 		}
 
+		public void PAHZsbK4vS(CacheBackend member)
+		{
+			AddMember(member);
+		}
+
 		public Sinks.DiagnosticSink Report()
 		{
 			return diagnostics;

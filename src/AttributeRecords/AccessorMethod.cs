@@ -16,5 +16,11 @@ namespace AttributeRecords
             : base(owner, type, modifiers, name, attributes)
         {
         }
+
+        // Defines the field on the declaring type, under the name a proxy method builder calls.
+        public bool iQYaoXkXj2g()
+        {
+            return Define();
+        }
     }
 }

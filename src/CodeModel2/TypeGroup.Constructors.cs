@@ -1,5 +1,6 @@
 /*
- * TypeGroup's constructor: a group holding the given type expressions in order, unresolved; and
+ * TypeGroup's constructors: a group holding the given type expressions in order, unresolved, or
+ * an empty one (for the kinds that derive from it); and
  * GetCount and qjc4Y3jOOPP, the Count property as a method.
  */
 using System.Collections.Generic;
@@ -12,6 +13,10 @@ namespace CodeModel2
 		public TypeGroup(ExpressionNode[] types)
 		{
 			members = new List<ExpressionNode>(types);
+		}
+
+		protected TypeGroup() : this(new ExpressionNode[0])
+		{
 		}
 
 		public int GetCount()

@@ -4,11 +4,17 @@
  */
 using System.Runtime.CompilerServices;
 
+using AttributeRecords;
+using Context;
+using Messages;
 using Navigation;
+using qthUJsKbGN9FWN4iZfm;
 using Syntax;
 
 namespace Proxying
 {
+	using ModifierFlags = global::ModifierFlags.ModifierFlags;
+
 	internal sealed class ProxyMethodBuilder : NodeView
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -44,6 +44,11 @@ namespace Emit.Generated
 		public int FieldCount;
 
 		/// <summary>
+		/// The number the next proxy method made on this type takes for its name.
+		/// </summary>
+		public int GamgC2Lv2b;
+
+		/// <summary>
 		/// The declared name of this type with its type parameters and location.
 		/// </summary>
 		public eDFXroMjh9sgJBrG4ao.CacheOptions KyJ8v4JUUG()
