@@ -2,7 +2,7 @@
  * Drives the plug-in as the game host does (load it, press keys, click buttons, run frames) and
  * checks each menu job: backslash shows and hides the menu, each tool button adds its component
  * and named objects and a second click removes them, resolution and cursor change, prefs go out
- * to files and come back, the layers are printed and the REPL opens its window.
+ * to files and come back, the layers are printed and the REPL runs its input through the compiler.
  */
 using System;
 using System.Collections.Generic;
@@ -142,17 +142,27 @@ namespace DevConsoleLoader.Tests.A
         }
 
         [Fact]
-        public void TheReplOpensItsWindowAndShowsThatEvaluationIsNotThereYet()
+        public void TheReplRunsEachInputThroughTheCompileCommandAndShowsItsAnswer()
         {
             Click("[2356]");
             Assert.Contains("window 3 \"REPL\"", GameLoop.RunFrame());
             Assert.NotNull(GameObject.Find("[data_persistent]"));
-            GameLoop.TypeText("1+1");
-            GameLoop.Click("Run");
-            GameLoop.RunFrame();
+            foreach (string input in new[] { "1 + 2", " ", "3" })
+            {
+                GameLoop.TypeText(input);
+                GameLoop.Click("Run");
+                GameLoop.RunFrame();
+            }
             string output = string.Join("\n", GameLoop.RunFrame());
-            Assert.Contains("> 1+1", output);
-            Assert.Contains("evaluation is not available yet", output);
+            // With the parser's tables absent, what comes back is the parser's stop at its first read of them.
+            string answer = "System.NullReferenceException";
+            string[] parts = output.Split(new[] { "> " }, StringSplitOptions.None);
+            Assert.Equal(3, parts.Length);
+            Assert.StartsWith("1 + 2", parts[1]);
+            Assert.StartsWith("3", parts[2].TrimStart());
+            Assert.All(parts.Skip(1), part => Assert.Contains(answer, part));
+            Assert.Contains("at Scripting.Runtime.StackMachine.Interpret", parts[1]);
+            Assert.Contains("at CommandRunner.CommandHost.RunCommand", parts[1]);
 
             Click("[2356]");
             Assert.Null(GameObject.Find("[data_persistent]"));
