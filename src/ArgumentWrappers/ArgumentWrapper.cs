@@ -1,7 +1,8 @@
 /*
  * The reflection object of a type as a value (what typeof gives), for the expression trees and
  * calls that name the type they work on: a conversion's target, a constant's type, an object
- * creation's type. It is a value of type System.Type.
+ * creation's type. It is a value of type System.Type. typeof(T) as the parser builds it holds the
+ * type as written, which resolving turns into the type.
  */
 using Context;
 using Descriptors2;
@@ -11,7 +12,7 @@ namespace ArgumentWrappers
 {
     public class ArgumentWrapper : Expression2
     {
-        private readonly TypeInfo target;
+        private TypeInfo target;
 
         public ArgumentWrapper(TypeInfo target, SourceLocation location)
         {
@@ -21,6 +22,15 @@ namespace ArgumentWrappers
 
         protected override Expression2 ResolveNode(Data.Options.OptionSet options)
         {
+            if (target == null)
+            {
+                // typeof names its type as written; an open generic type (List<>) is allowed.
+                target = typeExpression.Resolve(options, true);
+                if (target == null)
+                {
+                    return null;
+                }
+            }
             type = options.GetCursor().CoreTypes.SystemType;
             state = EmitState.Value;
             return this;
@@ -38,8 +48,7 @@ namespace ArgumentWrappers
         private readonly Syntax.ExpressionNode typeExpression;
 
         /// <summary>
-        /// typeof as the parser builds it, with the type as written (its resolution to the type is not
-        /// written yet: no file of the first commit holds it).
+        /// typeof as the parser builds it, with the type as written; resolving finds the type.
         /// </summary>
         public ArgumentWrapper(Syntax.ExpressionNode typeExpression, SourceLocation location)
         {

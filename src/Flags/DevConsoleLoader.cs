@@ -29,7 +29,8 @@ namespace Flags
             ResultDiscarded = 0x400,
             UsesBodyEmitter = 0x800,
             NoDebugInfo = 0x1000,
-            If4XWJlJjqkAFKKYdZt = 0x2000
+            // Set by the checked statement (App.Scoping.ScopedDelegate) and read by the operators as Checked.
+            If4XWJlJjqkAFKKYdZt = Checked
         }
 
         protected EmitFlag currentFlags;

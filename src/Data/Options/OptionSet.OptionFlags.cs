@@ -65,7 +65,8 @@ namespace Data.Options
             CapturesThis = 1 << 26,
             CapturesLocals = 1 << 27,
             AXxgAnwDFim = 1 << 28,
-            AW4cADSMKqw = 1 << 29
+            // Set by the checked statement (App.Scoping.ScopedDelegate) and read by the operators as Checked.
+            AW4cADSMKqw = Checked
         }
 
         public partial struct FlagScope

@@ -106,6 +106,16 @@ namespace DevConsoleLoader.Tests.C4
         }
 
         [Fact]
+        public void WrittenTypeOperandsResolve()
+        {
+            // typeof(string) is emitted and run; sizeof(double) folds to 8.
+            Expression2 typeOf = new ArgumentWrappers.ArgumentWrapper(new Rewriting.PassthroughNode(stage.String, SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            Assert.Same(typeof(string), Compile<object, Type>(typeOf)(null));
+            Expression2 size = new TypedNodes.TypedNode(new Rewriting.PassthroughNode(stage.Double, SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            Assert.Equal(8, ((ValueNode)size).GetValue());
+        }
+
+        [Fact]
         public void UnaryOperatorOnTypeWithoutOneIsReported()
         {
             Assert.Null(new UnaryNode(Op.UnaryNegation, ValueNode.CreateTypedNode(stage.String, "text", SourceLocation.Null), SourceLocation.Null).Resolve(options));
