@@ -624,6 +624,9 @@ namespace Binding
                 }
 
                 host = host.Rebind(options, options.GetStringTable().ModuleRegistry.GetCurrentModule(), signature, targetType, type, Location);
+                // A parameter an async body cannot take has been reported.
+                if (host == null)
+                    return null;
             }
 
             // A null targetType becomes TypeDescriptor.Septenary, the same value ResolveInternal

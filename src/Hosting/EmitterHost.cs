@@ -299,10 +299,38 @@ namespace Hosting
 			return ReportError(options);
 		}
 
-		// Building the async state machine around a lambda body is not done here.
+		// The async lambda body moved into a state machine: the parameters may be neither ref/out
+		// (1988) nor pointers (4005); the state machine (nested in the type of the member being
+		// compiled) returns the delegate's return type, and the new body holds only the statement
+		// that starts it. Null when a parameter is refused.
 		public EmitterHost Rebind(Data.Options.OptionSet options, Metadata3.EmitContext module, MethodSignature signature, Descriptors2.TypeInfo targetType, Descriptors2.TypeInfo type, SourceLocation location)
 		{
-			throw new System.NotSupportedException();
+			for (int i = 0; i < signature.GetCount(); i++)
+			{
+				t2KvS81kgVPyGwF8pFO.TypeReference parameter = signature.GetParameters()[i];
+				yQSiTq12uwquu6rRWQX.Argument argument = parameter as yQSiTq12uwquu6rRWQX.Argument;
+				SourceLocation parameterLocation = argument != null ? argument.GetLocation() : location;
+				if ((parameter.GetModifiers() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) != 0)
+				{
+					options.GetSiblingCursor().Error(1988, parameterLocation, "{0}", parameter.GetName());
+					return null;
+				}
+				if (signature.Types != null && signature.Types[i] != null && signature.Types[i].IsPointer())
+				{
+					options.GetSiblingCursor().Error(4005, parameterLocation, "{0}", parameter.GetName());
+					return null;
+				}
+			}
+			Emit.Generated.ProxyTypeBase host = options.GetStringTable().J2qWb4f34A;
+			Descriptors2.TypeInfo voidType = module.G7lnXCPPq9().Void;
+			ILWeaving.TypeEmitter stateMachine = new ILWeaving.TypeEmitter(this, host, targetType);
+			host.YcEePfJ7lW().Add(stateMachine);
+			scope = stateMachine;
+			MethodBodyRewriting.MethodBodyEmitter initializer = new MethodBodyRewriting.MethodBodyEmitter(this, stateMachine, voidType);
+			EmitterHost body = new EmitterHost(Parent, Signature, location, LayoutNode.NodeFlags.Expanded);
+			body.Il14Nqq4Afi(true);
+			body.AppendChild(new Wrappers.ValueWrapper(initializer, location));
+			return body;
 		}
 
 		public Targets.EmitTarget GetTarget()

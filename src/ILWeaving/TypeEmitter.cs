@@ -96,6 +96,26 @@ namespace ILWeaving
 		/// </summary>
 		private Trees2.Expression2 _resultExpression;
 
+		[ThreadStatic]
+		private static int count;
+
+		/// <summary>
+		/// The state machine of the async body block, nested in host, for a body that returns
+		/// returnType (void, a task, or a task-like type with its own builder).
+		/// </summary>
+		public TypeEmitter(EmitterHost block, ProxyTypeBase host, Descriptors2.TypeInfo returnType)
+		{
+			_returnType = returnType;
+			_awaiterFields = new Dictionary<Descriptors2.TypeInfo, List<AttributeRecords.AccessorMethod>>();
+			((MemberModel.CacheBackend)this).Parent = host;
+			J2qWb4f34A = host;
+			module = host.WQja61UN5vD();
+			diagnostics = host.Tkx8iTinMg();
+			location = block.Target;
+			name = "<" + host.GetName() + ">" + (count++).ToString(System.Globalization.CultureInfo.InvariantCulture);
+			modifiers = ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.COMPILER_GENERATED;
+		}
+
 		public bool UsesResultField
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
