@@ -1,7 +1,8 @@
 /*
- * The parser's statement built from an expression and a statement body (null where the parser recovered from a missing body), with the place it was written.
- * Its checking and emission are not written yet (no file of the first commit holds them): they stop
- * with NotSupportedException where they are met, as the other statement kinds without them do.
+ * The lock statement as the parser builds it: the locked expression, the statement body (null
+ * where the parser recovered from a missing body) and the place it was written. The expression
+ * must be of a reference type; emitting stores it in a local, enters its monitor, and runs the
+ * body in a protected region whose finally part exits the monitor.
  */
 using CodeModel;
 using DQt3pIdq8jZQtE08W4t;
@@ -32,14 +33,51 @@ namespace Scripting.Runtime
             return body;
         }
 
+        public override bool CanApply(Visitation.EmitContext context)
+        {
+            // The error forms were reported by the parser.
+            if (operand == null || body == null)
+            {
+                return false;
+            }
+            operand = operand.Resolve(context);
+            if (operand == null)
+            {
+                return false;
+            }
+            if (!Descriptors2.TypeInfo.IsReferenceType(operand.Type))
+            {
+                context.GetSiblingCursor().Error(185, Target, "{0}", operand.Type.GetName());
+                return false;
+            }
+            return body.CanApply(context);
+        }
+
         protected override bool TryMatch(CanHandleContext matchContext)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            operand.Analyze(matchContext);
+            return body.Match(matchContext);
+        }
+
+        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        {
+            base.Transform(state);
+            return body == null ? state : body.Transform(state);
         }
 
         protected override void EmitBody(ILWriter writer)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            System.Reflection.Emit.LocalBuilder locked = writer.DeclareLocal(typeof(object));
+            operand.Emit(writer);
+            writer.EmitLocal(System.Reflection.Emit.OpCodes.Stloc, locked);
+            writer.EmitLocal(System.Reflection.Emit.OpCodes.Ldloc, locked);
+            writer.Emit(System.Reflection.Emit.OpCodes.Call, typeof(System.Threading.Monitor).GetMethod("Enter", new[] { typeof(object) }));
+            writer.BeginExceptionBlock();
+            body.Generate(writer);
+            writer.BeginFinallyBlock();
+            writer.EmitLocal(System.Reflection.Emit.OpCodes.Ldloc, locked);
+            writer.Emit(System.Reflection.Emit.OpCodes.Call, typeof(System.Threading.Monitor).GetMethod("Exit", new[] { typeof(object) }));
+            writer.EndExceptionBlock();
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)

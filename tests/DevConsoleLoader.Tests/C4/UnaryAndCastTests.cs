@@ -115,6 +115,39 @@ namespace DevConsoleLoader.Tests.C4
             Assert.Equal(8, ((ValueNode)size).GetValue());
         }
 
+        // A new exception, as the value a throw statement throws.
+        class NewException : Expression2
+        {
+            public NewException(TypeInfo type)
+            {
+                Type = type;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                writer.Emit(OpCodes.Newobj, typeof(InvalidOperationException).GetConstructor(System.Type.EmptyTypes));
+            }
+        }
+
+        [Fact]
+        public void LockReleasesTheMonitorWhenItsBodyThrows()
+        {
+            Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, null, stage.Void);
+            Scripting.Runtime.TypedCastNode statement = new Scripting.Runtime.TypedCastNode(new Argument(stage.Object), new Throws.ThrowNode(new NewException(stage.StageNodeAe), SourceLocation.Null), SourceLocation.Null);
+            Assert.True(statement.CanApply(context));
+            DynamicMethod method = new DynamicMethod("c4", null, new[] { typeof(object) });
+            ILGenerator il = method.GetILGenerator();
+            statement.Generate(new ILWriter(null, il, null, null));
+            il.Emit(OpCodes.Ret);
+            Action<object> run = (Action<object>)method.CreateDelegate(typeof(Action<object>));
+            object locked = new object();
+            Assert.Throws<InvalidOperationException>(() => run(locked));
+            Assert.False(System.Threading.Monitor.IsEntered(locked));
+            // A value type has no monitor.
+            Assert.False(new Scripting.Runtime.TypedCastNode(new Argument(stage.Int32), new Throws.ThrowNode(null, SourceLocation.Null), SourceLocation.Null).CanApply(context));
+            Assert.Equal(new[] { 185 }, listener.Codes.ToArray());
+        }
+
         [Fact]
         public void UnaryOperatorOnTypeWithoutOneIsReported()
         {
