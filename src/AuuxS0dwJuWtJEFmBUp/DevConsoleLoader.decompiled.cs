@@ -7,6 +7,8 @@
  * or writable targets. ResolvedTarget is shared state: TryResolve sets it, and Bind needs both it
  * and Binder to be set.
  */
+using JrVrQUydXjRvuoBowYE = Scopes;
+
 namespace AuuxS0dwJuWtJEFmBUp
 {
 	public abstract class BoundMember : MemberModel.CacheBackend
@@ -186,6 +188,18 @@ namespace AuuxS0dwJuWtJEFmBUp
 		internal static bool AlwaysFalse()
 		{
 			return false;
+		}
+
+		// The checks RunChecks runs: those on the member's resolved type (CheckModifiers).
+		protected void PerformChecks()
+		{
+			CheckModifiers();
+		}
+
+		// The member's own name, as Describe puts it after its declaration's.
+		protected eDFXroMjh9sgJBrG4ao.CacheOptions GetAccess()
+		{
+			return new eDFXroMjh9sgJBrG4ao.CacheOptions(name, location);
 		}
 	}
 }

@@ -430,5 +430,13 @@ namespace MemberModel
         {
             return null;
         }
+
+        /// <summary>
+        /// Ve18GRh5m7 under the name member declarations check their type with.
+        /// </summary>
+        public bool IsComplete(TypeInfo type)
+        {
+            return Ve18GRh5m7(type);
+        }
     }
 }

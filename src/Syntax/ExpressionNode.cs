@@ -103,5 +103,13 @@ namespace Syntax
 		protected ExpressionNode()
 		{
 		}
+
+		/// <summary>
+		/// The expression as written, the key a member registers itself under on the type it names.
+		/// </summary>
+		public string GetKey()
+		{
+			return GetName();
+		}
 	}
 }

@@ -94,6 +94,12 @@ namespace eDFXroMjh9sgJBrG4ao
 			return Left == null ? Name : Left.ToString() + "." + Name;
 		}
 
+		// The name as diagnostics show it.
+		public string ToDisplayString()
+		{
+			return ToString();
+		}
+
 		/// <summary>
 		/// name qualified by left (a dotted name, or a member named through an interface), written at
 		/// location.
