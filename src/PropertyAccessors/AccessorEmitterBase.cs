@@ -6,6 +6,7 @@
  */
 using System;
 using System.Runtime.CompilerServices;
+using aM5DDRT31cmk8KmBW29 = Bindings;
 
 namespace PropertyAccessors
 {

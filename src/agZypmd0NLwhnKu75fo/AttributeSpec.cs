@@ -28,6 +28,10 @@ namespace agZypmd0NLwhnKu75fo
         protected TypeEmit.TypeParameterSet genericArguments;
         private bool defined;
         private bool defineResult;
+        /// <summary>
+        /// The name the member is declared with (with its interface part when explicit).
+        /// </summary>
+        protected eDFXroMjh9sgJBrG4ao.CacheOptions memberName;
 
         protected AttributeSpec()
         {
@@ -50,6 +54,7 @@ namespace agZypmd0NLwhnKu75fo
             {
                 this.modifiers = (modifiers & ~ModifierFlags.ModifierFlags.AccessibilityMask) | (accessModifiers & ModifierFlags.ModifierFlags.AccessibilityMask);
             }
+            memberName = cacheOptions;
             if (cacheOptions != null)
             {
                 name = cacheOptions.Name;
@@ -197,6 +202,30 @@ namespace agZypmd0NLwhnKu75fo
         protected void ReportMismatch(object member, object type)
         {
             QrtW4sVE6j = null;
+        }
+
+        /// <summary>
+        /// The name the member is declared with.
+        /// </summary>
+        public eDFXroMjh9sgJBrG4ao.CacheOptions KyJ8v4JUUG()
+        {
+            return memberName;
+        }
+
+        /// <summary>
+        /// The member's own name, without the interface an explicit implementation names.
+        /// </summary>
+        public string tYOgkbDfED()
+        {
+            return GetName();
+        }
+
+        /// <summary>
+        /// IsExplicitImpl under the name accessor emission reads it by.
+        /// </summary>
+        public bool pnegz459GQ
+        {
+            get { return IsExplicitImpl; }
         }
     }
 }

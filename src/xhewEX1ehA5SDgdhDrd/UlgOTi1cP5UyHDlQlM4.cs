@@ -1,0 +1,18 @@
+/*
+ * A parameter list made from its parameters, their resolved types and whether it ends in an
+ * arglist: an accessor's signature rebuilt from another (a setter's, with its value parameter
+ * added).
+ */
+using Descriptors2;
+using t2KvS81kgVPyGwF8pFO;
+
+namespace xhewEX1ehA5SDgdhDrd
+{
+	public class UlgOTi1cP5UyHDlQlM4 : Signatures.MethodSignature
+	{
+		public UlgOTi1cP5UyHDlQlM4(TypeReference[] parameters, TypeInfo[] types, bool hasArglist) : base(parameters, types)
+		{
+			this.hasArglist = hasArglist;
+		}
+	}
+}
