@@ -49,6 +49,11 @@ namespace DevConsoleLoader.Tests.C7
             // A source that can't be opened is reported and the run answers false.
             Assert.False(CommandHost.RunCommand(new[] { Path.Combine(dir, "missing.cs"), "-out:" + assembly }, output));
             Assert.StartsWith("2001: ", output.ToString());
+
+            // A reference that can't be found stops the run at the import, before the parser.
+            output = new StringWriter();
+            Assert.False(CommandHost.RunCommand(new[] { source, "-r:NoSuchLibrary", "-out:" + assembly }, output));
+            Assert.Equal("6: NoSuchLibrary", output.ToString().Trim());
         }
 
         [Fact]
