@@ -287,5 +287,44 @@ namespace Accessors
         /// Checks and records the use of the member at the given site.
         /// </summary>
         public abstract void EmitValue(OptionSet options, AccessSite site);
+
+        /// <summary>
+        /// Keeps a value written before an instance property as the instance it is reached through.
+        /// </summary>
+        public override P228XmisICvLpRiCwRd.Comparer Finish(OptionSet a, Expression2 instance, Expression2 original)
+        {
+            P228XmisICvLpRiCwRd.Comparer member = base.Finish(a, instance, original);
+            if (member != null && TakesInstance(instance))
+                Target = instance;
+            return member;
+        }
+
+        /// <summary>
+        /// Read access: an instance property named without an instance is reached through this;
+        /// the access is bound as an assignment target is (the instance resolved, the type and
+        /// index arguments taken), and then needs a getter (154 when the property has none).
+        /// </summary>
+        protected override Expression2 ResolveNode(OptionSet options)
+        {
+            if (Target == null && !Member.IsStatic())
+                Target = new App.Symbols.BoundSymbol(location);
+            if (Resolve(options, (Expression2)null) == null)
+                return null;
+            if (GetGetter() == null)
+            {
+                RegisterNode(options, Caption(), GetMemberName(), location);
+                return null;
+            }
+            State = EmitState.Value;
+            return this;
+        }
+
+        /// <summary>
+        /// Loads the property's value (the getter called on the instance).
+        /// </summary>
+        public override void Emit(ILWriter writer)
+        {
+            EmitGetter(writer, false);
+        }
     }
 }

@@ -1,6 +1,7 @@
 /*
  * An access to a field: the field, and the instance it is read from or written to (none for a
  * static field). A field of a struct that is a tracked variable takes part in definite assignment.
+ * It is a member node (Comparer), as a member lookup gives it.
  */
 using System.Reflection.Emit;
 using Checksums;
@@ -13,7 +14,7 @@ using Visitation2;
 
 namespace Components
 {
-    public class ComponentBase : Expression2
+    public class ComponentBase : P228XmisICvLpRiCwRd.Comparer
     {
         private readonly ChecksumCalculator field;
 
@@ -168,7 +169,7 @@ namespace Components
             if (leaveCopy)
             {
                 writer.Emit(OpCodes.Dup);
-                Binding.Binder temporary = new Binding.Binder(value.Type);
+                global::Binding.Binder temporary = new global::Binding.Binder(value.Type);
                 temporary.Store(writer);
                 writer.Emit(VjNfUrHync == null ? OpCodes.Stsfld : OpCodes.Stfld, FieldInfo());
                 temporary.Emit(writer);
@@ -187,6 +188,85 @@ namespace Components
             if (variable == null || variable.GetSymbol() == null)
                 return;
             context.MarkAssigned(variable.GetSymbol(), field);
+        }
+
+        // ---- the member-node view (Comparer) of a field access ----
+
+        private Storage2.ArrayNode Member()
+        {
+            return HostLocator;
+        }
+
+        /// <summary>
+        /// The kind of member, as messages name it (the member's kind).
+        /// </summary>
+        public override string Caption()
+        {
+            return Member().Kind.ToString();
+        }
+
+        /// <summary>
+        /// Whether the field is static (reached without an instance).
+        /// </summary>
+        public override bool CanRead()
+        {
+            return field != null ? field.IsStatic() : spec.IsStatic();
+        }
+
+        public override bool CanWrite()
+        {
+            return !CanRead();
+        }
+
+        protected override Descriptors2.TypeInfo GetSourceInfo()
+        {
+            return Member().GetDeclaringType();
+        }
+
+        public override Expression2 Read(OptionSet a)
+        {
+            return VisitCallSite(a);
+        }
+
+        protected override Expression2 Materialize(OptionSet a)
+        {
+            return Resolve(a);
+        }
+
+        public override void Write(ILWriter a)
+        {
+            Emit(a);
+        }
+
+        public override string Identifier()
+        {
+            return Member().GetName();
+        }
+
+        /// <summary>
+        /// A field access keeps no holder state.
+        /// </summary>
+        public override void SetState(OptionSet a, P228XmisICvLpRiCwRd.StateValue b)
+        {
+        }
+
+        /// <summary>
+        /// Type arguments written after a field's name are reported.
+        /// </summary>
+        public override void Register(OptionSet a, CodeModel2.TypeGroup b)
+        {
+            Expression2.ReportTypeArgumentsMisused(a, Caption(), Identifier(), location);
+        }
+
+        /// <summary>
+        /// Keeps a value written before an instance field as the instance it is reached through.
+        /// </summary>
+        public override P228XmisICvLpRiCwRd.Comparer Finish(OptionSet a, Expression2 instance, Expression2 original)
+        {
+            P228XmisICvLpRiCwRd.Comparer member = base.Finish(a, instance, original);
+            if (member != null && TakesInstance(instance))
+                VjNfUrHync = instance;
+            return member;
         }
     }
 }

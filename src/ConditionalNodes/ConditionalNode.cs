@@ -1,7 +1,8 @@
 /*
- * A member access written as left.Name, optionally with type arguments. As a type name it is looked
- * up in the namespace its left side names; as a value the left side is resolved and the member is
- * looked up on its type.
+ * A member access written as left.Name, optionally with type arguments: a name expression
+ * (MLXyVAiHFi9DUA91Lsu.NamedNode, as a simple name is). As a type name it is looked up in the
+ * namespace its left side names; as a value the left side is resolved and the member is looked up
+ * on its type (a type or namespace in a namespace), then completed for the left side.
  */
 using CodeModel2;
 using Context;
@@ -15,7 +16,7 @@ using Trees2;
 
 namespace ConditionalNodes
 {
-    public class ConditionalNode : AccessSite
+    public class ConditionalNode : MLXyVAiHFi9DUA91Lsu.NamedNode
     {
         private readonly Expression2 left;
         private readonly string name;
@@ -35,6 +36,8 @@ namespace ConditionalNodes
             this.name = name;
             this.typeArguments = typeArguments;
             this.location = location;
+            base.Name = name;
+            scope = typeArguments;
         }
 
         public Expression2 HdopUnUqoE()
@@ -42,7 +45,7 @@ namespace ConditionalNodes
             return left;
         }
 
-        public string Name()
+        public new string Name()
         {
             return name;
         }
@@ -64,9 +67,9 @@ namespace ConditionalNodes
         }
 
         /// <summary>
-        /// Only a left side that simplifies to a namespace gives a type or namespace here; the name
-        /// is then looked up in that namespace with the written arity (a missing name is reported
-        /// by the namespace). A type found with type arguments is constructed over them, as a
+        /// Only a left side that simplifies to a namespace or a type gives a type or namespace
+        /// here; the name is then looked up in that namespace with the written arity (a missing
+        /// name is reported by the namespace), or as a nested type of that type. A type found with type arguments is constructed over them, as a
         /// simple name is (ScopedResolver.Simplify).
         /// </summary>
         public override ExpressionNode Simplify(VisitContext context, bool allowUnbound)
@@ -74,9 +77,27 @@ namespace ConditionalNodes
             ExpressionNode leftNode = left as ExpressionNode;
             if (leftNode == null)
                 return null;
-            Binding2.BindingNode scope = leftNode.Simplify(context, allowUnbound) as Binding2.BindingNode;
-            if (scope == null)
-                return null;
+            ExpressionNode leftScope = leftNode.Simplify(context, allowUnbound);
+            Binding2.BindingNode namespaceScope = leftScope as Binding2.BindingNode;
+            if (namespaceScope == null)
+            {
+                // A type on the left gives its nested type of the name and arity.
+                if (!(leftScope is Typing.TypedNode) || leftScope.Type == null)
+                    return null;
+                TypeInfo nested = O1ijN5Tl4jIwuC7wf63.BindingContext.Yya4lPSbq2y(leftScope.Type, name, typeArguments == null ? 0 : typeArguments.Count, false);
+                if (nested == null)
+                {
+                    FgVaMvr9F5l(context as OptionSet ?? new OptionSet(context), leftScope.Type, name);
+                    return null;
+                }
+                return new Rewriting.PassthroughNode(nested, location);
+            }
+            return LookupInNamespace(context, namespaceScope, allowUnbound);
+        }
+
+        // The name as a type or namespace in the namespace scope, with the written arity.
+        private ExpressionNode LookupInNamespace(VisitContext context, Binding2.BindingNode scope, bool allowUnbound)
+        {
             int arity = typeArguments == null ? 0 : typeArguments.Count;
             ExpressionNode found = scope.Wrap(context, name, arity, BindingKind.Any, location);
             if (found == null)
@@ -119,6 +140,81 @@ namespace ConditionalNodes
         public SourceLocation GetPosition()
         {
             return GetLocation();
+        }
+
+        /// <summary>
+        /// The left side as the member access reads it: a name (simple or qualified) may also be
+        /// a type or a namespace, which are kept as they are; any other node is resolved as a value.
+        /// </summary>
+        private Expression2 ResolveLeft(OptionSet options)
+        {
+            MLXyVAiHFi9DUA91Lsu.NamedNode leftName = left as MLXyVAiHFi9DUA91Lsu.NamedNode;
+            if (leftName == null)
+                return left.Resolve(options);
+            Expression2 found = leftName.Resolve(options, ExpressionFlags.Standalone | ExpressionFlags.AllowType);
+            if (found == null || found is Typing.TypedNode || found is Binding2.BindingNode || found is global::Emit.Operands.Identity.IdentityOperand)
+                return found;
+            return found.Resolve(options);
+        }
+
+        /// <summary>
+        /// Looks the name up (the step a call takes for its target, and the value step): in a
+        /// namespace the name is a type or namespace; on a type or a value it is a member of that
+        /// type (LookupMember), completed for the left side (Comparer.Finish) and given the written
+        /// type arguments. A member that is not found is reported (FgVaMvr9F5l) and gives the
+        /// shared error operand.
+        /// </summary>
+        public override Expression2 Resolve(OptionSet options, ExpressionFlags flags)
+        {
+            Expression2 expr = ResolveLeft(options);
+            if (expr == null || expr is global::Emit.Operands.Identity.IdentityOperand)
+                return expr;
+            Binding2.BindingNode namespaceScope = expr as Binding2.BindingNode;
+            if (namespaceScope != null)
+                return LookupInNamespace(options, namespaceScope, false);
+            TypeInfo exprType = expr.Type;
+            if (exprType == null)
+                return null;
+            int lookupArity = typeArguments == null ? arity : typeArguments.Count;
+            Expression2 member = LookupMember(options, false, exprType, name, lookupArity, flags, location);
+            if (member == null)
+            {
+                FgVaMvr9F5l(options, exprType, name);
+                return global::Emit.Operands.Identity.IdentityOperand.Instance;
+            }
+            P228XmisICvLpRiCwRd.Comparer found = member as P228XmisICvLpRiCwRd.Comparer;
+            if (found == null)
+                return member;
+            found = found.Finish(options, expr, this);
+            if (found != null && typeArguments != null)
+            {
+                typeArguments.ResolveMembers(options, false);
+                found.Register(options, typeArguments);
+            }
+            return found;
+        }
+
+        /// <summary>
+        /// As a value: the member found, resolved (a type or namespace is given as it is).
+        /// </summary>
+        protected override Expression2 ResolveValue(OptionSet options)
+        {
+            Expression2 found = Resolve(options, ExpressionFlags.Standalone);
+            if (found == null || found is Syntax.ExpressionNode || found is global::Emit.Operands.Identity.IdentityOperand)
+                return found;
+            return found.Resolve(options);
+        }
+
+        /// <summary>
+        /// As the target of an assignment (the last step of Assign): the member found, resolved
+        /// to be assigned value.
+        /// </summary>
+        public override Expression2 Rewrite(OptionSet options, Expression2 value)
+        {
+            Expression2 found = Resolve(options, ExpressionFlags.None);
+            if (found == null || found is global::Emit.Operands.Identity.IdentityOperand)
+                return found;
+            return found.Resolve(options, value);
         }
     }
 }

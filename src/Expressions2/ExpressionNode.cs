@@ -3,6 +3,7 @@
  * (Target, also reached as Instance; null for static calls). RewriteNode picks the method the
  * arguments fit through kQ6lLEiph6qBvDDEKMl.CollectionNode and narrows the group to it; EmitCall
  * emits the call of the chosen method on Target. The static factories make a group of one method.
+ * It is a member node (Comparer), as a member lookup gives it.
  */
 using System.Collections.Generic;
 using CallEmission;
@@ -16,7 +17,7 @@ using Metadata2;
 using Storage2;
 namespace Expressions2
 {
-	public class ExpressionNode : Trees2.Expression2
+	public class ExpressionNode : P228XmisICvLpRiCwRd.Comparer
 	{
 		protected IList<ArrayNode> candidates;
 
@@ -198,6 +199,19 @@ namespace Expressions2
 			}
 			best = chosen;
 			Type = chosen.GetElementType();
+			// An instance method needs an object: one named through its type is reported (120);
+			// one named alone is called on this.
+			if (!chosen.IsStatic() && Target == null)
+			{
+				if (typeReceiver)
+				{
+					options.GetSiblingCursor().Error(120, location, "{0}", Name());
+					return null;
+				}
+				Target = new App.Symbols.BoundSymbol(location).Resolve(options);
+				if (Target == null)
+					return null;
+			}
 			return this;
 		}
 
@@ -206,6 +220,80 @@ namespace Expressions2
 			MethodCallEmitter emitter = new MethodCallEmitter();
 			emitter.receiver = best.IsStatic() ? null : Target;
 			emitter.EmitCore(writer, best, arguments, discardResult, location);
+		}
+
+		// ---- the member-node view (Comparer) of a method group ----
+
+		// The group was named through a type name (so it has no instance).
+		private bool typeReceiver;
+
+		public override string Caption()
+		{
+			return candidates.Count > 0 ? candidates[0].Kind.ToString() : GetName();
+		}
+
+		/// <summary>
+		/// Whether the chosen method is static; false before a choice is made.
+		/// </summary>
+		public override bool CanRead()
+		{
+			return best != null && best.IsStatic();
+		}
+
+		public override bool CanWrite()
+		{
+			return best != null && !best.IsStatic();
+		}
+
+		protected override TypeInfo GetSourceInfo()
+		{
+			return queriedType;
+		}
+
+		public override Trees2.Expression2 Read(OptionSet a)
+		{
+			return VisitCallSite(a);
+		}
+
+		protected override Trees2.Expression2 Materialize(OptionSet a)
+		{
+			return Resolve(a);
+		}
+
+		public override void Write(ILWriter a)
+		{
+			Emit(a);
+		}
+
+		public override string Identifier()
+		{
+			return Name();
+		}
+
+		public override void SetState(OptionSet a, P228XmisICvLpRiCwRd.StateValue b)
+		{
+		}
+
+		/// <summary>
+		/// Type arguments written after the method's name are the group's explicit type arguments.
+		/// </summary>
+		public override void Register(OptionSet a, CodeModel2.TypeGroup b)
+		{
+			Operand = b;
+		}
+
+		/// <summary>
+		/// The expression written before the methods' name is the instance they are called on; a
+		/// type name leaves them static (overload resolution then checks the method chosen).
+		/// </summary>
+		public override P228XmisICvLpRiCwRd.Comparer Finish(OptionSet a, Trees2.Expression2 instance, Trees2.Expression2 original)
+		{
+			Prepare(a, instance);
+			if (instance is Typing.TypedNode)
+				typeReceiver = true;
+			else if (instance != null)
+				Target = instance;
+			return this;
 		}
 	}
 }

@@ -1,6 +1,8 @@
 /*
  * A name written in the source, alone or after a dot, possibly with type arguments: the form that
- * a member or type is looked up by, and that nameof takes.
+ * a member or type is looked up by, and that nameof takes. MLXyVAiHFi9DUA91Lsu.NamedNode (the name
+ * and its type arguments) derives from it, so simple names (ScopedResolver) and member accesses
+ * (ConditionalNode) are both sites.
  */
 using Syntax;
 

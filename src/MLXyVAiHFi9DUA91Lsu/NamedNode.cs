@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 
 namespace MLXyVAiHFi9DUA91Lsu
 {
-    public abstract class NamedNode : Syntax.ExpressionNode
+    public abstract class NamedNode : LookupModes.AccessSite
     {
         private string name;
 

@@ -416,12 +416,12 @@ namespace Metadata3
 
         /// <summary>
         /// A name looked up at module level (the end of every lookup chain): a type of the
-        /// global namespace with that name and arity, or null.
+        /// global namespace with that name and arity, else (without type arguments) a namespace
+        /// in it, or null.
         /// </summary>
         public Syntax.ExpressionNode FindMember(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)
         {
-            TypeInfo type = rootNamespace.LookupType(this, name, arity, kind, location);
-            return type == null ? null : new Rewriting.PassthroughNode(type, location);
+            return rootNamespace.iVw4DfbZ4Zp(this, name, arity, kind, location);
         }
 
         public override Syntax.ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)

@@ -74,12 +74,36 @@ namespace P228XmisICvLpRiCwRd
 
         /// <summary>
         /// Completes the member for the options it is used with: instance is the expression
-        /// written before the member, null for a simple name; original is the node it was named by.
+        /// written before the member (a type name for a static access), null for a simple name;
+        /// original is the node it was named by. An instance member reached through a type name
+        /// needs an object (120: null); a static member reached through a value is reported (176)
+        /// and stays static. Subclasses keep a value instance of an instance member as their target.
         /// </summary>
         public virtual Comparer Finish(OptionSet a, Expression2 instance, Expression2 original)
         {
             Prepare(a, instance);
+            if (instance is Typing.TypedNode)
+            {
+                if (!CanRead())
+                {
+                    a.GetSiblingCursor().Error(120, original == null ? location : original.GetLocation(), "{0}", GetLookupKey());
+                    return null;
+                }
+            }
+            else if (instance != null && CanRead())
+            {
+                a.GetSiblingCursor().Error(176, original == null ? location : original.GetLocation(), "{0}", GetLookupKey());
+            }
             return this;
+        }
+
+        /// <summary>
+        /// Whether Finish keeps instance as the member's target: a value written before an
+        /// instance member.
+        /// </summary>
+        protected bool TakesInstance(Expression2 instance)
+        {
+            return instance != null && !(instance is Typing.TypedNode) && !CanRead();
         }
 
         /// <summary>

@@ -391,7 +391,10 @@ namespace Trees2
 			AllowArityMismatch = 128
 		}
 
-		// The members of owner and its bases called name (methods give one group node); null when there are none.
+		// The members of owner and its bases called name, as the node of their kind: the methods
+		// give one group node, a property its access (PropertyBinding.PropertyAccessor), a field
+		// its access (Components.ComponentBase), a nested type of the arity its type node; the
+		// member declared nearest to owner is taken. Null when there are none.
 		public static Expression2 LookupMember(VisitContext context, bool widened, TypeInfo owner, string name, int arity, ExpressionFlags flags, SourceLocation loc)
 		{
 			if (owner == null)
@@ -403,7 +406,35 @@ namespace Trees2
 			{
 				return null;
 			}
-			return new Expressions2.ExpressionNode(members, owner, loc);
+			System.Collections.Generic.List<Storage2.ArrayNode> methods = new System.Collections.Generic.List<Storage2.ArrayNode>();
+			foreach (Storage2.ArrayNode member in members)
+			{
+				if (member is Metadata2.AttributeBuilderSource)
+				{
+					methods.Add(member);
+					continue;
+				}
+				if (methods.Count > 0)
+				{
+					continue;
+				}
+				G5WFhI1Chw2tshDRqQK.PropertyDefinition property = member as G5WFhI1Chw2tshDRqQK.PropertyDefinition;
+				if (property != null)
+				{
+					return PropertyBinding.PropertyAccessor.Create(property, loc);
+				}
+				qthUJsKbGN9FWN4iZfm.CallbackHandle field = member as qthUJsKbGN9FWN4iZfm.CallbackHandle;
+				if (field != null)
+				{
+					return new Components.ComponentBase(field, loc);
+				}
+				TypeInfo nested = member as TypeInfo;
+				if (nested != null && nested.Flags() == arity)
+				{
+					return new Rewriting.PassthroughNode(nested, loc);
+				}
+			}
+			return methods.Count == 0 ? null : new Expressions2.ExpressionNode(methods, owner, loc);
 		}
 
 		public static Expression2 FindMember(OptionSet options, bool widened, TypeInfo owner, string name, int arity, ExpressionFlags flags, SourceLocation loc)

@@ -1,0 +1,128 @@
+// Member access (ConditionalNode) on imported framework types: a static field and a static
+// property read through a type name, a namespace-qualified static call, an instance method call
+// whose result's property is read, each resolved, emitted into a DynamicMethod and run; and an
+// unknown member reported with its code.
+using System;
+using System.Collections.Generic;
+using System.Reflection.Emit;
+using Ast;
+using Compilation;
+using ConditionalNodes;
+using Context;
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using Trees2;
+using Xunit;
+
+namespace DevConsoleLoader.Tests.C3
+{
+    public class MemberAccessTests
+    {
+        static readonly SourceLocation At = SourceLocation.Null;
+
+        readonly Listener listener = new Listener();
+        readonly Metadata3.EmitContext module;
+        readonly AssemblyResolution.AssemblyResolver resolver;
+
+        public MemberAccessTests()
+        {
+            module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(MemberAccessTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+        }
+
+        TypeInfo Import(Type type)
+        {
+            return resolver.GetLoader().GxG44xrI9t0(type);
+        }
+
+        // The method's argument, as a node of the given type.
+        class Argument : Expression2
+        {
+            public Argument(TypeInfo type)
+            {
+                Type = type;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                writer.Emit(OpCodes.Ldarg_0);
+            }
+        }
+
+        static Func<TArg, TResult> Compile<TArg, TResult>(Expression2 node)
+        {
+            DynamicMethod method = new DynamicMethod("c3", typeof(TResult), new[] { typeof(TArg) });
+            ILGenerator il = method.GetILGenerator();
+            node.Emit(new ILWriter(null, il, null, null));
+            il.Emit(OpCodes.Ret);
+            return (Func<TArg, TResult>)method.CreateDelegate(typeof(Func<TArg, TResult>));
+        }
+
+        static NodeList Arguments(params Expression2[] values)
+        {
+            NodeList list = new NodeList(values.Length);
+            foreach (Expression2 value in values)
+                list.Add(new ListItem(value));
+            return list;
+        }
+
+        [Fact]
+        public void StaticFieldAndPropertyAreReadThroughTheTypeName()
+        {
+            Expression2 empty = new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(string)), At), "Empty", At).Resolve(new OptionSet(module));
+            Assert.IsType<Components.ComponentBase>(empty);
+            Assert.Equal("", Compile<object, string>(empty)(null));
+            Expression2 newLine = new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Environment)), At), "NewLine", At).Resolve(new OptionSet(module));
+            Assert.IsType<PropertyBinding.PropertyAccessor>(newLine);
+            Assert.Same(module.GetStage().String, newLine.Type);
+            Assert.Equal(Environment.NewLine, Compile<object, string>(newLine)(null));
+            Assert.Empty(listener.Codes);
+        }
+
+        [Fact]
+        public void NamespaceQualifiedStaticMethodIsCalled()
+        {
+            // System.Math.Max(2, 7)
+            TypeInfo intType = module.GetStage().Int32;
+            Expression2 max = new ConditionalNode(new ConditionalNode(new Resolvers.ScopedResolver("System", At), "Math", At), "Max", At);
+            Expression2 call = new Bindings.BindingNode(max, Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 2, At), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 7, At))).Resolve(new OptionSet(module));
+            Assert.Equal(new int[0], listener.Codes.ToArray());
+            Assert.Same(intType, call.Type);
+            Assert.Equal(7, Compile<object, int>(call)(null));
+        }
+
+        [Fact]
+        public void InstanceMethodIsCalledAndItsResultsPropertyRead()
+        {
+            // b.Append(42).Length
+            Expression2 append = new Bindings.BindingNode(new ConditionalNode(new Argument(Import(typeof(System.Text.StringBuilder))), "Append", At), Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 42, At)));
+            Expression2 length = new ConditionalNode(append, "Length", At).Resolve(new OptionSet(module));
+            Assert.Empty(listener.Codes);
+            Assert.Same(module.GetStage().Int32, length.Type);
+            System.Text.StringBuilder text = new System.Text.StringBuilder("a");
+            Assert.Equal(3, Compile<System.Text.StringBuilder, int>(length)(text));
+            Assert.Equal("a42", text.ToString());
+        }
+
+        [Fact]
+        public void UnknownMemberAndInstanceMemberThroughTypeAreReported()
+        {
+            TypeInfo builder = Import(typeof(System.Text.StringBuilder));
+            Assert.Null(new Bindings.BindingNode(new ConditionalNode(new Argument(builder), "Missing", At), null).Resolve(new OptionSet(module)));
+            Assert.Null(new ConditionalNode(new Rewriting.PassthroughNode(builder, At), "Length", At).Resolve(new OptionSet(module)));
+            Assert.Equal(new[] { 117, 120 }, listener.Codes.ToArray());
+        }
+
+        class Listener : Reporting.DiagnosticListener
+        {
+            public readonly List<int> Codes = new List<int>();
+
+            public override void Report(int code, SourceLocation location, string message)
+            {
+                Codes.Add(code);
+            }
+        }
+    }
+}
