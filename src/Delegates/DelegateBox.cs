@@ -1,27 +1,70 @@
 /*
- * The node kind for an expression the parser wraps where a handler is expected (the expression,
- * or null when the value was neither a handler nor an expression). The visitor
- * (App.Visitors.NodeVisitor) has a handler for it; its binding is not written yet (no file of the
- * first commit holds it).
+ * An expression written as a statement that is not one of the expressions a statement may be (an
+ * assignment, a call, an increment or decrement, an await or an object creation), as the parser
+ * builds it: the expression, or null when the value was neither a handler nor an expression.
+ * Checking resolves the expression, so that its own errors are reported, and then reports that it
+ * cannot stand as a statement; nothing is emitted for it.
  */
+using CodeModel;
+using DQt3pIdq8jZQtE08W4t;
+using LfCKQxlS38jLdna0WE4;
+using Visitation2;
+
 namespace Delegates
 {
-    public class DelegateBox : global::Trees2.Expression2
+    public class DelegateBox : CodeNode
     {
-        private readonly Trees2.Expression2 expression;
+        private Trees2.Expression2 expression;
 
         public DelegateBox(Trees2.Expression2 expression)
         {
             this.expression = expression;
             if (expression != null)
             {
-                location = expression.GetLocation();
+                Target = expression.GetLocation();
             }
         }
 
         public Trees2.Expression2 GetExpression()
         {
             return expression;
+        }
+
+        public override bool CanApply(Visitation.EmitContext context)
+        {
+            if (expression == null)
+            {
+                return false;
+            }
+            expression = expression.Resolve(context);
+            if (expression == null)
+            {
+                return false;
+            }
+            context.GetSiblingCursor().Error(201, Target, "");
+            return false;
+        }
+
+        protected override bool TryMatch(CanHandleContext matchContext)
+        {
+            return false;
+        }
+
+        protected override void EmitBody(ILWriter writer)
+        {
+        }
+
+        protected override void CopyTo(CloneContext cloneContext, CodeNode target)
+        {
+            if (expression != null)
+            {
+                ((DelegateBox)target).expression = expression.Clone(cloneContext);
+            }
+        }
+
+        public override object Accept(App.Visitors.NodeVisitor visitor)
+        {
+            return visitor.Visit(this);
         }
     }
 }

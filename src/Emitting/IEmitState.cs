@@ -76,6 +76,14 @@ namespace Emitting
 			IEmitState previous = context.SetEmitState(this);
 			bool result = block == null || block.CanApply(context);
 			context.SetEmitState(previous);
+			// The goto case statements find their labels once every label has registered.
+			if (jumps != null)
+			{
+				foreach (UnaryExpressions.UnaryExpression jump in jumps)
+				{
+					result &= jump.FindLabel(context, this);
+				}
+			}
 			return result;
 		}
 
@@ -115,6 +123,7 @@ namespace Emitting
 			copy.value = value.Clone(cloneContext);
 			copy.labels = new List<LabelStatement>();
 			copy.defaultLabel = null;
+			copy.jumps = null;
 			if (block != null)
 			{
 				copy.block = (EmitNodeType)block.Clone(cloneContext);
@@ -124,6 +133,31 @@ namespace Emitting
 		public override object Accept(App.Visitors.NodeVisitor visitor)
 		{
 			return visitor.Visit(this);
+		}
+
+		private List<UnaryExpressions.UnaryExpression> jumps;
+
+		// A goto case statement of the sections, checked once the block is.
+		public void AddJump(UnaryExpressions.UnaryExpression jump)
+		{
+			if (jumps == null)
+			{
+				jumps = new List<UnaryExpressions.UnaryExpression>();
+			}
+			jumps.Add(jump);
+		}
+
+		// The section label of a case value; null when no section has one.
+		public LabelStatement FindLabel(Dynamic.Conversion.ValueNode value)
+		{
+			foreach (LabelStatement label in labels)
+			{
+				if (label.GetCachedResult() != null && Equals(label.GetCachedResult().GetValue(), value.GetValue()))
+				{
+					return label;
+				}
+			}
+			return null;
 		}
 	}
 }

@@ -29,9 +29,10 @@ namespace Visitation
 
         /// <summary>
         /// The block being checked; a block makes itself current while its statements are
-        /// checked and puts the previous one back afterwards.
+        /// checked and puts the previous one back afterwards. It is the Reference that jumps
+        /// (CodeNode.ProcessList, BranchStatement) read.
         /// </summary>
-        public App.Tree.LayoutNode CurrentNode;
+        public App.Tree.LayoutNode CurrentNode { get { return Reference; } set { Reference = value; } }
 
         public EmitContext(Reflection2.VisitContext inner, EmitNodes.EmitNodeType source, TypeInfo returnType)
             : base(inner)

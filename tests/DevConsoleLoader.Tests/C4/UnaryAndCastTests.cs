@@ -118,15 +118,56 @@ namespace DevConsoleLoader.Tests.C4
         // A new exception, as the value a throw statement throws.
         class NewException : Expression2
         {
-            public NewException(TypeInfo type)
+            readonly System.Type thrown;
+
+            public NewException(TypeInfo type, System.Type thrown = null)
             {
                 Type = type;
+                this.thrown = thrown ?? typeof(InvalidOperationException);
             }
 
             public override void Emit(ILWriter writer)
             {
-                writer.Emit(OpCodes.Newobj, typeof(InvalidOperationException).GetConstructor(System.Type.EmptyTypes));
+                writer.Emit(OpCodes.Newobj, thrown.GetConstructor(System.Type.EmptyTypes));
             }
+        }
+
+        static Action<TArg> CompileStatement<TArg>(CodeModel.CodeNode statement)
+        {
+            DynamicMethod method = new DynamicMethod("c4", null, new[] { typeof(TArg) });
+            ILGenerator il = method.GetILGenerator();
+            statement.Generate(new ILWriter(null, il, null, null));
+            il.Emit(OpCodes.Ret);
+            return (Action<TArg>)method.CreateDelegate(typeof(Action<TArg>));
+        }
+
+        Expression2 Int(int value)
+        {
+            return ValueNode.CreateTypedNode(stage.Int32, value, SourceLocation.Null);
+        }
+
+        [Fact]
+        public void GotoCaseJumpsToTheSectionOfItsValue()
+        {
+            Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, null, stage.Void);
+            // switch (x) { case 1: goto case 3; case 2: throw new InvalidOperationException(); case 3: throw new ArgumentException(); }
+            EmitNodes.EmitNodeType block = new EmitNodes.EmitNodeType(null, SourceLocation.Null, SourceLocation.Null);
+            block.AppendChild(new LabelRewriting.LabelStatement(Int(1), SourceLocation.Null));
+            block.AppendChild(new UnaryExpressions.UnaryExpression(Int(3), SourceLocation.Null));
+            block.AppendChild(new LabelRewriting.LabelStatement(Int(2), SourceLocation.Null));
+            block.AppendChild(new Throws.ThrowNode(new NewException(stage.StageNodeAe), SourceLocation.Null));
+            block.AppendChild(new LabelRewriting.LabelStatement(Int(3), SourceLocation.Null));
+            block.AppendChild(new Throws.ThrowNode(new NewException(stage.StageNodeAe, typeof(ArgumentException)), SourceLocation.Null));
+            Emitting.IEmitState statement = new Emitting.IEmitState(new Argument(stage.Int32), block, SourceLocation.Null);
+            Assert.True(statement.CanApply(context));
+            Action<int> run = CompileStatement<int>(statement);
+            Assert.Throws<ArgumentException>(() => run(1));
+            Assert.Throws<InvalidOperationException>(() => run(2));
+            run(5);
+            // goto case outside a switch, and an expression that cannot stand as a statement.
+            Assert.False(new UnaryExpressions.UnaryExpression(Int(3), SourceLocation.Null).CanApply(context));
+            Assert.False(new Delegates.DelegateBox(Int(3)).CanApply(context));
+            Assert.Equal(new[] { 153, 201 }, listener.Codes.ToArray());
         }
 
         [Fact]
@@ -135,11 +176,7 @@ namespace DevConsoleLoader.Tests.C4
             Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, null, stage.Void);
             Scripting.Runtime.TypedCastNode statement = new Scripting.Runtime.TypedCastNode(new Argument(stage.Object), new Throws.ThrowNode(new NewException(stage.StageNodeAe), SourceLocation.Null), SourceLocation.Null);
             Assert.True(statement.CanApply(context));
-            DynamicMethod method = new DynamicMethod("c4", null, new[] { typeof(object) });
-            ILGenerator il = method.GetILGenerator();
-            statement.Generate(new ILWriter(null, il, null, null));
-            il.Emit(OpCodes.Ret);
-            Action<object> run = (Action<object>)method.CreateDelegate(typeof(Action<object>));
+            Action<object> run = CompileStatement<object>(statement);
             object locked = new object();
             Assert.Throws<InvalidOperationException>(() => run(locked));
             Assert.False(System.Threading.Monitor.IsEntered(locked));
