@@ -48,10 +48,18 @@ namespace Targets
         }
 
         /// <summary>
-        /// Resolves the body's statements for the member being compiled.
+        /// Resolves the body's statements for the member being compiled. The body of a struct's
+        /// instance constructor first gets its `this` variable, which must be assigned before it
+        /// is read.
         /// </summary>
         public bool Resolve(Visitation.EmitContext context, Generated.Emit.IMethodData owner)
         {
+            AttributeModel.BindingOptions constructor = compilation as AttributeModel.BindingOptions;
+            if (thisVariable == null && constructor != null && !constructor.IsStatic() && constructor.J2qWb4f34A.Parent != null && constructor.J2qWb4f34A.Parent.IsStruct())
+            {
+                thisVariable = BindingNodes.BindingNode.Create(constructor.J2qWb4f34A.Parent, this, constructor.GetLocation(), true);
+                thisVariable.PrepareAnalysis(context);
+            }
             return CanApply(context);
         }
 
