@@ -201,13 +201,20 @@ namespace Scopes
         }
 
         /// <summary>
-        /// A state machine declares its state field before the other members are defined.
+        /// A state machine declares its state field before the other members are defined, and
+        /// takes its instance (Definition).
         /// </summary>
         protected override bool CanEmitMembers()
         {
             if (KeepsState() && stateField == null)
             {
                 stateField = DefineField("<>state", new Rewriting.PassthroughNode(GetEmitContext().G7lnXCPPq9().Int32, GetLocation()), true);
+            }
+            // The bodies a state machine carries run as its own methods, so they reach its
+            // instance as this.
+            if (KeepsState() && Definition == null)
+            {
+                Definition = new App.Symbols.BoundSymbol(GetLocation());
             }
             return base.CanEmitMembers();
         }

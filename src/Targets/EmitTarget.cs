@@ -27,7 +27,8 @@ namespace Targets
 
         /// <summary>
         /// The instance of the storey: the expression (a temporary or a field) that holds it once
-        /// the enclosing body has created it; null before that.
+        /// the enclosing body has created it, or this for a state machine, whose bodies are its own
+        /// methods (set when it defines its members); null before that.
         /// </summary>
         public Trees2.Expression2 Definition;
 
