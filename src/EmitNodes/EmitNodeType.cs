@@ -96,9 +96,15 @@ namespace EmitNodes
 			released = value;
 		}
 
+		// Marks the block as one that holds a yield return; the body it belongs to is then an
+		// iterator.
 		public void Invalidate()
 		{
 			invalid = true;
+			if (Context != null)
+			{
+				Context.GetState().SetModified(true);
+			}
 		}
 
 		public bool IsInvalid()

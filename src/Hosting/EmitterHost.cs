@@ -365,12 +365,12 @@ namespace Hosting
 		}
 
 		/// <summary>
-		/// The state of the body this host holds, which statements that change how the body runs (an
-		/// iterator's yield break) mark modified.
+		/// The state of the body this host holds: its outermost body, which the yield statements
+		/// mark modified (the body is an iterator).
 		/// </summary>
 		public EmitterHost GetState()
 		{
-			return this;
+			return (EmitterHost)GetEmitter() ?? this;
 		}
 
 		public void SetModified(bool value)

@@ -14,7 +14,6 @@ namespace Targets
         private object host;
         private object hostOwner;
         private List<object> pending;
-        private bool isIterator;
         /// <summary>
         /// The block's `this` local, null when the member has none.
         /// </summary>
@@ -89,11 +88,12 @@ namespace Targets
         }
 
         /// <summary>
-        /// True when the body contains yield, so the member is an iterator.
+        /// True when the body contains yield, so the member is an iterator: a yield statement marks
+        /// the body's state modified when it is read.
         /// </summary>
         public bool dop46H9dQRZ()
         {
-            return isIterator;
+            return IsModified();
         }
 
         /// <summary>
