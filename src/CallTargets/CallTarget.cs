@@ -1,7 +1,8 @@
 /*
- * The node kind for the target of an invocation as the parser builds it: the expression called.
- * The visitor (App.Visitors.NodeVisitor) has a handler for it; its binding is not written yet (no
- * file of the first commit holds it).
+ * The node kind for a condition as the parser builds it (the test of an if, while, do, for or
+ * conditional expression): the expression tested. It resolves to that expression made a bool: the
+ * expression itself when it is one, else its implicit conversion to bool (a failure is reported).
+ * The visitor (App.Visitors.NodeVisitor) has a handler for it.
  */
 namespace CallTargets
 {
@@ -21,6 +22,21 @@ namespace CallTargets
         public Trees2.Expression2 GetTarget()
         {
             return target;
+        }
+
+        protected override Trees2.Expression2 ReplaceSymbol(Data.Options.OptionSet options)
+        {
+            Trees2.Expression2 condition = target.Resolve(options);
+            if (condition == null)
+            {
+                return null;
+            }
+            Descriptors2.TypeInfo boolType = options.GetSelection().Boolean;
+            if (ReferenceEquals(condition.Type, boolType))
+            {
+                return condition;
+            }
+            return BindingSupport.ExpressionBuilder.Convert(options, condition, boolType, condition.GetLocation());
         }
     }
 }

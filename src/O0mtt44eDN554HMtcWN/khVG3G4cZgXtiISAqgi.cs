@@ -1,11 +1,14 @@
 /*
- * The parser's statement built from a block (its scope node) and the place it was written.
- * Its checking and emission are not written yet (no file of the first commit holds them): they stop
- * with NotSupportedException where they are met.
+ * The parser's statement built from a block (its scope node) and the place it was written: the
+ * unchecked block, built by the reduction after the checked one (App.Scoping.ScopedDelegate) and
+ * before the unsafe one (App.Retrying.RetryingScopedDelegate). It forwards checking, matching,
+ * transforming and generation to the block as the checked statement does, with the same option
+ * flag cleared around the check and the same emit flag cleared around generation.
  */
 using CodeModel;
 using DQt3pIdq8jZQtE08W4t;
 using LfCKQxlS38jLdna0WE4;
+using QeA0fnKvjbD54yZCTKH;
 using Visitation2;
 
 namespace O0mtt44eDN554HMtcWN
@@ -20,14 +23,31 @@ namespace O0mtt44eDN554HMtcWN
             Target = location;
         }
 
+        public override bool CanApply(Visitation.EmitContext context)
+        {
+            using (Data.Options.OptionSet.FlagScope scope = context.ogDxdARoUb(Data.Options.OptionSet.OptionFlags.AW4cADSMKqw, false))
+            {
+                return block.CanApply(context);
+            }
+        }
+
         protected override bool TryMatch(CanHandleContext matchContext)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            return block.Match(matchContext);
+        }
+
+        public override ExpressionNode Transform(ExpressionNode state)
+        {
+            base.Transform(state);
+            return block.Transform(state);
         }
 
         protected override void EmitBody(ILWriter writer)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            using (Flags.BitFlags.FlagScope scope = writer.ApplyFlag(Flags.BitFlags.EmitFlag.If4XWJlJjqkAFKKYdZt, false))
+            {
+                block.Generate(writer);
+            }
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)

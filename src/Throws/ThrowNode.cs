@@ -59,5 +59,11 @@ namespace Throws
         {
             return true;
         }
+
+        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        {
+            base.Transform(state);
+            return QeA0fnKvjbD54yZCTKH.ExpressionNode.CreateUnreachable();
+        }
     }
 }

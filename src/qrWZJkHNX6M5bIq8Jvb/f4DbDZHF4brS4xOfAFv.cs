@@ -1,36 +1,16 @@
 /*
- * The parser's statement that has no parts but the place it was written.
- * Its checking and emission are not written yet (no file of the first commit holds them): they stop
- * with NotSupportedException where they are met.
+ * The parser's statement that has no parts but the place it was written: the default label of a
+ * switch section (its one symbol gives the place). It is the case label (LabelRewriting.LabelStatement)
+ * without a value, which registers with the switch statement as its default label.
  */
-using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Visitation2;
+using LabelRewriting;
 
 namespace qrWZJkHNX6M5bIq8Jvb
 {
-    internal class f4DbDZHF4brS4xOfAFv : CodeNode
+    internal class f4DbDZHF4brS4xOfAFv : LabelStatement
     {
-        public f4DbDZHF4brS4xOfAFv(Context.SourceLocation location)
+        public f4DbDZHF4brS4xOfAFv(Context.SourceLocation location) : base(null, location)
         {
-            Target = location;
-        }
-
-        protected override bool TryMatch(CanHandleContext matchContext)
-        {
-            throw new System.NotSupportedException(GetType().FullName);
-        }
-
-        protected override void EmitBody(ILWriter writer)
-        {
-            throw new System.NotSupportedException(GetType().FullName);
-        }
-
-        protected override void CopyTo(CloneContext cloneContext, CodeNode target)
-        {
-            // The statement has no parts: the clone's place was copied with the node.
-            target.Target = Target;
         }
     }
 }
