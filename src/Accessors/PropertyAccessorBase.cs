@@ -287,5 +287,13 @@ namespace Accessors
         /// Checks and records the use of the member at the given site.
         /// </summary>
         public abstract void EmitValue(OptionSet options, AccessSite site);
+
+        /// <summary>
+        /// A read of the member (the foreach loop's Current) writes its getter call.
+        /// </summary>
+        public override void WriteIL(ILWriter writer)
+        {
+            EmitGetter(writer, false);
+        }
     }
 }

@@ -167,7 +167,9 @@ namespace CallSites
                     return false;
                 }
                 moveNext = Call(context, next, enumeratorType, copy.CreateReference(context, Target));
-                element = Call(context, currentProperty.Get, enumeratorType, copy.CreateReference(context, Target));
+                PropertyBinding.PropertyAccessor read = PropertyBinding.PropertyAccessor.Create(currentProperty, Target);
+                read.Target = copy.CreateReference(context, Target);
+                element = read.Resolve(context, (Trees2.Expression2)null);
                 if (moveNext == null)
                 {
                     return false;

@@ -1,0 +1,197 @@
+// Loops: a for loop summing 1..n and foreach loops over an array and over an enumerable, built
+// through the compiler's statement classes, checked, emitted into a DynamicMethod and run; and the
+// break statement, which finds the loop that encloses it and is reported (139) outside one.
+using System;
+using System.Collections.Generic;
+using System.Reflection.Emit;
+using BindingNodes;
+using CodeModel;
+using Context;
+using Data.Options;
+using Descriptors2;
+using DQt3pIdq8jZQtE08W4t;
+using Trees2;
+using Xunit;
+
+namespace DevConsoleLoader.Tests.C5
+{
+    public class StatementTests
+    {
+        class Listener : Reporting.DiagnosticListener
+        {
+            public readonly List<int> Codes = new List<int>();
+
+            public override void Report(int code, SourceLocation location, string message)
+            {
+                Codes.Add(code);
+            }
+        }
+
+        // The method's argument.
+        class Argument : Expression2
+        {
+            public Argument(TypeInfo type)
+            {
+                Type = type;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                writer.Emit(OpCodes.Ldarg_0);
+            }
+        }
+
+        // Two operands and the opcodes that combine them (the operators are not under test).
+        class Op : Expression2
+        {
+            Expression2 left, right;
+            readonly OpCode[] codes;
+
+            public Op(TypeInfo type, Expression2 left, Expression2 right, params OpCode[] codes)
+            {
+                Type = type;
+                this.left = left;
+                this.right = right;
+                this.codes = codes;
+            }
+
+            protected override Expression2 ReplaceSymbol(OptionSet options)
+            {
+                left = left.Resolve(options);
+                right = right.Resolve(options);
+                return this;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                left.Emit(writer);
+                right.Emit(writer);
+                foreach (OpCode code in codes)
+                    writer.Emit(code);
+            }
+        }
+
+        readonly Listener listener = new Listener();
+        readonly Metadata3.EmitContext module;
+        readonly Loading.AssemblyLoader loader;
+        readonly Visitation.EmitContext context;
+        readonly TypeInfo intType;
+
+        public StatementTests()
+        {
+            module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(StatementTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+            loader = resolver.GetLoader();
+            context = new Visitation.EmitContext(module, null, null);
+            intType = module.GetStage().Int32;
+        }
+
+        BindingNode Local(string name, TypeInfo type = null)
+        {
+            return new BindingNode((App.Tree.LayoutNode)null, name, SourceLocation.Null) { Type = type };
+        }
+
+        Expression2 Read(BindingNode local)
+        {
+            return local.CreateReference(context, SourceLocation.Null);
+        }
+
+        Expression2 Int(int value)
+        {
+            return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, value, SourceLocation.Null);
+        }
+
+        CodeNode Assign(BindingNode local, Expression2 value)
+        {
+            return new Wrappers.ValueWrapper(new Indexing.IndexNode(Read(local), value, SourceLocation.Null));
+        }
+
+        // sum = 0; <loop>; return sum; checked, emitted and made a delegate.
+        Func<TArg, int> Compile<TArg>(BindingNode sum, CodeNode loop)
+        {
+            CodeNode body = new Statements.CompositeStatement(new Statements.CompositeStatement(Assign(sum, Int(0)), loop), new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(Read(sum), SourceLocation.Null));
+            Assert.True(body.CanApply(context));
+            Assert.Empty(listener.Codes);
+            body.Transform(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
+            DynamicMethod method = new DynamicMethod("c5", typeof(int), new[] { typeof(TArg) });
+            body.Generate(new ILWriter(null, method.GetILGenerator(), null, null));
+            return (Func<TArg, int>)method.CreateDelegate(typeof(Func<TArg, int>));
+        }
+
+        [Fact]
+        public void ForLoopSumsOneToN()
+        {
+            BindingNode i = Local("i", intType), sum = Local("sum", intType);
+            // for (i = 1; i <= n; i = i + 1) sum = sum + i;
+            ForStatements.ForStatement loop = new ForStatements.ForStatement(SourceLocation.Null);
+            loop.SetInitializer(Assign(i, Int(1)));
+            loop.Condition = new CallTargets.CallTarget(new Op(module.GetStage().Boolean, Read(i), new Argument(intType), OpCodes.Cgt, OpCodes.Ldc_I4_0, OpCodes.Ceq));
+            loop.Iterator = Assign(i, new Op(intType, Read(i), Int(1), OpCodes.Add));
+            loop.SetBody(Assign(sum, new Op(intType, Read(sum), Read(i), OpCodes.Add)));
+            Func<int, int> run = Compile<int>(sum, loop);
+            Assert.Equal(55, run(10));
+            Assert.Equal(0, run(0));
+        }
+
+        CodeNode SumEach(Expression2 collection, BindingNode sum, Expression2 variableType)
+        {
+            // foreach (<variableType> x in collection) sum = sum + x;
+            BindingNode x = Local("x");
+            return new CallSites.CallSite(variableType, x, collection, Assign(sum, new Op(intType, Read(sum), Read(x), OpCodes.Add)), null, SourceLocation.Null);
+        }
+
+        [Fact]
+        public void ForeachSumsAnArrayAndAnEnumerable()
+        {
+            BindingNode sum = Local("sum", intType);
+            Func<int[], int> array = Compile<int[]>(sum, SumEach(new Argument(new ArrayTypeProxies.ArrayTypeProxy(null, intType, 1)), sum, new App.Traversal.ChildWalker(SourceLocation.Null)));
+            Assert.Equal(6, array(new[] { 1, 2, 3 }));
+            Assert.Equal(0, array(new int[0]));
+
+            // foreach (int x in (IEnumerable)items): GetEnumerator, MoveNext and Current unboxed to
+            // int, and the enumerator disposed as the IDisposable it turns out to be when run.
+            sum = Local("sum", intType);
+            Func<System.Collections.IEnumerable, int> enumerable = Compile<System.Collections.IEnumerable>(sum, SumEach(new Argument(loader.GxG44xrI9t0(typeof(System.Collections.IEnumerable))), sum, new Rewriting.PassthroughNode(intType, SourceLocation.Null)));
+            Tracked items = new Tracked();
+            Assert.Equal(10, enumerable(items));
+            Assert.True(items.Disposed);
+        }
+
+        class Tracked : IEnumerable<int>
+        {
+            public bool Disposed;
+
+            public IEnumerator<int> GetEnumerator()
+            {
+                try
+                {
+                    yield return 4;
+                    yield return 6;
+                }
+                finally
+                {
+                    Disposed = true;
+                }
+            }
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+            {
+                return GetEnumerator();
+            }
+        }
+
+        [Fact]
+        public void BreakLeavesItsLoopAndIsReportedOutsideOne()
+        {
+            BindingNode sum = Local("sum", intType);
+            // for (;;) { sum = sum + 1; break; }
+            ForStatements.ForStatement loop = new ForStatements.ForStatement(SourceLocation.Null);
+            loop.SetBody(new Statements.CompositeStatement(Assign(sum, new Op(intType, Read(sum), Int(1), OpCodes.Add)), new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null)));
+            Assert.Equal(1, Compile<int>(sum, loop)(0));
+
+            Assert.False(new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null).CanApply(context));
+            Assert.Equal(new[] { 139 }, listener.Codes.ToArray());
+        }
+    }
+}
