@@ -169,7 +169,7 @@ namespace CallSites
                 moveNext = Call(context, next, enumeratorType, copy.CreateReference(context, Target));
                 PropertyBinding.PropertyAccessor read = PropertyBinding.PropertyAccessor.Create(currentProperty, Target);
                 read.Target = copy.CreateReference(context, Target);
-                element = read.Resolve(context, (Trees2.Expression2)null);
+                element = read.Resolve(context);
                 if (moveNext == null)
                 {
                     return false;
