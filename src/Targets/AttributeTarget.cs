@@ -53,7 +53,7 @@ namespace Targets
         /// </summary>
         public bool Resolve(Visitation.EmitContext context, Generated.Emit.IMethodData owner)
         {
-            AttributeModel.BindingOptions constructor = compilation as AttributeModel.BindingOptions;
+            AttributeModel.BindingOptions constructor = context.Inner as AttributeModel.BindingOptions;
             if (thisVariable == null && constructor != null && !constructor.IsStatic() && constructor.J2qWb4f34A.Parent != null && constructor.J2qWb4f34A.Parent.IsStruct())
             {
                 thisVariable = BindingNodes.BindingNode.Create(constructor.J2qWb4f34A.Parent, this, constructor.GetLocation(), true);
