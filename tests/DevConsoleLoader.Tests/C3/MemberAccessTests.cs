@@ -1,7 +1,7 @@
 // Member access (ConditionalNode) on imported framework types: a static field and a static
 // property read through a type name, a namespace-qualified static call, an instance method call
-// whose result's property is read, each resolved, emitted into a DynamicMethod and run; and an
-// unknown member reported with its code.
+// whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
+// unknown member reported with its code; and the null-coalescing node the parser builds.
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -113,6 +113,19 @@ namespace DevConsoleLoader.Tests.C3
             Assert.Null(new Bindings.BindingNode(new ConditionalNode(new Argument(builder), "Missing", At), null).Resolve(new OptionSet(module)));
             Assert.Null(new ConditionalNode(new Rewriting.PassthroughNode(builder, At), "Length", At).Resolve(new OptionSet(module)));
             Assert.Equal(new[] { 117, 120 }, listener.Codes.ToArray());
+        }
+
+        [Fact]
+        public void NullCoalescingGivesTheLeftOperandOrTheRightOne()
+        {
+            // o ?? string.Empty for an object o
+            TypeInfo objectType = module.GetStage().Object;
+            Expression2 empty = new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(string)), At), "Empty", At);
+            Expression2 coalesce = new CallExpressions.CallExpression(new Argument(objectType), empty).Resolve(new OptionSet(module));
+            Assert.Same(objectType, coalesce.Type);
+            Func<object, object> run = Compile<object, object>(coalesce);
+            Assert.Equal(3, run(3));
+            Assert.Equal("", run(null));
         }
 
         class Listener : Reporting.DiagnosticListener
