@@ -14,7 +14,6 @@ namespace Targets
         private object host;
         private object hostOwner;
         private List<object> pending;
-        private bool isIterator;
         /// <summary>
         /// The block's `this` local, null when the member has none.
         /// </summary>
@@ -48,10 +47,18 @@ namespace Targets
         }
 
         /// <summary>
-        /// Resolves the body's statements for the member being compiled.
+        /// Resolves the body's statements for the member being compiled. The body of a struct's
+        /// instance constructor first gets its `this` variable, which must be assigned before it
+        /// is read.
         /// </summary>
         public bool Resolve(Visitation.EmitContext context, Generated.Emit.IMethodData owner)
         {
+            AttributeModel.BindingOptions constructor = context.Inner as AttributeModel.BindingOptions;
+            if (thisVariable == null && constructor != null && !constructor.IsStatic() && constructor.J2qWb4f34A.Parent != null && constructor.J2qWb4f34A.Parent.IsStruct())
+            {
+                thisVariable = BindingNodes.BindingNode.Create(constructor.J2qWb4f34A.Parent, this, constructor.GetLocation(), true);
+                thisVariable.PrepareAnalysis(context);
+            }
             return CanApply(context);
         }
 
@@ -89,11 +96,12 @@ namespace Targets
         }
 
         /// <summary>
-        /// True when the body contains yield, so the member is an iterator.
+        /// True when the body contains yield, so the member is an iterator: a yield statement marks
+        /// the body's state modified when it is read.
         /// </summary>
         public bool dop46H9dQRZ()
         {
-            return isIterator;
+            return IsModified();
         }
 
         /// <summary>
