@@ -1,7 +1,9 @@
 /*
- * The node kind for an argument expression as the parser builds it: the expression and the place
- * it was written. The visitor (App.Visitors.NodeVisitor) has a handler for it; its binding is not
- * written yet (no file of the first commit holds it).
+ * The pointer indirection (*p, and the p of p->Name) as the parser builds it: the pointer
+ * expression and the place it was written. Pointers are used only in an unsafe context, which the
+ * REPL's code never is (214 is reported, as for the address-of operator); the operand must be a
+ * pointer (193) to a type other than void (242), whose value the node loads. The visitor
+ * (App.Visitors.NodeVisitor) has a handler for it.
  */
 namespace ArgumentNodes
 {
@@ -21,6 +23,43 @@ namespace ArgumentNodes
         public Trees2.Expression2 GetOperand()
         {
             return operand;
+        }
+
+        protected override Trees2.Expression2 ResolveNode(Data.Options.OptionSet options)
+        {
+            if (operand == null)
+            {
+                return null;
+            }
+            Trees2.Expression2 pointer = operand.Resolve(options);
+            if (pointer == null)
+            {
+                return null;
+            }
+            ReportContextError(options.GetSiblingCursor(), location);
+            if (pointer.Type == null || !pointer.Type.IsPointer())
+            {
+                options.GetSiblingCursor().Error(193, location, "");
+                return null;
+            }
+            type = pointer.Type.GetElementType();
+            if (type.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Void)
+            {
+                options.GetSiblingCursor().Error(242, location, "");
+                return null;
+            }
+            resolvedPointer = pointer;
+            state = Trees2.EmitState.Variable;
+            return this;
+        }
+
+        private Trees2.Expression2 resolvedPointer;
+
+        // The pointer, then the value it points to.
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            resolvedPointer.Emit(writer);
+            writer.EmitLoadIndirect(type);
         }
     }
 }

@@ -1,7 +1,7 @@
 /*
- * The parser's node for a construct that wraps one expression: the expression and the place the construct was written.
- * Its binding is not written yet: no file of the first commit holds it, so resolving it ends in
- * Expression2's default steps.
+ * The parser's node for __makeref(e) (the rule after __refvalue and __reftype): the expression and
+ * the place the construct was written. The expression must be a variable, whose address is made a
+ * System.TypedReference with its type (mkrefany); any other expression is reported (131).
  */
 namespace Scripting.Runtime
 {
@@ -18,6 +18,40 @@ namespace Scripting.Runtime
         public Trees2.Expression2 GetOperand()
         {
             return operand;
+        }
+
+        private Trees2.Expression2 variable;
+
+        protected override Trees2.Expression2 ResolveNode(Data.Options.OptionSet options)
+        {
+            if (operand == null)
+            {
+                return null;
+            }
+            variable = operand.Resolve(options);
+            if (variable == null)
+            {
+                return null;
+            }
+            if (!(variable is O5tjZ3WUbmD2l2lhOuF.BoxingSite))
+            {
+                options.GetSiblingCursor().Error(131, location, "{0}", variable.Describe());
+                return null;
+            }
+            type = NamedNode.TypedReferenceType(options, location);
+            if (type == null)
+            {
+                return null;
+            }
+            state = Trees2.EmitState.Value;
+            return this;
+        }
+
+        // The variable's address, made a typed reference.
+        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            ((O5tjZ3WUbmD2l2lhOuF.BoxingSite)variable).EmitWithTarget(writer, JsGdx7KuSjImLkxCiUQ.EmitFlags.Address);
+            writer.Emit(System.Reflection.Emit.OpCodes.Mkrefany, variable.Type);
         }
     }
 }
