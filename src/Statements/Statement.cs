@@ -92,6 +92,16 @@ namespace Statements
         }
 
         /// <summary>
+        /// A compound assignment (x op= y) reads its target within the source: the target keeps
+        /// what it evaluated for the store (instance, indexes) so that the read does not evaluate
+        /// it again.
+        /// </summary>
+        protected virtual bool IsCompound()
+        {
+            return false;
+        }
+
+        /// <summary>
         /// The target stores the source: a field, a property, a hoisted temporary, an array
         /// element, an indexer, a local temporary, or any other target through its Assign (the
         /// discard pops the value).
@@ -101,31 +111,31 @@ namespace Statements
             Components.ComponentBase field = Component as Components.ComponentBase;
             if (field != null)
             {
-                field.EmitAccess(writer, Inner, leaveCopy, false);
+                field.EmitAccess(writer, Inner, leaveCopy, IsCompound());
                 return;
             }
             PropertyBinding.PropertyAccessor property = Component as PropertyBinding.PropertyAccessor;
             if (property != null)
             {
-                property.EmitAccess(writer, Inner, leaveCopy, false);
+                property.EmitAccess(writer, Inner, leaveCopy, IsCompound());
                 return;
             }
             App.Nodes.TraversalNode hoisted = Component as App.Nodes.TraversalNode;
             if (hoisted != null)
             {
-                hoisted.EmitAssign(writer, Inner, leaveCopy, false);
+                hoisted.EmitAssign(writer, Inner, leaveCopy, IsCompound());
                 return;
             }
             App.Lookup.Continuation element = Component as App.Lookup.Continuation;
             if (element != null)
             {
-                element.EmitAssign(writer, Inner, leaveCopy, false);
+                element.EmitAssign(writer, Inner, leaveCopy, IsCompound());
                 return;
             }
             App.Lookup.Enumerator2 indexer = Component as App.Lookup.Enumerator2;
             if (indexer != null)
             {
-                indexer.EmitAssign(writer, Inner, leaveCopy, false);
+                indexer.EmitAssign(writer, Inner, leaveCopy, IsCompound());
                 return;
             }
             Binding.Binder temporary = Component as Binding.Binder;

@@ -1,6 +1,7 @@
 // Loops: a for loop summing 1..n and foreach loops over an array and over an enumerable, built
-// through the compiler's statement classes, checked, emitted into a DynamicMethod and run; and the
-// break statement, which finds the loop that encloses it and is reported (139) outside one.
+// through the compiler's statement classes, checked, emitted into a DynamicMethod and run; the
+// break statement, which finds the loop that encloses it and is reported (139) outside one; and a
+// compound assignment, whose target's index is evaluated once.
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -192,6 +193,48 @@ namespace DevConsoleLoader.Tests.C5
 
             Assert.False(new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null).CanApply(context));
             Assert.Equal(new[] { 139 }, listener.Codes.ToArray());
+        }
+
+        static int calls;
+
+        public static int Next()
+        {
+            return calls++;
+        }
+
+        // A call of Next, which counts its calls.
+        class NextCall : Expression2
+        {
+            public NextCall(TypeInfo type)
+            {
+                Type = type;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                writer.Emit(OpCodes.Call, typeof(StatementTests).GetMethod(nameof(Next)));
+            }
+        }
+
+        [Fact]
+        public void CompoundAssignmentEvaluatesItsTargetOnce()
+        {
+            // a[Next()] += 10;
+            Compilation.NodeList index = new Compilation.NodeList(1);
+            index.Add(new Ast.ListItem(new NextCall(intType)));
+            Expression2 element = new App.Lookup.ProxyNode(new Argument(new ArrayTypeProxies.ArrayTypeProxy(null, intType, 1)), index, SourceLocation.Null);
+            CodeNode statement = new Wrappers.ValueWrapper(new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, element, Int(10)));
+            Assert.True(statement.CanApply(context));
+            statement.Transform(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
+            DynamicMethod method = new DynamicMethod("c5", null, new[] { typeof(int[]) });
+            ILWriter writer = new ILWriter(null, method.GetILGenerator(), null, null);
+            statement.Generate(writer);
+            writer.Emit(OpCodes.Ret);
+            int[] array = { 1, 2 };
+            calls = 0;
+            ((Action<int[]>)method.CreateDelegate(typeof(Action<int[]>)))(array);
+            Assert.Equal(new[] { 11, 2 }, array);
+            Assert.Equal(1, calls);
         }
     }
 }
