@@ -1,6 +1,7 @@
 /*
  * A name qualified by an alias, written alias::name. The name is looked up in the namespace that
- * the alias stands for; the default alias stands for the global namespace.
+ * the alias stands for; the default alias stands for the global namespace. It has no left side:
+ * as a name or value it is the type or namespace found.
  */
 using CodeModel2;
 using ConditionalNodes;
@@ -62,6 +63,11 @@ namespace BinaryNodes
             if (scope == null)
                 return null;
             return scope.iVw4DfbZ4Zp(context, Name(), arity, BindingKind.Any, location);
+        }
+
+        public override Trees2.Expression2 Resolve(Data.Options.OptionSet options, Trees2.Expression2.ExpressionFlags flags)
+        {
+            return Simplify(options, false);
         }
     }
 }
