@@ -1,7 +1,8 @@
 // Member access (ConditionalNode) on imported framework types: a static field and a static
 // property read through a type name, a namespace-qualified static call, an instance method call
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
-// unknown member reported with its code; and the null-coalescing node the parser builds.
+// unknown member reported with its code; and the conditional and null-coalescing nodes the parser
+// builds.
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -113,6 +114,18 @@ namespace DevConsoleLoader.Tests.C3
             Assert.Null(new Bindings.BindingNode(new ConditionalNode(new Argument(builder), "Missing", At), null).Resolve(new OptionSet(module)));
             Assert.Null(new ConditionalNode(new Rewriting.PassthroughNode(builder, At), "Length", At).Resolve(new OptionSet(module)));
             Assert.Equal(new[] { 117, 120 }, listener.Codes.ToArray());
+        }
+
+        [Fact]
+        public void ConditionalTakesTheBranchesCommonType()
+        {
+            // c ? 1 : 2L is a long
+            Pipeline.Stages.PipelineStage stage = module.GetStage();
+            Expression2 conditional = new Invocations.InvocationNode(new CallTargets.CallTarget(new Argument(stage.Boolean)), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(stage.Int32, 1, At), new A0LKVwjnHfDp1L4Dg8q.Int64Constant(stage.Long, 2, At), At).Resolve(new OptionSet(module));
+            Assert.Same(stage.Long, conditional.Type);
+            Func<bool, long> run = Compile<bool, long>(conditional);
+            Assert.Equal(1L, run(true));
+            Assert.Equal(2L, run(false));
         }
 
         [Fact]
