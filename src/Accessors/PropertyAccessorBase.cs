@@ -300,14 +300,22 @@ namespace Accessors
         }
 
         /// <summary>
-        /// Read access: an instance property named without an instance is reached through this;
-        /// the access is bound as an assignment target is (the instance resolved, the type and
-        /// index arguments taken), and then needs a getter (154 when the property has none).
+        /// Binding the access (for reading or as an assignment target): an instance property
+        /// named without an instance is reached through this.
         /// </summary>
-        protected override Expression2 ResolveNode(OptionSet options)
+        protected override Expression2 NhRaqjhvliq(OptionSet options, Expression2 value)
         {
             if (Target == null && !Member.IsStatic())
                 Target = new App.Symbols.BoundSymbol(location);
+            return base.NhRaqjhvliq(options, value);
+        }
+
+        /// <summary>
+        /// Read access: the access is bound as an assignment target is (the instance resolved, the
+        /// type and index arguments taken), and then needs a getter (154 when the property has none).
+        /// </summary>
+        protected override Expression2 ResolveNode(OptionSet options)
+        {
             if (Resolve(options, (Expression2)null) == null)
                 return null;
             if (GetGetter() == null)

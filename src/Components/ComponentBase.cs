@@ -268,5 +268,13 @@ namespace Components
                 VjNfUrHync = instance;
             return member;
         }
+
+        /// <summary>
+        /// The field read as a System.Linq.Expressions node: on the instance's node, or static.
+        /// </summary>
+        public override System.Linq.Expressions.Expression BuildMemberAccess(Flags.BitFlags flags)
+        {
+            return System.Linq.Expressions.Expression.Field(VjNfUrHync == null ? null : VjNfUrHync.MakeExpression(flags), FieldInfo());
+        }
     }
 }
