@@ -119,10 +119,17 @@ namespace Components
 
         /// <summary>
         /// Read access: the instance (`this` for an instance field named without one) is resolved
-        /// and the access has the field's type.
+        /// and the access has the field's type; an imported constant gives its value instead.
         /// </summary>
         protected override Expression2 ResolveNode(OptionSet options)
         {
+            // An imported constant (a literal field has no storage to load) is its value.
+            if (field == null && spec != null && spec.GetInfo() != null && spec.GetInfo().IsLiteral)
+            {
+                Dynamic.Conversion.ValueNode constant = Dynamic.Conversion.ValueNode.CreateTypedNode(FieldType(), spec.GetInfo().GetRawConstantValue(), location);
+                if (constant != null)
+                    return constant;
+            }
             TakeThisAsInstance();
             if (VjNfUrHync != null)
             {

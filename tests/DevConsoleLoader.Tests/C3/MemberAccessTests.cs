@@ -1,5 +1,5 @@
-// Member access (ConditionalNode) on imported framework types: a static field and a static
-// property read through a type name, a namespace-qualified static call, an instance method call
+// Member access (ConditionalNode) on imported framework types: a static field, a static property
+// and a constant read through a type name, a namespace-qualified static call, an instance method call
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
 // unknown member reported with its code; and the conditional and null-coalescing nodes the parser
 // builds.
@@ -79,6 +79,9 @@ namespace DevConsoleLoader.Tests.C3
             Assert.IsType<PropertyBinding.PropertyAccessor>(newLine);
             Assert.Same(module.GetStage().String, newLine.Type);
             Assert.Equal(Environment.NewLine, Compile<object, string>(newLine)(null));
+            // A constant has no storage: it is its value.
+            Expression2 max = new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(int)), At), "MaxValue", At).Resolve(new OptionSet(module));
+            Assert.Equal(int.MaxValue, Compile<object, int>(max)(null));
             Assert.Empty(listener.Codes);
         }
 
