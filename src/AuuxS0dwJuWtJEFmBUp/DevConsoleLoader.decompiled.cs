@@ -110,7 +110,7 @@ namespace AuuxS0dwJuWtJEFmBUp
 			}
 			// The declaration-kind tests come before the readability test, so 4012 or 4013 take
 			// precedence over 610.
-			if (Declaration is JrVrQUydXjRvuoBowYE.EmitScope)
+			if (Declaration is Scopes.EmitScope)
 			{
 				GetDiagnostics().Report(4012, GetLocation(), Messages.StringTable.Get(39458), GetResolvedTarget().FormatDetails());
 				return;
@@ -176,6 +176,26 @@ namespace AuuxS0dwJuWtJEFmBUp
 			// false and skips CheckTypeKind.
 			ResolvedTarget = Binder.Resolve(this, false);
 			return ResolvedTarget != null;
+		}
+
+		/// <summary>
+		/// The checks of the member that report without failing it: its modifiers against the
+		/// resolved type, once there is one.
+		/// </summary>
+		protected virtual void PerformChecks()
+		{
+			if (ResolvedTarget != null)
+			{
+				CheckModifiers();
+			}
+		}
+
+		/// <summary>
+		/// The name the member is written with, as its description quotes it.
+		/// </summary>
+		protected eDFXroMjh9sgJBrG4ao.CacheOptions GetAccess()
+		{
+			return new eDFXroMjh9sgJBrG4ao.CacheOptions(GetName(), GetLocation());
 		}
 
 		internal static bool AlwaysTrue()

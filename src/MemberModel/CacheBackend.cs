@@ -289,6 +289,14 @@ namespace MemberModel
         }
 
         /// <summary>
+        /// Ve18GRh5m7 under the name a member declaration's type check calls it by.
+        /// </summary>
+        public bool IsComplete(TypeInfo type)
+        {
+            return Ve18GRh5m7(type);
+        }
+
+        /// <summary>
         /// Records that the member's signature has been checked.
         /// </summary>
         public void y258TWXZKX()

@@ -70,7 +70,7 @@ namespace PropertyAccessors
                         parameterTypes = new Descriptors2.TypeInfo[parameters.Length];
                         Array.Copy(signature.vDN49BcqYP9(), parameterTypes, parameters.Length - 1);
                         parameterTypes[parameters.Length - 1] = LihWrgMHvn;
-                        signature = new xhewEX1ehA5SDgdhDrd.UlgOTi1cP5UyHDlQlM4(parameters, parameterTypes, false);
+                        signature = new Signatures.MethodSignature(parameters, parameterTypes, false);
                     }
                 }
                 else if (prefix[0] != 's')
@@ -88,7 +88,7 @@ namespace PropertyAccessors
 
             member = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(J2qWb4f34A.kweelg6FpS(),
                 new gOvvgJTdYY2XTYm8bVf.FieldAccess(name, 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, signature,
-                    null), (aM5DDRT31cmk8KmBW29.BindingMode)10);
+                    null), (Bindings.BindingMode)10);
             // Only a non-null member is handed to Tkx8iTinMg() and then reported with code 82.
             if (member != null)
             {

@@ -31,6 +31,11 @@ namespace Signatures
 			this.hasArglist = hasArglist;
 		}
 
+		public MethodSignature(TypeReference[] parameters, TypeInfo[] types, bool hasArglist) : base(parameters, types)
+		{
+			this.hasArglist = hasArglist;
+		}
+
 		/// <summary>
 		/// Defines the parameters (names, modifiers, attributes) on the method's builder.
 		/// </summary>

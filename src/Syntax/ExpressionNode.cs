@@ -103,5 +103,13 @@ namespace Syntax
 		protected ExpressionNode()
 		{
 		}
+
+		/// <summary>
+		/// Where the type expression is written, under the name a member declaration reads it by.
+		/// </summary>
+		public Context.SourceLocation GetKey()
+		{
+			return GetLocation();
+		}
 	}
 }

@@ -57,6 +57,7 @@ namespace agZypmd0NLwhnKu75fo
                 genericArguments = cacheOptions.TypeParameters;
                 IsExplicitImpl = cacheOptions.ExplicitInterface != null;
             }
+            memberName = cacheOptions;
         }
 
         public virtual EmitFlags GetMemberKind()
@@ -197,6 +198,32 @@ namespace agZypmd0NLwhnKu75fo
         protected void ReportMismatch(object member, object type)
         {
             QrtW4sVE6j = null;
+        }
+
+        /// <summary>
+        /// The name the member is declared with (identifier, type parameters, explicit interface).
+        /// </summary>
+        private eDFXroMjh9sgJBrG4ao.CacheOptions memberName;
+
+        public eDFXroMjh9sgJBrG4ao.CacheOptions KyJ8v4JUUG()
+        {
+            return memberName;
+        }
+
+        /// <summary>
+        /// The member's own name, without an explicit interface part.
+        /// </summary>
+        public string tYOgkbDfED()
+        {
+            return GetName();
+        }
+
+        /// <summary>
+        /// IsExplicitImpl under the name the accessor emitter reads it by.
+        /// </summary>
+        public bool pnegz459GQ
+        {
+            get { return IsExplicitImpl; }
         }
     }
 }

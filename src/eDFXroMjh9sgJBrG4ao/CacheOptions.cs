@@ -66,6 +66,14 @@ namespace eDFXroMjh9sgJBrG4ao
 			return Name;
 		}
 
+		/// <summary>
+		/// The name as written, with the part to its left in front (A.B.C).
+		/// </summary>
+		public string ToDisplayString()
+		{
+			return Left == null ? Name : Left.ToDisplayString() + Messages.StringTable.Get(25006) + Name;
+		}
+
 		public SourceLocation GetLocation()
 		{
 			return Location;
