@@ -7,6 +7,8 @@
  * or writable targets. ResolvedTarget is shared state: TryResolve sets it, and Bind needs both it
  * and Binder to be set.
  */
+using JrVrQUydXjRvuoBowYE = Scopes;
+
 namespace AuuxS0dwJuWtJEFmBUp
 {
 	public abstract class BoundMember : MemberModel.CacheBackend
@@ -110,7 +112,7 @@ namespace AuuxS0dwJuWtJEFmBUp
 			}
 			// The declaration-kind tests come before the readability test, so 4012 or 4013 take
 			// precedence over 610.
-			if (Declaration is Scopes.EmitScope)
+			if (Declaration is JrVrQUydXjRvuoBowYE.EmitScope)
 			{
 				GetDiagnostics().Report(4012, GetLocation(), Messages.StringTable.Get(39458), GetResolvedTarget().FormatDetails());
 				return;
@@ -178,26 +180,6 @@ namespace AuuxS0dwJuWtJEFmBUp
 			return ResolvedTarget != null;
 		}
 
-		/// <summary>
-		/// The checks of the member that report without failing it: its modifiers against the
-		/// resolved type, once there is one.
-		/// </summary>
-		protected virtual void PerformChecks()
-		{
-			if (ResolvedTarget != null)
-			{
-				CheckModifiers();
-			}
-		}
-
-		/// <summary>
-		/// The name the member is written with, as its description quotes it.
-		/// </summary>
-		protected eDFXroMjh9sgJBrG4ao.CacheOptions GetAccess()
-		{
-			return new eDFXroMjh9sgJBrG4ao.CacheOptions(GetName(), GetLocation());
-		}
-
 		internal static bool AlwaysTrue()
 		{
 			return true;
@@ -206,6 +188,18 @@ namespace AuuxS0dwJuWtJEFmBUp
 		internal static bool AlwaysFalse()
 		{
 			return false;
+		}
+
+		// The checks RunChecks runs: those on the member's resolved type (CheckModifiers).
+		protected void PerformChecks()
+		{
+			CheckModifiers();
+		}
+
+		// The member's own name, as Describe puts it after its declaration's.
+		protected eDFXroMjh9sgJBrG4ao.CacheOptions GetAccess()
+		{
+			return new eDFXroMjh9sgJBrG4ao.CacheOptions(name, location);
 		}
 	}
 }

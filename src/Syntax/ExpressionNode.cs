@@ -105,11 +105,11 @@ namespace Syntax
 		}
 
 		/// <summary>
-		/// Where the type expression is written, under the name a member declaration reads it by.
+		/// The expression as written, the key a member registers itself under on the type it names.
 		/// </summary>
-		public Context.SourceLocation GetKey()
+		public string GetKey()
 		{
-			return GetLocation();
+			return GetName();
 		}
 	}
 }

@@ -66,14 +66,6 @@ namespace eDFXroMjh9sgJBrG4ao
 			return Name;
 		}
 
-		/// <summary>
-		/// The name as written, with the part to its left in front (A.B.C).
-		/// </summary>
-		public string ToDisplayString()
-		{
-			return Left == null ? Name : Left.ToDisplayString() + Messages.StringTable.Get(25006) + Name;
-		}
-
 		public SourceLocation GetLocation()
 		{
 			return Location;
@@ -100,6 +92,12 @@ namespace eDFXroMjh9sgJBrG4ao
 		public override string ToString()
 		{
 			return Left == null ? Name : Left.ToString() + "." + Name;
+		}
+
+		// The name as diagnostics show it.
+		public string ToDisplayString()
+		{
+			return ToString();
 		}
 
 		/// <summary>
