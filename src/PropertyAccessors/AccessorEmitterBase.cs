@@ -6,6 +6,7 @@
  */
 using System;
 using System.Runtime.CompilerServices;
+using aM5DDRT31cmk8KmBW29 = Bindings;
 
 namespace PropertyAccessors
 {
@@ -70,7 +71,7 @@ namespace PropertyAccessors
                         parameterTypes = new Descriptors2.TypeInfo[parameters.Length];
                         Array.Copy(signature.vDN49BcqYP9(), parameterTypes, parameters.Length - 1);
                         parameterTypes[parameters.Length - 1] = LihWrgMHvn;
-                        signature = new Signatures.MethodSignature(parameters, parameterTypes, false);
+                        signature = new xhewEX1ehA5SDgdhDrd.UlgOTi1cP5UyHDlQlM4(parameters, parameterTypes, false);
                     }
                 }
                 else if (prefix[0] != 's')
@@ -88,7 +89,7 @@ namespace PropertyAccessors
 
             member = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(J2qWb4f34A.kweelg6FpS(),
                 new gOvvgJTdYY2XTYm8bVf.FieldAccess(name, 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, signature,
-                    null), (Bindings.BindingMode)10);
+                    null), (aM5DDRT31cmk8KmBW29.BindingMode)10);
             // Only a non-null member is handed to Tkx8iTinMg() and then reported with code 82.
             if (member != null)
             {

@@ -28,6 +28,10 @@ namespace agZypmd0NLwhnKu75fo
         protected TypeEmit.TypeParameterSet genericArguments;
         private bool defined;
         private bool defineResult;
+        /// <summary>
+        /// The name the member is declared with (with its interface part when explicit).
+        /// </summary>
+        protected eDFXroMjh9sgJBrG4ao.CacheOptions memberName;
 
         protected AttributeSpec()
         {
@@ -50,6 +54,7 @@ namespace agZypmd0NLwhnKu75fo
             {
                 this.modifiers = (modifiers & ~ModifierFlags.ModifierFlags.AccessibilityMask) | (accessModifiers & ModifierFlags.ModifierFlags.AccessibilityMask);
             }
+            memberName = cacheOptions;
             if (cacheOptions != null)
             {
                 name = cacheOptions.Name;
@@ -57,7 +62,6 @@ namespace agZypmd0NLwhnKu75fo
                 genericArguments = cacheOptions.TypeParameters;
                 IsExplicitImpl = cacheOptions.ExplicitInterface != null;
             }
-            memberName = cacheOptions;
         }
 
         public virtual EmitFlags GetMemberKind()
@@ -201,17 +205,15 @@ namespace agZypmd0NLwhnKu75fo
         }
 
         /// <summary>
-        /// The name the member is declared with (identifier, type parameters, explicit interface).
+        /// The name the member is declared with.
         /// </summary>
-        private eDFXroMjh9sgJBrG4ao.CacheOptions memberName;
-
         public eDFXroMjh9sgJBrG4ao.CacheOptions KyJ8v4JUUG()
         {
             return memberName;
         }
 
         /// <summary>
-        /// The member's own name, without an explicit interface part.
+        /// The member's own name, without the interface an explicit implementation names.
         /// </summary>
         public string tYOgkbDfED()
         {
@@ -219,7 +221,7 @@ namespace agZypmd0NLwhnKu75fo
         }
 
         /// <summary>
-        /// IsExplicitImpl under the name the accessor emitter reads it by.
+        /// IsExplicitImpl under the name accessor emission reads it by.
         /// </summary>
         public bool pnegz459GQ
         {
