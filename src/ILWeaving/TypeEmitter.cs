@@ -596,7 +596,7 @@ namespace ILWeaving
 			}
 			// Emits the create-start sequence on the state-machine local: create stored into the
 			// builder field, then Start called with the state machine by reference.
-			LocalSlot stateMachine = (LocalSlot)(object)ThisSlot;
+			LocalSlot stateMachine = (LocalSlot)Definition;
 			CallbackHandle builderField = _builderField.GetFieldHandle();
 			if (GetGenericParameters().Count > 0)
 			{

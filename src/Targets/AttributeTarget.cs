@@ -52,14 +52,26 @@ namespace Targets
         /// </summary>
         public bool Resolve(Visitation.EmitContext context, Generated.Emit.IMethodData owner)
         {
+            // In a struct's constructor `this` is a variable that must be assigned before it is
+            // used, so the body keeps it with its definite-assignment entry.
+            if (thisVariable == null && context.HasAll(Data.Options.OptionSet.OptionFlags.ConstructorScope) && context.GetDocumentRange() != null && context.GetDocumentRange().IsValueType())
+            {
+                thisVariable = BindingNodes.BindingNode.Create(context.GetDocumentRange(), this, Key, true);
+                thisVariable.PrepareAnalysis(context);
+            }
             return CanApply(context);
         }
 
         /// <summary>
-        /// Writes the body's IL.
+        /// Writes the body's IL; a body that runs in a state machine first creates the state
+        /// machine's instance, which its code reaches through the target's Definition.
         /// </summary>
         public void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
+            if (GetTarget() != null && GetTarget().Definition == null)
+            {
+                GetTarget().EmitInstantiation(writer, this);
+            }
             Generate(writer);
         }
 
