@@ -47,30 +47,26 @@ namespace Targets
         }
 
         /// <summary>
-        /// Resolves the body's statements for the member being compiled.
+        /// Resolves the body's statements for the member being compiled. The body of a struct's
+        /// instance constructor first gets its `this` variable, which must be assigned before it
+        /// is read.
         /// </summary>
         public bool Resolve(Visitation.EmitContext context, Generated.Emit.IMethodData owner)
         {
-            // In a struct's constructor `this` is a variable that must be assigned before it is
-            // used, so the body keeps it with its definite-assignment entry.
-            if (thisVariable == null && context.HasAll(Data.Options.OptionSet.OptionFlags.ConstructorScope) && context.GetDocumentRange() != null && context.GetDocumentRange().IsValueType())
+            AttributeModel.BindingOptions constructor = compilation as AttributeModel.BindingOptions;
+            if (thisVariable == null && constructor != null && !constructor.IsStatic() && constructor.J2qWb4f34A.Parent != null && constructor.J2qWb4f34A.Parent.IsStruct())
             {
-                thisVariable = BindingNodes.BindingNode.Create(context.GetDocumentRange(), this, Key, true);
+                thisVariable = BindingNodes.BindingNode.Create(constructor.J2qWb4f34A.Parent, this, constructor.GetLocation(), true);
                 thisVariable.PrepareAnalysis(context);
             }
             return CanApply(context);
         }
 
         /// <summary>
-        /// Writes the body's IL; a body that runs in a state machine first creates the state
-        /// machine's instance, which its code reaches through the target's Definition.
+        /// Writes the body's IL.
         /// </summary>
         public void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
-            if (GetTarget() != null && GetTarget().Definition == null)
-            {
-                GetTarget().EmitInstantiation(writer, this);
-            }
             Generate(writer);
         }
 

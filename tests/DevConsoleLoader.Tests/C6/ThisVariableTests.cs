@@ -1,5 +1,5 @@
-// The `this` of a struct's constructor: the body keeps it as a variable when it is resolved under
-// the constructor scope, and a `this` reference read before it is assigned is reported (188).
+// The `this` of a struct's instance constructor: the body keeps it as a variable when it is
+// resolved, and a `this` reference read before it is assigned is reported (188).
 using System;
 using System.Collections.Generic;
 using Context;
@@ -39,12 +39,9 @@ namespace DevConsoleLoader.Tests.C6
         {
             Listener listener = new Listener();
             StructDeclaration declaration = new StructDeclaration(new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener)));
-            Targets.AttributeTarget body = new Targets.AttributeTarget(declaration, Signatures.MethodSignature.Empty, SourceLocation.Null, 0);
-            Visitation.EmitContext context = new Visitation.EmitContext(declaration, body, null);
-            using (context.Set(OptionSet.OptionFlags.ConstructorScope))
-            {
-                Assert.True(body.Resolve(context, null));
-            }
+            AttributeModel.BindingOptions constructor = new AttributeModel.BindingOptions(declaration, AttributeModel.BindingOptions.bBN4VDSnwgN, ModifierFlags.ModifierFlags.PUBLIC, null, Signatures.MethodSignature.Empty, SourceLocation.Null);
+            Targets.AttributeTarget body = new Targets.AttributeTarget(constructor, Signatures.MethodSignature.Empty, SourceLocation.Null, 0);
+            Assert.True(body.Resolve(new Visitation.EmitContext(declaration, body, null), null));
             Assert.Same(declaration.Parent, body.GetParent().Type);
 
             OptionSet options = new OptionSet(declaration);
