@@ -412,7 +412,8 @@ namespace Loading
             stage.h6S4KXpChm4 = stage.ReleaseType;
             // The types binary operators are promoted to and bound with: the operand types of the
             // predefined operators from the narrowest to the widest (bool last, for its logical
-            // operators), and the predefined equality operators, each yielding bool.
+            // operators), and the predefined equality operators, each yielding bool. Decimal is
+            // not among them: its operators are methods of the type, not instructions.
             stage.StageNodeD = stage.Int32;
             stage.StageNodeE = stage.UInt;
             stage.StageNodeF = stage.Long;
@@ -421,7 +422,7 @@ namespace Loading
             stage.StageNodeI = stage.Double;
             stage.StageNodeL = stage.Decimal;
             stage.StageNodeM = stage.Boolean;
-            stage.StageElementsA = new TypeInfo[] { stage.Int32, stage.UInt, stage.Long, stage.ULong, stage.Float, stage.Double, stage.Decimal, stage.Boolean };
+            stage.StageElementsA = new TypeInfo[] { stage.Int32, stage.UInt, stage.Long, stage.ULong, stage.Float, stage.Double, stage.Boolean };
             stage.UserDefinedOperators = new ExpressionRewriting.BinaryExpression.MemberEntry[stage.StageElementsA.Length];
             for (int i = 0; i < stage.StageElementsA.Length; i++)
             {
