@@ -63,7 +63,7 @@ namespace Accessors
         /// </summary>
         public override string Caption()
         {
-            return "property";
+            return Member.Kind.ToString();
         }
 
         /// <summary>
