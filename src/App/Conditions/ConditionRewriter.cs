@@ -1,7 +1,7 @@
 /*
  * Builds a while loop statement whose condition is tested before each pass. Matches resolves the
  * condition. A ValueNode condition sets neverRuns when IsExactType is true, and runsForever
- * otherwise. EmitInstructions then emits just the condition, a top-tested endless loop, or a loop
+ * otherwise. EmitInstructions then marks just the constant condition, a top-tested endless loop, or a loop
  * that jumps down to a bottom test. During analysis, Collect stores the assignment vector at each
  * break, and IsReachable merges those vectors into the state after the loop.
  */
@@ -51,8 +51,8 @@ namespace App.Conditions
 		{
 			if (this.neverRuns)
 			{
-				// neverRuns emits only the condition and no body or labels.
-				this.Handler.Emit(a);
+				// neverRuns marks only the constant condition's place and emits no body or labels.
+				this.Handler.UUZa6r7sQ6w(a);
 				return;
 			}
 			Label label = a.ContinueLabel;
@@ -67,7 +67,8 @@ namespace App.Conditions
 				{
 					a.Emit(OpCodes.Nop);
 				}
-				this.Handler.Emit(a);
+				// A constant condition leaves no value: only its place is marked.
+				this.Handler.UUZa6r7sQ6w(a);
 				this.GetBody().Generate(a);
 				a.Emit(OpCodes.Br, a.ContinueLabel);
 			}

@@ -54,9 +54,9 @@ namespace App.Rewriting
 			if (valueNode != null)
 			{
 				bool flag = !valueNode.IsExactType();
-				this.Handler.Emit(a);
-				// When IsExactType is false, the condition value is emitted and then an
-				// unconditional branch to the top follows.
+				this.Handler.UUZa6r7sQ6w(a);
+				// When IsExactType is false, the condition's place is marked (a constant leaves
+				// no value) and then an unconditional branch to the top follows.
 				if (flag)
 				{
 					a.Emit(OpCodes.Br, label);

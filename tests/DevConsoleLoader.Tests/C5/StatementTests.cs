@@ -1,6 +1,7 @@
 // Loops: a for loop summing 1..n and foreach loops over an array and over an enumerable, built
 // through the compiler's statement classes, checked, emitted into a DynamicMethod and run; the
-// break statement, which finds the loop that encloses it and is reported (139) outside one; and a
+// break statement, which finds the loop that encloses it (a for and a while loop that only it
+// ends) and is reported (139) outside one; and a
 // compound assignment, whose target's index is evaluated once.
 using System;
 using System.Collections.Generic;
@@ -190,6 +191,10 @@ namespace DevConsoleLoader.Tests.C5
             ForStatements.ForStatement loop = new ForStatements.ForStatement(SourceLocation.Null);
             loop.SetBody(new Statements.CompositeStatement(Assign(sum, new Op(intType, Read(sum), Int(1), OpCodes.Add)), new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null)));
             Assert.Equal(1, Compile<int>(sum, loop)(0));
+            // while (true) { sum = sum + 1; break; }
+            sum = Local("sum", intType);
+            CodeNode body = new Statements.CompositeStatement(Assign(sum, new Op(intType, Read(sum), Int(1), OpCodes.Add)), new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null));
+            Assert.Equal(1, Compile<int>(sum, new App.Conditions.ConditionRewriter(new CallTargets.CallTarget(new KOZgCNjBL8i7Q9LD7BG.BoolNodeBase(module.GetStage().Boolean, true, SourceLocation.Null)), body, SourceLocation.Null))(0));
 
             Assert.False(new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null).CanApply(context));
             Assert.Equal(new[] { 139 }, listener.Codes.ToArray());
