@@ -5,8 +5,10 @@
  * conversion steps used by EmitConversion. They are built from the implicit numeric
  * (BuildConversion), explicit numeric (BuildExpression), reference (CompareCore, MatchType) and
  * general (ResolveCore) rules in the other parts, and the implicit boxing rules here
- * (FindUserConversion). The user-defined conversion of an explicit cast (TryEmitUserDefinedConversion)
- * looks up no conversion operators, so it finds nothing.
+ * (FindUserConversion). The explicit enumeration conversions go through the numeric ones between
+ * the underlying types (TryEmitEnumConversion), and the user-defined conversion of an explicit
+ * cast calls the conversion operator that the source or the target type declares
+ * (TryEmitUserDefinedConversion).
  */
 using System;
 using ArrayTypeProxies;
@@ -243,7 +245,50 @@ namespace BindingSupport
             TypeInfo sourceType = ((Expression2)expression).Type;
             if (sourceType.TypeCode() == FieldDescriptor.FieldTypeCode.Null)
                 return null;
-            return CompareCore(expression, sourceType, targetType);
+            return TryEmitEnumConversion(options, expression, sourceType, (TypeInfo)targetType, location) ?? CompareCore(expression, sourceType, targetType);
+        }
+
+        /// <summary>
+        /// An explicit enumeration conversion: between an enum and a numeric type or another
+        /// enum. An enum's value is a value of its underlying type, so the conversion is the
+        /// numeric one between the underlying types, and only the static types change around it.
+        /// </summary>
+        private static Expression2 TryEmitEnumConversion(object options, object expression, TypeInfo sourceType, TypeInfo targetType, SourceLocation location)
+        {
+            if (!sourceType.IsEnum() && !targetType.IsEnum())
+                return null;
+            TypeInfo sourceValue = sourceType.IsEnum() ? GetEnumUnderlyingType((Data.Options.OptionSet)options, sourceType) : sourceType;
+            TypeInfo targetValue = targetType.IsEnum() ? GetEnumUnderlyingType((Data.Options.OptionSet)options, targetType) : targetType;
+            if (sourceValue == null || targetValue == null || !sourceValue.IsNumeric() || !targetValue.IsNumeric())
+                return null;
+            Expression2 value = sourceType.IsEnum() ? BindingFactory.Create(expression, sourceValue) : (Expression2)expression;
+            Expression2 converted = sourceValue == targetValue ? value : TryEmitStandardConversion(options, value, targetValue, location);
+            if (converted == null)
+                return null;
+            return targetType.IsEnum() ? BindingFactory.Create(converted, targetType) : converted;
+        }
+
+        /// <summary>
+        /// The predefined integral type that holds an enum's values; null when the enum has no
+        /// run-time type to read it from.
+        /// </summary>
+        internal static TypeInfo GetEnumUnderlyingType(Data.Options.OptionSet options, TypeInfo enumType)
+        {
+            Type runtime = enumType.TypeFromHandle();
+            if (runtime == null || !runtime.IsEnum)
+                return null;
+            Pipeline.Stages.PipelineStage stage = options.GetSelection();
+            switch (Type.GetTypeCode(runtime.GetEnumUnderlyingType()))
+            {
+                case TypeCode.SByte: return stage.SByte;
+                case TypeCode.Byte: return stage.Byte;
+                case TypeCode.Int16: return stage.Short;
+                case TypeCode.UInt16: return stage.UShort;
+                case TypeCode.UInt32: return stage.UInt;
+                case TypeCode.Int64: return stage.Long;
+                case TypeCode.UInt64: return stage.ULong;
+                default: return stage.Int32;
+            }
         }
 
         /// <summary>
@@ -259,11 +304,46 @@ namespace BindingSupport
         }
 
         /// <summary>
-        /// A user-defined explicit conversion; none is looked up, so there is none.
+        /// A user-defined explicit conversion: a conversion operator (op_Explicit or op_Implicit)
+        /// of the source or the target type whose parameter the source converts to and whose
+        /// result converts to the target, each by a standard conversion; one that takes the
+        /// source type and gives the target type exactly is preferred. The operator is called with
+        /// the source, and its result converted to the target. Null when there is none.
         /// </summary>
         private static Expression2 TryEmitUserDefinedConversion(object options, object expression, object targetType, SourceLocation location)
         {
-            return null;
+            Expression2 source = (Expression2)expression;
+            TypeInfo target = (TypeInfo)targetType;
+            Metadata2.AttributeBuilderSource best = null;
+            foreach (TypeInfo owner in new TypeInfo[] { source.Type, target })
+            {
+                foreach (string name in new string[] { "op_Explicit", "op_Implicit" })
+                {
+                    System.Collections.Generic.IList<Storage2.ArrayNode> members = O1ijN5Tl4jIwuC7wf63.BindingContext.rhx4luc0fgd(owner, name, false);
+                    if (members == null)
+                        continue;
+                    foreach (Storage2.ArrayNode member in members)
+                    {
+                        Metadata2.AttributeBuilderSource method = member as Metadata2.AttributeBuilderSource;
+                        if (method == null || method.GetParameters() == null || method.GetParameters().Count() != 1)
+                            continue;
+                        TypeInfo parameter = method.GetParameters().GetTypes()[0];
+                        TypeInfo result = method.GetReturnType();
+                        if (!IsImplicitlyConvertible(source.Type, parameter) || !IsImplicitlyConvertible(result, target) && TryEmitStandardConversion(options, BindingFactory.Create(source, result), target, location) == null)
+                            continue;
+                        if (best == null || parameter == source.Type && result == target)
+                            best = method;
+                    }
+                }
+            }
+            if (best == null)
+                return null;
+            Compilation.NodeList arguments = new Compilation.NodeList(1);
+            arguments.Add(new Ast.ListItem(source));
+            Expression2 call = new Bindings.BindingNode(new Expressions2.ExpressionNode(best, best.GetOwner(), location), arguments).Resolve((Data.Options.OptionSet)options);
+            if (call == null || call.Type == target)
+                return call;
+            return TryEmitStandardConversion(options, call, target, location);
         }
     }
 }

@@ -179,33 +179,11 @@ namespace UnaryNodes
             object value = constant.GetValue();
             if (type.IsEnum())
             {
-                TypeInfo underlying = UnderlyingType(options, type);
+                TypeInfo underlying = BindingSupport.ExpressionBuilder.GetEnumUnderlyingType(options, type);
                 ValueNode inner = underlying == null ? null : ValueNode.CreateNodeFromValue(underlying, Compute(System.Convert.ChangeType(value, underlying.TypeFromHandle()), underlying.TypeCode()), location);
                 return inner == null ? null : new qxRBtpW89jxRHqw9ots.CompositeNode(inner, type);
             }
             return ValueNode.CreateNodeFromValue(type, Compute(value, type.TypeCode()), location);
-        }
-
-        // The predefined integral type of an enum's values.
-        private static TypeInfo UnderlyingType(OptionSet options, TypeInfo enumType)
-        {
-            System.Type runtime = enumType.TypeFromHandle();
-            if (runtime == null || !runtime.IsEnum)
-            {
-                return null;
-            }
-            Pipeline.Stages.PipelineStage stage = options.GetSelection();
-            switch (System.Type.GetTypeCode(System.Enum.GetUnderlyingType(runtime)))
-            {
-                case System.TypeCode.SByte: return stage.SByte;
-                case System.TypeCode.Byte: return stage.Byte;
-                case System.TypeCode.Int16: return stage.Short;
-                case System.TypeCode.UInt16: return stage.UShort;
-                case System.TypeCode.UInt32: return stage.UInt;
-                case System.TypeCode.Int64: return stage.Long;
-                case System.TypeCode.UInt64: return stage.ULong;
-                default: return stage.Int32;
-            }
         }
 
         private object Compute(object value, Code code)

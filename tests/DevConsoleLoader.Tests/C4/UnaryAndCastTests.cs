@@ -21,11 +21,13 @@ namespace DevConsoleLoader.Tests.C4
         readonly Listener listener = new Listener();
         readonly OptionSet options;
         readonly Pipeline.Stages.PipelineStage stage;
+        readonly AssemblyResolution.AssemblyResolver resolver;
 
         public UnaryAndCastTests()
         {
             Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
-            new AssemblyResolution.AssemblyResolver(module, new[] { typeof(UnaryAndCastTests).Assembly.Location }).RegisterReferences(module);
+            resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(UnaryAndCastTests).Assembly.Location });
+            resolver.RegisterReferences(module);
             options = new OptionSet(module);
             stage = module.GetStage();
         }
@@ -103,6 +105,29 @@ namespace DevConsoleLoader.Tests.C4
             Assert.Equal(3, Compile<double, int>(truncate)(3.7));
             Expression2 box = new CallResolver(new Argument(stage.Object), new Argument(stage.Int32), SourceLocation.Null).Resolve(options);
             Assert.Equal(5, Compile<int, object>(box)(5));
+        }
+
+        public struct Meters
+        {
+            public int Value;
+
+            public static explicit operator int(Meters meters)
+            {
+                return meters.Value;
+            }
+        }
+
+        [Fact]
+        public void EnumAndUserDefinedConversionsAreEmittedAndRun()
+        {
+            TypeInfo day = resolver.GetLoader().GxG44xrI9t0(typeof(DayOfWeek));
+            Expression2 toEnum = new CallResolver(new Argument(day), new Argument(stage.Long), SourceLocation.Null).Resolve(options);
+            Assert.Same(day, toEnum.Type);
+            Assert.Equal(DayOfWeek.Wednesday, Compile<long, DayOfWeek>(toEnum)(3L));
+            Assert.Equal(5, Compile<DayOfWeek, byte>(new CallResolver(new Argument(stage.Byte), new Argument(day), SourceLocation.Null).Resolve(options))(DayOfWeek.Friday));
+            // (long)meters calls the operator that gives an int, then widens it.
+            Expression2 toLong = new CallResolver(new Argument(stage.Long), new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(Meters))), SourceLocation.Null).Resolve(options);
+            Assert.Equal(42L, Compile<Meters, long>(toLong)(new Meters { Value = 42 }));
         }
 
         [Fact]
