@@ -37,8 +37,13 @@ public class TypeWrapperFactory
                     result.methods.Add(method);
                 }
             }
+            System.Type runtimeType = childType.GetSystemType();
+            if (runtimeType != null && !(runtimeType is System.Reflection.Emit.TypeBuilder) && !runtimeType.ContainsGenericParameters && runtimeType.GetType().Namespace != typeof(System.Reflection.Emit.TypeBuilder).Namespace)
+            {
+                result.runtimeMethods.AddRange(runtimeType.GetMethods());
+            }
         }
-        return result.methods.Count == 0 ? null : result;
+        return result.methods.Count == 0 && result.runtimeMethods.Count == 0 ? null : result;
     }
 
     /// <summary>
@@ -87,6 +92,60 @@ public class TypeWrapperFactory
         if (found != null && !implemented.Contains(found))
         {
             implemented.Add(found);
+        }
+        return found;
+    }
+    /// <summary>
+    /// The methods of the listed interfaces that are run-time types (imported ones, whose member
+    /// table lists no methods), for the methods the compiler declares for itself; and those of
+    /// them implemented so far.
+    /// </summary>
+    private readonly List<System.Reflection.MethodInfo> runtimeMethods = new List<System.Reflection.MethodInfo>();
+    private readonly List<System.Reflection.MethodInfo> runtimeImplemented = new List<System.Reflection.MethodInfo>();
+
+    /// <summary>
+    /// The interface method a method the compiler declares for itself (the members of an
+    /// iterator class) implements, recorded as implemented: the method of that name with the same
+    /// return and parameter types, of interfaceType when it is given; where the name (a
+    /// string-table name) finds none, the first such method not yet implemented.
+    /// </summary>
+    public System.Reflection.MethodInfo ImplementGenerated(string name, TypeInfo interfaceType, System.Type returnType, System.Type[] parameterTypes)
+    {
+        System.Type face = interfaceType == null ? null : interfaceType.GetSystemType();
+        System.Reflection.MethodInfo found = null;
+        foreach (System.Reflection.MethodInfo candidate in runtimeMethods)
+        {
+            if (face != null && candidate.DeclaringType != face)
+            {
+                continue;
+            }
+            if (candidate.ReturnType != returnType)
+            {
+                continue;
+            }
+            System.Reflection.ParameterInfo[] parameters = candidate.GetParameters();
+            bool same = parameters.Length == parameterTypes.Length;
+            for (int i = 0; same && i < parameters.Length; i++)
+            {
+                same = parameters[i].ParameterType == parameterTypes[i];
+            }
+            if (!same)
+            {
+                continue;
+            }
+            if (candidate.Name == name)
+            {
+                found = candidate;
+                break;
+            }
+            if (found == null && !runtimeImplemented.Contains(candidate))
+            {
+                found = candidate;
+            }
+        }
+        if (found != null && !runtimeImplemented.Contains(found))
+        {
+            runtimeImplemented.Add(found);
         }
         return found;
     }

@@ -323,7 +323,13 @@ namespace HrPCc1TyuJdlOR1vNAA
                 clrTypes[i] = parameterTypes[i].GetSystemType();
             }
 
+            MethodInfo implemented = FindImplementedMember(clrTypes);
             builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
+            // The method is mapped to the interface method it implements, whatever the two names.
+            if (implemented != null)
+            {
+                J2qWb4f34A.Builder.DefineMethodOverride(builder, implemented);
+            }
             spec.SetInfo(builder);
             spec.SetElementType(LihWrgMHvn);
             spec.SetDeclaringType(J2qWb4f34A.Parent);
@@ -346,6 +352,49 @@ namespace HrPCc1TyuJdlOR1vNAA
         public Metadata2.AttributeBuilderSource erJagXtyxlC()
         {
             return spec;
+        }
+            /// <summary>
+        /// The interface an explicit implementation names (I of I.M; for an accessor, its
+        /// property's); null for other members.
+        /// </summary>
+        public Syntax.ExpressionNode explicitInterface;
+
+        /// <summary>
+        /// For a method the compiler declares for itself (COMPILER_GENERATED) in a type with
+        /// interface methods to implement: the interface method it implements, recorded as
+        /// implemented, with the attributes an implementation takes (as Generated.Emit.MethodEmitter
+        /// sets them); null when it implements none.
+        /// </summary>
+        protected MethodInfo FindImplementedMember(System.Type[] parameterTypes)
+        {
+            TypeWrapperFactory pending = J2qWb4f34A.GetPendingImplementations();
+            if (pending == null || (modifiers & ModifierFlags.ModifierFlags.COMPILER_GENERATED) == 0 || (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0)
+            {
+                return null;
+            }
+            if (explicitInterface == null && memberName != null)
+            {
+                explicitInterface = memberName.ExplicitInterface;
+            }
+            if (explicitInterface != null && InterfaceType == null)
+            {
+                InterfaceType = explicitInterface.Resolve(J2qWb4f34A, false);
+            }
+            MethodInfo implemented = pending.ImplementGenerated(GetName(), InterfaceType, zceao9qtbu6().GetSystemType(), parameterTypes);
+            if (implemented == null)
+            {
+                return null;
+            }
+            if ((modifiers & ModifierFlags.ModifierFlags.OVERRIDE) == 0)
+            {
+                uyaW3PZh3w |= MethodAttributes.NewSlot;
+            }
+            uyaW3PZh3w |= MethodAttributes.Virtual | MethodAttributes.HideBySig;
+            if ((modifiers & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.VIRTUAL | ModifierFlags.ModifierFlags.OVERRIDE)) == 0)
+            {
+                uyaW3PZh3w |= MethodAttributes.Final;
+            }
+            return implemented;
         }
     }
 }

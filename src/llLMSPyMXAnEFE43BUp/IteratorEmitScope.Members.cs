@@ -25,6 +25,8 @@ namespace llLMSPyMXAnEFE43BUp
             name = "<" + owner.Method.GetName() + ">" + (count++).ToString(System.Globalization.CultureInfo.InvariantCulture);
             modifiers = ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.COMPILER_GENERATED;
             ownerMethod = owner.Method as FJWQYbT1qJ2ZAB99GZ8.MethodBody;
+            // A class: it gathers the interface methods it has to implement.
+            Kind = deAGXGyztDnnCg6w7SE.TypeKind.Class;
         }
 
         /// <summary>

@@ -73,6 +73,12 @@ namespace Emit.Generated
 			}
 			if (interfaces != null)
 			{
+				// A kind that makes its base list itself keeps it as the base types, where the
+				// interface methods to implement are gathered from.
+				if (ChildTypes == null)
+				{
+					ChildTypes = interfaces;
+				}
 				foreach (TypeInfo face in interfaces)
 				{
 					if (face != null && face.IsInterface())

@@ -107,5 +107,21 @@ namespace DevConsoleLoader.Tests.C5
             Assert.Empty(listener.Codes);
             storey.CloseContainer();
         }
+    
+        [Fact]
+        public void Probe()
+        {
+            Scopes.EmitScope storey = MakeIterator(typeof(IEnumerator<string>)).Storey;
+            storey.CreateContainer(moduleBuilder);
+            storey.DefineContainer();
+            Assert.True(storey.Define());
+            storey.Emit();
+            Assert.Empty(listener.Codes);
+            storey.CloseContainer();
+            holder.CloseContainer();
+            Type type = storey.Builder.CreateType();
+            throw new Exception(""+ ((Emit.Generated.ProxyTypeBase)storey).Kind + " " + string.Join(",", ((Emit.Generated.ProxyTypeBase)storey).ChildTypes.Select(c => c.IsInterface() + ":" + (c.GetMembers() == null ? "null" : string.Join("/", c.GetMembers().Select(x => x.GetType().Name))))) + " " + string.Join("; ", storey.GetMembers().Select(m => m is eWJoTp1RSBidqJiUew5.IdentifierNode p ? p.Get : m).OfType<HrPCc1TyuJdlOR1vNAA.DescriptorBase>().Select(m => m.rFA4wTAJSrr().Name + " " + m.rFA4wTAJSrr().Attributes)));
+            object it = Activator.CreateInstance(type, true);
+        }
     }
 }
