@@ -45,7 +45,16 @@ namespace AttributeModel
 
         public override void opPaoHAa3kZ()
         {
-            if (X2C4wJpbE90 == null)
+            // The default constructor a class makes for itself runs its base class's parameterless
+            // constructor; other constructors without a body (a delegate's) are the runtime's.
+            if (X2C4wJpbE90 == null && J2qWb4f34A.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !IsStatic() && J2qWb4f34A.Owner != null)
+            {
+                ILGenerator generator = Qt04VdaBpyx.GetILGenerator();
+                generator.Emit(OpCodes.Ldarg_0);
+                generator.Emit(OpCodes.Call, J2qWb4f34A.Owner.GetSystemType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null));
+                generator.Emit(OpCodes.Ret);
+            }
+            else if (X2C4wJpbE90 == null)
             {
                 Qt04VdaBpyx.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }

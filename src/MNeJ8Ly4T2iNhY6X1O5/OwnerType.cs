@@ -121,6 +121,86 @@ namespace MNeJ8Ly4T2iNhY6X1O5
         }
 
         /// <summary>
+        /// Where MoveNext resumes, by state: 0 at the start of the body, then one place after each
+        /// yield return, in the order they are written; filled while MoveNext is written.
+        /// </summary>
+        public System.Collections.Generic.List<Label> ResumePoints;
+
+        /// <summary>
+        /// The place in MoveNext where the state is read and control goes to its resume point.
+        /// </summary>
+        private Label dispatch;
+
+        /// <summary>
+        /// The start of MoveNext: control goes to the dispatch written at its end, and the body
+        /// starts at resume point 0.
+        /// </summary>
+        public void EmitResumeStart(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            writer.sxKFAu1xoA = this;
+            ResumePoints = new System.Collections.Generic.List<Label>();
+            dispatch = writer.DefineLabel();
+            writer.Emit(OpCodes.Br, dispatch);
+            AddResumePoint(writer);
+        }
+
+        /// <summary>
+        /// Marks the next resume point here and returns its state.
+        /// </summary>
+        public int AddResumePoint(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            Label resume = writer.DefineLabel();
+            writer.oS7WuI0jvh(resume);
+            ResumePoints.Add(resume);
+            return ResumePoints.Count - 1;
+        }
+
+        /// <summary>
+        /// yield return: the value becomes Current, the state the next resume point, and MoveNext
+        /// answers true; it goes on there when called again.
+        /// </summary>
+        public void EmitYieldReturn(DQt3pIdq8jZQtE08W4t.ILWriter writer, Trees2.Expression2 value)
+        {
+            writer.W8fWkdmrPt();
+            value.Emit(writer);
+            writer.NQlW8PKqL2(OpCodes.Stfld, Storey.ReadAccessor().LuJkl1YVWf());
+            writer.W8fWkdmrPt();
+            writer.lsMWEnLGYY(ResumePoints.Count);
+            writer.NQlW8PKqL2(OpCodes.Stfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.lsMWEnLGYY(1);
+            writer.Emit(OpCodes.Ret);
+            AddResumePoint(writer);
+        }
+
+        /// <summary>
+        /// yield break, and the end of the body: MoveNext answers false (the state is already
+        /// -1, the finished state).
+        /// </summary>
+        public static void EmitYieldBreak(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            writer.lsMWEnLGYY(0);
+            writer.Emit(OpCodes.Ret);
+        }
+
+        /// <summary>
+        /// The end of MoveNext: the body's end answers false; the dispatch reads the state, sets
+        /// the finished state (-1) for the run, and goes to the state's resume point, or answers
+        /// false for any other state.
+        /// </summary>
+        public void EmitResumeEnd(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            EmitYieldBreak(writer);
+            writer.oS7WuI0jvh(dispatch);
+            writer.W8fWkdmrPt();
+            writer.NQlW8PKqL2(OpCodes.Ldfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.W8fWkdmrPt();
+            writer.lsMWEnLGYY(-1);
+            writer.NQlW8PKqL2(OpCodes.Stfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.EmitSwitch(OpCodes.Switch, ResumePoints.ToArray());
+            EmitYieldBreak(writer);
+        }
+
+        /// <summary>
         /// The Dispose body: marks the iterator as disposing and moves it to its finished state
         /// (-1), so that no later MoveNext resumes it.
         /// </summary>

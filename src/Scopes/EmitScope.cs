@@ -216,7 +216,25 @@ namespace Scopes
             {
                 Definition = new App.Symbols.BoundSymbol(GetLocation());
             }
+            // The instance is made with new and no arguments: the class gets its default
+            // constructor, and a state machine its resume method.
+            if (generatedConstructor == null)
+            {
+                generatedConstructor = DefineDefaultConstructor(false);
+                if (KeepsState())
+                {
+                    AddResumeMethod();
+                }
+            }
             return base.CanEmitMembers();
+        }
+
+        /// <summary>
+        /// Adds the method that runs a state machine's body up to its next resume point; a state
+        /// machine kind overrides it.
+        /// </summary>
+        protected virtual void AddResumeMethod()
+        {
         }
 
         /// <summary>

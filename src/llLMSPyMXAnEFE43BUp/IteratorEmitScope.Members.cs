@@ -97,6 +97,82 @@ namespace llLMSPyMXAnEFE43BUp
             }
         }
 
+        /// <summary>
+        /// MoveNext: the iterator method's body between the resume start and end that the
+        /// iterator writes.
+        /// </summary>
+        protected override void AddResumeMethod()
+        {
+            new ResumeBuilder(this);
+        }
+
+        /// <summary>
+        /// The public MoveNext method of the iterator class, answering whether an item was
+        /// yielded; it adds itself to the class's members.
+        /// </summary>
+        private sealed class ResumeBuilder : StateMachineRewriting.StateMachineEmitter
+        {
+            public ResumeBuilder(IteratorEmitScope host)
+                : base(host, null, new Rewriting.PassthroughNode(host.WQja61UN5vD().G7lnXCPPq9().TkN4K4He9Ca, host.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions(nameof(System.Collections.IEnumerator.MoveNext), host.irVa6s446EH()), (App.Tree.LayoutNode.NodeFlags)0)
+            {
+                host.YcEePfJ7lW().Add((MemberModel.CacheBackend)this);
+                X2C4wJpbE90.AppendChild(new ResumeEdge(host.owner, true, host.irVa6s446EH()));
+                if (host.owner.Method.X2C4wJpbE90 != null)
+                {
+                    X2C4wJpbE90.AppendChild(host.owner.Method.X2C4wJpbE90);
+                }
+                X2C4wJpbE90.AppendChild(new ResumeEdge(host.owner, false, host.irVa6s446EH()));
+            }
+        }
+
+        /// <summary>
+        /// The start (dispatch jump, resume point 0) or the end (answer false, the dispatch) of
+        /// MoveNext.
+        /// </summary>
+        private sealed class ResumeEdge : CodeModel.CodeNode
+        {
+            private readonly MNeJ8Ly4T2iNhY6X1O5.OwnerType owner;
+            private readonly bool start;
+
+            public ResumeEdge(MNeJ8Ly4T2iNhY6X1O5.OwnerType owner, bool start, Context.SourceLocation location)
+            {
+                this.owner = owner;
+                this.start = start;
+                Target = location;
+            }
+
+            protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, CodeModel.CodeNode node)
+            {
+                // Cloning is not supported for this generated body either.
+                throw new System.NotSupportedException();
+            }
+
+            public override bool CanApply(Visitation.EmitContext context)
+            {
+                return true;
+            }
+
+            /// <summary>
+            /// Control goes on after the start; the end returns.
+            /// </summary>
+            protected override bool TryMatch(Visitation2.CanHandleContext context)
+            {
+                return !start;
+            }
+
+            protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+            {
+                if (start)
+                {
+                    owner.EmitResumeStart(writer);
+                }
+                else
+                {
+                    owner.EmitResumeEnd(writer);
+                }
+            }
+        }
+
         private partial class FieldReader
         {
             public FieldReader(FJWQYbT1qJ2ZAB99GZ8.MethodBody method, Context.SourceLocation location)

@@ -119,6 +119,11 @@ namespace Emit.Generated
 				{
 					method.opPaoHAa3kZ();
 				}
+				AttributeModel.BindingOptions constructor = member as AttributeModel.BindingOptions;
+				if (constructor != null && constructor.Qt04VdaBpyx != null)
+				{
+					constructor.opPaoHAa3kZ();
+				}
 				// A property's accessor is written with the methods.
 				MO1Eqt18IbyG4pjBDkK.CodeLengthSet property = member as MO1Eqt18IbyG4pjBDkK.CodeLengthSet;
 				if (property != null && property.Get != null && property.Get.rFA4wTAJSrr() != null)

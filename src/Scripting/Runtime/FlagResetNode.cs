@@ -1,7 +1,7 @@
 /*
  * The parser's statement that ends an iterator (yield break), at the place it was written.
- * Its checking and emission are not written yet (no file of the first commit holds them): they stop
- * with NotSupportedException where they are met, as the other statement kinds without them do.
+ * It is checked and written inside the MoveNext of the iterator class (OwnerType writes the
+ * lowering: the state, the resume points and MoveNext's answer).
  */
 using CodeModel;
 using DQt3pIdq8jZQtE08W4t;
@@ -17,14 +17,17 @@ namespace Scripting.Runtime
             Target = location;
         }
 
+        /// <summary>
+        /// Control does not go on after it.
+        /// </summary>
         protected override bool TryMatch(CanHandleContext matchContext)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            return true;
         }
 
         protected override void EmitBody(ILWriter writer)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            MNeJ8Ly4T2iNhY6X1O5.OwnerType.EmitYieldBreak(writer);
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)

@@ -1,7 +1,7 @@
 /*
  * The parser's statement for a value handed out by an iterator (yield return): the value and the place it was written.
- * Its checking and emission are not written yet (no file of the first commit holds them): they stop
- * with NotSupportedException where they are met, as the other statement kinds without them do.
+ * It is checked and written inside the MoveNext of the iterator class (OwnerType writes the
+ * lowering: the state, the resume points and MoveNext's answer).
  */
 using CodeModel;
 using DQt3pIdq8jZQtE08W4t;
@@ -25,14 +25,36 @@ namespace Scripting.Runtime
             return operand;
         }
 
+        /// <summary>
+        /// The value, resolved in the iterator's MoveNext and converted to the type it yields.
+        /// </summary>
+        public override bool CanApply(Visitation.EmitContext emitContext)
+        {
+            operand = operand.Resolve(emitContext);
+            if (operand == null)
+            {
+                return false;
+            }
+            HrPCc1TyuJdlOR1vNAA.DescriptorBase method = emitContext.Inner as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
+            llLMSPyMXAnEFE43BUp.IteratorEmitScope iterator = method == null ? null : method.J2qWb4f34A as llLMSPyMXAnEFE43BUp.IteratorEmitScope;
+            if (iterator != null && !ReferenceEquals(operand.Type, iterator.owner.bPH4doFKo9v))
+            {
+                operand = BindingSupport.ExpressionBuilder.Convert(emitContext, operand, iterator.owner.bPH4doFKo9v, Target);
+            }
+            return operand != null;
+        }
+
+        /// <summary>
+        /// Control goes on after it (when MoveNext is called again).
+        /// </summary>
         protected override bool TryMatch(CanHandleContext matchContext)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            return false;
         }
 
         protected override void EmitBody(ILWriter writer)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            ((MNeJ8Ly4T2iNhY6X1O5.OwnerType)writer.sxKFAu1xoA).EmitYieldReturn(writer, operand);
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)

@@ -96,9 +96,12 @@ namespace DevConsoleLoader.Tests.C5
             Assert.Equal(new[] { typeof(IEnumerator), typeof(IDisposable), typeof(IEnumerator<string>) }, storey.Builder.GetInterfaces());
             Assert.True(storey.Define());
             // Current value and disposing flag fields; the two Current properties, the generic
-            // one first; Dispose; Reset (no GetEnumerator for an enumerator); the state field.
+            // one first; Dispose; Reset (no GetEnumerator for an enumerator); the state field;
+            // the default constructor and MoveNext.
             List<MemberModel.CacheBackend> members = storey.GetMembers();
-            Assert.Equal(7, members.Count);
+            Assert.Equal(9, members.Count);
+            Assert.IsType<AttributeModel.BindingOptions>(members[7]);
+            Assert.Equal(typeof(bool), ((FJWQYbT1qJ2ZAB99GZ8.MethodBody)members[8]).rFA4wTAJSrr().ReturnType);
             Assert.Equal(new[] { typeof(string), typeof(bool), typeof(int) }, new[] { members[0], members[1], members[6] }.Select(m => ((Checksums.ChecksumCalculator)m).GetFieldInfo().FieldType));
             Assert.Equal(new[] { typeof(string), typeof(object) }, members.GetRange(2, 2).Select(m => ((eWJoTp1RSBidqJiUew5.IdentifierNode)m).Get.rFA4wTAJSrr().ReturnType));
             Assert.Equal(nameof(IDisposable.Dispose), members[4].GetName());
@@ -108,10 +111,19 @@ namespace DevConsoleLoader.Tests.C5
             storey.CloseContainer();
         }
     
+        // An enumerator method's body of two yield returns and a yield break, run through the
+        // iterator class's MoveNext (its type loads: every interface method is mapped).
         [Fact]
-        public void Probe()
+        public void IteratorClassRunsTheBodyToYieldItsItems()
         {
-            Scopes.EmitScope storey = MakeIterator(typeof(IEnumerator<string>)).Storey;
+            Iterator iterator = MakeIterator(typeof(IEnumerator<string>));
+            Targets.AttributeTarget body = iterator.Method.X2C4wJpbE90;
+            Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
+            body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "a", Context.SourceLocation.Null), Context.SourceLocation.Null));
+            body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "b", Context.SourceLocation.Null), Context.SourceLocation.Null));
+            body.AppendChild(new Scripting.Runtime.FlagResetNode(Context.SourceLocation.Null));
+            body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "c", Context.SourceLocation.Null), Context.SourceLocation.Null));
+            Scopes.EmitScope storey = iterator.Storey;
             storey.CreateContainer(moduleBuilder);
             storey.DefineContainer();
             Assert.True(storey.Define());
@@ -119,9 +131,17 @@ namespace DevConsoleLoader.Tests.C5
             Assert.Empty(listener.Codes);
             storey.CloseContainer();
             holder.CloseContainer();
-            Type type = storey.Builder.CreateType();
-            throw new Exception(""+ ((Emit.Generated.ProxyTypeBase)storey).Kind + " " + string.Join(",", ((Emit.Generated.ProxyTypeBase)storey).ChildTypes.Select(c => c.IsInterface() + ":" + (c.GetMembers() == null ? "null" : string.Join("/", c.GetMembers().Select(x => x.GetType().Name))))) + " " + string.Join("; ", storey.GetMembers().Select(m => m is eWJoTp1RSBidqJiUew5.IdentifierNode p ? p.Get : m).OfType<HrPCc1TyuJdlOR1vNAA.DescriptorBase>().Select(m => m.rFA4wTAJSrr().Name + " " + m.rFA4wTAJSrr().Attributes)));
-            object it = Activator.CreateInstance(type, true);
+
+            IEnumerator<string> items = (IEnumerator<string>)Activator.CreateInstance(storey.Builder.CreateType(), true);
+            List<string> yielded = new List<string>();
+            while (items.MoveNext())
+            {
+                yielded.Add(items.Current);
+                Assert.Equal(items.Current, ((IEnumerator)items).Current);
+            }
+            Assert.Equal(new[] { "a", "b" }, yielded);
+            Assert.False(items.MoveNext());
+            Assert.Throws<NotSupportedException>(() => items.Reset());
         }
     }
 }
