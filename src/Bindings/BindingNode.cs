@@ -53,6 +53,10 @@ namespace Bindings
             if (name != null)
             {
                 member = name.Resolve(options, ExpressionFlags.Silent | ExpressionFlags.Standalone);
+                // The name-of operator is bound over the arguments rather than called.
+                IL.Resolution.ConstantResolver nameOf = member as IL.Resolution.ConstantResolver;
+                if (nameOf != null)
+                    return nameOf.Bind(options, cqYQno7o0E);
                 if (member != null)
                     member = member.Resolve(options);
             }
