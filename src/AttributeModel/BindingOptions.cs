@@ -90,6 +90,10 @@ namespace AttributeModel
 
             Qt04VdaBpyx = J2qWb4f34A.Builder.DefineConstructor(uyaW3PZh3w | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
             spec.SetInfo(Qt04VdaBpyx);
+            spec.SetDeclaringType(J2qWb4f34A.Parent);
+            spec.SetModifiers(modifiers);
+            // Lookups of the type's constructors (new) find it in the type's member table.
+            J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(spec);
             return true;
         }
     }

@@ -335,6 +335,8 @@ namespace HrPCc1TyuJdlOR1vNAA
             spec.SetDeclaringType(J2qWb4f34A.Parent);
             spec.SetArity(genericArguments == null ? 0 : genericArguments.Count);
             spec.SetModifiers(modifiers);
+            // Calls of the method find it in its type's member table.
+            J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(spec);
             return true;
         }
     

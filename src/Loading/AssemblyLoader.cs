@@ -480,6 +480,15 @@ namespace Loading
             {
                 core.Parameters[i] = Lazy(tuples[i], TypeKind.Struct);
             }
+            // The compare-exchange of an int with which an enumerable iterator's GetEnumerator
+            // takes the first enumeration itself (-2 to 0).
+            Type interlocked = library.GetType(typeof(System.Threading.Interlocked).FullName);
+            Type int32 = library.GetType(typeof(int).FullName);
+            MethodInfo compareExchange = interlocked == null || int32 == null ? null : interlocked.GetMethod(nameof(System.Threading.Interlocked.CompareExchange), new Type[] { int32.MakeByRefType(), int32, int32 });
+            if (compareExchange != null)
+            {
+                module.fR0457L91DA().yHI4Modpnxy.Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(compareExchange, GxG44xrI9t0(interlocked)));
+            }
         }
 
         private Resolution3.LazySymbol Lazy(Type type, TypeKind kind)

@@ -143,5 +143,27 @@ namespace DevConsoleLoader.Tests.C5
             Assert.False(items.MoveNext());
             Assert.Throws<NotSupportedException>(() => items.Reset());
         }
+    
+        // An enumerable's GetEnumerator makes a new iterator (its default constructor, found in
+        // its member table) for each enumeration; the untyped one goes through the generic one.
+        [Fact]
+        public void EnumerableIteratorHandsOutEnumerators()
+        {
+            Iterator iterator = MakeIterator(typeof(IEnumerable<string>));
+            Targets.AttributeTarget body = iterator.Method.X2C4wJpbE90;
+            Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
+            body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "a", Context.SourceLocation.Null), Context.SourceLocation.Null));
+            Scopes.EmitScope storey = iterator.Storey;
+            storey.CreateContainer(moduleBuilder);
+            storey.DefineContainer();
+            Assert.True(storey.Define());
+            storey.Emit();
+            Assert.Empty(listener.Codes);
+            storey.CloseContainer();
+            holder.CloseContainer();
+            IEnumerable<string> items = (IEnumerable<string>)Activator.CreateInstance(storey.Builder.CreateType(), true);
+            Assert.Equal(new[] { "a" }, items.ToArray());
+            Assert.Equal(new object[] { "a" }, ((IEnumerable)items).Cast<object>().ToArray());
+        }
     }
 }
