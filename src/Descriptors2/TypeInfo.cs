@@ -438,7 +438,7 @@ namespace Descriptors2
                 return;
             }
             basesPending = false;
-            Metadata.Signatures.MethodSignature signature = new Metadata.Signatures.MethodSignature(constructionContext as LAGbpMl7ehLMrm3ihES.BindingContext, null, GetParameters(), typeArguments);
+            Metadata.Signatures.MethodSignature signature = ConstructionSignature();
             if (baseType != null)
             {
                 baseType = signature.ResolveType(baseType);
@@ -452,6 +452,14 @@ namespace Descriptors2
                 }
                 ChildList = substituted;
             }
+        }
+
+        /// <summary>
+        /// Pairs the definition's type parameters with this instance's type arguments.
+        /// </summary>
+        private Metadata.Signatures.MethodSignature ConstructionSignature()
+        {
+            return new Metadata.Signatures.MethodSignature(constructionContext as LAGbpMl7ehLMrm3ihES.BindingContext, null, GetParameters(), typeArguments);
         }
 
         /// <summary>
@@ -530,6 +538,12 @@ namespace Descriptors2
 
         public void Bind(TypeInfo target, bool strict, ref O1ijN5Tl4jIwuC7wf63.BindingContext context)
         {
+            // A constructed type's members are its definition's, with the type arguments put in.
+            if (definition != null && typeArguments.Length != 0 && context == null && GetParameters().Length == typeArguments.Length)
+            {
+                context = O1ijN5Tl4jIwuC7wf63.BindingContext.Construct(definition, this, ConstructionSignature());
+                return;
+            }
             if (source != null)
             {
                 source.Bind(target, strict, ref context);

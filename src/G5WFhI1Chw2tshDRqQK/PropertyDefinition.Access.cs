@@ -86,5 +86,16 @@ namespace G5WFhI1Chw2tshDRqQK
                 Set = setter;
             modifiers = (getter ?? setter).kTV0r8li2E();
         }
+
+        /// <summary>
+        /// Points a copy made for a constructed type (Substitute) at the copies of its accessors.
+        /// </summary>
+        public void MapAccessors(System.Func<Metadata2.AttributeBuilderSource, Metadata2.AttributeBuilderSource> copyOf)
+        {
+            if (getter != null)
+                getter = copyOf(getter);
+            if (setter != null)
+                setter = copyOf(setter);
+        }
     }
 }

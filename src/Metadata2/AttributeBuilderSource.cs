@@ -89,7 +89,7 @@ namespace Metadata2
 
         public MethodBase GetMetaInfo()
         {
-            return info;
+            return Info();
         }
 
         public QaTqLB1EvvyuDneDeVP.ContextHandle KQba6DhrOSg()
@@ -127,7 +127,7 @@ namespace Metadata2
         /// </summary>
         public MethodBase NcX4wliuHOS()
         {
-            return info;
+            return Info();
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace Metadata2
                 types[i] = typeArguments[i].GetSystemType();
             }
             AttributeBuilderSource result = (AttributeBuilderSource)MemberwiseClone();
-            result.info = ((MethodInfo)info).MakeGenericMethod(types);
+            result.info = ((MethodInfo)Info()).MakeGenericMethod(types);
             result.typeArguments = typeArguments;
             // The parameter and return types take the type arguments in place of the type
             // parameters.
@@ -178,7 +178,7 @@ namespace Metadata2
         /// </summary>
         public Descriptors2.TypeInfo[] GetParameterTypes()
         {
-            MethodInfo method = info as MethodInfo;
+            MethodInfo method = Info() as MethodInfo;
             if (method == null || !method.IsGenericMethodDefinition)
             {
                 return Descriptors2.TypeInfo.EmptyTypes;
@@ -228,7 +228,7 @@ namespace Metadata2
 
         public MethodBase GetInfo()
         {
-            return info;
+            return Info();
         }
 
         /// <summary>
@@ -237,12 +237,12 @@ namespace Metadata2
         /// </summary>
         public ConstructorInfo GetConstructor()
         {
-            return (ConstructorInfo)info;
+            return (ConstructorInfo)Info();
         }
 
         public MethodInfo GetMethod()
         {
-            return (MethodInfo)info;
+            return (MethodInfo)Info();
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace Metadata2
 
         public MethodBase GetMethodBase()
         {
-            return info;
+            return Info();
         }
 
         public AttributeBuilderSource Instantiate(object context, Descriptors2.TypeInfo[] typeArguments)
@@ -302,11 +302,13 @@ namespace Metadata2
         /// </summary>
         public void Check(Data.Options.OptionSet options, Context.SourceLocation location)
         {
-            if (info == null || info is System.Reflection.Emit.MethodBuilder || info is System.Reflection.Emit.ConstructorBuilder)
+            // A member of a constructed type carries its definition's attributes.
+            MethodBase declared = constructedFrom != null ? constructedFrom.GetInfo() : info;
+            if (declared == null || declared is System.Reflection.Emit.MethodBuilder || declared is System.Reflection.Emit.ConstructorBuilder)
             {
                 return;
             }
-            System.ObsoleteAttribute obsolete = (System.ObsoleteAttribute)System.Attribute.GetCustomAttribute(info, typeof(System.ObsoleteAttribute), false);
+            System.ObsoleteAttribute obsolete = (System.ObsoleteAttribute)System.Attribute.GetCustomAttribute(declared, typeof(System.ObsoleteAttribute), false);
             if (obsolete != null)
             {
                 Diagnostics2.ObsoleteReporter.ReportObsolete(obsolete, VjeaM38mrsI(), location, options.GetSiblingCursor());
@@ -315,7 +317,7 @@ namespace Metadata2
 
         public MethodInfo GetMethodInfo()
         {
-            return (MethodInfo)info;
+            return (MethodInfo)Info();
         }
 
         public Descriptors2.TypeInfo GetReturnType()
@@ -329,6 +331,76 @@ namespace Metadata2
         public ReturnValue GetReturnInfo()
         {
             return new ReturnValue(GetElementType());
+        }
+
+        /// <summary>
+        /// The method of the generic definition this one is the copy of, as a member of a
+        /// constructed type (Substitute); null otherwise.
+        /// </summary>
+        private AttributeBuilderSource constructedFrom;
+
+        /// <summary>
+        /// The copy of this method as a member of a constructed type: parameter and return types
+        /// take the type arguments, and the reflection object is the method of the constructed
+        /// runtime type (its declaring type's), read on first use, since a method being compiled
+        /// has its builder only once it is defined.
+        /// </summary>
+        public override Storage2.ArrayNode Substitute(Metadata.Signatures.MethodSignature signature)
+        {
+            AttributeBuilderSource copy = (AttributeBuilderSource)base.Substitute(signature);
+            if (parameters != null)
+            {
+                Descriptors2.TypeInfo[] parameterTypes = parameters.GetTypes();
+                Descriptors2.TypeInfo[] mapped = new Descriptors2.TypeInfo[parameterTypes.Length];
+                for (int i = 0; i < mapped.Length; i++)
+                {
+                    mapped[i] = signature.ResolveType(parameterTypes[i]);
+                }
+                copy.parameters = new Signatures.MethodSignature(parameters.GetParameters(), mapped);
+            }
+            copy.info = null;
+            copy.constructedFrom = this;
+            return copy;
+        }
+
+        private MethodBase Info()
+        {
+            if (info == null && constructedFrom != null)
+            {
+                MethodBase open = constructedFrom.GetInfo();
+                if (open != null)
+                {
+                    info = OnConstructedType(open, GetDeclaringType().TypeFromHandle());
+                }
+            }
+            return info;
+        }
+
+        /// <summary>
+        /// A method of a generic type definition as a member of an instance of it: through its
+        /// handle on a runtime type, through TypeBuilder where the instance involves types being
+        /// built.
+        /// </summary>
+        public static MethodBase OnConstructedType(MethodBase open, System.Type constructed)
+        {
+            if (IsRuntimeType(constructed))
+            {
+                return MethodBase.GetMethodFromHandle(open.MethodHandle, constructed.TypeHandle);
+            }
+            ConstructorInfo constructor = open as ConstructorInfo;
+            if (constructor != null)
+            {
+                return System.Reflection.Emit.TypeBuilder.GetConstructor(constructed, constructor);
+            }
+            return System.Reflection.Emit.TypeBuilder.GetMethod(constructed, (MethodInfo)open);
+        }
+
+        /// <summary>
+        /// A type the runtime has loaded (no builder in it), whose members have handles.
+        /// </summary>
+        public static bool IsRuntimeType(System.Type type)
+        {
+            return type.GetType() == typeof(object).GetType();
         }
 
         public sealed class ReturnValue

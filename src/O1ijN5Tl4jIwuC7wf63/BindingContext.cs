@@ -277,5 +277,58 @@ namespace O1ijN5Tl4jIwuC7wf63
         public static IList<ArrayNode> GetOperatorMethods(TypeInfo type, Metadata.Descriptors.ElementDescriptor.NodeKind kind, bool declaredOnly) => FindOperator(type, kind, declaredOnly);
 
         public static ArrayNode FindConstructor(object type, FieldAccess access, BindingMode mode) => KZH4laMyV7E(type, access, mode);
+
+        /// <summary>
+        /// The table of a constructed generic type: the definition's members, each copied with
+        /// the type arguments in place of the type parameters (ArrayNode.Substitute) and declared
+        /// by the constructed type, under the same names; nested types stay as they are, and a
+        /// property's accessors are the copies of its definition's accessors.
+        /// </summary>
+        public static BindingContext Construct(TypeInfo definition, TypeInfo constructed, Metadata.Signatures.MethodSignature signature)
+        {
+            BindingContext table = Of(definition);
+            // While the members are copied, the constructed type's table holds its nested types,
+            // so that a member type nested in it (List<T>.Enumerator) is found again on it
+            // without building the table again.
+            BindingContext nested = new BindingContext();
+            foreach (ArrayNode member in table.all)
+            {
+                if (member is TypeInfo)
+                    nested.Add(member);
+            }
+            constructed.Bindings = nested;
+            BindingContext result = new BindingContext(table.all.Count);
+            Dictionary<ArrayNode, ArrayNode> copies = new Dictionary<ArrayNode, ArrayNode>(AiLZPc4rFLGpldRqMaP.ReferenceComparer<ArrayNode>.Instance);
+            foreach (KeyValuePair<string, List<ArrayNode>> entry in table.byName)
+            {
+                List<ArrayNode> list = new List<ArrayNode>(entry.Value.Count);
+                foreach (ArrayNode member in entry.Value)
+                    list.Add(CopyOf(member, constructed, signature, copies));
+                result.byName.Add(entry.Key, list);
+            }
+            foreach (ArrayNode member in table.all)
+                result.all.Add(CopyOf(member, constructed, signature, copies));
+            foreach (ArrayNode member in result.all)
+            {
+                G5WFhI1Chw2tshDRqQK.PropertyDefinition property = member as G5WFhI1Chw2tshDRqQK.PropertyDefinition;
+                if (property != null)
+                    property.MapAccessors(accessor => (Metadata2.AttributeBuilderSource)CopyOf(accessor, constructed, signature, copies));
+            }
+            return result;
+        }
+
+        private static ArrayNode CopyOf(ArrayNode member, TypeInfo constructed, Metadata.Signatures.MethodSignature signature, Dictionary<ArrayNode, ArrayNode> copies)
+        {
+            if (member is TypeInfo)
+                return member;
+            ArrayNode copy;
+            if (!copies.TryGetValue(member, out copy))
+            {
+                copy = member.Substitute(signature);
+                copy.SetDeclaringType(constructed);
+                copies.Add(member, copy);
+            }
+            return copy;
+        }
     }
 }

@@ -190,11 +190,17 @@ namespace Storage2
         }
 
         /// <summary>
-        /// The copy of this member seen through a generic signature; the base copy is shallow.
+        /// The copy of this member seen through a generic signature: a shallow copy whose member
+        /// type takes the signature's type arguments in place of its type parameters.
         /// </summary>
         public virtual ArrayNode Substitute(Metadata.Signatures.MethodSignature signature)
         {
-            return (ArrayNode)MemberwiseClone();
+            ArrayNode copy = (ArrayNode)MemberwiseClone();
+            if (elementType != null)
+            {
+                copy.elementType = signature.ResolveType(elementType);
+            }
+            return copy;
         }
 
         public virtual List<Bindings.TypeBinding> GetAttributes(ArrayNode owner)

@@ -37,6 +37,10 @@ namespace qthUJsKbGN9FWN4iZfm
 
         public FieldInfo GetInfo()
         {
+            if (info == null && constructedFrom != null && constructedFrom.GetInfo() != null)
+            {
+                info = OnConstructedType(constructedFrom.GetInfo(), GetDeclaringType().TypeFromHandle());
+            }
             return info;
         }
 
@@ -98,6 +102,34 @@ namespace qthUJsKbGN9FWN4iZfm
         public Descriptors2.TypeInfo zceao9qtbu6()
         {
             return GetMemberType();
+        }
+
+        /// <summary>
+        /// The field of the generic definition this one is the copy of, as a member of a
+        /// constructed type (Substitute); null otherwise.
+        /// </summary>
+        private CallbackHandle constructedFrom;
+
+        /// <summary>
+        /// The copy of this field as a member of a constructed type: its type takes the type
+        /// arguments, and its FieldInfo is the field of the constructed runtime type (its
+        /// declaring type's), read on first use.
+        /// </summary>
+        public override Storage2.ArrayNode Substitute(Metadata.Signatures.MethodSignature signature)
+        {
+            CallbackHandle copy = (CallbackHandle)base.Substitute(signature);
+            copy.info = null;
+            copy.constructedFrom = this;
+            return copy;
+        }
+
+        private static FieldInfo OnConstructedType(FieldInfo open, System.Type constructed)
+        {
+            if (Metadata2.AttributeBuilderSource.IsRuntimeType(constructed))
+            {
+                return FieldInfo.GetFieldFromHandle(open.FieldHandle, constructed.TypeHandle);
+            }
+            return System.Reflection.Emit.TypeBuilder.GetField(constructed, open);
         }
     }
 }

@@ -80,6 +80,43 @@ namespace DevConsoleLoader.Tests.C2
             Assert.Same(node, node.GetBaseType().GetTypeArguments()[0]);
         }
 
+        // The method's argument, as a node of the given type.
+        class Argument : Trees2.Expression2
+        {
+            public Argument(TypeInfo type)
+            {
+                Type = type;
+            }
+
+            public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+            {
+                writer.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
+            }
+        }
+
+        [Fact]
+        public void ConstructedTypeMembersTakeTypeArguments()
+        {
+            Metadata3.EmitContext module = Module(new Listener());
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ImportTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+            TypeInfo intType = module.GetStage().Int32;
+            TypeInfo listOfInt = resolver.GetLoader().GxG44xrI9t0(typeof(List<int>));
+            Storage2.ArrayNode count = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(listOfInt, new gOvvgJTdYY2XTYm8bVf.FieldAccess("get_Count", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default);
+            Assert.Same(listOfInt, count.GetDeclaringType());
+            Assert.Same(typeof(List<int>), ((Metadata2.AttributeBuilderSource)count).GetMethodInfo().DeclaringType);
+            // list[1] through List<int>'s indexer, read as an int and run.
+            Compilation.NodeList indexes = new Compilation.NodeList(1);
+            indexes.Add(new Ast.ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 1, Context.SourceLocation.Null)));
+            Trees2.Expression2 load = new App.Lookup.ProxyNode(new Argument(listOfInt), indexes, Context.SourceLocation.Null).Resolve(new Data.Options.OptionSet(module));
+            Assert.Same(intType, load.Type);
+            System.Reflection.Emit.DynamicMethod method = new System.Reflection.Emit.DynamicMethod("c2", typeof(int), new[] { typeof(List<int>) });
+            System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
+            load.Emit(new DQt3pIdq8jZQtE08W4t.ILWriter(null, il, null, null));
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            Assert.Equal(20, ((System.Func<List<int>, int>)method.CreateDelegate(typeof(System.Func<List<int>, int>)))(new List<int> { 10, 20 }));
+        }
+
         class Listener : Reporting.DiagnosticListener
         {
             public readonly List<int> Codes = new List<int>();
