@@ -73,6 +73,12 @@ namespace Emit.Generated
 			}
 			if (interfaces != null)
 			{
+				// A kind that makes its base list itself keeps it as the base types, where the
+				// interface methods to implement are gathered from.
+				if (ChildTypes == null)
+				{
+					ChildTypes = interfaces;
+				}
 				foreach (TypeInfo face in interfaces)
 				{
 					if (face != null && face.IsInterface())
@@ -112,6 +118,11 @@ namespace Emit.Generated
 				if (method != null && method.rFA4wTAJSrr() != null)
 				{
 					method.opPaoHAa3kZ();
+				}
+				AttributeModel.BindingOptions constructor = member as AttributeModel.BindingOptions;
+				if (constructor != null && constructor.Qt04VdaBpyx != null)
+				{
+					constructor.opPaoHAa3kZ();
 				}
 				// A property's accessor is written with the methods.
 				MO1Eqt18IbyG4pjBDkK.CodeLengthSet property = member as MO1Eqt18IbyG4pjBDkK.CodeLengthSet;
