@@ -1,5 +1,8 @@
 /*
- * The node the parser builds at a position alone (a construct of the Extended access level). A
+ * The default literal (default with no type, a construct of the Extended access level) as the
+ * parser builds it: the place it was written. It resolves to a value of the compiler's default
+ * type (Descriptors.TypeDescriptor.Denary), which converts to any type as that type's default
+ * value (default(T)); the conversion to the type the literal is used as gives its value. A
  * constant's initializer of this kind fails conversion without a report of its own.
  */
 using Context;
@@ -11,6 +14,13 @@ namespace NewArrays
 	{
 		public NewArrayNode(SourceLocation location) : base(location)
 		{
+		}
+
+		protected override Expression2 ResolveNode(Data.Options.OptionSet options)
+		{
+			type = Descriptors.TypeDescriptor.Denary;
+			state = EmitState.Value;
+			return this;
 		}
 	}
 }

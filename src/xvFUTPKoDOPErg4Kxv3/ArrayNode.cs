@@ -2,8 +2,9 @@
  * The throw expression (throw e in an expression: the branch of a conditional, the right side of
  * ??) as the parser builds it: the thrown expression and the place it was written. The value is
  * resolved and converted to the exception type, as the throw statement (Throws.ThrowNode) does;
- * emitting writes it and throw. A throw expression has no type of its own (it stays null): the
- * expression it stands in decides the type, and control never goes on after it.
+ * emitting writes it and throw. Its type is the compiler's throw-expression type
+ * (Descriptors.TypeDescriptor.Nonary), which converts to any type, so the expression it stands
+ * in decides the type; control never goes on after it.
  */
 using Data.Options;
 using DQt3pIdq8jZQtE08W4t;
@@ -44,7 +45,12 @@ namespace xvFUTPKoDOPErg4Kxv3
             {
                 operand = BindingSupport.ExpressionBuilder.Convert(options, operand, exceptionType, location);
             }
-            return operand == null ? null : this;
+            if (operand == null)
+            {
+                return null;
+            }
+            type = Descriptors.TypeDescriptor.Nonary;
+            return this;
         }
 
         public override void WriteIL(ILWriter writer)

@@ -211,6 +211,16 @@ namespace DevConsoleLoader.Tests.C4
         }
 
         [Fact]
+        public void DefaultLiteralAndThrowExpressionTakeTheTypeTheyAreUsedAs()
+        {
+            Expression2 zero = BindingSupport.ExpressionBuilder.Convert(options, new NewArrays.NewArrayNode(SourceLocation.Null).Resolve(options), stage.Int32, SourceLocation.Null);
+            Assert.Equal(0, Compile<object, int>(zero)(null));
+            Expression2 thrown = new xvFUTPKoDOPErg4Kxv3.ArrayNode(new NewException(stage.StageNodeAe), SourceLocation.Null).Resolve(options);
+            Func<object, string> run = Compile<object, string>(BindingSupport.ExpressionBuilder.Convert(options, thrown, stage.String, SourceLocation.Null));
+            Assert.Throws<InvalidOperationException>(() => run(null));
+        }
+
+        [Fact]
         public void UnaryOperatorOnTypeWithoutOneIsReported()
         {
             Assert.Null(new UnaryNode(Op.UnaryNegation, ValueNode.CreateTypedNode(stage.String, "text", SourceLocation.Null), SourceLocation.Null).Resolve(options));
