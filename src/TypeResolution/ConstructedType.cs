@@ -1,7 +1,8 @@
 /*
  * An instance of a generic type definition over type arguments (List<int> from List<T>). It
- * shares kind, name, members and bases with its definition and builds its runtime Type from
- * theirs; TypeInfo.MakeGeneric creates one per argument list.
+ * shares kind and name with its definition; its members, base and interfaces are the
+ * definition's with the type arguments put in, and it builds its runtime Type from theirs;
+ * TypeInfo.MakeGeneric creates one per argument list.
  */
 namespace TypeResolution
 {
