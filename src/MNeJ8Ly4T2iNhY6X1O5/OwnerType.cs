@@ -83,6 +83,14 @@ namespace MNeJ8Ly4T2iNhY6X1O5
             Emit.Generated.ProxyTypeBase host = container as Emit.Generated.ProxyTypeBase ?? method.J2qWb4f34A;
             iterator.Storey = new llLMSPyMXAnEFE43BUp.IteratorEmitScope(iterator, host);
             host.YcEePfJ7lW().Add(iterator.Storey);
+            // The body moves into the iterator class's MoveNext; the method itself makes the
+            // iterator and returns it.
+            iterator.Body = method.X2C4wJpbE90;
+            if (iterator.Body != null)
+            {
+                method.X2C4wJpbE90 = new Targets.AttributeTarget(method.J2qWb4f34A, method.vxx4w4plOsk, method.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
+                method.X2C4wJpbE90.AppendChild(new StartStatement(iterator, method.irVa6s446EH()));
+            }
             return iterator;
         }
 
@@ -118,6 +126,59 @@ namespace MNeJ8Ly4T2iNhY6X1O5
                 return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// The iterator method's body as written, which MoveNext runs.
+        /// </summary>
+        public Targets.AttributeTarget Body;
+
+        /// <summary>
+        /// The body the iterator method is given instead of its own: a new iterator, returned;
+        /// an enumerable's starts in state -2, which its first GetEnumerator takes for itself.
+        /// </summary>
+        private sealed class StartStatement : CodeModel.CodeNode
+        {
+            private readonly OwnerType iterator;
+            private Trees2.Expression2 creation;
+
+            public StartStatement(OwnerType iterator, Context.SourceLocation location)
+            {
+                this.iterator = iterator;
+                Target = location;
+            }
+
+            public override bool CanApply(Visitation.EmitContext context)
+            {
+                creation = new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(iterator.Storey.kweelg6FpS(), Target), null, Target).TSpy9abYHL(context);
+                return creation != null;
+            }
+
+            /// <summary>
+            /// The method returns here.
+            /// </summary>
+            protected override bool TryMatch(Visitation2.CanHandleContext context)
+            {
+                return true;
+            }
+
+            protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+            {
+                creation.Emit(writer);
+                if (iterator.VJf4dSqii7c)
+                {
+                    writer.Emit(OpCodes.Dup);
+                    writer.lsMWEnLGYY(-2);
+                    writer.NQlW8PKqL2(OpCodes.Stfld, iterator.Storey.gJm4dlEdqy5().LuJkl1YVWf());
+                }
+                writer.Emit(OpCodes.Ret);
+            }
+
+            protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, CodeModel.CodeNode node)
+            {
+                // Cloning is not supported for this generated body.
+                throw new System.NotSupportedException();
+            }
         }
 
         /// <summary>

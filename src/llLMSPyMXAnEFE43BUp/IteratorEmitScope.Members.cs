@@ -19,6 +19,8 @@ namespace llLMSPyMXAnEFE43BUp
             this.owner = owner;
             ((MemberModel.CacheBackend)this).Parent = host;
             J2qWb4f34A = host;
+            // Nested in the declaring type, whose names it sees.
+            HIY8SilY7q = host;
             module = host.WQja61UN5vD();
             diagnostics = host.Tkx8iTinMg();
             location = owner.Method.irVa6s446EH();
@@ -117,9 +119,9 @@ namespace llLMSPyMXAnEFE43BUp
             {
                 host.YcEePfJ7lW().Add((MemberModel.CacheBackend)this);
                 X2C4wJpbE90.AppendChild(new ResumeEdge(host.owner, true, host.irVa6s446EH()));
-                if (host.owner.Method.X2C4wJpbE90 != null)
+                if (host.owner.Body != null)
                 {
-                    X2C4wJpbE90.AppendChild(host.owner.Method.X2C4wJpbE90);
+                    X2C4wJpbE90.AppendChild(host.owner.Body);
                 }
                 X2C4wJpbE90.AppendChild(new ResumeEdge(host.owner, false, host.irVa6s446EH()));
             }

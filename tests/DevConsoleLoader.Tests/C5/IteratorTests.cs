@@ -60,7 +60,7 @@ namespace DevConsoleLoader.Tests.C5
             Signatures.MethodSignature parameters = new Signatures.MethodSignature(
                 new t2KvS81kgVPyGwF8pFO.TypeReference[] { new yQSiTq12uwquu6rRWQX.Argument(typeNode, "value", parameterKind, null, Context.SourceLocation.Null) },
                 new[] { type });
-            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, typeNode, ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("Items"), parameters, null);
+            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, typeNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("Items"), parameters, null);
             method.ReturnType = type;
             return Iterator.Ebn4dpRc1lX(method, holder, 0);
         }
@@ -117,7 +117,7 @@ namespace DevConsoleLoader.Tests.C5
         public void IteratorClassRunsTheBodyToYieldItsItems()
         {
             Iterator iterator = MakeIterator(typeof(IEnumerator<string>));
-            Targets.AttributeTarget body = iterator.Method.X2C4wJpbE90;
+            Targets.AttributeTarget body = iterator.Body;
             Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
             body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "a", Context.SourceLocation.Null), Context.SourceLocation.Null));
             body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "b", Context.SourceLocation.Null), Context.SourceLocation.Null));
@@ -144,13 +144,14 @@ namespace DevConsoleLoader.Tests.C5
             Assert.Throws<NotSupportedException>(() => items.Reset());
         }
     
-        // An enumerable's GetEnumerator makes a new iterator (its default constructor, found in
-        // its member table) for each enumeration; the untyped one goes through the generic one.
+        // An enumerable iterator method returns a new iterator (its default constructor, found in
+        // its member table) in state -2, which its first GetEnumerator takes for itself; later
+        // ones make new iterators. The untyped GetEnumerator goes through the generic one.
         [Fact]
         public void EnumerableIteratorHandsOutEnumerators()
         {
             Iterator iterator = MakeIterator(typeof(IEnumerable<string>));
-            Targets.AttributeTarget body = iterator.Method.X2C4wJpbE90;
+            Targets.AttributeTarget body = iterator.Body;
             Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
             body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "a", Context.SourceLocation.Null), Context.SourceLocation.Null));
             Scopes.EmitScope storey = iterator.Storey;
@@ -158,10 +159,16 @@ namespace DevConsoleLoader.Tests.C5
             storey.DefineContainer();
             Assert.True(storey.Define());
             storey.Emit();
+            // The iterator method itself makes the iterator and returns it.
+            HrPCc1TyuJdlOR1vNAA.DescriptorBase method = iterator.Method;
+            Assert.True(method.iQYaoXkXj2g());
+            method.opPaoHAa3kZ();
             Assert.Empty(listener.Codes);
             storey.CloseContainer();
             holder.CloseContainer();
-            IEnumerable<string> items = (IEnumerable<string>)Activator.CreateInstance(storey.Builder.CreateType(), true);
+            IEnumerable<string> items = (IEnumerable<string>)holder.Builder.CreateType().GetMethod("Items").Invoke(null, new object[] { null });
+            Assert.Same(items, items.GetEnumerator());
+            Assert.NotSame(items, items.GetEnumerator());
             Assert.Equal(new[] { "a" }, items.ToArray());
             Assert.Equal(new object[] { "a" }, ((IEnumerable)items).Cast<object>().ToArray());
         }
