@@ -60,7 +60,11 @@ namespace Calls
             }
             dimensions = rankSpecifier.Rank;
             elementType = requestedType == null ? null : requestedType.Resolve(options, false);
-            if (elementType == null || !ResolveInitializers(options))
+            if (elementType != null)
+            {
+                elementType = ApplyInnerRanks(options, elementType, rankSpecifier.GetNext());
+            }
+            if (elementType == null || !ResolveSizes(options) || !ResolveInitializers(options) || !CheckSizes(options))
             {
                 return null;
             }
@@ -132,6 +136,11 @@ namespace Calls
             ArrayTypeProxy arrayType = (ArrayTypeProxy)type;
             for (int d = 0; d < dimensions; d++)
             {
+                if (sizes != null)
+                {
+                    EmitSize(writer, sizes[d]);
+                    continue;
+                }
                 il.Emit(OpCodes.Ldc_I4, d < arguments.Count ? arguments[d] : 0);
             }
             if (dimensions == 1)
@@ -170,9 +179,9 @@ namespace Calls
         }
 
         /// <summary>
-        /// The sizes written in the brackets (new T[n, m] ...); null when none were. Resolving them is
-        /// not written yet (no file of the first commit holds it): the dimensions come from the
-        /// initializer.
+        /// The sizes written in the brackets (new T[n, m] ...); null when none were. Each is
+        /// resolved and converted to the first of int, uint, long and ulong it converts to; with
+        /// an initializer too, each must be a constant equal to the initializer's length.
         /// </summary>
         protected List<Expression2> sizes;
         protected bool isExplicit;
@@ -198,6 +207,91 @@ namespace Calls
         public void SetInferred(bool value)
         {
             isInferred = value;
+        }
+    
+        /// <summary>
+        /// The element type of an array written with more rank specifiers after the first (new
+        /// T[n][,]): the array types of the later specifiers, innermost last, around T.
+        /// </summary>
+        private static TypeInfo ApplyInnerRanks(OptionSet options, TypeInfo type, Fragment next)
+        {
+            if (next == null)
+            {
+                return type;
+            }
+            type = ApplyInnerRanks(options, type, next.GetNext());
+            return next.Rank > 0 ? ArrayTypeProxy.GetOrCreateArrayTypeProxy(options.GetCursor(), type, next.Rank) : type;
+        }
+
+        private bool ResolveSizes(OptionSet options)
+        {
+            if (sizes == null)
+            {
+                return true;
+            }
+            Pipeline.Stages.PipelineStage stage = options.GetSelection();
+            bool ok = true;
+            for (int i = 0; i < sizes.Count; i++)
+            {
+                Expression2 size = sizes[i].Resolve(options);
+                if (size == null)
+                {
+                    ok = false;
+                    continue;
+                }
+                TypeInfo sizeType = stage.Int32;
+                foreach (TypeInfo candidate in new TypeInfo[] { stage.Int32, stage.UInt, stage.Long, stage.ULong })
+                {
+                    if (candidate != null && BindingSupport.ExpressionBuilder.IsImplicitlyConvertible(size.Type, candidate))
+                    {
+                        sizeType = candidate;
+                        break;
+                    }
+                }
+                sizes[i] = BindingSupport.ExpressionBuilder.Convert(options, size, sizeType, size.GetLocation());
+                ok &= sizes[i] != null;
+            }
+            return ok;
+        }
+
+        // With both sizes and an initializer, each size is a constant that the initializer's length matches.
+        private bool CheckSizes(OptionSet options)
+        {
+            if (sizes == null || initializers == null)
+            {
+                return true;
+            }
+            for (int d = 0; d < sizes.Count && d < arguments.Count; d++)
+            {
+                Dynamic.Conversion.ValueNode constant = sizes[d] as Dynamic.Conversion.ValueNode;
+                if (constant == null)
+                {
+                    options.GetSiblingCursor().Error(150, sizes[d].GetLocation(), "");
+                    return false;
+                }
+                if (System.Convert.ToInt64(constant.GetValue()) != arguments[d])
+                {
+                    options.GetSiblingCursor().Error(847, sizes[d].GetLocation(), "{0}", constant.FormatValue());
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        // A size on the stack as an int, checked for range when it is not one.
+        private static void EmitSize(DQt3pIdq8jZQtE08W4t.ILWriter writer, Expression2 size)
+        {
+            size.Emit(writer);
+            switch (size.Type.TypeCode())
+            {
+                case FieldDescriptor.FieldTypeCode.UInt32:
+                case FieldDescriptor.FieldTypeCode.UInt64:
+                    writer.Emit(OpCodes.Conv_Ovf_I4_Un);
+                    break;
+                case FieldDescriptor.FieldTypeCode.Int64:
+                    writer.Emit(OpCodes.Conv_Ovf_I4);
+                    break;
+            }
         }
     }
 }

@@ -221,6 +221,19 @@ namespace DevConsoleLoader.Tests.C4
         }
 
         [Fact]
+        public void ArrayWithWrittenSizeIsCreated()
+        {
+            // new int[n][] with a long n: n arrays of int arrays.
+            Text.Chaining.Fragment rank = Text.Chaining.Fragment.Create(1, SourceLocation.Null);
+            rank.SetNext(Text.Chaining.Fragment.Create(1, SourceLocation.Null));
+            Calls.CallNode creation = new Calls.CallNode(new Rewriting.PassthroughNode(stage.Int32, SourceLocation.Null), new System.Collections.Generic.List<Expression2> { new Argument(stage.Long) }, rank, null, SourceLocation.Null);
+            creation.SetExplicit(true);
+            Func<long, int[][]> run = Compile<long, int[][]>(creation.Resolve(options));
+            Assert.Equal(3, run(3L).Length);
+            Assert.Throws<OverflowException>(() => run(long.MaxValue));
+        }
+
+        [Fact]
         public void UnaryOperatorOnTypeWithoutOneIsReported()
         {
             Assert.Null(new UnaryNode(Op.UnaryNegation, ValueNode.CreateTypedNode(stage.String, "text", SourceLocation.Null), SourceLocation.Null).Resolve(options));
