@@ -29,6 +29,17 @@ namespace Hosting
 
 		public override Trees2.Expression2 Resolve(OptionSet options)
 		{
+			// In the body of a method that moved into a generated class (an iterator's MoveNext),
+			// the parameter is read from the field of that class that keeps it.
+			HrPCc1TyuJdlOR1vNAA.DescriptorBase method = options.Inner as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
+			Scopes.EmitScope scope = method == null ? null : method.J2qWb4f34A as Scopes.EmitScope;
+			AttributeRecords.AccessorMethod field = scope == null ? null : scope.GetHoistedParameter(Host, Index);
+			if (field != null)
+			{
+				Components.ComponentBase value = new Components.ComponentBase(field, location);
+				value.VjNfUrHync = new App.Visiting.PassThroughVisitor(options.GetDocumentRange(), location);
+				return value.Resolve(options);
+			}
 			if (Type == null && Host.Signature != null)
 			{
 				Type = Host.Signature.GetTypes()[Index];

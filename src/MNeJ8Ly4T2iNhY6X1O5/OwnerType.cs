@@ -81,11 +81,11 @@ namespace MNeJ8Ly4T2iNhY6X1O5
             iterator.bPH4doFKo9v = elementType;
             iterator.VJf4dSqii7c = isEnumerable;
             Emit.Generated.ProxyTypeBase host = container as Emit.Generated.ProxyTypeBase ?? method.J2qWb4f34A;
-            iterator.Storey = new llLMSPyMXAnEFE43BUp.IteratorEmitScope(iterator, host);
-            host.YcEePfJ7lW().Add(iterator.Storey);
             // The body moves into the iterator class's MoveNext; the method itself makes the
             // iterator and returns it.
             iterator.Body = method.X2C4wJpbE90;
+            iterator.Storey = new llLMSPyMXAnEFE43BUp.IteratorEmitScope(iterator, host);
+            host.YcEePfJ7lW().Add(iterator.Storey);
             if (iterator.Body != null)
             {
                 method.X2C4wJpbE90 = new Targets.AttributeTarget(method.J2qWb4f34A, method.vxx4w4plOsk, method.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
@@ -171,6 +171,7 @@ namespace MNeJ8Ly4T2iNhY6X1O5
                     writer.lsMWEnLGYY(-2);
                     writer.NQlW8PKqL2(OpCodes.Stfld, iterator.Storey.gJm4dlEdqy5().LuJkl1YVWf());
                 }
+                iterator.Storey.StoreParameters(writer);
                 writer.Emit(OpCodes.Ret);
             }
 

@@ -46,9 +46,16 @@ namespace ParameterBinding
         /// <summary>
         /// Stores the parameter's value into the field of instance.
         /// </summary>
+        /// <summary>
+        /// Stores the parameter's value into the field of instance; a null instance is the one
+        /// already on the stack.
+        /// </summary>
         public void EmitStore(DQt3pIdq8jZQtE08W4t.ILWriter writer, Trees2.Expression2 instance)
         {
-            instance.Emit(writer);
+            if (instance != null)
+            {
+                instance.Emit(writer);
+            }
             parameter.Emit(writer);
             writer.EmitField(System.Reflection.Emit.OpCodes.Stfld, Field.GetFieldInfo());
         }

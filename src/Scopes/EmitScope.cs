@@ -230,6 +230,15 @@ namespace Scopes
         }
 
         /// <summary>
+        /// The field of this class that keeps parameter index of the body host, where the body
+        /// moved into this class; null when it keeps none.
+        /// </summary>
+        public virtual AttributeRecords.AccessorMethod GetHoistedParameter(Hosting.EmitterHost host, int index)
+        {
+            return null;
+        }
+
+        /// <summary>
         /// Adds the method that runs a state machine's body up to its next resume point; a state
         /// machine kind overrides it.
         /// </summary>

@@ -8,6 +8,7 @@
 namespace llLMSPyMXAnEFE43BUp
 {
     using System.Collections.Generic;
+    using System.Reflection.Emit;
 
     internal partial class IteratorEmitScope
     {
@@ -29,6 +30,18 @@ namespace llLMSPyMXAnEFE43BUp
             ownerMethod = owner.Method as FJWQYbT1qJ2ZAB99GZ8.MethodBody;
             // A class: it gathers the interface methods it has to implement.
             Kind = deAGXGyztDnnCg6w7SE.TypeKind.Class;
+            // Each parameter of the iterator method is kept in a field of the class, which the
+            // body (run by MoveNext) reads instead of the argument.
+            Signatures.MethodSignature parameters = owner.Method.vxx4w4plOsk;
+            if (parameters != null && parameters.GetCount() > 0 && owner.Body != null)
+            {
+                kWYwQysWoj = new List<ParameterBinding.ParameterHandler>(parameters.GetCount());
+                for (int i = 0; i < parameters.GetCount(); i++)
+                {
+                    AttributeRecords.AccessorMethod field = AddField(parameters.GetParameters()[i].GetName(), new Rewriting.PassthroughNode(parameters.GetTypes()[i], location));
+                    kWYwQysWoj.Add(new ParameterBinding.ParameterHandler(this, field, new Hosting.ParameterNode(owner.Body, i, location), false));
+                }
+            }
         }
 
         /// <summary>
@@ -95,6 +108,44 @@ namespace llLMSPyMXAnEFE43BUp
                 protected override bool TryMatch(Visitation2.CanHandleContext context)
                 {
                     return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The field that keeps parameter index of the iterator method, for a use of it in the
+        /// body (host); null for any other parameter.
+        /// </summary>
+        public override AttributeRecords.AccessorMethod GetHoistedParameter(Hosting.EmitterHost host, int index)
+        {
+            if (kWYwQysWoj == null || !ReferenceEquals(host, owner.Body) || index >= kWYwQysWoj.Count)
+            {
+                return null;
+            }
+            return kWYwQysWoj[index].Field;
+        }
+
+        /// <summary>
+        /// Writes into the new iterator, which is on the stack, the value of each parameter and
+        /// of its copy.
+        /// </summary>
+        public void StoreParameters(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            if (kWYwQysWoj == null)
+            {
+                return;
+            }
+            List<ParameterBinding.ParameterHandler> all = new List<ParameterBinding.ParameterHandler>(kWYwQysWoj);
+            if (parameterCopies != null)
+            {
+                all.AddRange(parameterCopies);
+            }
+            foreach (ParameterBinding.ParameterHandler parameter in all)
+            {
+                if (parameter != null)
+                {
+                    writer.Emit(OpCodes.Dup);
+                    parameter.EmitStore(writer, null);
                 }
             }
         }

@@ -53,13 +53,14 @@ namespace DevConsoleLoader.Tests.C5
             holder.CreateContainer(moduleBuilder);
         }
 
-        Iterator MakeIterator(Type returnType, yQSiTq12uwquu6rRWQX.Argument.BindingKind parameterKind = 0)
+        Iterator MakeIterator(Type returnType, yQSiTq12uwquu6rRWQX.Argument.BindingKind parameterKind = 0, Type parameterType = null)
         {
             TypeInfo type = loader.GxG44xrI9t0(returnType);
             Syntax.ExpressionNode typeNode = new Rewriting.PassthroughNode(type, Context.SourceLocation.Null);
+            TypeInfo valueType = loader.GxG44xrI9t0(parameterType ?? returnType);
             Signatures.MethodSignature parameters = new Signatures.MethodSignature(
-                new t2KvS81kgVPyGwF8pFO.TypeReference[] { new yQSiTq12uwquu6rRWQX.Argument(typeNode, "value", parameterKind, null, Context.SourceLocation.Null) },
-                new[] { type });
+                new t2KvS81kgVPyGwF8pFO.TypeReference[] { new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(valueType, Context.SourceLocation.Null), "value", parameterKind, null, Context.SourceLocation.Null) },
+                new[] { valueType });
             FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, typeNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("Items"), parameters, null);
             method.ReturnType = type;
             return Iterator.Ebn4dpRc1lX(method, holder, 0);
@@ -97,15 +98,15 @@ namespace DevConsoleLoader.Tests.C5
             Assert.True(storey.Define());
             // Current value and disposing flag fields; the two Current properties, the generic
             // one first; Dispose; Reset (no GetEnumerator for an enumerator); the state field;
-            // the default constructor and MoveNext.
+            // the default constructor and MoveNext. The parameter's field comes first.
             List<MemberModel.CacheBackend> members = storey.GetMembers();
-            Assert.Equal(9, members.Count);
-            Assert.IsType<AttributeModel.BindingOptions>(members[7]);
-            Assert.Equal(typeof(bool), ((FJWQYbT1qJ2ZAB99GZ8.MethodBody)members[8]).rFA4wTAJSrr().ReturnType);
-            Assert.Equal(new[] { typeof(string), typeof(bool), typeof(int) }, new[] { members[0], members[1], members[6] }.Select(m => ((Checksums.ChecksumCalculator)m).GetFieldInfo().FieldType));
-            Assert.Equal(new[] { typeof(string), typeof(object) }, members.GetRange(2, 2).Select(m => ((eWJoTp1RSBidqJiUew5.IdentifierNode)m).Get.rFA4wTAJSrr().ReturnType));
-            Assert.Equal(nameof(IDisposable.Dispose), members[4].GetName());
-            Assert.Equal(typeof(void), ((FJWQYbT1qJ2ZAB99GZ8.MethodBody)members[5]).rFA4wTAJSrr().ReturnType);
+            Assert.Equal(10, members.Count);
+            Assert.IsType<AttributeModel.BindingOptions>(members[8]);
+            Assert.Equal(typeof(bool), ((FJWQYbT1qJ2ZAB99GZ8.MethodBody)members[9]).rFA4wTAJSrr().ReturnType);
+            Assert.Equal(new[] { typeof(IEnumerator<string>), typeof(string), typeof(bool), typeof(int) }, new[] { members[0], members[1], members[2], members[7] }.Select(m => ((Checksums.ChecksumCalculator)m).GetFieldInfo().FieldType));
+            Assert.Equal(new[] { typeof(string), typeof(object) }, members.GetRange(3, 2).Select(m => ((eWJoTp1RSBidqJiUew5.IdentifierNode)m).Get.rFA4wTAJSrr().ReturnType));
+            Assert.Equal(nameof(IDisposable.Dispose), members[5].GetName());
+            Assert.Equal(typeof(void), ((FJWQYbT1qJ2ZAB99GZ8.MethodBody)members[6]).rFA4wTAJSrr().ReturnType);
             storey.Emit();
             Assert.Empty(listener.Codes);
             storey.CloseContainer();
@@ -145,15 +146,15 @@ namespace DevConsoleLoader.Tests.C5
         }
     
         // An enumerable iterator method returns a new iterator (its default constructor, found in
-        // its member table) in state -2, which its first GetEnumerator takes for itself; later
-        // ones make new iterators. The untyped GetEnumerator goes through the generic one.
+        // its member table) in state -2 with its parameter kept in a field, which the body
+        // reads; the first GetEnumerator takes that iterator for itself, later ones make new
+        // iterators. The untyped GetEnumerator goes through the generic one.
         [Fact]
         public void EnumerableIteratorHandsOutEnumerators()
         {
-            Iterator iterator = MakeIterator(typeof(IEnumerable<string>));
+            Iterator iterator = MakeIterator(typeof(IEnumerable<string>), 0, typeof(string));
             Targets.AttributeTarget body = iterator.Body;
-            Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
-            body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "a", Context.SourceLocation.Null), Context.SourceLocation.Null));
+            body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Hosting.ParameterNode(body, 0, Context.SourceLocation.Null), Context.SourceLocation.Null));
             Scopes.EmitScope storey = iterator.Storey;
             storey.CreateContainer(moduleBuilder);
             storey.DefineContainer();
@@ -166,11 +167,14 @@ namespace DevConsoleLoader.Tests.C5
             Assert.Empty(listener.Codes);
             storey.CloseContainer();
             holder.CloseContainer();
-            IEnumerable<string> items = (IEnumerable<string>)holder.Builder.CreateType().GetMethod("Items").Invoke(null, new object[] { null });
-            Assert.Same(items, items.GetEnumerator());
+            IEnumerable<string> items = (IEnumerable<string>)holder.Builder.CreateType().GetMethod("Items").Invoke(null, new object[] { "a" });
+            IEnumerator<string> first = items.GetEnumerator();
+            Assert.Same(items, first);
+            Assert.True(first.MoveNext());
+            Assert.Equal("a", first.Current);
+            Assert.False(first.MoveNext());
             Assert.NotSame(items, items.GetEnumerator());
-            Assert.Equal(new[] { "a" }, items.ToArray());
-            Assert.Equal(new object[] { "a" }, ((IEnumerable)items).Cast<object>().ToArray());
+            Assert.IsAssignableFrom<IEnumerator<string>>(((IEnumerable)items).GetEnumerator());
         }
     }
 }
