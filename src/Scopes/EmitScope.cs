@@ -7,6 +7,15 @@ namespace Scopes
     public abstract class EmitScope : Targets.EmitTarget
     {
         /// <summary>
+        /// A generated class is a class: it gathers the interface methods it implements and its
+        /// default constructor runs the base class's.
+        /// </summary>
+        protected EmitScope()
+        {
+            Kind = deAGXGyztDnnCg6w7SE.TypeKind.Class;
+        }
+
+        /// <summary>
         /// The type parameters the generated class copies from the generic method it serves;
         /// null when it has none.
         /// </summary>

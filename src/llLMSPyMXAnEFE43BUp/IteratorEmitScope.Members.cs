@@ -28,8 +28,6 @@ namespace llLMSPyMXAnEFE43BUp
             name = "<" + owner.Method.GetName() + ">" + (count++).ToString(System.Globalization.CultureInfo.InvariantCulture);
             modifiers = ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.COMPILER_GENERATED;
             ownerMethod = owner.Method as FJWQYbT1qJ2ZAB99GZ8.MethodBody;
-            // A class: it gathers the interface methods it has to implement.
-            Kind = deAGXGyztDnnCg6w7SE.TypeKind.Class;
             // Each parameter of the iterator method is kept in a field of the class, which the
             // body (run by MoveNext) reads instead of the argument.
             Signatures.MethodSignature parameters = owner.Method.vxx4w4plOsk;
