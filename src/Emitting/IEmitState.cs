@@ -84,6 +84,14 @@ namespace Emitting
 					result &= jump.FindLabel(context, this);
 				}
 			}
+			if (defaultJumps != null && defaultLabel == null)
+			{
+				foreach (NameReferences.NameReference jump in defaultJumps)
+				{
+					context.GetSiblingCursor().Error(159, jump.Target, "");
+				}
+				result = false;
+			}
 			return result;
 		}
 
@@ -124,6 +132,7 @@ namespace Emitting
 			copy.labels = new List<LabelStatement>();
 			copy.defaultLabel = null;
 			copy.jumps = null;
+			copy.defaultJumps = null;
 			if (block != null)
 			{
 				copy.block = (EmitNodeType)block.Clone(cloneContext);
@@ -158,6 +167,23 @@ namespace Emitting
 				}
 			}
 			return null;
+		}
+	
+		private List<NameReferences.NameReference> defaultJumps;
+
+		// A goto default statement of the sections, checked once the block is.
+		public void AddJump(NameReferences.NameReference jump)
+		{
+			if (defaultJumps == null)
+			{
+				defaultJumps = new List<NameReferences.NameReference>();
+			}
+			defaultJumps.Add(jump);
+		}
+
+		public LabelStatement GetDefaultLabel()
+		{
+			return defaultLabel;
 		}
 	}
 }

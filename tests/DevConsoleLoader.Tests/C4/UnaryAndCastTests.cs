@@ -172,23 +172,24 @@ namespace DevConsoleLoader.Tests.C4
         }
 
         [Fact]
-        public void GotoCaseJumpsToTheSectionOfItsValue()
+        public void GotoCaseAndGotoDefaultJumpToTheirSections()
         {
             Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, null, stage.Void);
-            // switch (x) { case 1: goto case 3; case 2: throw new InvalidOperationException(); case 3: throw new ArgumentException(); }
+            // switch (x) { case 1: goto case 3; case 2: goto default; case 3: throw new ArgumentException(); default: throw new InvalidOperationException(); }
             EmitNodes.EmitNodeType block = new EmitNodes.EmitNodeType(null, SourceLocation.Null, SourceLocation.Null);
             block.AppendChild(new LabelRewriting.LabelStatement(Int(1), SourceLocation.Null));
             block.AppendChild(new UnaryExpressions.UnaryExpression(Int(3), SourceLocation.Null));
             block.AppendChild(new LabelRewriting.LabelStatement(Int(2), SourceLocation.Null));
-            block.AppendChild(new Throws.ThrowNode(new NewException(stage.StageNodeAe), SourceLocation.Null));
+            block.AppendChild(new NameReferences.NameReference(SourceLocation.Null));
             block.AppendChild(new LabelRewriting.LabelStatement(Int(3), SourceLocation.Null));
             block.AppendChild(new Throws.ThrowNode(new NewException(stage.StageNodeAe, typeof(ArgumentException)), SourceLocation.Null));
+            block.AppendChild(new LabelRewriting.LabelStatement(null, SourceLocation.Null));
+            block.AppendChild(new Throws.ThrowNode(new NewException(stage.StageNodeAe), SourceLocation.Null));
             Emitting.IEmitState statement = new Emitting.IEmitState(new Argument(stage.Int32), block, SourceLocation.Null);
             Assert.True(statement.CanApply(context));
             Action<int> run = CompileStatement<int>(statement);
             Assert.Throws<ArgumentException>(() => run(1));
             Assert.Throws<InvalidOperationException>(() => run(2));
-            run(5);
             // goto case outside a switch, and an expression that cannot stand as a statement.
             Assert.False(new UnaryExpressions.UnaryExpression(Int(3), SourceLocation.Null).CanApply(context));
             Assert.False(new Delegates.DelegateBox(Int(3)).CanApply(context));
