@@ -4,7 +4,9 @@
  * ulong, R4 float, R8 double), plus the result classes that operator binding records (ToChar,
  * ToBoolean, ToByte, ToInt16) and None. EmitConversion writes the unchecked conv opcode for the
  * target; a change of signedness at the same width needs no instruction, a widening to 64 bits
- * extends by the source's sign, and a float or double goes to ulong through conv.u8.
+ * extends by the source's sign, and a float or double goes to ulong through conv.u8. In a checked
+ * context (checked(e)) an integral target gets the overflow-checking conv.ovf opcode instead, its
+ * .un form for an unsigned source.
  */
 using System.Reflection.Emit;
 using DQt3pIdq8jZQtE08W4t;
@@ -54,6 +56,8 @@ namespace OpCodeRewriting
                 return;
             }
             string source = name.Substring(0, 2);
+            if (writer.HasFlag(Flags.BitFlags.EmitFlag.Checked) && EmitCheckedConversion(writer, source, name.Substring(3)))
+                return;
             switch (name.Substring(3))
             {
                 case "I1":
@@ -88,6 +92,25 @@ namespace OpCodeRewriting
                 case "R4":
                     writer.Emit(OpCodes.Conv_R4);
                     break;
+            }
+        }
+    
+        // The overflow-checking conversion to an integral target; false for a floating target.
+        private static bool EmitCheckedConversion(ILWriter writer, string source, string target)
+        {
+            bool unsigned = source == "U1" || source == "U2" || source == "U4" || source == "U8" || source == "CH";
+            switch (target)
+            {
+                case "I1": writer.Emit(unsigned ? OpCodes.Conv_Ovf_I1_Un : OpCodes.Conv_Ovf_I1); return true;
+                case "U1": writer.Emit(unsigned ? OpCodes.Conv_Ovf_U1_Un : OpCodes.Conv_Ovf_U1); return true;
+                case "I2": writer.Emit(unsigned ? OpCodes.Conv_Ovf_I2_Un : OpCodes.Conv_Ovf_I2); return true;
+                case "U2":
+                case "CH": writer.Emit(unsigned ? OpCodes.Conv_Ovf_U2_Un : OpCodes.Conv_Ovf_U2); return true;
+                case "I4": writer.Emit(unsigned ? OpCodes.Conv_Ovf_I4_Un : OpCodes.Conv_Ovf_I4); return true;
+                case "U4": writer.Emit(unsigned ? OpCodes.Conv_Ovf_U4_Un : OpCodes.Conv_Ovf_U4); return true;
+                case "I8": writer.Emit(unsigned ? OpCodes.Conv_Ovf_I8_Un : OpCodes.Conv_Ovf_I8); return true;
+                case "U8": writer.Emit(unsigned ? OpCodes.Conv_Ovf_U8_Un : OpCodes.Conv_Ovf_U8); return true;
+                default: return false;
             }
         }
     }

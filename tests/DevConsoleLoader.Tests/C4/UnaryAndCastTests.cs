@@ -94,6 +94,10 @@ namespace DevConsoleLoader.Tests.C4
             Assert.Throws<OverflowException>(() => checkedNegate(int.MinValue));
             Func<int, int> uncheckedNegate = Compile<int, int>(new Casts.CastNode(new UnaryNode(Op.UnaryNegation, new Argument(stage.Int32), SourceLocation.Null), SourceLocation.Null).Resolve(options));
             Assert.Equal(int.MinValue, uncheckedNegate(int.MinValue));
+            // checked((int)x) of a long that does not fit.
+            Func<long, int> checkedCast = Compile<long, int>(new Conversions.ConversionNode(new CallResolver(new Argument(stage.Int32), new Argument(stage.Long), SourceLocation.Null), SourceLocation.Null).Resolve(options));
+            Assert.Equal(-5, checkedCast(-5L));
+            Assert.Throws<OverflowException>(() => checkedCast(long.MaxValue));
         }
 
         [Fact]
