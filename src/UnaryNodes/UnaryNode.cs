@@ -5,7 +5,8 @@
  * that makes it the best one: int, uint, long, ulong, float, double, decimal; bool for !; the enum
  * itself for ~), else the operand type's user-defined operator (op_UnaryNegation and the rest)
  * called as a method; a constant operand folds to a constant. Emitting writes the operand and
- * the operator's opcode (a checked negation subtracts from zero with overflow checking).
+ * the operator's opcode (a checked negation subtracts from zero with overflow checking). On a
+ * nullable operand the operator is lifted: it applies to the value inside, and no value gives none.
  */
 using System.Reflection.Emit;
 using Compilation;
@@ -111,6 +112,17 @@ namespace UnaryNodes
                 // Pointers are taken only in an unsafe context, which the REPL's code never is.
                 ReportContextError(options.GetSiblingCursor(), location);
                 return null;
+            }
+            if (operandType.IsNullable())
+            {
+                // The lifted operator: the operator on the value inside, and no value when there is none.
+                Trees2.Expression2 unwrapped = ExpressionWrappers.ExpressionWrapper.Create(operand);
+                Trees2.Expression2 inner = new UnaryNode(op, unwrapped, location).Resolve(options);
+                if (inner == null)
+                {
+                    return null;
+                }
+                return new Lifting.LiftedConversion(inner, unwrapped, WrapType(options, inner.Type)).Build(options);
             }
             if (op == UnaryOperator.OnesComplement && operandType.IsEnum())
             {
