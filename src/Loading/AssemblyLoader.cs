@@ -268,7 +268,8 @@ namespace Loading
             }
             else
             {
-                info = new TypeInfo(definition, Kind(type), default(FieldTypeCode), type);
+                // Nullable<T> carries its type code, which its constructions read through it.
+                info = new TypeInfo(definition, Kind(type), type.FullName == typeof(Nullable<>).FullName ? FieldTypeCode.Nullable : default(FieldTypeCode), type);
                 info.SetModifiers(modifiers);
             }
             string name = type.Name;

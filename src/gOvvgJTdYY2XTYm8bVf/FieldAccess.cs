@@ -81,7 +81,7 @@ namespace gOvvgJTdYY2XTYm8bVf
             if (forConstructor)
             {
                 Metadata2.AttributeBuilderSource method = member as Metadata2.AttributeBuilderSource;
-                return method != null && method.GetConstructor() != null;
+                return method != null && method.GetMetaInfo() is System.Reflection.ConstructorInfo;
             }
             if (Nui4lWqrBrP != null && member.GetName() != Nui4lWqrBrP)
                 return false;

@@ -117,6 +117,24 @@ namespace DevConsoleLoader.Tests.C2
             Assert.Equal(20, ((System.Func<List<int>, int>)method.CreateDelegate(typeof(System.Func<List<int>, int>)))(new List<int> { 10, 20 }));
         }
 
+        [Fact]
+        public void ImportedNullableIsLifted()
+        {
+            Metadata3.EmitContext module = Module(new Listener());
+            new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ImportTests).Assembly.Location }).RegisterReferences(module);
+            TypeInfo intType = module.GetStage().Int32;
+            TypeInfo nullableInt = module.G7lnXCPPq9().GetNullableType().MakeGeneric(module, new[] { intType });
+            Assert.True(nullableInt.IsNullable());
+            Assert.Same(intType, ReflectionHelpers.BindingHelpers.GetFirstArgument(nullableInt));
+            // int to int?, wrapped through Nullable<int>'s constructor and run.
+            Trees2.Expression2 wrap = BindingSupport.ExpressionBuilder.EmitConversion(new Data.Options.OptionSet(module), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 7, Context.SourceLocation.Null), nullableInt, Context.SourceLocation.Null);
+            System.Reflection.Emit.DynamicMethod method = new System.Reflection.Emit.DynamicMethod("c2", typeof(int?), System.Type.EmptyTypes);
+            System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
+            wrap.Emit(new DQt3pIdq8jZQtE08W4t.ILWriter(null, il, null, null));
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            Assert.Equal(7, ((System.Func<int?>)method.CreateDelegate(typeof(System.Func<int?>)))());
+        }
+
         class Listener : Reporting.DiagnosticListener
         {
             public readonly List<int> Codes = new List<int>();
