@@ -597,7 +597,7 @@ namespace Trees2
 			{
 				return memberType;
 			}
-			return options.GetCursor().GetKnownTypes().Nullable.GetTarget().MakeGeneric(options.GetCursor(), new TypeInfo[] { memberType });
+			return options.GetCursor().GetKnownTypes().GetNullableType().MakeGeneric(options.GetCursor(), new TypeInfo[] { memberType });
 		}
 
 		protected Expression2()

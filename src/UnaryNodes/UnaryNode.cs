@@ -117,7 +117,8 @@ namespace UnaryNodes
             {
                 // The lifted operator: the operator on the value inside, and no value when there is none.
                 Trees2.Expression2 unwrapped = ExpressionWrappers.ExpressionWrapper.Create(operand);
-                Trees2.Expression2 inner = new UnaryNode(op, unwrapped, location).Resolve(options);
+                Trees2.Expression2 value = Bindings.BindingFactory.Create(unwrapped, ReflectionHelpers.BindingHelpers.GetFirstArgument(operandType));
+                Trees2.Expression2 inner = new UnaryNode(op, value, location).Resolve(options);
                 if (inner == null)
                 {
                     return null;
