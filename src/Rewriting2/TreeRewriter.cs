@@ -3,7 +3,8 @@
  * already-emitted value, so the call runs once while later members read that value. ResolveTarget
  * installs a PassthroughNode as options.Sink while inner binds, and restores the previous sink
  * afterwards. EmitSegmentCore stores the call's emitted site in emitted, which PassthroughNode
- * forwards to when inner is emitted after it. CanEmit chooses between plain base emission and
+ * forwards to when inner is emitted after it; EmitWithContext does the same for a value created
+ * by the base (newobj or in place). CanEmit chooses between plain base emission and
  * emission through a temporary of ResultType.
  */
 using App.Nodes;
@@ -26,8 +27,8 @@ namespace Rewriting2
         /// </summary>
         private ExpressionList inner;
         /// <summary>
-        /// Set only by EmitSegmentCore, and PassthroughNode reads it, so inner must be emitted
-        /// after the base call.
+        /// Set by EmitSegmentCore and EmitWithContext, and PassthroughNode reads it, so inner must be
+        /// emitted after the base call.
         /// </summary>
         private BoxingSite emitted;
         private Annotation annotation;
@@ -169,6 +170,29 @@ namespace Rewriting2
             return emitted;
         }
 
+        public override bool EmitWithContext(ILWriter writer, BoxingSite site)
+        {
+            // The object is created by the base, kept (in a temporary when it was left on the
+            // stack, else in site) as emitted for inner's member assignments, then left as the value.
+            bool onStack = base.EmitWithContext(writer, site);
+            if (inner.IsEmpty())
+            {
+                return onStack;
+            }
+            Binding.Binder temporary = onStack ? new Binding.Binder(ResultType) : null;
+            if (onStack)
+            {
+                temporary.Store(writer);
+            }
+            emitted = onStack ? temporary : site;
+            inner.Accept(writer);
+            if (onStack)
+            {
+                temporary.Emit(writer);
+            }
+            return onStack;
+        }
+
         public override void PrepareEmit(Visitation2.CanHandleContext context)
         {
             base.PrepareEmit(context);
@@ -184,7 +208,7 @@ namespace Rewriting2
         {
             private TreeRewriter owner;
 
-            public PassthroughNode(TreeRewriter owner) { this.owner = owner; }
+            public PassthroughNode(TreeRewriter owner) { this.owner = owner; this.Type = owner.ResultType; }
 
             /// <summary>
             /// Reads a value that has already been computed, so binding and substitution return it
