@@ -258,6 +258,8 @@ namespace Checksums
 			if (ygQk5B3QK1 == null)
 			{
 				ygQk5B3QK1 = new qthUJsKbGN9FWN4iZfm.CallbackHandle(J2qWb4f34A.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
+				// Filed under the field's name, which lookups of the name find it by.
+				ygQk5B3QK1.SetName(name);
 				J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
 			}
 			return true;
