@@ -10,6 +10,7 @@ using Dynamic.Conversion;
 using DQt3pIdq8jZQtE08W4t;
 using SingleLiterals;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 using Code = FieldDescriptor.FieldTypeCode;
 
 namespace DevConsoleLoader.Tests.C1
@@ -83,16 +84,6 @@ namespace DevConsoleLoader.Tests.C1
             ValueNode zero = new Resolution2.IntLiteralNode(stage, 0, SourceLocation.Null).FindConversion(enumType);
             Assert.Same(enumType, zero.Type);
             Assert.Equal(0, zero.GetValue());
-        }
-
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly System.Collections.Generic.List<int> Codes = new System.Collections.Generic.List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using Descriptors2;
 using Loading;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 using Code = FieldDescriptor.FieldTypeCode;
 
 namespace DevConsoleLoader.Tests.C2
@@ -80,20 +81,6 @@ namespace DevConsoleLoader.Tests.C2
             Assert.Same(node, node.GetBaseType().GetTypeArguments()[0]);
         }
 
-        // The method's argument, as a node of the given type.
-        class Argument : Trees2.Expression2
-        {
-            public Argument(TypeInfo type)
-            {
-                Type = type;
-            }
-
-            public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
-            {
-                writer.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
-            }
-        }
-
         [Fact]
         public void ConstructedTypeMembersTakeTypeArguments()
         {
@@ -133,16 +120,6 @@ namespace DevConsoleLoader.Tests.C2
             wrap.Emit(new DQt3pIdq8jZQtE08W4t.ILWriter(null, il, null, null));
             il.Emit(System.Reflection.Emit.OpCodes.Ret);
             Assert.Equal(7, ((System.Func<int?>)method.CreateDelegate(typeof(System.Func<int?>)))());
-        }
-
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, Context.SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
         }
     }
 }

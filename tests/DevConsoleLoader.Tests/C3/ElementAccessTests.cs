@@ -2,7 +2,6 @@
 // a reference cast checked at run time, and a call of a generic method whose type argument is
 // inferred: each built through the compiler's nodes, emitted into a DynamicMethod and run.
 using System;
-using System.Reflection.Emit;
 using App.Lookup;
 using ArrayTypeProxies;
 using Ast;
@@ -11,9 +10,9 @@ using Compilation;
 using Context;
 using Data.Options;
 using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 using Code = FieldDescriptor.FieldTypeCode;
 using Kind = deAGXGyztDnnCg6w7SE.TypeKind;
 
@@ -35,29 +34,6 @@ namespace DevConsoleLoader.Tests.C3
             stage.Long = LongType;
             stage.ULong = new TypeInfo(null, Kind.Struct, Code.UInt64, typeof(ulong));
             return new OptionSet(module);
-        }
-
-        // The method's argument, as a node of the given type.
-        class Argument : Expression2
-        {
-            public Argument(TypeInfo type)
-            {
-                Type = type;
-            }
-
-            public override void Emit(ILWriter writer)
-            {
-                writer.Emit(OpCodes.Ldarg_0);
-            }
-        }
-
-        static Func<TArg, TResult> Compile<TArg, TResult>(Action<ILWriter> body)
-        {
-            DynamicMethod method = new DynamicMethod("c3", typeof(TResult), new[] { typeof(TArg) });
-            ILGenerator il = method.GetILGenerator();
-            body(new ILWriter(null, il, null, null));
-            il.Emit(OpCodes.Ret);
-            return (Func<TArg, TResult>)method.CreateDelegate(typeof(Func<TArg, TResult>));
         }
 
         static ProxyNode Element(TypeInfo arrayType, Expression2 index)
@@ -161,16 +137,6 @@ namespace DevConsoleLoader.Tests.C3
             arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 1, SourceLocation.Null)));
             Assert.Null(new Bindings.BindingNode(new Argument(module.GetStage().DynamicType), arguments).Resolve(new OptionSet(module)));
             Assert.Equal(new[] { 1969 }, listener.Codes.ToArray());
-        }
-
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly System.Collections.Generic.List<int> Codes = new System.Collections.Generic.List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
         }
 
         [Fact]

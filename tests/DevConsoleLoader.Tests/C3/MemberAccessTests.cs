@@ -4,17 +4,15 @@
 // unknown member reported with its code; and the conditional and null-coalescing nodes the parser
 // builds.
 using System;
-using System.Collections.Generic;
-using System.Reflection.Emit;
 using Ast;
 using Compilation;
 using ConditionalNodes;
 using Context;
 using Data.Options;
 using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.C3
 {
@@ -36,29 +34,6 @@ namespace DevConsoleLoader.Tests.C3
         TypeInfo Import(Type type)
         {
             return resolver.GetLoader().GxG44xrI9t0(type);
-        }
-
-        // The method's argument, as a node of the given type.
-        class Argument : Expression2
-        {
-            public Argument(TypeInfo type)
-            {
-                Type = type;
-            }
-
-            public override void Emit(ILWriter writer)
-            {
-                writer.Emit(OpCodes.Ldarg_0);
-            }
-        }
-
-        static Func<TArg, TResult> Compile<TArg, TResult>(Expression2 node)
-        {
-            DynamicMethod method = new DynamicMethod("c3", typeof(TResult), new[] { typeof(TArg) });
-            ILGenerator il = method.GetILGenerator();
-            node.Emit(new ILWriter(null, il, null, null));
-            il.Emit(OpCodes.Ret);
-            return (Func<TArg, TResult>)method.CreateDelegate(typeof(Func<TArg, TResult>));
         }
 
         static NodeList Arguments(params Expression2[] values)
@@ -142,16 +117,6 @@ namespace DevConsoleLoader.Tests.C3
             Func<object, object> run = Compile<object, object>(coalesce);
             Assert.Equal(3, run(3));
             Assert.Equal("", run(null));
-        }
-
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
         }
     }
 }

@@ -8,6 +8,7 @@ using Data.Options;
 using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.C3
 {
@@ -32,16 +33,6 @@ namespace DevConsoleLoader.Tests.C3
             il.Emit(OpCodes.Ret);
             System.Text.StringBuilder built = (System.Text.StringBuilder)((Func<object>)method.CreateDelegate(typeof(Func<object>)))();
             Assert.Equal(100, built.Capacity);
-        }
-
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
         }
     }
 }

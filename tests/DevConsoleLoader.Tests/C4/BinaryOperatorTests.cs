@@ -3,59 +3,24 @@
 // logical or typed bool, each emitted into a DynamicMethod and run; and an operator on operand
 // types no operator takes, reported.
 using System;
-using System.Collections.Generic;
-using System.Reflection.Emit;
 using Context;
 using Data.Options;
 using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
 using ExpressionRewriting;
 using Trees2;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 using Op = ExpressionRewriting.BinaryExpression.BinaryOperator;
 
 namespace DevConsoleLoader.Tests.C4
 {
     public class BinaryOperatorTests
     {
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
-        }
-
-        // The method's argument, as a node of the given type.
-        class Argument : Expression2
-        {
-            public Argument(TypeInfo type)
-            {
-                Type = type;
-            }
-
-            public override void Emit(ILWriter writer)
-            {
-                writer.Emit(OpCodes.Ldarg_0);
-            }
-        }
-
         static OptionSet Options(Listener listener)
         {
             Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             new AssemblyResolution.AssemblyResolver(module, new[] { typeof(BinaryOperatorTests).Assembly.Location }).RegisterReferences(module);
             return new OptionSet(module);
-        }
-
-        static Func<TArg, TResult> Compile<TArg, TResult>(Expression2 body)
-        {
-            DynamicMethod method = new DynamicMethod("c4", typeof(TResult), new[] { typeof(TArg) });
-            ILGenerator il = method.GetILGenerator();
-            body.Emit(new ILWriter(null, il, null, null));
-            il.Emit(OpCodes.Ret);
-            return (Func<TArg, TResult>)method.CreateDelegate(typeof(Func<TArg, TResult>));
         }
 
         static Expression2 Int(OptionSet options, int value)

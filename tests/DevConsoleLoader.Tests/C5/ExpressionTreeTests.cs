@@ -1,23 +1,13 @@
 // Lambdas: as expression trees only a body of one expression can be converted (a block body of
 // several statements, or one return statement, is refused with 834); an async lambda cannot take a
 // ref or out parameter (1988).
-using System.Collections.Generic;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.C5
 {
     public class ExpressionTreeTests
     {
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, Context.SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
-        }
-
         [Fact]
         public void OnlyAnExpressionBodyConvertsToATree()
         {

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 using TypeInfo = Descriptors2.TypeInfo;
 using Iterator = MNeJ8Ly4T2iNhY6X1O5.OwnerType;
 
@@ -14,16 +15,6 @@ namespace DevConsoleLoader.Tests.C5
 {
     public class IteratorTests
     {
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, Context.SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
-        }
-
         // The type that declares the iterator method (class declarations are not in the build).
         class Holder : CilModel.MethodDefinition
         {

@@ -14,35 +14,12 @@ using Descriptors2;
 using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.C5
 {
     public class StatementTests
     {
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
-        }
-
-        // The method's argument.
-        class Argument : Expression2
-        {
-            public Argument(TypeInfo type)
-            {
-                Type = type;
-            }
-
-            public override void Emit(ILWriter writer)
-            {
-                writer.Emit(OpCodes.Ldarg_0);
-            }
-        }
-
         // Two operands and the opcodes that combine them (the operators are not under test).
         class Op : Expression2
         {

@@ -1,23 +1,13 @@
 // The body of a struct's instance constructor gets its this variable when it is resolved, and a
 // read of this in it (the this expression) is refused (188) until a field of the struct has been
 // assigned.
-using System.Collections.Generic;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.C6
 {
     public class StructConstructorThisTests
     {
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, Context.SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
-        }
-
         [Fact]
         public void ThisIsReadOnlyOnceAFieldIsAssigned()
         {

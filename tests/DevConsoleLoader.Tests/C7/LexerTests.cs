@@ -9,21 +9,12 @@ using Dynamic.Conversion;
 using Hashing;
 using hoL9Lg2d2HmPguGHvIc;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.C7
 {
     public class LexerTests
     {
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
-        }
-
         static List<KeyValuePair<int, object>> Lex(string text, Listener listener, int block = 0)
         {
             Sinks.DiagnosticSink sink = new Sinks.DiagnosticSink(listener);

@@ -1,7 +1,6 @@
 // Scripting.Runtime.StackMachine: the parser over the tokenizer of one source. Its tables have no
 // contents, so a parse ends where Interpret first reads them, and that reaches Run's caller.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Context;
@@ -10,21 +9,12 @@ using Hashing;
 using hoL9Lg2d2HmPguGHvIc;
 using Scripting.Runtime;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.C7
 {
     public class ParserTests
     {
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
-        }
-
         [Fact]
         public void ParseEndsWhereTheAbsentTablesAreFirstRead()
         {
