@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using Descriptors2;
 using Loading;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 using Code = FieldDescriptor.FieldTypeCode;
 
 namespace DevConsoleLoader.Tests.C2
@@ -80,20 +81,6 @@ namespace DevConsoleLoader.Tests.C2
             Assert.Same(node, node.GetBaseType().GetTypeArguments()[0]);
         }
 
-        // The method's argument, as a node of the given type.
-        class Argument : Trees2.Expression2
-        {
-            public Argument(TypeInfo type)
-            {
-                Type = type;
-            }
-
-            public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
-            {
-                writer.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
-            }
-        }
-
         [Fact]
         public void ConstructedTypeMembersTakeTypeArguments()
         {
@@ -117,14 +104,22 @@ namespace DevConsoleLoader.Tests.C2
             Assert.Equal(20, ((System.Func<List<int>, int>)method.CreateDelegate(typeof(System.Func<List<int>, int>)))(new List<int> { 10, 20 }));
         }
 
-        class Listener : Reporting.DiagnosticListener
+        [Fact]
+        public void ImportedNullableIsLifted()
         {
-            public readonly List<int> Codes = new List<int>();
-
-            public override void Report(int code, Context.SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
+            Metadata3.EmitContext module = Module(new Listener());
+            new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ImportTests).Assembly.Location }).RegisterReferences(module);
+            TypeInfo intType = module.GetStage().Int32;
+            TypeInfo nullableInt = module.G7lnXCPPq9().GetNullableType().MakeGeneric(module, new[] { intType });
+            Assert.True(nullableInt.IsNullable());
+            Assert.Same(intType, ReflectionHelpers.BindingHelpers.GetFirstArgument(nullableInt));
+            // int to int?, wrapped through Nullable<int>'s constructor and run.
+            Trees2.Expression2 wrap = BindingSupport.ExpressionBuilder.EmitConversion(new Data.Options.OptionSet(module), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 7, Context.SourceLocation.Null), nullableInt, Context.SourceLocation.Null);
+            System.Reflection.Emit.DynamicMethod method = new System.Reflection.Emit.DynamicMethod("c2", typeof(int?), System.Type.EmptyTypes);
+            System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
+            wrap.Emit(new DQt3pIdq8jZQtE08W4t.ILWriter(null, il, null, null));
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            Assert.Equal(7, ((System.Func<int?>)method.CreateDelegate(typeof(System.Func<int?>)))());
         }
     }
 }
