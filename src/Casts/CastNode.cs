@@ -2,29 +2,16 @@
  * unchecked(e) as the parser builds it: the operand and the place it was written (the operand is
  * null where the parser recovered from a missing one). The operand resolves and emits with
  * overflow checking off: its constant folds wrap and its arithmetic and conversions emit
- * the opcodes that do not check. A constant operand is the result itself.
+ * the opcodes that do not check. A constant operand is the result itself. It is checked(e)
+ * (Conversions.ConversionNode) with the checking turned off.
  */
-using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-
 namespace Casts
 {
-    public class CastNode : global::Trees2.Expression2
+    public class CastNode : Conversions.ConversionNode
     {
-        private Trees2.Expression2 operand;
-
         public CastNode(Trees2.Expression2 operand, Context.SourceLocation location)
+            : base(operand, location)
         {
-            this.operand = operand;
-            this.location = location;
-        }
-
-        /// <summary>
-        /// The expression the node applies to; null where the parser recovered from a missing one.
-        /// </summary>
-        public Trees2.Expression2 GetOperand()
-        {
-            return operand;
         }
 
         public override object AcceptVisitor(App.Visitors.NodeVisitor visitor)
@@ -32,54 +19,9 @@ namespace Casts
             return visitor.Visit(this);
         }
 
-        protected override Trees2.Expression2 ResolveNode(OptionSet options)
+        protected override bool IsChecked()
         {
-            if (operand == null)
-            {
-                return null;
-            }
-            using (options.EnterScope(OptionSet.OptionFlags.Checked, false))
-            {
-                operand = operand.Resolve(options);
-            }
-            if (operand == null || operand is Dynamic.Conversion.ValueNode)
-            {
-                return operand;
-            }
-            type = operand.Type;
-            return this;
-        }
-
-        public override void WriteIL(ILWriter writer)
-        {
-            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, false))
-            {
-                operand.Emit(writer);
-            }
-        }
-
-        public override void EmitDiscard(ILWriter writer)
-        {
-            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, false))
-            {
-                operand.EmitDiscard(writer);
-            }
-        }
-
-        public override void EmitChildren(ILWriter writer, System.Reflection.Emit.Label label, bool onTrue)
-        {
-            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, false))
-            {
-                operand.EmitBranch(writer, label, onTrue);
-            }
-        }
-
-        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
-        {
-            if (operand != null)
-            {
-                ((CastNode)target).operand = operand.Clone(context);
-            }
+            return false;
         }
     }
 }

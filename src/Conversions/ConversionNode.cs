@@ -32,13 +32,21 @@ namespace Conversions
             return visitor.Visit(this);
         }
 
+        /// <summary>
+        /// Whether the operand is checked: true here, false for unchecked(e) (Casts.CastNode).
+        /// </summary>
+        protected virtual bool IsChecked()
+        {
+            return true;
+        }
+
         protected override Trees2.Expression2 ResolveNode(OptionSet options)
         {
             if (operand == null)
             {
                 return null;
             }
-            using (options.EnterScope(OptionSet.OptionFlags.Checked, true))
+            using (options.EnterScope(OptionSet.OptionFlags.Checked, IsChecked()))
             {
                 operand = operand.Resolve(options);
             }
@@ -52,7 +60,7 @@ namespace Conversions
 
         public override void WriteIL(ILWriter writer)
         {
-            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, true))
+            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, IsChecked()))
             {
                 operand.Emit(writer);
             }
@@ -60,7 +68,7 @@ namespace Conversions
 
         public override void EmitDiscard(ILWriter writer)
         {
-            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, true))
+            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, IsChecked()))
             {
                 operand.EmitDiscard(writer);
             }
@@ -68,7 +76,7 @@ namespace Conversions
 
         public override void EmitChildren(ILWriter writer, System.Reflection.Emit.Label label, bool onTrue)
         {
-            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, true))
+            using (writer.ApplyFlag(Flags.BitFlags.EmitFlag.Checked, IsChecked()))
             {
                 operand.EmitBranch(writer, label, onTrue);
             }
