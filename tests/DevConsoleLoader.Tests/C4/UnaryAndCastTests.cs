@@ -12,6 +12,7 @@ using Dynamic.Conversion;
 using Trees2;
 using UnaryNodes;
 using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
 using Op = UnaryNodes.UnaryNode.UnaryOperator;
 
 namespace DevConsoleLoader.Tests.C4
@@ -30,39 +31,6 @@ namespace DevConsoleLoader.Tests.C4
             resolver.RegisterReferences(module);
             options = new OptionSet(module);
             stage = module.GetStage();
-        }
-
-        class Listener : Reporting.DiagnosticListener
-        {
-            public readonly System.Collections.Generic.List<int> Codes = new System.Collections.Generic.List<int>();
-
-            public override void Report(int code, SourceLocation location, string message)
-            {
-                Codes.Add(code);
-            }
-        }
-
-        // The method's argument, as a node of the given type (also a written type for a cast).
-        class Argument : Expression2
-        {
-            public Argument(TypeInfo type)
-            {
-                Type = type;
-            }
-
-            public override void Emit(ILWriter writer)
-            {
-                writer.Emit(OpCodes.Ldarg_0);
-            }
-        }
-
-        static Func<TArg, TResult> Compile<TArg, TResult>(Expression2 node)
-        {
-            DynamicMethod method = new DynamicMethod("c4", typeof(TResult), new[] { typeof(TArg) });
-            ILGenerator il = method.GetILGenerator();
-            node.Emit(new ILWriter(null, il, null, null));
-            il.Emit(OpCodes.Ret);
-            return (Func<TArg, TResult>)method.CreateDelegate(typeof(Func<TArg, TResult>));
         }
 
         object Fold(Op op, TypeInfo type, object value)
