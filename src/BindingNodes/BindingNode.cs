@@ -258,9 +258,20 @@ namespace BindingNodes
         /// </summary>
         public void Emit(ILWriter writer)
         {
-            if (slot == null)
-                slot = writer.DeclareLocal(Type);
+            if (slot != null)
+                return;
+            slot = writer.DeclareLocal(Type);
+            // In an iterator's MoveNext the value lives in a field of the iterator class, kept
+            // across yields; the slot then only carries a stored value under `this`.
+            MNeJ8Ly4T2iNhY6X1O5.OwnerType iterator = writer.sxKFAu1xoA as MNeJ8Ly4T2iNhY6X1O5.OwnerType;
+            if (iterator != null)
+                hoisted = iterator.Storey.HoistLocal(name, Type);
         }
+
+        /// <summary>
+        /// The field of the iterator class that holds the local; null for a local kept in its slot.
+        /// </summary>
+        private AttributeRecords.AccessorMethod hoisted;
 
         public void DeclareLocal(ILWriter writer)
         {
@@ -300,6 +311,12 @@ namespace BindingNodes
                 return;
             }
             Emit(writer);
+            if (hoisted != null)
+            {
+                writer.W8fWkdmrPt();
+                writer.NQlW8PKqL2(address ? System.Reflection.Emit.OpCodes.Ldflda : System.Reflection.Emit.OpCodes.Ldfld, hoisted.LuJkl1YVWf());
+                return;
+            }
             writer.Emit(address ? System.Reflection.Emit.OpCodes.Ldloca : System.Reflection.Emit.OpCodes.Ldloc, slot);
         }
 
@@ -316,6 +333,12 @@ namespace BindingNodes
             }
             Emit(writer);
             writer.Emit(System.Reflection.Emit.OpCodes.Stloc, slot);
+            if (hoisted != null)
+            {
+                writer.W8fWkdmrPt();
+                writer.Emit(System.Reflection.Emit.OpCodes.Ldloc, slot);
+                writer.NQlW8PKqL2(System.Reflection.Emit.OpCodes.Stfld, hoisted.LuJkl1YVWf());
+            }
         }
 
         /// <summary>

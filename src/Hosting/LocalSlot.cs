@@ -34,8 +34,7 @@ namespace Hosting
 
 		public void EmitLoad(ILWriter writer, EmitFlags flags)
 		{
-			local.Emit(writer);
-			writer.EmitLocal((flags & EmitFlags.Address) != 0 ? OpCodes.Ldloca : OpCodes.Ldloc, local.GetSlot());
+			local.EmitLoad(writer, (flags & EmitFlags.Address) != 0);
 		}
 
 		public void EmitWithTarget(ILWriter writer, EmitFlags flags)

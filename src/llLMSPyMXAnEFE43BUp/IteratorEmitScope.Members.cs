@@ -224,6 +224,20 @@ namespace llLMSPyMXAnEFE43BUp
             }
         }
 
+        /// <summary>
+        /// A field for a local of the body, whose value MoveNext keeps across yields; defined at
+        /// once, MoveNext being written (outside the members, which are being emitted). Its name
+        /// is one no source can name.
+        /// </summary>
+        public AttributeRecords.AccessorMethod HoistLocal(string localName, Descriptors2.TypeInfo type)
+        {
+            AttributeRecords.AccessorMethod field = new AttributeRecords.AccessorMethod(this, new Rewriting.PassthroughNode(type, location), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED, new eDFXroMjh9sgJBrG4ao.CacheOptions("<" + localName + ">" + (hoistedLocals++).ToString(System.Globalization.CultureInfo.InvariantCulture), location), null);
+            field.Define();
+            return field;
+        }
+
+        private int hoistedLocals;
+
         private partial class FieldReader
         {
             public FieldReader(FJWQYbT1qJ2ZAB99GZ8.MethodBody method, Context.SourceLocation location)

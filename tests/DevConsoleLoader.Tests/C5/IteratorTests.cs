@@ -104,15 +104,18 @@ namespace DevConsoleLoader.Tests.C5
         }
     
         // An enumerator method's body of two yield returns and a yield break, run through the
-        // iterator class's MoveNext (its type loads: every interface method is mapped).
+        // iterator class's MoveNext (its type loads: every interface method is mapped). The
+        // second item is a local set before the first yield: it lives in a field of the class.
         [Fact]
         public void IteratorClassRunsTheBodyToYieldItsItems()
         {
             Iterator iterator = MakeIterator(typeof(IEnumerator<string>));
             Targets.AttributeTarget body = iterator.Body;
             Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
+            BindingNodes.BindingNode local = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "x", Context.SourceLocation.Null) { Type = stage.String };
+            body.AppendChild(new Wrappers.ValueWrapper(new Indexing.IndexNode(local.CreateReference(null, Context.SourceLocation.Null), new Literals.String.StringLiteral(stage, "b", Context.SourceLocation.Null), Context.SourceLocation.Null)));
             body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "a", Context.SourceLocation.Null), Context.SourceLocation.Null));
-            body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "b", Context.SourceLocation.Null), Context.SourceLocation.Null));
+            body.AppendChild(new Scripting.Runtime.StatusCheckNode(local.CreateReference(null, Context.SourceLocation.Null), Context.SourceLocation.Null));
             body.AppendChild(new Scripting.Runtime.FlagResetNode(Context.SourceLocation.Null));
             body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "c", Context.SourceLocation.Null), Context.SourceLocation.Null));
             Scopes.EmitScope storey = iterator.Storey;
