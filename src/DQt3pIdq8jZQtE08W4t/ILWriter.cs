@@ -649,11 +649,15 @@ namespace DQt3pIdq8jZQtE08W4t
 
         public Label BeginExceptionBlock()
         {
-            return generator.BeginExceptionBlock();
+            Label end = generator.BeginExceptionBlock();
+            // In an iterator's MoveNext a resume point may lie inside the region.
+            Iterator?.BeginRegion(this, end);
+            return end;
         }
 
         public void BeginCatchBlock(Type exceptionType)
         {
+            Iterator?.EndRegionCode(this);
             generator.BeginCatchBlock(exceptionType);
         }
 
@@ -662,6 +666,7 @@ namespace DQt3pIdq8jZQtE08W4t
         /// </summary>
         public void BeginCatchBlock(TypeInfo type)
         {
+            Iterator?.EndRegionCode(this);
             generator.BeginCatchBlock(type.GetRuntimeType());
         }
 
@@ -672,12 +677,20 @@ namespace DQt3pIdq8jZQtE08W4t
 
         public void BeginFinallyBlock()
         {
+            Iterator?.EndRegionCode(this);
             generator.BeginFinallyBlock();
+            Iterator?.BeginFinallyPart(this);
         }
 
         public void EndExceptionBlock()
         {
+            Iterator?.EndRegion(this);
             generator.EndExceptionBlock();
+        }
+
+        private MNeJ8Ly4T2iNhY6X1O5.OwnerType Iterator
+        {
+            get { return sxKFAu1xoA as MNeJ8Ly4T2iNhY6X1O5.OwnerType; }
         }
 
         public void w2BWxHEPCH()

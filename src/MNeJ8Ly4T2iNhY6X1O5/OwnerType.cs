@@ -194,32 +194,86 @@ namespace MNeJ8Ly4T2iNhY6X1O5
         private Label dispatch;
 
         /// <summary>
+        /// A protected region (try) of MoveNext. A resume point inside one is reached through its
+        /// first instruction (Entry), which goes to the region's own dispatch (Dispatch, written
+        /// when its guarded code ends) and from there to the resume point or the region's code
+        /// (BodyStart). Its finally part is skipped while MoveNext suspends (a yield return).
+        /// </summary>
+        private sealed class Region
+        {
+            public Label Entry;
+            public Label BodyStart;
+            public Label Dispatch;
+            public Label End;
+            public Label? FinallyEnd;
+            public bool Dispatched;
+        }
+
+        /// <summary>
+        /// The writer of MoveNext, the regions open in it (outermost first) and, by state, the
+        /// regions around each resume point.
+        /// </summary>
+        private DQt3pIdq8jZQtE08W4t.ILWriter moveNext;
+        private readonly System.Collections.Generic.List<Region> regions = new System.Collections.Generic.List<Region>();
+        private System.Collections.Generic.List<Region[]> resumeRegions;
+
+        /// <summary>
+        /// Locals of MoveNext: the state being resumed (until its resume point is reached) and
+        /// whether MoveNext is suspending, which skips the finally parts it leaves.
+        /// </summary>
+        private LocalBuilder resumeState;
+        private LocalBuilder suspending;
+        private Label answerTrue;
+        private Label answerFalse;
+
+        /// <summary>
         /// The start of MoveNext: control goes to the dispatch written at its end, and the body
         /// starts at resume point 0.
         /// </summary>
         public void EmitResumeStart(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
             writer.sxKFAu1xoA = this;
+            moveNext = writer;
             ResumePoints = new System.Collections.Generic.List<Label>();
+            resumeRegions = new System.Collections.Generic.List<Region[]>();
+            resumeState = writer.DeclareLocal(typeof(int));
+            suspending = writer.DeclareLocal(typeof(bool));
+            answerTrue = writer.DefineLabel();
+            answerFalse = writer.DefineLabel();
             dispatch = writer.DefineLabel();
             writer.Emit(OpCodes.Br, dispatch);
             AddResumePoint(writer);
         }
 
         /// <summary>
-        /// Marks the next resume point here and returns its state.
+        /// Marks the next resume point here and returns its state. A resume inside a region
+        /// ends its dispatch here; a resume run by Dispose answers false at once, leaving the
+        /// regions around through their finally parts.
         /// </summary>
         public int AddResumePoint(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
             Label resume = writer.DefineLabel();
             writer.oS7WuI0jvh(resume);
             ResumePoints.Add(resume);
+            resumeRegions.Add(regions.ToArray());
+            if (regions.Count > 0)
+            {
+                writer.lsMWEnLGYY(-1);
+                writer.EmitLocal(OpCodes.Stloc, resumeState);
+            }
+            Label run = writer.DefineLabel();
+            writer.W8fWkdmrPt();
+            writer.NQlW8PKqL2(OpCodes.Ldfld, Storey.WriteAccessor().LuJkl1YVWf());
+            writer.Emit(OpCodes.Brfalse, run);
+            writer.Emit(regions.Count > 0 ? OpCodes.Leave : OpCodes.Br, answerFalse);
+            writer.oS7WuI0jvh(run);
             return ResumePoints.Count - 1;
         }
 
         /// <summary>
         /// yield return: the value becomes Current, the state the next resume point, and MoveNext
-        /// answers true; it goes on there when called again.
+        /// answers true, leaving the regions around without their finally parts; it goes on
+        /// there when called again.
         /// </summary>
         public void EmitYieldReturn(DQt3pIdq8jZQtE08W4t.ILWriter writer, Trees2.Expression2 value)
         {
@@ -229,42 +283,154 @@ namespace MNeJ8Ly4T2iNhY6X1O5
             writer.W8fWkdmrPt();
             writer.lsMWEnLGYY(ResumePoints.Count);
             writer.NQlW8PKqL2(OpCodes.Stfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
-            writer.lsMWEnLGYY(1);
-            writer.Emit(OpCodes.Ret);
+            if (regions.Count > 0)
+            {
+                writer.lsMWEnLGYY(1);
+                writer.EmitLocal(OpCodes.Stloc, suspending);
+                writer.Emit(OpCodes.Leave, answerTrue);
+            }
+            else
+            {
+                writer.lsMWEnLGYY(1);
+                writer.Emit(OpCodes.Ret);
+            }
             AddResumePoint(writer);
         }
 
         /// <summary>
         /// yield break, and the end of the body: MoveNext answers false (the state is already
-        /// -1, the finished state).
+        /// -1, the finished state); inside a region it leaves through the finally parts.
         /// </summary>
         public static void EmitYieldBreak(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
+            OwnerType iterator = writer.sxKFAu1xoA as OwnerType;
+            if (iterator != null && ReferenceEquals(writer, iterator.moveNext) && iterator.regions.Count > 0)
+            {
+                writer.Emit(OpCodes.Leave, iterator.answerFalse);
+                return;
+            }
             writer.lsMWEnLGYY(0);
             writer.Emit(OpCodes.Ret);
         }
 
         /// <summary>
         /// The end of MoveNext: the body's end answers false; the dispatch reads the state, sets
-        /// the finished state (-1) for the run, and goes to the state's resume point, or answers
-        /// false for any other state.
+        /// the finished state (-1) for the run, and goes to the state's resume point (or the
+        /// outermost region around it), or answers false for any other state.
         /// </summary>
         public void EmitResumeEnd(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
+            writer.oS7WuI0jvh(answerFalse);
             EmitYieldBreak(writer);
+            writer.oS7WuI0jvh(answerTrue);
+            writer.lsMWEnLGYY(1);
+            writer.Emit(OpCodes.Ret);
             writer.oS7WuI0jvh(dispatch);
             writer.W8fWkdmrPt();
             writer.NQlW8PKqL2(OpCodes.Ldfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.EmitLocal(OpCodes.Stloc, resumeState);
             writer.W8fWkdmrPt();
             writer.lsMWEnLGYY(-1);
             writer.NQlW8PKqL2(OpCodes.Stfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
-            writer.EmitSwitch(OpCodes.Switch, ResumePoints.ToArray());
+            writer.EmitLocal(OpCodes.Ldloc, resumeState);
+            writer.EmitSwitch(OpCodes.Switch, DispatchTable(-1, default(Label)));
             EmitYieldBreak(writer);
         }
 
         /// <summary>
-        /// The Dispose body: marks the iterator as disposing and moves it to its finished state
-        /// (-1), so that no later MoveNext resumes it.
+        /// Where the dispatch at depth sends each state: its resume point where it lies directly
+        /// there, else the entry of the next region around it; a state outside goes to outside.
+        /// </summary>
+        private Label[] DispatchTable(int depth, Label outside)
+        {
+            Label[] table = new Label[ResumePoints.Count];
+            for (int state = 0; state < table.Length; state++)
+            {
+                Region[] around = resumeRegions[state];
+                if (depth >= 0 && (around.Length <= depth || around[depth] != regions[depth]))
+                {
+                    table[state] = outside;
+                }
+                else
+                {
+                    table[state] = around.Length == depth + 1 ? ResumePoints[state] : around[depth + 1].Entry;
+                }
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// A region opens in MoveNext (end is where its code ends): its first instruction goes to
+        /// its dispatch.
+        /// </summary>
+        internal void BeginRegion(DQt3pIdq8jZQtE08W4t.ILWriter writer, Label end)
+        {
+            if (!ReferenceEquals(writer, moveNext))
+            {
+                return;
+            }
+            Region region = new Region { Entry = writer.DefineLabel(), BodyStart = writer.DefineLabel(), Dispatch = writer.DefineLabel(), End = end };
+            writer.MarkLabel(region.Entry);
+            writer.Emit(OpCodes.Br, region.Dispatch);
+            writer.MarkLabel(region.BodyStart);
+            regions.Add(region);
+        }
+
+        /// <summary>
+        /// The guarded code of the innermost region ends (its first catch or finally part
+        /// follows): the region's dispatch is written after it, reached from its entry alone.
+        /// </summary>
+        internal void EndRegionCode(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            if (!ReferenceEquals(writer, moveNext) || regions.Count == 0 || regions[regions.Count - 1].Dispatched)
+            {
+                return;
+            }
+            Region region = regions[regions.Count - 1];
+            region.Dispatched = true;
+            writer.Emit(OpCodes.Leave, region.End);
+            writer.MarkLabel(region.Dispatch);
+            writer.EmitLocal(OpCodes.Ldloc, resumeState);
+            writer.EmitSwitch(OpCodes.Switch, DispatchTable(regions.Count - 1, region.BodyStart));
+            writer.Emit(OpCodes.Br, region.BodyStart);
+        }
+
+        /// <summary>
+        /// The finally part of the innermost region starts: it is skipped while MoveNext suspends.
+        /// </summary>
+        internal void BeginFinallyPart(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            if (!ReferenceEquals(writer, moveNext) || regions.Count == 0)
+            {
+                return;
+            }
+            Region region = regions[regions.Count - 1];
+            region.FinallyEnd = writer.DefineLabel();
+            writer.EmitLocal(OpCodes.Ldloc, suspending);
+            writer.Emit(OpCodes.Brtrue, region.FinallyEnd.Value);
+        }
+
+        /// <summary>
+        /// The innermost region ends.
+        /// </summary>
+        internal void EndRegion(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        {
+            if (!ReferenceEquals(writer, moveNext) || regions.Count == 0)
+            {
+                return;
+            }
+            Region region = regions[regions.Count - 1];
+            if (region.FinallyEnd.HasValue)
+            {
+                writer.MarkLabel(region.FinallyEnd.Value);
+            }
+            regions.RemoveAt(regions.Count - 1);
+        }
+
+        /// <summary>
+        /// The Dispose body: marks the iterator as disposing and runs MoveNext once, which
+        /// resumes at the state's resume point only to leave the regions around it through their
+        /// finally parts, and leaves the finished state (-1), so that no later MoveNext resumes it.
         /// </summary>
         public void w5j4dQJw5dH(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
@@ -272,8 +438,8 @@ namespace MNeJ8Ly4T2iNhY6X1O5
             writer.lsMWEnLGYY(1);
             writer.NQlW8PKqL2(OpCodes.Stfld, Storey.WriteAccessor().LuJkl1YVWf());
             writer.W8fWkdmrPt();
-            writer.lsMWEnLGYY(-1);
-            writer.NQlW8PKqL2(OpCodes.Stfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.Emit(OpCodes.Call, Storey.ResumeMethod.rFA4wTAJSrr());
+            writer.Emit(OpCodes.Pop);
         }
     }
 }

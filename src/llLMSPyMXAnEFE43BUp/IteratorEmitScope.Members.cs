@@ -154,8 +154,13 @@ namespace llLMSPyMXAnEFE43BUp
         /// </summary>
         protected override void AddResumeMethod()
         {
-            new ResumeBuilder(this);
+            ResumeMethod = new ResumeBuilder(this);
         }
+
+        /// <summary>
+        /// MoveNext, which Dispose runs to leave the body through its finally parts.
+        /// </summary>
+        internal FJWQYbT1qJ2ZAB99GZ8.MethodBody ResumeMethod;
 
         /// <summary>
         /// The public MoveNext method of the iterator class, answering whether an item was

@@ -1,5 +1,6 @@
 // Iterators: the checks an iterator method passes through (OwnerType.Ebn4dpRc1lX), and the
-// iterator class made for it taken through the type steps into a runtime module.
+// iterator class made for it taken through the type steps into a runtime module, run with yields
+// inside and outside a try-finally.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -137,6 +138,46 @@ namespace DevConsoleLoader.Tests.C5
             Assert.Equal(new[] { "a", "b" }, yielded);
             Assert.False(items.MoveNext());
             Assert.Throws<NotSupportedException>(() => items.Reset());
+        }
+
+        // A try whose code yields: MoveNext resumes inside it; its finally part runs when the
+        // body leaves the try, not while MoveNext suspends there, and Dispose runs it too.
+        [Fact]
+        public void IteratorResumesInsideTryAndRunsItsFinallyOnLeavingOrDispose()
+        {
+            Iterator iterator = MakeIterator(typeof(IEnumerator<string>));
+            Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
+            Func<string, Trees2.Expression2> text = value => new Literals.String.StringLiteral(stage, value, Context.SourceLocation.Null);
+            BindingNodes.BindingNode local = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "x", Context.SourceLocation.Null) { Type = stage.String };
+            EmitNodes.EmitNodeType cleanup = new EmitNodes.EmitNodeType(null, Context.SourceLocation.Null, Context.SourceLocation.Null);
+            cleanup.AppendChild(new Wrappers.ValueWrapper(new Indexing.IndexNode(local.CreateReference(null, Context.SourceLocation.Null), text("f"), Context.SourceLocation.Null)));
+            CodeModel.CodeNode guarded = new Statements.CompositeStatement(new Scripting.Runtime.StatusCheckNode(text("a"), Context.SourceLocation.Null), new Scripting.Runtime.StatusCheckNode(text("b"), Context.SourceLocation.Null));
+            iterator.Body.AppendChild(new IlEmit.EmitNode(guarded, cleanup, Context.SourceLocation.Null));
+            iterator.Body.AppendChild(new Scripting.Runtime.StatusCheckNode(local.CreateReference(null, Context.SourceLocation.Null), Context.SourceLocation.Null));
+            Scopes.EmitScope storey = iterator.Storey;
+            storey.CreateContainer(moduleBuilder);
+            storey.DefineContainer();
+            Assert.True(storey.Define());
+            storey.Emit();
+            Assert.Empty(listener.Codes);
+            storey.CloseContainer();
+            holder.CloseContainer();
+            Type type = storey.Builder.CreateType();
+            FieldInfo x = type.GetFields().Single(field => field.Name.StartsWith("<x>"));
+
+            IEnumerator<string> items = (IEnumerator<string>)Activator.CreateInstance(type, true);
+            Assert.True(items.MoveNext());
+            Assert.Null(x.GetValue(items));
+            List<string> yielded = new List<string> { items.Current };
+            while (items.MoveNext())
+                yielded.Add(items.Current);
+            Assert.Equal(new[] { "a", "b", "f" }, yielded);
+
+            IEnumerator<string> disposed = (IEnumerator<string>)Activator.CreateInstance(type, true);
+            Assert.True(disposed.MoveNext());
+            disposed.Dispose();
+            Assert.Equal("f", x.GetValue(disposed));
+            Assert.False(disposed.MoveNext());
         }
     
         // An enumerable iterator method returns a new iterator (its default constructor, found in
