@@ -476,6 +476,7 @@ namespace Loading
             core.k1x4K2HZ2Qj = Lazy(typeof(AsyncCallback), TypeKind.Delegate);
             core.OC04K7KOf07 = Lazy(typeof(NotSupportedException), TypeKind.Class);
             core.NIl4MZstDpi = Lazy(typeof(FormattableString), TypeKind.Class);
+            module.GetServices().Fill(module);
             Type[] tuples = { typeof(ValueTuple<>), typeof(ValueTuple<,>), typeof(ValueTuple<,,>), typeof(ValueTuple<,,,>), typeof(ValueTuple<,,,,>), typeof(ValueTuple<,,,,,>), typeof(ValueTuple<,,,,,,>) };
             for (int i = 0; i < tuples.Length; i++)
             {

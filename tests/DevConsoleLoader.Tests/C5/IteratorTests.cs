@@ -1,6 +1,6 @@
 // Iterators: the checks an iterator method passes through (OwnerType.Ebn4dpRc1lX), and the
 // iterator class made for it taken through the type steps into a runtime module, run with yields
-// inside and outside a try-finally.
+// inside and outside a try-finally; and the async state machine, whose builder members are not found.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -178,6 +178,23 @@ namespace DevConsoleLoader.Tests.C5
             disposed.Dispose();
             Assert.Equal("f", x.GetValue(disposed));
             Assert.False(disposed.MoveNext());
+        }
+
+        // An async body moves into a state machine nested in the declaring type (Rebind, as
+        // MemberBinder calls it); the builder members it calls are named by placeholders and not
+        // found (1993), so the class is made without them.
+        [Fact]
+        public void AsyncStateMachineFindsNoBuilderMembersByHiddenNames()
+        {
+            TypeInfo task = loader.GxG44xrI9t0(typeof(System.Threading.Tasks.Task));
+            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, new Rewriting.PassthroughNode(task, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("Run"), Signatures.MethodSignature.Empty, null);
+            Hosting.EmitterHost body = new Hosting.EmitterHost(null, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0);
+            Assert.NotNull(body.Rebind(new Data.Options.OptionSet(method), holder.WQja61UN5vD(), Signatures.MethodSignature.Empty, task, null, Context.SourceLocation.Null));
+            Scopes.EmitScope stateMachine = holder.GetChildren().OfType<ILWeaving.TypeEmitter>().Single();
+            stateMachine.CreateContainer(moduleBuilder);
+            stateMachine.DefineContainer();
+            Assert.True(stateMachine.Define());
+            Assert.Equal(new[] { 1993 }, listener.Codes.ToArray());
         }
     
         // An enumerable iterator method returns a new iterator (its default constructor, found in
