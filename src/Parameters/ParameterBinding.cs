@@ -1,11 +1,13 @@
 /*
- * The node kind for a statement that binds one variable for the body it guards, as the parser
- * builds it: the declaration (BindingKind, a declaration of one variable that checks and emits as
- * App.Traversal.BindingGroup), the body and the place it was written. The visitor
- * (App.Visitors.NodeVisitor) has a handler for it. Its own checking and emission are not written
- * yet (no file of the first commit holds them): they stop with NotSupportedException where they
- * are met.
+ * The fixed statement as the parser builds it: the declaration of the pointer variables
+ * (BindingKind, which checks and emits as App.Traversal.BindingGroup), the body and the place it
+ * was written. An array or string initializer is pinned while the body runs: the pointer gets the
+ * address of its first element or character (null for a null or empty array), and the pinned
+ * locals are cleared after the body. Any other initializer is assigned as in a declaration. The
+ * visitor (App.Visitors.NodeVisitor) has a handler for it.
  */
+using System.Collections.Generic;
+using System.Reflection.Emit;
 using CodeModel;
 using DQt3pIdq8jZQtE08W4t;
 using LfCKQxlS38jLdna0WE4;
@@ -17,8 +19,124 @@ namespace Parameters
     {
         public class BindingKind : App.Traversal.BindingGroup
         {
+            private readonly List<Pinned> pins = new List<Pinned>();
+
             public BindingKind(Syntax.ExpressionNode type, BindingNodes.BindingNode target) : base(type, target)
             {
+            }
+
+            protected override Trees2.Expression2 ResolveMember(Visitation.EmitContext context, BindingNodes.BindingNode node, Trees2.Expression2 value)
+            {
+                Trees2.Expression2 resolved = value.Resolve(context);
+                if (resolved == null)
+                {
+                    return null;
+                }
+                Descriptors2.TypeInfo element = null;
+                if (resolved.Type.IsString())
+                {
+                    element = context.GetCursor().GetStage().Char;
+                }
+                else if (resolved.Type is ArrayTypeProxies.ArrayTypeProxy && ((ArrayTypeProxies.ArrayTypeProxy)resolved.Type).GetRank() == 1)
+                {
+                    element = ((ArrayTypeProxies.ArrayTypeProxy)resolved.Type).Inner();
+                }
+                if (element == null || !node.Type.IsPointer())
+                {
+                    return base.ResolveMember(context, node, resolved);
+                }
+                Pinned pinned = new Pinned(resolved, element, PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(context.GetCursor(), element));
+                pins.Add(pinned);
+                return base.ResolveMember(context, node, pinned);
+            }
+
+            /// <summary>
+            /// After the body: the pinned locals no longer hold their objects.
+            /// </summary>
+            public void Release(ILWriter writer)
+            {
+                foreach (Pinned pinned in pins)
+                {
+                    pinned.Release(writer);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The address of an array's first element or a string's first character, kept pinned in
+        /// a local.
+        /// </summary>
+        public sealed class Pinned : Trees2.Expression2
+        {
+            private readonly Trees2.Expression2 operand;
+            private readonly Descriptors2.TypeInfo element;
+            private LocalBuilder local;
+
+            public Pinned(Trees2.Expression2 operand, Descriptors2.TypeInfo element, Descriptors2.TypeInfo pointer)
+            {
+                this.operand = operand;
+                this.element = element;
+                Type = pointer;
+            }
+
+            public override void Emit(ILWriter writer)
+            {
+                if (operand.Type.IsString())
+                {
+                    local = writer.GetGenerator().DeclareLocal(operand.Type.GetRuntimeType(), true);
+                    Label end = writer.DefineLabel();
+                    operand.Emit(writer);
+                    writer.EmitLocal(OpCodes.Stloc, local);
+                    writer.EmitLocal(OpCodes.Ldloc, local);
+                    writer.Emit(OpCodes.Conv_U);
+                    writer.Emit(OpCodes.Dup);
+                    writer.Emit(OpCodes.Brfalse, end);
+                    writer.Emit(OpCodes.Call, typeof(System.Runtime.CompilerServices.RuntimeHelpers).GetProperty(nameof(System.Runtime.CompilerServices.RuntimeHelpers.OffsetToStringData)).GetGetMethod());
+                    writer.Emit(OpCodes.Add);
+                    writer.MarkLabel(end);
+                    return;
+                }
+                LocalBuilder array = writer.DeclareLocal(operand.Type);
+                local = writer.GetGenerator().DeclareLocal(element.GetRuntimeType().MakeByRefType(), true);
+                Label empty = writer.DefineLabel();
+                Label done = writer.DefineLabel();
+                operand.Emit(writer);
+                writer.EmitLocal(OpCodes.Stloc, array);
+                writer.EmitLocal(OpCodes.Ldloc, array);
+                writer.Emit(OpCodes.Brfalse, empty);
+                writer.EmitLocal(OpCodes.Ldloc, array);
+                writer.Emit(OpCodes.Ldlen);
+                writer.Emit(OpCodes.Conv_I4);
+                writer.Emit(OpCodes.Brfalse, empty);
+                writer.EmitLocal(OpCodes.Ldloc, array);
+                writer.Emit(OpCodes.Ldc_I4_0);
+                writer.Emit(OpCodes.Ldelema, element);
+                writer.EmitLocal(OpCodes.Stloc, local);
+                writer.EmitLocal(OpCodes.Ldloc, local);
+                writer.Emit(OpCodes.Conv_U);
+                writer.Emit(OpCodes.Br, done);
+                writer.MarkLabel(empty);
+                writer.Emit(OpCodes.Ldc_I4_0);
+                writer.Emit(OpCodes.Conv_U);
+                writer.MarkLabel(done);
+            }
+
+            public void Release(ILWriter writer)
+            {
+                if (local == null)
+                {
+                    return;
+                }
+                if (operand.Type.IsString())
+                {
+                    writer.Emit(OpCodes.Ldnull);
+                }
+                else
+                {
+                    writer.Emit(OpCodes.Ldc_I4_0);
+                    writer.Emit(OpCodes.Conv_U);
+                }
+                writer.EmitLocal(OpCodes.Stloc, local);
             }
         }
 
@@ -42,14 +160,28 @@ namespace Parameters
             return body;
         }
 
+        public override bool CanApply(Visitation.EmitContext context)
+        {
+            return declaration.CanApply(context) & body.CanApply(context);
+        }
+
         protected override bool TryMatch(CanHandleContext matchContext)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            declaration.Match(matchContext);
+            return body.Match(matchContext);
+        }
+
+        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        {
+            base.Transform(state);
+            return body.Transform(declaration.Transform(state));
         }
 
         protected override void EmitBody(ILWriter writer)
         {
-            throw new System.NotSupportedException(GetType().FullName);
+            declaration.Generate(writer);
+            body.Generate(writer);
+            declaration.Release(writer);
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)

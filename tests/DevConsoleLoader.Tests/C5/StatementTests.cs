@@ -1,7 +1,7 @@
 // Loops: a for loop summing 1..n and foreach loops over an array and over an enumerable, built
 // through the compiler's statement classes, checked, emitted into a DynamicMethod and run; the
 // break statement, which finds the loop that encloses it (a for and a while loop that only it
-// ends) and is reported (139) outside one; and a
+// ends) and is reported (139) outside one; a fixed statement over an array; and a
 // compound assignment, whose target's index is evaluated once.
 using System;
 using System.Collections.Generic;
@@ -158,6 +158,24 @@ namespace DevConsoleLoader.Tests.C5
             {
                 return GetEnumerator();
             }
+        }
+
+        // fixed (int* p = array) <body>: the pointer gets the address of the array's first
+        // element, pinned while the body runs, and null for a null or empty array.
+        Func<int[], int> Fixed(Func<BindingNode, Expression2> value)
+        {
+            BindingNode sum = Local("sum", intType), p = Local("p");
+            Parameters.ParameterBinding.BindingKind declaration = new Parameters.ParameterBinding.BindingKind(new Rewriting.PassthroughNode(PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(module, intType), SourceLocation.Null), p);
+            declaration.Binding(new Argument(new ArrayTypeProxies.ArrayTypeProxy(null, intType, 1)));
+            return Compile<int[]>(sum, new Parameters.ParameterBinding(declaration, Assign(sum, value(p)), SourceLocation.Null));
+        }
+
+        [Fact]
+        public void FixedPointsAtTheFirstElementOfAnArray()
+        {
+            Assert.Equal(7, Fixed(p => new Op(intType, Read(p), Int(0), OpCodes.Add, OpCodes.Ldind_I4))(new[] { 7, 8 }));
+            Func<int[], int> isNull = Fixed(p => new Op(intType, Read(p), Int(0), OpCodes.Ceq));
+            Assert.Equal(new[] { 0, 1, 1 }, new[] { isNull(new[] { 7 }), isNull(new int[0]), isNull(null) });
         }
 
         [Fact]
