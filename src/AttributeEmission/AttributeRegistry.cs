@@ -101,6 +101,25 @@ namespace AttributeEmission
         public readonly CustomAttributeBase AttributeSlot56;
         public readonly EmitServices.WellKnownMember DefaultMember = new EmitServices.WellKnownMember();
         public readonly CustomAttributeBase Host;
+
+        /// <summary>
+        /// The handles of module that the compiler applies: params arrays (AttributeSlot01),
+        /// read-only and by-ref-like types (AttributeSlot44, AttributeSlot45), dynamic positions,
+        /// element names, decimal constants, the debuggable mode and the one that dynamic needs
+        /// (Host). No line of the first commit names their types, so each names none: it resolves
+        /// to nothing, as an attribute type the references lack, and attaches nothing.
+        /// </summary>
+        public AttributeRegistry(EmitContext module)
+        {
+            AttributeSlot01 = new CustomAttributeBase(module, string.Empty, string.Empty);
+            AttributeSlot44 = new CustomAttributeBase(module, string.Empty, string.Empty);
+            AttributeSlot45 = new CustomAttributeBase(module, string.Empty, string.Empty);
+            ModuleEmitter = new MemberAttributeEmitter(module, string.Empty, string.Empty);
+            StringEmitter = new StringAttributeEmitter(module, string.Empty, string.Empty);
+            DecimalConstantEmitter = new DecimalConstantEmitter(module, string.Empty, string.Empty);
+            DebuggableEmitter = new DebuggableEmitter(module, string.Empty, string.Empty);
+            Host = new CustomAttributeBase(module, string.Empty, string.Empty);
+        }
     }
 }
 

@@ -108,7 +108,7 @@ namespace FJWQYbT1qJ2ZAB99GZ8
 
         protected override bool LoadState()
         {
-            return HasMoreItems();
+            return HasMoreItems() && BindParameters();
         }
 
         /// <summary>

@@ -140,6 +140,11 @@ namespace HrPCc1TyuJdlOR1vNAA
         public virtual void opPaoHAa3kZ()
         {
             ApplyPendingFlags();
+            // The parameters get their names and attributes on the builder.
+            if (builder != null && vxx4w4plOsk != null)
+            {
+                vxx4w4plOsk.DefineParameters(this, builder);
+            }
             if (X2C4wJpbE90 == null && (uyaW3PZh3w & MethodAttributes.Abstract) == 0)
             {
                 builder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
@@ -220,7 +225,16 @@ namespace HrPCc1TyuJdlOR1vNAA
             {
                 LihWrgMHvn = zc0WD3uvhX.Resolve(J2qWb4f34A, false);
             }
-            return LihWrgMHvn != null;
+            return LihWrgMHvn != null && BindParameters();
+        }
+
+        /// <summary>
+        /// Resolves the parameters' types with the return type (once; a signature made with its
+        /// types keeps them); false when one names no type.
+        /// </summary>
+        protected bool BindParameters()
+        {
+            return vxx4w4plOsk == null || vxx4w4plOsk.TryBindModifiers(this);
         }
 
         /// <summary>

@@ -477,6 +477,7 @@ namespace Loading
             core.OC04K7KOf07 = Lazy(typeof(NotSupportedException), TypeKind.Class);
             core.NIl4MZstDpi = Lazy(typeof(FormattableString), TypeKind.Class);
             module.GetServices().Fill(module);
+            module.CreatePredefinedAttributes();
             Type[] tuples = { typeof(ValueTuple<>), typeof(ValueTuple<,>), typeof(ValueTuple<,,>), typeof(ValueTuple<,,,>), typeof(ValueTuple<,,,,>), typeof(ValueTuple<,,,,,>), typeof(ValueTuple<,,,,,,>) };
             for (int i = 0; i < tuples.Length; i++)
             {

@@ -164,6 +164,11 @@ namespace Metadata3
             return attributes;
         }
 
+        public void CreatePredefinedAttributes()
+        {
+            attributes = new AttributeEmission.AttributeRegistry(this);
+        }
+
         public AttributeEmission.AttributeRegistry GetPredefinedAttributes()
         {
             return attributes;

@@ -32,14 +32,12 @@ namespace Signatures
 		}
 
 		/// <summary>
-		/// Defines the parameters (names, modifiers, attributes) on the method's builder.
+		/// Defines the parameters (names, modifiers, attributes) on the method's builder
+		/// (DefineParameters, under the name the method's emitter calls).
 		/// </summary>
 		public void ApplyAttributes(Generated.Emit.IMethodData owner, System.Reflection.Emit.MethodBuilder builder)
 		{
-			for (int i = 0; i < GetCount(); i++)
-			{
-				this[i].DefineParameter(builder, null, i + 1, null);
-			}
+			DefineParameters((Reflection2.VisitContext)owner, builder);
 		}
 
 		/// <summary>
@@ -47,12 +45,7 @@ namespace Signatures
 		/// </summary>
 		public void DVH49PioloY(object owner, System.Reflection.MethodBase builder)
 		{
-			System.Reflection.Emit.MethodBuilder mb = builder as System.Reflection.Emit.MethodBuilder;
-			System.Reflection.Emit.ConstructorBuilder cb = builder as System.Reflection.Emit.ConstructorBuilder;
-			for (int i = 0; i < GetCount(); i++)
-			{
-				this[i].DefineParameter(mb, cb, i + 1, null);
-			}
+			DefineParameters((Reflection2.VisitContext)owner, builder);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Helpers shared by the compiler tests: a listener that collects the reported diagnostic codes,
-// a node standing for the method's argument, and Compile, which emits a body into a DynamicMethod
-// taking one argument and makes it a delegate.
+// a node standing for the method's argument, a type to declare methods in, and Compile, which
+// emits a body into a DynamicMethod taking one argument and makes it a delegate.
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -34,6 +34,18 @@ namespace DevConsoleLoader.Tests
             public override void Emit(ILWriter writer)
             {
                 writer.Emit(OpCodes.Ldarg_0);
+            }
+        }
+
+        // A type to declare methods in, as a class declaration would be.
+        internal class Holder : CilModel.MethodDefinition
+        {
+            public Holder(Metadata3.EmitContext module)
+            {
+                this.module = module;
+                diagnostics = module.GetDiagnosticSink();
+                name = "Holder" + Guid.NewGuid().ToString("N");
+                modifiers = ModifierFlags.ModifierFlags.PUBLIC;
             }
         }
 

@@ -16,18 +16,6 @@ namespace DevConsoleLoader.Tests.C5
 {
     public class IteratorTests
     {
-        // The type that declares the iterator method (class declarations are not in the build).
-        class Holder : CilModel.MethodDefinition
-        {
-            public Holder(Metadata3.EmitContext module)
-            {
-                this.module = module;
-                diagnostics = module.GetDiagnosticSink();
-                name = "Holder" + Guid.NewGuid().ToString("N");
-                modifiers = ModifierFlags.ModifierFlags.PUBLIC;
-            }
-        }
-
         readonly Listener listener = new Listener();
         readonly ModuleBuilder moduleBuilder;
         readonly Loading.AssemblyLoader loader;
