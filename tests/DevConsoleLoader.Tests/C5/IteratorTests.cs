@@ -46,6 +46,20 @@ namespace DevConsoleLoader.Tests.C5
             return Iterator.Ebn4dpRc1lX(method, holder, 0);
         }
 
+        // The iterator class taken through the type steps, with nothing reported, and loaded.
+        Type Build(Iterator iterator)
+        {
+            Scopes.EmitScope storey = iterator.Storey;
+            storey.CreateContainer(moduleBuilder);
+            storey.DefineContainer();
+            Assert.True(storey.Define());
+            storey.Emit();
+            Assert.Empty(listener.Codes);
+            storey.CloseContainer();
+            holder.CloseContainer();
+            return storey.Builder.CreateType();
+        }
+
         [Fact]
         public void OnlyIteratorTypesWithoutRefParametersMakeIterators()
         {
@@ -107,16 +121,7 @@ namespace DevConsoleLoader.Tests.C5
             body.AppendChild(new Scripting.Runtime.StatusCheckNode(local.CreateReference(null, Context.SourceLocation.Null), Context.SourceLocation.Null));
             body.AppendChild(new Scripting.Runtime.FlagResetNode(Context.SourceLocation.Null));
             body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "c", Context.SourceLocation.Null), Context.SourceLocation.Null));
-            Scopes.EmitScope storey = iterator.Storey;
-            storey.CreateContainer(moduleBuilder);
-            storey.DefineContainer();
-            Assert.True(storey.Define());
-            storey.Emit();
-            Assert.Empty(listener.Codes);
-            storey.CloseContainer();
-            holder.CloseContainer();
-
-            IEnumerator<string> items = (IEnumerator<string>)Activator.CreateInstance(storey.Builder.CreateType(), true);
+            IEnumerator<string> items = (IEnumerator<string>)Activator.CreateInstance(Build(iterator), true);
             List<string> yielded = new List<string>();
             while (items.MoveNext())
             {
@@ -142,15 +147,7 @@ namespace DevConsoleLoader.Tests.C5
             CodeModel.CodeNode guarded = new Statements.CompositeStatement(new Scripting.Runtime.StatusCheckNode(text("a"), Context.SourceLocation.Null), new Scripting.Runtime.StatusCheckNode(text("b"), Context.SourceLocation.Null));
             iterator.Body.AppendChild(new IlEmit.EmitNode(guarded, cleanup, Context.SourceLocation.Null));
             iterator.Body.AppendChild(new Scripting.Runtime.StatusCheckNode(local.CreateReference(null, Context.SourceLocation.Null), Context.SourceLocation.Null));
-            Scopes.EmitScope storey = iterator.Storey;
-            storey.CreateContainer(moduleBuilder);
-            storey.DefineContainer();
-            Assert.True(storey.Define());
-            storey.Emit();
-            Assert.Empty(listener.Codes);
-            storey.CloseContainer();
-            holder.CloseContainer();
-            Type type = storey.Builder.CreateType();
+            Type type = Build(iterator);
             FieldInfo x = type.GetFields().Single(field => field.Name.StartsWith("<x>"));
 
             IEnumerator<string> items = (IEnumerator<string>)Activator.CreateInstance(type, true);
