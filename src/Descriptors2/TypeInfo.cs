@@ -726,9 +726,11 @@ namespace Descriptors2
             return this is FieldDescriptor;
         }
 
+        // The operand kinds whose comparisons convert each operand to the other's type (pointers
+        // and enums); a reference type or the null type is compared as a reference.
         public bool IsCustomType()
         {
-            return !IsBuiltIn() && Kind != TypeKind.InternalCompilerType;
+            return IsPointer() || IsEnum();
         }
 
         public bool IsNumeric()

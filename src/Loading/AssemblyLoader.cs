@@ -492,6 +492,25 @@ namespace Loading
             {
                 module.fR0457L91DA().yHI4Modpnxy.Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(compareExchange, GxG44xrI9t0(interlocked)));
             }
+            // The constructors a decimal constant is built with: from an int, from a long, and
+            // from its parts (three words, the sign and the scale).
+            Type decimalType = library.GetType(typeof(decimal).FullName);
+            Type[][] decimalParts = { new[] { int32 }, new[] { library.GetType(typeof(long).FullName) }, new[] { int32, int32, int32, library.GetType(typeof(bool).FullName), library.GetType(typeof(byte).FullName) } };
+            Metadata3.PredefinedMember<Metadata2.AttributeBuilderSource>[] decimalConstructors = { module.fR0457L91DA().Avm4M7Ym3c7, module.fR0457L91DA().bTR4MOUwPHN, module.fR0457L91DA().Xh64MfJCtSI };
+            for (int i = 0; decimalType != null && i < decimalParts.Length; i++)
+            {
+                ConstructorInfo constructor = decimalType.GetConstructor(decimalParts[i]);
+                if (constructor != null)
+                {
+                    decimalConstructors[i].Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(constructor, stage.Decimal));
+                }
+            }
+            // The Dispose that a using statement calls on release.
+            MethodInfo dispose = library.GetType(typeof(IDisposable).FullName).GetMethod(nameof(IDisposable.Dispose), Type.EmptyTypes);
+            if (dispose != null)
+            {
+                module.fR0457L91DA().Dispose.Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(dispose, stage.ReleaseType));
+            }
         }
 
         private Resolution3.LazySymbol Lazy(Type type, TypeKind kind)

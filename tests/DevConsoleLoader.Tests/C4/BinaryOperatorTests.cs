@@ -1,7 +1,7 @@
 // Binary operators resolved through their resolve step, which binds them through BindBinary:
 // operands promoted (a constant operand becoming a constant of the promoted type), equality and
-// logical or typed bool, each emitted into a DynamicMethod and run; and an operator on operand
-// types no operator takes, reported.
+// logical or typed bool, each emitted into a DynamicMethod and run; a reference compared with null
+// and enum values compared; and an operator on operand types no operator takes, reported.
 using System;
 using Context;
 using Data.Options;
@@ -59,6 +59,22 @@ namespace DevConsoleLoader.Tests.C4
             Assert.True(run(11));
             Assert.False(run(5));
             Assert.Empty(listener.Codes);
+        }
+
+        // x != null for a class: the operands are compared as references; the values of an enum
+        // compare as the enum's values.
+        [Fact]
+        public void ReferencesCompareWithNullAndEnumsByValue()
+        {
+            Listener listener = new Listener();
+            OptionSet options = Options(listener);
+            Loading.AssemblyLoader loader = new AssemblyResolution.AssemblyResolver((Metadata3.EmitContext)options.GetCursor().GetModule(), new string[0]).GetLoader();
+            TypeInfo builder = loader.GxG44xrI9t0(typeof(System.Text.StringBuilder)), day = loader.GxG44xrI9t0(typeof(DayOfWeek));
+            Func<System.Text.StringBuilder, bool> notNull = Compile<System.Text.StringBuilder, bool>(new BinaryExpression(Op.Inequality, new Argument(builder), new Diagnostics.DiagnosticWriter(SourceLocation.Null)).Resolve(options));
+            Func<DayOfWeek, bool> before = Compile<DayOfWeek, bool>(new BinaryExpression(Op.LessThan, new Argument(day), new Argument(day)).Resolve(options));
+            Assert.Empty(listener.Codes);
+            Assert.Equal(new[] { true, false }, new[] { notNull(new System.Text.StringBuilder()), notNull(null) });
+            Assert.False(before(DayOfWeek.Monday));
         }
 
         [Fact]

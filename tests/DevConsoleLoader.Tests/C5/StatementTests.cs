@@ -1,8 +1,8 @@
 // Loops: a for loop summing 1..n and foreach loops over an array and over an enumerable, built
 // through the compiler's statement classes, checked, emitted into a DynamicMethod and run; the
 // break statement, which finds the loop that encloses it (a for and a while loop that only it
-// ends) and is reported (139) outside one; a fixed statement over an array; and a
-// compound assignment, whose target's index is evaluated once.
+// ends) and is reported (139) outside one; a fixed statement over an array; a using statement;
+// and a compound assignment, whose target's index is evaluated once.
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -176,6 +176,29 @@ namespace DevConsoleLoader.Tests.C5
             Assert.Equal(7, Fixed(p => new Op(intType, Read(p), Int(0), OpCodes.Add, OpCodes.Ldind_I4))(new[] { 7, 8 }));
             Func<int[], int> isNull = Fixed(p => new Op(intType, Read(p), Int(0), OpCodes.Ceq));
             Assert.Equal(new[] { 0, 1, 1 }, new[] { isNull(new[] { 7 }), isNull(new int[0]), isNull(null) });
+        }
+
+        class Resource : IDisposable
+        {
+            public bool Disposed;
+
+            public void Dispose()
+            {
+                Disposed = true;
+            }
+        }
+
+        // using (resource) sum = 5: the body runs, then the resource (tested against null) is
+        // disposed through the Dispose that the core library's import found.
+        [Fact]
+        public void UsingDisposesItsResourceAfterTheBody()
+        {
+            BindingNode sum = Local("sum", intType);
+            Func<IDisposable, int> run = Compile<IDisposable>(sum, new Query.Translation.QueryRewriter(new Argument(module.GetStage().ReleaseType), Assign(sum, Int(5)), SourceLocation.Null));
+            Resource resource = new Resource();
+            Assert.Equal(5, run(resource));
+            Assert.True(resource.Disposed);
+            Assert.Equal(5, run(null));
         }
 
         [Fact]
