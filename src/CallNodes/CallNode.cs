@@ -1,6 +1,8 @@
 /*
- * A pattern test of a value against a constant (the case label of a switch on a value that is
- * not of a switchable type): true when object.Equals holds for the two, both boxed.
+ * The is operator: a test of a value against a type (e is T, e is T x), true when the value is
+ * a non-null instance of the type, which the declared variable then receives; or a pattern test
+ * against a constant (e is 3, the case label of a switch on a value that is not of a switchable
+ * type), true when object.Equals holds for the two, both boxed.
  */
 using System.Reflection.Emit;
 using Context;
@@ -22,9 +24,28 @@ namespace CallNodes
 			this.location = location;
 		}
 
+		/// <summary>
+		/// The type tested for, when the pattern is a type (null for a constant pattern).
+		/// </summary>
+		private Descriptors2.TypeInfo probeType;
+
 		public override Expression2 Resolve(OptionSet options)
 		{
 			value = value.Resolve(options);
+			if (pattern is Syntax.ExpressionNode)
+			{
+				probeType = pattern.Hj4a66XJ3g6(options, false);
+				if (value == null || probeType == null)
+				{
+					return null;
+				}
+				if (binding != null)
+				{
+					binding.Type = probeType;
+				}
+				Type = options.GetSelection().Boolean;
+				return this;
+			}
 			pattern = pattern.Resolve(options);
 			if (value == null || pattern == null)
 			{
@@ -37,6 +58,24 @@ namespace CallNodes
 		public override void Emit(ILWriter writer)
 		{
 			EmitBoxed(writer, value);
+			if (probeType != null)
+			{
+				// isinst leaves the instance or null; the declared variable takes a non-null one.
+				writer.Emit(OpCodes.Isinst, probeType);
+				if (binding != null)
+				{
+					System.Reflection.Emit.Label failed = writer.DefineLabel();
+					writer.Emit(OpCodes.Dup);
+					writer.Emit(OpCodes.Brfalse, failed);
+					writer.Emit(OpCodes.Dup);
+					writer.Emit(OpCodes.Unbox_Any, probeType);
+					binding.PsMaMgmpL6J(writer);
+					writer.MarkLabel(failed);
+				}
+				writer.Emit(OpCodes.Ldnull);
+				writer.Emit(OpCodes.Cgt_Un);
+				return;
+			}
 			EmitBoxed(writer, pattern);
 			writer.Emit(OpCodes.Call, typeof(object).GetMethod("Equals", new System.Type[] { typeof(object), typeof(object) }));
 		}

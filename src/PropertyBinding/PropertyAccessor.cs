@@ -271,7 +271,7 @@ namespace PropertyBinding
             if (isCompound && !(value is Annotation))
             {
                 IsStoring = true;
-                value.EmitIl(writer);
+                value.Emit(writer);
                 // With KeepValue, the result goes into a temporary that becomes the only argument
                 // and, with leaveCopy, also the ValueBinder. KeepValue is then cleared so a later
                 // access does not store it again.
@@ -309,7 +309,7 @@ namespace PropertyBinding
                 arguments = argumentList ?? new NodeList(1);
                 if (leaveCopy)
                 {
-                    value.EmitIl(writer);
+                    value.Emit(writer);
                     ValueBinder = new Binder(Type);
                     ValueBinder.EmitStore(writer);
                     arguments.Add(new ListItem(ValueBinder));

@@ -11,7 +11,7 @@ using DQt3pIdq8jZQtE08W4t;
 using Trees2;
 namespace RslFl6twdcKUfKPvZhe
 {
-	public class NumericNode : Expression2
+	public class NumericNode : Visitors2.BaseHandler
 	{
 		public enum NumericKind
 		{
