@@ -1,6 +1,7 @@
 /*
  * A constant of a signed 64-bit integer type: keeps the value and writes it to an attribute
- * blob (EmitPush); the rest is IntegerConstant's.
+ * blob (EmitPush), and converts implicitly to ulong when it is not negative (as CanConvertTo
+ * allows); the rest is IntegerConstant's.
  */
 using Context;
 using Descriptors2;
@@ -22,6 +23,15 @@ namespace A0LKVwjnHfDp1L4Dg8q
 		}
 
 		public override object GetValue() { return Value; }
+
+		public override Dynamic.Conversion.ValueNode FindConversion(TypeInfo type)
+		{
+			if (type.TypeCode() == FieldDescriptor.FieldTypeCode.UInt64 && Value >= 0L)
+			{
+				return ConvertTo(false, type);
+			}
+			return base.FindConversion(type);
+		}
 
 		public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
 		{

@@ -170,7 +170,11 @@ namespace Components
         /// </summary>
         public void EmitAccess(ILWriter writer, Expression2 value, bool leaveCopy, bool isCompound)
         {
-            if (VjNfUrHync != null)
+            // A field of a struct variable is stored through the variable's address.
+            O5tjZ3WUbmD2l2lhOuF.BoxingSite site = VjNfUrHync as O5tjZ3WUbmD2l2lhOuF.BoxingSite;
+            if (site != null && VjNfUrHync.Type != null && VjNfUrHync.Type.IsValueType())
+                site.EmitWithTarget(writer, JsGdx7KuSjImLkxCiUQ.EmitFlags.Address);
+            else if (VjNfUrHync != null)
                 VjNfUrHync.Emit(writer);
             value.Emit(writer);
             if (leaveCopy)
