@@ -1,6 +1,7 @@
 /*
- * The null value of a given type: what a null converts to when its target type admits null. It
- * holds no value, folds into no constant of another type and reads as the null type's name. The
+ * The null value of a given type: what a null converts to when its target type admits null
+ * (FindConversion). It holds no value, folds into no constant of another type and reads as the
+ * null type's name. The
  * untyped null literal (Diagnostics.DiagnosticWriter) derives from it and overrides the four
  * members below under the names it was written with: WriteDiagnostics is ValueNode's Generate,
  * GetCategory its FormatValue, IsEnabled its IsExactType and CreateNullConstant its
@@ -34,6 +35,16 @@ namespace AHvW0olaB7owHWxTtMC
         public override ValueNode ConvertTo(bool isChecked, TypeInfo targetType)
         {
             return null;
+        }
+
+        // A null converts implicitly to any type that admits null: the null value of that type.
+        public override ValueNode FindConversion(TypeInfo targetType)
+        {
+            if (ReferenceEquals(Type, targetType))
+            {
+                return this;
+            }
+            return TypeInfo.AllowsNull(targetType) ? new LogWriterBase(targetType, Location) : base.FindConversion(targetType);
         }
 
         public override bool IsNullable()
