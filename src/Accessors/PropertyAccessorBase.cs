@@ -234,12 +234,15 @@ namespace Accessors
 
         /// <summary>
         /// Reads the property: the getter is called on the instance with the arguments. With
-        /// leaveCopy the value is duplicated so a copy stays on the stack after a later use.
+        /// leaveCopy the value is duplicated so a copy stays on the stack after a later use. The
+        /// read within a compound assignment (IsStoring) keeps a copy of the instance below the
+        /// value for the setter that follows.
         /// </summary>
         public virtual void EmitGetter(ILWriter writer, bool leaveCopy)
         {
             MethodCallEmitter call = default(MethodCallEmitter);
             call.receiver = Target;
+            call.needsResult = IsStoring;
             call.tailPrefix = IsBaseAccess();
             call.Emit(writer, GetGetter(), GetArgumentList(), location);
             if (leaveCopy)
