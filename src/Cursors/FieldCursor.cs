@@ -42,10 +42,11 @@ namespace Cursors
 			System.Array.Copy(fixedTypes, this.fixedTypes, System.Math.Min(fixedTypes.Length, this.fixedTypes.Length));
 		}
 
-		// Adds a candidate for the single slot (one element of an array initializer).
+		// Adds a candidate for the single slot (one element of an array initializer); an element
+		// without a type of its own (null, a method group) adds none.
 		public void Add(TypeInfo type)
 		{
-			if (type != null && !bounds[0].Contains(type))
+			if (type != null && !Descriptors.TypeDescriptor.IsKnown(type) && !bounds[0].Contains(type))
 			{
 				bounds[0].Add(type);
 			}
@@ -252,7 +253,7 @@ namespace Cursors
 				bool all = true;
 				foreach (TypeInfo other in candidates)
 				{
-					if ((object)other != (object)candidate && !other.IsAssignableTo(candidate, false))
+					if ((object)other != (object)candidate && !BindingSupport.ExpressionBuilder.IsImplicitlyConvertible(other, candidate))
 					{
 						all = false;
 						break;
