@@ -442,9 +442,15 @@ namespace Trees2
 			return LookupMember(options, widened, owner, name, arity, flags, loc);
 		}
 
-		// The constructor of type that takes arguments (overload resolution may rewrite the list); null after an error.
+		// The constructor of type that takes arguments (overload resolution may rewrite the list); null after an
+		// error, and for a struct created without arguments.
 		public static Metadata2.AttributeBuilderSource FindConstructor(OptionSet options, TypeInfo type, ref Compilation.NodeList arguments, SourceLocation loc)
 		{
+			// A struct created without arguments takes no constructor: its value is zeroed (initobj).
+			if (type.IsValueType() && (arguments == null || arguments.Count == 0))
+			{
+				return null;
+			}
 			// The constructors are the type's own members under the constructor name.
 			System.Collections.Generic.IList<Storage2.ArrayNode> constructors = O1ijN5Tl4jIwuC7wf63.BindingContext.rhx4luc0fgd(type, AttributeModel.BindingOptions.bBN4VDSnwgN, true);
 			if (constructors == null || constructors.Count == 0)
