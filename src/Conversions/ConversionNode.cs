@@ -46,7 +46,8 @@ namespace Conversions
             {
                 return null;
             }
-            using (options.EnterScope(OptionSet.OptionFlags.Checked, IsChecked()))
+            // Retained is the bit the constant folds (ValueNode.ConvertChecked) read.
+            using (options.EnterScope(OptionSet.OptionFlags.Checked | OptionSet.OptionFlags.Retained, IsChecked()))
             {
                 operand = operand.Resolve(options);
             }
