@@ -1,8 +1,8 @@
 // Member access (ConditionalNode) on imported framework types: a static field, a static property
 // and a constant read through a type name, a namespace-qualified static call, an instance method call
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
-// unknown member reported with its code; and the conditional and null-coalescing nodes the parser
-// builds.
+// unknown member reported with its code; a property assigned an assignment's value and compound-
+// assigned; and the conditional and null-coalescing nodes the parser builds.
 using System;
 using Ast;
 using Compilation;
@@ -92,6 +92,21 @@ namespace DevConsoleLoader.Tests.C3
             Assert.Null(new Bindings.BindingNode(new ConditionalNode(new Argument(builder), "Missing", At), null).Resolve(new OptionSet(module)));
             Assert.Null(new ConditionalNode(new Rewriting.PassthroughNode(builder, At), "Length", At).Resolve(new OptionSet(module)));
             Assert.Equal(new[] { 117, 120 }, listener.Codes.ToArray());
+        }
+
+        [Fact]
+        public void PropertyTakesAnAssignmentsValueAndACompoundAssignment()
+        {
+            // b.Capacity = (b.Length = 1), then b.Length += 2
+            TypeInfo builder = Import(typeof(System.Text.StringBuilder));
+            Func<Expression2> length = () => new ConditionalNode(new Argument(builder), "Length", At);
+            Expression2 assign = new Indexing.IndexNode(new ConditionalNode(new Argument(builder), "Capacity", At), new Indexing.IndexNode(length(), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 1, At), At), At).Resolve(new OptionSet(module));
+            Expression2 compound = new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, length(), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 2, At)).Resolve(new OptionSet(module));
+            System.Text.StringBuilder text = new System.Text.StringBuilder("abc");
+            Assert.Equal(1, Compile<System.Text.StringBuilder, int>(assign)(text));
+            Assert.Equal("a", text.ToString());
+            Assert.Equal(3, Compile<System.Text.StringBuilder, int>(compound)(text));
+            Assert.Equal("a\0\0", text.ToString());
         }
 
         [Fact]

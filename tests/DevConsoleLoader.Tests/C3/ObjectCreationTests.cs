@@ -1,5 +1,6 @@
 // Object creation with an initializer (TreeRewriter): new StringBuilder { Capacity = 100 } resolved,
-// emitted into a DynamicMethod and run gives the new object with its member set.
+// emitted into a DynamicMethod and run gives the new object with its member set; a struct created
+// without arguments (CallEmitter) is zeroed.
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -33,6 +34,19 @@ namespace DevConsoleLoader.Tests.C3
             il.Emit(OpCodes.Ret);
             System.Text.StringBuilder built = (System.Text.StringBuilder)((Func<object>)method.CreateDelegate(typeof(Func<object>)))();
             Assert.Equal(100, built.Capacity);
+        }
+
+        [Fact]
+        public void StructWithoutArgumentsIsZeroed()
+        {
+            // new DateTime(): DateTime has constructors, none without parameters.
+            Listener listener = new Listener();
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+            Expression2 creation = new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(typeof(DateTime)), SourceLocation.Null), null, SourceLocation.Null).Resolve(new OptionSet(module));
+            Assert.Empty(listener.Codes);
+            Assert.Equal(default(DateTime), Compile<object, DateTime>(creation)(null));
         }
     }
 }

@@ -1,6 +1,8 @@
 // Unary operators folded on constants and emitted on values, checked(e) and unchecked(e) around
-// a negation, explicit casts folded and emitted, and a unary operator on a type that has none:
-// each built through the compiler's nodes, emitted into a DynamicMethod and run where it emits.
+// a negation and a constant cast, explicit casts folded and emitted, a unary operator on a type
+// that has none, the is operator, increments standing as statements on a struct variable's field,
+// the implicit conversions of constants and null, and the element type of new[] { .. }: each
+// built through the compiler's nodes, emitted into a DynamicMethod and run where it emits.
 using System;
 using System.Reflection.Emit;
 using CallResolution;
@@ -204,6 +206,59 @@ namespace DevConsoleLoader.Tests.C4
             Func<long, int[][]> run = Compile<long, int[][]>(creation.Resolve(options));
             Assert.Equal(3, run(3L).Length);
             Assert.Throws<OverflowException>(() => run(long.MaxValue));
+        }
+
+        [Fact]
+        public void IsTestsTheTypeAndGivesTheDeclaredVariable()
+        {
+            // o is int x ? x : -1
+            BindingNodes.BindingNode x = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "x", SourceLocation.Null);
+            CallNodes.CallNode test = new CallNodes.CallNode(new Argument(stage.Object), new Rewriting.PassthroughNode(stage.Int32, SourceLocation.Null), SourceLocation.Null);
+            test.AddBinding(x);
+            Func<object, int> run = Compile<object, int>(new Invocations.InvocationNode(new CallTargets.CallTarget(test), x.CreateReference(options, SourceLocation.Null), Int(-1), SourceLocation.Null).Resolve(options));
+            Assert.Equal(5, run(5));
+            Assert.Equal(-1, run("5"));
+            Assert.Equal(-1, run(null));
+        }
+
+        [Fact]
+        public void FieldOfStructVariableIsSetAndIncrementedAsStatements()
+        {
+            // m.Value = n; m.Value++; return m.Value;
+            Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, null, null);
+            BindingNodes.BindingNode m = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "m", SourceLocation.Null) { Type = resolver.GetLoader().GxG44xrI9t0(typeof(Meters)) };
+            Func<Expression2> value = () => new ConditionalNodes.ConditionalNode(m.CreateReference(context, SourceLocation.Null), "Value", SourceLocation.Null);
+            CodeModel.CodeNode body = new Statements.CompositeStatement(new Statements.CompositeStatement(
+                new Wrappers.ValueWrapper(new Indexing.IndexNode(value(), new Argument(stage.Int32), SourceLocation.Null)),
+                new Wrappers.ValueWrapper(new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)2, value(), SourceLocation.Null))),
+                new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(value(), SourceLocation.Null));
+            Assert.True(body.CanApply(context));
+            DynamicMethod method = new DynamicMethod("c4", typeof(int), new[] { typeof(int) });
+            body.Generate(new ILWriter(null, method.GetILGenerator(), null, null));
+            Assert.Equal(8, ((Func<int, int>)method.CreateDelegate(typeof(Func<int, int>)))(7));
+        }
+
+        [Fact]
+        public void ConstantsAndNullConvertImplicitlyWhereTheyFit()
+        {
+            // byte b = 14; string s = null; checked((byte)300) is reported, unchecked((byte)300) wraps.
+            Assert.Equal((byte)14, ((ValueNode)BindingSupport.ExpressionBuilder.Convert(options, Int(14), stage.Byte, SourceLocation.Null)).GetValue());
+            Assert.Equal(5UL, ((ValueNode)BindingSupport.ExpressionBuilder.Convert(options, new A0LKVwjnHfDp1L4Dg8q.Int64Constant(stage.Long, 5, SourceLocation.Null), stage.ULong, SourceLocation.Null)).GetValue());
+            Assert.Null(Compile<object, string>(BindingSupport.ExpressionBuilder.Convert(options, new Diagnostics.DiagnosticWriter(SourceLocation.Null), stage.String, SourceLocation.Null))(null));
+            Assert.Equal((byte)44, ((ValueNode)new Casts.CastNode(new CallResolver(new Argument(stage.Byte), Int(300), SourceLocation.Null), SourceLocation.Null).Resolve(options)).GetValue());
+            Assert.Empty(listener.Codes);
+            new Conversions.ConversionNode(new CallResolver(new Argument(stage.Byte), Int(300), SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            Assert.Equal(new[] { 221 }, listener.Codes.ToArray());
+        }
+
+        [Fact]
+        public void ImplicitlyTypedArrayTakesTheTypeTheOtherElementsConvertTo()
+        {
+            // new[] { 1, 2L } and new[] { o, null }
+            Blocks.CompiledBlock numbers = new Blocks.CompiledBlock(new System.Collections.Generic.List<Expression2> { Int(1), new A0LKVwjnHfDp1L4Dg8q.Int64Constant(stage.Long, 2, SourceLocation.Null) }, SourceLocation.Null);
+            Assert.Equal(new[] { 1L, 2L }, Compile<object, long[]>(new App.Rewriting2.ExpressionRewriter(Text.Chaining.Fragment.Create(1, SourceLocation.Null), numbers, SourceLocation.Null).Resolve(options))(null));
+            Blocks.CompiledBlock objects = new Blocks.CompiledBlock(new System.Collections.Generic.List<Expression2> { new Argument(stage.Object), new Diagnostics.DiagnosticWriter(SourceLocation.Null) }, SourceLocation.Null);
+            Assert.Equal(new object[] { 3, null }, Compile<object, object[]>(new App.Rewriting2.ExpressionRewriter(Text.Chaining.Fragment.Create(1, SourceLocation.Null), objects, SourceLocation.Null).Resolve(options))(3));
         }
 
         [Fact]
