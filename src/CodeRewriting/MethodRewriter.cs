@@ -66,12 +66,32 @@ namespace CodeRewriting
             System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override bool CanApply(Visitation.EmitContext context)
         {
-            bool ok = innerRewriter.CanApply(context);
+            // Jumps and returns in the try block and the catch blocks leave them.
+            using (context.Set(Data.Options.OptionSet.OptionFlags.Init))
+            {
+                bool ok = innerRewriter.CanApply(context);
+                foreach (global::Instructions.Instruction handler in instructions)
+                {
+                    ok &= handler.CanApply(context);
+                }
+                return ok;
+            }
+        }
+
+        // The end is reached when the end of the try block or of any catch block is.
+        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        {
+            if (state.IsUnreachable())
+            {
+                return state;
+            }
+            base.Transform(state);
+            QeA0fnKvjbD54yZCTKH.ExpressionNode end = innerRewriter.Transform(state);
             foreach (global::Instructions.Instruction handler in instructions)
             {
-                ok &= handler.CanApply(context);
+                end &= handler.Transform(state);
             }
-            return ok;
+            return end;
         }
 
         // Inside a try-finally the enclosing region already opened the exception block.

@@ -39,6 +39,22 @@ namespace Hosting
 			{
 				return Host.Key;
 			}
+
+			public override LayoutNode GetNode()
+			{
+				return Host;
+			}
+
+			// A name in the body that finds the parameter reads its slot.
+			public override bool IsAvailable()
+			{
+				return true;
+			}
+
+			public override Trees2.Expression2 CreateReference(Data.Options.OptionSet options, SourceLocation location)
+			{
+				return Host.GetParameter(Index, location).Resolve(options);
+			}
 		}
 
 		public MethodSignature Signature;
@@ -82,6 +98,11 @@ namespace Hosting
 				for (int i = 0; i < Bindings.Length; i++)
 				{
 					Bindings[i] = new ReporterBinding(this, i);
+					// Each parameter is a name of the body, which its code finds by that name.
+					if (signature[i] != null && signature[i].GetName() != null)
+					{
+						(GetEmitter() ?? this).Emit(signature[i].GetName(), Bindings[i], false);
+					}
 				}
 			}
 		}

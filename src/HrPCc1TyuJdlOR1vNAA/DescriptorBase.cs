@@ -149,14 +149,16 @@ namespace HrPCc1TyuJdlOR1vNAA
             {
                 builder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }
-            // The body is resolved against the method and written into its builder; a void body
-            // whose end is reached returns there.
+            // The body is resolved against the method, its reachability is worked out (as a
+            // lambda's body is: the statements that end control record it for their emission), and
+            // it is written into its builder; a void body whose end is reached returns there.
             Targets.AttributeTarget block = X2C4wJpbE90;
             if (block != null && builder != null)
             {
                 Visitation.EmitContext context = new Visitation.EmitContext(this, block, zceao9qtbu6());
                 if (block.Resolve(context, null))
                 {
+                    block.VisitNode(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
                     DQt3pIdq8jZQtE08W4t.ILWriter writer = CreateBuilder(builder.GetILGenerator(), CreateTreeBuilder());
                     block.Emit(writer);
                     writer.MarkReturnLabel();

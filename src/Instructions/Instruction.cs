@@ -102,6 +102,13 @@ namespace Instructions
 			return block != null && block.Match(context);
 		}
 
+		// The end of the clause is the end of its handler block.
+		public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+		{
+			base.Transform(state);
+			return block == null ? state : block.Transform(state);
+		}
+
 		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeNode target)
 		{
 			Instruction copy = (Instruction)target;

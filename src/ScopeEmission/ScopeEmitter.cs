@@ -20,10 +20,13 @@ namespace ScopeEmission
 
 		public abstract void EmitEntry(ILWriter writer);
 
-		// Resolves the guarded code.
+		// Resolves the guarded code, inside which jumps and returns leave the region.
 		public virtual bool EmitScope(Visitation.EmitContext context)
 		{
-			return Inner.CanApply(context);
+			using (context.Set(Data.Options.OptionSet.OptionFlags.Init))
+			{
+				return Inner.CanApply(context);
+			}
 		}
 
 		// The guarded code's end state; a subclass combines it with its cleanup's.

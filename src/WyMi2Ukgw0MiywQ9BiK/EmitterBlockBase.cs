@@ -64,6 +64,8 @@ namespace WyMi2Ukgw0MiywQ9BiK
         /// </summary>
         protected virtual bool TryEmitCatch(Visitation.EmitContext context)
         {
+            // Inside a try or catch block (the flag that makes a jump leave) the return leaves.
+            InProtectedRegion = context.HasFlag(Data.Options.OptionSet.OptionFlags.Init);
             if (operand == null)
             {
                 return true;
@@ -117,6 +119,13 @@ namespace WyMi2Ukgw0MiywQ9BiK
         protected override bool TryMatch(Visitation2.CanHandleContext matchContext)
         {
             return true;
+        }
+
+        // Control never goes on after a return.
+        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        {
+            base.Transform(state);
+            return QeA0fnKvjbD54yZCTKH.ExpressionNode.CreateUnreachable();
         }
     }
 }
