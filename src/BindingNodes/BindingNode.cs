@@ -66,8 +66,9 @@ namespace BindingNodes
                 local.EmitLoad(writer, (flags & JsGdx7KuSjImLkxCiUQ.EmitFlags.Address) != 0);
             }
 
-            // As an assignment target: resolved like a read.
-            public override Expression2 Assign(OptionSet options, Expression2 value)
+            // As an assignment target (the last step of Assign and of Bind, which a name that
+            // finds the local takes): resolved like a read.
+            public override Expression2 Rewrite(OptionSet options, Expression2 value)
             {
                 Type = local.Type;
                 return this;
