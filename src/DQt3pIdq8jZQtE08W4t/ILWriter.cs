@@ -269,7 +269,28 @@ namespace DQt3pIdq8jZQtE08W4t
             if (returnLabel.HasValue)
             {
                 generator.MarkLabel(returnLabel.Value);
+                // A value returned from inside a protected block waits in its local.
+                if (returnValue != null)
+                {
+                    generator.Emit(OpCodes.Ldloc, returnValue);
+                    generator.Emit(OpCodes.Ret);
+                }
             }
+        }
+
+        private LocalBuilder returnValue;
+
+        /// <summary>
+        /// The local a return inside a protected block stores its value in before it leaves to
+        /// the return label (a leave empties the stack); declared on first use.
+        /// </summary>
+        public LocalBuilder GetReturnValue(TypeInfo type)
+        {
+            if (returnValue == null)
+            {
+                returnValue = generator.DeclareLocal(type.GetRuntimeType());
+            }
+            return returnValue;
         }
 
         public void EmitBranch(OpCode opcode, Label label)

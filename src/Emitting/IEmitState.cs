@@ -3,7 +3,9 @@
  * that register with it while the block is checked. The governing value is stored in a local and
  * compared with each case constant; control jumps to the matching label, else to the default
  * label, else past the block. Labels of a nullable switch may be null; a value that is not of a
- * switchable type makes each case a pattern test on the value (ShouldWrapInCall).
+ * switchable type makes each case a pattern test on the value (ShouldWrapInCall). A break in the
+ * block leaves the switch (it is the break target, not the continue target); control may not fall
+ * from one section into the next (163).
  */
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -14,7 +16,7 @@ using EmitNodes;
 using LabelRewriting;
 namespace Emitting
 {
-	public class IEmitState : CodeNode
+	public class IEmitState : Emitter
 	{
 		private Trees2.Expression2 value;
 
@@ -31,6 +33,7 @@ namespace Emitting
 			this.value = value;
 			this.block = block;
 			Target = location;
+			SetBody(block);
 		}
 
 		public EmitNodeType GetRootNode()
@@ -65,7 +68,7 @@ namespace Emitting
 			labels.Add(label);
 		}
 
-		public override bool CanApply(Visitation.EmitContext context)
+		public override bool Matches(Visitation.EmitContext context)
 		{
 			value = value.Resolve(context);
 			if (value == null)
@@ -73,8 +76,12 @@ namespace Emitting
 				return false;
 			}
 			TargetType = value.Type;
+			sink = context.GetSiblingCursor();
 			IEmitState previous = context.SetEmitState(this);
+			Emitter breakTarget = context.GetBreakTarget();
+			context.SetBreakTarget(this);
 			bool result = block == null || block.CanApply(context);
+			context.SetBreakTarget(breakTarget);
 			context.SetEmitState(previous);
 			// The goto case statements find their labels once every label has registered.
 			if (jumps != null)
@@ -95,7 +102,7 @@ namespace Emitting
 			return result;
 		}
 
-		protected override void EmitBody(ILWriter writer)
+		protected override void EmitInstructions(ILWriter writer)
 		{
 			LocalBuilder local = writer.DeclareLocal(TargetType);
 			value.Emit(writer);
@@ -112,17 +119,66 @@ namespace Emitting
 			}
 			Label end = writer.DefineLabel();
 			writer.Emit(OpCodes.Br, defaultLabel != null ? defaultLabel.GetOrDefineLabel(writer) : end);
+			Label outerBreak = writer.BreakLabel;
+			writer.BreakLabel = end;
 			if (block != null)
 			{
 				block.Generate(writer);
 			}
+			writer.BreakLabel = outerBreak;
 			writer.MarkLabel(end);
 		}
 
 		// The end after the switch is reachable through the sections or when no label matches.
-		protected override bool TryMatch(Visitation2.CanHandleContext context)
+		protected override bool IsReachable(Visitation2.CanHandleContext context)
 		{
 			return block != null && block.Match(context) && defaultLabel != null;
+		}
+
+		private Sinks.DiagnosticSink sink;
+
+		private bool hasBreak;
+
+		public override void MarkBreak()
+		{
+			hasBreak = true;
+		}
+
+		// Each section is entered through its labels only: a label that the code before it
+		// reaches (other than the one right before it) is a fall-through (163), as is the end of
+		// the last section. The end after the switch is reached when no label matches (no
+		// default) or a break leaves the block.
+		public override QeA0fnKvjbD54yZCTKH.ExpressionNode Rewrite(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+		{
+			if (state.IsUnreachable())
+			{
+				return state;
+			}
+			base.Rewrite(state);
+			if (block == null)
+			{
+				return state;
+			}
+			QeA0fnKvjbD54yZCTKH.ExpressionNode flow = QeA0fnKvjbD54yZCTKH.ExpressionNode.CreateUnreachable();
+			CodeNode previous = null;
+			foreach (CodeNode child in block.GetChildren())
+			{
+				if (child is LabelStatement)
+				{
+					if (previous != null && !(previous is LabelStatement) && !flow.IsUnreachable())
+					{
+						sink.Error(163, child.Target, "");
+					}
+					flow = state;
+				}
+				flow = child.Transform(flow);
+				previous = child;
+			}
+			if (previous != null && !flow.IsUnreachable())
+			{
+				sink.Error(163, previous.Target, "");
+			}
+			return defaultLabel == null || hasBreak ? state : QeA0fnKvjbD54yZCTKH.ExpressionNode.CreateUnreachable();
 		}
 
 		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeNode target)

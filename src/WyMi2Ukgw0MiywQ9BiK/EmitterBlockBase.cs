@@ -93,6 +93,10 @@ namespace WyMi2Ukgw0MiywQ9BiK
             if (operand != null)
             {
                 operand.Emit(writer);
+                if (InProtectedRegion)
+                {
+                    writer.Emit(System.Reflection.Emit.OpCodes.Stloc, writer.GetReturnValue(operand.Type));
+                }
             }
             if (InProtectedRegion)
             {
