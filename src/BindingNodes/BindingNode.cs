@@ -160,6 +160,12 @@ namespace BindingNodes
             return position;
         }
 
+        // The block the local is declared in, where code sees it.
+        public override LayoutNode GetNode()
+        {
+            return scope;
+        }
+
         /// <summary>
         /// A declared local can always be referred to.
         /// </summary>

@@ -65,7 +65,7 @@ namespace Hosting
 
 		protected Targets.EmitTarget target;
 
-		private Dictionary<string, DiagnosticContext> names;
+		private Dictionary<string, List<DiagnosticContext>> names;
 
 		private Dictionary<string, ScopeEntry> labels;
 
@@ -149,20 +149,47 @@ namespace Hosting
 			return GetReporter();
 		}
 
-		// Declares a local name of the body; a second declaration of the same name is reported
-		// through the declaring block's Write.
+		// Declares a local name of the body; a second declaration of the same name in the same
+		// block or in a block that encloses or is enclosed by the first one's is reported through
+		// the declaring block's Write (blocks side by side may each declare the name).
 		public void Emit(string name, DiagnosticContext variable, bool flag)
 		{
 			if (names == null)
 			{
-				names = new Dictionary<string, DiagnosticContext>();
+				names = new Dictionary<string, List<DiagnosticContext>>();
 			}
-			if (names.ContainsKey(name))
+			List<DiagnosticContext> declared;
+			if (!names.TryGetValue(name, out declared))
 			{
-				Write(name, variable);
-				return;
+				declared = new List<DiagnosticContext>();
+				names.Add(name, declared);
 			}
-			names.Add(name, variable);
+			foreach (DiagnosticContext other in declared)
+			{
+				if (Encloses(other.GetNode(), variable.GetNode()) || Encloses(variable.GetNode(), other.GetNode()))
+				{
+					Write(name, variable);
+					return;
+				}
+			}
+			declared.Add(variable);
+		}
+
+		// True when block is outer or lies inside it; a name with no block belongs to the whole body.
+		private static bool Encloses(LayoutNode outer, LayoutNode block)
+		{
+			if (outer == null || block == null)
+			{
+				return true;
+			}
+			for (LayoutNode node = block; node != null; node = node.Parent)
+			{
+				if (node == outer)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		// Appends a statement to the body (a lambda's single return, a query clause's result).
@@ -194,9 +221,46 @@ namespace Hosting
 		// Finds a local or parameter the body declares under name; false when there is none.
 		public bool TryFindName(string name, out DiagnosticContext variable)
 		{
+			return TryFindName(name, null, out variable);
+		}
+
+		// Finds the local or parameter called name that code in block sees: the one declared in
+		// block or in the nearest block around it (with no block, the first one declared).
+		public bool TryFindName(string name, LayoutNode block, out DiagnosticContext variable)
+		{
 			EmitterHost top = GetEmitter() ?? this;
 			variable = null;
-			return top.names != null && top.names.TryGetValue(name, out variable);
+			List<DiagnosticContext> declared;
+			if (top.names == null || !top.names.TryGetValue(name, out declared))
+			{
+				return false;
+			}
+			int nearest = int.MaxValue;
+			foreach (DiagnosticContext candidate in declared)
+			{
+				LayoutNode scope = candidate.GetNode();
+				int depth = 0;
+				LayoutNode node = block;
+				while (node != null && scope != null && node != scope)
+				{
+					node = node.Parent;
+					depth++;
+				}
+				if (scope == null || block == null)
+				{
+					depth = int.MaxValue - 1;
+				}
+				else if (node == null)
+				{
+					continue;
+				}
+				if (depth < nearest)
+				{
+					nearest = depth;
+					variable = candidate;
+				}
+			}
+			return variable != null;
 		}
 
 		// Finds the label a goto in block names; null when the body declares none of that name.

@@ -65,7 +65,7 @@ namespace Sinks
         {
             App.Tree.LayoutNode block = owner as App.Tree.LayoutNode;
             Diagnostics.DiagnosticContext found;
-            if (block == null || block.Context == null || !block.Context.TryFindName(name, out found))
+            if (block == null || block.Context == null || !block.Context.TryFindName(name, block, out found))
             {
                 return false;
             }
