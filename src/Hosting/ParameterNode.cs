@@ -52,5 +52,19 @@ namespace Hosting
 			bool isStatic = (writer.GetMethod().GetModifiers() & ModifierFlags.ModifierFlags.STATIC) != 0;
 			writer.GetGenerator().Emit(OpCodes.Ldarg, (short)(isStatic ? Index : Index + 1));
 		}
+
+		// As an assignment target (the last step of Assign and of a name's Bind): resolved like
+		// a read.
+		public override Trees2.Expression2 Rewrite(OptionSet options, Trees2.Expression2 value)
+		{
+			return Resolve(options);
+		}
+
+		// As an assignment target: the value on the stack goes into the argument's slot.
+		public override void Assign(ILWriter writer)
+		{
+			bool isStatic = (writer.GetMethod().GetModifiers() & ModifierFlags.ModifierFlags.STATIC) != 0;
+			writer.GetGenerator().Emit(OpCodes.Starg, (short)(isStatic ? Index : Index + 1));
+		}
 	}
 }

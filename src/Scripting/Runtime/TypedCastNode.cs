@@ -50,7 +50,11 @@ namespace Scripting.Runtime
                 context.GetSiblingCursor().Error(185, Target, "{0}", operand.Type.GetName());
                 return false;
             }
-            return body.CanApply(context);
+            // Jumps and returns in the body leave its protected region.
+            using (context.Set(Data.Options.OptionSet.OptionFlags.Init))
+            {
+                return body.CanApply(context);
+            }
         }
 
         protected override bool TryMatch(CanHandleContext matchContext)
