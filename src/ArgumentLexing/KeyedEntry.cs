@@ -21,5 +21,10 @@ namespace ArgumentLexing
         {
             return location;
         }
+
+        public Trees2.Expression2 GetExpression()
+        {
+            return expression;
+        }
     }
 }

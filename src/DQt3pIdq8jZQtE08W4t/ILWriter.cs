@@ -696,6 +696,16 @@ namespace DQt3pIdq8jZQtE08W4t
             BeginCatchBlock(type);
         }
 
+        /// <summary>
+        /// Starts the filter of a catch clause; the thrown object is on the stack, and the filter
+        /// leaves whether the clause handles it (the catch block that follows takes it again).
+        /// </summary>
+        public void BeginExceptFilterBlock()
+        {
+            Iterator?.EndRegionCode(this);
+            generator.BeginExceptFilterBlock();
+        }
+
         public void BeginFinallyBlock()
         {
             Iterator?.EndRegionCode(this);

@@ -53,6 +53,9 @@ namespace Instructions
 			entries.Add(entry);
 		}
 
+		// The filters, resolved to bool in CanApply.
+		private List<Trees2.Expression2> filters;
+
 		public override bool CanApply(Visitation.EmitContext context)
 		{
 			if (typeExpression != null)
@@ -67,13 +70,76 @@ namespace Instructions
 					binding.Type = caughtType;
 				}
 			}
+			if (entries != null)
+			{
+				filters = new List<Trees2.Expression2>();
+				foreach (object entry in entries)
+				{
+					Trees2.Expression2 filter = ((ArgumentLexing.KeyedEntry)entry).GetExpression().Resolve(context);
+					if (filter != null && !ReferenceEquals(filter.Type, context.GetSelection().Boolean))
+					{
+						filter = BindingSupport.ExpressionBuilder.Convert(context, filter, context.GetSelection().Boolean, ((ArgumentLexing.KeyedEntry)entry).GetLocation());
+					}
+					if (filter == null)
+					{
+						return false;
+					}
+					filters.Add(filter);
+				}
+			}
 			return block == null || block.CanApply(context);
+		}
+
+		// A filtered clause tests the thrown object: not of the caught type, or a filter false,
+		// and the clause does not handle it. The variable is set before the filters read it.
+		private void EmitFilter(ILWriter writer)
+		{
+			writer.BeginExceptFilterBlock();
+			Label reject = writer.DefineLabel();
+			Label end = writer.DefineLabel();
+			writer.Emit(OpCodes.Isinst, caughtType != null ? caughtType.GetRuntimeType() : typeof(object));
+			writer.Emit(OpCodes.Dup);
+			Label accepted = writer.DefineLabel();
+			writer.Emit(OpCodes.Brtrue, accepted);
+			writer.Emit(OpCodes.Pop);
+			writer.Emit(OpCodes.Br, reject);
+			writer.MarkLabel(accepted);
+			if (binding != null)
+			{
+				binding.Emit(writer);
+				binding.PsMaMgmpL6J(writer);
+			}
+			else
+			{
+				writer.Emit(OpCodes.Pop);
+			}
+			foreach (Trees2.Expression2 filter in filters)
+			{
+				filter.Emit(writer);
+				writer.Emit(OpCodes.Brfalse, reject);
+			}
+			writer.Emit(OpCodes.Ldc_I4_1);
+			writer.Emit(OpCodes.Br, end);
+			writer.MarkLabel(reject);
+			writer.Emit(OpCodes.Ldc_I4_0);
+			writer.MarkLabel(end);
+			writer.BeginCatchBlock((System.Type)null);
+			writer.Emit(OpCodes.Pop);
+			if (block != null)
+			{
+				block.Generate(writer);
+			}
 		}
 
 		// The caught exception is on the stack when the handler starts: it goes into the
 		// variable, or is dropped.
 		protected override void EmitBody(ILWriter writer)
 		{
+			if (filters != null && filters.Count > 0)
+			{
+				EmitFilter(writer);
+				return;
+			}
 			if (caughtType != null)
 			{
 				writer.BeginCatchBlock(caughtType);
