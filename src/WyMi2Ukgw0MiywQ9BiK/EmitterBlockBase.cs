@@ -66,6 +66,11 @@ namespace WyMi2Ukgw0MiywQ9BiK
         {
             // Inside a try or catch block (the flag that makes a jump leave) the return leaves.
             InProtectedRegion = context.HasFlag(Data.Options.OptionSet.OptionFlags.Init);
+            // A return leaves every block up to the body, which may not be a finally block (157).
+            if (context.Reference != null && context.Reference.Context != null)
+            {
+                ProcessList(context, context.Reference.Context);
+            }
             if (operand == null)
             {
                 return true;
