@@ -24,7 +24,8 @@ namespace Throws
                 return true;
             }
             value = value.Resolve(emitContext);
-            if (value == null)
+            // A value without a type stands for a failure already reported (a name not found).
+            if (value == null || value.Type == null)
             {
                 return false;
             }

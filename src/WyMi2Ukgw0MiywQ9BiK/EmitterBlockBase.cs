@@ -76,7 +76,8 @@ namespace WyMi2Ukgw0MiywQ9BiK
                 return true;
             }
             operand = operand.Resolve(context);
-            if (operand == null)
+            // An operand without a type stands for a failure already reported (a name not found).
+            if (operand == null || operand.Type == null)
             {
                 return false;
             }

@@ -2,9 +2,14 @@
 // through the compiler's statement classes, checked, emitted into a DynamicMethod and run; the
 // break statement, which finds the loop that encloses it (a for and a while loop that only it
 // ends) and is reported (139) outside one; a fixed statement over an array; a using statement;
-// and a compound assignment, whose target's index is evaluated once.
+// and a compound assignment, whose target's index is evaluated once. Then statements in the body
+// of a method of a type, found by name as the parser writes them: names of parameters and of
+// locals in their blocks; returns out of if/else, try, catch and lock; switch sections; catch
+// filters.
 using System;
 using System.Collections.Generic;
+using AssemblyName = System.Reflection.AssemblyName;
+using MethodInfo = System.Reflection.MethodInfo;
 using System.Reflection.Emit;
 using BindingNodes;
 using CodeModel;
@@ -51,6 +56,7 @@ namespace DevConsoleLoader.Tests.C5
         }
 
         readonly Listener listener = new Listener();
+        readonly ModuleBuilder moduleBuilder;
         readonly Metadata3.EmitContext module;
         readonly Loading.AssemblyLoader loader;
         readonly Visitation.EmitContext context;
@@ -58,7 +64,8 @@ namespace DevConsoleLoader.Tests.C5
 
         public StatementTests()
         {
-            module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            moduleBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("C5Statements"), AssemblyBuilderAccess.Run).DefineDynamicModule("C5Statements");
+            module = new Metadata3.EmitContext(moduleBuilder, null, new Sinks.DiagnosticSink(listener));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(StatementTests).Assembly.Location });
             resolver.RegisterReferences(module);
             loader = resolver.GetLoader();
@@ -258,6 +265,176 @@ namespace DevConsoleLoader.Tests.C5
             ((Action<int[]>)method.CreateDelegate(typeof(Action<int[]>)))(array);
             Assert.Equal(new[] { 11, 2 }, array);
             Assert.Equal(1, calls);
+        }
+
+        // static R M(A value) { <body> } in a type of the runtime module, defined, emitted and
+        // loaded (null when something was reported); names are written as the parser writes them (ScopedResolver).
+        Func<TArg, TResult> Method<TArg, TResult>(Action<Targets.AttributeTarget> fill)
+        {
+            Holder holder = new Holder(module);
+            holder.CreateContainer(moduleBuilder);
+            TypeInfo argType = loader.GxG44xrI9t0(typeof(TArg));
+            Signatures.MethodSignature parameters = new Signatures.MethodSignature(new t2KvS81kgVPyGwF8pFO.TypeReference[] { new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(argType, SourceLocation.Null), "value", 0, null, SourceLocation.Null) }, new[] { argType });
+            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, new Rewriting.PassthroughNode(loader.GxG44xrI9t0(typeof(TResult)), SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("M"), parameters, null);
+            Targets.AttributeTarget body = new Targets.AttributeTarget(holder, parameters, SourceLocation.Null, 0);
+            fill(body);
+            method.vWDagmd6Acw(body);
+            Assert.True(method.iQYaoXkXj2g());
+            method.opPaoHAa3kZ();
+            if (listener.Codes.Count > 0)
+                return null;
+            holder.CloseContainer();
+            MethodInfo run = holder.Builder.CreateType().GetMethod("M");
+            return value => (TResult)run.Invoke(null, new object[] { value });
+        }
+
+        Expression2 Name(string name)
+        {
+            return new Resolvers.ScopedResolver(name, SourceLocation.Null);
+        }
+
+        CodeNode Set(string name, Expression2 value)
+        {
+            return new Wrappers.ValueWrapper(new Indexing.IndexNode(Name(name), value));
+        }
+
+        CodeNode Return(Expression2 value)
+        {
+            return new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(value, SourceLocation.Null);
+        }
+
+        Expression2 Less(Expression2 left, int right)
+        {
+            return new ExpressionRewriting.BinaryExpression(ExpressionRewriting.BinaryExpression.BinaryOperator.LessThan, left, Int(right));
+        }
+
+        // A block in parent holding nodes.
+        static EmitNodes.EmitNodeType Block(App.Tree.LayoutNode parent, params CodeNode[] nodes)
+        {
+            EmitNodes.EmitNodeType block = new EmitNodes.EmitNodeType(parent, SourceLocation.Null, SourceLocation.Null);
+            foreach (CodeNode node in nodes)
+                block.AppendChild(node);
+            return block;
+        }
+
+        // <type> name = value; declared in block.
+        CodeNode Declare(App.Tree.LayoutNode block, string name, Expression2 value)
+        {
+            BindingNode local = new BindingNode(block, name, SourceLocation.Null);
+            block.ReportError(local);
+            App.Traversal.BindingGroup declaration = new App.Traversal.BindingGroup(new Rewriting.PassthroughNode(intType, SourceLocation.Null), local);
+            declaration.Binding(value);
+            return declaration;
+        }
+
+        static void Add(App.Tree.LayoutNode block, params CodeNode[] nodes)
+        {
+            foreach (CodeNode node in nodes)
+                block.AppendChild(node);
+        }
+
+        // { int x = 1; value = value + x; } { int x = 20; value = value + x; } return value;
+        // Each block sees its own x; a parameter is found and assigned by name. Outside its
+        // block a local is not found (103).
+        [Fact]
+        public void NamesAreFoundInTheBlocksThatDeclareThem()
+        {
+            Func<int, int> run = Method<int, int>(body =>
+            {
+                EmitNodes.EmitNodeType first = Block(body), second = Block(body);
+                Add(first, Declare(first, "x", Int(1)), Set("value", new Op(intType, Name("value"), Name("x"), OpCodes.Add)));
+                Add(second, Declare(second, "x", Int(20)), Set("value", new Op(intType, Name("value"), Name("x"), OpCodes.Add)));
+                Add(body, first, second, Return(Name("value")));
+            });
+            Assert.Equal(121, run(100));
+            Assert.Null(Method<int, int>(body =>
+            {
+                EmitNodes.EmitNodeType inner = Block(body);
+                Add(inner, Declare(inner, "x", Int(1)));
+                Add(body, inner, Return(Name("x")));
+            }));
+            Assert.Equal(new[] { 103 }, listener.Codes.ToArray());
+        }
+
+        // if (value < 0) return 1; else return 2;  try { return value; } finally { } inside
+        // a catch of a try and a lock: a return in a protected block keeps its value and leaves;
+        // an if whose branches both return has nothing after it. A return out of a finally
+        // block is reported (157).
+        [Fact]
+        public void ReturnsLeaveTheirBlocksWithTheirValue()
+        {
+            Func<int, int> branches = Method<int, int>(body => Add(body, new BinaryNodes.BinaryCodeNode(new CallTargets.CallTarget(Less(Name("value"), 0)), Return(Int(1)), Return(Int(2)), SourceLocation.Null)));
+            Assert.Equal(new[] { 1, 2 }, new[] { branches(-5), branches(5) });
+
+            Func<int, int> finallyReturn = Method<int, int>(body => Add(body, new IlEmit.EmitNode(Block(body, Return(Name("value"))), Block(body), SourceLocation.Null)));
+            Assert.Equal(7, finallyReturn(7));
+
+            // try { throw value; } catch { lock (value) { return 3; } }
+            Func<Exception, int> catchReturn = Method<Exception, int>(body =>
+            {
+                EmitNodes.EmitNodeType handler = Block(body);
+                Add(handler, new Scripting.Runtime.TypedCastNode(Name("value"), Block(handler, Return(Int(3))), SourceLocation.Null));
+                Add(body, new CodeRewriting.MethodRewriter(Block(body, new Scripting.Runtime.WrappedReference(Name("value"), SourceLocation.Null)), new List<Instructions.Instruction> { new Instructions.Instruction(handler, SourceLocation.Null) }, SourceLocation.Null, false));
+            });
+            Assert.Equal(3, catchReturn(new Exception()));
+
+            Assert.Null(Method<int, int>(body =>
+            {
+                EmitNodes.EmitNodeType cleanup = Block(body, Return(Int(1)));
+                cleanup.Prepare();
+                Add(body, new IlEmit.EmitNode(Block(body), cleanup, SourceLocation.Null), Return(Int(0)));
+            }));
+            Assert.Equal(new[] { 157 }, listener.Codes.ToArray());
+        }
+
+        static LabelRewriting.LabelStatement Case(Expression2 value)
+        {
+            LabelRewriting.LabelStatement label = new LabelRewriting.LabelStatement(value, SourceLocation.Null);
+            label.SetIsPinned(true);
+            return label;
+        }
+
+        // switch (value) { case 1: value = value + 1; goto case 3; case 2: goto default;
+        // case 3: value = value + 30; break; default: return 0; } return value;
+        // break leaves the switch; a section whose end is reached is reported (163).
+        [Fact]
+        public void SwitchSectionsJumpAndBreakButDoNotFallThrough()
+        {
+            Func<int, int> run = Method<int, int>(body =>
+            {
+                EmitNodes.EmitNodeType sections = Block(body, Case(Int(1)), Set("value", new Op(intType, Name("value"), Int(1), OpCodes.Add)), new UnaryExpressions.UnaryExpression(Int(3), SourceLocation.Null),
+                    Case(Int(2)), new NameReferences.NameReference(SourceLocation.Null),
+                    Case(Int(3)), Set("value", new Op(intType, Name("value"), Int(30), OpCodes.Add)), new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null),
+                    Case(null), Return(Int(0)));
+                Add(body, new Emitting.IEmitState(Name("value"), sections, SourceLocation.Null), Return(Name("value")));
+            });
+            Assert.Equal(new[] { 32, 0, 33, 0 }, new[] { run(1), run(2), run(3), run(4) });
+
+            Assert.Null(Method<int, int>(body => Add(body, new Emitting.IEmitState(Name("value"), Block(body, Case(Int(1)), Set("value", Int(5)), Case(Int(2)), Return(Int(1))), SourceLocation.Null), Return(Int(0)))));
+            Assert.Equal(new[] { 163 }, listener.Codes.ToArray());
+        }
+
+        // try { throw value; } catch (ArgumentException e) when (<filter>) { return 1; } catch { return 2; }
+        [Fact]
+        public void CatchFilterDecidesWhetherItsClauseHandles()
+        {
+            Func<Exception, int> Filtered(bool filter)
+            {
+                return Method<Exception, int>(body =>
+                {
+                    EmitNodes.EmitNodeType handler = Block(body, Return(Int(1)));
+                    Instructions.Instruction filtered = new Instructions.Instruction(handler, SourceLocation.Null);
+                    filtered.SetExpression(new Rewriting.PassthroughNode(loader.GxG44xrI9t0(typeof(ArgumentException)), SourceLocation.Null));
+                    BindingNode e = new BindingNode(handler, "e", SourceLocation.Null);
+                    handler.ReportError(e);
+                    filtered.AddBinding(e);
+                    filtered.AddEntry(new ArgumentLexing.KeyedEntry(new KOZgCNjBL8i7Q9LD7BG.BoolNodeBase(module.GetStage().Boolean, filter, SourceLocation.Null), SourceLocation.Null));
+                    List<Instructions.Instruction> clauses = new List<Instructions.Instruction> { filtered, new Instructions.Instruction(Block(body, Return(Int(2))), SourceLocation.Null) };
+                    Add(body, new CodeRewriting.MethodRewriter(Block(body, new Scripting.Runtime.WrappedReference(Name("value"), SourceLocation.Null)), clauses, SourceLocation.Null, false));
+                });
+            }
+            Assert.Equal(new[] { 1, 2 }, new[] { Filtered(true)(new ArgumentException()), Filtered(true)(new Exception()) });
+            Assert.Equal(2, Filtered(false)(new ArgumentException()));
         }
     }
 }
