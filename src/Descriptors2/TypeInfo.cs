@@ -51,6 +51,14 @@ namespace Descriptors2
             this.type = type;
         }
 
+        /// <summary>
+        /// The runtime type of a declared type, once its builder is defined.
+        /// </summary>
+        public void SetMetaInfo(Type value)
+        {
+            type = value;
+        }
+
         public virtual FieldDescriptor.FieldTypeCode TypeCode()
         {
             return definition != null ? definition.TypeCode() : typeCode;

@@ -14,6 +14,18 @@ namespace Wrappers
 	{
 		private TypeInfo target;
 
+		public TargetHolder()
+		{
+		}
+
+		/// <summary>
+		/// The type of an enum declaration, over its builder.
+		/// </summary>
+		public TargetHolder(EMWBtC2Ae10MjWSPnUc.FieldSource source, System.Type type)
+			: base(source, deAGXGyztDnnCg6w7SE.TypeKind.Enum, default(FieldTypeCode), type)
+		{
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public TypeInfo GetTarget()
 		{

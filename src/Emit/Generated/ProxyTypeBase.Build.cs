@@ -37,15 +37,56 @@ namespace Emit.Generated
 				}
 				Builder = moduleBuilder.DefineType(typeName, GetTypeAttributes());
 			}
+			// The kind of declaration follows from the attribute target it declares.
+			if (Kind == 0)
+			{
+				Kind = KindOf(GetAttributeTargets());
+			}
 			if (Parent == null)
 			{
-				Parent = new TypeInfo(this, Kind, default(FieldDescriptor.FieldTypeCode), Builder);
+				Parent = CreateTypeInfo(Builder);
+			}
+			else if (Parent.GetSystemType() == null)
+			{
+				// The type made with the declaration (which its members may hold already) now
+				// stands for the builder.
+				Parent.SetMetaInfo(Builder);
 			}
 			// Lookups on the type read the declaration's own member table, which its members
 			// join as they are defined.
 			if (Parent.Bindings == null)
 			{
 				Parent.Bindings = nXfeu6NeXF();
+			}
+		}
+
+		/// <summary>
+		/// The type of the declaration; an enum's holds its underlying type, which
+		/// EmitDefinitions stores.
+		/// </summary>
+		private TypeInfo CreateTypeInfo(System.Type builder)
+		{
+			if (Kind == deAGXGyztDnnCg6w7SE.TypeKind.Enum)
+			{
+				return new Wrappers.TargetHolder(this, builder);
+			}
+			return new TypeInfo(this, Kind, default(FieldDescriptor.FieldTypeCode), builder);
+		}
+
+		private static deAGXGyztDnnCg6w7SE.TypeKind KindOf(System.AttributeTargets target)
+		{
+			switch (target)
+			{
+			case System.AttributeTargets.Struct:
+				return deAGXGyztDnnCg6w7SE.TypeKind.Struct;
+			case System.AttributeTargets.Interface:
+				return deAGXGyztDnnCg6w7SE.TypeKind.Interface;
+			case System.AttributeTargets.Enum:
+				return deAGXGyztDnnCg6w7SE.TypeKind.Enum;
+			case System.AttributeTargets.Delegate:
+				return deAGXGyztDnnCg6w7SE.TypeKind.Delegate;
+			default:
+				return deAGXGyztDnnCg6w7SE.TypeKind.Class;
 			}
 		}
 
@@ -123,6 +164,13 @@ namespace Emit.Generated
 				if (constructor != null && constructor.Qt04VdaBpyx != null)
 				{
 					constructor.opPaoHAa3kZ();
+				}
+				// A constant's value is resolved and written into its field.
+				Checksums.ChecksumCalculator field = member as Checksums.ChecksumCalculator;
+				if (field != null && field.GetField() != null)
+				{
+					field.AfterEmit();
+					field.ApplyConstantValue();
 				}
 				// A property's accessor is written with the methods.
 				MO1Eqt18IbyG4pjBDkK.CodeLengthSet property = member as MO1Eqt18IbyG4pjBDkK.CodeLengthSet;

@@ -35,6 +35,10 @@ namespace Emit.Generated
 			location = name.GetLocation();
 			typeParameters = name.GetTypeParameters();
 			this.attributes = attributes;
+			// The declaration's kind and type exist from the start: members declared before the
+			// builder (an enum's) take the type as they are made.
+			Kind = KindOf(GetAttributeTargets());
+			Parent = CreateTypeInfo(null);
 		}
 
 		/// <summary>
