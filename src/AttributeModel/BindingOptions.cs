@@ -81,12 +81,7 @@ namespace AttributeModel
                 return false;
             }
 
-            Descriptors2.TypeInfo[] parameterTypes = VRw4lzBsH2y();
-            System.Type[] clrTypes = new System.Type[parameterTypes.Length];
-            for (int i = 0; i < parameterTypes.Length; i++)
-            {
-                clrTypes[i] = parameterTypes[i].GetSystemType();
-            }
+            System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
 
             Qt04VdaBpyx = J2qWb4f34A.Builder.DefineConstructor(uyaW3PZh3w | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
             spec.SetInfo(Qt04VdaBpyx);

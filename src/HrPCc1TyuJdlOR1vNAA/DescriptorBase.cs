@@ -330,13 +330,7 @@ namespace HrPCc1TyuJdlOR1vNAA
                 return false;
             }
 
-            TypeInfo[] parameterTypes = VRw4lzBsH2y();
-            System.Type[] clrTypes = new System.Type[parameterTypes.Length];
-            for (int i = 0; i < parameterTypes.Length; i++)
-            {
-                clrTypes[i] = parameterTypes[i].GetSystemType();
-            }
-
+            System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
             MethodInfo implemented = FindImplementedMember(clrTypes);
             builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
             // The method is mapped to the interface method it implements, whatever the two names.

@@ -102,7 +102,8 @@ namespace QaTqLB1EvvyuDneDeVP
         }
 
         /// <summary>
-        /// The runtime types of the parameters, for Reflection.Emit signatures.
+        /// The runtime types of the parameters, for Reflection.Emit signatures (by reference for
+        /// ref and out parameters).
         /// </summary>
         public System.Type[] GetSystemTypes()
         {
@@ -110,6 +111,11 @@ namespace QaTqLB1EvvyuDneDeVP
             for (int i = 0; i < types.Length; i++)
             {
                 types[i] = Types[i].GetRuntimeType();
+                // A ref or out parameter is passed by reference.
+                if (i < Parameters.Length && (Parameters[i].y09agIGNjhf() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) != 0 && types[i] != null && !types[i].IsByRef)
+                {
+                    types[i] = types[i].MakeByRefType();
+                }
             }
             return types;
         }

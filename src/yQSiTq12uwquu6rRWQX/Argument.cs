@@ -22,10 +22,12 @@ namespace yQSiTq12uwquu6rRWQX
         public enum BindingKind
         {
             NONE = 0,
-            REF = 1,
-            OUT = 2,
+            // The first commit masks a kind with 6 for ref and out (a delegate's begin and end
+            // parameters, signature comparison).
+            PARAMS = 1,
+            REF = 2,
+            OUT = 4,
             RefOutMask = REF | OUT,
-            PARAMS = 4,
             This = 8
         }
 

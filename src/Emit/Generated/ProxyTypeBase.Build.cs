@@ -180,6 +180,7 @@ namespace Emit.Generated
 				}
 			}
 			CompleteBuild();
+			ApplyMethodSettings();
 			ValidateMembers();
 			VerifyMembers();
 		}

@@ -267,12 +267,11 @@ namespace Emit.Generated
 		}
 
 		/// <summary>
-		/// The emission step that closes the declaration; kinds that emit method bodies of their
-		/// own override it.
+		/// The emission step before the type-level settings (ApplyMethodSettings): kinds that emit
+		/// method bodies of their own (a delegate's) override it; the base has none.
 		/// </summary>
 		public virtual void CompleteBuild()
 		{
-			ApplyMethodSettings();
 		}
 	}
 }
