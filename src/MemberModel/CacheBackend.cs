@@ -67,7 +67,18 @@ namespace MemberModel
 
         public Metadata3.EmitContext WQja61UN5vD()
         {
-            return module == null && Parent != null ? Parent.WQja61UN5vD() : module;
+            CacheBackend outer = Outer();
+            return module == null && outer != null ? outer.WQja61UN5vD() : module;
+        }
+
+        /// <summary>
+        /// Where a member without its own compilation and sink takes them: its parent, or the
+        /// type that declares it.
+        /// </summary>
+        private CacheBackend Outer()
+        {
+            CacheBackend outer = Parent ?? J2qWb4f34A;
+            return ReferenceEquals(outer, this) ? null : outer;
         }
 
         /// <summary>
@@ -111,7 +122,8 @@ namespace MemberModel
 
         public Sinks.DiagnosticSink Tkx8iTinMg()
         {
-            return diagnostics == null && Parent != null ? Parent.Tkx8iTinMg() : diagnostics;
+            CacheBackend outer = Outer();
+            return diagnostics == null && outer != null ? outer.Tkx8iTinMg() : diagnostics;
         }
 
         public Sinks.DiagnosticSink GetDiagnostics()
