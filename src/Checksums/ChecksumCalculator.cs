@@ -107,8 +107,15 @@ namespace Checksums
 			return name;
 		}
 
-		// The constant value converted implicitly to the field's type; null when it does not convert.
+		// The constant value converted to the field's type (ResolveMember, which constants and enum
+		// members override); null when it does not convert.
 		public Dynamic.Conversion.ValueNode E9iaqLqqj92(Data.Options.OptionSet options, Dynamic.Conversion.ValueNode value)
+		{
+			return ResolveMember(options, value);
+		}
+
+		// The constant value converted implicitly to the field's type; null when it does not convert.
+		public virtual Dynamic.Conversion.ValueNode ResolveMember(Data.Options.OptionSet options, Dynamic.Conversion.ValueNode value)
 		{
 			return value.FindConversion(LihWrgMHvn);
 		}

@@ -18,7 +18,7 @@ namespace DynamicEmit
         /// <summary>
         /// The constant value converted to the field's type; null when no conversion exists.
         /// </summary>
-        public virtual ValueNode ResolveMember(OptionSet options, ValueNode value)
+        public override ValueNode ResolveMember(OptionSet options, ValueNode value)
         {
             return value.GetOrCreateConversion(options, GetMemberType());
         }
