@@ -1,0 +1,88 @@
+// Enum and delegate declarations as the parser builds them (Emission.ProxyType with its
+// Proxies2.ProxyBuilder members, Generated.Proxies.SecuredProxyType over a parameter list), taken
+// through the compile command's stages after parsing and loaded from the saved assembly.
+using System;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using CommandRunner;
+using Diagnostics.Reporting;
+using Xunit;
+using Argument = yQSiTq12uwquu6rRWQX.Argument;
+
+namespace DevConsoleLoader.Tests.C6
+{
+    public class DeclarationBuildTests
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "C6Declarations");
+        readonly string name = "D" + Guid.NewGuid().ToString("N");
+        readonly CommandRunner.Binder binder = new CommandRunner.Binder(new DispatchQueue(), new l9ocdNoZ0HDOudcDOPt.RewriterBase(new StringWriter()));
+        readonly AssemblyBuilder assembly;
+        readonly Metadata3.EmitContext module;
+        readonly AssemblyResolution.AssemblyResolver resolver;
+        readonly DocumentTree.ResourceNode file;
+
+        public DeclarationBuildTests()
+        {
+            Directory.CreateDirectory(dir);
+            assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.RunAndSave, dir);
+            module = new Metadata3.EmitContext(assembly.DefineDynamicModule(name, name + ".dll"), new NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b(assembly), binder.GetReport(), new DispatchQueue());
+            resolver = new AssemblyResolution.AssemblyResolver(module, new string[0]);
+            resolver.RegisterReferences(module);
+            file = new DocumentTree.ResourceNode(module, "a.cs");
+            module.AddMember(file);
+        }
+
+        Syntax.ExpressionNode TypeOf(Type type)
+        {
+            return new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(type), Context.SourceLocation.Null);
+        }
+
+        Type Build(string type)
+        {
+            string output = Path.Combine(dir, name + ".dll");
+            Assert.True(new CommandExecutor(binder).Build(module, assembly, output));
+            return Assembly.Load(File.ReadAllBytes(output)).GetType(type);
+        }
+
+        // enum E : byte { A = 7, B, C }: the members take the enum's type as they are made, the
+        // written value converts to the underlying type, and each value is written into its field.
+        [Fact]
+        public void EnumMembersGetTheirValues()
+        {
+            Emission.ProxyType declared = new Emission.ProxyType(file, TypeOf(typeof(byte)), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("E"), null);
+            file.G2baMz8i3NU(declared);
+            foreach (string member in new[] { "A", "B", "C" })
+            {
+                Proxies2.ProxyBuilder builder = new Proxies2.ProxyBuilder(declared, new eDFXroMjh9sgJBrG4ao.CacheOptions(member), null);
+                if (member == "A")
+                    builder.nY3k4e7fDW(new Naming.NamedReference(builder, new Resolution2.IntLiteralNode(module.GetStage(), 7, Context.SourceLocation.Null), Context.SourceLocation.Null));
+                declared.ValidateField(builder);
+            }
+            Type type = Build("E");
+            Assert.True(type.IsEnum);
+            Assert.Equal(typeof(byte), Enum.GetUnderlyingType(type));
+            Assert.Equal(new object[] { (byte)7, (byte)8, (byte)9 }, Array.ConvertAll(new[] { "A", "B", "C" }, member => type.GetField(member).GetRawConstantValue()));
+        }
+
+        // delegate int D(int x, ref int y): its methods are runtime-implemented, and the ref
+        // parameter is by reference in Invoke, BeginInvoke and EndInvoke.
+        [Fact]
+        public void DelegateMethodsAreRuntimeAndTakeRefByReference()
+        {
+            Signatures.MethodSignature parameters = new Signatures.MethodSignature(new Argument[] {
+                new Argument(TypeOf(typeof(int)), "x", Argument.BindingKind.NONE, null, Context.SourceLocation.Null),
+                new Argument(TypeOf(typeof(int)), "y", Argument.BindingKind.REF, null, Context.SourceLocation.Null) });
+            Generated.Proxies.SecuredProxyType declared = new Generated.Proxies.SecuredProxyType(file, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("D"), parameters, null);
+            parameters.ResolveMembers(declared);
+            file.G2baMz8i3NU(declared);
+            MethodInfo[] methods = Build("D").GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            Assert.Equal(3, methods.Length);
+            foreach (MethodInfo method in methods)
+            {
+                Assert.Equal(MethodImplAttributes.Runtime, method.GetMethodImplementationFlags());
+                Assert.Contains(method.GetParameters(), parameter => parameter.Name == "y" && parameter.ParameterType == typeof(int).MakeByRefType());
+            }
+        }
+    }
+}
