@@ -1,7 +1,6 @@
 /*
  * A constant of a signed 32-bit integer type: keeps the value and writes it to an attribute
- * blob (EmitPush), and converts implicitly to a smaller or unsigned integer type where its value
- * fits (as CanConvertTo allows); the rest is IntegerConstant's.
+ * blob (EmitPush); the rest is IntegerConstant's.
  */
 using Context;
 using Descriptors2;
@@ -23,26 +22,40 @@ namespace Hi8H1sjmYQ4Heigl8Gv
 
 		public override object GetValue() { return Value; }
 
+		/// <summary>
+		/// An int constant also converts implicitly to a smaller integral type, or to an unsigned
+		/// one, when its value fits (const byte b = 7; an enum member's value of a byte enum).
+		/// </summary>
 		public override Dynamic.Conversion.ValueNode FindConversion(TypeInfo type)
 		{
-			switch (type.TypeCode())
+			if (!type.IsEnum())
 			{
-				case FieldDescriptor.FieldTypeCode.Byte:
-					if (Value >= 0 && Value <= 255) return ConvertTo(false, type);
-					break;
+				object value = null;
+				switch (type.TypeCode())
+				{
 				case FieldDescriptor.FieldTypeCode.SByte:
-					if (Value >= -128 && Value <= 127) return ConvertTo(false, type);
+					if (Value >= sbyte.MinValue && Value <= sbyte.MaxValue) value = (sbyte)Value;
+					break;
+				case FieldDescriptor.FieldTypeCode.Byte:
+					if (Value >= byte.MinValue && Value <= byte.MaxValue) value = (byte)Value;
 					break;
 				case FieldDescriptor.FieldTypeCode.Int16:
-					if (Value >= -32768 && Value <= 32767) return ConvertTo(false, type);
+					if (Value >= short.MinValue && Value <= short.MaxValue) value = (short)Value;
 					break;
 				case FieldDescriptor.FieldTypeCode.UInt16:
-					if (Value >= 0 && Value <= 65535) return ConvertTo(false, type);
+					if (Value >= ushort.MinValue && Value <= ushort.MaxValue) value = (ushort)Value;
 					break;
 				case FieldDescriptor.FieldTypeCode.UInt32:
-				case FieldDescriptor.FieldTypeCode.UInt64:
-					if (Value >= 0) return ConvertTo(false, type);
+					if (Value >= 0) value = (uint)Value;
 					break;
+				case FieldDescriptor.FieldTypeCode.UInt64:
+					if (Value >= 0) value = (ulong)Value;
+					break;
+				}
+				if (value != null)
+				{
+					return CreateTypedNode(type, value, Location);
+				}
 			}
 			return base.FindConversion(type);
 		}

@@ -149,14 +149,16 @@ namespace HrPCc1TyuJdlOR1vNAA
             {
                 builder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }
-            // The body is resolved against the method and written into its builder; a void body
-            // whose end is reached returns there.
+            // The body is resolved against the method, its reachability is worked out (as a
+            // lambda's body is: the statements that end control record it for their emission), and
+            // it is written into its builder; a void body whose end is reached returns there.
             Targets.AttributeTarget block = X2C4wJpbE90;
             if (block != null && builder != null)
             {
                 Visitation.EmitContext context = new Visitation.EmitContext(this, block, zceao9qtbu6());
                 if (block.Resolve(context, null))
                 {
+                    block.VisitNode(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
                     DQt3pIdq8jZQtE08W4t.ILWriter writer = CreateBuilder(builder.GetILGenerator(), CreateTreeBuilder());
                     block.Emit(writer);
                     writer.MarkReturnLabel();
@@ -330,13 +332,7 @@ namespace HrPCc1TyuJdlOR1vNAA
                 return false;
             }
 
-            TypeInfo[] parameterTypes = VRw4lzBsH2y();
-            System.Type[] clrTypes = new System.Type[parameterTypes.Length];
-            for (int i = 0; i < parameterTypes.Length; i++)
-            {
-                clrTypes[i] = parameterTypes[i].GetSystemType();
-            }
-
+            System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
             MethodInfo implemented = FindImplementedMember(clrTypes);
             builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
             // The method is mapped to the interface method it implements, whatever the two names.

@@ -64,12 +64,20 @@ namespace WyMi2Ukgw0MiywQ9BiK
         /// </summary>
         protected virtual bool TryEmitCatch(Visitation.EmitContext context)
         {
+            // Inside a try or catch block (the flag that makes a jump leave) the return leaves.
+            InProtectedRegion = context.HasFlag(Data.Options.OptionSet.OptionFlags.Init);
+            // A return leaves every block up to the body, which may not be a finally block (157).
+            if (context.Reference != null && context.Reference.Context != null)
+            {
+                ProcessList(context, context.Reference.Context);
+            }
             if (operand == null)
             {
                 return true;
             }
             operand = operand.Resolve(context);
-            if (operand == null)
+            // An operand without a type stands for a failure already reported (a name not found).
+            if (operand == null || operand.Type == null)
             {
                 return false;
             }
@@ -91,6 +99,10 @@ namespace WyMi2Ukgw0MiywQ9BiK
             if (operand != null)
             {
                 operand.Emit(writer);
+                if (InProtectedRegion)
+                {
+                    writer.Emit(System.Reflection.Emit.OpCodes.Stloc, writer.GetReturnValue(operand.Type));
+                }
             }
             if (InProtectedRegion)
             {
@@ -117,6 +129,13 @@ namespace WyMi2Ukgw0MiywQ9BiK
         protected override bool TryMatch(Visitation2.CanHandleContext matchContext)
         {
             return true;
+        }
+
+        // Control never goes on after a return.
+        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        {
+            base.Transform(state);
+            return QeA0fnKvjbD54yZCTKH.ExpressionNode.CreateUnreachable();
         }
     }
 }
