@@ -14,7 +14,7 @@ using Visitation2;
 
 namespace Components
 {
-    public class ComponentBase : P228XmisICvLpRiCwRd.Comparer
+    public class ComponentBase : P228XmisICvLpRiCwRd.Comparer, O5tjZ3WUbmD2l2lhOuF.BoxingSite
     {
         private readonly ChecksumCalculator field;
 
@@ -170,12 +170,8 @@ namespace Components
         /// </summary>
         public void EmitAccess(ILWriter writer, Expression2 value, bool leaveCopy, bool isCompound)
         {
-            // A field of a struct variable is stored through the variable's address.
-            O5tjZ3WUbmD2l2lhOuF.BoxingSite site = VjNfUrHync as O5tjZ3WUbmD2l2lhOuF.BoxingSite;
-            if (site != null && VjNfUrHync.Type != null && VjNfUrHync.Type.IsValueType())
-                site.EmitWithTarget(writer, JsGdx7KuSjImLkxCiUQ.EmitFlags.Address);
-            else if (VjNfUrHync != null)
-                VjNfUrHync.Emit(writer);
+            if (VjNfUrHync != null)
+                EmitInstance(writer);
             value.Emit(writer);
             if (leaveCopy)
             {
@@ -187,6 +183,37 @@ namespace Components
                 return;
             }
             writer.Emit(VjNfUrHync == null ? OpCodes.Stsfld : OpCodes.Stfld, FieldInfo());
+        }
+
+        /// <summary>
+        /// Loads the field, or with EmitFlags.Address its address: ldsflda for a static field,
+        /// ldflda through the instance otherwise.
+        /// </summary>
+        public void EmitWithTarget(ILWriter writer, JsGdx7KuSjImLkxCiUQ.EmitFlags flags)
+        {
+            if ((flags & JsGdx7KuSjImLkxCiUQ.EmitFlags.Address) == 0)
+            {
+                Emit(writer);
+                return;
+            }
+            if (VjNfUrHync == null)
+            {
+                writer.Emit(OpCodes.Ldsflda, FieldInfo());
+                return;
+            }
+            EmitInstance(writer);
+            writer.Emit(OpCodes.Ldflda, FieldInfo());
+        }
+
+        // The instance a store or an address goes through: a struct variable (a local, an array
+        // element, a field) by its address, so that the field of the variable itself is reached.
+        private void EmitInstance(ILWriter writer)
+        {
+            O5tjZ3WUbmD2l2lhOuF.BoxingSite site = VjNfUrHync as O5tjZ3WUbmD2l2lhOuF.BoxingSite;
+            if (site != null && VjNfUrHync.Type != null && VjNfUrHync.Type.IsValueType())
+                site.EmitWithTarget(writer, JsGdx7KuSjImLkxCiUQ.EmitFlags.Address);
+            else
+                VjNfUrHync.Emit(writer);
         }
 
         /// <summary>

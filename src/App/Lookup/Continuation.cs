@@ -19,7 +19,7 @@ using Visitation2;
 
 namespace App.Lookup
 {
-    public class Continuation : Expression2
+    public class Continuation : Expression2, O5tjZ3WUbmD2l2lhOuF.BoxingSite
     {
         private readonly ProxyNode call;
         /// <summary>
@@ -138,6 +138,29 @@ namespace App.Lookup
             if (prepared)
             {
                 writer.PopBranch(type.IsNullableType() && (object)type != array.Inner() ? type : null);
+            }
+        }
+
+        /// <summary>
+        /// Loads the element, or with EmitFlags.Address its address (ldelema; the Address method of
+        /// a multi-dimensional array), as a field of a struct element is reached through.
+        /// </summary>
+        public void EmitWithTarget(ILWriter writer, JsGdx7KuSjImLkxCiUQ.EmitFlags flags)
+        {
+            if ((flags & JsGdx7KuSjImLkxCiUQ.EmitFlags.Address) == 0)
+            {
+                Emit(writer);
+                return;
+            }
+            ArrayTypeProxy array = (ArrayTypeProxy)call.Inner.Type;
+            LoadArrayAndIndexes(writer, false);
+            if (array.GetRank() == 1)
+            {
+                writer.Emit(OpCodes.Ldelema, array.Inner());
+            }
+            else
+            {
+                writer.Emit(OpCodes.Call, array.GetAddressMethod());
             }
         }
 
