@@ -159,7 +159,8 @@ namespace ExpressionRewriting
 		/// <summary>
 		/// The last resort for operands of built-in types: the first of the candidate types (listed
 		/// from the narrowest to the widest) to which both operands convert implicitly becomes the
-		/// operation type; comparisons yield Boolean. A candidate set of operator entries is bound
+		/// operation type; comparisons yield Boolean. A shift takes an integral type of at least 32
+		/// bits for its left operand and an int count. A candidate set of operator entries is bound
 		/// like BindOperator. The flag tells the caller's first pass, for
 		/// operands that are not nullable, from the second; both passes try the types the same way.
 		/// Null when no type fits.
@@ -172,12 +173,13 @@ namespace ExpressionRewriting
 			System.Collections.Generic.IEnumerable<TypeInfo> candidates = candidateSet as System.Collections.Generic.IEnumerable<TypeInfo>;
 			if (candidates == null)
 				return null;
+			bool shift = (operatorKind & BinaryOperator.ShiftMask) != 0;
 			foreach (TypeInfo candidate in candidates)
 			{
-				if (candidate == null)
+				if (candidate == null || shift && (candidate.TypeCode() < FieldDescriptor.FieldTypeCode.Int32 || candidate.TypeCode() > FieldDescriptor.FieldTypeCode.UInt64))
 					continue;
 				Expression2 left = BindingSupport.ExpressionBuilder.Convert(leftOperand, candidate);
-				Expression2 right = BindingSupport.ExpressionBuilder.Convert(rightOperand, candidate);
+				Expression2 right = BindingSupport.ExpressionBuilder.Convert(rightOperand, shift ? options.GetSelection().Int32 : candidate);
 				if (left == null || right == null)
 					continue;
 				leftOperand = left;
