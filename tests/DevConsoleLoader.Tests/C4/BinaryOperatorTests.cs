@@ -1,7 +1,8 @@
 // Binary operators resolved through their resolve step, which binds them through BindBinary:
 // operands promoted (a constant operand becoming a constant of the promoted type), equality and
 // logical or typed bool, each emitted into a DynamicMethod and run; a reference compared with null
-// and enum values compared; and an operator on operand types no operator takes, reported.
+// and enum values compared; a shift of a long by an int count; and an operator on operand types
+// no operator takes, reported.
 using System;
 using Context;
 using Data.Options;
@@ -75,6 +76,18 @@ namespace DevConsoleLoader.Tests.C4
             Assert.Empty(listener.Codes);
             Assert.Equal(new[] { true, false }, new[] { notNull(new System.Text.StringBuilder()), notNull(null) });
             Assert.False(before(DayOfWeek.Monday));
+        }
+
+        [Fact]
+        public void ShiftTakesAnIntCount()
+        {
+            Listener listener = new Listener();
+            OptionSet options = Options(listener);
+            // x << 40 for a long x, and 1.5 << 1, which no shift takes
+            Expression2 shift = new BinaryExpression(Op.LeftShift, new Argument(options.GetSelection().Long), Int(options, 40)).Resolve(options);
+            Assert.Equal(3L << 40, Compile<long, long>(shift)(3L));
+            Assert.Null(new BinaryExpression(Op.LeftShift, new Argument(options.GetSelection().Double), Int(options, 1)).Resolve(options));
+            Assert.Equal(new[] { 19 }, listener.Codes);
         }
 
         [Fact]

@@ -1,8 +1,9 @@
 // Unary operators folded on constants and emitted on values, checked(e) and unchecked(e) around
 // a negation and a constant cast, explicit casts folded and emitted, a unary operator on a type
 // that has none, the is operator, increments standing as statements on a struct variable's field,
-// the implicit conversions of constants and null, and the element type of new[] { .. }: each
-// built through the compiler's nodes, emitted into a DynamicMethod and run where it emits.
+// a struct array element's field set, the implicit conversions of constants and null, and the
+// element type of new[] { .. }: each built through the compiler's nodes, emitted into a
+// DynamicMethod and run where it emits.
 using System;
 using System.Reflection.Emit;
 using CallResolution;
@@ -236,6 +237,19 @@ namespace DevConsoleLoader.Tests.C4
             DynamicMethod method = new DynamicMethod("c4", typeof(int), new[] { typeof(int) });
             body.Generate(new ILWriter(null, method.GetILGenerator(), null, null));
             Assert.Equal(8, ((Func<int, int>)method.CreateDelegate(typeof(Func<int, int>)))(7));
+        }
+
+        [Fact]
+        public void FieldOfStructElementIsSet()
+        {
+            // a[0].Value = 7 for an array of a struct type
+            Compilation.NodeList index = new Compilation.NodeList(1);
+            index.Add(new Ast.ListItem(Int(0)));
+            Expression2 element = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(Meters[]))), index, SourceLocation.Null);
+            Expression2 store = new Indexing.IndexNode(new ConditionalNodes.ConditionalNode(element, "Value", SourceLocation.Null), Int(7), SourceLocation.Null).Resolve(options);
+            Meters[] array = new Meters[1];
+            Assert.Equal(7, Compile<Meters[], int>(store)(array));
+            Assert.Equal(7, array[0].Value);
         }
 
         [Fact]
