@@ -207,8 +207,9 @@ namespace CallSites
             {
                 return base.Matches(context);
             }
-            // The body stands in the try block of the enumerator's disposal.
-            using (context.Set(Data.Options.OptionSet.OptionFlags.ProtectedRegion))
+            // The body stands in the try block of the enumerator's disposal: its jumps and returns
+            // leave it.
+            using (context.Set(Data.Options.OptionSet.OptionFlags.Init))
             {
                 return base.Matches(context);
             }

@@ -357,9 +357,9 @@ namespace DevConsoleLoader.Tests.C5
         }
 
         // if (value < 0) return 1; else return 2;  try { return value; } finally { } inside
-        // a catch of a try and a lock: a return in a protected block keeps its value and leaves;
-        // an if whose branches both return has nothing after it. A return out of a finally
-        // block is reported (157).
+        // a catch of a try and a lock, and in a foreach: a return in a protected block keeps its
+        // value and leaves; an if whose branches both return has nothing after it. A return out
+        // of a finally block is reported (157).
         [Fact]
         public void ReturnsLeaveTheirBlocksWithTheirValue()
         {
@@ -377,6 +377,17 @@ namespace DevConsoleLoader.Tests.C5
                 Add(body, new CodeRewriting.MethodRewriter(Block(body, new Scripting.Runtime.WrappedReference(Name("value"), SourceLocation.Null)), new List<Instructions.Instruction> { new Instructions.Instruction(handler, SourceLocation.Null) }, SourceLocation.Null, false));
             });
             Assert.Equal(3, catchReturn(new Exception()));
+
+            // foreach (int x in value) return x;  the enumerator is disposed on the way out.
+            Func<IEnumerable<int>, int> first = Method<IEnumerable<int>, int>(body =>
+            {
+                BindingNode x = new BindingNode(body, "x", SourceLocation.Null);
+                body.ReportError(x);
+                Add(body, new CallSites.CallSite(new Rewriting.PassthroughNode(intType, SourceLocation.Null), x, Name("value"), Return(Name("x")), null, SourceLocation.Null), Return(Int(0)));
+            });
+            Tracked items = new Tracked();
+            Assert.Equal(4, first(items));
+            Assert.True(items.Disposed);
 
             Assert.Null(Method<int, int>(body =>
             {
