@@ -51,13 +51,35 @@ namespace AttributeModel
             {
                 ILGenerator generator = Qt04VdaBpyx.GetILGenerator();
                 generator.Emit(OpCodes.Ldarg_0);
-                generator.Emit(OpCodes.Call, J2qWb4f34A.Owner.GetSystemType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null));
+                generator.Emit(OpCodes.Call, GetBaseConstructor());
                 generator.Emit(OpCodes.Ret);
             }
             else if (X2C4wJpbE90 == null)
             {
                 Qt04VdaBpyx.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }
+        }
+
+        /// <summary>
+        /// The base class's parameterless instance constructor: a base class declared in the
+        /// module has it among its members (its builder can't be asked for it).
+        /// </summary>
+        private ConstructorInfo GetBaseConstructor()
+        {
+            Emit.Generated.ProxyTypeBase declared = J2qWb4f34A.Owner.GetDefinition() as Emit.Generated.ProxyTypeBase;
+            if (declared == null)
+            {
+                return J2qWb4f34A.Owner.GetSystemType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+            }
+            foreach (MemberModel.CacheBackend member in declared.GetMembers())
+            {
+                BindingOptions constructor = member as BindingOptions;
+                if (constructor != null && !constructor.IsStatic() && constructor.GetParameters().IsEmpty())
+                {
+                    return constructor.Qt04VdaBpyx;
+                }
+            }
+            return null;
         }
 
         public override void Accept(App.Visitors.NodeVisitor visitor)

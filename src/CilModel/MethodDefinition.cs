@@ -21,6 +21,15 @@ namespace CilModel
 
         protected Signatures.MethodSignature primaryConstructorParameters;
 
+        protected MethodDefinition()
+        {
+        }
+
+        protected MethodDefinition(ApJBE7dUI6rwduyLZNQ.ArrayType owner, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
+            : base(owner, modifiers, name, attributes)
+        {
+        }
+
         public override System.AttributeTargets GetAttributeTargets()
         {
             return System.AttributeTargets.Class;

@@ -220,7 +220,29 @@ namespace Emit.Generated
 		protected virtual Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
 		{
 			baseClass = null;
-			return ChildTypes;
+			List<Syntax.ExpressionNode> bases = GetDeclaredBases();
+			if (bases == null)
+			{
+				return ChildTypes;
+			}
+			// The bases written after the name: a class's first one names its base class unless
+			// it is an interface; the others are interfaces.
+			List<Descriptors2.TypeInfo> interfaces = new List<Descriptors2.TypeInfo>();
+			for (int i = 0; i < bases.Count; i++)
+			{
+				Descriptors2.TypeInfo resolved = bases[i].Resolve(this, false);
+				if (resolved == null)
+				{
+					continue;
+				}
+				if (i == 0 && Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !resolved.IsInterface())
+				{
+					baseClass = bases[i];
+					continue;
+				}
+				interfaces.Add(resolved);
+			}
+			return interfaces.Count == 0 ? null : interfaces.ToArray();
 		}
 
 		/// <summary>
