@@ -109,7 +109,7 @@ public class TypeWrapperFactory
     /// return and parameter types, of interfaceType when it is given; where the name (a
     /// string-table name) finds none, the first such method not yet implemented.
     /// </summary>
-    public System.Reflection.MethodInfo ImplementGenerated(string name, TypeInfo interfaceType, System.Type returnType, System.Type[] parameterTypes)
+    public System.Reflection.MethodInfo ImplementGenerated(string name, TypeInfo interfaceType, System.Type returnType, System.Type[] parameterTypes, bool anyName)
     {
         System.Type face = interfaceType == null ? null : interfaceType.GetSystemType();
         System.Reflection.MethodInfo found = null;
@@ -138,7 +138,7 @@ public class TypeWrapperFactory
                 found = candidate;
                 break;
             }
-            if (found == null && !runtimeImplemented.Contains(candidate))
+            if (anyName && found == null && !runtimeImplemented.Contains(candidate))
             {
                 found = candidate;
             }

@@ -372,15 +372,16 @@ namespace HrPCc1TyuJdlOR1vNAA
         public Syntax.ExpressionNode explicitInterface;
 
         /// <summary>
-        /// For a method the compiler declares for itself (COMPILER_GENERATED) in a type with
-        /// interface methods to implement: the interface method it implements, recorded as
-        /// implemented, with the attributes an implementation takes (as Generated.Emit.MethodEmitter
-        /// sets them); null when it implements none.
+        /// For an instance method in a type with interface methods to implement: the interface
+        /// method it implements (by its name and signature; one the compiler declares for itself,
+        /// COMPILER_GENERATED, may take one of another name), recorded as implemented, with the
+        /// attributes an implementation takes (as Generated.Emit.MethodEmitter sets them); null
+        /// when it implements none.
         /// </summary>
         protected MethodInfo FindImplementedMember(System.Type[] parameterTypes)
         {
             TypeWrapperFactory pending = J2qWb4f34A.GetPendingImplementations();
-            if (pending == null || (modifiers & ModifierFlags.ModifierFlags.COMPILER_GENERATED) == 0 || (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0)
+            if (pending == null || (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0)
             {
                 return null;
             }
@@ -392,7 +393,7 @@ namespace HrPCc1TyuJdlOR1vNAA
             {
                 InterfaceType = explicitInterface.Resolve(J2qWb4f34A, false);
             }
-            MethodInfo implemented = pending.ImplementGenerated(GetName(), InterfaceType, zceao9qtbu6().GetSystemType(), parameterTypes);
+            MethodInfo implemented = pending.ImplementGenerated(GetName(), InterfaceType, zceao9qtbu6().GetSystemType(), parameterTypes, (modifiers & ModifierFlags.ModifierFlags.COMPILER_GENERATED) != 0);
             if (implemented == null)
             {
                 return null;

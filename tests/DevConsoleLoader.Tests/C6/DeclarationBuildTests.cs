@@ -1,6 +1,7 @@
-// Enum and delegate declarations as the parser builds them (Emission.ProxyType with its
-// Proxies2.ProxyBuilder members, Generated.Proxies.SecuredProxyType over a parameter list), taken
-// through the compile command's stages after parsing and loaded from the saved assembly.
+// Enum, delegate and class declarations as the parser builds them (Emission.ProxyType with its
+// Proxies2.ProxyBuilder members, Generated.Proxies.SecuredProxyType over a parameter list,
+// Reporting.ReportSink with its base list), taken through the compile command's stages after
+// parsing and loaded from the saved assembly.
 using System;
 using System.IO;
 using System.Reflection;
@@ -83,6 +84,39 @@ namespace DevConsoleLoader.Tests.C6
                 Assert.Equal(MethodImplAttributes.Runtime, method.GetMethodImplementationFlags());
                 Assert.Contains(method.GetParameters(), parameter => parameter.Name == "y" && parameter.ParameterType == typeof(int).MakeByRefType());
             }
+        }
+
+        Reporting.ReportSink Class(string name, Syntax.ExpressionNode baseType)
+        {
+            Reporting.ReportSink declared = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC, null);
+            if (baseType != null)
+                declared.ursaoWikHEO(new System.Collections.Generic.List<Syntax.ExpressionNode> { baseType });
+            file.G2baMz8i3NU(declared);
+            return declared;
+        }
+
+        void Method(Reporting.ReportSink owner, string name, Type returnType, ModifierFlags.ModifierFlags modifiers, Trees2.Expression2 value)
+        {
+            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(owner, TypeOf(returnType), ModifierFlags.ModifierFlags.PUBLIC | modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), Signatures.MethodSignature.Empty, null);
+            method.GetBody().AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(value, Context.SourceLocation.Null));
+            owner.AddMember(method);
+        }
+
+        // class A { virtual int V() => 1; }  class B : A { override int V() => 2; }
+        // class C : ICloneable { object Clone() => new B(); }: the bases are taken from the list,
+        // and the classes without a constructor make a default one that new finds.
+        [Fact]
+        public void ClassesTakeTheirBasesAndADefaultConstructor()
+        {
+            Reporting.ReportSink a = Class("A", null);
+            Method(a, "V", typeof(int), ModifierFlags.ModifierFlags.VIRTUAL, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 1, Context.SourceLocation.Null));
+            Reporting.ReportSink b = Class("B", new Rewriting.PassthroughNode(a.Parent, Context.SourceLocation.Null));
+            Method(b, "V", typeof(int), ModifierFlags.ModifierFlags.OVERRIDE, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 2, Context.SourceLocation.Null));
+            Method(Class("C", TypeOf(typeof(ICloneable))), "Clone", typeof(object), 0, new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(b.Parent, Context.SourceLocation.Null), null, Context.SourceLocation.Null));
+            Type type = Build("C");
+            object made = ((ICloneable)Activator.CreateInstance(type)).Clone();
+            Assert.Equal("A", made.GetType().BaseType.Name);
+            Assert.Equal(2, made.GetType().BaseType.GetMethod("V").Invoke(made, null));
         }
     }
 }
