@@ -263,12 +263,13 @@ namespace Hosting
 			return variable != null;
 		}
 
-		// Finds the label a goto in block names; null when the body declares none of that name.
+		// Finds the label a goto in block names; null when neither block nor a block around it
+		// declares one of that name.
 		public ScopeEntry Lookup(string name, LayoutNode block)
 		{
 			EmitterHost top = GetEmitter() ?? this;
 			ScopeEntry entry;
-			if (top.labels != null && top.labels.TryGetValue(name, out entry))
+			if (top.labels != null && top.labels.TryGetValue(name, out entry) && (block == null || Encloses(entry.GetScope(), block)))
 			{
 				return entry;
 			}

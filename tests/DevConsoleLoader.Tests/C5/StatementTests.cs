@@ -335,7 +335,7 @@ namespace DevConsoleLoader.Tests.C5
 
         // { int x = 1; value = value + x; } { int x = 20; value = value + x; } return value;
         // Each block sees its own x; a parameter is found and assigned by name. Outside its
-        // block a local is not found (103).
+        // block a local is not found (103), nor a label (159).
         [Fact]
         public void NamesAreFoundInTheBlocksThatDeclareThem()
         {
@@ -353,7 +353,16 @@ namespace DevConsoleLoader.Tests.C5
                 Add(inner, Declare(inner, "x", Int(1)));
                 Add(body, inner, Return(Name("x")));
             }));
-            Assert.Equal(new[] { 103 }, listener.Codes.ToArray());
+            // goto in; { in: return 1; }  a label is not seen outside its block either (159).
+            Assert.Null(Method<int, int>(body =>
+            {
+                EmitNodes.EmitNodeType inner = Block(body);
+                Scopes.ScopeEntry label = new Scopes.ScopeEntry("in", inner, SourceLocation.Null);
+                inner.Enqueue(label);
+                Add(inner, label, Return(Int(1)));
+                Add(body, new TypedValues.TypedValue("in", SourceLocation.Null), inner, Return(Int(0)));
+            }));
+            Assert.Equal(new[] { 103, 159 }, listener.Codes.ToArray());
         }
 
         // if (value < 0) return 1; else return 2;  try { return value; } finally { } inside
