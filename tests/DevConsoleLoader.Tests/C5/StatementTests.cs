@@ -335,7 +335,7 @@ namespace DevConsoleLoader.Tests.C5
 
         // { int x = 1; value = value + x; } { int x = 20; value = value + x; } return value;
         // Each block sees its own x; a parameter is found and assigned by name. Outside its
-        // block a local is not found (103).
+        // block a local is not found (103), nor a label (159).
         [Fact]
         public void NamesAreFoundInTheBlocksThatDeclareThem()
         {
@@ -353,13 +353,22 @@ namespace DevConsoleLoader.Tests.C5
                 Add(inner, Declare(inner, "x", Int(1)));
                 Add(body, inner, Return(Name("x")));
             }));
-            Assert.Equal(new[] { 103 }, listener.Codes.ToArray());
+            // goto in; { in: return 1; }  a label is not seen outside its block either (159).
+            Assert.Null(Method<int, int>(body =>
+            {
+                EmitNodes.EmitNodeType inner = Block(body);
+                Scopes.ScopeEntry label = new Scopes.ScopeEntry("in", inner, SourceLocation.Null);
+                inner.Enqueue(label);
+                Add(inner, label, Return(Int(1)));
+                Add(body, new TypedValues.TypedValue("in", SourceLocation.Null), inner, Return(Int(0)));
+            }));
+            Assert.Equal(new[] { 103, 159 }, listener.Codes.ToArray());
         }
 
         // if (value < 0) return 1; else return 2;  try { return value; } finally { } inside
-        // a catch of a try and a lock: a return in a protected block keeps its value and leaves;
-        // an if whose branches both return has nothing after it. A return out of a finally
-        // block is reported (157).
+        // a catch of a try and a lock, and in a foreach: a return in a protected block keeps its
+        // value and leaves; an if whose branches both return has nothing after it. A return out
+        // of a finally block is reported (157).
         [Fact]
         public void ReturnsLeaveTheirBlocksWithTheirValue()
         {
@@ -377,6 +386,17 @@ namespace DevConsoleLoader.Tests.C5
                 Add(body, new CodeRewriting.MethodRewriter(Block(body, new Scripting.Runtime.WrappedReference(Name("value"), SourceLocation.Null)), new List<Instructions.Instruction> { new Instructions.Instruction(handler, SourceLocation.Null) }, SourceLocation.Null, false));
             });
             Assert.Equal(3, catchReturn(new Exception()));
+
+            // foreach (int x in value) return x;  the enumerator is disposed on the way out.
+            Func<IEnumerable<int>, int> first = Method<IEnumerable<int>, int>(body =>
+            {
+                BindingNode x = new BindingNode(body, "x", SourceLocation.Null);
+                body.ReportError(x);
+                Add(body, new CallSites.CallSite(new Rewriting.PassthroughNode(intType, SourceLocation.Null), x, Name("value"), Return(Name("x")), null, SourceLocation.Null), Return(Int(0)));
+            });
+            Tracked items = new Tracked();
+            Assert.Equal(4, first(items));
+            Assert.True(items.Disposed);
 
             Assert.Null(Method<int, int>(body =>
             {
