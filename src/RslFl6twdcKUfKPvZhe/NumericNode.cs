@@ -131,9 +131,11 @@ namespace RslFl6twdcKUfKPvZhe
 		}
 
 		// Adds or subtracts one, in the operand type's width, from the value on the stack; a
-		// result of a type narrower than int is converted back to that type.
+		// result of a type narrower than int is converted back to that type. In a checked context
+		// an integer step that leaves the type's range throws OverflowException.
 		protected virtual void m3MaqkO4pcM(ILWriter writer)
 		{
+			bool isChecked = writer.HasFlag(Flags.BitFlags.EmitFlag.Checked);
 			switch (Type.TypeCode())
 			{
 				case FieldDescriptor.FieldTypeCode.Int64:
@@ -150,21 +152,34 @@ namespace RslFl6twdcKUfKPvZhe
 					writer.Emit(OpCodes.Ldc_I4_1);
 					break;
 			}
-			writer.Emit(IsDecrement() ? OpCodes.Sub : OpCodes.Add);
+			switch (isChecked ? Type.TypeCode() : FieldDescriptor.FieldTypeCode.Single)
+			{
+				case FieldDescriptor.FieldTypeCode.Single:
+				case FieldDescriptor.FieldTypeCode.Double:
+					writer.Emit(IsDecrement() ? OpCodes.Sub : OpCodes.Add);
+					break;
+				case FieldDescriptor.FieldTypeCode.UInt32:
+				case FieldDescriptor.FieldTypeCode.UInt64:
+					writer.Emit(IsDecrement() ? OpCodes.Sub_Ovf_Un : OpCodes.Add_Ovf_Un);
+					break;
+				default:
+					writer.Emit(IsDecrement() ? OpCodes.Sub_Ovf : OpCodes.Add_Ovf);
+					break;
+			}
 			switch (Type.TypeCode())
 			{
 				case FieldDescriptor.FieldTypeCode.SByte:
-					writer.Emit(OpCodes.Conv_I1);
+					writer.Emit(isChecked ? OpCodes.Conv_Ovf_I1 : OpCodes.Conv_I1);
 					break;
 				case FieldDescriptor.FieldTypeCode.Byte:
-					writer.Emit(OpCodes.Conv_U1);
+					writer.Emit(isChecked ? OpCodes.Conv_Ovf_U1 : OpCodes.Conv_U1);
 					break;
 				case FieldDescriptor.FieldTypeCode.Int16:
-					writer.Emit(OpCodes.Conv_I2);
+					writer.Emit(isChecked ? OpCodes.Conv_Ovf_I2 : OpCodes.Conv_I2);
 					break;
 				case FieldDescriptor.FieldTypeCode.UInt16:
 				case FieldDescriptor.FieldTypeCode.Char:
-					writer.Emit(OpCodes.Conv_U2);
+					writer.Emit(isChecked ? OpCodes.Conv_Ovf_U2 : OpCodes.Conv_U2);
 					break;
 			}
 		}
