@@ -1,9 +1,9 @@
 // Unary operators folded on constants and emitted on values, checked(e) and unchecked(e) around
 // a negation and a constant cast, explicit casts folded and emitted, a unary operator on a type
 // that has none, the is operator, increments standing as statements on a struct variable's field,
-// a struct array element's field set, the implicit conversions of constants and null, and the
-// element type of new[] { .. }: each built through the compiler's nodes, emitted into a
-// DynamicMethod and run where it emits.
+// a struct array element's field set, a checked increment, the implicit conversions of constants
+// and null, and the element type of new[] { .. }: each built through the compiler's nodes,
+// emitted into a DynamicMethod and run where it emits.
 using System;
 using System.Reflection.Emit;
 using CallResolution;
@@ -250,6 +250,20 @@ namespace DevConsoleLoader.Tests.C4
             Meters[] array = new Meters[1];
             Assert.Equal(7, Compile<Meters[], int>(store)(array));
             Assert.Equal(7, array[0].Value);
+        }
+
+        [Fact]
+        public void CheckedIncrementThatOverflowsThrows()
+        {
+            // checked(++a[0]) for a byte array
+            Compilation.NodeList index = new Compilation.NodeList(1);
+            index.Add(new Ast.ListItem(Int(0)));
+            Expression2 element = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(byte[]))), index, SourceLocation.Null);
+            Func<byte[], byte> run = Compile<byte[], byte>(new Conversions.ConversionNode(new RslFl6twdcKUfKPvZhe.NumericNode(RslFl6twdcKUfKPvZhe.NumericNode.NumericKind.Zero, element, SourceLocation.Null), SourceLocation.Null).Resolve(options));
+            byte[] array = { 5 };
+            Assert.Equal(6, run(array));
+            array[0] = 255;
+            Assert.Throws<OverflowException>(() => run(array));
         }
 
         [Fact]
