@@ -58,11 +58,24 @@ namespace Emitting
 			return TargetType == null || !(TargetType.IsNumeric() || TargetType.IsEnum() || TargetType.IsString());
 		}
 
+		// A label whose value (or default) another label of the switch has already is reported
+		// at both (152).
 		public void RegisterLabel(Visitation.EmitContext context, LabelStatement label)
 		{
 			if (label.IsTargetNull())
 			{
+				if (defaultLabel != null)
+				{
+					label.EmitExpressionTrace(context, defaultLabel);
+					return;
+				}
 				defaultLabel = label;
+				return;
+			}
+			LabelStatement existing = label.GetCachedResult() == null ? null : FindLabel(label.GetCachedResult());
+			if (existing != null)
+			{
+				label.EmitExpressionTrace(context, existing);
 				return;
 			}
 			labels.Add(label);

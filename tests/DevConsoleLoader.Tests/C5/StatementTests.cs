@@ -416,7 +416,8 @@ namespace DevConsoleLoader.Tests.C5
 
         // switch (value) { case 1: value = value + 1; goto case 3; case 2: goto default;
         // case 3: value = value + 30; break; default: return 0; } return value;
-        // break leaves the switch; a section whose end is reached is reported (163).
+        // break leaves the switch; a section whose end is reached is reported (163), as is a
+        // case value that another section has (152).
         [Fact]
         public void SwitchSectionsJumpAndBreakButDoNotFallThrough()
         {
@@ -431,7 +432,9 @@ namespace DevConsoleLoader.Tests.C5
             Assert.Equal(new[] { 32, 0, 33, 0 }, new[] { run(1), run(2), run(3), run(4) });
 
             Assert.Null(Method<int, int>(body => Add(body, new Emitting.IEmitState(Name("value"), Block(body, Case(Int(1)), Set("value", Int(5)), Case(Int(2)), Return(Int(1))), SourceLocation.Null), Return(Int(0)))));
-            Assert.Equal(new[] { 163 }, listener.Codes.ToArray());
+            // case 1: return 1; case 1: return 2;  a value a section already has (152).
+            Assert.Null(Method<int, int>(body => Add(body, new Emitting.IEmitState(Name("value"), Block(body, Case(Int(1)), Return(Int(1)), Case(Int(1)), Return(Int(2))), SourceLocation.Null), Return(Int(0)))));
+            Assert.Equal(new[] { 163, 152 }, listener.Codes.ToArray());
         }
 
         // try { throw value; } catch (ArgumentException e) when (<filter>) { return 1; } catch { return 2; }
