@@ -206,6 +206,8 @@ namespace Emitting
 			{
 				copy.block = (EmitNodeType)block.Clone(cloneContext);
 			}
+			copy.SetBody(copy.block);
+			copy.hasBreak = false;
 		}
 
 		public override object Accept(App.Visitors.NodeVisitor visitor)
