@@ -170,9 +170,22 @@ namespace Components
         /// </summary>
         public void EmitAccess(ILWriter writer, Expression2 value, bool leaveCopy, bool isCompound)
         {
-            if (VjNfUrHync != null)
+            Expression2 instance = VjNfUrHync;
+            if (instance != null)
+            {
                 EmitInstance(writer);
+                // The value of a compound assignment reads the field again: through a copy of the
+                // instance kept in a temporary, so that the instance is evaluated once.
+                if (isCompound && !(instance is O5tjZ3WUbmD2l2lhOuF.BoxingSite))
+                {
+                    writer.Emit(OpCodes.Dup);
+                    global::Binding.Binder copy = new global::Binding.Binder(instance.Type);
+                    copy.Store(writer);
+                    VjNfUrHync = copy;
+                }
+            }
             value.Emit(writer);
+            VjNfUrHync = instance;
             if (leaveCopy)
             {
                 writer.Emit(OpCodes.Dup);

@@ -83,12 +83,13 @@ namespace RslFl6twdcKUfKPvZhe
 			EmitStep(writer, false);
 		}
 
-		// Stores the stepped value through the operand as an assignment does; for a postfix value
-		// the old value is kept in a temporary and loaded after the store.
+		// Stores the stepped value through the operand as a compound assignment does (the
+		// operand's instance and indexes are evaluated once); for a postfix value the old value
+		// is kept in a temporary and loaded after the store.
 		private void EmitStep(ILWriter writer, bool leaveValue)
 		{
 			Binding.Binder old = leaveValue && IsPostfix() ? new Binding.Binder(B4YtxFFHKx.Type) : null;
-			Indexing.IndexNode store = new Indexing.IndexNode(B4YtxFFHKx, new SteppedValue(this, old), location);
+			Indexing.IndexNode store = new StepStore(B4YtxFFHKx, new SteppedValue(this, old), location);
 			if (leaveValue && old == null)
 			{
 				store.Emit(writer);
@@ -100,6 +101,19 @@ namespace RslFl6twdcKUfKPvZhe
 			if (old != null)
 			{
 				old.Emit(writer);
+			}
+		}
+
+		// The store of the stepped value: a compound one, as its value reads the operand.
+		private sealed class StepStore : Indexing.IndexNode
+		{
+			public StepStore(Expression2 target, Expression2 source, SourceLocation location) : base(target, source, location)
+			{
+			}
+
+			protected override bool IsCompound()
+			{
+				return true;
 			}
 		}
 
