@@ -1,9 +1,10 @@
 // Unary operators folded on constants and emitted on values, checked(e) and unchecked(e) around
 // a negation and a constant cast, explicit casts folded and emitted, a unary operator on a type
 // that has none, the is operator, increments standing as statements on a struct variable's field,
-// a struct array element's field set, a checked increment, the implicit conversions of constants
-// and null, and the element type of new[] { .. }: each built through the compiler's nodes,
-// emitted into a DynamicMethod and run where it emits.
+// a struct array element's field set, a checked increment, a field's instance evaluated once by an
+// increment and a compound assignment, the implicit conversions of constants and null, and the
+// element type of new[] { .. }: each built through the compiler's nodes, emitted into a
+// DynamicMethod and run where it emits.
 using System;
 using System.Reflection.Emit;
 using CallResolution;
@@ -264,6 +265,33 @@ namespace DevConsoleLoader.Tests.C4
             Assert.Equal(6, run(array));
             array[0] = 255;
             Assert.Throws<OverflowException>(() => run(array));
+        }
+
+        public class Tally
+        {
+            public int Value;
+            public int Calls;
+
+            public Tally Self()
+            {
+                Calls++;
+                return this;
+            }
+        }
+
+        [Fact]
+        public void IncrementAndCompoundAssignmentEvaluateTheInstanceOnce()
+        {
+            // t.Self().Value++, then t.Self().Value += 5
+            TypeInfo tally = resolver.GetLoader().GxG44xrI9t0(typeof(Tally));
+            Func<Expression2> value = () => new ConditionalNodes.ConditionalNode(new Bindings.BindingNode(new ConditionalNodes.ConditionalNode(new Argument(tally), "Self", SourceLocation.Null), new Compilation.NodeList(0)), "Value", SourceLocation.Null);
+            Func<Tally, int> increment = Compile<Tally, int>(new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)2, value(), SourceLocation.Null).Resolve(options));
+            Func<Tally, int> add = Compile<Tally, int>(new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, value(), Int(5)).Resolve(options));
+            Tally counted = new Tally();
+            Assert.Equal(0, increment(counted));
+            Assert.Equal(6, add(counted));
+            Assert.Equal(6, counted.Value);
+            Assert.Equal(2, counted.Calls);
         }
 
         [Fact]
