@@ -128,6 +128,12 @@ namespace ApJBE7dUI6rwduyLZNQ
 			initializers.Add(initializer);
 		}
 
+		// The field initializers wgnZGRCa14 gathered; null when there are none.
+		public List<Pipeline.CompositeStage> GetInitializers()
+		{
+			return initializers;
+		}
+
 		public ArrayType GetPartialContainer()
 		{
 			return V5RZZ0yZya();

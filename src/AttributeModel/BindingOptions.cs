@@ -58,6 +58,49 @@ namespace AttributeModel
             {
                 Qt04VdaBpyx.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }
+            else
+            {
+                EmitBody();
+            }
+        }
+
+        /// <summary>
+        /// A declared constructor: its parameters are named, and its body is resolved and written;
+        /// a class's instance constructor first runs its base class's parameterless constructor.
+        /// </summary>
+        private void EmitBody()
+        {
+            if (vxx4w4plOsk != null)
+            {
+                vxx4w4plOsk.DefineParameters(this, Qt04VdaBpyx);
+            }
+            Visitation.EmitContext context = new Visitation.EmitContext(this, X2C4wJpbE90, WQja61UN5vD().GetStage().Void);
+            if (!X2C4wJpbE90.Resolve(context, null))
+            {
+                return;
+            }
+            X2C4wJpbE90.VisitNode(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
+            DQt3pIdq8jZQtE08W4t.ILWriter writer = CreateBuilder(Qt04VdaBpyx.GetILGenerator(), CreateTreeBuilder());
+            if (J2qWb4f34A.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !IsStatic() && J2qWb4f34A.Owner != null)
+            {
+                writer.Emit(OpCodes.Ldarg_0);
+                writer.Emit(OpCodes.Call, GetBaseConstructor());
+            }
+            // The static constructor runs the initializers of the static fields (a decimal
+            // constant's) in declaration order.
+            if (IsStatic() && J2qWb4f34A.GetInitializers() != null)
+            {
+                foreach (Pipeline.CompositeStage initializer in J2qWb4f34A.GetInitializers())
+                {
+                    if (initializer.Field.IsStatic() && initializer.Resolve(context) != null)
+                    {
+                        initializer.EmitStatement(writer);
+                    }
+                }
+            }
+            X2C4wJpbE90.Emit(writer);
+            writer.MarkReturnLabel();
+            writer.Emit(OpCodes.Ret);
         }
 
         /// <summary>
@@ -98,7 +141,7 @@ namespace AttributeModel
         /// </summary>
         public override bool iQYaoXkXj2g()
         {
-            if (!ShouldEmit() || !MarkSpecialName())
+            if (!BindParameters() || !ShouldEmit() || !MarkSpecialName())
             {
                 return false;
             }

@@ -19,7 +19,8 @@ namespace DQt3pIdq8jZQtE08W4t
 {
     public class ILWriter : BitFlags
     {
-        private readonly FJWQYbT1qJ2ZAB99GZ8.MethodBody method;
+        // The method or constructor whose body is written.
+        private readonly HrPCc1TyuJdlOR1vNAA.DescriptorBase method;
         private readonly ILGenerator generator;
         private readonly Signatures.MethodSignature parameters;
         private readonly TreeBuilding.TreeBuilder tree;
@@ -58,7 +59,7 @@ namespace DQt3pIdq8jZQtE08W4t
         /// </summary>
         public Hosting.EmitterHost Current;
 
-        public ILWriter(FJWQYbT1qJ2ZAB99GZ8.MethodBody method, ILGenerator generator, Signatures.MethodSignature parameters, TreeBuilding.TreeBuilder tree)
+        public ILWriter(HrPCc1TyuJdlOR1vNAA.DescriptorBase method, ILGenerator generator, Signatures.MethodSignature parameters, TreeBuilding.TreeBuilder tree)
         {
             this.method = method;
             this.generator = generator;
@@ -121,7 +122,7 @@ namespace DQt3pIdq8jZQtE08W4t
 
         public FJWQYbT1qJ2ZAB99GZ8.MethodBody GetMethod()
         {
-            return method;
+            return method as FJWQYbT1qJ2ZAB99GZ8.MethodBody;
         }
 
         public Signatures.MethodSignature GetParameters()

@@ -13,6 +13,8 @@ namespace DynamicEmit
         public ProxyTypeEmitter(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
             : base(owner, type, modifiers, name, attributes)
         {
+            // A constant belongs to its type, not to an instance.
+            this.modifiers |= ModifierFlags.ModifierFlags.STATIC;
         }
 
         /// <summary>

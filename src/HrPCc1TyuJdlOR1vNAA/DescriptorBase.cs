@@ -175,7 +175,7 @@ namespace HrPCc1TyuJdlOR1vNAA
         /// </summary>
         public virtual DQt3pIdq8jZQtE08W4t.ILWriter CreateBuilder(System.Reflection.Emit.ILGenerator generator, TreeBuilding.TreeBuilder tree)
         {
-            return new DQt3pIdq8jZQtE08W4t.ILWriter(this as FJWQYbT1qJ2ZAB99GZ8.MethodBody, generator, vxx4w4plOsk, tree);
+            return new DQt3pIdq8jZQtE08W4t.ILWriter(this, generator, vxx4w4plOsk, tree);
         }
 
         /// <summary>

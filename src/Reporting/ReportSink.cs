@@ -3,7 +3,7 @@
  * as the parser declares it (its container, name, modifiers and attributes), with the behaviour
  * of a declared type that ProxyTypeBase gives; the REPL's wrapper class is one too. A class that
  * names no base class derives from object, and one without an instance constructor makes a
- * default one.
+ * default one (and a static one where static fields have initializers).
  */
 namespace Reporting
 {
@@ -40,12 +40,35 @@ namespace Reporting
             return base.CanEmitMembers();
         }
 
+        /// <summary>
+        /// Static field initializers (a decimal constant's) run in a static constructor: one with
+        /// an empty body is made when the class declares none.
+        /// </summary>
+        protected override bool PrepareRecords()
+        {
+            if (GetInitializers() != null && !HasConstructor(true))
+            {
+                AttributeModel.BindingOptions constructor = DefineDefaultConstructor(true);
+                constructor.IiRWVZ13Q6(new Targets.AttributeTarget(this, Signatures.MethodSignature.Empty, GetLocation(), 0));
+                if (!constructor.iQYaoXkXj2g())
+                {
+                    return false;
+                }
+            }
+            return base.PrepareRecords();
+        }
+
         private bool HasInstanceConstructor()
+        {
+            return HasConstructor(false);
+        }
+
+        private bool HasConstructor(bool isStatic)
         {
             foreach (MemberModel.CacheBackend member in GetMembers())
             {
                 AttributeModel.BindingOptions constructor = member as AttributeModel.BindingOptions;
-                if (constructor != null && !constructor.IsStatic())
+                if (constructor != null && constructor.IsStatic() == isStatic)
                 {
                     return true;
                 }
