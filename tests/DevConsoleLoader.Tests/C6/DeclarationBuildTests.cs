@@ -118,5 +118,22 @@ namespace DevConsoleLoader.Tests.C6
             Assert.Equal("A", made.GetType().BaseType.Name);
             Assert.Equal(2, made.GetType().BaseType.GetMethod("V").Invoke(made, null));
         }
+
+        // class K { public const decimal M = 1.5m; public K() { } }: the declared constructor gets
+        // its body, and the static constructor made for the decimal constant sets its field.
+        [Fact]
+        public void ConstructorBodiesAndStaticInitializersAreWritten()
+        {
+            Reporting.ReportSink declared = Class("K", null);
+            AttributeModel.BindingOptions constructor = new AttributeModel.BindingOptions(declared, AttributeModel.BindingOptions.ConstructorName, ModifierFlags.ModifierFlags.PUBLIC, null, Signatures.MethodSignature.Empty, Context.SourceLocation.Null);
+            constructor.IiRWVZ13Q6(new Targets.AttributeTarget(declared, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0));
+            declared.AddMember(constructor);
+            DynamicEmit.ProxyTypeEmitter constant = new DynamicEmit.ProxyTypeEmitter(declared, TypeOf(typeof(decimal)), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("M"), null);
+            constant.SetInitializer(new IL.Constants.DecimalConstant(module.GetStage(), 1.5m, Context.SourceLocation.Null));
+            declared.AddMember(constant);
+            Type type = Build("K");
+            Assert.NotNull(Activator.CreateInstance(type));
+            Assert.Equal(1.5m, type.GetField("M").GetValue(null));
+        }
     }
 }
