@@ -91,6 +91,11 @@ namespace DNSL3I6YNCPckk6vM2G
         public void CeIoYp8eu0(GenericTypeParameterBuilder value)
         {
             builder = value;
+            // Uses of the parameter in signatures and bodies stand for its builder.
+            if (Type != null)
+            {
+                Type.SetMetaInfo(value);
+            }
         }
 
         /// <summary>

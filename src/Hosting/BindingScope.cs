@@ -33,6 +33,8 @@ namespace Hosting
         public BindingScope(Metadata3.EmitContext host, LookupScope declared, CacheOptions name, VisitContext parent)
         {
             module = host;
+            // The declarations of the namespace report where the module does.
+            diagnostics = host == null ? null : host.GetDiagnosticSink();
             this.declared = declared;
             this.name = name;
             bvn4rfvTZuU = parent;

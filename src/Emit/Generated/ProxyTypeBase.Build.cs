@@ -20,6 +20,11 @@ namespace Emit.Generated
 		public void CreateContainer(ModuleBuilder moduleBuilder)
 		{
 			string typeName = JGG6qM2tWxfHUSCmT3Y.CommandLineEscaper.EscapeArgument(GetName());
+			// A generic type's metadata name carries the number of its type parameters.
+			if (typeParameters != null && typeParameters.Count > 0)
+			{
+				typeName += "`" + typeParameters.Count;
+			}
 			// The container the parser declared the type in: a type, or a namespace part.
 			ApJBE7dUI6rwduyLZNQ.ArrayType container = HIY8SilY7q;
 			ProxyTypeBase outer = container as ProxyTypeBase;
@@ -51,6 +56,12 @@ namespace Emit.Generated
 				// The type made with the declaration (which its members may hold already) now
 				// stands for the builder.
 				Parent.SetMetaInfo(Builder);
+			}
+			// The type parameters it declares become the builder's generic parameters.
+			if (typeParameters != null && typeParameters.Count > 0)
+			{
+				typeParameters.Create(Parent, 0, this);
+				typeParameters.BindGenericParameters(Builder.DefineGenericParameters(typeParameters.GetNames()));
 			}
 			// Lookups on the type read the declaration's own member table, which its members
 			// join as they are defined.
