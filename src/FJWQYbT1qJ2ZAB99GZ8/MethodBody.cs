@@ -102,7 +102,7 @@ namespace FJWQYbT1qJ2ZAB99GZ8
         protected virtual bool HasMoreItems()
         {
             Reset();
-            ReturnType = returnTypeExpression.Resolve(J2qWb4f34A as Reflection2.VisitContext);
+            ReturnType = returnTypeExpression.Resolve(SignatureContext());
             return ReturnType != null;
         }
 

@@ -225,9 +225,26 @@ namespace HrPCc1TyuJdlOR1vNAA
         {
             if (LihWrgMHvn == null && zc0WD3uvhX != null)
             {
-                LihWrgMHvn = zc0WD3uvhX.Resolve(J2qWb4f34A, false);
+                LihWrgMHvn = zc0WD3uvhX.Resolve(SignatureContext(), false);
             }
             return LihWrgMHvn != null && BindParameters();
+        }
+
+        /// <summary>
+        /// Where the return type is looked up: a generic method's type parameters are in scope of
+        /// its signature (their types made once), other methods look in the declaring type.
+        /// </summary>
+        protected Reflection2.VisitContext SignatureContext()
+        {
+            if (genericArguments == null || genericArguments.Count == 0)
+            {
+                return J2qWb4f34A;
+            }
+            if (genericArguments.ArgumentTypes == null)
+            {
+                genericArguments.Create(null, 0, J2qWb4f34A);
+            }
+            return this;
         }
 
         /// <summary>
@@ -332,9 +349,24 @@ namespace HrPCc1TyuJdlOR1vNAA
                 return false;
             }
 
+            if (genericArguments != null && genericArguments.Count > 0)
+            {
+                // A generic method's parameters become the builder's before its signature, which
+                // may use them, is set.
+                builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w);
+                genericArguments.BindGenericParameters(builder.DefineGenericParameters(genericArguments.GetNames()));
+            }
             System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
             MethodInfo implemented = FindImplementedMember(clrTypes);
-            builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
+            if (builder == null)
+            {
+                builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
+            }
+            else
+            {
+                builder.SetReturnType(zceao9qtbu6().GetSystemType());
+                builder.SetParameters(clrTypes);
+            }
             // The method is mapped to the interface method it implements, whatever the two names.
             if (implemented != null)
             {
