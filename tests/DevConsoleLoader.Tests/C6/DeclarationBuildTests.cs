@@ -135,5 +135,37 @@ namespace DevConsoleLoader.Tests.C6
             Assert.NotNull(Activator.CreateInstance(type));
             Assert.Equal(1.5m, type.GetField("M").GetValue(null));
         }
+
+        static TypeEmit.TypeParameterSet TypeParameters(string name)
+        {
+            TypeEmit.TypeParameterSet parameters = new TypeEmit.TypeParameterSet();
+            parameters.Add(new DNSL3I6YNCPckk6vM2G.CallNode(new eDFXroMjh9sgJBrG4ao.CacheOptions(name), null, null));
+            return parameters;
+        }
+
+        static Trees2.Expression2 Name(string name)
+        {
+            return new Resolvers.ScopedResolver(name, Context.SourceLocation.Null);
+        }
+
+        // class G<T> { public T Id(T x) { return x; } public static U Pass<U>(U u) { return u; } }:
+        // the type parameters become generic parameters of the type and of the method, and their
+        // names (and the parameters') are found in the signature and the body.
+        [Fact]
+        public void GenericTypesAndMethodsTakeTheirTypeParameters()
+        {
+            Reporting.ReportSink declared = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions("G", TypeParameters("T"), Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, null);
+            file.G2baMz8i3NU(declared);
+            foreach (string[] names in new[] { new[] { "Id", "T", "x" }, new[] { "Pass", "U", "u" } })
+            {
+                Signatures.MethodSignature parameters = new Signatures.MethodSignature(new Argument[] { new Argument((Syntax.ExpressionNode)Name(names[1]), names[2], Argument.BindingKind.NONE, null, Context.SourceLocation.Null) });
+                FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(declared, (Syntax.ExpressionNode)Name(names[1]), ModifierFlags.ModifierFlags.PUBLIC | (names[1] == "U" ? ModifierFlags.ModifierFlags.STATIC : 0), new eDFXroMjh9sgJBrG4ao.CacheOptions(names[0], names[1] == "U" ? TypeParameters("U") : null, Context.SourceLocation.Null), parameters, null);
+                method.GetBody().AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(Name(names[2]), Context.SourceLocation.Null));
+                declared.AddMember(method);
+            }
+            Type type = Build("G`1").MakeGenericType(typeof(string));
+            Assert.Equal("s", type.GetMethod("Id").Invoke(Activator.CreateInstance(type), new object[] { "s" }));
+            Assert.Equal(5, type.GetMethod("Pass").MakeGenericMethod(typeof(int)).Invoke(null, new object[] { 5 }));
+        }
     }
 }
