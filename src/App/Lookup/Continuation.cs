@@ -166,17 +166,26 @@ namespace App.Lookup
 
         /// <summary>
         /// Stores source into the element; with leaveCopy the stored value stays on the stack. A
-        /// compound assignment keeps the indexes in temporaries so that source can read the
-        /// element again.
+        /// compound assignment keeps the array and the indexes in temporaries so that source can
+        /// read the element again.
         /// </summary>
         public void EmitAssign(ILWriter writer, Expression2 source, bool leaveCopy, bool isCompound)
         {
+            Expression2 arrayValue = call.Inner;
+            if (isCompound && !(arrayValue is O5tjZ3WUbmD2l2lhOuF.BoxingSite))
+            {
+                Binding.Binder temporary = new Binding.Binder(arrayValue.Type);
+                arrayValue.Emit(writer);
+                temporary.Store(writer);
+                call.Inner = temporary;
+            }
             NodeList indexes = LoadArrayAndIndexes(writer, isCompound);
             if (indexes != null)
             {
                 call.Context = indexes;
             }
             source.Emit(writer);
+            call.Inner = arrayValue;
             Binding.Binder copy = null;
             if (leaveCopy)
             {

@@ -123,9 +123,39 @@ namespace App.Lookup
 
         /// <summary>
         /// Calls the setter with the arguments and source; with leaveCopy the stored value stays
-        /// on the stack.
+        /// on the stack. The source of a compound assignment reads the element again, so the
+        /// receiver and the arguments are first kept in temporaries and evaluated once.
         /// </summary>
         public void EmitAssign(ILWriter writer, Expression2 source, bool leaveCopy, bool isCompound)
+        {
+            Expression2 receiver = call.Inner;
+            NodeList written = call.Context;
+            if (isCompound)
+            {
+                if (!(receiver is O5tjZ3WUbmD2l2lhOuF.BoxingSite) && !receiver.Type.IsValueType())
+                {
+                    call.Inner = Spill(writer, receiver);
+                }
+                call.Context = new NodeList(written.Count);
+                foreach (ListItem argument in written)
+                {
+                    call.Context.Add(new ListItem(Spill(writer, argument.Expr)));
+                }
+            }
+            EmitStore(writer, source, leaveCopy);
+            call.Inner = receiver;
+            call.Context = written;
+        }
+
+        private static Expression2 Spill(ILWriter writer, Expression2 value)
+        {
+            Binding.Binder temporary = new Binding.Binder(value.Type);
+            value.Emit(writer);
+            temporary.Store(writer);
+            return temporary;
+        }
+
+        private void EmitStore(ILWriter writer, Expression2 source, bool leaveCopy)
         {
             Binding.Binder copy = leaveCopy ? new Binding.Binder(source.Type) : null;
             NodeList arguments = new NodeList(call.Context.Count + 1);
