@@ -176,7 +176,7 @@ namespace Components
                 EmitInstance(writer);
                 // The value of a compound assignment reads the field again: through a copy of the
                 // instance kept in a temporary, so that the instance is evaluated once.
-                if (isCompound && !(instance is O5tjZ3WUbmD2l2lhOuF.BoxingSite))
+                if (isCompound && !instance.Type.IsValueType())
                 {
                     writer.Emit(OpCodes.Dup);
                     global::Binding.Binder copy = new global::Binding.Binder(instance.Type);

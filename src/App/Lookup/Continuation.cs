@@ -172,7 +172,7 @@ namespace App.Lookup
         public void EmitAssign(ILWriter writer, Expression2 source, bool leaveCopy, bool isCompound)
         {
             Expression2 arrayValue = call.Inner;
-            if (isCompound && !(arrayValue is O5tjZ3WUbmD2l2lhOuF.BoxingSite))
+            if (isCompound)
             {
                 Binding.Binder temporary = new Binding.Binder(arrayValue.Type);
                 arrayValue.Emit(writer);

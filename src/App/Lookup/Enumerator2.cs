@@ -132,7 +132,7 @@ namespace App.Lookup
             NodeList written = call.Context;
             if (isCompound)
             {
-                if (!(receiver is O5tjZ3WUbmD2l2lhOuF.BoxingSite) && !receiver.Type.IsValueType())
+                if (!receiver.Type.IsValueType())
                 {
                     call.Inner = Spill(writer, receiver);
                 }
