@@ -1,8 +1,8 @@
 // Unary operators folded on constants and emitted on values, checked(e) and unchecked(e) around
 // a negation and a constant cast, explicit casts folded and emitted, a unary operator on a type
 // that has none, the is operator, increments standing as statements on a struct variable's field,
-// a struct array element's field set, a checked increment, a field's instance evaluated once by an
-// increment and a compound assignment, the implicit conversions of constants and null, and the
+// a struct array element's field set, a checked increment, the target's instance evaluated once by
+// an increment and compound assignments, the implicit conversions of constants and null, and the
 // element type of new[] { .. }: each built through the compiler's nodes, emitted into a
 // DynamicMethod and run where it emits.
 using System;
@@ -270,6 +270,8 @@ namespace DevConsoleLoader.Tests.C4
         public class Tally
         {
             public int Value;
+            public int[] Values = new int[1];
+            public System.Collections.Generic.List<int> Items = new System.Collections.Generic.List<int> { 0 };
             public int Calls;
 
             public Tally Self()
@@ -282,16 +284,23 @@ namespace DevConsoleLoader.Tests.C4
         [Fact]
         public void IncrementAndCompoundAssignmentEvaluateTheInstanceOnce()
         {
-            // t.Self().Value++, then t.Self().Value += 5
+            // t.Self().Value++, t.Self().Value += 5, t.Self().Values[0] += 5, t.Self().Items[0] += 5
             TypeInfo tally = resolver.GetLoader().GxG44xrI9t0(typeof(Tally));
-            Func<Expression2> value = () => new ConditionalNodes.ConditionalNode(new Bindings.BindingNode(new ConditionalNodes.ConditionalNode(new Argument(tally), "Self", SourceLocation.Null), new Compilation.NodeList(0)), "Value", SourceLocation.Null);
-            Func<Tally, int> increment = Compile<Tally, int>(new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)2, value(), SourceLocation.Null).Resolve(options));
-            Func<Tally, int> add = Compile<Tally, int>(new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, value(), Int(5)).Resolve(options));
+            Func<string, Expression2> member = name => new ConditionalNodes.ConditionalNode(new Bindings.BindingNode(new ConditionalNodes.ConditionalNode(new Argument(tally), "Self", SourceLocation.Null), new Compilation.NodeList(0)), name, SourceLocation.Null);
+            Func<string, Expression2> element = name =>
+            {
+                Compilation.NodeList index = new Compilation.NodeList(1);
+                index.Add(new Ast.ListItem(Int(0)));
+                return new App.Lookup.ProxyNode(member(name), index, SourceLocation.Null);
+            };
+            Func<Expression2, Func<Tally, int>> addFive = target => Compile<Tally, int>(new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, target, Int(5)).Resolve(options));
             Tally counted = new Tally();
-            Assert.Equal(0, increment(counted));
-            Assert.Equal(6, add(counted));
-            Assert.Equal(6, counted.Value);
-            Assert.Equal(2, counted.Calls);
+            Assert.Equal(0, Compile<Tally, int>(new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)2, member("Value"), SourceLocation.Null).Resolve(options))(counted));
+            Assert.Equal(6, addFive(member("Value"))(counted));
+            Assert.Equal(5, addFive(element("Values"))(counted));
+            Assert.Equal(5, addFive(element("Items"))(counted));
+            Assert.Equal(new[] { 6, 5, 5 }, new[] { counted.Value, counted.Values[0], counted.Items[0] });
+            Assert.Equal(4, counted.Calls);
         }
 
         [Fact]
