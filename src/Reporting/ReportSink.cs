@@ -19,6 +19,24 @@ namespace Reporting
             return System.AttributeTargets.Class;
         }
 
+        /// <summary>
+        /// An abstract class can't be instantiated and a sealed one can't be derived from; a
+        /// static class is both.
+        /// </summary>
+        protected override System.Reflection.TypeAttributes GetTypeAttributes()
+        {
+            System.Reflection.TypeAttributes attributes = base.GetTypeAttributes() | System.Reflection.TypeAttributes.Class;
+            if ((GetModifiers() & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.STATIC)) != 0)
+            {
+                attributes |= System.Reflection.TypeAttributes.Abstract;
+            }
+            if ((GetModifiers() & (ModifierFlags.ModifierFlags.SEALED | ModifierFlags.ModifierFlags.STATIC)) != 0)
+            {
+                attributes |= System.Reflection.TypeAttributes.Sealed;
+            }
+            return attributes;
+        }
+
         protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
         {
             Descriptors2.TypeInfo[] interfaces = base.GetInterfaces(out baseClass);

@@ -86,9 +86,9 @@ namespace DevConsoleLoader.Tests.C6
             }
         }
 
-        Reporting.ReportSink Class(string name, Syntax.ExpressionNode baseType)
+        Reporting.ReportSink Class(string name, Syntax.ExpressionNode baseType, ModifierFlags.ModifierFlags modifiers = 0)
         {
-            Reporting.ReportSink declared = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC, null);
+            Reporting.ReportSink declared = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC | modifiers, null);
             if (baseType != null)
                 declared.ursaoWikHEO(new System.Collections.Generic.List<Syntax.ExpressionNode> { baseType });
             file.G2baMz8i3NU(declared);
@@ -102,13 +102,13 @@ namespace DevConsoleLoader.Tests.C6
             owner.AddMember(method);
         }
 
-        // class A { virtual int V() => 1; }  class B : A { override int V() => 2; }
+        // abstract class A { virtual int V() => 1; }  class B : A { override int V() => 2; }
         // class C : ICloneable { object Clone() => new B(); }: the bases are taken from the list,
         // and the classes without a constructor make a default one that new finds.
         [Fact]
         public void ClassesTakeTheirBasesAndADefaultConstructor()
         {
-            Reporting.ReportSink a = Class("A", null);
+            Reporting.ReportSink a = Class("A", null, ModifierFlags.ModifierFlags.ABSTRACT);
             Method(a, "V", typeof(int), ModifierFlags.ModifierFlags.VIRTUAL, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 1, Context.SourceLocation.Null));
             Reporting.ReportSink b = Class("B", new Rewriting.PassthroughNode(a.Parent, Context.SourceLocation.Null));
             Method(b, "V", typeof(int), ModifierFlags.ModifierFlags.OVERRIDE, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 2, Context.SourceLocation.Null));
@@ -116,6 +116,7 @@ namespace DevConsoleLoader.Tests.C6
             Type type = Build("C");
             object made = ((ICloneable)Activator.CreateInstance(type)).Clone();
             Assert.Equal("A", made.GetType().BaseType.Name);
+            Assert.True(made.GetType().BaseType.IsAbstract);
             Assert.Equal(2, made.GetType().BaseType.GetMethod("V").Invoke(made, null));
         }
 
