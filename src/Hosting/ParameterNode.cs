@@ -1,6 +1,7 @@
 /*
  * A use of a parameter of a body as a value: slot Index of its host's signature. Loading reads
- * the argument, which sits one slot later when the method has an instance.
+ * the argument, which sits one slot later when the method has an instance; a ref or out
+ * parameter is read and written through the address it holds.
  */
 using System.Reflection.Emit;
 using Context;
@@ -49,8 +50,25 @@ namespace Hosting
 
 		public override void Emit(ILWriter writer)
 		{
-			bool isStatic = (writer.GetMethod().GetModifiers() & ModifierFlags.ModifierFlags.STATIC) != 0;
-			writer.GetGenerator().Emit(OpCodes.Ldarg, (short)(isStatic ? Index : Index + 1));
+			writer.GetGenerator().Emit(OpCodes.Ldarg, Slot(writer));
+			// A ref or out parameter holds the address of the value.
+			if (IsByReference())
+			{
+				writer.EmitLoadIndirect(Type);
+			}
+		}
+
+		// The argument's slot: one later when the method (or constructor) has an instance.
+		private short Slot(ILWriter writer)
+		{
+			MemberModel.CacheBackend method = writer.GetTypeContext() as MemberModel.CacheBackend;
+			bool isStatic = method != null && (method.GetModifiers() & ModifierFlags.ModifierFlags.STATIC) != 0;
+			return (short)(isStatic ? Index : Index + 1);
+		}
+
+		private bool IsByReference()
+		{
+			return Host.Signature != null && Index < Host.Signature.GetCount() && (Host.Signature[Index].y09agIGNjhf() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) != 0;
 		}
 
 		// As an assignment target (the last step of Assign and of a name's Bind): resolved like
@@ -63,8 +81,18 @@ namespace Hosting
 		// As an assignment target: the value on the stack goes into the argument's slot.
 		public override void Assign(ILWriter writer)
 		{
-			bool isStatic = (writer.GetMethod().GetModifiers() & ModifierFlags.ModifierFlags.STATIC) != 0;
-			writer.GetGenerator().Emit(OpCodes.Starg, (short)(isStatic ? Index : Index + 1));
+			if (!IsByReference())
+			{
+				writer.GetGenerator().Emit(OpCodes.Starg, Slot(writer));
+				return;
+			}
+			// A ref or out parameter: the value is stored at the address it holds.
+			LocalBuilder value = writer.DeclareLocal(Type);
+			writer.GetGenerator().Emit(OpCodes.Stloc, value);
+			writer.GetGenerator().Emit(OpCodes.Ldarg, Slot(writer));
+			writer.GetGenerator().Emit(OpCodes.Ldloc, value);
+			writer.GetGenerator().Emit(OpCodes.Stobj, Type.GetRuntimeType());
+			writer.ReleaseLocal(value, Type);
 		}
 	}
 }
