@@ -168,5 +168,23 @@ namespace DevConsoleLoader.Tests.C6
             Assert.Equal("s", type.GetMethod("Id").Invoke(Activator.CreateInstance(type), new object[] { "s" }));
             Assert.Equal(5, type.GetMethod("Pass").MakeGenericMethod(typeof(int)).Invoke(null, new object[] { 5 }));
         }
+
+        // The REPL's wrapper as the parser declares it (StackMachine.DefineTypeMembers): a class
+        // with a public static method taking the result by reference; the body's assignment to
+        // that parameter reaches the caller.
+        [Fact]
+        public void ReplWrapperMethodStoresThroughItsRefParameter()
+        {
+            Reporting.ReportSink wrapper = Class("W", null);
+            Signatures.MethodSignature parameters = new Signatures.MethodSignature(new Argument[] { new Argument(TypeOf(typeof(object)), "result", Argument.BindingKind.REF, null, Context.SourceLocation.Null) });
+            Scripting.Runtime.MemberScope method = new Scripting.Runtime.MemberScope(wrapper, new Rewriting.PassthroughNode(module.GetBuiltinTypes().VoidType, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, parameters);
+            wrapper.AddMember(method);
+            Targets.AttributeTarget body = new Targets.AttributeTarget(module, parameters, Context.SourceLocation.Null, 0);
+            body.AppendChild(new Wrappers.ValueWrapper(new Indexing.IndexNode(Name("result"), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 9, Context.SourceLocation.Null))));
+            method.Complete(body);
+            object[] arguments = { null };
+            Build("W").GetMethod("W").Invoke(null, arguments);
+            Assert.Equal(9, arguments[0]);
+        }
     }
 }
