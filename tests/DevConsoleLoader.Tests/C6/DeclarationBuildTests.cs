@@ -86,9 +86,9 @@ namespace DevConsoleLoader.Tests.C6
             }
         }
 
-        Reporting.ReportSink Class(string name, Syntax.ExpressionNode baseType)
+        Reporting.ReportSink Class(string name, Syntax.ExpressionNode baseType, ModifierFlags.ModifierFlags modifiers = 0)
         {
-            Reporting.ReportSink declared = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC, null);
+            Reporting.ReportSink declared = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC | modifiers, null);
             if (baseType != null)
                 declared.ursaoWikHEO(new System.Collections.Generic.List<Syntax.ExpressionNode> { baseType });
             file.G2baMz8i3NU(declared);
@@ -102,13 +102,13 @@ namespace DevConsoleLoader.Tests.C6
             owner.AddMember(method);
         }
 
-        // class A { virtual int V() => 1; }  class B : A { override int V() => 2; }
+        // abstract class A { virtual int V() => 1; }  class B : A { override int V() => 2; }
         // class C : ICloneable { object Clone() => new B(); }: the bases are taken from the list,
         // and the classes without a constructor make a default one that new finds.
         [Fact]
         public void ClassesTakeTheirBasesAndADefaultConstructor()
         {
-            Reporting.ReportSink a = Class("A", null);
+            Reporting.ReportSink a = Class("A", null, ModifierFlags.ModifierFlags.ABSTRACT);
             Method(a, "V", typeof(int), ModifierFlags.ModifierFlags.VIRTUAL, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 1, Context.SourceLocation.Null));
             Reporting.ReportSink b = Class("B", new Rewriting.PassthroughNode(a.Parent, Context.SourceLocation.Null));
             Method(b, "V", typeof(int), ModifierFlags.ModifierFlags.OVERRIDE, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 2, Context.SourceLocation.Null));
@@ -116,6 +116,7 @@ namespace DevConsoleLoader.Tests.C6
             Type type = Build("C");
             object made = ((ICloneable)Activator.CreateInstance(type)).Clone();
             Assert.Equal("A", made.GetType().BaseType.Name);
+            Assert.True(made.GetType().BaseType.IsAbstract);
             Assert.Equal(2, made.GetType().BaseType.GetMethod("V").Invoke(made, null));
         }
 
@@ -166,6 +167,24 @@ namespace DevConsoleLoader.Tests.C6
             Type type = Build("G`1").MakeGenericType(typeof(string));
             Assert.Equal("s", type.GetMethod("Id").Invoke(Activator.CreateInstance(type), new object[] { "s" }));
             Assert.Equal(5, type.GetMethod("Pass").MakeGenericMethod(typeof(int)).Invoke(null, new object[] { 5 }));
+        }
+
+        // The REPL's wrapper as the parser declares it (StackMachine.DefineTypeMembers): a class
+        // with a public static method taking the result by reference; the body's assignment to
+        // that parameter reaches the caller.
+        [Fact]
+        public void ReplWrapperMethodStoresThroughItsRefParameter()
+        {
+            Reporting.ReportSink wrapper = Class("W", null);
+            Signatures.MethodSignature parameters = new Signatures.MethodSignature(new Argument[] { new Argument(TypeOf(typeof(object)), "result", Argument.BindingKind.REF, null, Context.SourceLocation.Null) });
+            Scripting.Runtime.MemberScope method = new Scripting.Runtime.MemberScope(wrapper, new Rewriting.PassthroughNode(module.GetBuiltinTypes().VoidType, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, parameters);
+            wrapper.AddMember(method);
+            Targets.AttributeTarget body = new Targets.AttributeTarget(module, parameters, Context.SourceLocation.Null, 0);
+            body.AppendChild(new Wrappers.ValueWrapper(new Indexing.IndexNode(Name("result"), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 9, Context.SourceLocation.Null))));
+            method.Complete(body);
+            object[] arguments = { null };
+            Build("W").GetMethod("W").Invoke(null, arguments);
+            Assert.Equal(9, arguments[0]);
         }
     }
 }
