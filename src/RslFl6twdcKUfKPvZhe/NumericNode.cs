@@ -56,16 +56,21 @@ namespace RslFl6twdcKUfKPvZhe
 		}
 
 		// The operand must be numeric, decimal excepted (its ++ and -- are operator methods that
-		// are not looked up); the result has the operand's type.
+		// are not looked up), or an enum, stepped in its underlying type; the result has the
+		// operand's type.
 		protected virtual Expression2 jd3tbbCNwD(Data.Options.OptionSet options)
 		{
-			if (B4YtxFFHKx.Type == null || !B4YtxFFHKx.Type.IsNumeric() || B4YtxFFHKx.Type.TypeCode() == FieldDescriptor.FieldTypeCode.Decimal)
+			stepType = B4YtxFFHKx.Type != null && B4YtxFFHKx.Type.IsEnum() ? BindingSupport.ExpressionBuilder.GetEnumUnderlyingType(options, B4YtxFFHKx.Type) : B4YtxFFHKx.Type;
+			if (stepType == null || !stepType.IsNumeric() || stepType.TypeCode() == FieldDescriptor.FieldTypeCode.Decimal)
 			{
 				return null;
 			}
 			Type = B4YtxFFHKx.Type;
 			return this;
 		}
+
+		// The type the step is computed in: the operand's, or an enum's underlying type.
+		private Descriptors2.TypeInfo stepType;
 
 		/// <summary>
 		/// The value form: the stored value (prefix) or the value before the step (postfix).
@@ -150,7 +155,7 @@ namespace RslFl6twdcKUfKPvZhe
 		protected virtual void m3MaqkO4pcM(ILWriter writer)
 		{
 			bool isChecked = writer.HasFlag(Flags.BitFlags.EmitFlag.Checked);
-			switch (Type.TypeCode())
+			switch (stepType.TypeCode())
 			{
 				case FieldDescriptor.FieldTypeCode.Int64:
 				case FieldDescriptor.FieldTypeCode.UInt64:
@@ -166,7 +171,7 @@ namespace RslFl6twdcKUfKPvZhe
 					writer.Emit(OpCodes.Ldc_I4_1);
 					break;
 			}
-			switch (isChecked ? Type.TypeCode() : FieldDescriptor.FieldTypeCode.Single)
+			switch (isChecked ? stepType.TypeCode() : FieldDescriptor.FieldTypeCode.Single)
 			{
 				case FieldDescriptor.FieldTypeCode.Single:
 				case FieldDescriptor.FieldTypeCode.Double:
@@ -180,7 +185,7 @@ namespace RslFl6twdcKUfKPvZhe
 					writer.Emit(IsDecrement() ? OpCodes.Sub_Ovf : OpCodes.Add_Ovf);
 					break;
 			}
-			switch (Type.TypeCode())
+			switch (stepType.TypeCode())
 			{
 				case FieldDescriptor.FieldTypeCode.SByte:
 					writer.Emit(isChecked ? OpCodes.Conv_Ovf_I1 : OpCodes.Conv_I1);
