@@ -1,10 +1,10 @@
 // Unary operators folded on constants and emitted on values, checked(e) and unchecked(e) around
 // a negation and a constant cast, explicit casts folded and emitted, a unary operator on a type
 // that has none, the is operator, increments standing as statements on a struct variable's field,
-// a struct array element's field set, a checked increment, the target's instance evaluated once by
-// an increment and compound assignments, the implicit conversions of constants and null, and the
-// element type of new[] { .. }: each built through the compiler's nodes, emitted into a
-// DynamicMethod and run where it emits.
+// a struct array element's field set, a checked increment, an enum decremented, the target's
+// instance evaluated once by an increment and compound assignments, the implicit conversions of
+// constants and null, and the element type of new[] { .. }: each built through the compiler's
+// nodes, emitted into a DynamicMethod and run where it emits.
 using System;
 using System.Reflection.Emit;
 using CallResolution;
@@ -254,7 +254,7 @@ namespace DevConsoleLoader.Tests.C4
         }
 
         [Fact]
-        public void CheckedIncrementThatOverflowsThrows()
+        public void CheckedIncrementThatOverflowsThrowsAndEnumIsDecremented()
         {
             // checked(++a[0]) for a byte array
             Compilation.NodeList index = new Compilation.NodeList(1);
@@ -265,6 +265,11 @@ namespace DevConsoleLoader.Tests.C4
             Assert.Equal(6, run(array));
             array[0] = 255;
             Assert.Throws<OverflowException>(() => run(array));
+            // --d[0] for an array of an enum, in its underlying type
+            Compilation.NodeList first = new Compilation.NodeList(1);
+            first.Add(new Ast.ListItem(Int(0)));
+            Expression2 day = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(DayOfWeek[]))), first, SourceLocation.Null);
+            Assert.Equal(DayOfWeek.Monday, Compile<DayOfWeek[], DayOfWeek>(new RslFl6twdcKUfKPvZhe.NumericNode(RslFl6twdcKUfKPvZhe.NumericNode.NumericKind.One, day, SourceLocation.Null).Resolve(options))(new[] { DayOfWeek.Tuesday }));
         }
 
         public class Tally
