@@ -119,10 +119,16 @@ namespace Components
 
         /// <summary>
         /// Read access: the instance (`this` for an instance field named without one) is resolved
-        /// and the access has the field's type; an imported constant gives its value instead.
+        /// and the access has the field's type; a constant gives its value instead.
         /// </summary>
         protected override Expression2 ResolveNode(OptionSet options)
         {
+            // A declared constant (or enum member) is the value its holder resolves.
+            Resolution4.ValueHolder holder = spec as Resolution4.ValueHolder;
+            if (holder != null)
+            {
+                return holder.Resolve(options);
+            }
             // An imported constant (a literal field has no storage to load) is its value.
             if (field == null && spec != null && spec.GetInfo() != null && spec.GetInfo().IsLiteral)
             {

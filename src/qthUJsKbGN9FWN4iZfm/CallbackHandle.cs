@@ -23,6 +23,11 @@ namespace qthUJsKbGN9FWN4iZfm
             this.definition = definition;
             this.info = info;
             this.modifiers = modifiers;
+            // Filed under the declared name, which lookups of the name find it by.
+            if (definition != null)
+            {
+                SetName(definition.GetName());
+            }
         }
 
         public MemberModel.CacheBackend GetDefinition()

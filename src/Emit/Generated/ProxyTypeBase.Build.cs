@@ -77,11 +77,11 @@ namespace Emit.Generated
 		/// </summary>
 		private TypeInfo CreateTypeInfo(System.Type builder)
 		{
-			if (Kind == deAGXGyztDnnCg6w7SE.TypeKind.Enum)
-			{
-				return new Wrappers.TargetHolder(this, builder);
-			}
-			return new TypeInfo(this, Kind, default(FieldDescriptor.FieldTypeCode), builder);
+			TypeInfo type = Kind == deAGXGyztDnnCg6w7SE.TypeKind.Enum ? new Wrappers.TargetHolder(this, builder) : new TypeInfo(this, Kind, default(FieldDescriptor.FieldTypeCode), builder);
+			// Named as declared, with the number of its type parameters.
+			type.SetName(GetName());
+			type.SetArity(typeParameters == null ? 0 : typeParameters.Count);
+			return type;
 		}
 
 		private static deAGXGyztDnnCg6w7SE.TypeKind KindOf(System.AttributeTargets target)

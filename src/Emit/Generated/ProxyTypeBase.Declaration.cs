@@ -39,6 +39,12 @@ namespace Emit.Generated
 			// builder (an enum's) take the type as they are made.
 			Kind = KindOf(GetAttributeTargets());
 			Parent = CreateTypeInfo(null);
+			// A type declared in a namespace part is found by its name there.
+			Hosting.BindingScope scope = owner as Hosting.BindingScope;
+			if (scope != null && scope.jIR4rGykQyc() != null)
+			{
+				scope.jIR4rGykQyc().AddType(Parent);
+			}
 		}
 
 		/// <summary>
