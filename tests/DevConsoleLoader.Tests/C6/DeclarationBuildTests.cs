@@ -186,5 +186,30 @@ namespace DevConsoleLoader.Tests.C6
             Build("W").GetMethod("W").Invoke(null, arguments);
             Assert.Equal(9, arguments[0]);
         }
+
+        // enum E { A, B }  class K { const int I = 5; static E GetE() => E.B; static int GetI() => K.I; }:
+        // the declared types are found by name in their namespace, and their constants by name
+        // in them, each use being the constant's value.
+        [Fact]
+        public void DeclaredTypesAndConstantsAreFoundByName()
+        {
+            Emission.ProxyType declared = new Emission.ProxyType(file, null, ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("E"), null);
+            file.G2baMz8i3NU(declared);
+            foreach (string member in new[] { "A", "B" })
+                declared.ValidateField(new Proxies2.ProxyBuilder(declared, new eDFXroMjh9sgJBrG4ao.CacheOptions(member), null));
+            Reporting.ReportSink holder = Class("K", null);
+            DynamicEmit.ProxyTypeEmitter constant = new DynamicEmit.ProxyTypeEmitter(holder, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("I"), null);
+            constant.SetInitializer(new Resolution2.IntLiteralNode(module.GetStage(), 5, Context.SourceLocation.Null));
+            holder.AddMember(constant);
+            foreach (string[] names in new[] { new[] { "GetE", "E", "B" }, new[] { "GetI", "K", "I" } })
+            {
+                FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, names[1] == "E" ? (Syntax.ExpressionNode)Name("E") : TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions(names[0]), Signatures.MethodSignature.Empty, null);
+                method.GetBody().AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(new ConditionalNodes.ConditionalNode(Name(names[1]), names[2], Context.SourceLocation.Null), Context.SourceLocation.Null));
+                holder.AddMember(method);
+            }
+            Type type = Build("K");
+            Assert.Equal(1, (int)type.GetMethod("GetE").Invoke(null, null));
+            Assert.Equal(5, type.GetMethod("GetI").Invoke(null, null));
+        }
     }
 }
