@@ -32,9 +32,23 @@ namespace CallNodes
 		public override Expression2 Resolve(OptionSet options)
 		{
 			value = value.Resolve(options);
-			if (pattern is Syntax.ExpressionNode)
+			// A name stands for a type or for a constant, whichever it names; other type syntax
+			// (a predefined type, an array type) is a type.
+			Expression2 probe = pattern;
+			bool isType = pattern is Syntax.ExpressionNode;
+			MLXyVAiHFi9DUA91Lsu.NamedNode name = pattern as MLXyVAiHFi9DUA91Lsu.NamedNode;
+			if (name != null)
 			{
-				probeType = pattern.Hj4a66XJ3g6(options, false);
+				probe = name.Resolve(options, ExpressionFlags.Standalone | ExpressionFlags.AllowType);
+				if (probe == null || probe is global::Emit.Operands.Identity.IdentityOperand)
+				{
+					return null;
+				}
+				isType = probe is Typing.TypedNode;
+			}
+			if (isType)
+			{
+				probeType = probe.Hj4a66XJ3g6(options, false);
 				if (value == null || probeType == null)
 				{
 					return null;
@@ -46,7 +60,7 @@ namespace CallNodes
 				Type = options.GetSelection().Boolean;
 				return this;
 			}
-			pattern = pattern.Resolve(options);
+			pattern = probe.Resolve(options);
 			if (value == null || pattern == null)
 			{
 				return null;
