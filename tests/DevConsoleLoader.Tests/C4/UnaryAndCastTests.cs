@@ -221,6 +221,12 @@ namespace DevConsoleLoader.Tests.C4
             Assert.Equal(5, run(5));
             Assert.Equal(-1, run("5"));
             Assert.Equal(-1, run(null));
+            // o is System.Text.StringBuilder, o is int.MaxValue: a name is the type or constant it names
+            Expression2 builder = new ConditionalNodes.ConditionalNode(new ConditionalNodes.ConditionalNode(new Resolvers.ScopedResolver("System", SourceLocation.Null), "Text", SourceLocation.Null), "StringBuilder", SourceLocation.Null);
+            Assert.True(Compile<object, bool>(new CallNodes.CallNode(new Argument(stage.Object), builder, SourceLocation.Null).Resolve(options))(new System.Text.StringBuilder()));
+            Expression2 max = new ConditionalNodes.ConditionalNode(new Rewriting.PassthroughNode(stage.Int32, SourceLocation.Null), "MaxValue", SourceLocation.Null);
+            Func<object, bool> isMax = Compile<object, bool>(new CallNodes.CallNode(new Argument(stage.Object), max, SourceLocation.Null).Resolve(options));
+            Assert.Equal(new[] { true, false }, new[] { isMax(int.MaxValue), isMax(3) });
         }
 
         [Fact]
