@@ -246,9 +246,11 @@ namespace ApJBE7dUI6rwduyLZNQ
 			return typeParameters != null || (HIY8SilY7q != null && HIY8SilY7q.IsGenericContext());
 		}
 
+		// The type the declaration stands for, where its nested types are looked up first (as the
+		// first commit's callers use it; Owner is its base class).
 		public TypeInfo GetBaseType()
 		{
-			return Owner;
+			return Parent;
 		}
 
 		public TypeEmit.TypeParameterSet GetMemberTable()

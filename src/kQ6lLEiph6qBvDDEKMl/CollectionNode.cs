@@ -104,6 +104,12 @@ namespace kQ6lLEiph6qBvDDEKMl
 				{
 					continue;
 				}
+				// An override takes no part: the method it overrides, found on the base type,
+				// stands for it (the call dispatches to it).
+				if ((candidate.GetModifiers() & ModifierFlags.ModifierFlags.OVERRIDE) != 0 && candidates.Count > 1)
+				{
+					continue;
+				}
 				TypeInfo[] types = GetParameterTypes(candidate);
 				if (types == null || types.Length != count)
 				{

@@ -57,6 +57,11 @@ namespace Emit.Generated
 				// stands for the builder.
 				Parent.SetMetaInfo(Builder);
 			}
+			// A nested type is a member of the type it is declared in, found by its name there.
+			if (outer != null && outer.Builder != null)
+			{
+				outer.nXfeu6NeXF().U4y4lqZM1tn(Parent);
+			}
 			// The type parameters it declares become the builder's generic parameters.
 			if (typeParameters != null && typeParameters.Count > 0)
 			{
