@@ -211,5 +211,31 @@ namespace DevConsoleLoader.Tests.C6
             Assert.Equal(1, (int)type.GetMethod("GetE").Invoke(null, null));
             Assert.Equal(5, type.GetMethod("GetI").Invoke(null, null));
         }
+
+        // class O { class In { } static object Make() => new In(); }  abstract class A { abstract int V(); }
+        // class B : A, ICloneable { override int V() => 8; object ICloneable.Clone() => 4; int W() => V(); }
+        [Fact]
+        public void NestedTypesOverridesAndExplicitImplementationsAreBound()
+        {
+            Reporting.ReportSink outer = Class("O", null);
+            outer.G2baMz8i3NU(new Reporting.ReportSink(outer, new eDFXroMjh9sgJBrG4ao.CacheOptions("In"), ModifierFlags.ModifierFlags.PUBLIC, null));
+            Method(outer, "Make", typeof(object), ModifierFlags.ModifierFlags.STATIC, new CodeWrapping.CallEmitter(Name("In"), null, Context.SourceLocation.Null));
+            Reporting.ReportSink a = Class("A", null, ModifierFlags.ModifierFlags.ABSTRACT);
+            FJWQYbT1qJ2ZAB99GZ8.MethodBody abstractV = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(a, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.ABSTRACT, new eDFXroMjh9sgJBrG4ao.CacheOptions("V"), Signatures.MethodSignature.Empty, null);
+            abstractV.IiRWVZ13Q6(null);
+            a.AddMember(abstractV);
+            Reporting.ReportSink b = Class("B", (Syntax.ExpressionNode)Name("A"));
+            b.GetDeclaredBases().Add(TypeOf(typeof(ICloneable)));
+            Method(b, "V", typeof(int), ModifierFlags.ModifierFlags.OVERRIDE, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 8, Context.SourceLocation.Null));
+            Method(b, "W", typeof(int), 0, new Bindings.BindingNode(Name("V"), new Compilation.NodeList(0)));
+            FJWQYbT1qJ2ZAB99GZ8.MethodBody clone = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(b, TypeOf(typeof(object)), 0, new eDFXroMjh9sgJBrG4ao.CacheOptions("Clone", null, TypeOf(typeof(ICloneable)), Context.SourceLocation.Null), Signatures.MethodSignature.Empty, null);
+            clone.GetBody().AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 4, Context.SourceLocation.Null), Context.SourceLocation.Null));
+            b.AddMember(clone);
+            Type type = Build("B");
+            Assert.Equal("O+In", type.Assembly.GetType("O").GetMethod("Make").Invoke(null, null).GetType().FullName);
+            object made = Activator.CreateInstance(type);
+            Assert.Equal(8, type.GetMethod("W").Invoke(made, null));
+            Assert.Equal(4, ((ICloneable)made).Clone());
+        }
     }
 }
