@@ -1,7 +1,8 @@
 /*
  * Chooses among the candidate members of one name the one that a list of arguments fits
  * (overload resolution). A candidate is applicable when it takes as many parameters as there are
- * arguments and every argument converts implicitly to its parameter's type (a generic method's
+ * arguments and every argument converts implicitly to its parameter's type, a ref or out argument
+ * being of exactly the type its by-reference parameter refers to (a generic method's
  * type arguments are first inferred from the arguments, FieldLayouts.ObjectLayout); an exact candidate
  * (every argument already of its parameter's type) wins, otherwise the single applicable one does.
  * Failures go to the caller's IExpressionVisitor, which may report them itself; what it declines
@@ -171,7 +172,10 @@ namespace kQ6lLEiph6qBvDDEKMl
 						allowsMissing = true;
 						continue;
 					}
-					arguments[i].Expr = BindingSupport.ExpressionBuilder.Convert(options, arguments[i].Expr, types[i], location);
+					if (!IsByReference(arguments[i]))
+					{
+						arguments[i].Expr = BindingSupport.ExpressionBuilder.Convert(options, arguments[i].Expr, types[i], location);
+					}
 				}
 			}
 			return best;
@@ -183,6 +187,15 @@ namespace kQ6lLEiph6qBvDDEKMl
 			for (int i = 0; i < types.Length; i++)
 			{
 				ListItem argument = arguments[i];
+				// A ref or out argument goes to a by-reference parameter of exactly its type.
+				if (IsByReference(argument) || types[i].IsByRef())
+				{
+					if (!IsByReference(argument) || !types[i].IsByRef() || (object)argument.Type != (object)types[i].GetElementType())
+					{
+						return false;
+					}
+					continue;
+				}
 				if ((object)argument.Type == (object)types[i])
 				{
 					continue;
@@ -196,6 +209,11 @@ namespace kQ6lLEiph6qBvDDEKMl
 			return true;
 		}
 
+		private static bool IsByReference(ListItem argument)
+		{
+			return argument.Kind == ListItem.ArgumentKind.Ref || argument.Kind == ListItem.ArgumentKind.Out;
+		}
+
 		// The handler hears which argument of the nearest candidate failed; a missing one gets the
 		// generic report with the member's description.
 		private void ReportNoMatch(OptionSet options, ArrayNode nearest, NodeList arguments)
@@ -205,7 +223,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 				TypeInfo[] types = GetParameterTypes(nearest);
 				for (int i = 0; i < types.Length; i++)
 				{
-					if (!BindingSupport.ExpressionBuilder.CanConvertTo(options, arguments[i].Expr, types[i]))
+					if (IsByReference(arguments[i]) ? !types[i].IsByRef() || (object)arguments[i].Type != (object)types[i].GetElementType() : !BindingSupport.ExpressionBuilder.CanConvertTo(options, arguments[i].Expr, types[i]))
 					{
 						if (Handler == null || !Handler.jNDa6P162NW(options, nearest, arguments[i], i))
 						{
