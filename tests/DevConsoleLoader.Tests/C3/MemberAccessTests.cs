@@ -2,7 +2,7 @@
 // and a constant read through a type name, a namespace-qualified static call, an instance method call
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
 // unknown member reported with its code; a property assigned an assignment's value and compound-
-// assigned; and the conditional and null-coalescing nodes the parser builds.
+// assigned; ref and out arguments; and the conditional and null-coalescing nodes the parser builds.
 using System;
 using Ast;
 using Compilation;
@@ -107,6 +107,31 @@ namespace DevConsoleLoader.Tests.C3
             Assert.Equal("a", text.ToString());
             Assert.Equal(3, Compile<System.Text.StringBuilder, int>(compound)(text));
             Assert.Equal("a\0\0", text.ToString());
+        }
+
+        public class Box
+        {
+            public int Value;
+        }
+
+        [Fact]
+        public void RefAndOutArgumentsPassTheirVariables()
+        {
+            // Interlocked.Increment(ref box.Value), then Math.DivRem(7, 2, out numbers[1])
+            NodeList refs = Arguments();
+            refs.Add(new ListItem(new ConditionalNode(new Argument(Import(typeof(Box))), "Value", At), ListItem.ArgumentKind.Ref));
+            Expression2 increment = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(System.Threading.Interlocked)), At), "Increment", At), refs).Resolve(new OptionSet(module));
+            Box box = new Box { Value = 4 };
+            Assert.Equal(5, Compile<Box, int>(increment)(box));
+            Assert.Equal(5, box.Value);
+            TypeInfo intType = module.GetStage().Int32;
+            NodeList outs = Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 7, At), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 2, At));
+            outs.Add(new ListItem(new App.Lookup.ProxyNode(new Argument(Import(typeof(int[]))), Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 1, At)), At), ListItem.ArgumentKind.Out));
+            Expression2 divide = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Math)), At), "DivRem", At), outs).Resolve(new OptionSet(module));
+            int[] numbers = new int[2];
+            Assert.Equal(3, Compile<int[], int>(divide)(numbers));
+            Assert.Equal(1, numbers[1]);
+            Assert.Empty(listener.Codes);
         }
 
         [Fact]
