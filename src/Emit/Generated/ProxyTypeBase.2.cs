@@ -1,7 +1,7 @@
 /*
  * Models a class emitted at runtime for a scripting compiler. EvaluateQuery resolves a name in three
- * steps: the zero-arity member table, then a member built from the base type, then the module
- * registry. Default-binding, zero-arity answers are cached by name. Sealed, frozen and hidden
+ * steps: the zero-arity member table, then a nested type of the type or its bases, then the
+ * container the type is declared in (the module registry for a type in none). Default-binding, zero-arity answers are cached by name. Sealed, frozen and hidden
  * state share one flags field. TypeWrapper answers the same queries for another ArrayType, without
  * a cache. ContainsMember reports a cyclic dependency when a symbol is absent, and DerivesFrom
  * walks the parent chain.
@@ -345,7 +345,9 @@ namespace Emit.Generated
 					// result is returned without being cached.
 					int version = WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y();
 
-					symbol = ModuleRegistry.FindMember(name, paramCount, relationship, context);
+					// The container the type is declared in (an enclosing type, a namespace part
+					// with its usings) answers next; the module answers for a type in none.
+					symbol = HIY8SilY7q != null ? HIY8SilY7q.EvaluateQuery(name, paramCount, relationship, context) : ModuleRegistry.FindMember(name, paramCount, relationship, context);
 
 					if (version != WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y())
 					{
