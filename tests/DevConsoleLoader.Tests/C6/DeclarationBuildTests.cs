@@ -237,5 +237,17 @@ namespace DevConsoleLoader.Tests.C6
             Assert.Equal(8, type.GetMethod("W").Invoke(made, null));
             Assert.Equal(4, ((ICloneable)made).Clone());
         }
+
+        // namespace N { class K { } class P { static object Make() => new K(); } }
+        [Fact]
+        public void TypesOfANamespaceFindEachOtherBySimpleName()
+        {
+            Hosting.BindingScope scope = new Hosting.BindingScope(new eDFXroMjh9sgJBrG4ao.CacheOptions("N"), file);
+            file.G2baMz8i3NU(scope);
+            foreach (string name in new[] { "K", "P" })
+                scope.G2baMz8i3NU(new Reporting.ReportSink(scope, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC, null));
+            Method((Reporting.ReportSink)scope.GetMembers()[1], "Make", typeof(object), ModifierFlags.ModifierFlags.STATIC, new CodeWrapping.CallEmitter(Name("K"), null, Context.SourceLocation.Null));
+            Assert.Equal("N.K", Build("N.P").GetMethod("Make").Invoke(null, null).GetType().FullName);
+        }
     }
 }
