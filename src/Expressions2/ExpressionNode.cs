@@ -189,7 +189,7 @@ namespace Expressions2
 
 		public virtual ExpressionNode RewriteNode(OptionSet options, ref NodeList arguments, CollectionNode.IExpressionVisitor visitor, CollectionNode.ePeMW9i0K3nAgA4cRgk mode)
 		{
-			CollectionNode resolver = new CollectionNode(GetMethods(queriedType) ?? candidates, mode, location);
+			CollectionNode resolver = new CollectionNode(WithTypeArguments(options, GetMethods(queriedType) ?? candidates), mode, location);
 			resolver.Handler = visitor;
 			AttributeBuilderSource chosen = resolver.FQ27TVtGEc<AttributeBuilderSource>(options, ref arguments);
 			if (chosen == null)
@@ -272,6 +272,30 @@ namespace Expressions2
 
 		public override void SetState(OptionSet a, P228XmisICvLpRiCwRd.StateValue b)
 		{
+		}
+
+		// With type arguments written after the name (Operand), the generic methods that take as
+		// many, instantiated with them; otherwise the methods as they are.
+		private IList<ArrayNode> WithTypeArguments(OptionSet options, IList<ArrayNode> methods)
+		{
+			if (Operand == null || methods == null)
+			{
+				return methods;
+			}
+			if (!Operand.ResolveMembers(options, false) || Operand.Slots == null || System.Array.IndexOf(Operand.Slots, null) >= 0)
+			{
+				return new List<ArrayNode>();
+			}
+			List<ArrayNode> instantiated = new List<ArrayNode>();
+			foreach (ArrayNode method in methods)
+			{
+				AttributeBuilderSource generic = method as AttributeBuilderSource;
+				if (generic != null && generic.GetTypeArguments() == null && generic.GetParameterTypes().Length == Operand.Slots.Length)
+				{
+					instantiated.Add(generic.MakeGeneric(options, Operand.Slots));
+				}
+			}
+			return instantiated;
 		}
 
 		/// <summary>
