@@ -2,7 +2,8 @@
 // and a constant read through a type name, a namespace-qualified static call, an instance method call
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
 // unknown member reported with its code; a property assigned an assignment's value and compound-
-// assigned; ref and out arguments; and the conditional and null-coalescing nodes the parser builds.
+// assigned; ref and out arguments; a generic method given its type arguments; and the conditional
+// and null-coalescing nodes the parser builds.
 using System;
 using Ast;
 using Compilation;
@@ -107,6 +108,16 @@ namespace DevConsoleLoader.Tests.C3
             Assert.Equal("a", text.ToString());
             Assert.Equal(3, Compile<System.Text.StringBuilder, int>(compound)(text));
             Assert.Equal("a\0\0", text.ToString());
+        }
+
+        [Fact]
+        public void GenericMethodTakesItsWrittenTypeArguments()
+        {
+            // Enumerable.Empty<int>()
+            CodeModel2.TypeGroup typeArguments = new CodeModel2.TypeGroup(new Syntax.ExpressionNode[] { new Rewriting.PassthroughNode(module.GetStage().Int32, At) });
+            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(System.Linq.Enumerable)), At), "Empty", typeArguments, At), Arguments()).Resolve(new OptionSet(module));
+            Assert.Empty(listener.Codes);
+            Assert.Empty(Compile<object, System.Collections.Generic.IEnumerable<int>>(call)(null));
         }
 
         public class Box
