@@ -1,10 +1,11 @@
 /*
  * Chooses among the candidate members of one name the one that a list of arguments fits
  * (overload resolution). A candidate is applicable when it takes as many parameters as there are
- * arguments and every argument converts implicitly to its parameter's type, a ref or out argument
- * being of exactly the type its by-reference parameter refers to (a generic method's
- * type arguments are first inferred from the arguments, FieldLayouts.ObjectLayout); an exact candidate
- * (every argument already of its parameter's type) wins, otherwise the single applicable one does.
+ * arguments (or more, all optional, which take their default values) and every argument converts
+ * implicitly to its parameter's type, a ref or out argument being of exactly the type its
+ * by-reference parameter refers to (a generic method's type arguments are first inferred from the
+ * arguments, FieldLayouts.ObjectLayout); an exact candidate (every argument already of its
+ * parameter's type) wins, otherwise the single applicable one does.
  * Failures go to the caller's IExpressionVisitor, which may report them itself; what it declines
  * is reported here. The chosen candidate's arguments are converted to its parameter types.
  */
@@ -98,6 +99,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 			T ambiguous = null;
 			T firstOfArity = null;
 			bool bestExact = false;
+			bool bestOmits = false;
 			foreach (ArrayNode member in candidates)
 			{
 				T candidate = member as T;
@@ -112,7 +114,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 					continue;
 				}
 				TypeInfo[] types = GetParameterTypes(candidate);
-				if (types == null || types.Length != count)
+				if (types == null || types.Length != count && (types.Length < count || GetOmitted(candidate, count) == null))
 				{
 					continue;
 				}
@@ -138,13 +140,16 @@ namespace kQ6lLEiph6qBvDDEKMl
 				{
 					continue;
 				}
-				if (best == null || (exact && !bestExact))
+				// Between candidates that fit alike, one that needs no default values wins.
+				bool omits = types.Length != count;
+				if (best == null || (exact && !bestExact) || (exact == bestExact && bestOmits && !omits))
 				{
 					best = candidate;
 					bestExact = exact;
+					bestOmits = omits;
 					ambiguous = null;
 				}
-				else if (exact == bestExact)
+				else if (exact == bestExact && omits == bestOmits)
 				{
 					ambiguous = candidate;
 				}
@@ -165,6 +170,19 @@ namespace kQ6lLEiph6qBvDDEKMl
 			if (!probing)
 			{
 				TypeInfo[] types = GetParameterTypes(best);
+				System.Reflection.ParameterInfo[] omitted = types.Length > count ? GetOmitted(best, count) : null;
+				if (omitted != null)
+				{
+					// The omitted optional parameters take their default values.
+					if (arguments == null)
+					{
+						arguments = new NodeList(types.Length);
+					}
+					for (int i = count; i < types.Length; i++)
+					{
+						arguments.Add(new ListItem(DefaultArgument(options, omitted[i], types[i])));
+					}
+				}
 				for (int i = 0; i < count; i++)
 				{
 					if (arguments[i].Type != null && arguments[i].Type.IsDynamic())
@@ -181,10 +199,50 @@ namespace kQ6lLEiph6qBvDDEKMl
 			return best;
 		}
 
+		// The parameters of an imported member called with count arguments when every parameter
+		// after them is optional; null otherwise.
+		private static System.Reflection.ParameterInfo[] GetOmitted(ArrayNode member, int count)
+		{
+			Metadata2.AttributeBuilderSource method = member as Metadata2.AttributeBuilderSource;
+			System.Reflection.MethodBase info = method == null ? null : method.GetMethodBase();
+			if (info == null || info.IsGenericMethodDefinition || info is System.Reflection.Emit.MethodBuilder || info is System.Reflection.Emit.ConstructorBuilder)
+			{
+				return null;
+			}
+			System.Reflection.ParameterInfo[] parameters = info.GetParameters();
+			for (int i = count; i < parameters.Length; i++)
+			{
+				if (!parameters[i].IsOptional)
+				{
+					return null;
+				}
+			}
+			return parameters;
+		}
+
+		// The value an omitted optional parameter takes: its declared default, or the default of
+		// its type when it declares none.
+		private Trees2.Expression2 DefaultArgument(OptionSet options, System.Reflection.ParameterInfo parameter, TypeInfo type)
+		{
+			object value = parameter.RawDefaultValue;
+			if (value == null || value is System.DBNull || value is System.Reflection.Missing)
+			{
+				return CreateParameter(options, parameter.Name, type, location);
+			}
+			Dynamic.Conversion.ValueNode constant = Dynamic.Conversion.ValueNode.CreateNodeFromValue(type, value, location);
+			if (constant == null && type.IsEnum())
+			{
+				TypeInfo underlying = BindingSupport.ExpressionBuilder.GetEnumUnderlyingType(options, type);
+				constant = underlying == null ? null : Dynamic.Conversion.ValueNode.CreateNodeFromValue(underlying, value, location);
+				return constant == null ? CreateParameter(options, parameter.Name, type, location) : BindingSupport.ExpressionBuilder.EmitConversion(options, constant, type, location);
+			}
+			return constant ?? CreateParameter(options, parameter.Name, type, location);
+		}
+
 		private static bool IsApplicable(OptionSet options, NodeList arguments, TypeInfo[] types, out bool exact)
 		{
 			exact = true;
-			for (int i = 0; i < types.Length; i++)
+			for (int i = 0; i < (arguments == null ? 0 : arguments.Count); i++)
 			{
 				ListItem argument = arguments[i];
 				// A ref or out argument goes to a by-reference parameter of exactly its type.
@@ -221,7 +279,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 			if (nearest != null)
 			{
 				TypeInfo[] types = GetParameterTypes(nearest);
-				for (int i = 0; i < types.Length; i++)
+				for (int i = 0; i < types.Length && i < (arguments == null ? 0 : arguments.Count); i++)
 				{
 					if (IsByReference(arguments[i]) ? !types[i].IsByRef() || (object)arguments[i].Type != (object)types[i].GetElementType() : !BindingSupport.ExpressionBuilder.CanConvertTo(options, arguments[i].Expr, types[i]))
 					{
