@@ -2,8 +2,8 @@
 // and a constant read through a type name, a namespace-qualified static call, an instance method call
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
 // unknown member reported with its code; a property assigned an assignment's value and compound-
-// assigned; ref and out arguments; a generic method given its type arguments; and the conditional
-// and null-coalescing nodes the parser builds.
+// assigned; ref and out arguments; a generic method given its type arguments; omitted optional
+// parameters; and the conditional and null-coalescing nodes the parser builds.
 using System;
 using Ast;
 using Compilation;
@@ -123,6 +123,20 @@ namespace DevConsoleLoader.Tests.C3
         public class Box
         {
             public int Value;
+
+            public static string Scaled(int value, int factor = 3, DayOfWeek day = DayOfWeek.Friday)
+            {
+                return value * factor + " " + day;
+            }
+        }
+
+        [Fact]
+        public void OmittedOptionalParametersTakeTheirDefaults()
+        {
+            // Box.Scaled(2)
+            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Box)), At), "Scaled", At), Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 2, At))).Resolve(new OptionSet(module));
+            Assert.Empty(listener.Codes);
+            Assert.Equal("6 Friday", Compile<object, string>(call)(null));
         }
 
         [Fact]
