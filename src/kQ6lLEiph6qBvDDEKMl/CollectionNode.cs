@@ -5,7 +5,8 @@
  * implicitly to its parameter's type, a ref or out argument being of exactly the type its
  * by-reference parameter refers to (a generic method's type arguments are first inferred from the
  * arguments, FieldLayouts.ObjectLayout); an exact candidate (every argument already of its
- * parameter's type) wins, otherwise the single applicable one does.
+ * parameter's type) wins, otherwise the single applicable one, or the one whose parameter types
+ * are the more specific, does.
  * Failures go to the caller's IExpressionVisitor, which may report them itself; what it declines
  * is reported here. The chosen candidate's arguments are converted to its parameter types.
  */
@@ -100,6 +101,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 			T firstOfArity = null;
 			bool bestExact = false;
 			bool bestOmits = false;
+			TypeInfo[] bestTypes = null;
 			foreach (ArrayNode member in candidates)
 			{
 				T candidate = member as T;
@@ -140,16 +142,19 @@ namespace kQ6lLEiph6qBvDDEKMl
 				{
 					continue;
 				}
-				// Between candidates that fit alike, one that needs no default values wins.
+				// Between candidates that fit alike, one that needs no default values wins, then the
+				// one whose parameter types are the more specific.
 				bool omits = types.Length != count;
-				if (best == null || (exact && !bestExact) || (exact == bestExact && bestOmits && !omits))
+				if (best == null || (exact && !bestExact) || (exact == bestExact && bestOmits && !omits)
+					|| (exact == bestExact && omits == bestOmits && IsBetter(types, bestTypes, count)))
 				{
 					best = candidate;
+					bestTypes = types;
 					bestExact = exact;
 					bestOmits = omits;
 					ambiguous = null;
 				}
-				else if (exact == bestExact && omits == bestOmits)
+				else if (exact == bestExact && omits == bestOmits && !IsBetter(bestTypes, types, count))
 				{
 					ambiguous = candidate;
 				}
@@ -265,6 +270,50 @@ namespace kQ6lLEiph6qBvDDEKMl
 				}
 			}
 			return true;
+		}
+
+		// Whether parameter types first are better for the arguments than second: none of them
+		// less specific and one more specific (it converts implicitly to the other, not back).
+		private static bool IsBetter(TypeInfo[] first, TypeInfo[] second, int count)
+		{
+			bool better = false;
+			for (int i = 0; i < count; i++)
+			{
+				if ((object)first[i] == (object)second[i])
+				{
+					continue;
+				}
+				bool toSecond = BindingSupport.ExpressionBuilder.IsImplicitlyConvertible(first[i], second[i]);
+				bool toFirst = BindingSupport.ExpressionBuilder.IsImplicitlyConvertible(second[i], first[i]);
+				if (!toSecond && !toFirst)
+				{
+					// Of two integral types neither converts to, the signed one is the better.
+					toSecond = IsSigned(first[i]) && IsUnsigned(second[i]);
+					toFirst = IsSigned(second[i]) && IsUnsigned(first[i]);
+				}
+				if (toSecond == toFirst)
+				{
+					return false;
+				}
+				if (toFirst)
+				{
+					return false;
+				}
+				better = true;
+			}
+			return better;
+		}
+
+		private static bool IsSigned(TypeInfo type)
+		{
+			FieldDescriptor.FieldTypeCode code = type.TypeCode();
+			return code == FieldDescriptor.FieldTypeCode.SByte || code == FieldDescriptor.FieldTypeCode.Int16 || code == FieldDescriptor.FieldTypeCode.Int32 || code == FieldDescriptor.FieldTypeCode.Int64;
+		}
+
+		private static bool IsUnsigned(TypeInfo type)
+		{
+			FieldDescriptor.FieldTypeCode code = type.TypeCode();
+			return code == FieldDescriptor.FieldTypeCode.Byte || code == FieldDescriptor.FieldTypeCode.UInt16 || code == FieldDescriptor.FieldTypeCode.UInt32 || code == FieldDescriptor.FieldTypeCode.UInt64;
 		}
 
 		private static bool IsByReference(ListItem argument)
