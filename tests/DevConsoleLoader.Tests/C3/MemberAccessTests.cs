@@ -2,8 +2,9 @@
 // and a constant read through a type name, a namespace-qualified static call, an instance method call
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
 // unknown member reported with its code; a property assigned an assignment's value and compound-
-// assigned; ref and out arguments; a generic method given its type arguments; omitted optional
-// parameters; and the conditional and null-coalescing nodes the parser builds.
+// assigned; ref and out arguments; a generic method given its type arguments; the most specific
+// overload; omitted optional parameters; and the conditional and null-coalescing nodes the parser
+// builds.
 using System;
 using Ast;
 using Compilation;
@@ -128,6 +129,17 @@ namespace DevConsoleLoader.Tests.C3
             {
                 return value * factor + " " + day;
             }
+        }
+
+        [Fact]
+        public void MostSpecificOverloadIsChosen()
+        {
+            // Math.Max(1, 2L): the overloads of long, ulong, float, double and decimal fit; long wins
+            Pipeline.Stages.PipelineStage stage = module.GetStage();
+            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Math)), At), "Max", At), Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(stage.Int32, 1, At), new A0LKVwjnHfDp1L4Dg8q.Int64Constant(stage.Long, 2, At))).Resolve(new OptionSet(module));
+            Assert.Empty(listener.Codes);
+            Assert.Same(stage.Long, call.Type);
+            Assert.Equal(2L, Compile<object, long>(call)(null));
         }
 
         [Fact]
