@@ -157,9 +157,13 @@ namespace QaTqLB1EvvyuDneDeVP
             return Types == null || Types.Length == 0 ? null : Types[Types.Length - 1];
         }
 
+        /// <summary>
+        /// The list ends in a variable argument list (__arglist), which a call passes as varargs;
+        /// a params array is passed as an ordinary argument.
+        /// </summary>
         public bool HasParamArray()
         {
-            return HasVariableArguments();
+            return hasArglist;
         }
 
         /// <summary>
