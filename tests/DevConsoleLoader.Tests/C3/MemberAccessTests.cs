@@ -3,8 +3,8 @@
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
 // unknown member reported with its code; a property assigned an assignment's value and compound-
 // assigned; ref and out arguments; a generic method given its type arguments; the most specific
-// overload; omitted optional parameters; and the conditional and null-coalescing nodes the parser
-// builds.
+// overload; a params method given an array; omitted optional parameters; and the conditional and
+// null-coalescing nodes the parser builds.
 using System;
 using Ast;
 using Compilation;
@@ -140,6 +140,15 @@ namespace DevConsoleLoader.Tests.C3
             Assert.Empty(listener.Codes);
             Assert.Same(stage.Long, call.Type);
             Assert.Equal(2L, Compile<object, long>(call)(null));
+        }
+
+        [Fact]
+        public void ParamsMethodTakesAnArray()
+        {
+            // string.Concat(values) with a string[] for Concat(params string[])
+            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(string)), At), "Concat", At), Arguments(new Argument(Import(typeof(string[]))))).Resolve(new OptionSet(module));
+            Assert.Empty(listener.Codes);
+            Assert.Equal("ab", Compile<string[], string>(call)(new[] { "a", "b" }));
         }
 
         [Fact]
