@@ -6,7 +6,8 @@
  * by-reference parameter refers to (a generic method's type arguments are first inferred from the
  * arguments, FieldLayouts.ObjectLayout); an exact candidate (every argument already of its
  * parameter's type) wins, otherwise the single applicable one, or the one whose parameter types
- * are the more specific, does.
+ * are the more specific, does. A params method also takes its trailing arguments as the elements
+ * of its array (the expanded form).
  * Failures go to the caller's IExpressionVisitor, which may report them itself; what it declines
  * is reported here. The chosen candidate's arguments are converted to its parameter types.
  */
@@ -102,6 +103,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 			bool bestExact = false;
 			bool bestOmits = false;
 			TypeInfo[] bestTypes = null;
+			bool bestExpanded = false;
 			foreach (ArrayNode member in candidates)
 			{
 				T candidate = member as T;
@@ -116,7 +118,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 					continue;
 				}
 				TypeInfo[] types = GetParameterTypes(candidate);
-				if (types == null || types.Length != count && (types.Length < count || GetOmitted(candidate, count) == null))
+				if (types == null || types.Length != count && (types.Length < count || GetOmitted(candidate, count) == null) && !CanExpand(candidate, types, count))
 				{
 					continue;
 				}
@@ -137,19 +139,29 @@ namespace kQ6lLEiph6qBvDDEKMl
 				{
 					firstOfArity = candidate;
 				}
-				bool exact;
-				if (!IsApplicable(options, arguments, types, out exact))
+				// A params method the arguments do not fit as written takes them in its expanded
+				// form: the trailing arguments become the elements of the array.
+				bool exact = false;
+				bool expanded = false;
+				if (!(types.Length == count || types.Length > count && GetOmitted(candidate, count) != null) || !IsApplicable(options, arguments, types, out exact))
 				{
-					continue;
+					if (!CanExpand(candidate, types, count) || !IsApplicable(options, arguments, types = Expand(types, count), out exact))
+					{
+						continue;
+					}
+					exact = false;
+					expanded = true;
 				}
-				// Between candidates that fit alike, one that needs no default values wins, then the
-				// one whose parameter types are the more specific.
-				bool omits = types.Length != count;
+				// Between candidates that fit alike, one that needs no default values and one taken
+				// as written (not expanded) win, then the one whose parameter types are the more
+				// specific.
+				bool omits = types.Length != count || expanded;
 				if (best == null || (exact && !bestExact) || (exact == bestExact && bestOmits && !omits)
 					|| (exact == bestExact && omits == bestOmits && IsBetter(types, bestTypes, count)))
 				{
 					best = candidate;
 					bestTypes = types;
+					bestExpanded = expanded;
 					bestExact = exact;
 					bestOmits = omits;
 					ambiguous = null;
@@ -174,7 +186,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 			}
 			if (!probing)
 			{
-				TypeInfo[] types = GetParameterTypes(best);
+				TypeInfo[] types = bestTypes;
 				System.Reflection.ParameterInfo[] omitted = types.Length > count ? GetOmitted(best, count) : null;
 				if (omitted != null)
 				{
@@ -200,8 +212,53 @@ namespace kQ6lLEiph6qBvDDEKMl
 						arguments[i].Expr = BindingSupport.ExpressionBuilder.Convert(options, arguments[i].Expr, types[i], location);
 					}
 				}
+				if (bestExpanded)
+				{
+					arguments = Pack(options, arguments, GetParameterTypes(best), count);
+				}
 			}
 			return best;
+		}
+
+		// Whether member has a params array that count arguments can fill in the expanded form.
+		private static bool CanExpand(ArrayNode member, TypeInfo[] types, int count)
+		{
+			Metadata2.AttributeBuilderSource method = member as Metadata2.AttributeBuilderSource;
+			return method != null && method.GetParameters() != null && method.GetParameters().HasParams() && types.Length > 0 && count >= types.Length - 1 && types[types.Length - 1].IsArray();
+		}
+
+		// The parameter types of the expanded form: the element type of the params array for each
+		// argument from its place on.
+		private static TypeInfo[] Expand(TypeInfo[] types, int count)
+		{
+			TypeInfo[] expanded = new TypeInfo[count];
+			System.Array.Copy(types, expanded, types.Length - 1);
+			for (int i = types.Length - 1; i < count; i++)
+			{
+				expanded[i] = types[types.Length - 1].GetElementType();
+			}
+			return expanded;
+		}
+
+		// The arguments with those from the params array's place on gathered into a new array.
+		private NodeList Pack(OptionSet options, NodeList arguments, TypeInfo[] types, int count)
+		{
+			int last = types.Length - 1;
+			Blocks.CompiledBlock elements = new Blocks.CompiledBlock(count - last, location);
+			NodeList packed = new NodeList(types.Length);
+			for (int i = 0; i < count; i++)
+			{
+				if (i < last)
+				{
+					packed.Add(arguments[i]);
+				}
+				else
+				{
+					elements.Add(arguments[i].Expr);
+				}
+			}
+			packed.Add(new ListItem(new Calls.CallNode(new Rewriting.PassthroughNode(types[last].GetElementType(), location), elements, location).Resolve(options)));
+			return packed;
 		}
 
 		// The parameters of an imported member called with count arguments when every parameter
