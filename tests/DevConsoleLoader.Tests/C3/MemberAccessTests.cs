@@ -3,8 +3,8 @@
 // whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
 // unknown member reported with its code; a property assigned an assignment's value and compound-
 // assigned; ref and out arguments; a generic method given its type arguments; the most specific
-// overload; a params method given an array; omitted optional parameters; and the conditional and
-// null-coalescing nodes the parser builds.
+// overload; a params method given an array or its elements; omitted optional parameters; and the
+// conditional and null-coalescing nodes the parser builds.
 using System;
 using Ast;
 using Compilation;
@@ -143,12 +143,17 @@ namespace DevConsoleLoader.Tests.C3
         }
 
         [Fact]
-        public void ParamsMethodTakesAnArray()
+        public void ParamsMethodTakesAnArrayOrItsElements()
         {
-            // string.Concat(values) with a string[] for Concat(params string[])
-            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(string)), At), "Concat", At), Arguments(new Argument(Import(typeof(string[]))))).Resolve(new OptionSet(module));
-            Assert.Empty(listener.Codes);
+            // string.Concat(values) with a string[] for Concat(params string[]), then
+            // string.Concat(o, o, o, o, o), whose five values make the array of Concat(params object[])
+            Expression2 concat = new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(string)), At), "Concat", At);
+            Expression2 call = new Bindings.BindingNode(concat, Arguments(new Argument(Import(typeof(string[]))))).Resolve(new OptionSet(module));
             Assert.Equal("ab", Compile<string[], string>(call)(new[] { "a", "b" }));
+            TypeInfo objectType = module.GetStage().Object;
+            Expression2 expanded = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(string)), At), "Concat", At), Arguments(new Argument(objectType), new Argument(objectType), new Argument(objectType), new Argument(objectType), new Argument(objectType))).Resolve(new OptionSet(module));
+            Assert.Empty(listener.Codes);
+            Assert.Equal("77777", Compile<object, string>(expanded)(7));
         }
 
         [Fact]
