@@ -211,7 +211,10 @@ namespace App.ResourceArchive
         [SpecialName]
         public IndexEntry[] GetEntryArray()
         {
-            Load();
+            if (!isNew)
+            {
+                Load();
+            }
             // Covers a stored index whose entry count was 0, and a new index that never received
             // an entry.
             if (entries == null)
