@@ -101,7 +101,7 @@ namespace App.Tree
 		[global::System.Runtime.CompilerServices.SpecialName]
 		public void Select(bool selected)
 		{
-			flags |= (LayoutNode.NodeFlags)16;
+			flags = (LayoutNode.NodeFlags)(selected ? ((int)flags | 16) : ((int)flags & -17));
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
