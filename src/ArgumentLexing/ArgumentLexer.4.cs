@@ -62,7 +62,7 @@ namespace ArgumentLexing
                         if (next == 'U' || next == 'u')
                         {
                             int surrogate;
-                            ch = ReadHexEscape(ch, out surrogate);
+                            ch = ReadHexEscape(next, out surrogate);
                             // If the decode yields a surrogate, the decoded char is stored only
                             // when IsIdentifierChar accepts it. The surrogate then takes its place
                             // in ch and goes through the shared append below.
@@ -379,7 +379,7 @@ namespace ArgumentLexing
                     if (next == 'U' || next == 'u')
                     {
                         int surrogate;
-                        ch = ReadHexEscape(ch, out surrogate);
+                        ch = ReadHexEscape(next, out surrogate);
                         if (surrogate != 0)
                         {
                             if (IsIdentifierChar((char)ch))
