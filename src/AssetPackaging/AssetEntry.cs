@@ -146,6 +146,10 @@ namespace AssetPackaging
 				return false;
 			}
 			int index = spans.BinarySearch(new EntryKey(location, location));
+			if (index >= 0)
+			{
+				return true;
+			}
 			// When no span starts exactly at the location, this gives the insertion point, so the
 			// span before it is the closest one starting earlier.
 			index = ~index;
