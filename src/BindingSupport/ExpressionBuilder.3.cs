@@ -59,10 +59,10 @@ namespace BindingSupport
 
             Trees2.Expression2 reference;
             // Sequence literals supply their items directly, and reference-kind expressions skip
-            // the temporary binding, so reference stays null in both of those cases.
+            // the temporary binding, so reference is the expression itself in both of those cases.
             if (sequence != null || TypeKindChecks.IsReferenceKind(expression))
             {
-                reference = null;
+                reference = (Trees2.Expression2)expression;
             }
             else
             {
