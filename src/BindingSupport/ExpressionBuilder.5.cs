@@ -121,7 +121,7 @@ namespace BindingSupport
                         case Code.ULong: return new ConvertInstruction(source, target, Kind.I4_U8);
                         case Code.Char: return new ConvertInstruction(source, target, Kind.I4_CH);
                         case Code.UIntPtr:
-                            return new ConvertNode(new ConvertInstruction(source, ((OptionSet)options).GetSelection().ULong, Kind.I2_U8), target, target, true);
+                            return new ConvertNode(new ConvertInstruction(source, ((OptionSet)options).GetSelection().ULong, Kind.I4_U8), target, target, true);
                         default: return null;
                     }
                 }
