@@ -272,7 +272,7 @@ namespace CallEmission
 			{
 				return false;
 			}
-			if (declaringType.IsSealed())
+			if (declaringType.IsSealed() && Expression2.IsNeverNull(target))
 			{
 				return false;
 			}

@@ -1,10 +1,11 @@
 // Member access (ConditionalNode) on imported framework types: a static field, a static property
 // and a constant read through a type name, a namespace-qualified static call, an instance method call
-// whose result's property is read, each resolved, emitted into a DynamicMethod and run; an
-// unknown member reported with its code; a property assigned an assignment's value and compound-
-// assigned; ref and out arguments; a generic method given its type arguments; the most specific
-// overload; a params method given an array or its elements; omitted optional parameters; and the
-// conditional and null-coalescing nodes the parser builds.
+// whose result's property is read and a sealed class's method (a null receiver throws), each
+// resolved, emitted into a DynamicMethod and run; an unknown member reported with its code; a
+// property assigned an assignment's value and compound-assigned; ref and out arguments; a generic
+// method given its type arguments; the most specific overload; a params method given an array or its
+// elements; omitted optional parameters; and the conditional and null-coalescing nodes the parser
+// builds.
 using System;
 using Ast;
 using Compilation;
@@ -18,6 +19,11 @@ using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.C3
 {
+    public sealed class SealedProbe
+    {
+        public int Answer() { return 42; }
+    }
+
     public class MemberAccessTests
     {
         static readonly SourceLocation At = SourceLocation.Null;
@@ -85,6 +91,10 @@ namespace DevConsoleLoader.Tests.C3
             System.Text.StringBuilder text = new System.Text.StringBuilder("a");
             Assert.Equal(3, Compile<System.Text.StringBuilder, int>(length)(text));
             Assert.Equal("a42", text.ToString());
+            // A method of a sealed class is still called with the receiver checked for null.
+            Expression2 answer = new Bindings.BindingNode(new ConditionalNode(new Argument(Import(typeof(SealedProbe))), "Answer", At), null).Resolve(new OptionSet(module));
+            Assert.Equal(42, Compile<SealedProbe, int>(answer)(new SealedProbe()));
+            Assert.Throws<NullReferenceException>(() => Compile<SealedProbe, int>(answer)(null));
         }
 
         [Fact]
