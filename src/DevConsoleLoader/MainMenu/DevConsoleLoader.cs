@@ -60,8 +60,12 @@ namespace DevConsoleLoader.MainMenu
 
             foreach (PropertyInfo property in properties)
             {
-                // Every getter really runs, so a getter that throws makes the whole Dump call
-                // throw.
+                if (property.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+                // Every non-indexer getter really runs, so a getter that throws makes the whole
+                // Dump call throw.
                 var value = property.GetValue(a, new object[] { });
                 string o = value != null ? value.ToString() : "";
                 dict.Add(property.Name, o);

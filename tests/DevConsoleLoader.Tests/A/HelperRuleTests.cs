@@ -1,7 +1,7 @@
 /*
- * The rules that the menu's jobs rest on: ObjectExtensions.Dump's "name: value" lines and its null
- * case, ReflectionHelper reaching a private property declared on a base class and its error for an
- * unknown name, and DGameObject copying children depth-first in sibling order.
+ * The rules that the menu's jobs rest on: ObjectExtensions.Dump's "name: value" lines, its null
+ * case and indexers left out, ReflectionHelper reaching a private property declared on a base class
+ * and its error for an unknown name, and DGameObject copying children depth-first in sibling order.
  */
 using System;
 using DevConsoleLoader.MainMenu;
@@ -20,6 +20,12 @@ namespace DevConsoleLoader.Tests.A
             public int Size { get; } = 3;
         }
 
+        private class Indexed
+        {
+            public string Name { get; } = "list";
+            public int this[int i] => i;
+        }
+
         private class Base
         {
             private int Secret { get; set; } = 5;
@@ -35,6 +41,8 @@ namespace DevConsoleLoader.Tests.A
             Assert.Equal("    Name: box\n    Missing: \n    Size: 3\n", new Sample().Dump(2));
             Assert.Equal("Name: box\nMissing: \nSize: 3\n", new Sample().Dump());
             Assert.Equal("(null)", ((object)null).Dump(3));
+            // An indexer takes arguments, so it is no value of its own and is left out.
+            Assert.Equal("Name: list\n", new Indexed().Dump());
         }
 
         [Fact]
