@@ -34,15 +34,18 @@ public class DGameObject
             }
         }
         Component[] componentCount = go.GetComponents<Component>();
-        DComponent[] comps = new DComponent[componentCount.Length];
+        List<DComponent> comps = new List<DComponent>(componentCount.Length);
         for (int j = 0; j < componentCount.Length; j++)
         {
-            comps[j] = DComponent.FromObject(componentCount[j]);
+            if (componentCount[j] != null)
+            {
+                comps.Add(DComponent.FromObject(componentCount[j]));
+            }
         }
         return new DGameObject
         {
             Children = list.ToArray(),
-            Components = comps,
+            Components = comps.ToArray(),
             Name = ((UnityEngine.Object)go).name,
             Transform = DTransform.Copy(go.transform)
         };
