@@ -175,9 +175,9 @@ namespace ExpressionRewriting
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool IsConstant()
 		{
-			// Short-circuits: once the left operand reports constant, the right operand's
+			// Short-circuits: once the left operand reports non-constant, the right operand's
 			// IsConstant is never called.
-			return this.leftOperand.IsConstant() || this.rightOperand.IsConstant();
+			return this.leftOperand.IsConstant() && this.rightOperand.IsConstant();
 		}
 	}
 }

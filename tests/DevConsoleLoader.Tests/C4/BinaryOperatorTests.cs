@@ -1,8 +1,8 @@
 // Binary operators resolved through their resolve step, which binds them through BindBinary:
 // operands promoted (a constant operand becoming a constant of the promoted type), equality and
-// logical or typed bool, each emitted into a DynamicMethod and run; a reference compared with null
-// and enum values compared; a shift of a long by an int count; and an operator on operand types
-// no operator takes, reported.
+// logical or typed bool (constant only when both operands are), each emitted into a DynamicMethod
+// and run; a reference compared with null and enum values compared; a shift of a long by an int
+// count; and an operator on operand types no operator takes, reported.
 using System;
 using Context;
 using Data.Options;
@@ -60,6 +60,8 @@ namespace DevConsoleLoader.Tests.C4
             Assert.True(run(11));
             Assert.False(run(5));
             Assert.Empty(listener.Codes);
+            // true || x, as the parser builds it, is not constant: one operand is a variable.
+            Assert.False(new BinaryExpression(Op.LogicalOr, new Nodes.BoolLiteralNode(options.GetSelection(), true, SourceLocation.Null), new Argument(options.GetSelection().Boolean)).IsConstant());
         }
 
         // x != null for a class: the operands are compared as references; the values of an enum
