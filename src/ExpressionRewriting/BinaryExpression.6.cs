@@ -179,7 +179,7 @@ namespace ExpressionRewriting
                     if (bitwise)
                         return NodeFactory.CreateError(options, this);
                     if (rightOperand.HasValue())
-                        return CreateNullResult(options, leftOperand.Type);
+                        return leftOperand == null ? null : CreateNullResult(options, leftOperand.Type);
 
                     converted = leftOperand;
                     rightWrapper = new ExpressionWrapper(rightOperand, true);
@@ -223,7 +223,7 @@ namespace ExpressionRewriting
                 if (bitwise)
                     return NodeFactory.CreateError(options, this);
                 if (leftOperand.HasValue())
-                    return CreateNullResult(options, rightOperand.Type);
+                    return rightOperand == null ? null : CreateNullResult(options, rightOperand.Type);
 
                 converted = rightOperand;
                 leftWrapper = new ExpressionWrapper(leftOperand, true);
