@@ -156,11 +156,11 @@ namespace HeaderParsing
                     this.group.Slots[index]
                      .ToString3()
                 );
-                if (this.names[index] != null) {
+                if (this.names != null && this.names[index] != null) {
                     builder.Append(StringTable.Get(514));
                     builder.Append(this.names[index]);
                 }
-                if (index != 0) {
+                if (index != this.group.GetCount() - 1) {
                     builder.Append(StringTable.Get(40330));
                 }
             }
