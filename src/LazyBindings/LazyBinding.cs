@@ -73,7 +73,10 @@ namespace LazyBindings
                     return null;
                 // SNd0JRjn3N must accept the context, otherwise the caller gets null.
                 if (!this.node.SNd0JRjn3N(context))
+                {
+                    this.node = null;
                     return null;
+                }
                 return this.node;
         }
 
