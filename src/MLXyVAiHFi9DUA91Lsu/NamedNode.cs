@@ -52,7 +52,7 @@ namespace MLXyVAiHFi9DUA91Lsu
             NamedNode other;
             if (!((other = obj as NamedNode) == null) &&
                 other.Name == this.Name)
-                return this.scope == null || this.scope.Equals((object)other.scope);
+                return this.scope == null ? other.scope == null : this.scope.Equals((object)other.scope);
             return false;
         }
 
