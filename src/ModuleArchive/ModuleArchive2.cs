@@ -596,12 +596,14 @@ namespace ModuleArchive
 				if (this.catalogs == null)
 				{
 					this.catalogs = new Dictionary<int, SymbolCatalog>();
+					long position = this.reader.BaseStream.Position;
 					this.reader.BaseStream.Position = (long)this.header.Origin;
 					for (int i = 0; i < this.header.Threshold; i++)
 					{
 						SymbolCatalog catalog = new SymbolCatalog(this.reader);
 						this.catalogs.Add(catalog.Version, catalog);
 					}
+					this.reader.BaseStream.Position = position;
 					result = this.catalogs[id];
 				}
 				else
