@@ -141,6 +141,10 @@ namespace Nodes.Sequence
 
                     names.Add (item.Name ());
                 }
+                else if (names != null)
+                {
+                    names.Add (null);
+                }
 
                 item.SetSource (resolved);
 
