@@ -2,7 +2,7 @@
  * Compiles an assignment that unpacks a tuple-typed source into several targets, given either as
  * existing expressions or as newly declared variable bindings. BuildInstructions resolves the
  * source, checks that the value from Flags() matches the target count, and turns each target into
- * an IndexNode that pairs it with the matching element. For a non-literal, non-reference source,
+ * an IndexNode that pairs it with the matching element. For a non-literal source,
  * it first stores the value in a temporary and reads elements from it. ApplyBlocks and WriteTo
  * then walk the same source and target lists in order, and null bindings are skipped throughout.
  */
@@ -118,9 +118,9 @@ namespace Pipeline2
           return null;
         }
         SequenceNode literal = resolved as SequenceNode;
-        // Tuple literals supply their items directly. Other sources that are not reference kinds
-        // are stored once in a temporary, so the source is evaluated only once.
-        if (literal == null && !TypeKindChecks.IsReferenceKind(resolved))
+        // Tuple literals supply their items directly. Other sources are stored once in a
+        // temporary, so the source is evaluated only once.
+        if (literal == null)
         {
           BindingNode temporary = BindingNode.CreateTemporary(source.Type, a.Reference, location, false);
           source = new ConnectionReleaseHandler(temporary.CreateReference(a, location), source, location);
