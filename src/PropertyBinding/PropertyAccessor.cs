@@ -188,7 +188,7 @@ namespace PropertyBinding
 
         public override System.Linq.Expressions.Expression BuildPropertyAccess(BitFlags flags, Expression2 value)
         {
-            return System.Linq.Expressions.Expression.Property(Target.BuildMemberAccess(flags), (System.Reflection.MethodInfo)GetSetter().GetMethodInfo());
+            return System.Linq.Expressions.Expression.Property(Target == null ? null : Target.BuildMemberAccess(flags), (System.Reflection.MethodInfo)GetSetter().GetMethodInfo());
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace PropertyBinding
         /// </summary>
         public override System.Linq.Expressions.Expression BuildMemberAccess(BitFlags flags)
         {
-            return System.Linq.Expressions.Expression.Property(Target.BuildMemberAccess(flags), (System.Reflection.MethodInfo)GetGetter().GetMethodInfo());
+            return System.Linq.Expressions.Expression.Property(Target == null ? null : Target.BuildMemberAccess(flags), (System.Reflection.MethodInfo)GetGetter().GetMethodInfo());
         }
 
         private void ReportUnsupportedProperty(OptionSet options)
@@ -454,6 +454,10 @@ namespace PropertyBinding
                     return false;
                 }
                 backingField = (IdentifierNode)declared.GetBackingField();
+                if (backingField == null)
+                {
+                    return false;
+                }
             }
             var resolved = backingField.GetResolved();
             if (resolved == null)
