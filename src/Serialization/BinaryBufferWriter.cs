@@ -331,7 +331,7 @@ namespace Serialization
 		{
 			// Below 128, the length fits in one byte with the top bit clear. Below 16384, it takes
 			// two bytes, high part first with the top bit set: 300 gives 128 | 1 = 0x81, then 300
-			// & 0xFF = 0x2C. Larger lengths are written as a plain little-endian Int32.
+			// & 0xFF = 0x2C. Larger lengths take four bytes, high part first with the top two bits set.
 			if (length < 128)
 			{
 				this.WriteByte((byte)length);
@@ -343,7 +343,10 @@ namespace Serialization
 				this.WriteByte((byte)length);
 				return;
 			}
-			this.WriteInt32(length);
+			this.WriteByte((byte)(192 | length >> 24));
+			this.WriteByte((byte)(length >> 16));
+			this.WriteByte((byte)(length >> 8));
+			this.WriteByte((byte)length);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
