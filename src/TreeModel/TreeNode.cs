@@ -444,7 +444,7 @@ namespace TreeModel
                         }
                     }
                 }
-                else if (links != null)
+                if (!found && links != null)
                 {
                     foreach (TypeInfo link in links)
                     {
@@ -516,7 +516,7 @@ namespace TreeModel
                             }
                         }
                     }
-                    else if (links != null)
+                    if (!found && links != null)
                     {
                         foreach (TypeInfo link in links)
                         {
@@ -700,6 +700,7 @@ namespace TreeModel
             // Shallow copy first; CopyChildrenInto then replaces the shared collections with
             // resolved ones.
             TreeNode copy = (TreeNode)MemberwiseClone();
+            copy.cachedClone = null;
             CopyChildrenInto(signature, copy);
             return copy;
         }
@@ -742,6 +743,7 @@ namespace TreeModel
             {
                 Bindings.AddRoot(GetElementType());
                 separate = true;
+                metadata = new BindingContext();
             }
 
             if (ChildArray() != null)
@@ -749,7 +751,6 @@ namespace TreeModel
                 BindingContext target = Bindings;
                 if (separate)
                 {
-                    metadata = new BindingContext();
                     target = metadata;
                 }
                 TypeInfo[] children = ChildArray();
@@ -776,7 +777,6 @@ namespace TreeModel
                     BindingContext target = Bindings;
                     if (separate)
                     {
-                        metadata = new BindingContext();
                         target = metadata;
                     }
                     foreach (TypeInfo item in nested)
