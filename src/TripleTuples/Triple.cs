@@ -77,7 +77,9 @@ namespace TripleTuples
         {
             // XOR of the three component hashes, so order does not matter and values can cancel.
             // For ints, Triple(1, 2, 3) gives 1 ^ 2 = 3, then 3 ^ 3 = 0.
-            return get_First().GetHashCode() ^ get_Second().GetHashCode() ^ get_Third().GetHashCode();
+            return EqualityComparer<TFirst>.Default.GetHashCode(get_First()) ^
+                   EqualityComparer<TSecond>.Default.GetHashCode(get_Second()) ^
+                   EqualityComparer<TThird>.Default.GetHashCode(get_Third());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
