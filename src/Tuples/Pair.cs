@@ -55,7 +55,8 @@ namespace Tuples
             // Combines the component hashes with XOR, so swapped values collide and equal values
             // cancel. For ints, Pair(1, 2) and Pair(2, 1) both hash to 3, and Pair(5, 5) hashes to
             // 0.
-            return get_First().GetHashCode() ^ get_Second().GetHashCode();
+            return EqualityComparer<TFirst>.Default.GetHashCode(get_First()) ^
+                   EqualityComparer<TSecond>.Default.GetHashCode(get_Second());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
