@@ -785,7 +785,7 @@ namespace TypeDump
 			{
 				if (t.Namespace == this.type.Namespace)
 				{
-					return t.Name;
+					return this.GetTypeName(t);
 				}
 				return text;
 			}
@@ -963,11 +963,6 @@ namespace TypeDump
 				builder.Append(t.Name);
 				return;
 			}
-			if (t.DeclaringType != null)
-			{
-				this.AppendFullName(builder, t.DeclaringType, true);
-				builder.Append(Messages.StringTable.Get(25006));
-			}
 			if (!recursed)
 			{
 				string text = t.Namespace;
@@ -976,6 +971,11 @@ namespace TypeDump
 					builder.Append(text);
 					builder.Append(Messages.StringTable.Get(25006));
 				}
+			}
+			if (t.DeclaringType != null)
+			{
+				this.AppendFullName(builder, t.DeclaringType, true);
+				builder.Append(Messages.StringTable.Get(25006));
 			}
 			this.AppendTypeName(builder, t);
 		}
