@@ -15,8 +15,12 @@ namespace vNO8Jo2YNNyar3HBfQI
             {
                 return a == b;
             }
+            if (((Array)a).Length != ((Array)b).Length)
+            {
+                return false;
+            }
             EqualityComparer<T> @default = EqualityComparer<T>.Default;
-            // The bound comes from a alone, so b must be a T[] at least as long.
+            // The bound comes from a alone, so b must be a T[] of the same length.
             for (int i = 0; i < ((Array)a).Length; i++)
             {
                 if (!@default.Equals(((T[])a)[i], ((T[])b)[i]))
