@@ -47,6 +47,10 @@ namespace DevConsoleLoader.MainMenu
             {
                 foreach (Component component in selected.GetComponents<Component>())
                 {
+                    if (component == null)
+                    {
+                        continue;
+                    }
                     GUILayout.Label(component.GetType().Name);
                     GUILayout.Label(component.Dump(1));
                 }
