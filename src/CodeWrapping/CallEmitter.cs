@@ -263,7 +263,7 @@ namespace CodeWrapping
                 // Resolved is overwritten with the ResolveMember result even when that is null. A
                 // non-null result is returned in place of this node; otherwise the type is marked
                 // unresolved and an error is reported.
-                if (!TypeHelpers.IsSealedKind(this.ResultType))
+                if (!TypeHelpers.IsGenericKind(this.ResultType))
                 {
                     this.Resolved = this.ResolveMember(options);
                     if (this.Resolved != null)

@@ -328,9 +328,9 @@ namespace StructuralComparers
 					// ftl4aUBG524.
 					return ArgumentMatches(b, a);
 				}
-				// An IsSealedKind side defers to CollectionsEqual; otherwise both sides must be
+				// An IsGenericKind side defers to CollectionsEqual; otherwise both sides must be
 				// ArrayTypeProxy instances of equal rank.
-				if (TypeHelpers.IsSealedKind(a) || TypeHelpers.IsSealedKind(b))
+				if (TypeHelpers.IsGenericKind(a) || TypeHelpers.IsGenericKind(b))
 				{
 					return CollectionsEqual(a, b);
 				}

@@ -147,7 +147,7 @@ namespace TypeAnalysis
         }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsSealedKind(object node)
+        public static bool IsGenericKind(object node)
         {
             return ((ArrayNode)node).op70gVYNOR();
         }

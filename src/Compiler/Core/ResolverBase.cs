@@ -189,10 +189,10 @@ namespace Compiler.Core {
                 if (c != null) {
                     ListItem e = cqYQno7o0E[0];
 
-                    // For a sealed, open generic target, type arguments are inferred from the
+                    // For a generic, open target, type arguments are inferred from the
                     // first item. The target is rebuilt from its original definition only when
                     // inference succeeds.
-                    if (TypeHelpers.IsSealedKind(c) && ConstructedType.IsOpenType(c)) {
+                    if (TypeHelpers.IsGenericKind(c) && ConstructedType.IsOpenType(c)) {
                         FieldCursor i = new FieldCursor(c.GetTypeArguments());
                         i.TD8444EfWhO(a, e.Ni55uFF5BU, c);
                         if (i.MDV4YUNO9RH(a))
