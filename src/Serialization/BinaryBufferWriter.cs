@@ -258,7 +258,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteField(PropertyDefinition member, ValueNode value)
+		public void WriteProperty(PropertyDefinition member, ValueNode value)
 		{
 			// The leading 16-bit 1 is a count of named entries, in the same slot where
 			// WriteMembers writes its count. The value node then appends its own bytes to this
@@ -271,7 +271,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteProperty(qthUJsKbGN9FWN4iZfm.CallbackHandle handle, ValueNode value)
+		public void WriteField(qthUJsKbGN9FWN4iZfm.CallbackHandle handle, ValueNode value)
 		{
 			this.WriteUInt16(1);
 			this.WriteByte(83);
