@@ -172,7 +172,7 @@ namespace Descriptors2
             return TypeFromHandle();
         }
 
-        public virtual Type ElementType()
+        public virtual Type ToSystemType()
         {
             return TypeFromHandle();
         }

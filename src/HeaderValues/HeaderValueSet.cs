@@ -43,7 +43,7 @@ namespace HeaderValues
             this.Members = this.baseType.GetMembers();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override System.Type ElementType() {
+        public override System.Type ToSystemType() {
             return this.baseType.GetRuntimeType();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -343,8 +343,8 @@ public class MethodEmitter {
     // Creates the builder with the final name and attributes, then fills in the return and
     // parameter types.
     DefineMethodBuilder(container);
-    // The return type is the element type of the owner's member type.
-    methodBuilder.SetReturnType(this.Owner.GetMemberType().ElementType());
+    // The return type is the owner's member type, as the System.Type that stands for it.
+    methodBuilder.SetReturnType(this.Owner.GetMemberType().ToSystemType());
     methodBuilder.SetParameters(signature.GetSystemTypes());
     return methodBuilder;
   }
