@@ -639,8 +639,8 @@ namespace ILWeaving
 			Metadata2.AttributeBuilderSource taskGetter = Task.Get;
 			if (GetGenericParameters().Count > 0)
 			{
-				// The task getter is rebound onto the type that owns the builder field, which in
-				// the generic case is the constructed state machine.
+				// The task getter is rebound onto the builder field's type (GetOwner gives a
+				// field's value type), which in the generic case is the constructed builder.
 				taskGetter = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(builderField.GetOwner(), taskGetter);
 			}
 			PropertyAccessor accessor = new PropertyAccessor(Task, GetLocation())
