@@ -26,27 +26,27 @@ public class DGameObject
         for (int i = 0; i < go.transform.childCount; i++)
         {
             Transform child = go.transform.GetChild(i);
-            if ((UnityEngine.Object)go.transform != (UnityEngine.Object)child)
+            if (go.transform != child)
             {
                 // Recursion gives each child its own full subtree inside Children, in GetChild
                 // order.
-                list.Add(Copy(((Component)go.transform.GetChild(i)).gameObject));
+                list.Add(Copy(go.transform.GetChild(i).gameObject));
             }
         }
-        Component[] componentCount = go.GetComponents<Component>();
-        List<DComponent> comps = new List<DComponent>(componentCount.Length);
-        for (int j = 0; j < componentCount.Length; j++)
+        Component[] components = go.GetComponents<Component>();
+        List<DComponent> comps = new List<DComponent>(components.Length);
+        for (int j = 0; j < components.Length; j++)
         {
-            if (componentCount[j] != null)
+            if (components[j] != null)
             {
-                comps.Add(DComponent.FromObject(componentCount[j]));
+                comps.Add(DComponent.FromObject(components[j]));
             }
         }
         return new DGameObject
         {
             Children = list.ToArray(),
             Components = comps.ToArray(),
-            Name = ((UnityEngine.Object)go).name,
+            Name = go.name,
             Transform = DTransform.Copy(go.transform)
         };
     }
