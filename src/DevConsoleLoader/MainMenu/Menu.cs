@@ -33,7 +33,7 @@ namespace DevConsoleLoader.MainMenu
         /// Flipped by backslash in Update; OnGUI draws the menu only while this is true, so the
         /// menu starts hidden.
         /// </summary>
-        private bool collapsed;
+        private bool menuVisible;
         /// <summary>
         /// Drawn with window id 2's sibling id 1; DrawWindow gives this window only a drag handle.
         /// </summary>
@@ -140,14 +140,14 @@ namespace DevConsoleLoader.MainMenu
             // the menu once.
             if (Input.GetKeyDown(KeyCode.Backslash))
             {
-                collapsed = !collapsed;
+                menuVisible = !menuVisible;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnGUI()
         {
-            if (!collapsed)
+            if (!menuVisible)
             {
                 return;
             }
