@@ -37,7 +37,7 @@ namespace Bindings
         /// </summary>
         protected virtual Expressions2.ExpressionNode hUAaqC2RF6k(OptionSet options)
         {
-            return kKBQqJKq39.RewriteNode(options, ref cqYQno7o0E, null, kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.None);
+            return kKBQqJKq39.RewriteNode(options, ref cqYQno7o0E, null, kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.None);
         }
 
         /// <summary>

@@ -179,7 +179,7 @@ namespace CodeEmission2
             // Passing this as the visitor routes resolution failures to ArgumentMismatch or
             // NoArgumentMatch below. A null result means a failure was already reported, so
             // PrepareCall stops without reporting again.
-            this.slot = this.slot.RewriteNode(options, ref arguments, this, kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.Covariant);
+            this.slot = this.slot.RewriteNode(options, ref arguments, this, kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.Covariant);
             if (this.slot == null)
             {
                 return null;
@@ -387,7 +387,7 @@ namespace CodeEmission2
             Compilation.NodeList arguments = BuildArgumentList(options, invokeMethod.GetParameterList(),
                 invokeMethod.GetParameterList().GetTypes(), ((Trees2.Expression2)group).GetLocation());
             group = ((Expressions2.ExpressionNode)group).RewriteNode((Data.Options.OptionSet)options, ref arguments, null,
-                kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.Covariant | kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.ProbingOnly);
+                kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.Covariant | kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.ProbingOnly);
             if (group == null)
             {
                 return false;

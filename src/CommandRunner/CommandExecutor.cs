@@ -40,7 +40,7 @@ namespace CommandRunner
             AssemblyName name = new AssemblyName(Path.GetFileNameWithoutExtension(output));
             AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.RunAndSave, Path.GetDirectoryName(output));
             ModuleBuilder moduleBuilder = assembly.DefineDynamicModule(name.Name, fileName);
-            Metadata3.EmitContext module = new Metadata3.EmitContext(moduleBuilder, new NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b(assembly), report, settings);
+            Metadata3.EmitContext module = new Metadata3.EmitContext(moduleBuilder, new NtnMs8JYFVbcWofXY8V.AssemblyHandle(assembly), report, settings);
 
             // The core library first: it fills the module's core types.
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, settings.References);

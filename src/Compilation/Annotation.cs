@@ -150,12 +150,12 @@ namespace Compilation
 		}
 
 		// The lookup flags of an annotation as the binder factory's flags argument.
-		public sealed class chKBqOMQS9cVtlHCrcY : Expression2
+		public sealed class BinderFlagsArgument : Expression2
 		{
 			private readonly LookupFlags flags;
 			private readonly Annotation owner;
 
-			public chKBqOMQS9cVtlHCrcY(LookupFlags flags, Annotation owner) : base(owner.GetLocation())
+			public BinderFlagsArgument(LookupFlags flags, Annotation owner) : base(owner.GetLocation())
 			{
 				this.flags = flags;
 				this.owner = owner;

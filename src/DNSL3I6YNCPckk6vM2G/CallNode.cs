@@ -289,12 +289,12 @@ namespace DNSL3I6YNCPckk6vM2G
             context = O1ijN5Tl4jIwuC7wf63.BindingContext.kLI4lodA1D3;
         }
 
-        NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b EMWBtC2Ae10MjWSPnUc.FieldSource.Assembly()
+        NtnMs8JYFVbcWofXY8V.AssemblyHandle EMWBtC2Ae10MjWSPnUc.FieldSource.Assembly()
         {
             return null;
         }
 
-        bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly)
+        bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly)
         {
             return false;
         }

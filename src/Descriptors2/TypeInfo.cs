@@ -583,12 +583,12 @@ namespace Descriptors2
             return source != null && source.sfSaoLNIOUS();
         }
 
-        public NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b Assembly()
+        public NtnMs8JYFVbcWofXY8V.AssemblyHandle Assembly()
         {
             return source == null ? null : source.Assembly();
         }
 
-        public bool IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly)
+        public bool IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly)
         {
             return source != null && source.IJGaoQrjje9(assembly);
         }
@@ -1191,7 +1191,7 @@ namespace Descriptors2
         /// <summary>
         /// The assembly the type comes from.
         /// </summary>
-        public NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b GetScope()
+        public NtnMs8JYFVbcWofXY8V.AssemblyHandle GetScope()
         {
             return Assembly();
         }

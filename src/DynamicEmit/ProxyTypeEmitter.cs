@@ -46,7 +46,7 @@ namespace DynamicEmit
 
             // Static is always set, and the remaining attribute bits are derived from this
             // member's modifier flags.
-            FieldAttributes attributes = FieldAttributes.Static | WpB2fJTPcmQwfduM5CX.aWylIHTwiQGCcSdVeNH.GNR4VoOQlt9(gFT8yvuNrQ());
+            FieldAttributes attributes = FieldAttributes.Static | WpB2fJTPcmQwfduM5CX.FieldAccessMapper.GNR4VoOQlt9(gFT8yvuNrQ());
             // Decimal cannot be stored as a metadata literal, so a decimal becomes a static
             // read-only field set while the type initialises, and every other type becomes a
             // literal constant.

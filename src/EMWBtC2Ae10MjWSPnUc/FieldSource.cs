@@ -34,9 +34,9 @@ namespace EMWBtC2Ae10MjWSPnUc
         bool IsAssignableFrom(IDescriptor descriptor);
         /// <summary>Loads the members of target into context.</summary>
         void Bind(TypeInfo target, bool strict, ref O1ijN5Tl4jIwuC7wf63.BindingContext context);
-        NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b Assembly();
+        NtnMs8JYFVbcWofXY8V.AssemblyHandle Assembly();
         /// <summary>Whether the given assembly sees the definition's internals.</summary>
-        bool IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly);
+        bool IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly);
         /// <summary>True for a definition compiled from source, false for an imported one.</summary>
         bool xKaa6NSYxL8();
         /// <summary>The module or assembly reader the definition comes from.</summary>

@@ -140,7 +140,7 @@ namespace EmitSupport
                 }
             }
             Metadata2.AttributeBuilderSource constructor = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(AttributeType, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(TypeInfo.EmptyTypes)), Bindings.BindingMode.DeclaredOnly) as Metadata2.AttributeBuilderSource;
-            LAGbpMl7ehLMrm3ihES.BetL6VJug1bForuRZPv target = owner as LAGbpMl7ehLMrm3ihES.BetL6VJug1bForuRZPv;
+            LAGbpMl7ehLMrm3ihES.CustomAttributeTarget target = owner as LAGbpMl7ehLMrm3ihES.CustomAttributeTarget;
             if (constructor == null || target == null)
             {
                 return;

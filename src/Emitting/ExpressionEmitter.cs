@@ -60,7 +60,7 @@ namespace Emitting
 
 			// Flags become 1 only when every bit of option 1 is set, otherwise 0.
 			LookupFlags flags = (LookupFlags)(options.HasAll((OptionSet.OptionFlags)1) ? 1 : 0);
-			list.Add(new ListItem(new Annotation.chKBqOMQS9cVtlHCrcY(flags, this)));
+			list.Add(new ListItem(new Annotation.BinderFlagsArgument(flags, this)));
 			list.Add(new ListItem(new ConditionalNode(new ConditionalNode(target, StringTable.XXj41KveaYT(80618), fVQyfuNfgR), accessorName, fVQyfuNfgR)));
 			list.Add(new ListItem(new ArgumentWrapper(options.GetDocumentRange(), fVQyfuNfgR)));
 			// Members are converted with the same options before rewriting.

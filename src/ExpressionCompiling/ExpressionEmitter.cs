@@ -152,7 +152,7 @@ namespace ExpressionCompiling
                     var arguments = new NodeList(2);
                     arguments.Add(new ListItem(Left));
                     arguments.Add(new ListItem(Right));
-                    var lookup = new CollectionNode(candidates, (CollectionNode.ePeMW9i0K3nAgA4cRgk)0, Location);
+                    var lookup = new CollectionNode(candidates, (CollectionNode.ResolutionFlags)0, Location);
                     Conversion = lookup.Resolve(options, ref arguments) as AttributeBuilderSource;
                 }
             }

@@ -213,7 +213,7 @@ namespace ExpressionRewriting
 			Compilation.NodeList arguments = new Compilation.NodeList(2);
 			arguments.Add(new Ast.ListItem(left));
 			arguments.Add(new Ast.ListItem(right));
-			kQ6lLEiph6qBvDDEKMl.CollectionNode lookup = new kQ6lLEiph6qBvDDEKMl.CollectionNode(candidates, (kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk)0, location);
+			kQ6lLEiph6qBvDDEKMl.CollectionNode lookup = new kQ6lLEiph6qBvDDEKMl.CollectionNode(candidates, (kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags)0, location);
 			Metadata2.AttributeBuilderSource method = lookup.Resolve(options, ref arguments) as Metadata2.AttributeBuilderSource;
 			if (method == null)
 				return null;

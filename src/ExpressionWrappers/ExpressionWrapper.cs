@@ -23,7 +23,7 @@ namespace ExpressionWrappers
 		{
 			// Nodes that provide their own expression skip wrapping; everything else gets a
 			// wrapper with useDefaultValue false, whereas WrapOrCreate passes true.
-			kw4dyW7kB8Uw0Xx5A0u.L8EuFk7opj7yGm98Xrq provider = expr as kw4dyW7kB8Uw0Xx5A0u.L8EuFk7opj7yGm98Xrq;
+			kw4dyW7kB8Uw0Xx5A0u.IWrappedExpressionProvider provider = expr as kw4dyW7kB8Uw0Xx5A0u.IWrappedExpressionProvider;
 			if (provider != null)
 			{
 				return provider.QwSyOUIWLs();
@@ -34,7 +34,7 @@ namespace ExpressionWrappers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Trees2.Expression2 WrapOrCreate(object a)
 		{
-			kw4dyW7kB8Uw0Xx5A0u.L8EuFk7opj7yGm98Xrq provider = a as kw4dyW7kB8Uw0Xx5A0u.L8EuFk7opj7yGm98Xrq;
+			kw4dyW7kB8Uw0Xx5A0u.IWrappedExpressionProvider provider = a as kw4dyW7kB8Uw0Xx5A0u.IWrappedExpressionProvider;
 			if (provider != null)
 			{
 				return provider.QwSyOUIWLs();

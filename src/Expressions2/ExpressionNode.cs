@@ -187,7 +187,7 @@ namespace Expressions2
 		{
 		}
 
-		public virtual ExpressionNode RewriteNode(OptionSet options, ref NodeList arguments, CollectionNode.IExpressionVisitor visitor, CollectionNode.ePeMW9i0K3nAgA4cRgk mode)
+		public virtual ExpressionNode RewriteNode(OptionSet options, ref NodeList arguments, CollectionNode.IExpressionVisitor visitor, CollectionNode.ResolutionFlags mode)
 		{
 			CollectionNode resolver = new CollectionNode(WithTypeArguments(options, GetMethods(queriedType) ?? candidates), mode, location);
 			resolver.Handler = visitor;

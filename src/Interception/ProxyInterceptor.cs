@@ -81,7 +81,7 @@ namespace Interception {
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override Expressions2.ExpressionNode RewriteNode(Data.Options.OptionSet options, ref Compilation.NodeList arguments,
 		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor visitor,
-		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk mode) {
+		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags mode) {
 			MethodDispatch.CallContext savedContext = null;
 
 			// A new list is created so the receiver always has a place to go.

@@ -26,7 +26,7 @@ namespace Loading
         private readonly Dictionary<Type, TypeInfo> types = new Dictionary<Type, TypeInfo>();
         private readonly Dictionary<Type, FieldDescriptor> builtins = new Dictionary<Type, FieldDescriptor>();
         private readonly HashSet<Type> incomplete = new HashSet<Type>();
-        private readonly Dictionary<Assembly, NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b> assemblies = new Dictionary<Assembly, NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b>();
+        private readonly Dictionary<Assembly, NtnMs8JYFVbcWofXY8V.AssemblyHandle> assemblies = new Dictionary<Assembly, NtnMs8JYFVbcWofXY8V.AssemblyHandle>();
 
         public AssemblyLoader(EmitContext module)
         {
@@ -90,12 +90,12 @@ namespace Loading
             }
         }
 
-        public NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b sbE44KLScna(Assembly assembly)
+        public NtnMs8JYFVbcWofXY8V.AssemblyHandle sbE44KLScna(Assembly assembly)
         {
-            NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b handle;
+            NtnMs8JYFVbcWofXY8V.AssemblyHandle handle;
             if (!assemblies.TryGetValue(assembly, out handle))
             {
-                handle = new NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b(assembly);
+                handle = new NtnMs8JYFVbcWofXY8V.AssemblyHandle(assembly);
                 assemblies.Add(assembly, handle);
             }
             return handle;
@@ -216,9 +216,9 @@ namespace Loading
             return result;
         }
 
-        public AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU zMD44BvlypJ(EventInfo eventInfo, TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover)
+        public AHMLp9olY5x4AnKLJ0y.ImportedEvent zMD44BvlypJ(EventInfo eventInfo, TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover)
         {
-            AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU result = new AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU(eventInfo, declaringType, adder, remover);
+            AHMLp9olY5x4AnKLJ0y.ImportedEvent result = new AHMLp9olY5x4AnKLJ0y.ImportedEvent(eventInfo, declaringType, adder, remover);
             result.SetElementType(GxG44xrI9t0(eventInfo.EventHandlerType));
             return result;
         }

@@ -15,7 +15,7 @@ namespace MO1Eqt18IbyG4pjBDkK
         /// <summary>
         /// The get accessor; null when the member has none.
         /// </summary>
-        public lh8yVX1hJNwu6vetZYZ Get;
+        public GetAccessor Get;
 
         protected CodeLengthSet()
         {
@@ -31,9 +31,9 @@ namespace MO1Eqt18IbyG4pjBDkK
         /// The get accessor of a property: a parameterless method of the property's type, named
         /// after the property with the CLR's getter prefix, whose body is given with vWDagmd6Acw.
         /// </summary>
-        public class lh8yVX1hJNwu6vetZYZ : AccessorMethod
+        public class GetAccessor : AccessorMethod
         {
-            public lh8yVX1hJNwu6vetZYZ(CodeLengthSet property, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Context.SourceLocation location)
+            public GetAccessor(CodeLengthSet property, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Context.SourceLocation location)
                 : base(property.J2qWb4f34A, property.typeExpression, modifiers | (property.GetModifiers() & ~ModifierFlags.ModifierFlags.AccessibilityMask) | ((modifiers & ModifierFlags.ModifierFlags.AccessibilityMask) != 0 ? 0 : property.GetModifiers() & ModifierFlags.ModifierFlags.AccessibilityMask), new eDFXroMjh9sgJBrG4ao.CacheOptions("get_" + property.GetName(), location), Signatures.MethodSignature.Empty, attributes)
             {
                 X2C4wJpbE90 = new Targets.AttributeTarget(property.J2qWb4f34A, Signatures.MethodSignature.Empty, location, 0);

@@ -7,7 +7,7 @@ using Descriptors2;
 
 namespace MemberModel
 {
-    public abstract partial class CacheBackend : LAGbpMl7ehLMrm3ihES.BetL6VJug1bForuRZPv, Reflection2.VisitContext
+    public abstract partial class CacheBackend : LAGbpMl7ehLMrm3ihES.CustomAttributeTarget, Reflection2.VisitContext
     {
         /// <summary>
         /// How a member came to be.
@@ -33,7 +33,7 @@ namespace MemberModel
         /// Work still to do on the member.
         /// </summary>
         [System.Flags]
-        public enum XBGXMRMtp3aFcgnFg1W
+        public enum PendingWorkFlags
         {
             None = 0,
             Pending = 1 << 0,
@@ -49,7 +49,7 @@ namespace MemberModel
         /// <summary>
         /// Work still to do on the member (Pending until its signature is checked).
         /// </summary>
-        public XBGXMRMtp3aFcgnFg1W XM38zvBRQT;
+        public PendingWorkFlags XM38zvBRQT;
         /// <summary>
         /// The generated type that declares the member.
         /// </summary>
@@ -305,7 +305,7 @@ namespace MemberModel
         /// </summary>
         public void y258TWXZKX()
         {
-            XM38zvBRQT &= ~XBGXMRMtp3aFcgnFg1W.Pending;
+            XM38zvBRQT &= ~PendingWorkFlags.Pending;
         }
 
         /// <summary>

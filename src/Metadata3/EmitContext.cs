@@ -17,7 +17,7 @@ namespace Metadata3
     public partial class EmitContext : Collections2.Binder, LAGbpMl7ehLMrm3ihES.BindingContext
     {
         private readonly ModuleBuilder moduleBuilder;
-        private readonly NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly;
+        private readonly NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly;
         private Emit.Generated.ProxyTypeBase proxyType;
         private AttributeEmission.AttributeRegistry attributes;
         private readonly PredefinedMembers predefinedMembers = new PredefinedMembers();
@@ -44,7 +44,7 @@ namespace Metadata3
         private readonly Dictionary<TypeInfo, CachedByRefTypeProxy> cachedByRefTypes = new Dictionary<TypeInfo, CachedByRefTypeProxy>();
         private readonly Dictionary<TypeInfo, PointerTypeProxy> pointerTypes = new Dictionary<TypeInfo, PointerTypeProxy>();
 
-        public EmitContext(ModuleBuilder moduleBuilder, NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly, Sinks.DiagnosticSink sink)
+        public EmitContext(ModuleBuilder moduleBuilder, NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly, Sinks.DiagnosticSink sink)
             : this(moduleBuilder, assembly, sink, new Diagnostics.Reporting.DispatchQueue())
         {
         }
@@ -52,7 +52,7 @@ namespace Metadata3
         /// <summary>
         /// The module of a compilation run with the given settings (the compile command's).
         /// </summary>
-        public EmitContext(ModuleBuilder moduleBuilder, NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly, Sinks.DiagnosticSink sink, Diagnostics.Reporting.DispatchQueue settings)
+        public EmitContext(ModuleBuilder moduleBuilder, NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly, Sinks.DiagnosticSink sink, Diagnostics.Reporting.DispatchQueue settings)
             : base(sink, settings)
         {
             this.moduleBuilder = moduleBuilder;
@@ -87,7 +87,7 @@ namespace Metadata3
         /// <summary>
         /// The assembly being compiled.
         /// </summary>
-        public NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b my345nNXEd4()
+        public NtnMs8JYFVbcWofXY8V.AssemblyHandle my345nNXEd4()
         {
             return assembly;
         }
@@ -295,7 +295,7 @@ namespace Metadata3
         /// <summary>
         /// The assembly the module belongs to: two declarations share it when their roots match.
         /// </summary>
-        public NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b GetRoot()
+        public NtnMs8JYFVbcWofXY8V.AssemblyHandle GetRoot()
         {
             return assembly;
         }

@@ -6,7 +6,7 @@
  */
 namespace Placeholders
 {
-    internal class PlaceholderNode : zKMewuijJm6wTtcb1wB.Pya1ACidUhmViEW0WpR
+    internal class PlaceholderNode : zKMewuijJm6wTtcb1wB.ForwardingExpression
     {
         /// <summary>
         /// Holds the alignment expression, and null means there is no alignment part.

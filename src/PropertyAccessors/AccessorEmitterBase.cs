@@ -71,7 +71,7 @@ namespace PropertyAccessors
                         parameterTypes = new Descriptors2.TypeInfo[parameters.Length];
                         Array.Copy(signature.vDN49BcqYP9(), parameterTypes, parameters.Length - 1);
                         parameterTypes[parameters.Length - 1] = LihWrgMHvn;
-                        signature = new xhewEX1ehA5SDgdhDrd.UlgOTi1cP5UyHDlQlM4(parameters, parameterTypes, false);
+                        signature = new xhewEX1ehA5SDgdhDrd.ResolvedMethodSignature(parameters, parameterTypes, false);
                     }
                 }
                 else if (prefix[0] != 's')

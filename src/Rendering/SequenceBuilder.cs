@@ -67,7 +67,7 @@ namespace Rendering
          {
             lookup = (LookupFlags)0;
          }
-         items.Add(new ListItem(new Annotation.chKBqOMQS9cVtlHCrcY(lookup, this)));
+         items.Add(new ListItem(new Annotation.BinderFlagsArgument(lookup, this)));
          if (hasName)
          {
             items.Add(new ListItem(new StringLiteral(options.GetSelection(), target.Name, target.m7vyGV3LWM())));

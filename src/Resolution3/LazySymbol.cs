@@ -131,7 +131,7 @@ namespace Resolution3
                 if ((object)best.AMN4uXapeNY() is MemberModel.CacheBackend)
                     fileName = ((MemberModel.CacheBackend)(object)best.AMN4uXapeNY()).irVa6s446EH().VCl43c056hp();
                 else
-                    fileName = Path.GetFileName(((NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b)(object)best.AMN4uXapeNY().OUAaoEJemg7()).Location());
+                    fileName = Path.GetFileName(((NtnMs8JYFVbcWofXY8V.AssemblyHandle)(object)best.AMN4uXapeNY().OUAaoEJemg7()).Location());
 
                 ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(previous);
                 ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(candidate);

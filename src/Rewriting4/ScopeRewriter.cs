@@ -65,7 +65,7 @@ namespace Rewriting4
             CollectionNode collection = new CollectionNode(new Storage2.ArrayNode[]
             {
                 scopeSource,
-            }, CollectionNode.ePeMW9i0K3nAgA4cRgk.DelegateInvoke, location);
+            }, CollectionNode.ResolutionFlags.DelegateInvoke, location);
             if (collection.BindArguments<Metadata2.AttributeBuilderSource>(options, ref arguments) == null && !collection.AllowsMissing())
                 return null;
             resultType = scopeSource.GetReturnType();

@@ -29,7 +29,7 @@ namespace Serialization3
       protected override Expression2 BuildElements(OptionSet options, NodeList arguments, bool isDeferred)
       {
          NodeList items = new NodeList(4);
-         items.Add(new ListItem(new Annotation.chKBqOMQS9cVtlHCrcY(KOgI2I83dG, this)));
+         items.Add(new ListItem(new Annotation.BinderFlagsArgument(KOgI2I83dG, this)));
          items.Add(new ListItem(new StringLiteral(options.GetSelection(), text, fVQyfuNfgR)));
          items.Add(new ListItem(new ArgumentWrapper(options.GetDocumentRange(), fVQyfuNfgR)));
          items.Add(new ListItem(new ExpressionRewriter(arguments.ToExpression(options), fVQyfuNfgR)));

@@ -1,6 +1,5 @@
 /*
- * Moved here from CommandRunner/WtwB7tMOKKuw7jd0x5o.cs, whose command runner comes in with C7:
- * the node a reserved simple name becomes, typed as the compilation's dynamic type.
+ * The node a reserved simple name becomes, typed as the compilation's dynamic type.
  */
 using System.Runtime.CompilerServices;
 using Context;

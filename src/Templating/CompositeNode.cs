@@ -217,7 +217,7 @@ namespace Templating
             // CollectionNode then picks one against the current arguments, and callers treat a
             // null result as no match.
             IList<Storage2.ArrayNode> members = O1ijN5Tl4jIwuC7wf63.BindingContext.rhx4luc0fgd(options.GetSelection().FUE4Kln6Co9, Messages.StringTable.XXj41KveaYT(123816), true);
-            kQ6lLEiph6qBvDDEKMl.CollectionNode resolver = new kQ6lLEiph6qBvDDEKMl.CollectionNode(members, kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.rTq3jqSFlA, fVQyfuNfgR);
+            kQ6lLEiph6qBvDDEKMl.CollectionNode resolver = new kQ6lLEiph6qBvDDEKMl.CollectionNode(members, kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.rTq3jqSFlA, fVQyfuNfgR);
             return resolver.FQ27TVtGEc<Metadata2.AttributeBuilderSource>(options, ref arguments);
         }
     }

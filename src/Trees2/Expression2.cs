@@ -458,7 +458,7 @@ namespace Trees2
 				options.GetSiblingCursor().Error(1729, loc, "{0}", type.GetName());
 				return null;
 			}
-			return new kQ6lLEiph6qBvDDEKMl.CollectionNode(constructors, kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.None, loc).Resolve(options, ref arguments) as Metadata2.AttributeBuilderSource;
+			return new kQ6lLEiph6qBvDDEKMl.CollectionNode(constructors, kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.None, loc).Resolve(options, ref arguments) as Metadata2.AttributeBuilderSource;
 		}
 
 		public static Metadata2.AttributeBuilderSource CreateSource(OptionSet options, TypeInfo type, ref Compilation.NodeList arguments, SourceLocation loc)

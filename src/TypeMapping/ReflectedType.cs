@@ -33,7 +33,7 @@ namespace TypeMapping
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialNameAttribute]
-        public NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b Assembly()
+        public NtnMs8JYFVbcWofXY8V.AssemblyHandle Assembly()
         {
             // Maps the reflection assembly of the type's module to the resolver's assembly object;
             // IJGaoQrjje9 repeats the same lookup.
@@ -237,11 +237,11 @@ namespace TypeMapping
             return this.attributeCache.P4A4JXuVfN7;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b assembly)
+        bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly)
         {
             // Returns true when the given assembly is this type's own assembly object, tested with
             // == first, or when qcWaM1KvdNv on the own assembly accepts it.
-            NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b own = this.typeResolver.sbE44KLScna(this.member.Module.Assembly);
+            NtnMs8JYFVbcWofXY8V.AssemblyHandle own = this.typeResolver.sbE44KLScna(this.member.Module.Assembly);
             return own == assembly || own.qcWaM1KvdNv(assembly);
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -256,7 +256,7 @@ namespace TypeMapping
             }
             System.Type type = (System.Type)this.member;
             System.Collections.Generic.Dictionary<System.Reflection.MethodBase, Metadata2.AttributeBuilderSource> accessors = null;
-            System.Collections.Generic.List<AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU> pendingEvents = null;
+            System.Collections.Generic.List<AHMLp9olY5x4AnKLJ0y.ImportedEvent> pendingEvents = null;
             System.Reflection.MemberInfo[] allMembers;
             try
             {
@@ -421,14 +421,14 @@ namespace TypeMapping
                     {
                         continue;
                     }
-                    AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU eventEntity = this.typeResolver.zMD44BvlypJ(eventInfo, typeInfo, adder, remover);
+                    AHMLp9olY5x4AnKLJ0y.ImportedEvent eventEntity = this.typeResolver.zMD44BvlypJ(eventInfo, typeInfo, adder, remover);
                     // Unless the resolver flag is set, the event waits in pendingEvents to be
                     // paired with a field of the same name later in the pass.
                     if(!this.typeResolver.ydJ44I3ca8Z())
                     {
                         if(pendingEvents == null)
                         {
-                            pendingEvents = new System.Collections.Generic.List<AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU>();
+                            pendingEvents = new System.Collections.Generic.List<AHMLp9olY5x4AnKLJ0y.ImportedEvent>();
                         }
                         pendingEvents.Add(eventEntity);
                     }
@@ -453,7 +453,7 @@ namespace TypeMapping
                         bool linked = false;
                         for(int n = 0;n < pendingEvents.Count;n++)
                         {
-                            AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU pendingEvent = pendingEvents[n];
+                            AHMLp9olY5x4AnKLJ0y.ImportedEvent pendingEvent = pendingEvents[n];
                             if(pendingEvent.MemberName() == field.Name)
                             {
                                 // The field entity must be a qthUJsKbGN9FWN4iZfm.CallbackHandle,

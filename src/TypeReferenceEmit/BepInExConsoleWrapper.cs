@@ -283,7 +283,7 @@ namespace FallbackEmit
 
 namespace AttributeEmit
 {
-    public abstract class ParameterAttributeWriter : BetL6VJug1bForuRZPv
+    public abstract class ParameterAttributeWriter : CustomAttributeTarget
     {
         protected ParameterBuilder Builder;
         

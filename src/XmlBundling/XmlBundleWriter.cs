@@ -25,7 +25,7 @@ using Descriptors;
 using Descriptors2;
 using Diagnostics;
 using DocumentTree;
-using EventBinding = AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU;
+using EventBinding = AHMLp9olY5x4AnKLJ0y.ImportedEvent;
 using OwnedElement = G5WFhI1Chw2tshDRqQK.PropertyDefinition;
 using G5WFhI1Chw2tshDRqQK;
 using Hashing;

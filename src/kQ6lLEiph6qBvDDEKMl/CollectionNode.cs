@@ -23,7 +23,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 	public class CollectionNode
 	{
 		[System.Flags]
-		public enum ePeMW9i0K3nAgA4cRgk
+		public enum ResolutionFlags
 		{
 			None = 0,
 			DelegateInvoke = 1,
@@ -54,7 +54,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 
 		private readonly IList<ArrayNode> candidates;
 
-		private readonly ePeMW9i0K3nAgA4cRgk mode;
+		private readonly ResolutionFlags mode;
 
 		private readonly SourceLocation location;
 
@@ -64,7 +64,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 
 		private bool allowsMissing;
 
-		public CollectionNode(IList<ArrayNode> candidates, ePeMW9i0K3nAgA4cRgk mode, SourceLocation location)
+		public CollectionNode(IList<ArrayNode> candidates, ResolutionFlags mode, SourceLocation location)
 		{
 			this.candidates = candidates;
 			this.mode = mode;
@@ -171,7 +171,7 @@ namespace kQ6lLEiph6qBvDDEKMl
 					ambiguous = candidate;
 				}
 			}
-			bool probing = (mode & ePeMW9i0K3nAgA4cRgk.ProbingOnly) != 0;
+			bool probing = (mode & ResolutionFlags.ProbingOnly) != 0;
 			if (best == null)
 			{
 				if (!probing)

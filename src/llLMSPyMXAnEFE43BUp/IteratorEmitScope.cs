@@ -214,7 +214,7 @@ namespace llLMSPyMXAnEFE43BUp
             // The property and its getter are flagged compiler-generated, and the property is also
             // flagged debugger-hidden.
             eWJoTp1RSBidqJiUew5.IdentifierNode property = new eWJoTp1RSBidqJiUew5.IdentifierNode(this, propertyType, ModifierFlags.ModifierFlags.COMPILER_GENERATED | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN, name, null);
-            property.Get = new MO1Eqt18IbyG4pjBDkK.CodeLengthSet.lh8yVX1hJNwu6vetZYZ(property, ModifierFlags.ModifierFlags.COMPILER_GENERATED, null, this.irVa6s446EH());
+            property.Get = new MO1Eqt18IbyG4pjBDkK.CodeLengthSet.GetAccessor(property, ModifierFlags.ModifierFlags.COMPILER_GENERATED, null, this.irVa6s446EH());
             property.Get.vWDagmd6Acw(getterBody);
             this.YcEePfJ7lW().Add((MemberModel.CacheBackend) property);
         }

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 #pragma warning disable 109
 namespace wool4b71rbh88agmPFC
 {
-	internal class DeferredRewriter : zKMewuijJm6wTtcb1wB.Pya1ACidUhmViEW0WpR
+	internal class DeferredRewriter : zKMewuijJm6wTtcb1wB.ForwardingExpression
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DeferredRewriter(Trees2.Expression2 a) : base(a)

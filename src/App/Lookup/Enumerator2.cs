@@ -73,7 +73,7 @@ namespace App.Lookup
                 return null;
             }
             NodeList arguments = call.Context;
-            AttributeBuilderSource getter = new kQ6lLEiph6qBvDDEKMl.CollectionNode(getters, kQ6lLEiph6qBvDDEKMl.CollectionNode.ePeMW9i0K3nAgA4cRgk.None, location).BindArguments<AttributeBuilderSource>(options, ref arguments);
+            AttributeBuilderSource getter = new kQ6lLEiph6qBvDDEKMl.CollectionNode(getters, kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.None, location).BindArguments<AttributeBuilderSource>(options, ref arguments);
             if (getter == null)
             {
                 return null;

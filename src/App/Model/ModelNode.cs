@@ -62,7 +62,7 @@ namespace App.Model
         {
             // The bitwise test runs cjtaocVBZgf only when the Pending bit is set in XM38zvBRQT,
             // and the method returns true either way.
-            if ((XM38zvBRQT & MemberModel.CacheBackend.XBGXMRMtp3aFcgnFg1W.Pending) != 0)
+            if ((XM38zvBRQT & MemberModel.CacheBackend.PendingWorkFlags.Pending) != 0)
                 cjtaocVBZgf();
             return true;
         }

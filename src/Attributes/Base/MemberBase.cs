@@ -77,7 +77,7 @@ namespace Attributes.Base
     public interface IMemberImporter
     {
         /// <summary>The model's handle on a reflected assembly.</summary>
-        NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b sbE44KLScna(System.Reflection.Assembly assembly);
+        NtnMs8JYFVbcWofXY8V.AssemblyHandle sbE44KLScna(System.Reflection.Assembly assembly);
         /// <summary>The model type of a reflected type.</summary>
         Descriptors2.TypeInfo GxG44xrI9t0(System.Type type);
         /// <summary>True when private members are left out of imports.</summary>
@@ -86,7 +86,7 @@ namespace Attributes.Base
         /// <summary>Completes the import of a nested type registered before.</summary>
         void Me744hPfMvP(System.Type nestedType);
         Storage2.ArrayNode RoG44FRxLTB(System.Reflection.MethodBase method, Descriptors2.TypeInfo declaringType);
-        AHMLp9olY5x4AnKLJ0y.oGSso7ojSk2JbDnFwIU zMD44BvlypJ(System.Reflection.EventInfo eventInfo, Descriptors2.TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover);
+        AHMLp9olY5x4AnKLJ0y.ImportedEvent zMD44BvlypJ(System.Reflection.EventInfo eventInfo, Descriptors2.TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover);
         Storage2.ArrayNode v8G44H9up9h(System.Reflection.FieldInfo field, Descriptors2.TypeInfo declaringType);
         Storage2.ArrayNode SFA4462Lwic(System.Reflection.PropertyInfo property, Descriptors2.TypeInfo declaringType, Metadata2.AttributeBuilderSource getter, Metadata2.AttributeBuilderSource setter);
     }

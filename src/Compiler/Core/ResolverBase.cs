@@ -152,7 +152,7 @@ namespace Compiler.Core {
                 // The QueryScope flag is set only for the rewrite, because disposing the scope at
                 // the end of the using block ends it.
                 using (OptionSet.FlagScope b = a.Set(OptionSet.OptionFlags.QueryScope)) {
-                    return kKBQqJKq39.RewriteNode(a, ref cqYQno7o0E, this, CollectionNode.ePeMW9i0K3nAgA4cRgk.None);
+                    return kKBQqJKq39.RewriteNode(a, ref cqYQno7o0E, this, CollectionNode.ResolutionFlags.None);
                 }
             }
 

@@ -210,7 +210,7 @@ namespace Emit.Generated
 			return base.IsResolved();
 		}
 
-		bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b target)
+		bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle target)
 		{
 			return GetOwner().my345nNXEd4() == target;
 		}

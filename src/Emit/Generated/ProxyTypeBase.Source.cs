@@ -104,7 +104,7 @@ namespace Emit.Generated
 			return false;
 		}
 
-		NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b FieldSource.Assembly()
+		NtnMs8JYFVbcWofXY8V.AssemblyHandle FieldSource.Assembly()
 		{
 			return GetOwner().my345nNXEd4();
 		}

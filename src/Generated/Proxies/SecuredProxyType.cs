@@ -246,7 +246,7 @@ namespace Generated.Proxies {
         public override void CompleteBuild() {
             // When the bit selected by 16 is set in XM38zvBRQT, none of the generated methods are
             // completed.
-            if ((XM38zvBRQT & (MemberModel.CacheBackend.XBGXMRMtp3aFcgnFg1W)16) != 0) {
+            if ((XM38zvBRQT & (MemberModel.CacheBackend.PendingWorkFlags)16) != 0) {
                 return;
             }
             invokeMethod.opPaoHAa3kZ();

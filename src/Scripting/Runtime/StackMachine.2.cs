@@ -2257,7 +2257,7 @@ namespace Scripting.Runtime
                             EmitLogicalOr();
                             break;
                         case 1044:
-                            result = new O0mtt44eDN554HMtcWN.khVG3G4cZgXtiISAqgi((App.Tree.LayoutNode)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new O0mtt44eDN554HMtcWN.UncheckedStatement((App.Tree.LayoutNode)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 978:
                             SetForCondition();
@@ -2827,9 +2827,9 @@ namespace Scripting.Runtime
                         case 60:
                             a2AqdRJcCE();
                             break;
-                        // Builds a f4DbDZHF4brS4xOfAFv from only the rightmost value's location.
+                        // Builds a DefaultLabelStatement from only the rightmost value's location.
                         case 775:
-                            result = new qrWZJkHNX6M5bIq8Jvb.f4DbDZHF4brS4xOfAFv(ResolveTarget(operandStack[stackTop]));
+                            result = new qrWZJkHNX6M5bIq8Jvb.DefaultLabelStatement(ResolveTarget(operandStack[stackTop]));
                             break;
                         case 30:
                             StoreValueResult();

@@ -27,7 +27,7 @@ namespace DevConsoleLoader.Tests.C6
         {
             Directory.CreateDirectory(dir);
             assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.RunAndSave, dir);
-            module = new Metadata3.EmitContext(assembly.DefineDynamicModule(name, name + ".dll"), new NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b(assembly), binder.GetReport(), new DispatchQueue());
+            module = new Metadata3.EmitContext(assembly.DefineDynamicModule(name, name + ".dll"), new NtnMs8JYFVbcWofXY8V.AssemblyHandle(assembly), binder.GetReport(), new DispatchQueue());
             resolver = new AssemblyResolution.AssemblyResolver(module, new string[0]);
             resolver.RegisterReferences(module);
             file = new DocumentTree.ResourceNode(module, "a.cs");

@@ -24,7 +24,7 @@ namespace DevConsoleLoader.Tests.C7
             StringWriter printed = new StringWriter();
             CommandRunner.Binder binder = new CommandRunner.Binder(settings, new l9ocdNoZ0HDOudcDOPt.RewriterBase(printed));
             AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Built"), AssemblyBuilderAccess.RunAndSave, dir);
-            Metadata3.EmitContext module = new Metadata3.EmitContext(assembly.DefineDynamicModule("Built", "Built.dll"), new NtnMs8JYFVbcWofXY8V.KBDBRL3zd7vkfetsP4b(assembly), binder.GetReport(), settings);
+            Metadata3.EmitContext module = new Metadata3.EmitContext(assembly.DefineDynamicModule("Built", "Built.dll"), new NtnMs8JYFVbcWofXY8V.AssemblyHandle(assembly), binder.GetReport(), settings);
             new AssemblyResolution.AssemblyResolver(module, settings.References).RegisterReferences(module);
 
             DocumentTree.ResourceNode file = new DocumentTree.ResourceNode(module, "a.cs");

@@ -7,7 +7,7 @@
  */
 namespace LAGbpMl7ehLMrm3ihES
 {
-    public abstract class BetL6VJug1bForuRZPv : EventHandling.HandlerOwner
+    public abstract class CustomAttributeTarget : EventHandling.HandlerOwner
     {
         /// <summary>
         /// The AttributeUsage targets an attribute must allow to be applied here.

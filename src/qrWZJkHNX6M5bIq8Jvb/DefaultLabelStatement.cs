@@ -7,9 +7,9 @@ using LabelRewriting;
 
 namespace qrWZJkHNX6M5bIq8Jvb
 {
-    internal class f4DbDZHF4brS4xOfAFv : LabelStatement
+    internal class DefaultLabelStatement : LabelStatement
     {
-        public f4DbDZHF4brS4xOfAFv(Context.SourceLocation location) : base(null, location)
+        public DefaultLabelStatement(Context.SourceLocation location) : base(null, location)
         {
         }
     }

@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace WpB2fJTPcmQwfduM5CX
 {
-    public static class aWylIHTwiQGCcSdVeNH
+    public static class FieldAccessMapper
     {
         public static FieldAttributes GNR4VoOQlt9(ModifierFlags.ModifierFlags modifiers)
         {

@@ -8,9 +8,9 @@ using t2KvS81kgVPyGwF8pFO;
 
 namespace xhewEX1ehA5SDgdhDrd
 {
-	public class UlgOTi1cP5UyHDlQlM4 : Signatures.MethodSignature
+	public class ResolvedMethodSignature : Signatures.MethodSignature
 	{
-		public UlgOTi1cP5UyHDlQlM4(TypeReference[] parameters, TypeInfo[] types, bool hasArglist) : base(parameters, types)
+		public ResolvedMethodSignature(TypeReference[] parameters, TypeInfo[] types, bool hasArglist) : base(parameters, types)
 		{
 			this.hasArglist = hasArglist;
 		}

@@ -5,7 +5,7 @@ using Trees2;
 
 namespace kw4dyW7kB8Uw0Xx5A0u
 {
-    public interface L8EuFk7opj7yGm98Xrq
+    public interface IWrappedExpressionProvider
     {
         Expression2 QwSyOUIWLs();
     }

@@ -13,11 +13,11 @@ using Visitation2;
 
 namespace O0mtt44eDN554HMtcWN
 {
-    internal class khVG3G4cZgXtiISAqgi : CodeNode
+    internal class UncheckedStatement : CodeNode
     {
         private App.Tree.LayoutNode block;
 
-        public khVG3G4cZgXtiISAqgi(App.Tree.LayoutNode block, Context.SourceLocation location)
+        public UncheckedStatement(App.Tree.LayoutNode block, Context.SourceLocation location)
         {
             this.block = block;
             Target = location;
@@ -52,7 +52,7 @@ namespace O0mtt44eDN554HMtcWN
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)
         {
-            ((khVG3G4cZgXtiISAqgi)target).block = (App.Tree.LayoutNode)block.Clone(cloneContext);
+            ((UncheckedStatement)target).block = (App.Tree.LayoutNode)block.Clone(cloneContext);
         }
     }
 }

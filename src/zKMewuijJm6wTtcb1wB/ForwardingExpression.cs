@@ -11,11 +11,11 @@ using Trees2;
 
 namespace zKMewuijJm6wTtcb1wB
 {
-    public abstract class Pya1ACidUhmViEW0WpR : Expression2
+    public abstract class ForwardingExpression : Expression2
     {
         protected Expression2 Qs2frgl8h5;
 
-        protected Pya1ACidUhmViEW0WpR(Expression2 expression)
+        protected ForwardingExpression(Expression2 expression)
         {
             Qs2frgl8h5 = expression;
             location = expression.GetLocation();
@@ -70,7 +70,7 @@ namespace zKMewuijJm6wTtcb1wB
 
         protected virtual void Transform(CloneContext context, Expression2 target)
         {
-            ((Pya1ACidUhmViEW0WpR)target).Qs2frgl8h5 = Qs2frgl8h5.QYLa6n1wXyt(context);
+            ((ForwardingExpression)target).Qs2frgl8h5 = Qs2frgl8h5.QYLa6n1wXyt(context);
         }
     }
 }

@@ -4,14 +4,14 @@
  */
 namespace AHMLp9olY5x4AnKLJ0y
 {
-    public class oGSso7ojSk2JbDnFwIU : Storage2.ArrayNode
+    public class ImportedEvent : Storage2.ArrayNode
     {
         private readonly System.Reflection.EventInfo eventInfo;
         private readonly Metadata2.AttributeBuilderSource adder;
         private readonly Metadata2.AttributeBuilderSource remover;
         private qthUJsKbGN9FWN4iZfm.CallbackHandle backingField;
 
-        public oGSso7ojSk2JbDnFwIU(System.Reflection.EventInfo eventInfo, Descriptors2.TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover)
+        public ImportedEvent(System.Reflection.EventInfo eventInfo, Descriptors2.TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover)
         {
             this.eventInfo = eventInfo;
             this.adder = adder;

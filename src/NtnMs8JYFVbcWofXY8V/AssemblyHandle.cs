@@ -4,11 +4,11 @@
  */
 namespace NtnMs8JYFVbcWofXY8V
 {
-    public class KBDBRL3zd7vkfetsP4b
+    public class AssemblyHandle
     {
         private readonly System.Reflection.Assembly assembly;
 
-        public KBDBRL3zd7vkfetsP4b(System.Reflection.Assembly assembly)
+        public AssemblyHandle(System.Reflection.Assembly assembly)
         {
             this.assembly = assembly;
         }
@@ -43,7 +43,7 @@ namespace NtnMs8JYFVbcWofXY8V
         /// <summary>
         /// True when this assembly grants other access to its internals (InternalsVisibleTo).
         /// </summary>
-        public bool qcWaM1KvdNv(KBDBRL3zd7vkfetsP4b other)
+        public bool qcWaM1KvdNv(AssemblyHandle other)
         {
             string otherName = other.assembly.GetName().Name;
             foreach (object attribute in assembly.GetCustomAttributes(typeof(System.Runtime.CompilerServices.InternalsVisibleToAttribute), false))
