@@ -1,0 +1,52 @@
+// Object creation with an initializer (TreeRewriter): new StringBuilder { Capacity = 100 } resolved,
+// emitted into a DynamicMethod and run gives the new object with its member set; a struct created
+// without arguments (CallEmitter) is zeroed.
+using System;
+using System.Collections.Generic;
+using System.Reflection.Emit;
+using Context;
+using Data.Options;
+using DQt3pIdq8jZQtE08W4t;
+using Trees2;
+using Xunit;
+using static DevConsoleLoader.Tests.CompilerTestSupport;
+
+namespace DevConsoleLoader.Tests.MemberAccessAndCalls
+{
+    public class ObjectCreationTests
+    {
+        [Fact]
+        public void InitializerSetsTheMemberOfTheCreatedObject()
+        {
+            SourceLocation at = SourceLocation.Null;
+            Listener listener = new Listener();
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+            Expression2 type = new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(typeof(System.Text.StringBuilder)), at);
+            QueryExpressions.ExpressionList members = new QueryExpressions.ExpressionList(new List<Expression2> { new URmWSqaQVyEVLdbIXb9.FieldAssignment("Capacity", new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 100, at), at) }, at);
+            Expression2 creation = new Rewriting2.TreeRewriter(type, null, members, at).Resolve(new OptionSet(module));
+
+            Assert.Empty(listener.Codes);
+            DynamicMethod method = new DynamicMethod("c3", typeof(object), Type.EmptyTypes);
+            ILGenerator il = method.GetILGenerator();
+            creation.Emit(new ILWriter(null, il, null, null));
+            il.Emit(OpCodes.Ret);
+            System.Text.StringBuilder built = (System.Text.StringBuilder)((Func<object>)method.CreateDelegate(typeof(Func<object>)))();
+            Assert.Equal(100, built.Capacity);
+        }
+
+        [Fact]
+        public void StructWithoutArgumentsIsZeroed()
+        {
+            // new DateTime(): DateTime has constructors, none without parameters.
+            Listener listener = new Listener();
+            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+            Expression2 creation = new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(typeof(DateTime)), SourceLocation.Null), null, SourceLocation.Null).Resolve(new OptionSet(module));
+            Assert.Empty(listener.Codes);
+            Assert.Equal(default(DateTime), Compile<object, DateTime>(creation)(null));
+        }
+    }
+}
