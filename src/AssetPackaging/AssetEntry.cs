@@ -55,7 +55,7 @@ namespace AssetPackaging
 		public AssetEntry(string name, string filePath, int revision, Func<AssetEntry, BufferedStreamReader> resolver)
 			: this(name, filePath, revision)
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 			Resolver = resolver;
 		}
 
@@ -179,7 +179,7 @@ namespace AssetPackaging
 
 		static AssetEntry()
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 			DefaultKey = new byte[16]
 			{
 				0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
@@ -208,7 +208,7 @@ namespace AssetPackaging
 
 			public EntryKey(SourceLocation start, SourceLocation end)
 			{
-				Initializer.o8M6idpzc5XXK();
+				Initializer.EnsureInitialized();
 				Start = start;
 				End = end;
 			}

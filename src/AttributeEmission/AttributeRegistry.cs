@@ -139,7 +139,7 @@ namespace ComparisonSupport
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CustomAttributeBase(EmitContext emitContext, string namespaceName, string typeName)
-                : base(emitContext, TypeKind.Class, namespaceName, typeName) { Initializer.o8M6idpzc5XXK(); }
+                : base(emitContext, TypeKind.Class, namespaceName, typeName) { Initializer.EnsureInitialized(); }
 
         /// <summary>
         /// Returns the cached source without attempting resolution, so the result is null until
@@ -244,7 +244,7 @@ namespace ComparisonSupport
 
 
         /// <summary>
-        /// Resolves in two steps: TryResolve finds the symbol, then BindingContext.KZH4laMyV7E
+        /// Resolves in two steps: TryResolve finds the symbol, then BindingContext.FindMember
         /// looks for a constructor with the empty signature in constructor mode. Only a successful
         /// lookup is cached, so after the first success later calls return true at once.
         /// </summary>
@@ -253,7 +253,7 @@ namespace ComparisonSupport
         {
             if (AttributeType != null) return true;
             if (!TryResolve()) return false;
-            AttributeType = (AttributeBuilderSource)BindingContext.KZH4laMyV7E(resolved, FieldAccess.mLQ4leCUtB8(MethodSignature.Empty), BindingMode.Constructor);
+            AttributeType = (AttributeBuilderSource)BindingContext.FindMember(resolved, FieldAccess.mLQ4leCUtB8(MethodSignature.Empty), BindingMode.Constructor);
             return AttributeType != null;
         }
     }
@@ -266,7 +266,7 @@ namespace DebuggerBrowsableEmission
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DebuggerBrowsableEmitter(EmitContext emitContext, string namespaceName, string typeName)
-                : base(emitContext, namespaceName, typeName) { Initializer.o8M6idpzc5XXK(); }
+                : base(emitContext, namespaceName, typeName) { Initializer.EnsureInitialized(); }
 
         /// <summary>
         /// Writes a blob whose single Int32 argument is the state, so
@@ -277,7 +277,7 @@ namespace DebuggerBrowsableEmission
         {
             // The constructor source comes from the context, not from this instance's
             // AttributeType; when it is null the field gets no attribute.
-            AttributeBuilderSource attributeSource = context.fR0457L91DA().y8J4MyYE1Ui.Get();
+            AttributeBuilderSource attributeSource = context.fR0457L91DA().DebuggerBrowsableConstructor.Get();
             if (attributeSource == null) return;
 
             BinaryBufferWriter writer = new BinaryBufferWriter();
@@ -289,7 +289,7 @@ namespace DebuggerBrowsableEmission
 
             // ToArray also reports the assemblies the written blob depends on, and they are passed
             // to the context only after the attribute has been set.
-            context.l5X45lVf2kt(references);
+            context.AddReferencedAssemblies(references);
         }
     }
 }
@@ -301,7 +301,7 @@ namespace DebuggableEmission
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DebuggableEmitter(EmitContext emitContext, string namespaceName, string typeName)
-                : base(emitContext, namespaceName, typeName) { Initializer.o8M6idpzc5XXK(); }
+                : base(emitContext, namespaceName, typeName) { Initializer.EnsureInitialized(); }
 
         /// <summary>
         /// Works through the DebuggableEmitter reached via context.e4Y45ycTSXG() rather than this
@@ -336,7 +336,7 @@ namespace DebuggableEmission
             List<Assembly> references;
             assembly.SetCustomAttribute((ConstructorInfo)debugAttribute.NcX4wliuHOS(), writer.ToArray(out references));
 
-            context.l5X45lVf2kt(references);
+            context.AddReferencedAssemblies(references);
         }
     }
 }
@@ -348,14 +348,14 @@ namespace DecimalConstantEmission
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DecimalConstantEmitter(EmitContext emitContext, string namespaceName, string typeName)
-                : base(emitContext, namespaceName, typeName) { Initializer.o8M6idpzc5XXK(); }
+                : base(emitContext, namespaceName, typeName) { Initializer.EnsureInitialized(); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ApplyDecimalConstantToParameter(ParameterBuilder parameter, decimal value, SourceLocation location)
         {
             // The constructor source is looked up on every call with the caller's location; a null
             // result leaves the parameter unchanged.
-            AttributeBuilderSource constructTypeMethod = context.fR0457L91DA().OlR4ME0uDYX.OZM4hyS9nrV(location);
+            AttributeBuilderSource constructTypeMethod = context.fR0457L91DA().DecimalConstantAttributeConstructor.Resolve(location);
             if (constructTypeMethod == null) return;
 
             // decimal.GetBits returns lo, mid, hi and a flags word whose bits 16 to 23 hold the
@@ -378,13 +378,13 @@ namespace DecimalConstantEmission
             List<Assembly> references;
             parameter.SetCustomAttribute((ConstructorInfo)constructTypeMethod.NcX4wliuHOS(), writer.ToArray(out references));
 
-            context.l5X45lVf2kt(references);
+            context.AddReferencedAssemblies(references);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ApplyDecimalConstantToField(FieldBuilder field, decimal value, SourceLocation location)
         {
-            AttributeBuilderSource constructTypeMethod = context.fR0457L91DA().OlR4ME0uDYX.OZM4hyS9nrV(location);
+            AttributeBuilderSource constructTypeMethod = context.fR0457L91DA().DecimalConstantAttributeConstructor.Resolve(location);
             if (constructTypeMethod == null) return;
 
             int[] decimalData = decimal.GetBits(value);
@@ -406,7 +406,7 @@ namespace DecimalConstantEmission
 
             // As in the other emitters, the assemblies reported by ToArray are handed to the
             // context only after the field has received the attribute.
-            context.l5X45lVf2kt(references);
+            context.AddReferencedAssemblies(references);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace AttributeModel
         {
             // The default constructor a class makes for itself runs its base class's parameterless
             // constructor; other constructors without a body (a delegate's) are the runtime's.
-            if (X2C4wJpbE90 == null && J2qWb4f34A.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !IsStatic() && J2qWb4f34A.Owner != null)
+            if (X2C4wJpbE90 == null && ContainingType.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
             {
                 ILGenerator generator = Qt04VdaBpyx.GetILGenerator();
                 generator.Emit(OpCodes.Ldarg_0);
@@ -81,16 +81,16 @@ namespace AttributeModel
             }
             X2C4wJpbE90.VisitNode(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
             DQt3pIdq8jZQtE08W4t.ILWriter writer = CreateBuilder(Qt04VdaBpyx.GetILGenerator(), CreateTreeBuilder());
-            if (J2qWb4f34A.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !IsStatic() && J2qWb4f34A.Owner != null)
+            if (ContainingType.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
             {
                 writer.Emit(OpCodes.Ldarg_0);
                 writer.Emit(OpCodes.Call, GetBaseConstructor());
             }
             // The static constructor runs the initializers of the static fields (a decimal
             // constant's) in declaration order.
-            if (IsStatic() && J2qWb4f34A.GetInitializers() != null)
+            if (IsStatic() && ContainingType.GetInitializers() != null)
             {
-                foreach (Pipeline.CompositeStage initializer in J2qWb4f34A.GetInitializers())
+                foreach (Pipeline.CompositeStage initializer in ContainingType.GetInitializers())
                 {
                     if (initializer.Field.IsStatic() && initializer.Resolve(context) != null)
                     {
@@ -109,10 +109,10 @@ namespace AttributeModel
         /// </summary>
         private ConstructorInfo GetBaseConstructor()
         {
-            Emit.Generated.ProxyTypeBase declared = J2qWb4f34A.Owner.GetDefinition() as Emit.Generated.ProxyTypeBase;
+            Emit.Generated.ProxyTypeBase declared = ContainingType.Owner.GetDefinition() as Emit.Generated.ProxyTypeBase;
             if (declared == null)
             {
-                return J2qWb4f34A.Owner.GetSystemType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+                return ContainingType.Owner.GetSystemType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
             }
             foreach (MemberModel.CacheBackend member in declared.GetMembers())
             {
@@ -148,12 +148,12 @@ namespace AttributeModel
 
             System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
 
-            Qt04VdaBpyx = J2qWb4f34A.Builder.DefineConstructor(uyaW3PZh3w | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
+            Qt04VdaBpyx = ContainingType.Builder.DefineConstructor(uyaW3PZh3w | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
             spec.SetInfo(Qt04VdaBpyx);
-            spec.SetDeclaringType(J2qWb4f34A.Parent);
+            spec.SetDeclaringType(ContainingType.Parent);
             spec.SetModifiers(modifiers);
             // Lookups of the type's constructors (new) find it in the type's member table.
-            J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(spec);
+            ContainingType.nXfeu6NeXF().U4y4lqZM1tn(spec);
             return true;
         }
     }

@@ -53,7 +53,7 @@ namespace BinaryNodes
             LookupScope scope;
             if (alias == Default)
             {
-                scope = context.GetCursor().MvU458KYlWx().GM24DvPV06m(string.Empty, false);
+                scope = context.GetCursor().GetGlobalNamespace().GM24DvPV06m(string.Empty, false);
             }
             else
             {

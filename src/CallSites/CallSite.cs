@@ -77,7 +77,7 @@ namespace CallSites
         // The first instance member matching the access on the type, its bases or its interfaces.
         private static ArrayNode FindMember(TypeInfo type, FieldAccess access)
         {
-            ArrayNode member = BindingContext.KZH4laMyV7E(type, access, BindingMode.InstanceOnly);
+            ArrayNode member = BindingContext.FindMember(type, access, BindingMode.InstanceOnly);
             if (member != null || type.GetInterfaces() == null)
             {
                 return member;

@@ -43,7 +43,7 @@ namespace Checksums
 
 		public ChecksumCalculator(ProxyTypeBase owner, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, CacheOptions name, ItemCollection attributes)
 		{
-			J2qWb4f34A = owner;
+			ContainingType = owner;
 			typeExpression = type;
 			this.modifiers = modifiers;
 			memberName = name;
@@ -78,7 +78,7 @@ namespace Checksums
 
 		public ProxyTypeBase Container
 		{
-			get { return J2qWb4f34A; }
+			get { return ContainingType; }
 		}
 
 		// The declared name as written.
@@ -132,7 +132,7 @@ namespace Checksums
 
 		public TypeInfo GetOwner()
 		{
-			return J2qWb4f34A.Parent;
+			return ContainingType.Parent;
 		}
 
 		public qthUJsKbGN9FWN4iZfm.CallbackHandle GetSpec()
@@ -225,7 +225,7 @@ namespace Checksums
 		{
 			if (LihWrgMHvn == null && typeExpression != null)
 			{
-				LihWrgMHvn = typeExpression.Resolve(J2qWb4f34A, false);
+				LihWrgMHvn = typeExpression.Resolve(ContainingType, false);
 			}
 			return LihWrgMHvn != null;
 		}
@@ -259,15 +259,15 @@ namespace Checksums
 			}
 			if (uowkVyfRrC == null)
 			{
-				uowkVyfRrC = J2qWb4f34A.Builder.DefineField(name, LihWrgMHvn.TypeFromHandle(), GetFieldAttributes());
+				uowkVyfRrC = ContainingType.Builder.DefineField(name, LihWrgMHvn.TypeFromHandle(), GetFieldAttributes());
 			}
 			// The spec that accesses of the field emit and lookups find.
 			if (ygQk5B3QK1 == null)
 			{
-				ygQk5B3QK1 = new qthUJsKbGN9FWN4iZfm.CallbackHandle(J2qWb4f34A.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
+				ygQk5B3QK1 = new qthUJsKbGN9FWN4iZfm.CallbackHandle(ContainingType.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
 				// Filed under the field's name, which lookups of the name find it by.
 				ygQk5B3QK1.SetName(name);
-				J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
+				ContainingType.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
 			}
 			return true;
 		}

@@ -41,7 +41,7 @@ namespace CommandRunner
             DispatchQueue settings = new DispatchQueue();
             settings.WarningLevel = 4;
             settings.Version = (AccessModes.AccessMode)LatestVersion;
-            settings.YVo4eTpwL8U = true;
+            settings.StdLib = true;
             foreach (string arg in args)
             {
                 if (arg.Length > 1 && arg[0] == '-')
@@ -117,14 +117,14 @@ namespace CommandRunner
                 {
                     break;
                 }
-                settings.cPk4eJfqDuq = on;
+                settings.Optimize = on;
                 return true;
             case "nostdlib":
                 if (value != null)
                 {
                     break;
                 }
-                settings.YVo4eTpwL8U = !on;
+                settings.StdLib = !on;
                 return true;
             case "w":
             case "warn":

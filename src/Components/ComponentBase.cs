@@ -84,7 +84,7 @@ namespace Components
         /// </summary>
         public Emit.Generated.ProxyTypeBase GetOwner()
         {
-            return field.J2qWb4f34A;
+            return field.ContainingType;
         }
 
         /// <summary>

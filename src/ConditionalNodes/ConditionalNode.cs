@@ -84,7 +84,7 @@ namespace ConditionalNodes
                 // A type on the left gives its nested type of the name and arity.
                 if (!(leftScope is Typing.TypedNode) || leftScope.Type == null)
                     return null;
-                TypeInfo nested = O1ijN5Tl4jIwuC7wf63.BindingContext.Yya4lPSbq2y(leftScope.Type, name, typeArguments == null ? 0 : typeArguments.Count, false);
+                TypeInfo nested = O1ijN5Tl4jIwuC7wf63.BindingContext.FindNestedType(leftScope.Type, name, typeArguments == null ? 0 : typeArguments.Count, false);
                 if (nested == null)
                 {
                     FgVaMvr9F5l(context as OptionSet ?? new OptionSet(context), leftScope.Type, name);

@@ -286,7 +286,7 @@ namespace DNSL3I6YNCPckk6vM2G
         /// </summary>
         void EMWBtC2Ae10MjWSPnUc.FieldSource.Bind(TypeInfo target, bool strict, ref O1ijN5Tl4jIwuC7wf63.BindingContext context)
         {
-            context = O1ijN5Tl4jIwuC7wf63.BindingContext.kLI4lodA1D3;
+            context = O1ijN5Tl4jIwuC7wf63.BindingContext.Empty;
         }
 
         NtnMs8JYFVbcWofXY8V.AssemblyHandle EMWBtC2Ae10MjWSPnUc.FieldSource.Assembly()

@@ -169,7 +169,7 @@ namespace DQt3pIdq8jZQtE08W4t
         /// </summary>
         public Reflection2.VisitContext GetVisitContext()
         {
-            return method.J2qWb4f34A;
+            return method.ContainingType;
         }
 
         public Reflection2.VisitContext eo1FjKmTtJ()
@@ -182,7 +182,7 @@ namespace DQt3pIdq8jZQtE08W4t
         /// </summary>
         public TypeInfo GetCurrentType()
         {
-            return method.J2qWb4f34A.GetCurrentType();
+            return method.ContainingType.GetCurrentType();
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace DQt3pIdq8jZQtE08W4t
         /// </summary>
         public ApJBE7dUI6rwduyLZNQ.ArrayType GetRootScope()
         {
-            return method.J2qWb4f34A;
+            return method.ContainingType;
         }
 
         /// <summary>

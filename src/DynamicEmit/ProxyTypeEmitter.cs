@@ -59,14 +59,14 @@ namespace DynamicEmit
                 attributes |= FieldAttributes.Literal;
             }
 
-            uowkVyfRrC = J2qWb4f34A.jkIg5r5MKl.DefineField(ynqkdDrjl4(), zceao9qtbu6().gBeaq8ieWFT(), attributes);
-            ygQk5B3QK1 = new ValueHolder(J2qWb4f34A.kweelg6FpS(), this, zceao9qtbu6(), uowkVyfRrC, gFT8yvuNrQ(), hPHkrQkWYt);
-            J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
+            uowkVyfRrC = ContainingType.jkIg5r5MKl.DefineField(ynqkdDrjl4(), zceao9qtbu6().gBeaq8ieWFT(), attributes);
+            ygQk5B3QK1 = new ValueHolder(ContainingType.kweelg6FpS(), this, zceao9qtbu6(), uowkVyfRrC, gFT8yvuNrQ(), hPHkrQkWYt);
+            ContainingType.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
             if ((attributes & FieldAttributes.InitOnly) != 0)
             {
                 // Only InitOnly fields, which here means decimals, need a stage that assigns the
                 // value when the type initialises.
-                J2qWb4f34A.V5RZZ0yZya().wgnZGRCa14(this, new CompositeStage(this, hPHkrQkWYt, irVa6s446EH()));
+                ContainingType.V5RZZ0yZya().wgnZGRCa14(this, new CompositeStage(this, hPHkrQkWYt, irVa6s446EH()));
             }
 
             if (v0LkbGPlTi == null)
@@ -80,11 +80,11 @@ namespace DynamicEmit
                 // Each extra descriptor gets its own emitter that shares the same type node.
                 // Virtual is cleared from its modifiers, its reference is renamed to the
                 // descriptor's name, and it is defined and added to the list straight away.
-                ProxyTypeEmitter emitter = new ProxyTypeEmitter(J2qWb4f34A, passthrough, gFT8yvuNrQ() & ~ModifierFlags.ModifierFlags.Virtual, new CacheOptions(descriptor.va6AEbhY2A().zrD8sYEBXN, descriptor.va6AEbhY2A().wPE8chgu44), YtjaM8i0P6B());
-                emitter.hPHkrQkWYt = descriptor.TeDAU6Txl7();
-                ((NamedReference)emitter.hPHkrQkWYt).Name = descriptor.va6AEbhY2A().zrD8sYEBXN;
+                ProxyTypeEmitter emitter = new ProxyTypeEmitter(ContainingType, passthrough, gFT8yvuNrQ() & ~ModifierFlags.ModifierFlags.Virtual, new CacheOptions(descriptor.GetName().zrD8sYEBXN, descriptor.GetName().wPE8chgu44), YtjaM8i0P6B());
+                emitter.hPHkrQkWYt = descriptor.GetInitializer();
+                ((NamedReference)emitter.hPHkrQkWYt).Name = descriptor.GetName().zrD8sYEBXN;
                 emitter.DefineMembers();
-                J2qWb4f34A.V5RZZ0yZya().YcEePfJ7lW().Add((CacheBackend)emitter);
+                ContainingType.V5RZZ0yZya().YcEePfJ7lW().Add((CacheBackend)emitter);
             }
             return true;
         }
@@ -122,11 +122,11 @@ namespace DynamicEmit
             // the field's display text.
             if (((Descriptors2.TypeInfo)field).ftl4aUBG524())
             {
-                diagnostics.QtI4BKvky1N(1959, location, StringTable.XXj41KveaYT(42590), ((ArrayNode)field).VjeaM38mrsI());
+                diagnostics.QtI4BKvky1N(1959, location, StringTable.XXj41KveaYT(42590), ((ArrayNode)field).GetDiagnosticText());
             }
             else
             {
-                diagnostics.QtI4BKvky1N(283, location, StringTable.XXj41KveaYT(42684), ((ArrayNode)field).VjeaM38mrsI());
+                diagnostics.QtI4BKvky1N(283, location, StringTable.XXj41KveaYT(42684), ((ArrayNode)field).GetDiagnosticText());
             }
         }
 

@@ -64,7 +64,7 @@ namespace Emitters
 			return operand;
 		}
 
-		// The state machine the body is moved into (its state field is z1W4dI3k67Y.gJm4dlEdqy5()).
+		// The state machine the body is moved into (its state field is z1W4dI3k67Y.GetStateField()).
 		protected Scopes.EmitScope z1W4dI3k67Y
 		{
 			get { return GetTarget() as Scopes.EmitScope; }

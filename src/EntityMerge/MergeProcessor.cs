@@ -35,7 +35,7 @@ namespace EntityMerge
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public MergeProcessor(e3qSG4MMuHUi5heuXuq.SourceSpan span, List<Syntax.ExpressionNode> entries, Context.SourceLocation location)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
             this.span = span;
             this.entries = entries;
             this.location = location;
@@ -73,7 +73,7 @@ namespace EntityMerge
                     {
                         ((Storage2.ArrayNode)node).NdwaPBBGKFe(),
                         Messages.StringTable.XXj41KveaYT(40896),
-                        ((Storage2.ArrayNode)baseType).VjeaM38mrsI(),
+                        ((Storage2.ArrayNode)baseType).GetDiagnosticText(),
                     });
                 return false;
             }
@@ -121,8 +121,8 @@ namespace EntityMerge
                 new string[]
                 {
                     ((Storage2.ArrayNode)node).NdwaPBBGKFe(),
-                    ((Storage2.ArrayNode)first).VjeaM38mrsI(),
-                    ((Storage2.ArrayNode)second).VjeaM38mrsI(),
+                    ((Storage2.ArrayNode)first).GetDiagnosticText(),
+                    ((Storage2.ArrayNode)second).GetDiagnosticText(),
                 });
         }
 
@@ -151,7 +151,7 @@ namespace EntityMerge
                     type.TSfa6ljLiSx(context, entry.m7vyGV3LWM());
                 }
 
-                Oh7nT86IkwfsKFZpAiy.ValueWriter.TuF4Ya0wxYJ(context, type, entry.m7vyGV3LWM());
+                Oh7nT86IkwfsKFZpAiy.ValueWriter.CheckObsoleteType(context, type, entry.m7vyGV3LWM());
             }
         }
 
@@ -208,17 +208,17 @@ namespace EntityMerge
                 if (resolved.ahua6BB3Rod() > 0 && ((TypeResolution.ConstructedType)(object)resolved).ContainsUnresolvedType())
                 {
                     context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(1968, entry.m7vyGV3LWM(),
-                        Messages.StringTable.XXj41KveaYT(128372), resolved.VjeaM38mrsI());
+                        Messages.StringTable.XXj41KveaYT(128372), resolved.GetDiagnosticText());
                     continue;
                 }
 
                 // This branch has no continue, so the type is still checked below. The diagnostic
                 // uses the processor's location, not the entry's.
-                if (!context.GetStringTable().Ve18GRh5m7(resolved))
+                if (!context.GetStringTable().HasConsistentAccessibility(resolved))
                 {
                     context.GetCursor().WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(resolved);
                     context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(703, location,
-                        Messages.StringTable.XXj41KveaYT(128466), resolved.VjeaM38mrsI(), context.GetName());
+                        Messages.StringTable.XXj41KveaYT(128466), resolved.GetDiagnosticText(), context.GetName());
                 }
 
                 // These types only set hasInterface and are never passed to jXoagfuD5O1 at the end
@@ -228,7 +228,7 @@ namespace EntityMerge
                     if (!target.JmHaqcaPcqO(resolved))
                     {
                         context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
-                            Messages.StringTable.XXj41KveaYT(128628), resolved.VjeaM38mrsI(), span.zrD8sYEBXN);
+                            Messages.StringTable.XXj41KveaYT(128628), resolved.GetDiagnosticText(), span.zrD8sYEBXN);
                     }
 
                     hasInterface = true;
@@ -247,7 +247,7 @@ namespace EntityMerge
                     else if (collected.Contains(node))
                     {
                         context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
-                            Messages.StringTable.XXj41KveaYT(128628), resolved.VjeaM38mrsI(), span.zrD8sYEBXN);
+                            Messages.StringTable.XXj41KveaYT(128628), resolved.GetDiagnosticText(), span.zrD8sYEBXN);
                         continue;
                     }
 
@@ -263,7 +263,7 @@ namespace EntityMerge
                     if (call != null && !call.DQxo3YafGO(context))
                     {
                         context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(454, entry.m7vyGV3LWM(),
-                            Messages.StringTable.XXj41KveaYT(128734), node.GetName(), owner.VjeaM38mrsI());
+                            Messages.StringTable.XXj41KveaYT(128734), node.GetName(), owner.GetDiagnosticText());
                         continue;
                     }
 
@@ -316,7 +316,7 @@ namespace EntityMerge
                     if (node.IsExpanded())
                     {
                         context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(456, entry.m7vyGV3LWM(),
-                            Messages.StringTable.XXj41KveaYT(128850), node.GetName(), owner.VjeaM38mrsI());
+                            Messages.StringTable.XXj41KveaYT(128850), node.GetName(), owner.GetDiagnosticText());
                         continue;
                     }
 
@@ -327,13 +327,13 @@ namespace EntityMerge
                 if (hasInterface || target.IsActive())
                 {
                     context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(406, entry.m7vyGV3LWM(),
-                        Messages.StringTable.XXj41KveaYT(129046), resolved.VjeaM38mrsI());
+                        Messages.StringTable.XXj41KveaYT(129046), resolved.GetDiagnosticText());
                 }
 
                 if (target.IsExpanded() || target.IsSelected())
                 {
                     context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(450, entry.m7vyGV3LWM(),
-                        Messages.StringTable.XXj41KveaYT(129346), resolved.VjeaM38mrsI());
+                        Messages.StringTable.XXj41KveaYT(129346), resolved.GetDiagnosticText());
                 }
 
                 var typeCode = resolved.gnNagUfJ3hF();
@@ -348,7 +348,7 @@ namespace EntityMerge
                     case FieldDescriptor.FieldTypeCode.MulticastDelegate:
                     case FieldDescriptor.FieldTypeCode.Array:
                         context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(702, entry.m7vyGV3LWM(),
-                            Messages.StringTable.XXj41KveaYT(129518), resolved.VjeaM38mrsI());
+                            Messages.StringTable.XXj41KveaYT(129518), resolved.GetDiagnosticText());
                         continue;
 
                     case FieldDescriptor.FieldTypeCode.Dynamic:
@@ -361,7 +361,7 @@ namespace EntityMerge
                 if (resolved.ln84ak3yTuK() || !resolved.YlP4aRMsmrR())
                 {
                     context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(701, location,
-                        Messages.StringTable.XXj41KveaYT(129688), resolved.VjeaM38mrsI());
+                        Messages.StringTable.XXj41KveaYT(129688), resolved.GetDiagnosticText());
                     continue;
                 }
 
@@ -369,7 +369,7 @@ namespace EntityMerge
                 if (resolved.Cwo0KLkCE7())
                 {
                     context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(717, entry.m7vyGV3LWM(),
-                        Messages.StringTable.XXj41KveaYT(129904), resolved.VjeaM38mrsI());
+                        Messages.StringTable.XXj41KveaYT(129904), resolved.GetDiagnosticText());
                 }
 
                 // Only entries that passed every skipping check above reach this call.
@@ -409,7 +409,7 @@ namespace EntityMerge
                 }
 
                 sink.BbP4BXOnDa0(entry.Type);
-                sink.ltw4BFKZkYI(3024, 1, location, Messages.StringTable.XXj41KveaYT(130062), entry.Type.VjeaM38mrsI());
+                sink.ltw4BFKZkYI(3024, 1, location, Messages.StringTable.XXj41KveaYT(130062), entry.Type.GetDiagnosticText());
             }
         }
     }

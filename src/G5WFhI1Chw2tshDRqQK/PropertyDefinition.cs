@@ -1,6 +1,6 @@
 /*
  * Describes a property of a generated type through its reflected PropertyInfo, its owner type and
- * its getter and setter sources. Assigning an accessor also calls XsE0Z6ECSp(true) on it, and the
+ * its getter and setter sources. Assigning an accessor also calls SetIsAccessor(true) on it, and the
  * Has checks test whether each accessor is present. A signature substitution re-resolves the
  * owner.
  */
@@ -25,10 +25,10 @@ namespace G5WFhI1Chw2tshDRqQK
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                // The assigned value must not be null, because XsE0Z6ECSp is called on it at once;
+                // The assigned value must not be null, because SetIsAccessor is called on it at once;
                 // the same holds for Set.
                 getter = value;
-                getter.XsE0Z6ECSp(true);
+                getter.SetIsAccessor(true);
             }
         }
 
@@ -40,7 +40,7 @@ namespace G5WFhI1Chw2tshDRqQK
             set
             {
                 setter = value;
-                setter.XsE0Z6ECSp(true);
+                setter.SetIsAccessor(true);
             }
         }
 

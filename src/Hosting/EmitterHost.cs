@@ -407,7 +407,7 @@ namespace Hosting
 					return null;
 				}
 			}
-			Emit.Generated.ProxyTypeBase host = options.GetStringTable().J2qWb4f34A;
+			Emit.Generated.ProxyTypeBase host = options.GetStringTable().ContainingType;
 			Descriptors2.TypeInfo voidType = module.G7lnXCPPq9().Void;
 			ILWeaving.TypeEmitter stateMachine = new ILWeaving.TypeEmitter(this, host, targetType);
 			host.YcEePfJ7lW().Add(stateMachine);

@@ -33,7 +33,7 @@ namespace Hosting
 			// In the body of a method that moved into a generated class (an iterator's MoveNext),
 			// the parameter is read from the field of that class that keeps it.
 			HrPCc1TyuJdlOR1vNAA.DescriptorBase method = options.Inner as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
-			Scopes.EmitScope scope = method == null ? null : method.J2qWb4f34A as Scopes.EmitScope;
+			Scopes.EmitScope scope = method == null ? null : method.ContainingType as Scopes.EmitScope;
 			AttributeRecords.AccessorMethod field = scope == null ? null : scope.GetHoistedParameter(Host, Index);
 			if (field != null)
 			{

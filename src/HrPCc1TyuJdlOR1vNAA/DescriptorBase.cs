@@ -20,7 +20,7 @@ namespace HrPCc1TyuJdlOR1vNAA
         /// <summary>
         /// The return type as written.
         /// </summary>
-        protected Syntax.ExpressionNode zc0WD3uvhX;
+        protected Syntax.ExpressionNode returnTypeSyntax;
 
         /// <summary>
         /// The parameters.
@@ -53,7 +53,7 @@ namespace HrPCc1TyuJdlOR1vNAA
         protected DescriptorBase(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, Signatures.MethodSignature parameters, ItemRegistry.ItemCollection attributes)
             : base(owner, returnType, modifiers, 0, name, attributes)
         {
-            this.zc0WD3uvhX = returnType;
+            this.returnTypeSyntax = returnType;
             this.vxx4w4plOsk = parameters;
             SetHandler(attributes);
             this.cacheOptions = name;
@@ -119,13 +119,13 @@ namespace HrPCc1TyuJdlOR1vNAA
         {
             foreach (TypeInfo parameterType in VRw4lzBsH2y())
             {
-                if (!Ve18GRh5m7(parameterType))
+                if (!HasConsistentAccessibility(parameterType))
                 {
                     Tkx8iTinMg().BbP4BXOnDa0(parameterType);
                     Tkx8iTinMg().Error(51, irVa6s446EH(), "{0} {1}", parameterType.MapName(), GetName());
                 }
             }
-            if (!Ve18GRh5m7(LihWrgMHvn))
+            if (!HasConsistentAccessibility(LihWrgMHvn))
             {
                 Tkx8iTinMg().BbP4BXOnDa0(LihWrgMHvn);
                 Tkx8iTinMg().Error(50, irVa6s446EH(), "{0} {1}", LihWrgMHvn.MapName(), GetName());
@@ -223,9 +223,9 @@ namespace HrPCc1TyuJdlOR1vNAA
         /// </summary>
         protected virtual bool LoadState()
         {
-            if (LihWrgMHvn == null && zc0WD3uvhX != null)
+            if (LihWrgMHvn == null && returnTypeSyntax != null)
             {
-                LihWrgMHvn = zc0WD3uvhX.Resolve(SignatureContext(), false);
+                LihWrgMHvn = returnTypeSyntax.Resolve(SignatureContext(), false);
             }
             return LihWrgMHvn != null && BindParameters();
         }
@@ -238,11 +238,11 @@ namespace HrPCc1TyuJdlOR1vNAA
         {
             if (genericArguments == null || genericArguments.Count == 0)
             {
-                return J2qWb4f34A;
+                return ContainingType;
             }
             if (genericArguments.ArgumentTypes == null)
             {
-                genericArguments.Create(null, 0, J2qWb4f34A);
+                genericArguments.Create(null, 0, ContainingType);
             }
             return this;
         }
@@ -257,7 +257,7 @@ namespace HrPCc1TyuJdlOR1vNAA
         }
 
         /// <summary>
-        /// Work left pending until emission (XM38zvBRQT's Pending flag); the base has none.
+        /// Work left pending until emission (PendingWork's Pending flag); the base has none.
         /// </summary>
         protected virtual bool ApplyPendingFlags()
         {
@@ -353,14 +353,14 @@ namespace HrPCc1TyuJdlOR1vNAA
             {
                 // A generic method's parameters become the builder's before its signature, which
                 // may use them, is set.
-                builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w);
+                builder = ContainingType.Builder.DefineMethod(GetName(), uyaW3PZh3w);
                 genericArguments.BindGenericParameters(builder.DefineGenericParameters(genericArguments.GetNames()));
             }
             System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
             MethodInfo implemented = FindImplementedMember(clrTypes);
             if (builder == null)
             {
-                builder = J2qWb4f34A.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
+                builder = ContainingType.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
             }
             else
             {
@@ -370,15 +370,15 @@ namespace HrPCc1TyuJdlOR1vNAA
             // The method is mapped to the interface method it implements, whatever the two names.
             if (implemented != null)
             {
-                J2qWb4f34A.Builder.DefineMethodOverride(builder, implemented);
+                ContainingType.Builder.DefineMethodOverride(builder, implemented);
             }
             spec.SetInfo(builder);
             spec.SetElementType(LihWrgMHvn);
-            spec.SetDeclaringType(J2qWb4f34A.Parent);
+            spec.SetDeclaringType(ContainingType.Parent);
             spec.SetArity(genericArguments == null ? 0 : genericArguments.Count);
             spec.SetModifiers(modifiers);
             // Calls of the method find it in its type's member table.
-            J2qWb4f34A.nXfeu6NeXF().U4y4lqZM1tn(spec);
+            ContainingType.nXfeu6NeXF().U4y4lqZM1tn(spec);
             return true;
         }
     
@@ -412,7 +412,7 @@ namespace HrPCc1TyuJdlOR1vNAA
         /// </summary>
         protected MethodInfo FindImplementedMember(System.Type[] parameterTypes)
         {
-            TypeWrapperFactory pending = J2qWb4f34A.GetPendingImplementations();
+            TypeWrapperFactory pending = ContainingType.GetPendingImplementations();
             if (pending == null || (modifiers & ModifierFlags.ModifierFlags.STATIC) != 0)
             {
                 return null;
@@ -423,7 +423,7 @@ namespace HrPCc1TyuJdlOR1vNAA
             }
             if (explicitInterface != null && InterfaceType == null)
             {
-                InterfaceType = explicitInterface.Resolve(J2qWb4f34A, false);
+                InterfaceType = explicitInterface.Resolve(ContainingType, false);
             }
             MethodInfo implemented = pending.ImplementGenerated(GetName(), InterfaceType, zceao9qtbu6().GetSystemType(), parameterTypes, (modifiers & ModifierFlags.ModifierFlags.COMPILER_GENERATED) != 0);
             if (implemented == null)

@@ -108,7 +108,7 @@ namespace ILWeaving
 			_returnType = returnType;
 			_awaiterFields = new Dictionary<Descriptors2.TypeInfo, List<AttributeRecords.AccessorMethod>>();
 			((MemberModel.CacheBackend)this).Parent = host;
-			J2qWb4f34A = host;
+			ContainingType = host;
 			module = host.WQja61UN5vD();
 			diagnostics = host.Tkx8iTinMg();
 			location = block.Target;
@@ -333,31 +333,31 @@ namespace ILWeaving
 				if (_returnType.Kind == TypeKind.Void)
 				{
 					builderSymbol = GetEmitContext().GetWellKnownTypes().VoidMethodBuilder;
-					createBinding = services.Dependency19;
-					startBinding = services.Dependency20;
-					setResultBinding = services.Dependency22;
-					setExceptionBinding = services.Dependency21;
-					setStateMachineBinding = services.Dependency23;
+					createBinding = services.VoidBuilderCreate;
+					startBinding = services.VoidBuilderStart;
+					setResultBinding = services.VoidBuilderSetResult;
+					setExceptionBinding = services.VoidBuilderSetException;
+					setStateMachineBinding = services.VoidBuilderSetStateMachine;
 				}
 				else if ((object)_returnType == (object)GetEmitContext().GetWellKnownTypes().Task.GetTarget())
 				{
 					builderSymbol = GetEmitContext().GetWellKnownTypes().TaskMethodBuilder;
-					createBinding = services.Dependency03;
-					startBinding = services.Dependency04;
-					setResultBinding = services.Dependency05;
-					setExceptionBinding = services.Dependency06;
-					setStateMachineBinding = services.Dependency07;
-					_taskProperty = services.Dependency10.Get();
+					createBinding = services.TaskBuilderCreate;
+					startBinding = services.TaskBuilderStart;
+					setResultBinding = services.TaskBuilderSetResult;
+					setExceptionBinding = services.TaskBuilderSetException;
+					setStateMachineBinding = services.TaskBuilderSetStateMachine;
+					_taskProperty = services.TaskBuilderTaskProperty.Get();
 				}
 				else
 				{
 					builderSymbol = GetEmitContext().GetWellKnownTypes().GenericTaskMethodBuilder;
-					createBinding = services.Dependency11;
-					startBinding = services.Dependency12;
-					setResultBinding = services.Dependency13;
-					setExceptionBinding = services.Dependency14;
-					setStateMachineBinding = services.Dependency15;
-					_taskProperty = services.Dependency18.Get();
+					createBinding = services.GenericTaskBuilderCreate;
+					startBinding = services.GenericTaskBuilderStart;
+					setResultBinding = services.GenericTaskBuilderSetResult;
+					setExceptionBinding = services.GenericTaskBuilderSetException;
+					setStateMachineBinding = services.GenericTaskBuilderSetStateMachine;
+					_taskProperty = services.GenericTaskBuilderTaskProperty.Get();
 					isGeneric = true;
 				}
 				_setResultMethod = setResultBinding.Get();
@@ -511,15 +511,15 @@ namespace ILWeaving
 			bool rebind = false;
 			if (_returnType.Kind == TypeKind.Void)
 			{
-				binding = unsafeOnCompleted ? services.Dependency25 : services.Dependency24;
+				binding = unsafeOnCompleted ? services.VoidBuilderAwaitUnsafeOnCompleted : services.VoidBuilderAwaitOnCompleted;
 			}
 			else if ((object)_returnType == (object)GetEmitContext().GetWellKnownTypes().Task.GetTarget())
 			{
-				binding = unsafeOnCompleted ? services.Dependency09 : services.Dependency08;
+				binding = unsafeOnCompleted ? services.TaskBuilderAwaitUnsafeOnCompleted : services.TaskBuilderAwaitOnCompleted;
 			}
 			else if (_returnType.IsAbstractFlagged())
 			{
-				binding = unsafeOnCompleted ? services.Dependency17 : services.Dependency16;
+				binding = unsafeOnCompleted ? services.GenericTaskBuilderAwaitUnsafeOnCompleted : services.GenericTaskBuilderAwaitOnCompleted;
 				rebind = true;
 			}
 			else

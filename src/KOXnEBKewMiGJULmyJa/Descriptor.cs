@@ -19,7 +19,7 @@ namespace KOXnEBKewMiGJULmyJa
         /// <summary>
         /// The declarator's name and location.
         /// </summary>
-        public e3qSG4MMuHUi5heuXuq.SourceSpan va6AEbhY2A()
+        public e3qSG4MMuHUi5heuXuq.SourceSpan GetName()
         {
             return name;
         }
@@ -27,7 +27,7 @@ namespace KOXnEBKewMiGJULmyJa
         /// <summary>
         /// The initialiser expression.
         /// </summary>
-        public Syntax.ExpressionNode TeDAU6Txl7()
+        public Syntax.ExpressionNode GetInitializer()
         {
             return initializer;
         }

@@ -68,7 +68,7 @@ namespace LazyBindings
             }
 
             // Binding uses mode 2; the as cast yields null when the result is not a TNode.
-            this.node = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(this.target, this.access, (Bindings.BindingMode)2) as TNode;
+            this.node = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(this.target, this.access, (Bindings.BindingMode)2) as TNode;
                 if (this.node == null)
                     return null;
                 // SNd0JRjn3N must accept the context, otherwise the caller gets null.
@@ -96,7 +96,7 @@ namespace LazyBindings
             // The signature text stays null when the access carries no dLI4lCdp2hS.
             if (this.access.dLI4lCdp2hS != null)
                 signature = this.access.dLI4lCdp2hS.Ve74bLaDPPq();
-            context.WQja61UN5vD().O2unWMou62().V744BhMujCt(656, location, Messages.StringTable.XXj41KveaYT(200630), new string[] { target.VjeaM38mrsI(),
+            context.WQja61UN5vD().O2unWMou62().V744BhMujCt(656, location, Messages.StringTable.XXj41KveaYT(200630), new string[] { target.GetDiagnosticText(),
                 access.Nui4lWqrBrP, signature });
             return null;
         }

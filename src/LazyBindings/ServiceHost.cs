@@ -12,35 +12,35 @@ namespace LazyBindings
     internal class ServiceHost
     {
         // void-returning async method builder: Create, Start, SetException, SetResult, SetStateMachine
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency19;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency20;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency21;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency22;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency23;
+        public LazyBinding<Metadata2.AttributeBuilderSource> VoidBuilderCreate;
+        public LazyBinding<Metadata2.AttributeBuilderSource> VoidBuilderStart;
+        public LazyBinding<Metadata2.AttributeBuilderSource> VoidBuilderSetException;
+        public LazyBinding<Metadata2.AttributeBuilderSource> VoidBuilderSetResult;
+        public LazyBinding<Metadata2.AttributeBuilderSource> VoidBuilderSetStateMachine;
         // Task-returning builder: Create, Start, SetResult, SetException, SetStateMachine
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency03;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency04;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency05;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency06;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency07;
+        public LazyBinding<Metadata2.AttributeBuilderSource> TaskBuilderCreate;
+        public LazyBinding<Metadata2.AttributeBuilderSource> TaskBuilderStart;
+        public LazyBinding<Metadata2.AttributeBuilderSource> TaskBuilderSetResult;
+        public LazyBinding<Metadata2.AttributeBuilderSource> TaskBuilderSetException;
+        public LazyBinding<Metadata2.AttributeBuilderSource> TaskBuilderSetStateMachine;
         // AwaitOnCompleted / AwaitUnsafeOnCompleted of the Task builder
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency08;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency09;
+        public LazyBinding<Metadata2.AttributeBuilderSource> TaskBuilderAwaitOnCompleted;
+        public LazyBinding<Metadata2.AttributeBuilderSource> TaskBuilderAwaitUnsafeOnCompleted;
         // Task<T> builder: Create, Start, SetResult, SetException, SetStateMachine
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency11;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency12;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency13;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency14;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency15;
+        public LazyBinding<Metadata2.AttributeBuilderSource> GenericTaskBuilderCreate;
+        public LazyBinding<Metadata2.AttributeBuilderSource> GenericTaskBuilderStart;
+        public LazyBinding<Metadata2.AttributeBuilderSource> GenericTaskBuilderSetResult;
+        public LazyBinding<Metadata2.AttributeBuilderSource> GenericTaskBuilderSetException;
+        public LazyBinding<Metadata2.AttributeBuilderSource> GenericTaskBuilderSetStateMachine;
         // AwaitOnCompleted / AwaitUnsafeOnCompleted of the Task<T> builder
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency16;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency17;
+        public LazyBinding<Metadata2.AttributeBuilderSource> GenericTaskBuilderAwaitOnCompleted;
+        public LazyBinding<Metadata2.AttributeBuilderSource> GenericTaskBuilderAwaitUnsafeOnCompleted;
         // AwaitOnCompleted / AwaitUnsafeOnCompleted of the void builder
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency24;
-        public LazyBinding<Metadata2.AttributeBuilderSource> Dependency25;
+        public LazyBinding<Metadata2.AttributeBuilderSource> VoidBuilderAwaitOnCompleted;
+        public LazyBinding<Metadata2.AttributeBuilderSource> VoidBuilderAwaitUnsafeOnCompleted;
         // the Task property of the Task and Task<T> builders
-        public LazyBinding<G5WFhI1Chw2tshDRqQK.PropertyDefinition> Dependency10;
-        public LazyBinding<G5WFhI1Chw2tshDRqQK.PropertyDefinition> Dependency18;
+        public LazyBinding<G5WFhI1Chw2tshDRqQK.PropertyDefinition> TaskBuilderTaskProperty;
+        public LazyBinding<G5WFhI1Chw2tshDRqQK.PropertyDefinition> GenericTaskBuilderTaskProperty;
 
         /// <summary>
         /// Makes the bindings on the three builder types of module's core library: create (no
@@ -71,11 +71,11 @@ namespace LazyBindings
                     new LazyBinding<Metadata2.AttributeBuilderSource>(module, builder, Method(16444, 2, ByReference(2), stage.StageNodeU), null)
                 };
             }
-            Dependency19 = methods[0][0]; Dependency20 = methods[0][1]; Dependency22 = methods[0][2]; Dependency21 = methods[0][3]; Dependency23 = methods[0][4]; Dependency24 = methods[0][5]; Dependency25 = methods[0][6];
-            Dependency03 = methods[1][0]; Dependency04 = methods[1][1]; Dependency05 = methods[1][2]; Dependency06 = methods[1][3]; Dependency07 = methods[1][4]; Dependency08 = methods[1][5]; Dependency09 = methods[1][6];
-            Dependency11 = methods[2][0]; Dependency12 = methods[2][1]; Dependency13 = methods[2][2]; Dependency14 = methods[2][3]; Dependency15 = methods[2][4]; Dependency16 = methods[2][5]; Dependency17 = methods[2][6];
-            Dependency10 = new LazyBinding<G5WFhI1Chw2tshDRqQK.PropertyDefinition>(module, core.TaskMethodBuilder, gOvvgJTdYY2XTYm8bVf.FieldAccess.Property(Messages.StringTable.Get(16090), null), null);
-            Dependency18 = new LazyBinding<G5WFhI1Chw2tshDRqQK.PropertyDefinition>(module, core.GenericTaskMethodBuilder, gOvvgJTdYY2XTYm8bVf.FieldAccess.Property(Messages.StringTable.Get(16090), null), null);
+            VoidBuilderCreate = methods[0][0]; VoidBuilderStart = methods[0][1]; VoidBuilderSetResult = methods[0][2]; VoidBuilderSetException = methods[0][3]; VoidBuilderSetStateMachine = methods[0][4]; VoidBuilderAwaitOnCompleted = methods[0][5]; VoidBuilderAwaitUnsafeOnCompleted = methods[0][6];
+            TaskBuilderCreate = methods[1][0]; TaskBuilderStart = methods[1][1]; TaskBuilderSetResult = methods[1][2]; TaskBuilderSetException = methods[1][3]; TaskBuilderSetStateMachine = methods[1][4]; TaskBuilderAwaitOnCompleted = methods[1][5]; TaskBuilderAwaitUnsafeOnCompleted = methods[1][6];
+            GenericTaskBuilderCreate = methods[2][0]; GenericTaskBuilderStart = methods[2][1]; GenericTaskBuilderSetResult = methods[2][2]; GenericTaskBuilderSetException = methods[2][3]; GenericTaskBuilderSetStateMachine = methods[2][4]; GenericTaskBuilderAwaitOnCompleted = methods[2][5]; GenericTaskBuilderAwaitUnsafeOnCompleted = methods[2][6];
+            TaskBuilderTaskProperty = new LazyBinding<G5WFhI1Chw2tshDRqQK.PropertyDefinition>(module, core.TaskMethodBuilder, gOvvgJTdYY2XTYm8bVf.FieldAccess.Property(Messages.StringTable.Get(16090), null), null);
+            GenericTaskBuilderTaskProperty = new LazyBinding<G5WFhI1Chw2tshDRqQK.PropertyDefinition>(module, core.GenericTaskMethodBuilder, gOvvgJTdYY2XTYm8bVf.FieldAccess.Property(Messages.StringTable.Get(16090), null), null);
         }
 
         private static gOvvgJTdYY2XTYm8bVf.FieldAccess Method(int name, int arity, object signature, Descriptors2.TypeInfo returnType)

@@ -16,7 +16,7 @@ namespace LfCKQxlS38jLdna0WE4
 			blocks[from] = to;
 		}
 
-		public LayoutNode Xd6nrmuMkb(LayoutNode from)
+		public LayoutNode GetOrClone(LayoutNode from)
 		{
 			if (from == null)
 			{
@@ -32,7 +32,7 @@ namespace LfCKQxlS38jLdna0WE4
 
 		public T Map<T>(T from) where T : LayoutNode
 		{
-			return (T)Xd6nrmuMkb(from);
+			return (T)GetOrClone(from);
 		}
 
 		public EmitNodes.EmitNodeType MapRoot(EmitNodes.EmitNodeType from)
@@ -42,7 +42,7 @@ namespace LfCKQxlS38jLdna0WE4
 
 		public LayoutNode Clone(LayoutNode from)
 		{
-			return Xd6nrmuMkb(from);
+			return GetOrClone(from);
 		}
 	}
 }

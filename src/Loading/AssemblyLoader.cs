@@ -46,7 +46,7 @@ namespace Loading
                 CreateCoreTypes(assembly);
             }
             ImportTypes(assembly.GetExportedTypes(), root);
-            module.l5X45lVf2kt(new List<Assembly> { assembly });
+            module.AddReferencedAssemblies(new List<Assembly> { assembly });
             if (coreLibrary)
             {
                 FillCoreTypes(assembly);
@@ -451,8 +451,8 @@ namespace Loading
         private void FillCoreTypes(Assembly library)
         {
             CoreTypes core = module.G7lnXCPPq9();
-            core.NAo4KHVou6r = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerable).FullName));
-            core.RJ04K9HKhE5 = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerator).FullName));
+            core.IEnumerableType = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerable).FullName));
+            core.IEnumeratorType = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerator).FullName));
             core.ActionType = GxG44xrI9t0(library.GetType(typeof(Action).FullName));
             core.FuncType = GxG44xrI9t0(library.GetType(typeof(Func<>).FullName));
             Pipeline.Stages.PipelineStage stage = module.GetStage();
@@ -462,8 +462,8 @@ namespace Loading
             FieldDescriptor dynamicType = new FieldDescriptor(TypeKind.InternalCompilerType, string.Empty, string.Empty, FieldTypeCode.Dynamic);
             dynamicType.CopyFrom(stage.Object);
             stage.DynamicType = dynamicType;
-            core.Cxv4K0lR5jT = Lazy(typeof(IEnumerable<>), TypeKind.Interface);
-            core.InM4KcUSAEC = Lazy(typeof(IEnumerator<>), TypeKind.Interface);
+            core.GenericIEnumerableType = Lazy(typeof(IEnumerable<>), TypeKind.Interface);
+            core.GenericIEnumeratorType = Lazy(typeof(IEnumerator<>), TypeKind.Interface);
             core.Nullable = Lazy(typeof(Nullable<>), TypeKind.Struct);
             core.AsyncStateMachine = Lazy(typeof(System.Runtime.CompilerServices.IAsyncStateMachine), TypeKind.Interface);
             core.NotifyCompletion = Lazy(typeof(System.Runtime.CompilerServices.INotifyCompletion), TypeKind.Interface);
@@ -472,10 +472,10 @@ namespace Loading
             core.TaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder), TypeKind.Struct);
             core.GenericTaskMethodBuilder = Lazy(typeof(System.Runtime.CompilerServices.AsyncTaskMethodBuilder<>), TypeKind.Struct);
             core.Task = Lazy(typeof(System.Threading.Tasks.Task), TypeKind.Class);
-            core.umg4Kuup0Aj = Lazy(typeof(IAsyncResult), TypeKind.Interface);
-            core.k1x4K2HZ2Qj = Lazy(typeof(AsyncCallback), TypeKind.Delegate);
-            core.OC04K7KOf07 = Lazy(typeof(NotSupportedException), TypeKind.Class);
-            core.NIl4MZstDpi = Lazy(typeof(FormattableString), TypeKind.Class);
+            core.IAsyncResultType = Lazy(typeof(IAsyncResult), TypeKind.Interface);
+            core.AsyncCallbackType = Lazy(typeof(AsyncCallback), TypeKind.Delegate);
+            core.NotSupportedExceptionType = Lazy(typeof(NotSupportedException), TypeKind.Class);
+            core.FormattableStringType = Lazy(typeof(FormattableString), TypeKind.Class);
             module.GetServices().Fill(module);
             module.CreatePredefinedAttributes();
             Type[] tuples = { typeof(ValueTuple<>), typeof(ValueTuple<,>), typeof(ValueTuple<,,>), typeof(ValueTuple<,,,>), typeof(ValueTuple<,,,,>), typeof(ValueTuple<,,,,,>), typeof(ValueTuple<,,,,,,>) };
@@ -490,13 +490,13 @@ namespace Loading
             MethodInfo compareExchange = interlocked == null || int32 == null ? null : interlocked.GetMethod(nameof(System.Threading.Interlocked.CompareExchange), new Type[] { int32.MakeByRefType(), int32, int32 });
             if (compareExchange != null)
             {
-                module.fR0457L91DA().yHI4Modpnxy.Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(compareExchange, GxG44xrI9t0(interlocked)));
+                module.fR0457L91DA().InterlockedCompareExchange.Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(compareExchange, GxG44xrI9t0(interlocked)));
             }
             // The constructors a decimal constant is built with: from an int, from a long, and
             // from its parts (three words, the sign and the scale).
             Type decimalType = library.GetType(typeof(decimal).FullName);
             Type[][] decimalParts = { new[] { int32 }, new[] { library.GetType(typeof(long).FullName) }, new[] { int32, int32, int32, library.GetType(typeof(bool).FullName), library.GetType(typeof(byte).FullName) } };
-            Metadata3.PredefinedMember<Metadata2.AttributeBuilderSource>[] decimalConstructors = { module.fR0457L91DA().Avm4M7Ym3c7, module.fR0457L91DA().bTR4MOUwPHN, module.fR0457L91DA().Xh64MfJCtSI };
+            Metadata3.PredefinedMember<Metadata2.AttributeBuilderSource>[] decimalConstructors = { module.fR0457L91DA().DecimalFromIntConstructor, module.fR0457L91DA().DecimalFromLongConstructor, module.fR0457L91DA().DecimalFromPartsConstructor };
             for (int i = 0; decimalType != null && i < decimalParts.Length; i++)
             {
                 ConstructorInfo constructor = decimalType.GetConstructor(decimalParts[i]);

@@ -1,10 +1,10 @@
 /*
  * The iterator that a method body containing yield turns into: the method it was made from, the
- * element type it yields and whether it implements the enumerable interfaces (VJf4dSqii7c) or only
- * the enumerator ones. Ebn4dpRc1lX is where a method declaration hands itself over once its body
+ * element type it yields and whether it implements the enumerable interfaces (IsEnumerable) or only
+ * the enumerator ones. CreateIterator is where a method declaration hands itself over once its body
  * is known to be an iterator: the return type must be one of the four iterator interfaces, and the
  * parameters may be neither ref/out nor pointers. The iterator class (IteratorEmitScope) is made
- * then, nested in the declaring type. w5j4dQJw5dH writes the body of the class's Dispose.
+ * then, nested in the declaring type. EmitDispose writes the body of the class's Dispose.
  */
 using System.Reflection.Emit;
 
@@ -18,12 +18,12 @@ namespace MNeJ8Ly4T2iNhY6X1O5
         /// <summary>
         /// The element type yielded.
         /// </summary>
-        public Descriptors2.TypeInfo bPH4doFKo9v;
+        public Descriptors2.TypeInfo ElementType;
 
         /// <summary>
         /// True when the method returns an enumerable rather than an enumerator.
         /// </summary>
-        public bool VJf4dSqii7c;
+        public bool IsEnumerable;
 
         /// <summary>
         /// The class the iterator's state and body are moved into.
@@ -40,7 +40,7 @@ namespace MNeJ8Ly4T2iNhY6X1O5
         /// Makes the iterator of method, declared in container with the given modifiers; null
         /// (with the error reported) when the method cannot be an iterator.
         /// </summary>
-        public static OwnerType Ebn4dpRc1lX(HrPCc1TyuJdlOR1vNAA.DescriptorBase method, object container, ModifierFlags.ModifierFlags modifiers)
+        public static OwnerType CreateIterator(HrPCc1TyuJdlOR1vNAA.DescriptorBase method, object container, ModifierFlags.ModifierFlags modifiers)
         {
             Descriptors2.TypeInfo returnType = method.zceao9qtbu6();
             if (returnType == null)
@@ -78,9 +78,9 @@ namespace MNeJ8Ly4T2iNhY6X1O5
                 method.Tkx8iTinMg().Error(1629, method.irVa6s446EH(), "{0}", method.GetName());
             }
             OwnerType iterator = new OwnerType(method, modifiers);
-            iterator.bPH4doFKo9v = elementType;
-            iterator.VJf4dSqii7c = isEnumerable;
-            Emit.Generated.ProxyTypeBase host = container as Emit.Generated.ProxyTypeBase ?? method.J2qWb4f34A;
+            iterator.ElementType = elementType;
+            iterator.IsEnumerable = isEnumerable;
+            Emit.Generated.ProxyTypeBase host = container as Emit.Generated.ProxyTypeBase ?? method.ContainingType;
             // The body moves into the iterator class's MoveNext; the method itself makes the
             // iterator and returns it.
             iterator.Body = method.X2C4wJpbE90;
@@ -88,7 +88,7 @@ namespace MNeJ8Ly4T2iNhY6X1O5
             host.YcEePfJ7lW().Add(iterator.Storey);
             if (iterator.Body != null)
             {
-                method.X2C4wJpbE90 = new Targets.AttributeTarget(method.J2qWb4f34A, method.vxx4w4plOsk, method.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
+                method.X2C4wJpbE90 = new Targets.AttributeTarget(method.ContainingType, method.vxx4w4plOsk, method.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
                 method.X2C4wJpbE90.AppendChild(new StartStatement(iterator, method.irVa6s446EH()));
             }
             return iterator;
@@ -102,10 +102,10 @@ namespace MNeJ8Ly4T2iNhY6X1O5
         {
             elementType = null;
             isEnumerable = false;
-            if (ReferenceEquals(returnType, types.NAo4KHVou6r) || ReferenceEquals(returnType, types.RJ04K9HKhE5))
+            if (ReferenceEquals(returnType, types.IEnumerableType) || ReferenceEquals(returnType, types.IEnumeratorType))
             {
                 elementType = types.NiO4qtMor7T;
-                isEnumerable = ReferenceEquals(returnType, types.NAo4KHVou6r);
+                isEnumerable = ReferenceEquals(returnType, types.IEnumerableType);
                 return true;
             }
             Descriptors2.TypeInfo[] arguments = returnType.GetTypeArguments();
@@ -114,13 +114,13 @@ namespace MNeJ8Ly4T2iNhY6X1O5
                 return false;
             }
             object definition = returnType.GetDefinition();
-            if (types.Cxv4K0lR5jT != null && types.Cxv4K0lR5jT.TryResolve() && ReferenceEquals(definition, types.Cxv4K0lR5jT.GetTarget().GetDefinition()))
+            if (types.GenericIEnumerableType != null && types.GenericIEnumerableType.TryResolve() && ReferenceEquals(definition, types.GenericIEnumerableType.GetTarget().GetDefinition()))
             {
                 elementType = arguments[0];
                 isEnumerable = true;
                 return true;
             }
-            if (types.InM4KcUSAEC != null && types.InM4KcUSAEC.TryResolve() && ReferenceEquals(definition, types.InM4KcUSAEC.GetTarget().GetDefinition()))
+            if (types.GenericIEnumeratorType != null && types.GenericIEnumeratorType.TryResolve() && ReferenceEquals(definition, types.GenericIEnumeratorType.GetTarget().GetDefinition()))
             {
                 elementType = arguments[0];
                 return true;
@@ -165,11 +165,11 @@ namespace MNeJ8Ly4T2iNhY6X1O5
             protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
             {
                 creation.Emit(writer);
-                if (iterator.VJf4dSqii7c)
+                if (iterator.IsEnumerable)
                 {
                     writer.Emit(OpCodes.Dup);
                     writer.lsMWEnLGYY(-2);
-                    writer.NQlW8PKqL2(OpCodes.Stfld, iterator.Storey.gJm4dlEdqy5().LuJkl1YVWf());
+                    writer.NQlW8PKqL2(OpCodes.Stfld, iterator.Storey.GetStateField().LuJkl1YVWf());
                 }
                 iterator.Storey.StoreParameters(writer);
                 writer.Emit(OpCodes.Ret);
@@ -282,7 +282,7 @@ namespace MNeJ8Ly4T2iNhY6X1O5
             writer.NQlW8PKqL2(OpCodes.Stfld, Storey.ReadAccessor().LuJkl1YVWf());
             writer.W8fWkdmrPt();
             writer.lsMWEnLGYY(ResumePoints.Count);
-            writer.NQlW8PKqL2(OpCodes.Stfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.NQlW8PKqL2(OpCodes.Stfld, Storey.GetStateField().LuJkl1YVWf());
             if (regions.Count > 0)
             {
                 writer.lsMWEnLGYY(1);
@@ -327,11 +327,11 @@ namespace MNeJ8Ly4T2iNhY6X1O5
             writer.Emit(OpCodes.Ret);
             writer.oS7WuI0jvh(dispatch);
             writer.W8fWkdmrPt();
-            writer.NQlW8PKqL2(OpCodes.Ldfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.NQlW8PKqL2(OpCodes.Ldfld, Storey.GetStateField().LuJkl1YVWf());
             writer.EmitLocal(OpCodes.Stloc, resumeState);
             writer.W8fWkdmrPt();
             writer.lsMWEnLGYY(-1);
-            writer.NQlW8PKqL2(OpCodes.Stfld, Storey.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.NQlW8PKqL2(OpCodes.Stfld, Storey.GetStateField().LuJkl1YVWf());
             writer.EmitLocal(OpCodes.Ldloc, resumeState);
             writer.EmitSwitch(OpCodes.Switch, DispatchTable(-1, default(Label)));
             EmitYieldBreak(writer);
@@ -432,7 +432,7 @@ namespace MNeJ8Ly4T2iNhY6X1O5
         /// resumes at the state's resume point only to leave the regions around it through their
         /// finally parts, and leaves the finished state (-1), so that no later MoveNext resumes it.
         /// </summary>
-        public void w5j4dQJw5dH(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public void EmitDispose(DQt3pIdq8jZQtE08W4t.ILWriter writer)
         {
             writer.W8fWkdmrPt();
             writer.lsMWEnLGYY(1);

@@ -34,9 +34,9 @@ namespace MO1Eqt18IbyG4pjBDkK
         public class GetAccessor : AccessorMethod
         {
             public GetAccessor(CodeLengthSet property, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Context.SourceLocation location)
-                : base(property.J2qWb4f34A, property.typeExpression, modifiers | (property.GetModifiers() & ~ModifierFlags.ModifierFlags.AccessibilityMask) | ((modifiers & ModifierFlags.ModifierFlags.AccessibilityMask) != 0 ? 0 : property.GetModifiers() & ModifierFlags.ModifierFlags.AccessibilityMask), new eDFXroMjh9sgJBrG4ao.CacheOptions("get_" + property.GetName(), location), Signatures.MethodSignature.Empty, attributes)
+                : base(property.ContainingType, property.typeExpression, modifiers | (property.GetModifiers() & ~ModifierFlags.ModifierFlags.AccessibilityMask) | ((modifiers & ModifierFlags.ModifierFlags.AccessibilityMask) != 0 ? 0 : property.GetModifiers() & ModifierFlags.ModifierFlags.AccessibilityMask), new eDFXroMjh9sgJBrG4ao.CacheOptions("get_" + property.GetName(), location), Signatures.MethodSignature.Empty, attributes)
             {
-                X2C4wJpbE90 = new Targets.AttributeTarget(property.J2qWb4f34A, Signatures.MethodSignature.Empty, location, 0);
+                X2C4wJpbE90 = new Targets.AttributeTarget(property.ContainingType, Signatures.MethodSignature.Empty, location, 0);
                 // The getter implements the interface accessor where the property implements the
                 // interface's property.
                 explicitInterface = property.KyJ8v4JUUG() == null ? null : property.KyJ8v4JUUG().ExplicitInterface;

@@ -15,7 +15,7 @@ namespace Matching
         /// <summary>
         /// A further declarator of the declaration.
         /// </summary>
-        public void bi24Hoaak5d(KOXnEBKewMiGJULmyJa.Descriptor declarator)
+        public void AddDeclarator(KOXnEBKewMiGJULmyJa.Descriptor declarator)
         {
             if (declarators == null)
             {

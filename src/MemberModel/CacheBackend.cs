@@ -49,11 +49,11 @@ namespace MemberModel
         /// <summary>
         /// Work still to do on the member (Pending until its signature is checked).
         /// </summary>
-        public PendingWorkFlags XM38zvBRQT;
+        public PendingWorkFlags PendingWork;
         /// <summary>
         /// The generated type that declares the member.
         /// </summary>
-        public Emit.Generated.ProxyTypeBase J2qWb4f34A;
+        public Emit.Generated.ProxyTypeBase ContainingType;
         /// <summary>
         /// The member's type once resolved.
         /// </summary>
@@ -77,7 +77,7 @@ namespace MemberModel
         /// </summary>
         private CacheBackend Outer()
         {
-            CacheBackend outer = Parent ?? J2qWb4f34A;
+            CacheBackend outer = Parent ?? ContainingType;
             return ReferenceEquals(outer, this) ? null : outer;
         }
 
@@ -141,7 +141,7 @@ namespace MemberModel
             return modifiers;
         }
 
-        public void Cqk8fBhxIj(ModifierFlags.ModifierFlags value)
+        public void SetModifiers(ModifierFlags.ModifierFlags value)
         {
             modifiers = value;
         }
@@ -156,7 +156,7 @@ namespace MemberModel
 
         private Reflection2.VisitContext DeclaringContext()
         {
-            object outer = (object)J2qWb4f34A ?? Parent;
+            object outer = (object)ContainingType ?? Parent;
             return ReferenceEquals(outer, this) ? null : outer as Reflection2.VisitContext;
         }
 
@@ -291,7 +291,7 @@ namespace MemberModel
         /// True when type is at least as visible as the member that uses it: a public member
         /// may only use public types.
         /// </summary>
-        public bool Ve18GRh5m7(TypeInfo type)
+        public bool HasConsistentAccessibility(TypeInfo type)
         {
             if (type == null || (modifiers & ModifierFlags.ModifierFlags.PUBLIC) == 0)
             {
@@ -305,14 +305,14 @@ namespace MemberModel
         /// </summary>
         public void y258TWXZKX()
         {
-            XM38zvBRQT &= ~PendingWorkFlags.Pending;
+            PendingWork &= ~PendingWorkFlags.Pending;
         }
 
         /// <summary>
         /// Whether the asynchronous companions of a delegate are left out; the compiler always
         /// makes them.
         /// </summary>
-        public bool QYw8tyPwQi()
+        public bool OmitsAsyncMethods()
         {
             return false;
         }
@@ -374,7 +374,7 @@ namespace MemberModel
         /// <summary>
         /// The text diagnostics quote for the member.
         /// </summary>
-        public string VjeaM38mrsI()
+        public string GetDiagnosticText()
         {
             return Describe();
         }
@@ -395,7 +395,7 @@ namespace MemberModel
         /// </summary>
         public virtual void u6BaovDYhPX(string prefix, System.Collections.Generic.List<string> results)
         {
-            CacheBackend outer = (CacheBackend)J2qWb4f34A ?? Parent;
+            CacheBackend outer = (CacheBackend)ContainingType ?? Parent;
             if (outer != null && outer != this)
             {
                 outer.u6BaovDYhPX(prefix, results);
@@ -444,11 +444,11 @@ namespace MemberModel
         }
 
         /// <summary>
-        /// Ve18GRh5m7 under the name member declarations check their type with.
+        /// HasConsistentAccessibility under the name member declarations check their type with.
         /// </summary>
         public bool IsComplete(TypeInfo type)
         {
-            return Ve18GRh5m7(type);
+            return HasConsistentAccessibility(type);
         }
     }
 }

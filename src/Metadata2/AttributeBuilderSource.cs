@@ -76,7 +76,7 @@ namespace Metadata2
         /// </summary>
         public string ToString2()
         {
-            return VjeaM38mrsI();
+            return GetDiagnosticText();
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Metadata2
             parameters = value;
         }
 
-        public void XsE0Z6ECSp(bool value)
+        public void SetIsAccessor(bool value)
         {
             isAccessor = value;
         }
@@ -311,7 +311,7 @@ namespace Metadata2
             System.ObsoleteAttribute obsolete = (System.ObsoleteAttribute)System.Attribute.GetCustomAttribute(declared, typeof(System.ObsoleteAttribute), false);
             if (obsolete != null)
             {
-                Diagnostics2.ObsoleteReporter.ReportObsolete(obsolete, VjeaM38mrsI(), location, options.GetSiblingCursor());
+                Diagnostics2.ObsoleteReporter.ReportObsolete(obsolete, GetDiagnosticText(), location, options.GetSiblingCursor());
             }
         }
 

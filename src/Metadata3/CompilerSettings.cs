@@ -1,23 +1,23 @@
 /*
  * The settings one compilation runs with: switches read while binding and emitting, and the
- * language level (v414edgTefe, Version) that newer constructs are checked against, and the
+ * language level (LanguageLevel, Version) that newer constructs are checked against, and the
  * warning level.
  */
 namespace Metadata3
 {
     public class CompilerSettings
     {
-        public bool cPk4eJfqDuq;
-        public bool YVo4eTpwL8U;
-        public bool Odu4e0NJDB8;
-        public AccessModes.AccessMode v414edgTefe;
+        public bool Optimize;
+        public bool StdLib;
+        public bool WriteMetadataOnly;
+        public AccessModes.AccessMode LanguageLevel;
         public int WarningLevel;
         public bool Strict;
 
         public AccessModes.AccessMode Version
         {
-            get { return v414edgTefe; }
-            set { v414edgTefe = value; }
+            get { return LanguageLevel; }
+            set { LanguageLevel = value; }
         }
 
         /// <summary>
@@ -30,20 +30,20 @@ namespace Metadata3
 
         public AccessModes.AccessMode LanguageVersion
         {
-            get { return v414edgTefe; }
-            set { v414edgTefe = value; }
+            get { return LanguageLevel; }
+            set { LanguageLevel = value; }
         }
 
         public AccessModes.AccessMode Mode
         {
-            get { return v414edgTefe; }
-            set { v414edgTefe = value; }
+            get { return LanguageLevel; }
+            set { LanguageLevel = value; }
         }
 
         public AccessModes.AccessMode AccessMode
         {
-            get { return v414edgTefe; }
-            set { v414edgTefe = value; }
+            get { return LanguageLevel; }
+            set { LanguageLevel = value; }
         }
     }
 }

@@ -29,10 +29,10 @@ namespace Metadata3
         public FieldDescriptor FUE4Kln6Co9;
         public TypeInfo HkO4KD7DopU;
         public TypeInfo LUS4KdcQtlO;
-        public TypeInfo NAo4KHVou6r;
+        public TypeInfo IEnumerableType;
         public TypeInfo OgT4qAG1AOe;
         public TypeInfo Pyc4qzLrQc5;
-        public TypeInfo RJ04K9HKhE5;
+        public TypeInfo IEnumeratorType;
         public TypeInfo SiV4K3rNxfN;
         public TypeInfo SkL4qL18Unc;
         public TypeInfo StageNodeA;
@@ -70,13 +70,13 @@ namespace Metadata3
         public Resolution3.LazySymbol GenericTaskMethodBuilder;
         public Resolution3.LazySymbol Task;
         public Resolution3.LazySymbol mRo4KvLqH67;
-        public Resolution3.LazySymbol umg4Kuup0Aj;
-        public Resolution3.LazySymbol k1x4K2HZ2Qj;
-        public Resolution3.LazySymbol Cxv4K0lR5jT;
-        public Resolution3.LazySymbol InM4KcUSAEC;
-        public Resolution3.LazySymbol OC04K7KOf07;
+        public Resolution3.LazySymbol IAsyncResultType;
+        public Resolution3.LazySymbol AsyncCallbackType;
+        public Resolution3.LazySymbol GenericIEnumerableType;
+        public Resolution3.LazySymbol GenericIEnumeratorType;
+        public Resolution3.LazySymbol NotSupportedExceptionType;
         public Resolution3.LazySymbol gxm4MY9AKOV;
-        public Resolution3.LazySymbol NIl4MZstDpi;
+        public Resolution3.LazySymbol FormattableStringType;
 
         /// <summary>
         /// The value tuple types of one to seven elements, by element count - 1 (a tuple type

@@ -87,7 +87,7 @@ namespace Metadata3
         /// <summary>
         /// The assembly being compiled.
         /// </summary>
-        public NtnMs8JYFVbcWofXY8V.AssemblyHandle my345nNXEd4()
+        public NtnMs8JYFVbcWofXY8V.AssemblyHandle GetCompiledAssembly()
         {
             return assembly;
         }
@@ -108,7 +108,7 @@ namespace Metadata3
         /// <summary>
         /// The global namespace, root of the namespaces declared in the module.
         /// </summary>
-        public VVWfsQTRl5ZQW3oEKJ1.LookupScope MvU458KYlWx()
+        public VVWfsQTRl5ZQW3oEKJ1.LookupScope GetGlobalNamespace()
         {
             return rootNamespace;
         }
@@ -177,14 +177,14 @@ namespace Metadata3
         /// <summary>
         /// Adds the assemblies the compiled code references.
         /// </summary>
-        public void l5X45lVf2kt(List<System.Reflection.Assembly> assemblies)
+        public void AddReferencedAssemblies(List<System.Reflection.Assembly> assemblies)
         {
             references.AddRange(assemblies);
         }
 
         public void AddAssemblyReferences(List<System.Reflection.Assembly> assemblies)
         {
-            l5X45lVf2kt(assemblies);
+            AddReferencedAssemblies(assemblies);
         }
 
         public List<System.Reflection.Assembly> GetReferencedAssemblies()
@@ -451,7 +451,7 @@ namespace Metadata3
         /// The substitution table for type names written into resources, or null when none is
         /// set.
         /// </summary>
-        public IDictionary<string, string> GAY45Aa3Dv8()
+        public IDictionary<string, string> GetResourceStrings()
         {
             return resourceStrings;
         }
@@ -507,7 +507,7 @@ namespace Metadata3
         /// The root namespace of the references given under an extern alias, or null when no
         /// reference was given that alias.
         /// </summary>
-        public App.Trees.TreeNode bkH45rYYKD8(string alias)
+        public App.Trees.TreeNode GetExternAliasNamespace(string alias)
         {
             App.Trees.TreeNode root;
             return aliasNamespaces.TryGetValue(alias, out root) ? root : null;

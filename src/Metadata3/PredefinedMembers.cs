@@ -10,25 +10,25 @@ namespace Metadata3
 {
     public class PredefinedMembers
     {
-        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> y8J4MyYE1Ui = new PredefinedMember<Metadata2.AttributeBuilderSource>();
-        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> OlR4ME0uDYX = new PredefinedMember<Metadata2.AttributeBuilderSource>();
+        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> DebuggerBrowsableConstructor = new PredefinedMember<Metadata2.AttributeBuilderSource>();
+        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> DecimalConstantAttributeConstructor = new PredefinedMember<Metadata2.AttributeBuilderSource>();
         public readonly PredefinedMember<Metadata2.AttributeBuilderSource> FactoryMethod = new PredefinedMember<Metadata2.AttributeBuilderSource>();
         public readonly PredefinedMember<Metadata2.AttributeBuilderSource> Activator = new PredefinedMember<Metadata2.AttributeBuilderSource>();
-        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> Avm4M7Ym3c7 = new PredefinedMember<Metadata2.AttributeBuilderSource>();
-        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> bTR4MOUwPHN = new PredefinedMember<Metadata2.AttributeBuilderSource>();
-        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> Xh64MfJCtSI = new PredefinedMember<Metadata2.AttributeBuilderSource>();
-        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> yHI4Modpnxy = new PredefinedMember<Metadata2.AttributeBuilderSource>();
+        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> DecimalFromIntConstructor = new PredefinedMember<Metadata2.AttributeBuilderSource>();
+        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> DecimalFromLongConstructor = new PredefinedMember<Metadata2.AttributeBuilderSource>();
+        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> DecimalFromPartsConstructor = new PredefinedMember<Metadata2.AttributeBuilderSource>();
+        public readonly PredefinedMember<Metadata2.AttributeBuilderSource> InterlockedCompareExchange = new PredefinedMember<Metadata2.AttributeBuilderSource>();
         public readonly PredefinedMember<Metadata2.AttributeBuilderSource> Dispose = new PredefinedMember<Metadata2.AttributeBuilderSource>();
         public readonly PredefinedMember<Metadata2.AttributeBuilderSource> Addition = new PredefinedMember<Metadata2.AttributeBuilderSource>();
         public readonly PredefinedMember<Metadata2.AttributeBuilderSource> Subtraction = new PredefinedMember<Metadata2.AttributeBuilderSource>();
-        public readonly PredefinedMember<qthUJsKbGN9FWN4iZfm.CallbackHandle> BBH4hbQoTUG = new PredefinedMember<qthUJsKbGN9FWN4iZfm.CallbackHandle>();
+        public readonly PredefinedMember<qthUJsKbGN9FWN4iZfm.CallbackHandle> StringEmpty = new PredefinedMember<qthUJsKbGN9FWN4iZfm.CallbackHandle>();
 
         /// <summary>
         /// The generic activator method (new T() for a type parameter), or null.
         /// </summary>
         public Metadata2.AttributeBuilderSource FindActivator(SourceLocation location)
         {
-            return Activator.OZM4hyS9nrV(location);
+            return Activator.Resolve(location);
         }
     }
 
@@ -49,19 +49,19 @@ namespace Metadata3
         /// <summary>
         /// The member for a use at location; null when the core library lacks it.
         /// </summary>
-        public T OZM4hyS9nrV(SourceLocation location)
+        public T Resolve(SourceLocation location)
         {
             return member;
         }
 
         public T Lookup(SourceLocation location)
         {
-            return OZM4hyS9nrV(location);
+            return Resolve(location);
         }
 
         public T Find(SourceLocation location)
         {
-            return OZM4hyS9nrV(location);
+            return Resolve(location);
         }
     }
 }

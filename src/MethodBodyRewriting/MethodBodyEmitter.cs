@@ -80,7 +80,7 @@ namespace MethodBodyRewriting {
             writer.lsMWEnLGYY(-1);
             // Stfld pops an object reference and a value left by the preceding writes and stores
             // the value in the field.
-            writer.NQlW8PKqL2(OpCodes.Stfld, z1W4dI3k67Y.gJm4dlEdqy5().LuJkl1YVWf());
+            writer.NQlW8PKqL2(OpCodes.Stfld, z1W4dI3k67Y.GetStateField().LuJkl1YVWf());
             ((TypeEmitter)GetTarget()).EmitSetException(writer, new ArgumentBinding(binding, m7vyGV3LWM()));
             // Leave exits the protected region and empties the evaluation stack.
             writer.u2OWRnvA47(OpCodes.Leave, q7T4dynqqgM);

@@ -9,7 +9,7 @@ namespace NGvR696pHg8unw12iSx
         /// <summary>
         /// How attribute names are compared.
         /// </summary>
-        public static readonly System.StringComparison x5I44Q47ViK = System.StringComparison.Ordinal;
+        public static readonly System.StringComparison AttributeNameComparison = System.StringComparison.Ordinal;
 
         public readonly Attributes.Base.IMemberImporter Importer;
 
@@ -21,7 +21,7 @@ namespace NGvR696pHg8unw12iSx
         /// <summary>
         /// True when one of the attributes has the given type name.
         /// </summary>
-        public static bool DfN44uOHq0W(System.Collections.Generic.IList<System.Reflection.CustomAttributeData> attributes, string name, System.StringComparison comparison)
+        public static bool HasAttributeNamed(System.Collections.Generic.IList<System.Reflection.CustomAttributeData> attributes, string name, System.StringComparison comparison)
         {
             foreach (System.Reflection.CustomAttributeData data in attributes)
             {

@@ -131,12 +131,12 @@ namespace Naming
         public override string Describe()
         {
             // An unnamed reference describes the owner itself, while a named one joins the owner's
-            // J2qWb4f34A text, a separator string and the name.
+            // ContainingType text, a separator string and the name.
             if (Name == null)
             {
-                return owner.VjeaM38mrsI();
+                return owner.GetDiagnosticText();
             }
-            return owner.J2qWb4f34A.VjeaM38mrsI() + StringTable.XXj41KveaYT(25006) + Name;
+            return owner.ContainingType.GetDiagnosticText() + StringTable.XXj41KveaYT(25006) + Name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -34,8 +34,8 @@ namespace Navigation {
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			protected override bool CanLoadHost() {
 				if(base.CanLoadHost()) {
-					// The direct cast throws if J2qWb4f34A is not a NodeView.
-					NodeView root = ((NodeView)J2qWb4f34A).FindRoot();
+					// The direct cast throws if ContainingType is not a NodeView.
+					NodeView root = ((NodeView)ContainingType).FindRoot();
 					if(root != null && root.GetHost() != null)
 						LihWrgMHvn = root.GetHost().ImportType(zceao9qtbu6());
 					// Still true when there is no root or importer, leaving LihWrgMHvn unchanged;

@@ -1,5 +1,5 @@
 /*
- * The compiler's handle on one referenced or compiled assembly; Vv7aM0J2g7S gives the name that
+ * The compiler's handle on one referenced or compiled assembly; GetFullName gives the name that
  * diagnostics quote.
  */
 namespace NtnMs8JYFVbcWofXY8V
@@ -13,7 +13,7 @@ namespace NtnMs8JYFVbcWofXY8V
             this.assembly = assembly;
         }
 
-        public string Vv7aM0J2g7S()
+        public string GetFullName()
         {
             return assembly.FullName;
         }
@@ -43,7 +43,7 @@ namespace NtnMs8JYFVbcWofXY8V
         /// <summary>
         /// True when this assembly grants other access to its internals (InternalsVisibleTo).
         /// </summary>
-        public bool qcWaM1KvdNv(AssemblyHandle other)
+        public bool GrantsInternalsAccessTo(AssemblyHandle other)
         {
             string otherName = other.assembly.GetName().Name;
             foreach (object attribute in assembly.GetCustomAttributes(typeof(System.Runtime.CompilerServices.InternalsVisibleToAttribute), false))

@@ -2,7 +2,7 @@
  * The member table of a type: its members (and nested types) grouped by name, filled when the
  * type's definition binds them or its children are merged in, and shared by every lookup on that
  * type. The static lookups find a member by a FieldAccess on a type and, unless the mode keeps to
- * the declared members, on its base types in turn. kLI4lodA1D3 is the shared empty table of types
+ * the declared members, on its base types in turn. Empty is the shared empty table of types
  * whose members are not read.
  */
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace O1ijN5Tl4jIwuC7wf63
 {
     public class BindingContext
     {
-        public static readonly BindingContext kLI4lodA1D3 = new BindingContext(0);
+        public static readonly BindingContext Empty = new BindingContext(0);
 
         public const BindingMode Default = BindingMode.Default;
 
@@ -71,7 +71,7 @@ namespace O1ijN5Tl4jIwuC7wf63
         /// itself a member is not filed. The signature is the one the member is declared with and
         /// is not needed to file it.
         /// </summary>
-        public void wda4lQ74ul1(object member, string alias, object signature)
+        public void AddAlias(object member, string alias, object signature)
         {
             ArrayNode node = member as ArrayNode;
             if (node == null)
@@ -132,7 +132,7 @@ namespace O1ijN5Tl4jIwuC7wf63
         /// mode keeps to declared members. InstanceOnly skips static members. Null when none
         /// matches.
         /// </summary>
-        public static ArrayNode KZH4laMyV7E(object type, FieldAccess access, BindingMode mode)
+        public static ArrayNode FindMember(object type, FieldAccess access, BindingMode mode)
         {
             bool declaredOnly = (mode & (BindingMode.Declared | BindingMode.DeclaredOnly | BindingMode.Constructor)) != 0;
             for (TypeInfo current = (TypeInfo)type; current != null; current = declaredOnly ? null : current.GetBaseType())
@@ -151,14 +151,14 @@ namespace O1ijN5Tl4jIwuC7wf63
             return null;
         }
 
-        public static ArrayNode Lookup(object type, FieldAccess access, BindingMode mode) => KZH4laMyV7E(type, access, mode);
+        public static ArrayNode Lookup(object type, FieldAccess access, BindingMode mode) => FindMember(type, access, mode);
 
-        public static ArrayNode Bind(object type, FieldAccess access, BindingMode mode) => KZH4laMyV7E(type, access, mode);
+        public static ArrayNode Bind(object type, FieldAccess access, BindingMode mode) => FindMember(type, access, mode);
 
         /// <summary>
         /// A nested type by name and arity on the type or, unless declaredOnly, on its bases.
         /// </summary>
-        public static TypeInfo Yya4lPSbq2y(TypeInfo container, string name, int arity, bool declaredOnly)
+        public static TypeInfo FindNestedType(TypeInfo container, string name, int arity, bool declaredOnly)
         {
             for (TypeInfo current = container; current != null; current = declaredOnly ? null : current.GetBaseType())
             {
@@ -260,7 +260,7 @@ namespace O1ijN5Tl4jIwuC7wf63
             return result.Count == 0 ? null : result;
         }
 
-        public static TypeInfo Resolve(TypeInfo container, string name, int arity, bool declaredOnly) => Yya4lPSbq2y(container, name, arity, declaredOnly);
+        public static TypeInfo Resolve(TypeInfo container, string name, int arity, bool declaredOnly) => FindNestedType(container, name, arity, declaredOnly);
 
         public static IList<ArrayNode> FindMembers(TypeInfo type, string name, bool declaredOnly) => rhx4luc0fgd(type, name, declaredOnly);
 
@@ -276,7 +276,7 @@ namespace O1ijN5Tl4jIwuC7wf63
 
         public static IList<ArrayNode> GetOperatorMethods(TypeInfo type, Metadata.Descriptors.ElementDescriptor.NodeKind kind, bool declaredOnly) => FindOperator(type, kind, declaredOnly);
 
-        public static ArrayNode FindConstructor(object type, FieldAccess access, BindingMode mode) => KZH4laMyV7E(type, access, mode);
+        public static ArrayNode FindConstructor(object type, FieldAccess access, BindingMode mode) => FindMember(type, access, mode);
 
         /// <summary>
         /// The table of a constructed generic type: the definition's members, each copied with

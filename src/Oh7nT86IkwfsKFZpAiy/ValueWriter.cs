@@ -13,7 +13,7 @@ namespace Oh7nT86IkwfsKFZpAiy
         /// <summary>
         /// Checks type, as written at location in context (a declaration or a VisitContext).
         /// </summary>
-        public static void TuF4Ya0wxYJ(object context, TypeInfo type, Context.SourceLocation location)
+        public static void CheckObsoleteType(object context, TypeInfo type, Context.SourceLocation location)
         {
             Sinks.DiagnosticSink sink = SinkOf(context);
             if (sink != null)

@@ -110,7 +110,7 @@ namespace P228XmisICvLpRiCwRd
         /// Marks the member as referenced by name from expression b (a name resolved only for
         /// its text still counts as a use).
         /// </summary>
-        public void VnQaq49FsoY(OptionSet a, Expression2 b)
+        public void MarkReferencedByName(OptionSet a, Expression2 b)
         {
             referenced = true;
         }

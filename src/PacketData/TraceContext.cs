@@ -5,6 +5,6 @@ namespace PacketData
 {
     public interface TraceContext
     {
-        App.ResourceArchive.ResourceIndex EfDaP1xBsU8();
+        App.ResourceArchive.ResourceIndex GetResourceIndex();
     }
 }

@@ -22,7 +22,7 @@ namespace Placeholders
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public PlaceholderNode(Trees2.Expression2 expression) : base(expression)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -80,8 +80,8 @@ namespace Placeholders
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Visit(Visitation2.CanHandleContext context)
         {
-            // Visiting goes only to giDf5CNhND(), and the inner node is not visited.
-            giDf5CNhND().Visit(context);
+            // Visiting goes only to GetWrappedExpression(), and the inner node is not visited.
+            GetWrappedExpression().Visit(context);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

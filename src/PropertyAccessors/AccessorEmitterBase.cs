@@ -6,7 +6,7 @@
  */
 using System;
 using System.Runtime.CompilerServices;
-using aM5DDRT31cmk8KmBW29 = Bindings;
+using BindingsNamespace = Bindings;
 
 namespace PropertyAccessors
 {
@@ -18,7 +18,7 @@ namespace PropertyAccessors
             eDFXroMjh9sgJBrG4ao.CacheOptions cacheOptions, ItemRegistry.ItemCollection items)
             : base(declaringType, expression, modifiers, accessModifiers, cacheOptions, items)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
         }
 
         /// <summary>
@@ -87,15 +87,15 @@ namespace PropertyAccessors
                 }
             }
 
-            member = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(J2qWb4f34A.kweelg6FpS(),
+            member = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(ContainingType.kweelg6FpS(),
                 new gOvvgJTdYY2XTYm8bVf.FieldAccess(name, 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, signature,
-                    null), (aM5DDRT31cmk8KmBW29.BindingMode)10);
+                    null), (BindingsNamespace.BindingMode)10);
             // Only a non-null member is handed to Tkx8iTinMg() and then reported with code 82.
             if (member != null)
             {
                 Tkx8iTinMg().BbP4BXOnDa0(member);
                 Tkx8iTinMg().QtI4BKvky1N(82, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(140712),
-                    member.VjeaM38mrsI());
+                    member.GetDiagnosticText());
             }
         }
 
@@ -113,7 +113,7 @@ namespace PropertyAccessors
             {
                 Tkx8iTinMg().ltw4BFKZkYI(3003, 1, irVa6s446EH(),
                     Messages.StringTable.XXj41KveaYT(126234),
-                    VjeaM38mrsI());
+                    GetDiagnosticText());
             }
 
             return true;

@@ -139,7 +139,7 @@ namespace Proxies2
 		/// <summary>
 		/// The member's value as written (= value), which resolves in the member's context.
 		/// </summary>
-		public void nY3k4e7fDW(Naming.NamedReference value)
+		public void SetInitialValue(Naming.NamedReference value)
 		{
 			SetInitializer(value);
 		}

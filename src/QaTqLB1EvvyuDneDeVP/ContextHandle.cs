@@ -152,7 +152,7 @@ namespace QaTqLB1EvvyuDneDeVP
         /// <summary>
         /// The type of the last parameter (the params array when there is one).
         /// </summary>
-        public TypeInfo sxZ49d2G69W()
+        public TypeInfo GetLastParameterType()
         {
             return Types == null || Types.Length == 0 ? null : Types[Types.Length - 1];
         }

@@ -116,8 +116,8 @@ namespace QueryExpressions {
 						// A positional list needs the sink type to accept the selection's type
 						// unless its type code is Any; otherwise a diagnostic is reported and the
 						// rewrite returns null.
-						if (!type.AL04aWh2qhP(context.GetSelection().NAo4KHVou6r, throwOnError: false) && type.TypeCode() != FieldDescriptor.FieldTypeCode.Any) {
-							context.GetSiblingCursor().V744BhMujCt(1922, fVQyfuNfgR, Messages.StringTable.XXj41KveaYT(122632), new string[] { context.Sink.MapName(), context.Sink.Type.MapName(), context.GetSelection().NAo4KHVou6r.MapName() });
+						if (!type.AL04aWh2qhP(context.GetSelection().IEnumerableType, throwOnError: false) && type.TypeCode() != FieldDescriptor.FieldTypeCode.Any) {
+							context.GetSiblingCursor().V744BhMujCt(1922, fVQyfuNfgR, Messages.StringTable.XXj41KveaYT(122632), new string[] { context.Sink.MapName(), context.Sink.Type.MapName(), context.GetSelection().IEnumerableType.MapName() });
 							return null;
 						}
 						matched = true;

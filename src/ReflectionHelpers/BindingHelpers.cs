@@ -15,7 +15,7 @@ namespace ReflectionHelpers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Metadata2.AttributeBuilderSource CastToExpression(object a)
 		{
-			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[]
+			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[]
 			{
 				GetFirstArgument(a)
 			})), Bindings.BindingMode.Exact);
@@ -24,19 +24,19 @@ namespace ReflectionHelpers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Metadata2.AttributeBuilderSource CastToBinding(object a)
 		{
-			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201876), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
+			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201876), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Metadata2.AttributeBuilderSource CastToMember(object a)
 		{
-			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201904), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
+			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201904), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Metadata2.AttributeBuilderSource CastToCall(object a)
 		{
-			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201942), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
+			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201942), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -26,25 +26,25 @@ using Blocks;
 using Calls;
 using Bindings;
 using ConditionalNodes;
-using PgpyVmitftOUwp0hi9r = MLXyVAiHFi9DUA91Lsu.NamedNode;
+using NamedNode = MLXyVAiHFi9DUA91Lsu.NamedNode;
 using eXL4UJMq26cbZcgfogk;
 
 namespace Rendering
 {
    internal partial class SequenceBuilder : Annotation, IVisitable
    {
-      private readonly PgpyVmitftOUwp0hi9r target;
+      private readonly NamedNode target;
       private readonly bool isSealed;
 
       /// <summary>
-      /// Both arguments are cast, so a non-null target that isn't a PgpyVmitftOUwp0hi9r, or
+      /// Both arguments are cast, so a non-null target that isn't a NamedNode, or
       /// arguments that aren't a NodeList, throw InvalidCastException; instances made here are
       /// never sealed.
       /// </summary>
       [MethodImpl(MethodImplOptions.NoInlining)]
       public static SequenceBuilder Create(object target, object arguments, SourceLocation location)
       {
-         return new SequenceBuilder((PgpyVmitftOUwp0hi9r)target, (NodeList)arguments, false, location) { KOgI2I83dG = (LookupFlags)4 };
+         return new SequenceBuilder((NamedNode)target, (NodeList)arguments, false, location) { KOgI2I83dG = (LookupFlags)4 };
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]

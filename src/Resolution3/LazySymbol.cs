@@ -80,7 +80,7 @@ namespace Resolution3
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Descriptors2.TypeInfo ResolveTarget(object context, deAGXGyztDnnCg6w7SE.TypeKind kind, object namespaceName, object name, int arity, bool createNamespace, bool reportErrors)
         {
-            VVWfsQTRl5ZQW3oEKJ1.LookupScope scope = ((Metadata3.EmitContext)context).MvU458KYlWx().GM24DvPV06m((String)namespaceName, createNamespace);
+            VVWfsQTRl5ZQW3oEKJ1.LookupScope scope = ((Metadata3.EmitContext)context).GetGlobalNamespace().GM24DvPV06m((String)namespaceName, createNamespace);
             IList<Descriptors2.TypeInfo> candidates = null;
             // Candidates stay null when the scope or its entry for the name is missing, which
             // gives a code 518 report and a null result.
@@ -111,7 +111,7 @@ namespace Resolution3
 
                 // INTERNAL candidates that fail the IJGaoQrjje9 check against the context count as
                 // no match.
-                if ((candidate.kTV0r8li2E() & ModifierFlags.ModifierFlags.INTERNAL) != 0 && !candidate.AMN4uXapeNY().IJGaoQrjje9(((Metadata3.EmitContext)context).my345nNXEd4()))
+                if ((candidate.kTV0r8li2E() & ModifierFlags.ModifierFlags.INTERNAL) != 0 && !candidate.AMN4uXapeNY().IJGaoQrjje9(((Metadata3.EmitContext)context).GetCompiledAssembly()))
                     continue;
 
                 if (best == null)

@@ -6,7 +6,7 @@ namespace RshyRysgjUuL2GLkcA7
 {
 	public static class Initializer
 	{
-		public static void o8M6idpzc5XXK()
+		public static void EnsureInitialized()
 		{
 			Startup.Initializer.EnsureInitialized();
 		}

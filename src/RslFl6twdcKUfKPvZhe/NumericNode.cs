@@ -1,6 +1,6 @@
 /*
  * Increment or decrement of a variable (++x, --x, x++, x--): Kind bit 1 selects decrement, bit 2
- * the postfix form. Resolving the operation (jd3tbbCNwD) checks that the operand is a numeric
+ * the postfix form. Resolving the operation (ResolveOperation) checks that the operand is a numeric
  * value and takes its type; the operation itself (m3MaqkO4pcM) adds or subtracts one from the
  * value on the stack, and the emit stores the result through the operand as an assignment does.
  * Lifted (nullable) forms override both around the unwrapped value.
@@ -21,12 +21,12 @@ namespace RslFl6twdcKUfKPvZhe
 
 		public readonly NumericKind Kind;
 
-		public Expression2 B4YtxFFHKx;
+		public Expression2 Operand;
 
 		public NumericNode(NumericKind kind, Expression2 operand, SourceLocation location)
 		{
 			Kind = kind;
-			B4YtxFFHKx = operand;
+			Operand = operand;
 			this.location = location;
 		}
 
@@ -42,15 +42,15 @@ namespace RslFl6twdcKUfKPvZhe
 
 		protected override Expression2 ResolveNode(Data.Options.OptionSet options)
 		{
-			B4YtxFFHKx = B4YtxFFHKx.Resolve(options);
-			if (B4YtxFFHKx == null)
+			Operand = Operand.Resolve(options);
+			if (Operand == null)
 			{
 				return null;
 			}
-			Expression2 result = jd3tbbCNwD(options);
-			if (result == null && B4YtxFFHKx.Type != null)
+			Expression2 result = ResolveOperation(options);
+			if (result == null && Operand.Type != null)
 			{
-				ReportOperatorError(options, location, Describe(), B4YtxFFHKx.Type);
+				ReportOperatorError(options, location, Describe(), Operand.Type);
 			}
 			return result;
 		}
@@ -58,14 +58,14 @@ namespace RslFl6twdcKUfKPvZhe
 		// The operand must be numeric, decimal excepted (its ++ and -- are operator methods that
 		// are not looked up), or an enum, stepped in its underlying type; the result has the
 		// operand's type.
-		protected virtual Expression2 jd3tbbCNwD(Data.Options.OptionSet options)
+		protected virtual Expression2 ResolveOperation(Data.Options.OptionSet options)
 		{
-			stepType = B4YtxFFHKx.Type != null && B4YtxFFHKx.Type.IsEnum() ? BindingSupport.ExpressionBuilder.GetEnumUnderlyingType(options, B4YtxFFHKx.Type) : B4YtxFFHKx.Type;
+			stepType = Operand.Type != null && Operand.Type.IsEnum() ? BindingSupport.ExpressionBuilder.GetEnumUnderlyingType(options, Operand.Type) : Operand.Type;
 			if (stepType == null || !stepType.IsNumeric() || stepType.TypeCode() == FieldDescriptor.FieldTypeCode.Decimal)
 			{
 				return null;
 			}
-			Type = B4YtxFFHKx.Type;
+			Type = Operand.Type;
 			return this;
 		}
 
@@ -93,8 +93,8 @@ namespace RslFl6twdcKUfKPvZhe
 		// is kept in a temporary and loaded after the store.
 		private void EmitStep(ILWriter writer, bool leaveValue)
 		{
-			Binding.Binder old = leaveValue && IsPostfix() ? new Binding.Binder(B4YtxFFHKx.Type) : null;
-			Indexing.IndexNode store = new StepStore(B4YtxFFHKx, new SteppedValue(this, old), location);
+			Binding.Binder old = leaveValue && IsPostfix() ? new Binding.Binder(Operand.Type) : null;
+			Indexing.IndexNode store = new StepStore(Operand, new SteppedValue(this, old), location);
 			if (leaveValue && old == null)
 			{
 				store.Emit(writer);
@@ -134,12 +134,12 @@ namespace RslFl6twdcKUfKPvZhe
 			{
 				this.node = node;
 				this.old = old;
-				Type = node.B4YtxFFHKx.Type;
+				Type = node.Operand.Type;
 			}
 
 			public override void EmitIl(ILWriter writer)
 			{
-				node.B4YtxFFHKx.Emit(writer);
+				node.Operand.Emit(writer);
 				if (old != null)
 				{
 					writer.Emit(OpCodes.Dup);

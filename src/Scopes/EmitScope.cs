@@ -113,7 +113,7 @@ namespace Scopes
         /// </summary>
         protected AttributeRecords.AccessorMethod stateField;
 
-        public AttributeRecords.AccessorMethod gJm4dlEdqy5()
+        public AttributeRecords.AccessorMethod GetStateField()
         {
             return stateField;
         }
@@ -140,7 +140,7 @@ namespace Scopes
         /// <summary>
         /// Declares a compiler-generated field (DefineField with compilerGenerated set).
         /// </summary>
-        public AttributeRecords.AccessorMethod hpew25RiVk(string name, Syntax.ExpressionNode type)
+        public AttributeRecords.AccessorMethod AddCompilerGeneratedField(string name, Syntax.ExpressionNode type)
         {
             return DefineField(name, type, true);
         }

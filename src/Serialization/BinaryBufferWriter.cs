@@ -23,7 +23,7 @@ namespace Serialization
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static BinaryBufferWriter()
 		{
-			RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+			RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
 			// Prologue is four bytes: the first is 1 and the rest stay at zero from the array
 			// allocation. Nothing in this class writes it into the buffer.
 			BinaryBufferWriter.Prologue = new byte[4];

@@ -170,23 +170,23 @@ namespace Storage2
         /// <summary>
         /// The name used in diagnostics: the declaring type, then the member's own name.
         /// </summary>
-        public string VjeaM38mrsI()
+        public string GetDiagnosticText()
         {
             if (declaringType == null || ReferenceEquals(declaringType, this))
             {
                 return Describe(true);
             }
-            return declaringType.VjeaM38mrsI() + Messages.StringTable.Get(25006) + Describe(true);
+            return declaringType.GetDiagnosticText() + Messages.StringTable.Get(25006) + Describe(true);
         }
 
         public string DescribeSignature()
         {
-            return VjeaM38mrsI();
+            return GetDiagnosticText();
         }
 
         public string Text()
         {
-            return VjeaM38mrsI();
+            return GetDiagnosticText();
         }
 
         /// <summary>

@@ -54,9 +54,9 @@ namespace Targets
         public bool Resolve(Visitation.EmitContext context, Generated.Emit.IMethodData owner)
         {
             AttributeModel.BindingOptions constructor = context.Inner as AttributeModel.BindingOptions;
-            if (thisVariable == null && constructor != null && !constructor.IsStatic() && constructor.J2qWb4f34A.Parent != null && constructor.J2qWb4f34A.Parent.IsStruct())
+            if (thisVariable == null && constructor != null && !constructor.IsStatic() && constructor.ContainingType.Parent != null && constructor.ContainingType.Parent.IsStruct())
             {
-                thisVariable = BindingNodes.BindingNode.Create(constructor.J2qWb4f34A.Parent, this, constructor.GetLocation(), true);
+                thisVariable = BindingNodes.BindingNode.Create(constructor.ContainingType.Parent, this, constructor.GetLocation(), true);
                 thisVariable.PrepareAnalysis(context);
             }
             return CanApply(context);

@@ -15,7 +15,7 @@ namespace Templates
       [MethodImpl(MethodImplOptions.NoInlining)]
       public TextLiteral(string text, NodeList arguments, SourceLocation location) : base(text, arguments, location)
       {
-         Initializer.o8M6idpzc5XXK();
+         Initializer.EnsureInitialized();
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]

@@ -34,7 +34,7 @@ namespace Templating
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public CompositeNode(Literals.String.StringLiteral start, List<Trees2.Expression2> items, Literals.String.StringLiteral end)
 			{
-			RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+			RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
 			startLiteral = start;
 			endLiteral = end;
 				parts = items;
@@ -59,7 +59,7 @@ namespace Templating
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Trees2.Expression2 Resolve(Data.Options.OptionSet options, Descriptors2.TypeInfo targetType)
         {
-            Descriptors2.TypeInfo formattableType = options.GetCursor().LUD45EsaD0V().NIl4MZstDpi.NI14hqvgvcl();
+            Descriptors2.TypeInfo formattableType = options.GetCursor().LUD45EsaD0V().FormattableStringType.NI14hqvgvcl();
             // When this chain yields no type, Resolve gives null and nothing is bound.
             if (formattableType != null)
             {

@@ -58,7 +58,7 @@ namespace Trees2
 		public virtual string GetTypeName() { return type == null ? Describe() : type.GetName(); }
 		protected virtual string NodeName() { return GetName(); }
 		public virtual string ToString3() { return Describe(); }
-		public string VjeaM38mrsI() { return Describe(); }
+		public string GetDiagnosticText() { return Describe(); }
 		public string GetDisplayName() { return Describe(); }
 		public string MapName() { return Describe(); }
 		public SourceLocation GetSpan() { return GetLocation(); }

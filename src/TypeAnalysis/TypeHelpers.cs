@@ -1,6 +1,6 @@
 /*
  * Static helpers that cast untyped arguments to TypeInfo, ArrayNode, ForwardingDescriptor or
- * CacheBackend and answer questions about type nodes. Text comes from each node's VjeaM38mrsI.
+ * CacheBackend and answer questions about type nodes. Text comes from each node's GetDiagnosticText.
  * AreTypesEquivalent and IsNestedWithin walk link chains, comparing AMN4uXapeNY results.
  * ReportMismatch unwraps forwarding chains before reporting to the backend. Arguments are cast
  * directly, so one of the wrong type throws InvalidCastException.
@@ -38,7 +38,7 @@ namespace TypeAnalysis
 				{
 					stringBuilder.Append(StringTable.XXj41KveaYT(40330));
 				}
-				stringBuilder.Append(types[i].VjeaM38mrsI());
+				stringBuilder.Append(types[i].GetDiagnosticText());
 				i++;
 			}
 			return stringBuilder.ToString();
@@ -47,13 +47,13 @@ namespace TypeAnalysis
 		[MethodImpl(MethodImplOptions.NoInlining)]
         public static string FormatReference(object node)
         {
-            return ((ArrayNode)node).VjeaM38mrsI();
+            return ((ArrayNode)node).GetDiagnosticText();
         }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
         public static string FormatBoxedReference(object node)
         {
-            return ((ArrayNode)node).VjeaM38mrsI();
+            return ((ArrayNode)node).GetDiagnosticText();
         }
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -135,7 +135,7 @@ namespace TypeAnalysis
 				type = ((ForwardingDescriptor)type).Inner();
 			}
 			((CacheBackend)backend).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0((ArrayNode)type);
-			((CacheBackend)backend).WQja61UN5vD().O2unWMou62().QtI4BKvky1N(208, location, StringTable.XXj41KveaYT(200802), ((ArrayNode)type).VjeaM38mrsI());
+			((CacheBackend)backend).WQja61UN5vD().O2unWMou62().QtI4BKvky1N(208, location, StringTable.XXj41KveaYT(200802), ((ArrayNode)type).GetDiagnosticText());
 			// False is returned after reporting code 208 for the unwrapped node.
 			return false;
 		}

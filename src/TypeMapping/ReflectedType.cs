@@ -160,11 +160,11 @@ namespace TypeMapping
                         sink.BbP4BXOnDa0(target);
                     }
                     EMWBtC2Ae10MjWSPnUc.FieldSource source = type.AMN4uXapeNY();
-                    // A type from the context's own my345nNXEd4 assembly gets code 1683 with only
+                    // A type from the context's own GetCompiledAssembly assembly gets code 1683 with only
                     // the type name. Otherwise eqfaMkQOdMB on the assembly and UnjaosJJmqj on the
                     // source choose among 1070, 12, 731 and 7069, and each of these also receives
-                    // the assembly's Vv7aM0J2g7S text.
-                    if(source.Assembly() == ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().my345nNXEd4())
+                    // the assembly's GetFullName text.
+                    if(source.Assembly() == ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().GetCompiledAssembly())
                     {
                         sink.QtI4BKvky1N(1683, location, Messages.StringTable.XXj41KveaYT(134472), typeName);
                     }
@@ -174,24 +174,24 @@ namespace TypeMapping
                         {
                             if(source.UnjaosJJmqj())
                             {
-                                sink.h494BMUOpMm(1070, location, Messages.StringTable.XXj41KveaYT(134706), typeName, source.Assembly().Vv7aM0J2g7S());
+                                sink.h494BMUOpMm(1070, location, Messages.StringTable.XXj41KveaYT(134706), typeName, source.Assembly().GetFullName());
                             }
                             else
                             {
-                                sink.h494BMUOpMm(12, location, Messages.StringTable.XXj41KveaYT(134946), typeName, source.Assembly().Vv7aM0J2g7S());
+                                sink.h494BMUOpMm(12, location, Messages.StringTable.XXj41KveaYT(134946), typeName, source.Assembly().GetFullName());
                             }
                         }
                         else
                         {
                             if(source.UnjaosJJmqj())
                             {
-                                sink.h494BMUOpMm(731, location, Messages.StringTable.XXj41KveaYT(135170), typeName, source.Assembly().Vv7aM0J2g7S());
+                                sink.h494BMUOpMm(731, location, Messages.StringTable.XXj41KveaYT(135170), typeName, source.Assembly().GetFullName());
                             }
                             else
                             {
                                 // type.AMN4uXapeNY() is the same call that produced source, so
                                 // this reads the same assembly text as the other branches.
-                                sink.h494BMUOpMm(7069, location, Messages.StringTable.XXj41KveaYT(135324), typeName, type.AMN4uXapeNY().Assembly().Vv7aM0J2g7S());
+                                sink.h494BMUOpMm(7069, location, Messages.StringTable.XXj41KveaYT(135324), typeName, type.AMN4uXapeNY().Assembly().GetFullName());
                             }
                         }
                     }
@@ -240,18 +240,18 @@ namespace TypeMapping
         bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly)
         {
             // Returns true when the given assembly is this type's own assembly object, tested with
-            // == first, or when qcWaM1KvdNv on the own assembly accepts it.
+            // == first, or when GrantsInternalsAccessTo on the own assembly accepts it.
             NtnMs8JYFVbcWofXY8V.AssemblyHandle own = this.typeResolver.sbE44KLScna(this.member.Module.Assembly);
-            return own == assembly || own.qcWaM1KvdNv(assembly);
+            return own == assembly || own.GrantsInternalsAccessTo(assembly);
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void LoadMembers(Descriptors2.TypeInfo typeInfo, bool nestedOnly, ref O1ijN5Tl4jIwuC7wf63.BindingContext context)
         {
             // When typeInfo.TG50xXI5Fb() and the resolver flag ydJ44I3ca8Z both hold, context is
-            // replaced by the shared kLI4lodA1D3 value and no member is read.
+            // replaced by the shared Empty value and no member is read.
             if(typeInfo.TG50xXI5Fb() && this.typeResolver.ydJ44I3ca8Z())
             {
-                context = O1ijN5Tl4jIwuC7wf63.BindingContext.kLI4lodA1D3;
+                context = O1ijN5Tl4jIwuC7wf63.BindingContext.Empty;
                 return;
             }
             System.Type type = (System.Type)this.member;
@@ -267,11 +267,11 @@ namespace TypeMapping
             catch(System.Exception ex)
             {
                 // A reflection failure is rethrown as ConfigurationException carrying the type
-                // name and its assembly's Vv7aM0J2g7S text, with the original exception inside.
+                // name and its assembly's GetFullName text, with the original exception inside.
                 throw new Configuration.ConfigurationException(ex, Messages.StringTable.XXj41KveaYT(135500), new object[]
                 {
                     typeInfo.GetName(),
-                    typeInfo.AMN4uXapeNY().Assembly().Vv7aM0J2g7S()
+                    typeInfo.AMN4uXapeNY().Assembly().GetFullName()
                 });
             }
             // The nested-type passes run only when the caller passes a null context; a context
@@ -304,7 +304,7 @@ namespace TypeMapping
                         throw new Configuration.ConfigurationException(ex, Messages.StringTable.XXj41KveaYT(135580), new object[]
                         {
                             nestedType.FullName,
-                            typeInfo.AMN4uXapeNY().Assembly().Vv7aM0J2g7S()
+                            typeInfo.AMN4uXapeNY().Assembly().GetFullName()
                         });
                     }
                     context.dEs4lM6TlW7(nestedEntity);
@@ -360,7 +360,7 @@ namespace TypeMapping
                     // Private methods are filtered further. Under the resolver flag all of them
                     // are dropped. Otherwise a method is dropped if it has the flag set in
                     // explicitImplementation, or if its custom attributes pass the
-                    // PatchInfo.DfN44uOHq0W test.
+                    // PatchInfo.HasAttributeNamed test.
                     if((attributes & System.Reflection.MethodAttributes.MemberAccessMask) == System.Reflection.MethodAttributes.Private)
                     {
                         if(this.typeResolver.ydJ44I3ca8Z())
@@ -374,7 +374,7 @@ namespace TypeMapping
                         {
                             continue;
                         }
-                        if(NGvR696pHg8unw12iSx.PatchInfo.DfN44uOHq0W(System.Reflection.CustomAttributeData.GetCustomAttributes(method), Messages.StringTable.XXj41KveaYT(22116), NGvR696pHg8unw12iSx.PatchInfo.x5I44Q47ViK))
+                        if(NGvR696pHg8unw12iSx.PatchInfo.HasAttributeNamed(System.Reflection.CustomAttributeData.GetCustomAttributes(method), Messages.StringTable.XXj41KveaYT(22116), NGvR696pHg8unw12iSx.PatchInfo.AttributeNameComparison))
                         {
                             continue;
                         }

@@ -55,9 +55,9 @@ namespace TypeReferenceEmit
                 TypeInfo b = this.Pending.Type;
                 this.Pending = null;
                 // The rejected type goes to BbP4BXOnDa0 before the report, whose last argument is
-                // b.VjeaM38mrsI().
+                // b.GetDiagnosticText().
                 e.O2unWMou62().BbP4BXOnDa0(b);
-                e.O2unWMou62().QtI4BKvky1N(138, this.Location(), StringTable.XXj41KveaYT(152870), b.VjeaM38mrsI());
+                e.O2unWMou62().QtI4BKvky1N(138, this.Location(), StringTable.XXj41KveaYT(152870), b.GetDiagnosticText());
             }
         }
     }
@@ -165,7 +165,7 @@ namespace LocalEmit
         {
             TreeNode b;
 
-            if ((b = a.Host().bkH45rYYKD8(this.Span().zrD8sYEBXN)) != null)
+            if ((b = a.Host().GetExternAliasNamespace(this.Span().zrD8sYEBXN)) != null)
             {
                 this.Pending = new BindingNode(b, this.Location());
                 return;

@@ -46,7 +46,7 @@ namespace agZypmd0NLwhnKu75fo
             ModifierFlags.ModifierFlags modifiers, ModifierFlags.ModifierFlags accessModifiers,
             eDFXroMjh9sgJBrG4ao.CacheOptions cacheOptions, ItemRegistry.ItemCollection items)
         {
-            J2qWb4f34A = declaringType;
+            ContainingType = declaringType;
             Parent = declaringType;
             this.declaringType = declaringType == null ? null : declaringType.Parent;
             this.modifiers = modifiers;

@@ -38,7 +38,7 @@ namespace eWJoTp1RSBidqJiUew5
                 return false;
             }
             LihWrgMHvn = Get.zceao9qtbu6();
-            builder = J2qWb4f34A.Builder.DefineProperty(GetName(), PropertyAttributes.None, LihWrgMHvn.GetSystemType(), System.Type.EmptyTypes);
+            builder = ContainingType.Builder.DefineProperty(GetName(), PropertyAttributes.None, LihWrgMHvn.GetSystemType(), System.Type.EmptyTypes);
             builder.SetGetMethod(Get.rFA4wTAJSrr());
             return true;
         }

@@ -19,7 +19,7 @@ namespace llLMSPyMXAnEFE43BUp
         {
             this.owner = owner;
             ((MemberModel.CacheBackend)this).Parent = host;
-            J2qWb4f34A = host;
+            ContainingType = host;
             // Nested in the declaring type, whose names it sees.
             HIY8SilY7q = host;
             module = host.WQja61UN5vD();

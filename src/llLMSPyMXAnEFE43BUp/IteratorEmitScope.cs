@@ -3,7 +3,7 @@
  * the interface list, and it must run before EmitMembers, because it sets elementTypeNode and the
  * two generic interface fields that EmitMembers and AddCurrentProperty read. EmitMembers then
  * adds, in order: the current-value and state fields, per-parameter copy fields when the owner
- * flag VJf4dSqii7c is set, the Current properties, an initializer, Reset and the GetEnumerator
+ * flag IsEnumerable is set, the Current properties, an initializer, Reset and the GetEnumerator
  * methods. AddMembers writes the original parameter fields and then their copies. Each
  * GetEnumerator body either hands back the running instance or builds a new one, copying `this`
  * and the stored parameter values into it.
@@ -18,8 +18,8 @@ namespace llLMSPyMXAnEFE43BUp
     internal partial class IteratorEmitScope : Scopes.EmitScope
     {
         /// <summary>
-        /// Descriptor of the iterator method. bPH4doFKo9v supplies the element type, and
-        /// VJf4dSqii7c decides whether enumerable interfaces, parameter copies and GetEnumerator
+        /// Descriptor of the iterator method. ElementType supplies the element type, and
+        /// IsEnumerable decides whether enumerable interfaces, parameter copies and GetEnumerator
         /// methods are generated.
         /// </summary>
         public readonly MNeJ8Ly4T2iNhY6X1O5.OwnerType owner;
@@ -75,7 +75,7 @@ namespace llLMSPyMXAnEFE43BUp
         protected override AttributeModel.BindingOptions DefineDefaultConstructor(bool flag)
         {
             AttributeModel.BindingOptions options = base.DefineDefaultConstructor(flag);
-            options.Cqk8fBhxIj(options.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);
+            options.SetModifiers(options.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);
             return options;
         }
 
@@ -84,7 +84,7 @@ namespace llLMSPyMXAnEFE43BUp
         {
             // When x8gwqHU6Bk() is non-null, the owner's element type is mapped through it before
             // any interface is built, so all interfaces and properties share the mapped type.
-            Descriptors2.TypeInfo elementType = this.owner.bPH4doFKo9v;
+            Descriptors2.TypeInfo elementType = this.owner.ElementType;
             if (this.x8gwqHU6Bk() != null)
             {
                 elementType = this.x8gwqHU6Bk().ydQz2otHGr(elementType);
@@ -95,22 +95,22 @@ namespace llLMSPyMXAnEFE43BUp
             List<Descriptors2.TypeInfo> list = new List<Descriptors2.TypeInfo>(5);
             // The enumerable interfaces come first and only when the owner flag is set. For
             // example, with the flag set, element type int and both generic symbols resolving, the
-            // list is: non-generic enumerable, generic enumerable, RJ04K9HKhE5, h6S4KXpChm4,
+            // list is: non-generic enumerable, generic enumerable, IEnumeratorType, h6S4KXpChm4,
             // generic enumerator.
-            if (this.owner.VJf4dSqii7c)
+            if (this.owner.IsEnumerable)
             {
-                list.Add((Descriptors2.TypeInfo) this.WQja61UN5vD().G7lnXCPPq9().NAo4KHVou6r);
+                list.Add((Descriptors2.TypeInfo) this.WQja61UN5vD().G7lnXCPPq9().IEnumerableType);
                 // If this symbol fails to resolve, the generic enumerable is silently left out and
                 // genericEnumerableType stays null.
-                if (this.GetCursor().LUD45EsaD0V().Cxv4K0lR5jT.TryResolve())
+                if (this.GetCursor().LUD45EsaD0V().GenericIEnumerableType.TryResolve())
                 {
-                    this.genericEnumerableType = this.GetCursor().LUD45EsaD0V().Cxv4K0lR5jT.GetTarget().dGa4axsCx65(this.GetCursor(), new Descriptors2.TypeInfo[] { elementType });
+                    this.genericEnumerableType = this.GetCursor().LUD45EsaD0V().GenericIEnumerableType.GetTarget().dGa4axsCx65(this.GetCursor(), new Descriptors2.TypeInfo[] { elementType });
                     list.Add(this.genericEnumerableType);
                 }
             }
-            list.Add((Descriptors2.TypeInfo) this.WQja61UN5vD().G7lnXCPPq9().RJ04K9HKhE5);
+            list.Add((Descriptors2.TypeInfo) this.WQja61UN5vD().G7lnXCPPq9().IEnumeratorType);
             list.Add((Descriptors2.TypeInfo) this.WQja61UN5vD().G7lnXCPPq9().h6S4KXpChm4);
-            Resolution3.LazySymbol enumeratorSymbol = this.GetCursor().LUD45EsaD0V().InM4KcUSAEC;
+            Resolution3.LazySymbol enumeratorSymbol = this.GetCursor().LUD45EsaD0V().GenericIEnumeratorType;
             if (enumeratorSymbol.TryResolve())
             {
                 this.genericEnumeratorType = enumeratorSymbol.GetTarget().dGa4axsCx65(this.GetCursor(), new Descriptors2.TypeInfo[] { elementType });
@@ -128,9 +128,9 @@ namespace llLMSPyMXAnEFE43BUp
         {
             // Both accessors must exist before AddCurrentProperty runs, because each getter reads
             // the current-value field through ReadAccessor.
-            this.currentAccessor = this.hpew25RiVk(Messages.StringTable.XXj41KveaYT(136274), this.elementTypeNode);
-            this.stateAccessor = this.hpew25RiVk(Messages.StringTable.XXj41KveaYT(136294), new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().TkN4K4He9Ca, this.irVa6s446EH()));
-            if (this.owner.VJf4dSqii7c && (this.kWYwQysWoj != null))
+            this.currentAccessor = this.AddCompilerGeneratedField(Messages.StringTable.XXj41KveaYT(136274), this.elementTypeNode);
+            this.stateAccessor = this.AddCompilerGeneratedField(Messages.StringTable.XXj41KveaYT(136294), new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().TkN4K4He9Ca, this.irVa6s446EH()));
+            if (this.owner.IsEnumerable && (this.kWYwQysWoj != null))
             {
                 // Copies are only made for enumerable owners. Each enabled parameter gets a new
                 // handler whose field name is a fixed prefix plus the original field name; a
@@ -159,15 +159,15 @@ namespace llLMSPyMXAnEFE43BUp
             this.AddCurrentProperty(false);
             new InitializerBuilder(this);
             this.AddResetMethod();
-            if (this.owner.VJf4dSqii7c)
+            if (this.owner.IsEnumerable)
             {
-                Syntax.ExpressionNode interfaceType = new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().NAo4KHVou6r, this.irVa6s446EH());
+                Syntax.ExpressionNode interfaceType = new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().IEnumerableType, this.irVa6s446EH());
                 eDFXroMjh9sgJBrG4ao.CacheOptions name = new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(136328), (TypeEmit.TypeParameterSet) null, interfaceType, Context.SourceLocation.gtw43pt4v0B);
                 // Without a generic enumerator there is a single untyped GetEnumerator, and it
                 // carries the instance-creating AccessorBody itself.
                 if (this.genericEnumeratorType == null)
                 {
-                    this.YcEePfJ7lW().Add((MemberModel.CacheBackend) AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().RJ04K9HKhE5, this.irVa6s446EH()), name));
+                    this.YcEePfJ7lW().Add((MemberModel.CacheBackend) AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH()), name));
                 }
                 else
                 {
@@ -179,7 +179,7 @@ namespace llLMSPyMXAnEFE43BUp
                     eDFXroMjh9sgJBrG4ao.CacheOptions genericName = new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(136328), (TypeEmit.TypeParameterSet) null, interfaceType, Context.SourceLocation.gtw43pt4v0B);
                     AccessorBuilder genericMethod = AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.genericEnumeratorType, this.irVa6s446EH()), genericName);
                     WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase forward = new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(new Bindings.BindingNode(new FieldReader(genericMethod, this.irVa6s446EH()), null), this.irVa6s446EH());
-                    AccessorBuilder method = AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().RJ04K9HKhE5, this.irVa6s446EH()), name, forward);
+                    AccessorBuilder method = AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH()), name, forward);
                     this.YcEePfJ7lW().Add((MemberModel.CacheBackend) method);
                     this.YcEePfJ7lW().Add((MemberModel.CacheBackend) genericMethod);
                 }
@@ -194,7 +194,7 @@ namespace llLMSPyMXAnEFE43BUp
             Typing.TypedNode propertyType;
             Syntax.ExpressionNode interfaceType;
             // With generic set, the property implements the generic enumerator's Current and
-            // returns the element type. Otherwise it implements RJ04K9HKhE5's Current and returns
+            // returns the element type. Otherwise it implements IEnumeratorType's Current and returns
             // NiO4qtMor7T, the type also given to Owner.
             if (generic)
             {
@@ -203,7 +203,7 @@ namespace llLMSPyMXAnEFE43BUp
             }
             else
             {
-                interfaceType = new Rewriting.PassthroughNode(this.GetCursor().WQja61UN5vD().G7lnXCPPq9().RJ04K9HKhE5, this.irVa6s446EH());
+                interfaceType = new Rewriting.PassthroughNode(this.GetCursor().WQja61UN5vD().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH());
                 propertyType = new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().NiO4qtMor7T, this.irVa6s446EH());
             }
             eDFXroMjh9sgJBrG4ao.CacheOptions name = new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(136358), (TypeEmit.TypeParameterSet) null, interfaceType, this.irVa6s446EH());
@@ -227,9 +227,9 @@ namespace llLMSPyMXAnEFE43BUp
             FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody((Emit.Generated.ProxyTypeBase) this, (Syntax.ExpressionNode) new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().HkO4KD7DopU, this.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN, new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(136376), this.irVa6s446EH()), Signatures.MethodSignature.Empty, (ItemRegistry.ItemCollection) null);
             this.YcEePfJ7lW().Add((MemberModel.CacheBackend) method);
             method.vWDagmd6Acw(new Targets.AttributeTarget(this.WQja61UN5vD(), method.BYdag5B9DMN(), this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit));
-            // If the OC04K7KOf07 type cannot be resolved, the body stays empty. Otherwise its only
+            // If the NotSupportedExceptionType type cannot be resolved, the body stays empty. Otherwise its only
             // statement wraps a parameterless construction of that type.
-            Descriptors2.TypeInfo thrownType = this.GetCursor().LUD45EsaD0V().OC04K7KOf07.GetOrResolveTarget();
+            Descriptors2.TypeInfo thrownType = this.GetCursor().LUD45EsaD0V().NotSupportedExceptionType.GetOrResolveTarget();
             if (thrownType != null)
             {
                 method.WOTagagJ3bF().AppendChild(new Throws.ThrowNode(new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(thrownType, this.irVa6s446EH()), null, this.irVa6s446EH()), this.irVa6s446EH()));
@@ -375,10 +375,10 @@ namespace llLMSPyMXAnEFE43BUp
                     // -2.
                     Label createNew = writer.uDvWhPOw7a();
                     writer.W8fWkdmrPt();
-                    writer.NQlW8PKqL2(OpCodes.Ldflda, this.scope.gJm4dlEdqy5().LuJkl1YVWf());
+                    writer.NQlW8PKqL2(OpCodes.Ldflda, this.scope.GetStateField().LuJkl1YVWf());
                     writer.lsMWEnLGYY(0);
                     writer.lsMWEnLGYY(-2);
-                    Metadata2.AttributeBuilderSource compareExchange = writer.lSmFKBJ91s().fR0457L91DA().yHI4Modpnxy.OZM4hyS9nrV(this.Target);
+                    Metadata2.AttributeBuilderSource compareExchange = writer.lSmFKBJ91s().fR0457L91DA().InterlockedCompareExchange.Resolve(this.Target);
                     if (compareExchange != null)
                     {
                         writer.RoPW0xsPgn(OpCodes.Call, compareExchange);
@@ -431,7 +431,7 @@ namespace llLMSPyMXAnEFE43BUp
                     // The writer's sxKFAu1xoA is pointed at the owner before the owner emits, so
                     // emission happens with this owner set on the writer.
                     writer.sxKFAu1xoA = this.owner;
-                    this.owner.w5j4dQJw5dH(writer);
+                    this.owner.EmitDispose(writer);
                 }
             }
         }
@@ -446,7 +446,7 @@ namespace llLMSPyMXAnEFE43BUp
                 // Before base resolution, this fills the argument list, target type and visitor
                 // from the wrapped method. The order matters because the base reads these values.
                 this.bmw7Fv8KqS = new List<Storage2.ArrayNode>(1) { (Storage2.ArrayNode) this.method.erJagXtyxlC() };
-                this.gQSyyqMeb0 = this.method.J2qWb4f34A.kweelg6FpS();
+                this.gQSyyqMeb0 = this.method.ContainingType.kweelg6FpS();
                 this.VjNfUrHync = new App.Visiting.PassThroughVisitor(this.gQSyyqMeb0, this.m7vyGV3LWM());
                 return base.ResolveParameters(options);
             }

@@ -1,6 +1,6 @@
 /*
  * A deferred rewrite whose resolved type is narrowed to its first type argument, and whose
- * emission calls a member of the node's type on the node returned by giDf5CNhND.
+ * emission calls a member of the node's type on the node returned by GetWrappedExpression.
  */
 using System.Runtime.CompilerServices;
 
@@ -12,7 +12,7 @@ namespace wool4b71rbh88agmPFC
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DeferredRewriter(Trees2.Expression2 a) : base(a)
 		{
-			RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+			RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -32,8 +32,8 @@ namespace wool4b71rbh88agmPFC
 		public override void EmitDeferred(DQt3pIdq8jZQtE08W4t.ILWriter a)
 		{
 			CallEmission.MethodCallEmitter emitter = default(CallEmission.MethodCallEmitter);
-			emitter.receiver = giDf5CNhND();
-			emitter.EmitCore(a, ReflectionHelpers.BindingHelpers.CastToCall(giDf5CNhND().Type), null, false, default(Context.SourceLocation?));
+			emitter.receiver = GetWrappedExpression();
+			emitter.EmitCore(a, ReflectionHelpers.BindingHelpers.CastToCall(GetWrappedExpression().Type), null, false, default(Context.SourceLocation?));
 		}
 	}
 }

@@ -1,7 +1,7 @@
 /*
  * The base of nodes that stand for another expression and work through it (an interpolation
  * placeholder, a deferred call target): it keeps the wrapped expression (Qs2frgl8h5, handed out by
- * giDf5CNhND()) and its location, and a clone gets its own copy of the wrapped expression.
+ * GetWrappedExpression()) and its location, and a clone gets its own copy of the wrapped expression.
  * Resolving resolves the wrapped expression and takes its type and state (ResolveDeferred, the
  * step the subclasses extend); emitting emits it (EmitDeferred); its expression-tree form is the
  * wrapped expression's.
@@ -21,7 +21,7 @@ namespace zKMewuijJm6wTtcb1wB
             location = expression.GetLocation();
         }
 
-        public Expression2 giDf5CNhND()
+        public Expression2 GetWrappedExpression()
         {
             return Qs2frgl8h5;
         }

@@ -35,9 +35,9 @@ namespace App.Model
 
         static ModelNode()
         {
-            // Initializer.o8M6idpzc5XXK runs before either string-table lookup, so both static
+            // Initializer.EnsureInitialized runs before either string-table lookup, so both static
             // fields are filled only after it, once per type.
-            Initializer.o8M6idpzc5XXK();
+            Initializer.EnsureInitialized();
             Aliases = new string[] {
                 Messages.StringTable.XXj41KveaYT(19080) };
             DefaultName = Messages.StringTable.XXj41KveaYT(147920);
@@ -60,9 +60,9 @@ namespace App.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override bool ApplyPendingFlags()
         {
-            // The bitwise test runs cjtaocVBZgf only when the Pending bit is set in XM38zvBRQT,
+            // The bitwise test runs cjtaocVBZgf only when the Pending bit is set in PendingWork,
             // and the method returns true either way.
-            if ((XM38zvBRQT & MemberModel.CacheBackend.PendingWorkFlags.Pending) != 0)
+            if ((PendingWork & MemberModel.CacheBackend.PendingWorkFlags.Pending) != 0)
                 cjtaocVBZgf();
             return true;
         }
@@ -71,10 +71,10 @@ namespace App.Model
         public override bool ShouldEmit()
         {
             // The base result is ignored and this override always reports true; X2C4wJpbE90 is
-            // cleared only when the chained Odu4e0NJDB8 check holds.
+            // cleared only when the chained WriteMetadataOnly check holds.
             base.ShouldEmit();
 
-            if (WQja61UN5vD().rt1nCyjQKH().Odu4e0NJDB8)
+            if (WQja61UN5vD().rt1nCyjQKH().WriteMetadataOnly)
                 X2C4wJpbE90 = null;
             return true;
         }
@@ -82,7 +82,7 @@ namespace App.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void opPaoHAa3kZ()
         {
-            Descriptors2.TypeInfo typeInfo = J2qWb4f34A.V5RZZ0yZya().QeJe7AMrSK();
+            Descriptors2.TypeInfo typeInfo = ContainingType.V5RZZ0yZya().QeJe7AMrSK();
             // If the type info or WOTagagJ3bF() is null, no node is added and only the base
             // controls are built.
             if (typeInfo == null || WOTagagJ3bF() == null)
@@ -93,7 +93,7 @@ namespace App.Model
 
             // The field access for DefaultName is bound in declared mode against the resolved type
             // info, and the result is cast with as.
-            Metadata2.AttributeBuilderSource source = BindingContext.KZH4laMyV7E(typeInfo,
+            Metadata2.AttributeBuilderSource source = BindingContext.FindMember(typeInfo,
                     new FieldAccess(DefaultName, 0, TypeKind.Destructor, null, null),
                     BindingMode.Declared) as Metadata2.AttributeBuilderSource;
             Expressions2.ExpressionNode expression = Expressions2.ExpressionNode.Tng7l9Mw66(source, typeInfo, irVa6s446EH());
@@ -118,7 +118,7 @@ namespace App.Model
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string Describe()
-            { return J2qWb4f34A.VjeaM38mrsI() + Messages.StringTable.XXj41KveaYT(147904) + J2qWb4f34A.KyJ8v4JUUG().S4Y8a7J9gE + Messages.StringTable.XXj41KveaYT(147912); }
+            { return ContainingType.GetDiagnosticText() + Messages.StringTable.XXj41KveaYT(147904) + ContainingType.KyJ8v4JUUG().S4Y8a7J9gE + Messages.StringTable.XXj41KveaYT(147912); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override bool LoadState()

@@ -63,7 +63,7 @@ namespace App.ResourceArchive
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        ResourceIndex TraceContext.EfDaP1xBsU8()
+        ResourceIndex TraceContext.GetResourceIndex()
         {
             return this;
         }

@@ -56,7 +56,7 @@ namespace App.Retrying
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void CopyTo(CloneContext a, CodeModel.CodeNode b)
         {
-            ((RetryingScopedDelegate)b).RetryTarget = a.Xd6nrmuMkb(RetryTarget);
+            ((RetryingScopedDelegate)b).RetryTarget = a.GetOrClone(RetryTarget);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -61,7 +61,7 @@ namespace App.Scoping
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void CopyTo(CloneContext a, CodeModel.CodeNode b)
         {
-            ((ScopedDelegate)b).Target4 = a.Xd6nrmuMkb(Target4);
+            ((ScopedDelegate)b).Target4 = a.GetOrClone(Target4);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

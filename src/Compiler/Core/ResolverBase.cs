@@ -54,7 +54,7 @@ namespace Compiler.Core {
             ResolverBase c = (ResolverBase)b;
 
             if (Owner != null)
-                c.Owner = (global::Diagnostics.Reporting.ErrorReporter)a.Xd6nrmuMkb(Owner);
+                c.Owner = (global::Diagnostics.Reporting.ErrorReporter)a.GetOrClone(Owner);
 
             if (Next != null)
                 c.Next = (ResolverBase)Next.QYLa6n1wXyt(a);
@@ -185,7 +185,7 @@ namespace Compiler.Core {
             }
 
             bool CollectionNode.IExpressionVisitor.PPva6o2hSif(OptionSet a, ArrayNode b) {
-                TypeInfo c = ((AttributeBuilderSource)b).KQba6DhrOSg().sxZ49d2G69W();
+                TypeInfo c = ((AttributeBuilderSource)b).KQba6DhrOSg().GetLastParameterType();
                 if (c != null) {
                     ListItem e = cqYQno7o0E[0];
 

@@ -23,13 +23,13 @@ namespace Compiler.Emit {
         }
 
         protected override Expression2 ResolveNode(OptionSet a) {
-            // The operand is swapped for a wrapper only while jd3tbbCNwD runs and is put back
+            // The operand is swapped for a wrapper only while ResolveOperation runs and is put back
             // afterwards, so emission still sees the original operand.
-            Expression2 b = B4YtxFFHKx;
-            B4YtxFFHKx = ExpressionWrapper.Create(B4YtxFFHKx);
-            Expression2 c = jd3tbbCNwD(a);
-            B4YtxFFHKx = b;
-            gQSyyqMeb0 = B4YtxFFHKx.Type;
+            Expression2 b = Operand;
+            Operand = ExpressionWrapper.Create(Operand);
+            Expression2 c = ResolveOperation(a);
+            Operand = b;
+            gQSyyqMeb0 = Operand.Type;
             return c;
         }
 
@@ -42,14 +42,14 @@ namespace Compiler.Emit {
 
             MethodCallEmitter i = new MethodCallEmitter();
             i.receiver = e;
-            i.EmitCore(a, BindingHelpers.CastToBinding(B4YtxFFHKx.Type), null, false, null);
+            i.EmitCore(a, BindingHelpers.CastToBinding(Operand.Type), null, false, null);
             // A false result from the first member call jumps to b, which skips both the
             // arithmetic and the constructor.
             a.u2OWRnvA47(OpCodes.Brfalse, b);
 
             i = new MethodCallEmitter();
             i.receiver = e;
-            i.EmitCore(a, BindingHelpers.CastToMember(B4YtxFFHKx.Type), null, false, null);
+            i.EmitCore(a, BindingHelpers.CastToMember(Operand.Type), null, false, null);
             e.xIgrv7ZGxZ(a);
 
             base.m3MaqkO4pcM(a);

@@ -212,7 +212,7 @@ namespace Emit.Generated
 
 		bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle target)
 		{
-			return GetOwner().my345nNXEd4() == target;
+			return GetOwner().GetCompiledAssembly() == target;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -253,14 +253,14 @@ namespace Emit.Generated
 			}
 
 			// Reached only when no match was found. The symbol's QrtW4sVE6j is passed to
-			// BbP4BXOnDa0, then error 540 is reported with both symbols' VjeaM38mrsI() values.
+			// BbP4BXOnDa0, then error 540 is reported with both symbols' GetDiagnosticText() values.
 			this.Tkx8iTinMg().BbP4BXOnDa0(symbol.QrtW4sVE6j);
 
 			this.Tkx8iTinMg().h494BMUOpMm(540,
 				symbol.irVa6s446EH(),
 				"Cyclic dependency involving",
-				symbol.VjeaM38mrsI(),
-				symbol.QrtW4sVE6j.VjeaM38mrsI()
+				symbol.GetDiagnosticText(),
+				symbol.QrtW4sVE6j.GetDiagnosticText()
 			);
 
 			return false;
@@ -370,7 +370,7 @@ namespace Emit.Generated
 		/// </summary>
 		private Descriptors2.TypeInfo CreateRuntimeMember(string name, int paramCount)
 		{
-			return O1ijN5Tl4jIwuC7wf63.BindingContext.Yya4lPSbq2y(V5RZZ0yZya().GetBaseType(), name, paramCount, false);
+			return O1ijN5Tl4jIwuC7wf63.BindingContext.FindNestedType(V5RZZ0yZya().GetBaseType(), name, paramCount, false);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

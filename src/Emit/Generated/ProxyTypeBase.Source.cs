@@ -106,7 +106,7 @@ namespace Emit.Generated
 
 		NtnMs8JYFVbcWofXY8V.AssemblyHandle FieldSource.Assembly()
 		{
-			return GetOwner().my345nNXEd4();
+			return GetOwner().GetCompiledAssembly();
 		}
 
 		/// <summary>

@@ -1,7 +1,7 @@
 /*
  * Builds a sealed delegate-style type from a return type expression and a parameter signature.
  * CanEmitMembers runs first: it declares a two-argument constructor, checks every parameter type
- * and the return type, and creates the invoke method named by ProxyMethodName. Unless QYw8tyPwQi()
+ * and the return type, and creates the invoke method named by ProxyMethodName. Unless OmitsAsyncMethods()
  * is true, it also creates begin and end methods through DefineAsyncMethods. WriteDefinition
  * sends return-value attributes to a lazily created constant writer and gathers declarative
  * security into a dictionary, which ApplyMethodSettings later adds to the builder before marking
@@ -131,7 +131,7 @@ namespace Generated.Proxies {
             // method, so every bad parameter gets reported and building goes on.
             for (int index = 0; index < parameterTypes.Length; index++) {
                 Descriptors2.TypeInfo parameterType = parameterTypes[index];
-                if (Ve18GRh5m7(parameterType)) {
+                if (HasConsistentAccessibility(parameterType)) {
                     continue;
                 }
                 Tkx8iTinMg().BbP4BXOnDa0(parameterType);
@@ -145,7 +145,7 @@ namespace Generated.Proxies {
             }
             // An invalid return type is reported with code 58 and, unlike parameters, fails the
             // build.
-            if (!Ve18GRh5m7(returnType)) {
+            if (!HasConsistentAccessibility(returnType)) {
                 Tkx8iTinMg().BbP4BXOnDa0(returnType);
                 Tkx8iTinMg().t754Bqt9pBo(58, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(38906) + returnType.MapName() + Messages.StringTable.XXj41KveaYT(73600) + GetName() + Messages.StringTable.XXj41KveaYT(29008));
                 return false;
@@ -153,7 +153,7 @@ namespace Generated.Proxies {
             y258TWXZKX();
             // The return type is rejected only when both its own check and the option flag hold;
             // kqm4wRnXY1m receives the reporter for the message.
-            if (returnType.SEo4aokW5gO() && WQja61UN5vD().rt1nCyjQKH().YVo4eTpwL8U) {
+            if (returnType.SEo4aokW5gO() && WQja61UN5vD().rt1nCyjQKH().StdLib) {
                 HrPCc1TyuJdlOR1vNAA.DescriptorBase.kqm4wRnXY1m(irVa6s446EH(), returnType, Tkx8iTinMg());
                 return false;
             }
@@ -166,15 +166,15 @@ namespace Generated.Proxies {
             invokeMethod.iQYaoXkXj2g();
             // The returned node is shared so that the end method gets the same return type as the
             // invoke method.
-            if (!QYw8tyPwQi()) {
+            if (!OmitsAsyncMethods()) {
                 DefineAsyncMethods(returnNode);
             }
             return true;
         }
 
         private void DefineAsyncMethods(Rewriting.PassthroughNode returnNode) {
-            Resolution3.LazySymbol asyncResultSymbol = GetCursor().LUD45EsaD0V().umg4Kuup0Aj;
-            Resolution3.LazySymbol asyncCallbackSymbol = GetCursor().LUD45EsaD0V().k1x4K2HZ2Qj;
+            Resolution3.LazySymbol asyncResultSymbol = GetCursor().LUD45EsaD0V().IAsyncResultType;
+            Resolution3.LazySymbol asyncCallbackSymbol = GetCursor().LUD45EsaD0V().AsyncCallbackType;
             // If either symbol cannot be resolved, no begin or end method exists, and later steps
             // skip them through the null beginInvokeMethod.
             if (!asyncResultSymbol.TryResolve()) {
@@ -244,9 +244,9 @@ namespace Generated.Proxies {
         }
 
         public override void CompleteBuild() {
-            // When the bit selected by 16 is set in XM38zvBRQT, none of the generated methods are
+            // When the bit selected by 16 is set in PendingWork, none of the generated methods are
             // completed.
-            if ((XM38zvBRQT & (MemberModel.CacheBackend.PendingWorkFlags)16) != 0) {
+            if ((PendingWork & (MemberModel.CacheBackend.PendingWorkFlags)16) != 0) {
                 return;
             }
             invokeMethod.opPaoHAa3kZ();
@@ -286,7 +286,7 @@ namespace Generated.Proxies {
                 if (type.hOd4ahUSikJ()) {
                     GetCursor().e4Y45ycTSXG().ModuleEmitter.ApplyParameterAttributes(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
                 }
-                Oh7nT86IkwfsKFZpAiy.ValueWriter.TuF4Ya0wxYJ(this, typeExpression.Type, typeExpression.m7vyGV3LWM());
+                Oh7nT86IkwfsKFZpAiy.ValueWriter.CheckObsoleteType(this, typeExpression.Type, typeExpression.m7vyGV3LWM());
             }
 
             // Runtime implementation means the runtime supplies these method bodies, so no IL is
@@ -341,13 +341,13 @@ namespace Generated.Proxies {
 
         public static Metadata2.AttributeBuilderSource ToRuntimeHandle(object target) {
             // Binds target with mode 2, using the field access from mLQ4leCUtB8(null).
-            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(null), (Bindings.BindingMode)2);
+            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(null), (Bindings.BindingMode)2);
         }
 
         public static Metadata2.AttributeBuilderSource InvokeNamedMember(object target) {
             // Looks up the member named ProxyMethodName with argument 0, the name the invoke
             // method was created with in CanEmitMembers.
-            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(ProxyMethodName, 0, null, null), (Bindings.BindingMode)2);
+            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(ProxyMethodName, 0, null, null), (Bindings.BindingMode)2);
         }
 
         public static QaTqLB1EvvyuDneDeVP.ContextHandle GetMemberOwner(object target) {
@@ -362,7 +362,7 @@ namespace Generated.Proxies {
             }
             // Under access mode 1, distinct references are never treated as equivalent. The cast
             // requires context to be an OptionSet.
-            if (((Data.Options.OptionSet)context).GetCursor().WQja61UN5vD().rt1nCyjQKH().v414edgTefe == (AccessModes.AccessMode)1) {
+            if (((Data.Options.OptionSet)context).GetCursor().WQja61UN5vD().rt1nCyjQKH().LanguageLevel == (AccessModes.AccessMode)1) {
                 return false;
             }
             // Reaching this line means the references differ, so when both types pass ftl4aUBG524
@@ -390,7 +390,7 @@ namespace Generated.Proxies {
         static SecuredProxyType() {
             // The initializer runs before the string table is read for the two aliases and the
             // invoke method name.
-            RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
             AliasNames = new string[] {Messages.StringTable.XXj41KveaYT(30920), Messages.StringTable.XXj41KveaYT(19036)};
             ProxyMethodName = Messages.StringTable.XXj41KveaYT(40266);
         }

@@ -60,7 +60,7 @@ namespace IL.Constants
                 // constructor; if no constructor is found, nothing is emitted.
                 if (DecimalValue <= int.MaxValue && DecimalValue >= int.MinValue)
                 {
-                    ctor = writer.lSmFKBJ91s().fR0457L91DA().Avm4M7Ym3c7.OZM4hyS9nrV(fVQyfuNfgR);
+                    ctor = writer.lSmFKBJ91s().fR0457L91DA().DecimalFromIntConstructor.Resolve(fVQyfuNfgR);
                     if (ctor == null)
                         return;
 
@@ -73,7 +73,7 @@ namespace IL.Constants
                 // pushes a long instead.
                 if (DecimalValue <= long.MaxValue && DecimalValue >= long.MinValue)
                 {
-                    ctor = writer.lSmFKBJ91s().fR0457L91DA().bTR4MOUwPHN.OZM4hyS9nrV(fVQyfuNfgR);
+                    ctor = writer.lSmFKBJ91s().fR0457L91DA().DecimalFromLongConstructor.Resolve(fVQyfuNfgR);
                     if (ctor == null)
                         return;
 
@@ -93,7 +93,7 @@ namespace IL.Constants
             writer.lsMWEnLGYY(parts[3] >> 31);
             writer.lsMWEnLGYY(scale);
 
-            ctor = writer.lSmFKBJ91s().fR0457L91DA().Xh64MfJCtSI.OZM4hyS9nrV(fVQyfuNfgR);
+            ctor = writer.lSmFKBJ91s().fR0457L91DA().DecimalFromPartsConstructor.Resolve(fVQyfuNfgR);
             if (ctor == null)
                 return;
 

@@ -51,7 +51,7 @@ namespace IL.Resolution
         private bool TryResolveName(OptionSet options, Expression2 expression)
         {
             // For a simple name, its own text is the result. The name is still resolved, allowing
-            // groups and types, so a resolved Comparer gets VnQaq49FsoY called on it. The method
+            // groups and types, so a resolved Comparer gets MarkReferencedByName called on it. The method
             // returns true even when nothing resolves.
             ScopedResolver resolver = expression as ScopedResolver;
             if (resolver != null)
@@ -59,7 +59,7 @@ namespace IL.Resolution
                 Value = resolver.Name();
                 // When this settings value is below 6, a diagnostic is reported at this node's
                 // location, but the name is still used.
-                if ((int)options.GetCursor().WQja61UN5vD().rt1nCyjQKH().v414edgTefe < 6)
+                if ((int)options.GetCursor().WQja61UN5vD().rt1nCyjQKH().LanguageLevel < 6)
                 {
                     options.GetSiblingCursor().BIf4BrTKSsW(options.GetCursor().WQja61UN5vD(), m7vyGV3LWM(), StringTable.XXj41KveaYT(43462));
                 }
@@ -67,7 +67,7 @@ namespace IL.Resolution
                 Comparer resolvedComparer = resolver.Resolve(options, Expression2.ExpressionFlags.AllowGroup | Expression2.ExpressionFlags.AllowType) as Comparer;
                 if (resolvedComparer != null)
                 {
-                    resolvedComparer.VnQaq49FsoY(options, resolver);
+                    resolvedComparer.MarkReferencedByName(options, resolver);
                 }
                 return true;
             }
@@ -94,7 +94,7 @@ namespace IL.Resolution
             if (resolved == null)
                 return false;
 
-            if ((int)options.GetCursor().WQja61UN5vD().rt1nCyjQKH().v414edgTefe < 6)
+            if ((int)options.GetCursor().WQja61UN5vD().rt1nCyjQKH().LanguageLevel < 6)
             {
                 options.GetSiblingCursor().BIf4BrTKSsW(options.GetCursor().WQja61UN5vD(), m7vyGV3LWM(), StringTable.XXj41KveaYT(43462));
             }
@@ -110,7 +110,7 @@ namespace IL.Resolution
             Comparer comparer = resolved as Comparer;
             if (comparer != null)
             {
-                comparer.VnQaq49FsoY(options, conditional);
+                comparer.MarkReferencedByName(options, conditional);
             }
 
             // Error 8082 is reported at the operand's location when its chain cannot be named or

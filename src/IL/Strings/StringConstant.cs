@@ -78,12 +78,12 @@ namespace IL.Strings
             // An empty string is loaded from a static field only when the flag in the writer's
             // settings is set and the writer's current type is not the string type. If the field
             // lookup returns null, it falls through to Ldstr.
-            if (Value.Length == 0 && writer.lSmFKBJ91s().WQja61UN5vD().rt1nCyjQKH().cPk4eJfqDuq)
+            if (Value.Length == 0 && writer.lSmFKBJ91s().WQja61UN5vD().rt1nCyjQKH().Optimize)
             {
                 FieldDescriptor stringType = writer.OOvFdisVTf().FUE4Kln6Co9;
                 if (!ReferenceEquals(writer.P22F5KW3Rs(), stringType))
                 {
-                    CallbackHandle emptyField = writer.lSmFKBJ91s().fR0457L91DA().BBH4hbQoTUG.Get();
+                    CallbackHandle emptyField = writer.lSmFKBJ91s().fR0457L91DA().StringEmpty.Get();
                     if (emptyField != null)
                     {
                         writer.NQlW8PKqL2(OpCodes.Ldsfld, emptyField);
@@ -96,7 +96,7 @@ namespace IL.Strings
             // When a substitution table exists, the emitted text comes from it. A miss restores
             // the original Value, because the out argument is not used after a failed lookup. With
             // no table the text goes out unchanged.
-            if (writer.lSmFKBJ91s().GAY45Aa3Dv8() != null && !writer.lSmFKBJ91s().GAY45Aa3Dv8().TryGetValue(typeName, out typeName))
+            if (writer.lSmFKBJ91s().GetResourceStrings() != null && !writer.lSmFKBJ91s().GetResourceStrings().TryGetValue(typeName, out typeName))
             {
                 typeName = Value;
             }

@@ -13,7 +13,7 @@ namespace Literals.Decimal
 		public DecimalLiteral(PipelineStage stage, decimal value, SourceLocation location)
 			: base(stage, value, location)
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 		}
 
 		public override bool IsWrapper()

@@ -20,7 +20,7 @@ namespace Literals.Double
 		public DoubleLiteral(PipelineStage stage, double value, SourceLocation location)
 			: base(stage, value, location)
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 		}
 
 		public override void Generate(OptionSet options, TypeInfo target, bool isChecked)

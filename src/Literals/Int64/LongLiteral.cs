@@ -17,7 +17,7 @@ namespace Literals.Int64
 		public LongLiteral(PipelineStage stage, long value, SourceLocation location)
 			: base(stage, value, location)
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 		}
 
 		public override bool IsConstant()

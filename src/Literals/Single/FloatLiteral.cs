@@ -21,7 +21,7 @@ namespace Literals.Single
 		public FloatLiteral(PipelineStage stage, float value, SourceLocation location)
 			: base(stage, (double)value, location)
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 		}
 
 		public override bool IsWrapper()

@@ -13,7 +13,7 @@ namespace Literals.String
 		public StringLiteral(PipelineStage stage, string value, SourceLocation location)
 			: base(stage, value, location)
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 		}
 
 		public override bool IsWrapper()

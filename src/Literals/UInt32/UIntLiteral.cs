@@ -17,7 +17,7 @@ namespace Literals.UInt32
 		public UIntLiteral(PipelineStage stage, uint value, SourceLocation location)
 			: base(stage, value, location)
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 		}
 
 		public override bool IsConstant()

@@ -17,7 +17,7 @@ namespace Literals.UInt64
 		public ULongLiteral(PipelineStage stage, ulong value, SourceLocation location)
 			: base(stage, value, location)
 		{
-			Initializer.o8M6idpzc5XXK();
+			Initializer.EnsureInitialized();
 		}
 
 		public override bool IsConstant()

@@ -40,7 +40,7 @@ namespace Metadata.Descriptors
         static ElementDescriptor()
         {
             // Runs before any table entry is resolved through StringTable.
-            Initializer.o8M6idpzc5XXK();
+            Initializer.EnsureInitialized();
             kindNames = new string[27][];
             kindNames[0] = new string[] { StringTable.XXj41KveaYT(42458), StringTable.XXj41KveaYT(41808) };
             kindNames[1] = new string[] { StringTable.XXj41KveaYT(42464), StringTable.XXj41KveaYT(41838) };
@@ -118,15 +118,15 @@ namespace Metadata.Descriptors
             if (this.X2C4wJpbE90 != null)
             {
                 // When dop46H9dQRZ holds, the declaring type is notified through
-                // OwnerType.Ebn4dpRc1lX with the current modifiers. DEBUGGER_HIDDEN is then added
+                // OwnerType.CreateIterator with the current modifiers. DEBUGGER_HIDDEN is then added
                 // to those modifiers.
                 if (this.X2C4wJpbE90.dop46H9dQRZ())
                 {
-                    OwnerType.Ebn4dpRc1lX(this, this.J2qWb4f34A.V5RZZ0yZya(), this.gFT8yvuNrQ());
-                    this.Cqk8fBhxIj(this.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);
+                    OwnerType.CreateIterator(this, this.ContainingType.V5RZZ0yZya(), this.gFT8yvuNrQ());
+                    this.SetModifiers(this.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);
                 }
 
-                if (this.WQja61UN5vD().rt1nCyjQKH().Odu4e0NJDB8)
+                if (this.WQja61UN5vD().rt1nCyjQKH().WriteMetadataOnly)
                 {
                     this.X2C4wJpbE90 = null;
                 }
@@ -136,14 +136,14 @@ namespace Metadata.Descriptors
             // so both members of the pair can find each other.
             if (this.Kind == (ElementDescriptor.NodeKind)25)
             {
-                this.J2qWb4f34A.nXfeu6NeXF().wda4lQ74ul1(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)24), this.vxx4w4plOsk);
+                this.ContainingType.nXfeu6NeXF().AddAlias(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)24), this.vxx4w4plOsk);
             }
             else if (this.Kind == (ElementDescriptor.NodeKind)24)
             {
-                this.J2qWb4f34A.nXfeu6NeXF().wda4lQ74ul1(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)25), this.vxx4w4plOsk);
+                this.ContainingType.nXfeu6NeXF().AddAlias(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)25), this.vxx4w4plOsk);
             }
 
-            TypeInfo declaringType = this.J2qWb4f34A.V5RZZ0yZya().Ao0aM9IOQbc();
+            TypeInfo declaringType = this.ContainingType.V5RZZ0yZya().Ao0aM9IOQbc();
             TypeInfo returnType = this.zceao9qtbu6();
             // Index 0 is read unconditionally, so every operator reaching this point must have at
             // least one parameter.
@@ -476,15 +476,15 @@ namespace Metadata.Descriptors
         {
             StringBuilder stringBuilder = new StringBuilder();
             // Two different format strings are used. Kinds 24 and 25 pass a third argument, taken
-            // from LihWrgMHvn when it is set and from zc0WD3uvhX otherwise.
+            // from LihWrgMHvn when it is set and from returnTypeSyntax otherwise.
             bool flag = this.Kind != (ElementDescriptor.NodeKind)24 && this.Kind != (ElementDescriptor.NodeKind)25;
             if (flag)
             {
-                stringBuilder.AppendFormat(StringTable.XXj41KveaYT(150402), this.J2qWb4f34A.VjeaM38mrsI(), ElementDescriptor.GetName(this.Kind));
+                stringBuilder.AppendFormat(StringTable.XXj41KveaYT(150402), this.ContainingType.GetDiagnosticText(), ElementDescriptor.GetName(this.Kind));
             }
             else
             {
-                stringBuilder.AppendFormat(StringTable.XXj41KveaYT(150358), this.J2qWb4f34A.VjeaM38mrsI(), ElementDescriptor.GetName(this.Kind), (this.LihWrgMHvn == null) ? this.zc0WD3uvhX.VjeaM38mrsI() : this.LihWrgMHvn.VjeaM38mrsI());
+                stringBuilder.AppendFormat(StringTable.XXj41KveaYT(150358), this.ContainingType.GetDiagnosticText(), ElementDescriptor.GetName(this.Kind), (this.LihWrgMHvn == null) ? this.returnTypeSyntax.GetDiagnosticText() : this.LihWrgMHvn.GetDiagnosticText());
             }
 
             // The text from vxx4w4plOsk.Ve74bLaDPPq is always appended after the formatted prefix.

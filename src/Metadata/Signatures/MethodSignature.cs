@@ -27,7 +27,7 @@ namespace Metadata.Signatures
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MethodSignature(LAGbpMl7ehLMrm3ihES.BindingContext owner, Descriptors2.TypeInfo returnType, TreeModel.TreeNode[] typeParameters, Descriptors2.TypeInfo[] typeArguments)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.o8M6idpzc5XXK();
+            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
             // MapParameter pairs the two arrays by index, so unequal lengths are rejected here
             // rather than risking an out-of-range read later.
             if (typeParameters.Length != typeArguments.Length) throw new ArgumentException(Messages.StringTable.XXj41KveaYT(130760));
@@ -92,7 +92,7 @@ namespace Metadata.Signatures
             if (type.yV14aQ008KN())
             {
                 // The declaring type is resolved first, then the type is looked up again on it
-                // through Yya4lPSbq2y with its NdwaPBBGKFe and ahua6BB3Rod values.
+                // through FindNestedType with its NdwaPBBGKFe and ahua6BB3Rod values.
                 Descriptors2.TypeInfo declaringType = ResolveType(type.tAK0lwYG05());
                 Descriptors2.TypeInfo[] arguments = type.NFsaqdRo0Bn();
                 // With no explicit arguments but a positive ahua6BB3Rod, the parameter nodes from
@@ -100,7 +100,7 @@ namespace Metadata.Signatures
                 // map them to this signature's arguments.
                 if (arguments.Length == 0 && type.ahua6BB3Rod() > 0)
                     arguments = type.AMN4uXapeNY().EwJaoAW9YEo();
-                type = O1ijN5Tl4jIwuC7wf63.BindingContext.Yya4lPSbq2y(declaringType, type.NdwaPBBGKFe(), type.ahua6BB3Rod(), false);
+                type = O1ijN5Tl4jIwuC7wf63.BindingContext.FindNestedType(declaringType, type.NdwaPBBGKFe(), type.ahua6BB3Rod(), false);
                 if (arguments.Length == 0)
                     return type;
 

@@ -69,7 +69,7 @@ namespace Scripting.Runtime
         /// </summary>
         internal static Descriptors2.TypeInfo TypedReferenceType(Data.Options.OptionSet options, Context.SourceLocation location)
         {
-            VVWfsQTRl5ZQW3oEKJ1.LookupScope system = options.GetCursor().MvU458KYlWx().GM24DvPV06m(typeof(System.TypedReference).Namespace, false);
+            VVWfsQTRl5ZQW3oEKJ1.LookupScope system = options.GetCursor().GetGlobalNamespace().GM24DvPV06m(typeof(System.TypedReference).Namespace, false);
             Descriptors2.TypeInfo found = system == null ? null : system.LookupType(options, typeof(System.TypedReference).Name, 0, Lookup.BindingKind.Default, location);
             if (found == null)
             {

@@ -129,7 +129,7 @@ namespace Scripting.Runtime
             ArgumentSpec spec = (ArgumentSpec)operandStack[-3 + stackTop];
             ProxyBuilder builder = new ProxyBuilder((ProxyType)(object)TypeBuilderRef, new CacheOptions(spec.Value, spec.G1OReIexya()), (ItemCollection)operandStack[-4 + stackTop]);
             // The NamedReference is attached before ValidateField, so validation sees the child.
-            builder.nY3k4e7fDW(new NamedReference(builder, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop])));
+            builder.SetInitialValue(new NamedReference(builder, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop])));
             ((ProxyType)(object)TypeBuilderRef).ValidateField(builder);
             if (isCached)
             {
@@ -199,7 +199,7 @@ namespace Scripting.Runtime
             // fragment is still returned.
             if ((int)accessMode < 2)
             {
-                QwUszIY9RP(ResolveTarget(operandStack[stackTop]), Messages.StringTable.XXj41KveaYT(53958));
+                ReportFeatureNotAvailable(ResolveTarget(operandStack[stackTop]), Messages.StringTable.XXj41KveaYT(53958));
             }
             result = Fragment.CreateOpen(ResolveTarget(operandStack[stackTop]));
         }
@@ -264,7 +264,7 @@ namespace Scripting.Runtime
             // at -1 through unchanged.
             if ((int)accessMode < 2)
             {
-                QwUszIY9RP(ResolveTarget(operandStack[-2 + stackTop]), Messages.StringTable.XXj41KveaYT(53990));
+                ReportFeatureNotAvailable(ResolveTarget(operandStack[-2 + stackTop]), Messages.StringTable.XXj41KveaYT(53990));
             }
             result = operandStack[-1 + stackTop];
         }

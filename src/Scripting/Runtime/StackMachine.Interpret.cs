@@ -602,7 +602,7 @@ namespace Scripting.Runtime
                             EmitLessThanOrEqual();
                             break;
                         // Combines the two rightmost values into a BlockRewriter: a
-                        // PgpyVmitftOUwp0hi9r at stackTop - 1 and a Fragment at stackTop. Cases
+                        // NamedNode at stackTop - 1 and a Fragment at stackTop. Cases
                         // 412 and 424 pass a Syntax.ExpressionNode as the first argument instead.
                         case 414:
                             result = new BlockRewriter((Syntax.ExpressionNode)operandStack[-1 + stackTop], (Fragment)operandStack[stackTop]);
@@ -1636,10 +1636,10 @@ namespace Scripting.Runtime
                         case 83:
                             XIBqBX0LAZ();
                             break;
-                        // Passes the rightmost Descriptor to codeLengths.bi24Hoaak5d. Case 330 is
+                        // Passes the rightmost Descriptor to codeLengths.AddDeclarator. Case 330 is
                         // identical.
                         case 331:
-                            codeLengths.bi24Hoaak5d((KOXnEBKewMiGJULmyJa.Descriptor)operandStack[stackTop]);
+                            codeLengths.AddDeclarator((KOXnEBKewMiGJULmyJa.Descriptor)operandStack[stackTop]);
                             break;
                         case 534:
                             MatchBindingsInSegments();
@@ -2009,7 +2009,7 @@ namespace Scripting.Runtime
                             ProcessResultWrap();
                             break;
                         case 330:
-                            codeLengths.bi24Hoaak5d((KOXnEBKewMiGJULmyJa.Descriptor)operandStack[stackTop]);
+                            codeLengths.AddDeclarator((KOXnEBKewMiGJULmyJa.Descriptor)operandStack[stackTop]);
                             break;
                         case 477:
                             CreateListResult();

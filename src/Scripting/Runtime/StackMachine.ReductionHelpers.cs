@@ -110,12 +110,12 @@ namespace Scripting.Runtime
             PendingAttributes = signature;
             if (isMethod)
             {
-                // Method members call QwUszIY9RP when accessMode is Standard or lower, and other
+                // Method members call ReportFeatureNotAvailable when accessMode is Standard or lower, and other
                 // members call it only under Restricted. Construction of the binder goes on in
                 // either case.
                 if (accessMode <= AccessMode.Standard)
                 {
-                    QwUszIY9RP(location, StringTable.XXj41KveaYT(60846));
+                    ReportFeatureNotAvailable(location, StringTable.XXj41KveaYT(60846));
                 }
                 checksumState = new MethodEmitter(location);
             }
@@ -123,7 +123,7 @@ namespace Scripting.Runtime
             {
                 if (accessMode == AccessMode.Restricted)
                 {
-                    QwUszIY9RP(location, StringTable.XXj41KveaYT(60886));
+                    ReportFeatureNotAvailable(location, StringTable.XXj41KveaYT(60886));
                 }
                 checksumState = new MemberBinder(location);
             }

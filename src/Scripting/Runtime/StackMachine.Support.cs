@@ -78,20 +78,20 @@ namespace Scripting.Runtime
         /// Reports that the construct named by feature is not available at the compilation's
         /// language level; the node is built all the same.
         /// </summary>
-        private void QwUszIY9RP(SourceLocation location, string feature)
+        private void ReportFeatureNotAvailable(SourceLocation location, string feature)
         {
             diagnostics.BIf4BrTKSsW(Resolver, location, feature);
         }
 
-        private void ReportUnsupportedFeature(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
-        private void ReportFeatureUnavailable(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
-        private void RaiseError(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
-        private void ReportNotAllowed(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
-        private void ReportMessage(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
-        private void ReportUnexpected(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
-        private void ReportUnsupported(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
-        private void WarnUnsupported(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
-        private void ReportErrorAt(SourceLocation location, string feature) => QwUszIY9RP(location, feature);
+        private void ReportUnsupportedFeature(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
+        private void ReportFeatureUnavailable(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
+        private void RaiseError(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
+        private void ReportNotAllowed(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
+        private void ReportMessage(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
+        private void ReportUnexpected(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
+        private void ReportUnsupported(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
+        private void WarnUnsupported(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
+        private void ReportErrorAt(SourceLocation location, string feature) => ReportFeatureNotAvailable(location, feature);
 
         /// <summary>
         /// A warning raised against the module, its text naming what it is about.

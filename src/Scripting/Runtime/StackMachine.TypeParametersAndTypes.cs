@@ -100,11 +100,11 @@ namespace Scripting.Runtime
 		private void ValidateOperands()
 		{
 			// When accessMode as an int is below 2, the operand at stackTop - 2 is passed to
-			// QwUszIY9RP. Either way, the value at stackTop - 1 passes through unchanged as the
+			// ReportFeatureNotAvailable. Either way, the value at stackTop - 1 passes through unchanged as the
 			// result.
 			if ((int)this.accessMode < 2)
 			{
-				this.QwUszIY9RP(this.ResolveTarget(this.operandStack[-2 + this.stackTop]), StringTable.XXj41KveaYT(53990));
+				this.ReportFeatureNotAvailable(this.ResolveTarget(this.operandStack[-2 + this.stackTop]), StringTable.XXj41KveaYT(53990));
 			}
 			this.result = this.operandStack[-1 + this.stackTop];
 		}
@@ -193,7 +193,7 @@ namespace Scripting.Runtime
 			// message entry.
 			if ((int)this.accessMode < 7)
 			{
-				this.QwUszIY9RP(this.ResolveTarget(this.operandStack[-3 + this.stackTop]), StringTable.XXj41KveaYT(54292));
+				this.ReportFeatureNotAvailable(this.ResolveTarget(this.operandStack[-3 + this.stackTop]), StringTable.XXj41KveaYT(54292));
 			}
 			Pair<TypeGroup, List<string>> pair = (Pair<TypeGroup, List<string>>)this.operandStack[-2 + this.stackTop];
 			// A group with fewer than two expressions, such as a single key, gets diagnostic 8124,
@@ -299,7 +299,7 @@ namespace Scripting.Runtime
 		{
 			if ((int)this.accessMode < 7)
 			{
-				this.QwUszIY9RP(this.ResolveTarget(this.operandStack[-2 + this.stackTop]), StringTable.XXj41KveaYT(54292));
+				this.ReportFeatureNotAvailable(this.ResolveTarget(this.operandStack[-2 + this.stackTop]), StringTable.XXj41KveaYT(54292));
 			}
 			// The binding list at stackTop - 1 is the one built by CreateListResult and AddToList.
 			this.result = new SequenceNode((List<Binding4>)this.operandStack[-1 + this.stackTop], this.ResolveTarget(this.operandStack[-2 + this.stackTop]));

@@ -36,10 +36,10 @@ namespace Scripting.Runtime
                 return false;
             }
             HrPCc1TyuJdlOR1vNAA.DescriptorBase method = emitContext.Inner as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
-            llLMSPyMXAnEFE43BUp.IteratorEmitScope iterator = method == null ? null : method.J2qWb4f34A as llLMSPyMXAnEFE43BUp.IteratorEmitScope;
-            if (iterator != null && !ReferenceEquals(operand.Type, iterator.owner.bPH4doFKo9v))
+            llLMSPyMXAnEFE43BUp.IteratorEmitScope iterator = method == null ? null : method.ContainingType as llLMSPyMXAnEFE43BUp.IteratorEmitScope;
+            if (iterator != null && !ReferenceEquals(operand.Type, iterator.owner.ElementType))
             {
-                operand = BindingSupport.ExpressionBuilder.Convert(emitContext, operand, iterator.owner.bPH4doFKo9v, Target);
+                operand = BindingSupport.ExpressionBuilder.Convert(emitContext, operand, iterator.owner.ElementType, Target);
             }
             return operand != null;
         }

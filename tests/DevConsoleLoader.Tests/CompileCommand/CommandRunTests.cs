@@ -64,8 +64,8 @@ namespace DevConsoleLoader.Tests.CompileCommand
             Assert.Equal(new[] { "a.dll", "b" }, settings.References);
             Assert.Equal("o.dll", settings.OutputFile);
             Assert.True(settings.AllowUnsafe && settings.UnsafeEnabled && settings.IsEnabled);
-            Assert.True(settings.cPk4eJfqDuq);
-            Assert.False(settings.YVo4eTpwL8U);
+            Assert.True(settings.Optimize);
+            Assert.False(settings.StdLib);
             Assert.Equal(2, settings.WarningLevel);
             Assert.Equal(5, (int)settings.LanguageVersion);
             Assert.Equal(7, (int)new CommandParser(new StringWriter()).Parse(new[] { "x.cs" }).LanguageVersion);

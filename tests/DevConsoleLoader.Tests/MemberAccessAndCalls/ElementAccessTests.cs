@@ -118,7 +118,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             resolver.RegisterReferences(module);
             TypeInfo intType = module.GetStage().Int32;
             TypeInfo enumerable = resolver.GetLoader().GxG44xrI9t0(typeof(System.Linq.Enumerable));
-            Storage2.ArrayNode repeat = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(enumerable, new gOvvgJTdYY2XTYm8bVf.FieldAccess("Repeat", 1, Kind.Method, null, null), Bindings.BindingMode.Default);
+            Storage2.ArrayNode repeat = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(enumerable, new gOvvgJTdYY2XTYm8bVf.FieldAccess("Repeat", 1, Kind.Method, null, null), Bindings.BindingMode.Default);
             NodeList arguments = new NodeList(2);
             arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 5, SourceLocation.Null)));
             arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 3, SourceLocation.Null)));

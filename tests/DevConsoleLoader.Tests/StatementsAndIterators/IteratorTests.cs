@@ -1,4 +1,4 @@
-// Iterators: the checks an iterator method passes through (OwnerType.Ebn4dpRc1lX), and the
+// Iterators: the checks an iterator method passes through (OwnerType.CreateIterator), and the
 // iterator class made for it taken through the type steps into a runtime module, run with yields
 // inside and outside a try-finally; and the async state machine, whose builder members are not found.
 using System;
@@ -43,7 +43,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
                 new[] { valueType });
             FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, typeNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("Items"), parameters, null);
             method.ReturnType = type;
-            return Iterator.Ebn4dpRc1lX(method, holder, 0);
+            return Iterator.CreateIterator(method, holder, 0);
         }
 
         // The iterator class taken through the type steps, with nothing reported, and loaded.
@@ -64,12 +64,12 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         public void OnlyIteratorTypesWithoutRefParametersMakeIterators()
         {
             Iterator enumerable = MakeIterator(typeof(IEnumerable<string>));
-            Assert.True(enumerable.VJf4dSqii7c);
-            Assert.Same(loader.GxG44xrI9t0(typeof(string)), enumerable.bPH4doFKo9v);
+            Assert.True(enumerable.IsEnumerable);
+            Assert.Same(loader.GxG44xrI9t0(typeof(string)), enumerable.ElementType);
             Assert.Contains(enumerable.Storey, holder.GetChildren());
             Iterator enumerator = MakeIterator(typeof(IEnumerator));
-            Assert.False(enumerator.VJf4dSqii7c);
-            Assert.Same(loader.GxG44xrI9t0(typeof(object)), enumerator.bPH4doFKo9v);
+            Assert.False(enumerator.IsEnumerable);
+            Assert.Same(loader.GxG44xrI9t0(typeof(object)), enumerator.ElementType);
             Assert.Empty(listener.Codes);
 
             Assert.Null(MakeIterator(typeof(List<string>)));

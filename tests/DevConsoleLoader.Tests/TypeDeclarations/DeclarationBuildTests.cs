@@ -57,7 +57,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
             {
                 Proxies2.ProxyBuilder builder = new Proxies2.ProxyBuilder(declared, new eDFXroMjh9sgJBrG4ao.CacheOptions(member), null);
                 if (member == "A")
-                    builder.nY3k4e7fDW(new Naming.NamedReference(builder, new Resolution2.IntLiteralNode(module.GetStage(), 7, Context.SourceLocation.Null), Context.SourceLocation.Null));
+                    builder.SetInitialValue(new Naming.NamedReference(builder, new Resolution2.IntLiteralNode(module.GetStage(), 7, Context.SourceLocation.Null), Context.SourceLocation.Null));
                 declared.ValidateField(builder);
             }
             Type type = Build("E");

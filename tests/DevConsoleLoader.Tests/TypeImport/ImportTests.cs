@@ -33,7 +33,7 @@ namespace DevConsoleLoader.Tests.TypeImport
             Assert.Equal(Code.Int32, stage.Int32.TypeCode());
             Assert.Same(typeof(int), stage.Int32.GetClrType());
             Assert.Same(stage.Object, stage.Int32.GetBaseType().GetBaseType());
-            Assert.Same(stage.String, module.MvU458KYlWx().GM24DvPV06m(typeof(string).Namespace, false).LookupType(null, typeof(string).Name, 0, Lookup.BindingKind.Default, Context.SourceLocation.None));
+            Assert.Same(stage.String, module.GetGlobalNamespace().GM24DvPV06m(typeof(string).Namespace, false).LookupType(null, typeof(string).Name, 0, Lookup.BindingKind.Default, Context.SourceLocation.None));
             Assert.Equal(1, module.G7lnXCPPq9().GetNullableType().ahua6BB3Rod());
             Assert.Contains(typeof(ImportTests).Assembly, module.GetReferencedAssemblies());
             Assert.Empty(listener.Codes);
@@ -55,12 +55,12 @@ namespace DevConsoleLoader.Tests.TypeImport
             AssemblyLoader loader = new AssemblyLoader(Module(new Listener()));
             TypeInfo list = loader.GxG44xrI9t0(typeof(List<>));
             Assert.Equal(1, list.ahua6BB3Rod());
-            Storage2.ArrayNode add = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(list, new gOvvgJTdYY2XTYm8bVf.FieldAccess("Add", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default);
+            Storage2.ArrayNode add = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(list, new gOvvgJTdYY2XTYm8bVf.FieldAccess("Add", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default);
             Assert.Same(list, add.GetDeclaringType());
             Assert.Equal(1, ((Metadata2.AttributeBuilderSource)add).GetParameters().GetCount());
             // Private members are left out; ToString is found on the base type.
-            Assert.Null(O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(list, gOvvgJTdYY2XTYm8bVf.FieldAccess.Field("_items", null), Bindings.BindingMode.Default));
-            Assert.NotNull(O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(list, new gOvvgJTdYY2XTYm8bVf.FieldAccess("ToString", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default));
+            Assert.Null(O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(list, gOvvgJTdYY2XTYm8bVf.FieldAccess.Field("_items", null), Bindings.BindingMode.Default));
+            Assert.NotNull(O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(list, new gOvvgJTdYY2XTYm8bVf.FieldAccess("ToString", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default));
         }
 
         [Fact]
@@ -89,7 +89,7 @@ namespace DevConsoleLoader.Tests.TypeImport
             resolver.RegisterReferences(module);
             TypeInfo intType = module.GetStage().Int32;
             TypeInfo listOfInt = resolver.GetLoader().GxG44xrI9t0(typeof(List<int>));
-            Storage2.ArrayNode count = O1ijN5Tl4jIwuC7wf63.BindingContext.KZH4laMyV7E(listOfInt, new gOvvgJTdYY2XTYm8bVf.FieldAccess("get_Count", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default);
+            Storage2.ArrayNode count = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(listOfInt, new gOvvgJTdYY2XTYm8bVf.FieldAccess("get_Count", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default);
             Assert.Same(listOfInt, count.GetDeclaringType());
             Assert.Same(typeof(List<int>), ((Metadata2.AttributeBuilderSource)count).GetMethodInfo().DeclaringType);
             // list[1] through List<int>'s indexer, read as an int and run.

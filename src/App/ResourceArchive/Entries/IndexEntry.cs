@@ -56,7 +56,7 @@ namespace App.ResourceArchive.Entries
         public IndexEntry(ModuleArchive2 archive, String name, byte[] reserved, byte[] hash)
 			: this(archive, name, name, reserved, hash)
 		{
-            Initializer.o8M6idpzc5XXK();
+            Initializer.EnsureInitialized();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
