@@ -4,7 +4,7 @@
  */
 public sealed partial class FieldDescriptor
 {
-    public FieldDescriptor(deAGXGyztDnnCg6w7SE.TypeKind kind, string prefix, string name, FieldTypeCode typeCode)
+    public FieldDescriptor(MemberKinds.TypeKind kind, string prefix, string name, FieldTypeCode typeCode)
     {
         Kind = kind;
         this.prefix = prefix;

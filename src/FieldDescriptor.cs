@@ -7,9 +7,9 @@
  * second overwrites everything.
  */
 using System;
-using EMWBtC2Ae10MjWSPnUc;
+using TypeDefinitions;
 
-public sealed partial class FieldDescriptor : Descriptors2.TypeInfo
+public sealed partial class FieldDescriptor : ModelTypes.TypeInfo
 {
     private readonly FieldTypeCode typeCode;
     private readonly string prefix;
@@ -48,7 +48,7 @@ public sealed partial class FieldDescriptor : Descriptors2.TypeInfo
     /// </summary>
     public static bool IsTypeCodeUpTo12(object value)
     {
-        FieldTypeCode code = ((Descriptors2.TypeInfo)value).TypeCode();
+        FieldTypeCode code = ((ModelTypes.TypeInfo)value).TypeCode();
         return code >= FieldTypeCode.Boolean && code <= FieldTypeCode.Double;
     }
 
@@ -57,7 +57,7 @@ public sealed partial class FieldDescriptor : Descriptors2.TypeInfo
     /// </summary>
     public static bool IsTypeCodeUpTo13(object value)
     {
-        FieldTypeCode code = ((Descriptors2.TypeInfo)value).TypeCode();
+        FieldTypeCode code = ((ModelTypes.TypeInfo)value).TypeCode();
         return code >= FieldTypeCode.Boolean && code <= FieldTypeCode.Decimal;
     }
 
@@ -112,7 +112,7 @@ public sealed partial class FieldDescriptor : Descriptors2.TypeInfo
     /// </summary>
     public static int GetByteSize(object value)
     {
-        switch (((Descriptors2.TypeInfo)value).TypeCode())
+        switch (((ModelTypes.TypeInfo)value).TypeCode())
         {
             case FieldTypeCode.Int32:
             case FieldTypeCode.UInt32:
@@ -146,7 +146,7 @@ public sealed partial class FieldDescriptor : Descriptors2.TypeInfo
         modifiers |= flags & (ModifierFlags.ModifierFlags)(-16);
     }
 
-    public void CopyFrom(Descriptors2.TypeInfo other)
+    public void CopyFrom(ModelTypes.TypeInfo other)
     {
         source = other.GetSource();
         type = other.GetClrType();

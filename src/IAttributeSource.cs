@@ -3,7 +3,7 @@
  */
 public interface IAttributeSource
 {
-    QaTqLB1EvvyuDneDeVP.ContextHandle GetContext();
+    ParameterLists.ContextHandle GetContext();
     /// <summary>The type the member belongs to.</summary>
-    Descriptors2.TypeInfo GetOwner();
+    ModelTypes.TypeInfo GetOwner();
 }

@@ -5,8 +5,8 @@
  * records the match, so what remains afterwards is what the declaration failed to implement.
  */
 using System.Collections.Generic;
-using Descriptors2;
-using Metadata2;
+using ModelTypes;
+using ModelMethods;
 
 public class TypeWrapperFactory
 {
@@ -29,7 +29,7 @@ public class TypeWrapperFactory
             {
                 continue;
             }
-            foreach (Storage2.ArrayNode member in childType.GetMembers())
+            foreach (ModelMembers.ArrayNode member in childType.GetMembers())
             {
                 AttributeBuilderSource method = member as AttributeBuilderSource;
                 if (method != null)

@@ -1,5 +1,5 @@
 /*
- * A node whose emit state (Trees2.EmitState) callers read to see how far it has been processed.
+ * A node whose emit state (ExpressionModel.EmitState) callers read to see how far it has been processed.
  */
 namespace Abstractions
 {

@@ -8,19 +8,19 @@ using CallEmission;
 using Compilation;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Flags;
-using DQt3pIdq8jZQtE08W4t;
-using G5WFhI1Chw2tshDRqQK;
+using ILWriting;
+using ModelProperties;
 using LookupModes;
-using Metadata2;
-using Storage2;
-using Trees2;
-using Visitation2;
+using ModelMethods;
+using ModelMembers;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace Accessors
 {
-    public abstract class PropertyAccessorBase<T> : P228XmisICvLpRiCwRd.Comparer where T : PropertyDefinition
+    public abstract class PropertyAccessorBase<T> : MemberExpressions.Comparer where T : PropertyDefinition
     {
         protected T Member;
 
@@ -113,14 +113,14 @@ namespace Accessors
         /// <summary>
         /// A property access keeps no holder state, so there is nothing to hand the state to.
         /// </summary>
-        public override void SetState(OptionSet a, P228XmisICvLpRiCwRd.StateValue b)
+        public override void SetState(OptionSet a, MemberExpressions.StateValue b)
         {
         }
 
         /// <summary>
         /// Type arguments written after the name: EmitName reports what they mean here.
         /// </summary>
-        public override void Register(OptionSet a, CodeModel2.TypeGroup b)
+        public override void Register(OptionSet a, TypeArgumentLists.TypeGroup b)
         {
             EmitName(a, b);
         }
@@ -266,7 +266,7 @@ namespace Accessors
         /// Type arguments were written after the member's name; the subclass reports what that
         /// means for its kind of member.
         /// </summary>
-        public abstract void EmitName(OptionSet options, CodeModel2.TypeGroup group);
+        public abstract void EmitName(OptionSet options, TypeArgumentLists.TypeGroup group);
 
         protected abstract NodeList GetArgumentList();
 
@@ -294,9 +294,9 @@ namespace Accessors
         /// <summary>
         /// Keeps a value written before an instance property as the instance it is reached through.
         /// </summary>
-        public override P228XmisICvLpRiCwRd.Comparer Finish(OptionSet a, Expression2 instance, Expression2 original)
+        public override MemberExpressions.Comparer Finish(OptionSet a, Expression2 instance, Expression2 original)
         {
-            P228XmisICvLpRiCwRd.Comparer member = base.Finish(a, instance, original);
+            MemberExpressions.Comparer member = base.Finish(a, instance, original);
             if (member != null && TakesInstance(instance))
                 Target = instance;
             return member;

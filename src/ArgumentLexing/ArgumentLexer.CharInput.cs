@@ -8,7 +8,7 @@
  */
 using System;
 using Configuration;
-using TQmSH4sThUe1yHeL4Lf;
+using TokenSources;
 
 namespace ArgumentLexing
 {

@@ -10,7 +10,7 @@
 using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;
-using TQmSH4sThUe1yHeL4Lf;
+using TokenSources;
 
 namespace ArgumentLexing
 {

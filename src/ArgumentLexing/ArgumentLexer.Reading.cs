@@ -13,10 +13,10 @@ using System.Globalization;
 using Context;
 using DocumentTree;
 using Hashing;
-using hoL9Lg2d2HmPguGHvIc;
+using BufferedReaders;
 using ItemRegistry;
 using Sinks;
-using TQmSH4sThUe1yHeL4Lf;
+using TokenSources;
 
 namespace ArgumentLexing
 {
@@ -126,7 +126,7 @@ namespace ArgumentLexing
         /// compilation (its core types type the literals), report takes the faults, and session
         /// holds the tables the lexers of one compilation share.
         /// </summary>
-        public ArgumentLexer(BufferedStreamReader input, ResourceNode file, Collections2.Binder compiler, DiagnosticSink report, HashState session)
+        public ArgumentLexer(BufferedStreamReader input, ResourceNode file, CompilationContexts.Binder compiler, DiagnosticSink report, HashState session)
         {
             reader = input;
             options = file;
@@ -1220,7 +1220,7 @@ namespace ArgumentLexing
             Pipeline.Stages.PipelineStage stage = Stage;
             if (!unsigned && !isLong && value <= int.MaxValue)
             {
-                parsedValue = new Resolution2.IntLiteralNode(stage, (int)value, at);
+                parsedValue = new IntLiteralNodes.IntLiteralNode(stage, (int)value, at);
             }
             else if (!isLong && value <= uint.MaxValue)
             {

@@ -8,7 +8,7 @@
  */
 using System.Collections.Generic;
 using System.Globalization;
-using TQmSH4sThUe1yHeL4Lf;
+using TokenSources;
 
 namespace ArgumentLexing
 {

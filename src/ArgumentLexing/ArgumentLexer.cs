@@ -12,18 +12,18 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using AssetPackaging;
 using DocumentTree;
-using hoL9Lg2d2HmPguGHvIc;
+using BufferedReaders;
 using ItemRegistry;
-using MLXyVAiHFi9DUA91Lsu;
+using NameExpressions;
 using Sinks;
-using TQmSH4sThUe1yHeL4Lf;
+using TokenSources;
 
 namespace ArgumentLexing;
 
 internal partial class ArgumentLexer : LexerBase {
     private readonly BufferedStreamReader reader;
     private readonly ResourceNode options;
-    private readonly Collections2.Binder factory;
+    private readonly CompilationContexts.Binder factory;
     private readonly DiagnosticSink errors;
     private AssetEntry currentToken;
     private Context.SourceLocation currentKind;

@@ -8,10 +8,10 @@ namespace ArgumentLexing
 {
     internal class KeyedEntry
     {
-        private readonly Trees2.Expression2 expression;
+        private readonly ExpressionModel.Expression2 expression;
         private readonly SourceLocation location;
 
-        public KeyedEntry(Trees2.Expression2 expression, SourceLocation location)
+        public KeyedEntry(ExpressionModel.Expression2 expression, SourceLocation location)
         {
             this.expression = expression;
             this.location = location;
@@ -22,7 +22,7 @@ namespace ArgumentLexing
             return location;
         }
 
-        public Trees2.Expression2 GetExpression()
+        public ExpressionModel.Expression2 GetExpression()
         {
             return expression;
         }

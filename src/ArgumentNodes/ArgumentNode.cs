@@ -7,11 +7,11 @@
  */
 namespace ArgumentNodes
 {
-    public class ArgumentNode : global::Trees2.Expression2
+    public class ArgumentNode : global::ExpressionModel.Expression2
     {
-        private readonly Trees2.Expression2 operand;
+        private readonly ExpressionModel.Expression2 operand;
 
-        public ArgumentNode(Trees2.Expression2 operand, Context.SourceLocation location)
+        public ArgumentNode(ExpressionModel.Expression2 operand, Context.SourceLocation location)
         {
             this.operand = operand;
             this.location = location;
@@ -20,18 +20,18 @@ namespace ArgumentNodes
         /// <summary>
         /// The expression the node applies to; null where the parser recovered from a missing one.
         /// </summary>
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
 
-        protected override Trees2.Expression2 ResolveNode(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(Data.Options.OptionSet options)
         {
             if (operand == null)
             {
                 return null;
             }
-            Trees2.Expression2 pointer = operand.Resolve(options);
+            ExpressionModel.Expression2 pointer = operand.Resolve(options);
             if (pointer == null)
             {
                 return null;
@@ -43,20 +43,20 @@ namespace ArgumentNodes
                 return null;
             }
             type = pointer.Type.GetElementType();
-            if (type.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Void)
+            if (type.Kind == MemberKinds.TypeKind.Void)
             {
                 options.GetSiblingCursor().Error(242, location, "");
                 return null;
             }
             resolvedPointer = pointer;
-            state = Trees2.EmitState.Variable;
+            state = ExpressionModel.EmitState.Variable;
             return this;
         }
 
-        private Trees2.Expression2 resolvedPointer;
+        private ExpressionModel.Expression2 resolvedPointer;
 
         // The pointer, then the value it points to.
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             resolvedPointer.Emit(writer);
             writer.EmitLoadIndirect(type);

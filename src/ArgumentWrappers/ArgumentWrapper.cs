@@ -5,8 +5,8 @@
  * type as written, which resolving turns into the type.
  */
 using Context;
-using Descriptors2;
-using Trees2;
+using ModelTypes;
+using ExpressionModel;
 
 namespace ArgumentWrappers
 {
@@ -39,7 +39,7 @@ namespace ArgumentWrappers
         /// <summary>
         /// Loads the type's token and turns it into its System.Type.
         /// </summary>
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             writer.Emit(System.Reflection.Emit.OpCodes.Ldtoken, target);
             writer.Emit(System.Reflection.Emit.OpCodes.Call, ((System.Func<System.RuntimeTypeHandle, System.Type>)System.Type.GetTypeFromHandle).Method);

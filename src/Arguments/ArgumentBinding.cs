@@ -7,7 +7,7 @@ using BindingNodes;
 using Context;
 namespace Arguments
 {
-	public class ArgumentBinding : Trees2.Expression2
+	public class ArgumentBinding : ExpressionModel.Expression2
 	{
 		public readonly BindingNode Target;
 
@@ -23,7 +23,7 @@ namespace Arguments
 			return Target.GetName();
 		}
 
-		public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		public override void Emit(ILWriting.ILWriter writer)
 		{
 			Target.EmitLoad(writer, false);
 		}

@@ -9,7 +9,7 @@
  */
 using Data.Options;
 using ExpressionRewriting;
-using Trees2;
+using ExpressionModel;
 
 namespace Arithmetic
 {

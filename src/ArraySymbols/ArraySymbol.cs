@@ -2,7 +2,7 @@
  * A literal that stands for a whole collection of values, such as an empty collection literal. It
  * can become an empty list, and its constant form can become an enum value.
  */
-using Trees2;
+using ExpressionModel;
 
 namespace ArraySymbols
 {

@@ -14,19 +14,19 @@ using System.Reflection.Emit;
 using System.Text;
 using ByRefTypeProxies;
 using Forwarding;
-using TypeKind = deAGXGyztDnnCg6w7SE.TypeKind;
+using TypeKind = MemberKinds.TypeKind;
 
 namespace ArrayTypeProxies
 {
 	public partial class ArrayTypeProxy : ForwardingDescriptor {
 		private readonly int rank;
-		private readonly Metadata3.EmitContext context;
+		private readonly ModuleCompilation.EmitContext context;
 
 		/// <summary>
 		/// Arrays report the type arguments of their resolved target, while the by-ref and pointer
 		/// proxies below report null.
 		/// </summary>
-		public override Descriptors2.TypeInfo[] GetTypeArguments () {
+		public override ModelTypes.TypeInfo[] GetTypeArguments () {
 			return Resolved ().GetTypeArguments ();
 		}
 
@@ -165,17 +165,17 @@ namespace ArrayTypeProxies
 		/// proxy returned from the dictionary has been attached.
 		/// </summary>
 		public static ArrayTypeProxy GetOrCreateArrayTypeProxy (object context, object elementType, int rank) {
-			var key = new ArrayTypeKey ((Descriptors2.TypeInfo) elementType, rank);
+			var key = new ArrayTypeKey ((ModelTypes.TypeInfo) elementType, rank);
 			ArrayTypeProxy proxy;
-			if (((Metadata3.EmitContext) context).ArrayTypes ().TryGetValue (key, out proxy))
+			if (((ModuleCompilation.EmitContext) context).ArrayTypes ().TryGetValue (key, out proxy))
 				return proxy;
-			proxy = new ArrayTypeProxy ((Metadata3.EmitContext) context, (Descriptors2.TypeInfo) elementType, rank);
+			proxy = new ArrayTypeProxy ((ModuleCompilation.EmitContext) context, (ModelTypes.TypeInfo) elementType, rank);
 			proxy.Attach (((MemberModel.CacheBackend) context).GetTypeSystem ().GetCoreTypes ().ArrayBaseType);
-			((Metadata3.EmitContext) context).ArrayTypes ().Add (key, proxy);
+			((ModuleCompilation.EmitContext) context).ArrayTypes ().Add (key, proxy);
 			return proxy;
 		}
 
-		public override List<Bindings.TypeBinding> GetBindings (Storage2.ArrayNode node) {
+		public override List<Bindings.TypeBinding> GetBindings (ModelMembers.ArrayNode node) {
 			return Inner ().GetBindings (node);
 		}
 
@@ -185,10 +185,10 @@ namespace ArrayTypeProxies
 		/// hash combines the element's hash with the rank.
 		/// </summary>
 		public struct ArrayTypeKey : IEquatable<ArrayTypeKey> {
-			private Descriptors2.TypeInfo elementType;
+			private ModelTypes.TypeInfo elementType;
 			private int rank;
 
-			public ArrayTypeKey (Descriptors2.TypeInfo elementType, int rank) {
+			public ArrayTypeKey (ModelTypes.TypeInfo elementType, int rank) {
 				this.elementType = elementType;
 				this.rank = rank;
 			}
@@ -208,7 +208,7 @@ namespace ByRefTypeProxies
 {
 	[DebuggerDisplay ("{DisplayDebugInfo()}")]
 	internal partial class ByRefTypeProxy : ForwardingDescriptor {
-		public override Descriptors2.TypeInfo[] GetTypeArguments () {
+		public override ModelTypes.TypeInfo[] GetTypeArguments () {
 			return null;
 		}
 
@@ -233,13 +233,13 @@ namespace ByRefTypeProxies
 		/// and registering it on first request.
 		/// </summary>
 		public static ByRefTypeProxy GetOrCreateByRef (object context, object elementType) {
-			if (((Storage2.ArrayNode) elementType).Kind == TypeKind.ByRef)
+			if (((ModelMembers.ArrayNode) elementType).Kind == TypeKind.ByRef)
 				throw new ArgumentException ();
 			ByRefTypeProxy proxy;
-			if (((Metadata3.EmitContext) context).ByRefTypes ().TryGetValue ((Descriptors2.TypeInfo) elementType, out proxy))
+			if (((ModuleCompilation.EmitContext) context).ByRefTypes ().TryGetValue ((ModelTypes.TypeInfo) elementType, out proxy))
 				return proxy;
-			proxy = new ByRefTypeProxy ((Descriptors2.TypeInfo) elementType);
-			((Metadata3.EmitContext) context).ByRefTypes ().Add ((Descriptors2.TypeInfo) elementType, proxy);
+			proxy = new ByRefTypeProxy ((ModelTypes.TypeInfo) elementType);
+			((ModuleCompilation.EmitContext) context).ByRefTypes ().Add ((ModelTypes.TypeInfo) elementType, proxy);
 			return proxy;
 		}
 
@@ -257,7 +257,7 @@ namespace CachedByRefTypeProxies
 {
 	[DebuggerDisplay ("{DisplayDebugInfo()}")]
 	internal class CachedByRefTypeProxy : ByRefTypeProxy {
-		public CachedByRefTypeProxy (Descriptors2.TypeInfo elementType) : base (elementType) {
+		public CachedByRefTypeProxy (ModelTypes.TypeInfo elementType) : base (elementType) {
 		}
 
 		private string DisplayDebugInfo () {
@@ -269,13 +269,13 @@ namespace CachedByRefTypeProxies
 		/// by-ref proxies for the same element are different instances.
 		/// </summary>
 		public static ByRefTypeProxy GetOrCreateCachedByRef (object context, object elementType) {
-			if (((Storage2.ArrayNode) elementType).Kind == TypeKind.ByRef)
+			if (((ModelMembers.ArrayNode) elementType).Kind == TypeKind.ByRef)
 				throw new ArgumentException ();
 			CachedByRefTypeProxy proxy;
-			if (((Metadata3.EmitContext) context).CachedByRefTypes ().TryGetValue ((Descriptors2.TypeInfo) elementType, out proxy))
+			if (((ModuleCompilation.EmitContext) context).CachedByRefTypes ().TryGetValue ((ModelTypes.TypeInfo) elementType, out proxy))
 				return proxy;
-			proxy = new CachedByRefTypeProxy ((Descriptors2.TypeInfo) elementType);
-			((Metadata3.EmitContext) context).CachedByRefTypes ().Add ((Descriptors2.TypeInfo) elementType, proxy);
+			proxy = new CachedByRefTypeProxy ((ModelTypes.TypeInfo) elementType);
+			((ModuleCompilation.EmitContext) context).CachedByRefTypes ().Add ((ModelTypes.TypeInfo) elementType, proxy);
 			return proxy;
 		}
 	}
@@ -284,7 +284,7 @@ namespace CachedByRefTypeProxies
 namespace PointerTypeProxies
 {
 	internal partial class PointerTypeProxy : ForwardingDescriptor {
-		public override Descriptors2.TypeInfo[] GetTypeArguments () {
+		public override ModelTypes.TypeInfo[] GetTypeArguments () {
 			return null;
 		}
 
@@ -305,9 +305,9 @@ namespace PointerTypeProxies
 		/// </summary>
 		public static PointerTypeProxy GetOrCreatePointer (object context, object elementType) {
 			PointerTypeProxy proxy;
-			if (!((Metadata3.EmitContext) context).PointerTypes ().TryGetValue ((Descriptors2.TypeInfo) elementType, out proxy)) {
-				proxy = new PointerTypeProxy ((Descriptors2.TypeInfo) elementType);
-				((Metadata3.EmitContext) context).PointerTypes ().Add ((Descriptors2.TypeInfo) elementType, proxy);
+			if (!((ModuleCompilation.EmitContext) context).PointerTypes ().TryGetValue ((ModelTypes.TypeInfo) elementType, out proxy)) {
+				proxy = new PointerTypeProxy ((ModelTypes.TypeInfo) elementType);
+				((ModuleCompilation.EmitContext) context).PointerTypes ().Add ((ModelTypes.TypeInfo) elementType, proxy);
 			}
 			return proxy;
 		}

@@ -6,17 +6,17 @@ namespace ArrayTypeProxies
 {
 	public partial class ArrayTypeProxy
 	{
-		public ArrayTypeProxy (Metadata3.EmitContext context, Descriptors2.TypeInfo elementType, int rank) : base (elementType) {
+		public ArrayTypeProxy (ModuleCompilation.EmitContext context, ModelTypes.TypeInfo elementType, int rank) : base (elementType) {
 			this.context = context;
 			this.rank = rank;
-			Kind = deAGXGyztDnnCg6w7SE.TypeKind.ArrayType;
+			Kind = MemberKinds.TypeKind.ArrayType;
 			SetElementType (elementType);
 		}
 
 		/// <summary>
 		/// The element type's answers stand for the array's where the proxy has none of its own.
 		/// </summary>
-		public Descriptors2.TypeInfo Resolved () {
+		public ModelTypes.TypeInfo Resolved () {
 			return Inner ();
 		}
 	}

@@ -4,7 +4,7 @@
  */
 using System.Collections.Generic;
 using Loading;
-using Metadata3;
+using ModuleCompilation;
 using Resolvers;
 
 namespace AssemblyResolution

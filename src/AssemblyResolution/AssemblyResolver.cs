@@ -16,7 +16,7 @@ using System.Reflection;
 using App.Trees;
 using Loading;
 using Messages;
-using Metadata3;
+using ModuleCompilation;
 using Modules;
 using Providers;
 using Resolvers;

@@ -9,10 +9,10 @@ using System.Collections.Generic;
 using System.IO;
 using App.ResourceArchive.Entries;
 using Context;
-using hoL9Lg2d2HmPguGHvIc;
+using BufferedReaders;
 using Messages;
 using ModuleArchive;
-using RshyRysgjUuL2GLkcA7;
+using ModuleStartup;
 
 namespace AssetPackaging
 {

@@ -4,7 +4,7 @@
  */
 namespace Assignments
 {
-    public abstract class AssignmentNode : global::Trees2.Expression2
+    public abstract class AssignmentNode : global::ExpressionModel.Expression2
     {
     }
 }

@@ -6,11 +6,11 @@
  */
 using Context;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Trees2;
-using Visitation2;
+using ModelTypes;
+using ILWriting;
+using TreeCloning;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace Ast
 {
@@ -110,9 +110,9 @@ namespace Ast
         /// </summary>
         public virtual void Emit(ILWriter writer)
         {
-            O5tjZ3WUbmD2l2lhOuF.BoxingSite site = Expr as O5tjZ3WUbmD2l2lhOuF.BoxingSite;
+            AddressableValues.BoxingSite site = Expr as AddressableValues.BoxingSite;
             if (site != null && (Kind == ArgumentKind.Ref || Kind == ArgumentKind.Out || Kind == ArgumentKind.InstanceByReference))
-                site.EmitWithTarget(writer, JsGdx7KuSjImLkxCiUQ.EmitFlags.Address);
+                site.EmitWithTarget(writer, VarianceAndAddressFlags.EmitFlags.Address);
             else
                 Expr.Emit(writer);
         }

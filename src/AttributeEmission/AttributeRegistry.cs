@@ -22,17 +22,17 @@ using DebuggableEmission;
 using DebuggerBrowsableEmission;
 using DecimalConstantEmission;
 using MemberAttributeWriters;
-using Metadata2;
-using Metadata3;
-using O1ijN5Tl4jIwuC7wf63;
-using Resolution3;
-using RshyRysgjUuL2GLkcA7;
+using ModelMethods;
+using ModuleCompilation;
+using MemberTables;
+using WellKnownTypeLookups;
+using ModuleStartup;
 using Serialization;
 using Signatures;
 using StringAttributeWriters;
 using Bindings;
-using deAGXGyztDnnCg6w7SE;
-using gOvvgJTdYY2XTYm8bVf;
+using MemberKinds;
+using MemberFilters;
 
 namespace AttributeEmission
 {
@@ -173,8 +173,8 @@ namespace ComparisonSupport
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
         public static bool op_Inequality(object type, object pa) { return !(type == (object)((CustomAttributeBase)pa).resolved); }
-        public static bool operator ==(Descriptors2.TypeInfo type, CustomAttributeBase pa) { return op_Equality(type, pa); }
-        public static bool operator !=(Descriptors2.TypeInfo type, CustomAttributeBase pa) { return op_Inequality(type, pa); }
+        public static bool operator ==(ModelTypes.TypeInfo type, CustomAttributeBase pa) { return op_Equality(type, pa); }
+        public static bool operator !=(ModelTypes.TypeInfo type, CustomAttributeBase pa) { return op_Inequality(type, pa); }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override int GetHashCode() { return base.GetHashCode(); }
         /// <summary>

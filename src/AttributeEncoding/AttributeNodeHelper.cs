@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using Context;
 using Data.Options;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using Dynamic.Conversion;
 using Messages;
 using Pipeline.Stages;

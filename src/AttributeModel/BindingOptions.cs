@@ -8,7 +8,7 @@ using System.Reflection.Emit;
 
 namespace AttributeModel
 {
-    public class BindingOptions : HrPCc1TyuJdlOR1vNAA.DescriptorBase
+    public class BindingOptions : MethodDeclarations.DescriptorBase
     {
         /// <summary>
         /// The metadata name every instance constructor has, as member lookups ask for it.
@@ -24,7 +24,7 @@ namespace AttributeModel
         public ConstructorBuilder Qt04VdaBpyx;
 
         public BindingOptions(Emit.Generated.ProxyTypeBase owner, string name, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Signatures.MethodSignature parameters, Context.SourceLocation location)
-            : base(owner, null, modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(name, location), parameters, attributes)
+            : base(owner, null, modifiers, new MemberNames.CacheOptions(name, location), parameters, attributes)
         {
         }
 
@@ -47,7 +47,7 @@ namespace AttributeModel
         {
             // The default constructor a class makes for itself runs its base class's parameterless
             // constructor; other constructors without a body (a delegate's) are the runtime's.
-            if (X2C4wJpbE90 == null && ContainingType.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
+            if (X2C4wJpbE90 == null && ContainingType.Kind == MemberKinds.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
             {
                 ILGenerator generator = Qt04VdaBpyx.GetILGenerator();
                 generator.Emit(OpCodes.Ldarg_0);
@@ -79,9 +79,9 @@ namespace AttributeModel
             {
                 return;
             }
-            X2C4wJpbE90.VisitNode(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
-            DQt3pIdq8jZQtE08W4t.ILWriter writer = CreateBuilder(Qt04VdaBpyx.GetILGenerator(), CreateTreeBuilder());
-            if (ContainingType.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
+            X2C4wJpbE90.VisitNode(default(Reachability.ExpressionNode));
+            ILWriting.ILWriter writer = CreateBuilder(Qt04VdaBpyx.GetILGenerator(), CreateTreeBuilder());
+            if (ContainingType.Kind == MemberKinds.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
             {
                 writer.Emit(OpCodes.Ldarg_0);
                 writer.Emit(OpCodes.Call, GetBaseConstructor());
@@ -130,7 +130,7 @@ namespace AttributeModel
             visitor.Visit(this);
         }
 
-        public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+        public override void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
         {
             Qt04VdaBpyx.SetCustomAttribute(constructor.GetConstructor(), data);
         }

@@ -3,7 +3,7 @@
  * lambda: a field declaration made from code rather than from source text.
  */
 using Checksums;
-using eDFXroMjh9sgJBrG4ao;
+using MemberNames;
 using Emit.Generated;
 using ItemRegistry;
 using Syntax;

@@ -8,11 +8,11 @@ namespace Awaiting
 {
     public class ResultAwaiter
     {
-        private G5WFhI1Chw2tshDRqQK.PropertyDefinition isCompleted;
-        private Metadata2.AttributeBuilderSource result;
+        private ModelProperties.PropertyDefinition isCompleted;
+        private ModelMethods.AttributeBuilderSource result;
         private bool notifyCompletion;
 
-        public G5WFhI1Chw2tshDRqQK.PropertyDefinition IsCompleted
+        public ModelProperties.PropertyDefinition IsCompleted
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
@@ -26,7 +26,7 @@ namespace Awaiting
             }
         }
 
-        public Metadata2.AttributeBuilderSource GetResult
+        public ModelMethods.AttributeBuilderSource GetResult
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get

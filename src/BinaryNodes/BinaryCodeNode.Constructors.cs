@@ -7,7 +7,7 @@ namespace BinaryNodes
 {
 	public partial class BinaryCodeNode
 	{
-		public BinaryCodeNode(Trees2.Expression2 condition, CodeNode primary, CodeNode secondary, Context.SourceLocation location)
+		public BinaryCodeNode(ExpressionModel.Expression2 condition, CodeNode primary, CodeNode secondary, Context.SourceLocation location)
 		{
 			this.condition = condition;
 			Primary = primary;

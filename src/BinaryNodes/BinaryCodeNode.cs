@@ -17,19 +17,19 @@ namespace BinaryNodes
 		/// CanApply replaces this with the result of TSpy9abYHL, so later passes see that result
 		/// rather than the parsed expression.
 		/// </summary>
-		private Trees2.Expression2 condition;
+		private ExpressionModel.Expression2 condition;
 		public CodeNode Primary;
 		public CodeNode Secondary;
 		private bool primaryStops;
 		private bool secondaryStops;
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public BinaryCodeNode(Trees2.Expression2 condition, CodeNode primary, Context.SourceLocation location)
+		public BinaryCodeNode(ExpressionModel.Expression2 condition, CodeNode primary, Context.SourceLocation location)
 			: this(condition, primary, null, location)
 		{
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Runtime.CompilerServices.SpecialName]
-		public Trees2.Expression2 ValueChild()
+		public ExpressionModel.Expression2 ValueChild()
 		{
 			return condition;
 		}
@@ -47,7 +47,7 @@ namespace BinaryNodes
 			return flag;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		protected override void EmitBody(ILWriting.ILWriter writer)
 		{
 			System.Reflection.Emit.Label falseLabel = writer.uDvWhPOw7a();
 			ValueNode constant = condition as ValueNode;
@@ -94,7 +94,7 @@ namespace BinaryNodes
 			}
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override bool TryMatch(Visitation2.CanHandleContext matchContext)
+		protected override bool TryMatch(FlowAnalysis.CanHandleContext matchContext)
 		{
 			condition.TTwa6bPAIEM(matchContext);
 			// This is a copy, so later changes to the context's vector leave the pre-branch
@@ -154,7 +154,7 @@ namespace BinaryNodes
 			return result;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+		public override Reachability.ExpressionNode Transform(Reachability.ExpressionNode state)
 		{
 			// A state with PNpSX6xx0Y() set is returned before base.Transform runs, so isStopped
 			// and both branch flags keep their earlier values.
@@ -177,7 +177,7 @@ namespace BinaryNodes
 				state = Primary.Transform(state);
 				return state;
 			}
-			QeA0fnKvjbD54yZCTKH.ExpressionNode primaryEnd = Primary.Transform(state);
+			Reachability.ExpressionNode primaryEnd = Primary.Transform(state);
 			primaryStops = primaryEnd.PNpSX6xx0Y();
 			// Without Secondary, the false path bypasses Primary, so the incoming state is
 			// returned rather than Primary's end state.
@@ -185,12 +185,12 @@ namespace BinaryNodes
 			{
 				return state;
 			}
-			QeA0fnKvjbD54yZCTKH.ExpressionNode secondaryEnd = Secondary.Transform(state);
+			Reachability.ExpressionNode secondaryEnd = Secondary.Transform(state);
 			secondaryStops = secondaryEnd.PNpSX6xx0Y();
 			return primaryEnd & secondaryEnd;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeNode target)
+		protected override void CopyTo(TreeCloning.CloneContext cloneContext, CodeNode target)
 		{
 			BinaryCodeNode binaryCodeNode = (BinaryCodeNode)target;
 			// The memberwise copy already carries the stop flags and a null Secondary, so only the

@@ -3,14 +3,14 @@
  * the alias stands for; the default alias stands for the global namespace. It has no left side:
  * as a name or value it is the type or namespace found.
  */
-using CodeModel2;
+using TypeArgumentLists;
 using ConditionalNodes;
 using Context;
 using Lookup;
 using Messages;
-using Reflection2;
+using MemberContexts;
 using Syntax;
-using VVWfsQTRl5ZQW3oEKJ1;
+using NamespaceScopes;
 
 namespace BinaryNodes
 {
@@ -57,7 +57,7 @@ namespace BinaryNodes
             }
             else
             {
-                Binding2.BindingNode aliased = context.EvaluateQuery(alias, 0, BindingKind.Any, location) as Binding2.BindingNode;
+                NamespaceExpressions.BindingNode aliased = context.EvaluateQuery(alias, 0, BindingKind.Any, location) as NamespaceExpressions.BindingNode;
                 scope = aliased == null ? null : aliased.Inner();
             }
             if (scope == null)
@@ -65,7 +65,7 @@ namespace BinaryNodes
             return scope.iVw4DfbZ4Zp(context, Name(), arity, BindingKind.Any, location);
         }
 
-        public override Trees2.Expression2 Resolve(Data.Options.OptionSet options, Trees2.Expression2.ExpressionFlags flags)
+        public override ExpressionModel.Expression2 Resolve(Data.Options.OptionSet options, ExpressionModel.Expression2.ExpressionFlags flags)
         {
             return Simplify(options, false);
         }

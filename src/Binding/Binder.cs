@@ -5,18 +5,18 @@
  * use (Prepare declares it ahead of time).
  */
 using System.Reflection.Emit;
-using DQt3pIdq8jZQtE08W4t;
-using JsGdx7KuSjImLkxCiUQ;
-using O5tjZ3WUbmD2l2lhOuF;
+using ILWriting;
+using VarianceAndAddressFlags;
+using AddressableValues;
 
 namespace Binding
 {
-    public class Binder : Trees2.Expression2, BoxingSite
+    public class Binder : ExpressionModel.Expression2, BoxingSite
     {
-        private readonly Descriptors2.TypeInfo localType;
+        private readonly ModelTypes.TypeInfo localType;
         private LocalBuilder local;
 
-        public Binder(Descriptors2.TypeInfo type)
+        public Binder(ModelTypes.TypeInfo type)
         {
             localType = type;
             Type = type;

@@ -12,7 +12,7 @@ namespace Binding
         public MemberBinder(Context.SourceLocation location)
         {
             this.location = location;
-            cache = new System.Collections.Generic.Dictionary<Descriptors2.TypeInfo, Trees2.Expression2>();
+            cache = new System.Collections.Generic.Dictionary<ModelTypes.TypeInfo, ExpressionModel.Expression2>();
         }
     }
 }

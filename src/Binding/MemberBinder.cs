@@ -12,14 +12,14 @@ using System.Runtime.CompilerServices;
 
 namespace Binding
 {
-    public partial class MemberBinder : Trees2.Expression2
+    public partial class MemberBinder : ExpressionModel.Expression2
     {
         /// <summary>
         /// Keyed by the type passed to ResolveInternal; a failed bind is stored as
         /// Constants.OperandBase.Terminal, and ResolveCachedSymbol returns null for any cached
         /// entry that is not an ExpressionRewriter.
         /// </summary>
-        private readonly System.Collections.Generic.Dictionary<Descriptors2.TypeInfo, Trees2.Expression2> cache;
+        private readonly System.Collections.Generic.Dictionary<ModelTypes.TypeInfo, ExpressionModel.Expression2> cache;
         /// <summary>
         /// Supplies the owner signature through GetOwnerType; CreateEmitter specializes it in
         /// deferred mode and rebinds it when it requires a target, and RemapHost clones it for
@@ -86,7 +86,7 @@ namespace Binding
         /// switched off and the speculative flag set; the using blocks undo both on exit.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool HasBinding(Data.Options.OptionSet options, Descriptors2.TypeInfo type)
+        public bool HasBinding(Data.Options.OptionSet options, ModelTypes.TypeInfo type)
         {
             using (Data.Options.OptionSet.FlagScope matching = options.With(Data.Options.OptionSet.OptionFlags.MatchArguments, false))
             using (options.Set(Data.Options.OptionSet.OptionFlags.Speculative))
@@ -106,7 +106,7 @@ namespace Binding
         /// around a non-callable) and returns null.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Descriptors2.TypeInfo UnwrapCallable(Data.Options.OptionSet options, Descriptors2.TypeInfo type)
+        private ModelTypes.TypeInfo UnwrapCallable(Data.Options.OptionSet options, ModelTypes.TypeInfo type)
         {
             if (type.IsCallable())
                 return type;
@@ -132,7 +132,7 @@ namespace Binding
         /// summary error after the per-parameter errors.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected bool ValidateArguments(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type, QaTqLB1EvvyuDneDeVP.ContextHandle handle)
+        protected bool ValidateArguments(Data.Options.OptionSet options, Cursors.FieldCursor cursor, ModelTypes.TypeInfo type, ParameterLists.ContextHandle handle)
         {
             if (CheckArgumentTypes(options, cursor, type, handle, options.IsDeferred()))
                 return true;
@@ -152,7 +152,7 @@ namespace Binding
         /// before returning false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected bool CheckArgumentTypes(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type, QaTqLB1EvvyuDneDeVP.ContextHandle handle, bool quiet)
+        protected bool CheckArgumentTypes(Data.Options.OptionSet options, Cursors.FieldCursor cursor, ModelTypes.TypeInfo type, ParameterLists.ContextHandle handle, bool quiet)
         {
             // A count mismatch ends the check at once, since the loop below reads both parameter
             // lists at the same index.
@@ -169,23 +169,23 @@ namespace Binding
             bool failed = false;
             for (int index = 0; index < GetOwnerType().GetParameterCount(); index++)
             {
-                yQSiTq12uwquu6rRWQX.Argument.BindingKind kind = handle.GetParameters()[index].GetBindingKind();
+                ParameterDeclarations.Argument.BindingKind kind = handle.GetParameters()[index].GetBindingKind();
                 // A target parameter of kind PARAMS matches any owner kind. If the target kind is
                 // non-default, error 1676 names the target's kind; if it is the default, error
                 // 1677 names the owner's kind. Positions in messages are one-based, so index 0
                 // prints as 1.
-                if (GetOwnerType().GetParameters()[index].GetBindingKind() != kind && kind != yQSiTq12uwquu6rRWQX.Argument.BindingKind.PARAMS)
+                if (GetOwnerType().GetParameters()[index].GetBindingKind() != kind && kind != ParameterDeclarations.Argument.BindingKind.PARAMS)
                 {
                     if (quiet)
                         return false;
 
-                    if (kind != default(yQSiTq12uwquu6rRWQX.Argument.BindingKind))
+                    if (kind != default(ParameterDeclarations.Argument.BindingKind))
                     {
-                        options.GetSiblingCursor().ReportError(1676, GetOwnerType()[index].GetLocation(), Messages.StringTable.Get(4740), (index + 1).ToString(), yQSiTq12uwquu6rRWQX.Argument.Describe(kind));
+                        options.GetSiblingCursor().ReportError(1676, GetOwnerType()[index].GetLocation(), Messages.StringTable.Get(4740), (index + 1).ToString(), ParameterDeclarations.Argument.Describe(kind));
                     }
                     else
                     {
-                        options.GetSiblingCursor().ReportError(1677, GetOwnerType()[index].GetLocation(), Messages.StringTable.Get(4614), (index + 1).ToString(), yQSiTq12uwquu6rRWQX.Argument.Describe(GetOwnerType()[index].GetBindingKind()));
+                        options.GetSiblingCursor().ReportError(1677, GetOwnerType()[index].GetLocation(), Messages.StringTable.Get(4614), (index + 1).ToString(), ParameterDeclarations.Argument.Describe(GetOwnerType()[index].GetBindingKind()));
                     }
                     failed = true;
                 }
@@ -194,7 +194,7 @@ namespace Binding
                 if (ownerUnresolved)
                     continue;
 
-                Descriptors2.TypeInfo parameterType = handle.GetParameterTypes()[index];
+                ModelTypes.TypeInfo parameterType = handle.GetParameterTypes()[index];
                 // ResolveCachedSymbol passes a cursor and ResolveInternal passes null; the
                 // comparison uses the mapped type, while the error below prints the unmapped
                 // target type.
@@ -227,7 +227,7 @@ namespace Binding
         /// non-null.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool SignaturesMatch(Cursors.FieldCursor cursor, Descriptors2.TypeInfo type)
+        public bool SignaturesMatch(Cursors.FieldCursor cursor, ModelTypes.TypeInfo type)
         {
             if (!HasResolvedOwner())
                 return false;
@@ -242,12 +242,12 @@ namespace Binding
                     return false;
             }
 
-            QaTqLB1EvvyuDneDeVP.ContextHandle handle = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
+            ParameterLists.ContextHandle handle = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
             if (handle.GetParameterCount() != GetOwnerType().GetParameterCount())
                 return false;
 
-            Descriptors2.TypeInfo[] expected = GetOwnerType().GetParameterTypes();
-            Descriptors2.TypeInfo[] actual = handle.GetParameterTypes();
+            ModelTypes.TypeInfo[] expected = GetOwnerType().GetParameterTypes();
+            ModelTypes.TypeInfo[] actual = handle.GetParameterTypes();
             for (int index = 0; index < GetOwnerType().GetParameterCount(); index++)
             {
                 // A nonzero Compare result accepts the pair outright; when Compare returns zero
@@ -267,9 +267,9 @@ namespace Binding
         /// argument matching on, but never writes the result back to the cache.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Descriptors2.TypeInfo ResolveCachedSymbol(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type)
+        public ModelTypes.TypeInfo ResolveCachedSymbol(Data.Options.OptionSet options, Cursors.FieldCursor cursor, ModelTypes.TypeInfo type)
         {
-            Trees2.Expression2 cached;
+            ExpressionModel.Expression2 cached;
             Expressions.Compilation.ExpressionRewriter rewriter;
             if (cache.TryGetValue(type, out cached))
             {
@@ -331,9 +331,9 @@ namespace Binding
         /// LiftedCall already set, lifted without it, or direct.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Trees2.Expression2 ResolveInternal(Data.Options.OptionSet options, Descriptors2.TypeInfo type)
+        public ExpressionModel.Expression2 ResolveInternal(Data.Options.OptionSet options, ModelTypes.TypeInfo type)
         {
-            Trees2.Expression2 result;
+            ExpressionModel.Expression2 result;
             if (cache.TryGetValue(type, out result))
                 return result;
 
@@ -341,13 +341,13 @@ namespace Binding
             if (type == Descriptors.TypeDescriptor.Septenary)
                 return null;
 
-            Descriptors2.TypeInfo callable = UnwrapCallable(options, type);
+            ModelTypes.TypeInfo callable = UnwrapCallable(options, type);
             if (callable == null)
                 return null;
 
             // The return type becomes the emitter's target, which CreateEmitter checks when the
             // host requires a target.
-            Descriptors2.TypeInfo returnType = Generated.Proxies.SecuredProxyType.InvokeNamedMember(callable).GetReturnType();
+            ModelTypes.TypeInfo returnType = Generated.Proxies.SecuredProxyType.InvokeNamedMember(callable).GetReturnType();
             System.Collections.Generic.HashSet<BindingNodes.BindingNode> bindings = null;
             CodeEmit.ExpressionEmitter emitter = CreateEmitter(options, null, returnType, callable, ref bindings);
             if (emitter == null)
@@ -406,7 +406,7 @@ namespace Binding
                         Reporting.DiagnosticListener previous = options.GetSiblingCursor().SwapListener(counter);
                         Lowering.StaticFieldHoister hoister = new Lowering.StaticFieldHoister(callable, emitter.GetNode(), Location);
                         hoister.IsDeferred = true;
-                        Trees2.Expression2 hoisted = hoister.Bind(options);
+                        ExpressionModel.Expression2 hoisted = hoister.Bind(options);
                         options.GetSiblingCursor().SwapListener(previous);
                         if (hoisted != null && counter.GetCount() == 0)
                         {
@@ -415,7 +415,7 @@ namespace Binding
                     }
                 }
             }
-            catch (y5lotm2WBY9Bo6PSTC6.MultiMessageException)
+            catch (MessageExceptions.MultiMessageException)
             {
                 // MultiMessageException and ValidationException propagate unchanged; any other
                 // exception is wrapped in a ConfigurationException carrying this node's Location.
@@ -453,7 +453,7 @@ namespace Binding
         /// type and defers to ResolveFallback.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected virtual Trees2.Expression2 ResolveFallbackWith(Data.Options.OptionSet options, Descriptors2.TypeInfo type)
+        protected virtual ExpressionModel.Expression2 ResolveFallbackWith(Data.Options.OptionSet options, ModelTypes.TypeInfo type)
         {
             return ResolveFallback(options);
         }
@@ -462,7 +462,7 @@ namespace Binding
         /// Reports a message and produces no expression.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 ResolveFallback(Data.Options.OptionSet options)
+        public override ExpressionModel.Expression2 ResolveFallback(Data.Options.OptionSet options)
         {
             options.GetSiblingCursor().ReportMessage(1946, Location, Messages.StringTable.Get(5112));
             return null;
@@ -474,9 +474,9 @@ namespace Binding
         /// parameter, carrying that parameter's type and binding kind.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected virtual Signatures.MethodSignature CollectParameters(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type)
+        protected virtual Signatures.MethodSignature CollectParameters(Data.Options.OptionSet options, Cursors.FieldCursor cursor, ModelTypes.TypeInfo type)
         {
-            QaTqLB1EvvyuDneDeVP.ContextHandle handle = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
+            ParameterLists.ContextHandle handle = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
             if (GetOwnerType() != Signatures.MethodSignature.Unset)
             {
                 if (ValidateArguments(options, cursor, type, handle))
@@ -485,12 +485,12 @@ namespace Binding
                 return null;
             }
 
-            yQSiTq12uwquu6rRWQX.Argument[] arguments = new yQSiTq12uwquu6rRWQX.Argument[handle.GetParameterCount()];
+            ParameterDeclarations.Argument[] arguments = new ParameterDeclarations.Argument[handle.GetParameterCount()];
             for (int index = 0; index < handle.GetParameterCount(); index++)
             {
                 // The test is bitwise, so any kind containing the OUT bit aborts with null; the
                 // detail is reported only outside deferred mode.
-                if ((handle.GetParameters()[index].GetBindingKind() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.OUT) != 0)
+                if ((handle.GetParameters()[index].GetBindingKind() & ParameterDeclarations.Argument.BindingKind.OUT) != 0)
                 {
                     if (!options.IsDeferred())
                     {
@@ -499,7 +499,7 @@ namespace Binding
                     return null;
                 }
 
-                arguments[index] = new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(handle.GetParameterTypes()[index], Location), null, handle.GetParameters()[index].GetBindingKind(), null, Location);
+                arguments[index] = new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(handle.GetParameterTypes()[index], Location), null, handle.GetParameters()[index].GetBindingKind(), null, Location);
             }
 
             return Signatures.MethodSignature.FromArrays(arguments, handle.GetParameterTypes());
@@ -512,7 +512,7 @@ namespace Binding
         /// CanBindTo agrees.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 ReplaceSymbol(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ReplaceSymbol(Data.Options.OptionSet options)
         {
             if (options.HasAll(Data.Options.OptionSet.OptionFlags.DisallowMethodGroups))
             {
@@ -544,7 +544,7 @@ namespace Binding
 
             // State and ResultType are assigned before CanBindTo, so they stay set even when it
             // fails and null is returned.
-            State = Trees2.EmitState.Bound;
+            State = ExpressionModel.EmitState.Bound;
             ResultType = Descriptors.TypeDescriptor.Primary;
             if (!CanBindTo(options))
                 return null;
@@ -565,7 +565,7 @@ namespace Binding
         /// Writes no IL for this node itself.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Visit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Visit(ILWriting.ILWriter writer)
         {
         }
 
@@ -599,7 +599,7 @@ namespace Binding
         /// is rejected with error 4010. Otherwise the host is rebound for the current module.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private CodeEmit.ExpressionEmitter CreateEmitter(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo targetType, Descriptors2.TypeInfo type, ref System.Collections.Generic.HashSet<BindingNodes.BindingNode> bindings)
+        private CodeEmit.ExpressionEmitter CreateEmitter(Data.Options.OptionSet options, Cursors.FieldCursor cursor, ModelTypes.TypeInfo targetType, ModelTypes.TypeInfo type, ref System.Collections.Generic.HashSet<BindingNodes.BindingNode> bindings)
         {
             Signatures.MethodSignature signature = CollectParameters(options, cursor, type);
             if (signature == null)
@@ -613,9 +613,9 @@ namespace Binding
 
             if (host.RequiresTarget())
             {
-                Descriptors2.TypeInfo target = targetType;
+                ModelTypes.TypeInfo target = targetType;
                 if (target != null
-                    && target.Kind != deAGXGyztDnnCg6w7SE.TypeKind.Void
+                    && target.Kind != MemberKinds.TypeKind.Void
                     && target != options.GetCursor().GetModule().Types.GetObjectType()
                     && !target.IsReferenceType())
                 {
@@ -639,7 +639,7 @@ namespace Binding
         /// host, both types and Location.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected virtual CodeEmit.ExpressionEmitter CreateResult(Descriptors2.TypeInfo targetType, Descriptors2.TypeInfo type, Signatures.MethodSignature signature, Hosting.EmitterHost host)
+        protected virtual CodeEmit.ExpressionEmitter CreateResult(ModelTypes.TypeInfo targetType, ModelTypes.TypeInfo type, Signatures.MethodSignature signature, Hosting.EmitterHost host)
         {
             return new CodeEmit.ExpressionEmitter(signature, host, targetType, type, Location);
         }
@@ -649,7 +649,7 @@ namespace Binding
         /// binders do not share it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void RemapHost(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        protected override void RemapHost(TreeCloning.CloneContext context, ExpressionModel.Expression2 target)
         {
             MemberBinder copy = (MemberBinder)target;
             copy.Host = (Hosting.EmitterHost)context.Clone(Host);
@@ -665,16 +665,16 @@ namespace Binding
         /// Wraps the result of a lifted rewrite. Binding forwards to the inner expression, and the
         /// fallback passes the inner fallback as the single argument of a named call.
         /// </summary>
-        private class CachedMemberBinder : Trees2.ExpressionVisitor
+        private class CachedMemberBinder : ExpressionModel.ExpressionVisitor
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public CachedMemberBinder(Trees2.Expression2 inner)
+            public CachedMemberBinder(ExpressionModel.Expression2 inner)
                 : base(inner)
             {
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public override Trees2.Expression2 ResolveFallback(Data.Options.OptionSet options)
+            public override ExpressionModel.Expression2 ResolveFallback(Data.Options.OptionSet options)
             {
                 Compilation.NodeList items = new Compilation.NodeList(1);
                 items.Add(new Ast.ListItem(Inner.ResolveFallback(options)));
@@ -682,7 +682,7 @@ namespace Binding
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            protected override Trees2.Expression2 ReplaceSymbol(Data.Options.OptionSet options)
+            protected override ExpressionModel.Expression2 ReplaceSymbol(Data.Options.OptionSet options)
             {
                 // A null inner bind makes the wrapper fail too; otherwise State and ResultType
                 // mirror the bound inner expression.

@@ -7,9 +7,9 @@
 using App.Tree;
 using Context;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace BindingNodes
 {
@@ -39,7 +39,7 @@ namespace BindingNodes
         /// it is resolved (an inferred local is typed after the reference is made). Its value or,
         /// for ref and out arguments, its address is loaded from the local's storage.
         /// </summary>
-        public sealed class Reference : Expression2, O5tjZ3WUbmD2l2lhOuF.BoxingSite
+        public sealed class Reference : Expression2, AddressableValues.BoxingSite
         {
             private readonly BindingNode local;
 
@@ -61,9 +61,9 @@ namespace BindingNodes
                 local.EmitLoad(writer, false);
             }
 
-            public void EmitWithTarget(ILWriter writer, JsGdx7KuSjImLkxCiUQ.EmitFlags flags)
+            public void EmitWithTarget(ILWriter writer, VarianceAndAddressFlags.EmitFlags flags)
             {
-                local.EmitLoad(writer, (flags & JsGdx7KuSjImLkxCiUQ.EmitFlags.Address) != 0);
+                local.EmitLoad(writer, (flags & VarianceAndAddressFlags.EmitFlags.Address) != 0);
             }
 
             // As an assignment target (the last step of Assign and of Bind, which a name that
@@ -270,7 +270,7 @@ namespace BindingNodes
             slot = writer.DeclareLocal(Type);
             // In an iterator's MoveNext the value lives in a field of the iterator class, kept
             // across yields; the slot then only carries a stored value under `this`.
-            MNeJ8Ly4T2iNhY6X1O5.OwnerType iterator = writer.sxKFAu1xoA as MNeJ8Ly4T2iNhY6X1O5.OwnerType;
+            IteratorMethods.OwnerType iterator = writer.sxKFAu1xoA as IteratorMethods.OwnerType;
             if (iterator != null)
                 hoisted = iterator.Storey.HoistLocal(name, Type);
         }
@@ -299,7 +299,7 @@ namespace BindingNodes
         /// </summary>
         private System.Reflection.FieldInfo GetStaticField()
         {
-            dVD5Ngt7n8PfV77IP5R.EmitCommand field = command as dVD5Ngt7n8PfV77IP5R.EmitCommand;
+            HoistedLocals.EmitCommand field = command as HoistedLocals.EmitCommand;
             if (field == null)
                 return null;
             field.Field.Define();

@@ -3,9 +3,9 @@
  * into a float (Conv_R_Un) and then narrowed to the target width.
  */
 using System.Reflection.Emit;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace BindingSupport
 {

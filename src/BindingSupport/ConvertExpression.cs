@@ -4,9 +4,9 @@
  * type or type parameter) is emitted and unboxed to the target with unbox.any.
  */
 using System.Reflection.Emit;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace BindingSupport
 {

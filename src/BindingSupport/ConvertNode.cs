@@ -5,9 +5,9 @@
  * from the child's type to the target) is looked up on the source type, then on the target.
  */
 using System.Reflection.Emit;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace BindingSupport
 {

@@ -13,22 +13,22 @@ using AccessModes;
 using ArraySymbols;
 using Binding;
 using BindingNodes;
-using CodeEmission2;
+using DelegateCreation;
 using ConditionalNodes;
 using Constants;
 using Data.Options;
 using Descriptors;
 using Handlers;
-using Hi8H1sjmYQ4Heigl8Gv;
-using A0LKVwjnHfDp1L4Dg8q;
+using Int32Literals;
+using Int64Literals;
 using Nodes.Sequence;
 using Nodes.Wrapping;
 using PointerTypeProxies;
 using StructuralComparers;
 using Templating;
 using TypeCheckSamples;
-using Trees2;
-using deAGXGyztDnnCg6w7SE;
+using ExpressionModel;
+using MemberKinds;
 
 namespace BindingSupport
 {
@@ -39,17 +39,17 @@ namespace BindingSupport
         /// matching child type of targetType, or returns null when the counts differ or any element
         /// fails to resolve.
         /// </summary>
-        private static Trees2.Expression2 ResolveMemberMatch(
+        private static ExpressionModel.Expression2 ResolveMemberMatch(
             object options,
             object expression,
             object targetType,
             Context.SourceLocation location
         )
         {
-            var parameterTypes = ((Descriptors2.TypeInfo)targetType).Children();
+            var parameterTypes = ((ModelTypes.TypeInfo)targetType).Children();
             // A count mismatch rejects the match before any binding is created or any error is
             // reported.
-            if (((Trees2.Expression2)expression).Type.GetCount() != parameterTypes.Length)
+            if (((ExpressionModel.Expression2)expression).Type.GetCount() != parameterTypes.Length)
             {
                 return null;
             }
@@ -57,12 +57,12 @@ namespace BindingSupport
             var headerValues = targetType as HeaderValues.HeaderValueSet;
             var sequence = expression as SequenceNode;
 
-            Trees2.Expression2 reference;
+            ExpressionModel.Expression2 reference;
             // Sequence literals supply their items directly, and reference-kind expressions skip
             // the temporary binding, so reference is the expression itself in both of those cases.
             if (sequence != null || TypeKindChecks.IsReferenceKind(expression))
             {
-                reference = (Trees2.Expression2)expression;
+                reference = (ExpressionModel.Expression2)expression;
             }
             else
             {
@@ -70,7 +70,7 @@ namespace BindingSupport
                 // that binding rather than evaluating the original expression again for every
                 // index.
                 var binding = BindingNode.Create(
-                    ((Trees2.Expression2)expression).Type,
+                    ((ExpressionModel.Expression2)expression).Type,
                     ((OptionSet)options).Reference,
                     location,
                     false
@@ -79,16 +79,16 @@ namespace BindingSupport
                 // and a second, separate reference is created for the element reads.
                 expression = new ConnectionReleaseHandler(
                     binding.CreateReference((OptionSet)options, location),
-                    (Trees2.Expression2)expression,
+                    (ExpressionModel.Expression2)expression,
                     location
                 );
                 reference = binding.CreateReference((OptionSet)options, location);
             }
 
-            var arguments = new List<Trees2.Expression2>(((Storage2.ArrayNode)targetType).GetCount());
-            for (int i = 0; i < ((Storage2.ArrayNode)targetType).GetCount(); ++i)
+            var arguments = new List<ExpressionModel.Expression2>(((ModelMembers.ArrayNode)targetType).GetCount());
+            for (int i = 0; i < ((ModelMembers.ArrayNode)targetType).GetCount(); ++i)
             {
-                Trees2.Expression2 argument;
+                ExpressionModel.Expression2 argument;
                 if (sequence == null)
                 {
                     // For non-sequence sources, element i is read through the shared reference
@@ -131,8 +131,8 @@ namespace BindingSupport
             }
 
             return new WrapperNode(
-                (Trees2.Expression2)expression,
-                (Descriptors2.TypeInfo)targetType,
+                (ExpressionModel.Expression2)expression,
+                (ModelTypes.TypeInfo)targetType,
                 arguments,
                 location
             );
@@ -147,19 +147,19 @@ namespace BindingSupport
             object targetType
         )
         {
-            var sourceType = ((Trees2.Expression2)expression).Type;
-            if (sourceType.GetCount() != ((Storage2.ArrayNode)targetType).GetCount())
+            var sourceType = ((ExpressionModel.Expression2)expression).Type;
+            if (sourceType.GetCount() != ((ModelMembers.ArrayNode)targetType).GetCount())
             {
                 return false;
             }
 
             var sourceParameters = sourceType.Children();
-            var targetParameters = ((Descriptors2.TypeInfo)targetType).Children();
+            var targetParameters = ((ModelTypes.TypeInfo)targetType).Children();
 
             var sequence = expression as SequenceNode;
             var items = sequence != null ? sequence.Items() : null;
 
-            for (int i = 0; i < ((Storage2.ArrayNode)targetType).GetCount(); ++i)
+            for (int i = 0; i < ((ModelMembers.ArrayNode)targetType).GetCount(); ++i)
             {
                 // Sequence items are checked through their own source expressions, so constant and
                 // literal rules in IsAssignableTo still apply to them, while other sources are
@@ -190,8 +190,8 @@ namespace BindingSupport
                 return true;
             }
 
-            var sourceType = ((Trees2.Expression2)expression).Type;
-            var target = (Descriptors2.TypeInfo)targetType;
+            var sourceType = ((ExpressionModel.Expression2)expression).Type;
+            var target = (ModelTypes.TypeInfo)targetType;
 
             // A source typed TypeDescriptor.Primary converts only to class or interface targets,
             // and only when the expression's MemberBinder reports a binding for that target.
@@ -232,9 +232,9 @@ namespace BindingSupport
         {
             var optionSet = (OptionSet)options;
 
-            if (((Trees2.Expression2)expression).State == EmitState.Deferred)
+            if (((ExpressionModel.Expression2)expression).State == EmitState.Deferred)
             {
-                if (!((Descriptors2.TypeInfo)targetType).IsClass())
+                if (!((ModelTypes.TypeInfo)targetType).IsClass())
                 {
                     return false;
                 }
@@ -243,7 +243,7 @@ namespace BindingSupport
                 {
                     return false;
                 }
-                var node = expression as Expressions2.ExpressionNode;
+                var node = expression as MethodGroups.ExpressionNode;
                 if (node == null)
                 {
                     return false;
@@ -275,8 +275,8 @@ namespace BindingSupport
             object targetType
         )
         {
-            var sourceType = ((Trees2.Expression2)expression).Type;
-            var target = (Descriptors2.TypeInfo)targetType;
+            var sourceType = ((ExpressionModel.Expression2)expression).Type;
+            var target = (ModelTypes.TypeInfo)targetType;
 
             if ((object)sourceType == targetType)
             {
@@ -288,7 +288,7 @@ namespace BindingSupport
             if ((object)sourceType == (object)TypeDescriptor.Nonary ||
                 (object)sourceType == (object)TypeDescriptor.Denary)
             {
-                return ((Storage2.ArrayNode)targetType).Kind != TypeKind.InternalCompilerType;
+                return ((ModelMembers.ArrayNode)targetType).Kind != TypeKind.InternalCompilerType;
             }
 
             // A generic-parameter target is decided only by FindGenericConversion, so the later
@@ -372,7 +372,7 @@ namespace BindingSupport
             // else, because this branch always returns.
             if (sourceType.TypeCode() == FieldDescriptor.FieldTypeCode.Object)
             {
-                var kind = ((Storage2.ArrayNode)targetType).Kind;
+                var kind = ((ModelMembers.ArrayNode)targetType).Kind;
                 return kind == TypeKind.Struct || kind == TypeKind.Enum;
             }
 
@@ -392,11 +392,11 @@ namespace BindingSupport
         /// for [A, B] with B assignable to A, best becomes B. A second pass returns null unless
         /// best is assignable to every other entry.
         /// </summary>
-        public static Descriptors2.TypeInfo FindMostSpecific(
-            IList<Descriptors2.TypeInfo> types
+        public static ModelTypes.TypeInfo FindMostSpecific(
+            IList<ModelTypes.TypeInfo> types
         )
         {
-            Descriptors2.TypeInfo best = null;
+            ModelTypes.TypeInfo best = null;
             foreach (var type in types)
             {
                 if (best == null)
@@ -427,8 +427,8 @@ namespace BindingSupport
         /// Returns null for an empty list and the single element for a one-item list; otherwise it
         /// returns the only type that every other entry is assignable to.
         /// </summary>
-        private static Descriptors2.TypeInfo FindUniqueMostSpecific(
-            IList<Descriptors2.TypeInfo> types
+        private static ModelTypes.TypeInfo FindUniqueMostSpecific(
+            IList<ModelTypes.TypeInfo> types
         )
         {
             if (types.Count == 0)
@@ -440,7 +440,7 @@ namespace BindingSupport
                 return types[0];
             }
 
-            Descriptors2.TypeInfo result = null;
+            ModelTypes.TypeInfo result = null;
             for (int i = 0; i < types.Count; ++i)
             {
                 bool matchesAll = true;

@@ -14,9 +14,9 @@ using System;
 using ArrayTypeProxies;
 using Bindings;
 using Context;
-using Descriptors2;
+using ModelTypes;
 using ExpressionWrappers;
-using Trees2;
+using ExpressionModel;
 
 namespace BindingSupport
 {
@@ -119,7 +119,7 @@ namespace BindingSupport
         private static bool HasImplicitOperator(object sourceType, object targetType, bool referenceOnly)
         {
             TypeInfo source = (TypeInfo)sourceType;
-            if (source.Kind == deAGXGyztDnnCg6w7SE.TypeKind.TypeParameter)
+            if (source.Kind == MemberKinds.TypeKind.TypeParameter)
                 return ResolveMatch(null, source, targetType) != null && (!referenceOnly || TypeInfo.IsReferenceType(source));
             return AreEquivalent2(source, targetType);
         }
@@ -314,17 +314,17 @@ namespace BindingSupport
         {
             Expression2 source = (Expression2)expression;
             TypeInfo target = (TypeInfo)targetType;
-            Metadata2.AttributeBuilderSource best = null;
+            ModelMethods.AttributeBuilderSource best = null;
             foreach (TypeInfo owner in new TypeInfo[] { source.Type, target })
             {
                 foreach (string name in new string[] { "op_Explicit", "op_Implicit" })
                 {
-                    System.Collections.Generic.IList<Storage2.ArrayNode> members = O1ijN5Tl4jIwuC7wf63.BindingContext.rhx4luc0fgd(owner, name, false);
+                    System.Collections.Generic.IList<ModelMembers.ArrayNode> members = MemberTables.BindingContext.rhx4luc0fgd(owner, name, false);
                     if (members == null)
                         continue;
-                    foreach (Storage2.ArrayNode member in members)
+                    foreach (ModelMembers.ArrayNode member in members)
                     {
-                        Metadata2.AttributeBuilderSource method = member as Metadata2.AttributeBuilderSource;
+                        ModelMethods.AttributeBuilderSource method = member as ModelMethods.AttributeBuilderSource;
                         if (method == null || method.GetParameters() == null || method.GetParameters().Count() != 1)
                             continue;
                         TypeInfo parameter = method.GetParameters().GetTypes()[0];
@@ -340,7 +340,7 @@ namespace BindingSupport
                 return null;
             Compilation.NodeList arguments = new Compilation.NodeList(1);
             arguments.Add(new Ast.ListItem(source));
-            Expression2 call = new Bindings.BindingNode(new Expressions2.ExpressionNode(best, best.GetOwner(), location), arguments).Resolve((Data.Options.OptionSet)options);
+            Expression2 call = new Bindings.BindingNode(new MethodGroups.ExpressionNode(best, best.GetOwner(), location), arguments).Resolve((Data.Options.OptionSet)options);
             if (call == null || call.Type == target)
                 return call;
             return TryEmitStandardConversion(options, call, target, location);

@@ -13,9 +13,9 @@ namespace BindingSupport
 	internal static partial class ExpressionBuilder
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Trees2.Expression2 EmitConversion(object options, object expression, object targetType, Context.SourceLocation location)
+		public static ExpressionModel.Expression2 EmitConversion(object options, object expression, object targetType, Context.SourceLocation location)
 		{
-			Trees2.Expression2 result = TryEmitStandardConversion(options, expression, targetType, location);
+			ExpressionModel.Expression2 result = TryEmitStandardConversion(options, expression, targetType, location);
 			if (result != null)
 			{
 				// An unchanged expression means an identity conversion, but a float or double
@@ -25,50 +25,50 @@ namespace BindingSupport
 				{
 					return result;
 				}
-				if (((Descriptors2.TypeInfo)targetType).TypeCode() == FieldDescriptor.FieldTypeCode.Single)
+				if (((ModelTypes.TypeInfo)targetType).TypeCode() == FieldDescriptor.FieldTypeCode.Single)
 				{
-					return new Instructions.ConvertInstruction((Trees2.Expression2)expression, (Descriptors2.TypeInfo)targetType, OpCodes.Conv_R4);
+					return new Instructions.ConvertInstruction((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)targetType, OpCodes.Conv_R4);
 				}
-				if (((Descriptors2.TypeInfo)targetType).TypeCode() == FieldDescriptor.FieldTypeCode.Double)
+				if (((ModelTypes.TypeInfo)targetType).TypeCode() == FieldDescriptor.FieldTypeCode.Double)
 				{
-					return new Instructions.ConvertInstruction((Trees2.Expression2)expression, (Descriptors2.TypeInfo)targetType, OpCodes.Conv_R8);
+					return new Instructions.ConvertInstruction((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)targetType, OpCodes.Conv_R8);
 				}
 				return result;
 			}
 
-			Descriptors2.TypeInfo sourceType = ((Trees2.Expression2)expression).Type;
-			if (((Descriptors2.TypeInfo)targetType).IsNullable())
+			ModelTypes.TypeInfo sourceType = ((ExpressionModel.Expression2)expression).Type;
+			if (((ModelTypes.TypeInfo)targetType).IsNullable())
 			{
 				if (sourceType.IsNullable())
 				{
-					Descriptors2.TypeInfo targetUnderlyingType = ReflectionHelpers.BindingHelpers.GetFirstArgument(targetType);
-					Trees2.Expression2 wrapped = ExpressionWrappers.ExpressionWrapper.Create(expression);
+					ModelTypes.TypeInfo targetUnderlyingType = ReflectionHelpers.BindingHelpers.GetFirstArgument(targetType);
+					ExpressionModel.Expression2 wrapped = ExpressionWrappers.ExpressionWrapper.Create(expression);
 					// The recursive call does its own error reporting, so a null here is passed on
 					// without a second report.
-					result = EmitConversion(options, wrapped, targetUnderlyingType, ((Trees2.Expression2)expression).GetLocation());
+					result = EmitConversion(options, wrapped, targetUnderlyingType, ((ExpressionModel.Expression2)expression).GetLocation());
 					if (result != null)
 					{
-						return new Lifting.LiftedConversion(result, wrapped, (Descriptors2.TypeInfo)targetType).Build((Data.Options.OptionSet)options);
+						return new Lifting.LiftedConversion(result, wrapped, (ModelTypes.TypeInfo)targetType).Build((Data.Options.OptionSet)options);
 					}
 					return null;
 				}
 
 				if (sourceType.TypeCode() == FieldDescriptor.FieldTypeCode.Null)
 				{
-					return new Conversions.NullableConversion((Trees2.Expression2)expression, (Descriptors2.TypeInfo)targetType);
+					return new Conversions.NullableConversion((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)targetType);
 				}
 
 				// For example, int to int? first tries the standard int-to-int conversion and then
 				// wraps the result as nullable.
-				Descriptors2.TypeInfo targetElementType = TypeAnalysis.TypeHelpers.GetChildren(targetType)[0];
+				ModelTypes.TypeInfo targetElementType = TypeAnalysis.TypeHelpers.GetChildren(targetType)[0];
 				result = TryEmitStandardConversion(options, expression, targetElementType, location);
 				if (result != null)
 				{
 					// A reference-type source keeps the original expression and does not wrap the
 					// converted one.
-					if (Descriptors2.TypeInfo.IsReferenceType(((Trees2.Expression2)expression).Type))
+					if (ModelTypes.TypeInfo.IsReferenceType(((ExpressionModel.Expression2)expression).Type))
 					{
-						return new Conversions.NullableConversion((Trees2.Expression2)expression, (Descriptors2.TypeInfo)targetType);
+						return new Conversions.NullableConversion((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)targetType);
 					}
 					return Nullables.NullableWrapper.Create(result, targetType);
 				}
@@ -95,7 +95,7 @@ namespace BindingSupport
 			{
 				return result;
 			}
-			((Trees2.Expression2)expression).ReportConversionError((Data.Options.OptionSet)options, (Descriptors2.TypeInfo)targetType, true);
+			((ExpressionModel.Expression2)expression).ReportConversionError((Data.Options.OptionSet)options, (ModelTypes.TypeInfo)targetType, true);
 			return null;
 		}
 	}

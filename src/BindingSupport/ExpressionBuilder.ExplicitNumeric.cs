@@ -9,10 +9,10 @@
  */
 using System.Runtime.CompilerServices;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Bindings;
 using OpCodeRewriting;
-using Trees2;
+using ExpressionModel;
 using Code = FieldDescriptor.FieldTypeCode;
 using Kind = OpCodeRewriting.ConvertInstruction.ConversionKind;
 

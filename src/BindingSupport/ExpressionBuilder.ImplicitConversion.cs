@@ -16,27 +16,27 @@ using Compilation;
 using Configuration;
 using Context;
 using Data.Options;
-using deAGXGyztDnnCg6w7SE;
+using MemberKinds;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using Dynamic.Conversion;
 using Emit.Operands.Identity;
-using eXL4UJMq26cbZcgfogk;
-using Expressions2;
-using h7ppBoK4K4SnpeCZQFp;
-using iM3j7Xl65TXE6DOkduV;
-using LHFEVwHMr3S8fns1YEw;
+using OperationBindingFlags;
+using MethodGroups;
+using RefExpressions;
+using DefaultValueExpressions;
+using NullPointerLiterals;
 using Lowering;
 using Messages;
 using Nodes.Sequence;
 using PointerTypeProxies;
-using rbPg50MzwGYFdSGX7B1;
-using Resolution2;
+using TargetTypeConversions;
+using IntLiteralNodes;
 using Rewriting;
-using Storage2;
+using ModelMembers;
 using StructuralComparers;
 using Templating;
-using Trees2;
+using ExpressionModel;
 
 namespace BindingSupport
 {
@@ -181,7 +181,7 @@ namespace BindingSupport
             // A constant ArraySymbol converted to an enum becomes a CompositeNode around the
             // integer literal 0, placed at the array's location.
             if (array != null && target.IsEnum() && array.IsConstant())
-                return new qxRBtpW89jxRHqw9ots.CompositeNode(new IntLiteralNode(opts.GetSelection(), 0, array.GetLocation()), target);
+                return new EnumLiterals.CompositeNode(new IntLiteralNode(opts.GetSelection(), 0, array.GetLocation()), target);
 
             var pointer = targetType as PointerTypeProxy;
             if (pointer != null)

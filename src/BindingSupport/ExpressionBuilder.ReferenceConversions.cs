@@ -6,9 +6,9 @@
  * so moving a rule changes results. AreEquivalent runs CompareCore with no expression as a yes/no
  * test, and CompareCore calls it again for array elements and covariant generic arguments.
  */
-using deAGXGyztDnnCg6w7SE;
+using MemberKinds;
 using ExactMatching;
-using JsGdx7KuSjImLkxCiUQ;
+using VarianceAndAddressFlags;
 
 namespace BindingSupport
 {
@@ -19,7 +19,7 @@ namespace BindingSupport
     {
       // With a null expression, every branch inside CompareCore returns either null or Terminal,
       // so any other result can only come from MatchParameterType or MatchMemberType.
-      Trees2.Expression2 result = CompareCore(null, first, second);
+      ExpressionModel.Expression2 result = CompareCore(null, first, second);
       if(result == null)
       {
         return false;
@@ -36,11 +36,11 @@ namespace BindingSupport
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private static Trees2.Expression2 CompareCore(object expression, object source, object target)
+    private static ExpressionModel.Expression2 CompareCore(object expression, object source, object target)
     {
-      // The source must be both a TypeInfo and a Storage2.ArrayNode, since it is cast to each
+      // The source must be both a TypeInfo and a ModelMembers.ArrayNode, since it is cast to each
       // below; any other object throws InvalidCastException.
-      Descriptors2.TypeInfo sourceType = (Descriptors2.TypeInfo)source;
+      ModelTypes.TypeInfo sourceType = (ModelTypes.TypeInfo)source;
 
       // First rule: an Object-coded source and a target for which IsFinalized holds always fit
       // through a conversion, before the type parameter and value type rules are reached.
@@ -51,19 +51,19 @@ namespace BindingSupport
           return Constants.OperandBase.Terminal;
         }
 
-        return new ConvertExpression((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+        return new ConvertExpression((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
       }
 
       // MatchParameterType decides type parameter sources on its own; none of the later rules ever
       // see them.
-      if(((Storage2.ArrayNode)source).Kind == TypeKind.TypeParameter)
+      if(((ModelMembers.ArrayNode)source).Kind == TypeKind.TypeParameter)
       {
         return MatchParameterType(expression, source, target);
       }
 
       // Computed once because struct and enum targets force a ConvertExpression in three of the
       // branches below.
-      bool isValueTarget = ((Storage2.ArrayNode)target).Kind == TypeKind.Struct || ((Storage2.ArrayNode)target).Kind == TypeKind.Enum;
+      bool isValueTarget = ((ModelMembers.ArrayNode)target).Kind == TypeKind.Struct || ((ModelMembers.ArrayNode)target).Kind == TypeKind.Enum;
 
       if(sourceType.TypeCode() == FieldDescriptor.FieldTypeCode.ValueType && isValueTarget)
       {
@@ -72,7 +72,7 @@ namespace BindingSupport
           return Constants.OperandBase.Terminal;
         }
 
-        return new ConvertExpression((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+        return new ConvertExpression((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
       }
 
       // Object and Dynamic sources fit every target except by-ref and pointer ones.
@@ -80,7 +80,7 @@ namespace BindingSupport
       {
         // This rejection comes before the null-expression check, so AreEquivalent also returns
         // false for these targets.
-        if(((Descriptors2.TypeInfo)target).IsByRef() || ((Descriptors2.TypeInfo)target).IsPointer())
+        if(((ModelTypes.TypeInfo)target).IsByRef() || ((ModelTypes.TypeInfo)target).IsPointer())
         {
           return null;
         }
@@ -92,36 +92,36 @@ namespace BindingSupport
 
         if(isValueTarget)
         {
-          return new ConvertExpression((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+          return new ConvertExpression((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
         }
 
         // A ValueNode expression gets its own conversion node, and any other expression is wrapped
         // as an ExactMatch.
         if(expression is Dynamic.Conversion.ValueNode)
         {
-          return new ValueConvertExpression((Dynamic.Conversion.ValueNode)expression, (Descriptors2.TypeInfo)target);
+          return new ValueConvertExpression((Dynamic.Conversion.ValueNode)expression, (ModelTypes.TypeInfo)target);
         }
 
-        return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+        return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
       }
 
       // Only class sources use this rule; the target is passed to IsSubclassOf first and the
       // source second.
-      if(((Storage2.ArrayNode)source).Kind == TypeKind.Class && Descriptors2.TypeInfo.IsSubclassOf(target, source, true))
+      if(((ModelMembers.ArrayNode)source).Kind == TypeKind.Class && ModelTypes.TypeInfo.IsSubclassOf(target, source, true))
       {
         if(expression == null)
         {
           return Constants.OperandBase.Terminal;
         }
 
-        return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+        return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
       }
 
-      if(((Storage2.ArrayNode)source).Kind == TypeKind.Interface)
+      if(((ModelMembers.ArrayNode)source).Kind == TypeKind.Interface)
       {
         // An interface source fits a non-interface target, or an interface target that
         // IsAssignableFrom accepts for it.
-        if(!((Descriptors2.TypeInfo)target).IsInterface() || ((Descriptors2.TypeInfo)target).IsAssignableFrom(sourceType, true))
+        if(!((ModelTypes.TypeInfo)target).IsInterface() || ((ModelTypes.TypeInfo)target).IsAssignableFrom(sourceType, true))
         {
           if(expression == null)
           {
@@ -130,10 +130,10 @@ namespace BindingSupport
 
           if(isValueTarget)
           {
-            return new ConvertExpression((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+            return new ConvertExpression((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
           }
 
-          return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+          return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
         }
 
         // Any other interface target fails here, since only an array-proxy target can still be
@@ -149,7 +149,7 @@ namespace BindingSupport
           return Constants.OperandBase.Terminal;
         }
 
-        return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+        return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
       }
 
       // For array sources, every path inside this block returns, so the later rules never see an
@@ -169,7 +169,7 @@ namespace BindingSupport
               return Constants.OperandBase.Terminal;
             }
 
-            return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+            return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
           }
 
           // With different ranks, the code skips the element checks and falls through to
@@ -177,27 +177,27 @@ namespace BindingSupport
           // instead.
           if(sourceArray.GetRank() == targetArray.GetRank())
           {
-            Descriptors2.TypeInfo sourceElement = sourceArray.Inner();
-            Descriptors2.TypeInfo targetElement = targetArray.Inner();
+            ModelTypes.TypeInfo sourceElement = sourceArray.Inner();
+            ModelTypes.TypeInfo targetElement = targetArray.Inner();
 
             // When both element kinds carry the ByRefLike bit, only a source element for which
             // IsByRefLike holds is rejected. Otherwise the source element must be a reference
             // type.
-            if((((Storage2.ArrayNode)sourceElement).Kind & targetElement.Kind & TypeKind.ByRefLike) == TypeKind.ByRefLike)
+            if((((ModelMembers.ArrayNode)sourceElement).Kind & targetElement.Kind & TypeKind.ByRefLike) == TypeKind.ByRefLike)
             {
-              if(Descriptors2.TypeInfo.IsByRefLike(sourceElement))
+              if(ModelTypes.TypeInfo.IsByRefLike(sourceElement))
               {
                 return null;
               }
             }
-            else if(!Descriptors2.TypeInfo.IsReferenceType(sourceElement))
+            else if(!ModelTypes.TypeInfo.IsReferenceType(sourceElement))
             {
               return null;
             }
 
             // Example: for rank-1 arrays of string and object, both elements are reference types,
             // so the recursive AreEquivalent(string, object) alone decides the fit.
-            if(!Descriptors2.TypeInfo.IsReferenceType(targetElement) || !AreEquivalent(sourceElement, targetElement))
+            if(!ModelTypes.TypeInfo.IsReferenceType(targetElement) || !AreEquivalent(sourceElement, targetElement))
             {
               return null;
             }
@@ -207,7 +207,7 @@ namespace BindingSupport
               return Constants.OperandBase.Terminal;
             }
 
-            return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+            return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
           }
         }
 
@@ -223,39 +223,39 @@ namespace BindingSupport
           return Constants.OperandBase.Terminal;
         }
 
-        return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+        return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
       }
 
       // An abstract target fits a non-interface source when the source's IsAssignableFrom does not
       // accept the target.
-      if(((Descriptors2.TypeInfo)target).IsAbstract() && !sourceType.IsInterface() && !sourceType.IsAssignableFrom((Descriptors2.TypeInfo)target, true))
+      if(((ModelTypes.TypeInfo)target).IsAbstract() && !sourceType.IsInterface() && !sourceType.IsAssignableFrom((ModelTypes.TypeInfo)target, true))
       {
         if(expression == null)
         {
           return Constants.OperandBase.Terminal;
         }
 
-        return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+        return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
       }
 
       // A Nullable-coded source fits any generic target, with no check of its type arguments.
-      if(sourceType.TypeCode() == FieldDescriptor.FieldTypeCode.Nullable && ((Descriptors2.TypeInfo)target).IsGenericType())
+      if(sourceType.TypeCode() == FieldDescriptor.FieldTypeCode.Nullable && ((ModelTypes.TypeInfo)target).IsGenericType())
       {
         if(expression == null)
         {
           return Constants.OperandBase.Terminal;
         }
 
-        return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+        return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
       }
 
       // Both types must share the same generic definition instance; each type argument is then
       // checked against its parameter's variance.
-      if(sourceType.IsGenericType() && ((Descriptors2.TypeInfo)target).IsGenericType() && (object)sourceType.GetGenericDefinition() == (object)((Descriptors2.TypeInfo)target).GetGenericDefinition())
+      if(sourceType.IsGenericType() && ((ModelTypes.TypeInfo)target).IsGenericType() && (object)sourceType.GetGenericDefinition() == (object)((ModelTypes.TypeInfo)target).GetGenericDefinition())
       {
         TreeModel.TreeNode[] parameters = sourceType.GetGenericDefinition().GetParameters();
-        Descriptors2.TypeInfo[] sourceArguments = sourceType.GetGenericArguments();
-        Descriptors2.TypeInfo[] targetArguments = ((Descriptors2.TypeInfo)target).GetGenericArguments();
+        ModelTypes.TypeInfo[] sourceArguments = sourceType.GetGenericArguments();
+        ModelTypes.TypeInfo[] targetArguments = ((ModelTypes.TypeInfo)target).GetGenericArguments();
 
         int index;
         for(index = 0; index < parameters.Length; index++)
@@ -276,7 +276,7 @@ namespace BindingSupport
               continue;
             }
           }
-          else if(parameters[index].Owner() == EmitFlags.Contravariant && Descriptors2.TypeInfo.IsReferenceType(sourceArguments[index]) && Descriptors2.TypeInfo.IsReferenceType(targetArguments[index]))
+          else if(parameters[index].Owner() == EmitFlags.Contravariant && ModelTypes.TypeInfo.IsReferenceType(sourceArguments[index]) && ModelTypes.TypeInfo.IsReferenceType(targetArguments[index]))
           {
             continue;
           }
@@ -293,7 +293,7 @@ namespace BindingSupport
             return Constants.OperandBase.Terminal;
           }
 
-          return new ExactMatch((Trees2.Expression2)expression, (Descriptors2.TypeInfo)target);
+          return new ExactMatch((ExpressionModel.Expression2)expression, (ModelTypes.TypeInfo)target);
         }
       }
 

@@ -17,9 +17,9 @@ using Forwarding;
 using InexactMatching;
 using StructuralComparers;
 using TreeModel;
-using deAGXGyztDnnCg6w7SE;
-using TypeInfo = Descriptors2.TypeInfo;
-using Expression2 = Trees2.Expression2;
+using MemberKinds;
+using TypeInfo = ModelTypes.TypeInfo;
+using Expression2 = ExpressionModel.Expression2;
 
 namespace BindingSupport
 {

@@ -4,10 +4,10 @@
  * boxed when its own type is a value type.
  */
 using System.Reflection.Emit;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using ModelTypes;
+using ILWriting;
 using Dynamic.Conversion;
-using Trees2;
+using ExpressionModel;
 
 namespace BindingSupport
 {

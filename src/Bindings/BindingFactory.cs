@@ -3,9 +3,9 @@
  * and only the static type changes, as for a reference conversion or an integer widening that
  * needs no opcode.
  */
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace Bindings
 {

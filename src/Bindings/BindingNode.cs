@@ -4,11 +4,11 @@
  */
 using Compilation;
 using Data.Options;
-using Trees2;
+using ExpressionModel;
 
 namespace Bindings
 {
-    public class BindingNode : Visitors2.BaseHandler
+    public class BindingNode : StatementExpressions.BaseHandler
     {
         /// <summary>
         /// The expression being called, as written.
@@ -23,7 +23,7 @@ namespace Bindings
         /// <summary>
         /// The method group the target resolved to; null until then.
         /// </summary>
-        protected Expressions2.ExpressionNode kKBQqJKq39;
+        protected MethodGroups.ExpressionNode kKBQqJKq39;
 
         public BindingNode(Expression2 target, NodeList arguments)
         {
@@ -35,9 +35,9 @@ namespace Bindings
         /// <summary>
         /// Picks the overload of the method group for the arguments.
         /// </summary>
-        protected virtual Expressions2.ExpressionNode hUAaqC2RF6k(OptionSet options)
+        protected virtual MethodGroups.ExpressionNode hUAaqC2RF6k(OptionSet options)
         {
-            return kKBQqJKq39.RewriteNode(options, ref cqYQno7o0E, null, kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.None);
+            return kKBQqJKq39.RewriteNode(options, ref cqYQno7o0E, null, OverloadResolution.CollectionNode.ResolutionFlags.None);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Bindings
         protected override Expression2 ResolveNode(OptionSet options)
         {
             Expression2 member;
-            MLXyVAiHFi9DUA91Lsu.NamedNode name = target as MLXyVAiHFi9DUA91Lsu.NamedNode;
+            NameExpressions.NamedNode name = target as NameExpressions.NamedNode;
             if (name != null)
             {
                 member = name.Resolve(options, ExpressionFlags.Silent | ExpressionFlags.Standalone);
@@ -69,10 +69,10 @@ namespace Bindings
             bool dynamicArgument = false;
             if (cqYQno7o0E != null)
                 cqYQno7o0E.ValidateTypes(options, out dynamicArgument);
-            Descriptors2.TypeInfo memberType = member.Type;
+            ModelTypes.TypeInfo memberType = member.Type;
             if (memberType != null && memberType.IsDynamic())
                 return NhRaqjhvliq(options, member);
-            kKBQqJKq39 = member as Expressions2.ExpressionNode;
+            kKBQqJKq39 = member as MethodGroups.ExpressionNode;
             if (kKBQqJKq39 == null)
             {
                 if (memberType == null || !memberType.IsDelegate())
@@ -82,7 +82,7 @@ namespace Bindings
                         ReportNotInvocable(options, member.Describe(), location);
                     return null;
                 }
-                Expression2 invoke = new Rewriting4.ScopeRewriter(member, cqYQno7o0E, false, location).Resolve(options);
+                Expression2 invoke = new DelegateInvocations.ScopeRewriter(member, cqYQno7o0E, false, location).Resolve(options);
                 if (invoke == null || !dynamicArgument)
                     return invoke;
                 return NhRaqjhvliq(options, member);
@@ -92,7 +92,7 @@ namespace Bindings
                 return null;
             if (dynamicArgument)
                 return NhRaqjhvliq(options, member);
-            Metadata2.AttributeBuilderSource method = kKBQqJKq39.GetBestCandidate();
+            ModelMethods.AttributeBuilderSource method = kKBQqJKq39.GetBestCandidate();
             if (CheckSpecialMethod(options, method, location))
                 return null;
             type = method.GetReturnType();
@@ -100,23 +100,23 @@ namespace Bindings
             return this;
         }
 
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             kKBQqJKq39.EmitCall(writer, cqYQno7o0E, false);
         }
 
         // As a statement the call leaves nothing on the stack.
-        public override void EmitStatement(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void EmitStatement(ILWriting.ILWriter writer)
         {
             kKBQqJKq39.EmitCall(writer, cqYQno7o0E, true);
         }
 
-        public override void EmitDiscard(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void EmitDiscard(ILWriting.ILWriter writer)
         {
             EmitStatement(writer);
         }
 
-        public override void Analyze(Visitation2.CanHandleContext context)
+        public override void Analyze(FlowAnalysis.CanHandleContext context)
         {
             if (kKBQqJKq39 != null && kKBQqJKq39.Instance != null)
                 kKBQqJKq39.Instance.Analyze(context);
@@ -128,7 +128,7 @@ namespace Bindings
         // method) with the arguments.
         public override Expression2 VisitCallSite(OptionSet options)
         {
-            Metadata2.AttributeBuilderSource method = kKBQqJKq39.GetBestCandidate();
+            ModelMethods.AttributeBuilderSource method = kKBQqJKq39.GetBestCandidate();
             Expression2 instance = method.IsStatic() || kKBQqJKq39.Instance == null ? new Diagnostics.DiagnosticWriter(location) : kKBQqJKq39.Instance.VisitCallSite(options);
             NodeList arguments = NodeList.CreateBound(options, cqYQno7o0E, instance, new ArgumentEmitter(method, location));
             return CreateMemberCall(options, Messages.StringTable.Get(103152), arguments);
@@ -168,14 +168,14 @@ namespace Bindings
                 receiver = new ArgumentWrappers.ArgumentWrapper(kKBQqJKq39.DeclaringType, location).Resolve(options);
             }
             arguments.InsertAt(0, new Ast.ListItem(receiver));
-            return new Rendering.SequenceBuilder(target as MLXyVAiHFi9DUA91Lsu.NamedNode, arguments, false, location).Resolve(options);
+            return new Rendering.SequenceBuilder(target as NameExpressions.NamedNode, arguments, false, location).Resolve(options);
         }
 
         /// <summary>
         /// The expression tree of a call of method on instance (null for a static method) with the
         /// arguments.
         /// </summary>
-        public static System.Linq.Expressions.Expression Build(Flags.BitFlags flags, Expression2 instance, Metadata2.AttributeBuilderSource method, NodeList arguments)
+        public static System.Linq.Expressions.Expression Build(Flags.BitFlags flags, Expression2 instance, ModelMethods.AttributeBuilderSource method, NodeList arguments)
         {
             System.Linq.Expressions.Expression instanceExpression = instance == null ? null : instance.MakeExpression(flags);
             return System.Linq.Expressions.Expression.Call(instanceExpression, method.GetMethodInfo(), NodeList.ToExpressionArray(arguments, flags));
@@ -185,7 +185,7 @@ namespace Bindings
         /// An accessor or operator may not be called by name: such a method gets error 571 and
         /// the result is true; any other method passes with false.
         /// </summary>
-        public static bool CheckSpecialMethod(OptionSet options, Metadata2.AttributeBuilderSource method, Context.SourceLocation location)
+        public static bool CheckSpecialMethod(OptionSet options, ModelMethods.AttributeBuilderSource method, Context.SourceLocation location)
         {
             if (!method.IsAccessor())
                 return false;

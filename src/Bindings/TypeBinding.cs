@@ -3,8 +3,8 @@
  * definition it was found through. Types whose dependencies could not be loaded list them as these,
  * so each can be reported where the type is used.
  */
-using Descriptors2;
-using Storage2;
+using ModelTypes;
+using ModelMembers;
 
 namespace Bindings
 {

@@ -4,7 +4,7 @@
  */
 using System.Collections.Generic;
 using Context;
-using Trees2;
+using ExpressionModel;
 
 namespace Blocks
 {

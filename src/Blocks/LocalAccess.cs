@@ -3,10 +3,10 @@
  * block assigns. Locals take their slot when first written, so the declaration itself writes no IL.
  */
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Trees2;
-using Visitation2;
+using ILWriting;
+using TreeCloning;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace Blocks
 {

@@ -5,8 +5,8 @@ namespace ByRefTypeProxies
 {
 	internal partial class ByRefTypeProxy
 	{
-		public ByRefTypeProxy (Descriptors2.TypeInfo elementType) : base (elementType) {
-			Kind = deAGXGyztDnnCg6w7SE.TypeKind.ByRef;
+		public ByRefTypeProxy (ModelTypes.TypeInfo elementType) : base (elementType) {
+			Kind = MemberKinds.TypeKind.ByRef;
 			SetElementType (elementType);
 		}
 	}

@@ -8,12 +8,12 @@
  */
 namespace CallExpressions
 {
-    public class CallExpression : global::Trees2.Expression2
+    public class CallExpression : global::ExpressionModel.Expression2
     {
-        private readonly Trees2.Expression2 target;
-        private readonly Trees2.Expression2 argument;
+        private readonly ExpressionModel.Expression2 target;
+        private readonly ExpressionModel.Expression2 argument;
 
-        public CallExpression(Trees2.Expression2 target, Trees2.Expression2 argument)
+        public CallExpression(ExpressionModel.Expression2 target, ExpressionModel.Expression2 argument)
         {
             this.target = target;
             this.argument = argument;
@@ -23,23 +23,23 @@ namespace CallExpressions
             }
         }
 
-        public Trees2.Expression2 GetTarget()
+        public ExpressionModel.Expression2 GetTarget()
         {
             return target;
         }
 
-        public Trees2.Expression2 GetArgument()
+        public ExpressionModel.Expression2 GetArgument()
         {
             return argument;
         }
 
-        private Trees2.Expression2 left;
-        private Trees2.Expression2 right;
+        private ExpressionModel.Expression2 left;
+        private ExpressionModel.Expression2 right;
 
         // The nullable left operand kept in a temporary, tested and read (null for a reference type).
         private ExpressionWrappers.ExpressionWrapper unwrapped;
 
-        protected override Trees2.Expression2 ResolveNode(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(Data.Options.OptionSet options)
         {
             left = target.Resolve(options);
             right = argument.Resolve(options);
@@ -47,11 +47,11 @@ namespace CallExpressions
             {
                 return null;
             }
-            Descriptors2.TypeInfo leftType = left.Type;
-            Trees2.Expression2 converted;
+            ModelTypes.TypeInfo leftType = left.Type;
+            ExpressionModel.Expression2 converted;
             if (leftType != null && leftType.IsNullableType())
             {
-                Descriptors2.TypeInfo underlying = leftType.GetTypeArguments()[0];
+                ModelTypes.TypeInfo underlying = leftType.GetTypeArguments()[0];
                 unwrapped = ExpressionWrappers.ExpressionWrapper.Create(left, true);
                 converted = BindingSupport.ExpressionBuilder.Resolve(options, right, underlying, location);
                 type = underlying;
@@ -63,7 +63,7 @@ namespace CallExpressions
                 if (converted != null)
                 {
                     right = converted;
-                    state = Trees2.EmitState.Value;
+                    state = ExpressionModel.EmitState.Value;
                     return this;
                 }
             }
@@ -74,7 +74,7 @@ namespace CallExpressions
                 {
                     right = converted;
                     type = leftType;
-                    state = Trees2.EmitState.Value;
+                    state = ExpressionModel.EmitState.Value;
                     return this;
                 }
                 converted = BindingSupport.ExpressionBuilder.Resolve(options, left, right.Type, location);
@@ -82,7 +82,7 @@ namespace CallExpressions
                 {
                     left = converted;
                     type = right.Type;
-                    state = Trees2.EmitState.Value;
+                    state = ExpressionModel.EmitState.Value;
                     return this;
                 }
             }
@@ -90,7 +90,7 @@ namespace CallExpressions
             return null;
         }
 
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             System.Reflection.Emit.Label end = writer.DefineLabel();
             if (unwrapped == null)
@@ -121,7 +121,7 @@ namespace CallExpressions
         }
 
         // The right operand may not run: after the node, what the left operand assigned is assigned.
-        public override void Analyze(Visitation2.CanHandleContext context)
+        public override void Analyze(FlowAnalysis.CanHandleContext context)
         {
             left.Analyze(context);
             BitSets.BitVector afterLeft = new BitSets.BitVector(context.GetState());

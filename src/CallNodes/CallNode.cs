@@ -7,8 +7,8 @@
 using System.Reflection.Emit;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ILWriting;
+using ExpressionModel;
 namespace CallNodes
 {
 	public class CallNode : Expression2
@@ -27,7 +27,7 @@ namespace CallNodes
 		/// <summary>
 		/// The type tested for, when the pattern is a type (null for a constant pattern).
 		/// </summary>
-		private Descriptors2.TypeInfo probeType;
+		private ModelTypes.TypeInfo probeType;
 
 		public override Expression2 Resolve(OptionSet options)
 		{
@@ -36,7 +36,7 @@ namespace CallNodes
 			// (a predefined type, an array type) is a type.
 			Expression2 probe = pattern;
 			bool isType = pattern is Syntax.ExpressionNode;
-			MLXyVAiHFi9DUA91Lsu.NamedNode name = pattern as MLXyVAiHFi9DUA91Lsu.NamedNode;
+			NameExpressions.NamedNode name = pattern as NameExpressions.NamedNode;
 			if (name != null)
 			{
 				probe = name.Resolve(options, ExpressionFlags.Standalone | ExpressionFlags.AllowType);

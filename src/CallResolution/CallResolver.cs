@@ -6,7 +6,7 @@
  */
 using Context;
 using Data.Options;
-using Trees2;
+using ExpressionModel;
 namespace CallResolution
 {
 	public class CallResolver : Expression2
@@ -25,7 +25,7 @@ namespace CallResolution
 		public override Expression2 Resolve(OptionSet options)
 		{
 			Syntax.ExpressionNode typeName = typeExpression as Syntax.ExpressionNode;
-			Descriptors2.TypeInfo target = typeName != null ? typeName.Resolve(options, false) : typeExpression.Type;
+			ModelTypes.TypeInfo target = typeName != null ? typeName.Resolve(options, false) : typeExpression.Type;
 			operand = operand.Resolve(options);
 			if (target == null || operand == null)
 			{

@@ -14,23 +14,23 @@ using Ast;
 using Bindings;
 using CodeModel;
 using Compilation;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using gOvvgJTdYY2XTYm8bVf;
-using LfCKQxlS38jLdna0WE4;
-using O1ijN5Tl4jIwuC7wf63;
-using QeA0fnKvjbD54yZCTKH;
-using Storage2;
+using ModelTypes;
+using ILWriting;
+using MemberFilters;
+using TreeCloning;
+using MemberTables;
+using Reachability;
+using ModelMembers;
 using Visitation;
-using Visitation2;
+using FlowAnalysis;
 
 namespace CallSites
 {
     public class CallSite : Emitter
     {
-        private Trees2.Expression2 variableType;
+        private ExpressionModel.Expression2 variableType;
         private readonly BindingNodes.BindingNode variable;
-        private Trees2.Expression2 collection;
+        private ExpressionModel.Expression2 collection;
         private readonly App.Tree.LayoutNode block;
 
         // What the check leaves for emission: the array copy or the enumerator, the index of an
@@ -38,13 +38,13 @@ namespace CallSites
         // type, and the Dispose call of an enumerator that is (or may be) IDisposable.
         private BindingNodes.BindingNode copy;
         private BindingNodes.BindingNode counter;
-        private Trees2.Expression2 moveNext;
-        private Trees2.Expression2 current;
+        private ExpressionModel.Expression2 moveNext;
+        private ExpressionModel.Expression2 current;
         private BindingNodes.BindingNode disposable;
-        private Trees2.Expression2 dispose;
+        private ExpressionModel.Expression2 dispose;
         private bool disposeChecked;
 
-        public CallSite(Trees2.Expression2 variableType, BindingNodes.BindingNode variable, Trees2.Expression2 collection, CodeNode body, App.Tree.LayoutNode block, Context.SourceLocation location)
+        public CallSite(ExpressionModel.Expression2 variableType, BindingNodes.BindingNode variable, ExpressionModel.Expression2 collection, CodeNode body, App.Tree.LayoutNode block, Context.SourceLocation location)
         {
             this.variableType = variableType;
             this.variable = variable;
@@ -54,7 +54,7 @@ namespace CallSites
             Target = location;
         }
 
-        public Trees2.Expression2 GetVariableType()
+        public ExpressionModel.Expression2 GetVariableType()
         {
             return variableType;
         }
@@ -64,7 +64,7 @@ namespace CallSites
             return variable;
         }
 
-        public Trees2.Expression2 GetCollection()
+        public ExpressionModel.Expression2 GetCollection()
         {
             return collection;
         }
@@ -94,9 +94,9 @@ namespace CallSites
         }
 
         // The call of a method without arguments on the instance, resolved.
-        private Trees2.Expression2 Call(EmitContext context, ArrayNode method, TypeInfo type, Trees2.Expression2 instance)
+        private ExpressionModel.Expression2 Call(EmitContext context, ArrayNode method, TypeInfo type, ExpressionModel.Expression2 instance)
         {
-            Expressions2.ExpressionNode call = Expressions2.ExpressionNode.CreateCall(method, type, Target);
+            MethodGroups.ExpressionNode call = MethodGroups.ExpressionNode.CreateCall(method, type, Target);
             call.Instance = instance;
             return new Bindings.BindingNode(call, new NodeList(0)).Resolve(context);
         }
@@ -133,7 +133,7 @@ namespace CallSites
                     return false;
                 }
             }
-            Trees2.Expression2 element;
+            ExpressionModel.Expression2 element;
             ArrayTypeProxies.ArrayTypeProxy array = type as ArrayTypeProxies.ArrayTypeProxy;
             if (array != null && array.GetRank() == 1)
             {
@@ -151,7 +151,7 @@ namespace CallSites
                     ReportNotEnumerable(context, type, "GetEnumerator");
                     return false;
                 }
-                Trees2.Expression2 enumerator = Call(context, getEnumerator, type, collection);
+                ExpressionModel.Expression2 enumerator = Call(context, getEnumerator, type, collection);
                 if (enumerator == null)
                 {
                     return false;
@@ -160,7 +160,7 @@ namespace CallSites
                 copy = BindingNodes.BindingNode.Create(enumeratorType, block, Target, true);
                 collection = enumerator;
                 ArrayNode next = FindMember(enumeratorType, FieldAccess.Method("MoveNext", 0, Signatures.MethodSignature.Empty, null));
-                G5WFhI1Chw2tshDRqQK.PropertyDefinition currentProperty = FindMember(enumeratorType, FieldAccess.Property("Current", null)) as G5WFhI1Chw2tshDRqQK.PropertyDefinition;
+                ModelProperties.PropertyDefinition currentProperty = FindMember(enumeratorType, FieldAccess.Property("Current", null)) as ModelProperties.PropertyDefinition;
                 if (next == null || currentProperty == null || currentProperty.Get == null)
                 {
                     ReportNotEnumerable(context, enumeratorType, next == null ? "MoveNext" : "Current");
@@ -232,7 +232,7 @@ namespace CallSites
                 return false;
             }
             disposeChecked = !isDisposable || !TypeInfo.IsValueType(enumeratorType);
-            Trees2.Expression2 instance;
+            ExpressionModel.Expression2 instance;
             if (isDisposable)
             {
                 instance = copy.CreateReference(context, Target);
@@ -250,9 +250,9 @@ namespace CallSites
             return dispose != null;
         }
 
-        private static void EmitStatement(ILWriter writer, Trees2.Expression2 expression)
+        private static void EmitStatement(ILWriter writer, ExpressionModel.Expression2 expression)
         {
-            Visitors2.BaseHandler statement = expression as Visitors2.BaseHandler;
+            StatementExpressions.BaseHandler statement = expression as StatementExpressions.BaseHandler;
             if (statement != null)
             {
                 statement.EmitStatement(writer);

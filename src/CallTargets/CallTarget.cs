@@ -6,11 +6,11 @@
  */
 namespace CallTargets
 {
-    public class CallTarget : global::Trees2.Expression2
+    public class CallTarget : global::ExpressionModel.Expression2
     {
-        private readonly Trees2.Expression2 target;
+        private readonly ExpressionModel.Expression2 target;
 
-        public CallTarget(Trees2.Expression2 target)
+        public CallTarget(ExpressionModel.Expression2 target)
         {
             this.target = target;
             if (target != null)
@@ -19,19 +19,19 @@ namespace CallTargets
             }
         }
 
-        public Trees2.Expression2 GetTarget()
+        public ExpressionModel.Expression2 GetTarget()
         {
             return target;
         }
 
-        protected override Trees2.Expression2 ReplaceSymbol(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ReplaceSymbol(Data.Options.OptionSet options)
         {
-            Trees2.Expression2 condition = target.Resolve(options);
+            ExpressionModel.Expression2 condition = target.Resolve(options);
             if (condition == null)
             {
                 return null;
             }
-            Descriptors2.TypeInfo boolType = options.GetSelection().Boolean;
+            ModelTypes.TypeInfo boolType = options.GetSelection().Boolean;
             if (ReferenceEquals(condition.Type, boolType))
             {
                 return condition;

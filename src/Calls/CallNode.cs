@@ -11,9 +11,9 @@ using ArrayTypeProxies;
 using Blocks;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Text.Chaining;
-using Trees2;
+using ExpressionModel;
 
 namespace Calls
 {
@@ -129,7 +129,7 @@ namespace Calls
             return BindingSupport.ExpressionBuilder.Convert(options, value, elementType, value.GetLocation());
         }
 
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             ILGenerator il = writer.GetGenerator();
             System.Type runtimeElement = elementType.TypeFromHandle();
@@ -279,7 +279,7 @@ namespace Calls
         }
 
         // A size on the stack as an int, checked for range when it is not one.
-        private static void EmitSize(DQt3pIdq8jZQtE08W4t.ILWriter writer, Expression2 size)
+        private static void EmitSize(ILWriting.ILWriter writer, Expression2 size)
         {
             size.Emit(writer);
             switch (size.Type.TypeCode())

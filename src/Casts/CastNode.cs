@@ -9,7 +9,7 @@ namespace Casts
 {
     public class CastNode : Conversions.ConversionNode
     {
-        public CastNode(Trees2.Expression2 operand, Context.SourceLocation location)
+        public CastNode(ExpressionModel.Expression2 operand, Context.SourceLocation location)
             : base(operand, location)
         {
         }

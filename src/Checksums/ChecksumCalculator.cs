@@ -9,9 +9,9 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
 using Context;
-using Descriptors2;
-using TypeInfo = Descriptors2.TypeInfo;
-using eDFXroMjh9sgJBrG4ao;
+using ModelTypes;
+using TypeInfo = ModelTypes.TypeInfo;
+using MemberNames;
 using Emit.Generated;
 using ItemRegistry;
 namespace Checksums
@@ -19,12 +19,12 @@ namespace Checksums
 	public class ChecksumCalculator : MemberModel.CacheBackend
 	{
 		// The field spec member lookups find (a ValueHolder for constants).
-		public qthUJsKbGN9FWN4iZfm.CallbackHandle ygQk5B3QK1;
+		public ModelFields.CallbackHandle ygQk5B3QK1;
 
 		public FieldBuilder uowkVyfRrC;
 
 		// The initializer, null when the declaration has none.
-		public Trees2.Expression2 hPHkrQkWYt;
+		public ExpressionModel.Expression2 hPHkrQkWYt;
 
 		// Further declarators of the same declaration (int a, b;), null when there is one.
 		public List<KOXnEBKewMiGJULmyJa.Descriptor> v0LkbGPlTi;
@@ -58,13 +58,13 @@ namespace Checksums
 			set { uowkVyfRrC = value; }
 		}
 
-		protected qthUJsKbGN9FWN4iZfm.CallbackHandle spec
+		protected ModelFields.CallbackHandle spec
 		{
 			get { return ygQk5B3QK1; }
 			set { ygQk5B3QK1 = value; }
 		}
 
-		protected Trees2.Expression2 initialValue
+		protected ExpressionModel.Expression2 initialValue
 		{
 			get { return hPHkrQkWYt; }
 			set { hPHkrQkWYt = value; }
@@ -135,17 +135,17 @@ namespace Checksums
 			return ContainingType.Parent;
 		}
 
-		public qthUJsKbGN9FWN4iZfm.CallbackHandle GetSpec()
+		public ModelFields.CallbackHandle GetSpec()
 		{
 			return ygQk5B3QK1;
 		}
 
-		public Trees2.Expression2 GetInitializer()
+		public ExpressionModel.Expression2 GetInitializer()
 		{
 			return hPHkrQkWYt;
 		}
 
-		public void SetInitializer(Trees2.Expression2 value)
+		public void SetInitializer(ExpressionModel.Expression2 value)
 		{
 			hPHkrQkWYt = value;
 		}
@@ -156,7 +156,7 @@ namespace Checksums
 		}
 
 		// The field's spec (what emitters and member lookups take), under the name generated code reads it by.
-		public qthUJsKbGN9FWN4iZfm.CallbackHandle LuJkl1YVWf()
+		public ModelFields.CallbackHandle LuJkl1YVWf()
 		{
 			return ygQk5B3QK1;
 		}
@@ -167,7 +167,7 @@ namespace Checksums
 		}
 
 		// The field spec member lookups and emitters use.
-		public qthUJsKbGN9FWN4iZfm.CallbackHandle GetFieldHandle()
+		public ModelFields.CallbackHandle GetFieldHandle()
 		{
 			return ygQk5B3QK1;
 		}
@@ -264,7 +264,7 @@ namespace Checksums
 			// The spec that accesses of the field emit and lookups find.
 			if (ygQk5B3QK1 == null)
 			{
-				ygQk5B3QK1 = new qthUJsKbGN9FWN4iZfm.CallbackHandle(ContainingType.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
+				ygQk5B3QK1 = new ModelFields.CallbackHandle(ContainingType.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
 				// Filed under the field's name, which lookups of the name find it by.
 				ygQk5B3QK1.SetName(name);
 				ContainingType.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
@@ -314,7 +314,7 @@ namespace Checksums
 			return System.AttributeTargets.Field;
 		}
 
-		public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+		public override void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
 		{
 			uowkVyfRrC.SetCustomAttribute((ConstructorInfo)constructor.GetConstructor(), data);
 		}

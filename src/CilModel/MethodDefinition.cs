@@ -25,7 +25,7 @@ namespace CilModel
         {
         }
 
-        protected MethodDefinition(ApJBE7dUI6rwduyLZNQ.ArrayType owner, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
+        protected MethodDefinition(TypeContainers.ArrayType owner, ModifierFlags.ModifierFlags modifiers, MemberNames.CacheOptions name, ItemRegistry.ItemCollection attributes)
             : base(owner, modifiers, name, attributes)
         {
         }
@@ -51,7 +51,7 @@ namespace CilModel
             {
                 access = ModifierFlags.ModifierFlags.STATIC | ModifierFlags.ModifierFlags.PRIVATE;
             }
-            AttributeModel.BindingOptions constructor = new AttributeModel.BindingOptions(this, AttributeModel.BindingOptions.bBN4VDSnwgN, access, null, new Signatures.MethodSignature(new t2KvS81kgVPyGwF8pFO.TypeReference[0], new Descriptors2.TypeInfo[0]), GetLocation());
+            AttributeModel.BindingOptions constructor = new AttributeModel.BindingOptions(this, AttributeModel.BindingOptions.bBN4VDSnwgN, access, null, new Signatures.MethodSignature(new SignatureParameters.TypeReference[0], new ModelTypes.TypeInfo[0]), GetLocation());
             childNodes.Add(constructor);
             return constructor;
         }

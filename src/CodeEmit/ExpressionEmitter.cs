@@ -35,10 +35,10 @@ namespace CodeEmit
       /// </summary>
       private string ownerName;
       private Cursors.FieldCursor cursor;
-      private Expressions2.ExpressionNode node;
+      private MethodGroups.ExpressionNode node;
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      public ExpressionEmitter(Signatures.MethodSignature signature, Hosting.EmitterHost host, Descriptors2.TypeInfo targetType, Descriptors2.TypeInfo delegateType, Context.SourceLocation location) : base(host, targetType, location)
+      public ExpressionEmitter(Signatures.MethodSignature signature, Hosting.EmitterHost host, ModelTypes.TypeInfo targetType, ModelTypes.TypeInfo delegateType, Context.SourceLocation location) : base(host, targetType, location)
       {
          OwnerScope = signature;
          Type = delegateType;
@@ -56,13 +56,13 @@ namespace CodeEmit
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      public Expressions2.ExpressionNode GetNode()
+      public MethodGroups.ExpressionNode GetNode()
       {
          return node;
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      public void SetNode(Expressions2.ExpressionNode value)
+      public void SetNode(MethodGroups.ExpressionNode value)
       {
          node = value;
       }
@@ -99,7 +99,7 @@ namespace CodeEmit
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
+      public override ExpressionModel.Expression2 VisitCallSite(Data.Options.OptionSet options)
       {
          // Always reports error 1945 at Location and yields no expression.
          options.GetSiblingCursor().Error(1945, Location, Messages.StringTable.GetString(6200));
@@ -126,7 +126,7 @@ namespace CodeEmit
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      private Expressions.Compilation.ExpressionRewriter.ClosureBuilder BuildClosure(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+      private Expressions.Compilation.ExpressionRewriter.ClosureBuilder BuildClosure(ILWriting.ILWriter writer)
       {
          ModifierFlags.ModifierFlags modifiers;
          Emit.Generated.ProxyTypeBase host = null;
@@ -169,14 +169,14 @@ namespace CodeEmit
                      // falls back to the root proxy type.
                      declaringTarget.AddPending(root);
                   }
-                  else if (scope.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Struct)
+                  else if (scope.Kind == MemberKinds.TypeKind.Struct)
                   {
                      // In a struct scope the method goes on the registry's proxy type with the
                      // struct's type parameters, and target stays null.
                      host = scope.ModuleRegistry.GetProxyType();
                      typeParameters = scope.GetTypeParameters();
                   }
-                  else if (declaringScope is llLMSPyMXAnEFE43BUp.NestedScope)
+                  else if (declaringScope is StoreyClasses.NestedScope)
                   {
                      target = declaringScope;
                      host = target;
@@ -217,10 +217,10 @@ namespace CodeEmit
          // 3, so the next lambda on that proxy gets 3.
          proxy.SetLambdaCount(lambdaIndex + 1);
          string name = Naming.ConstructorBuilder2.MakeName(prefix, Messages.StringTable.GetString(6332), null, lambdaIndex);
-         eDFXroMjh9sgJBrG4ao.CacheOptions cacheOptions;
+         MemberNames.CacheOptions cacheOptions;
          if (typeParameters == null)
          {
-            cacheOptions = new eDFXroMjh9sgJBrG4ao.CacheOptions(name, GetSpan());
+            cacheOptions = new MemberNames.CacheOptions(name, GetSpan());
          }
          else
          {
@@ -231,24 +231,24 @@ namespace CodeEmit
             {
                clonedParameters.Add(typeParameters[index].Clone(null));
             }
-            cacheOptions = new eDFXroMjh9sgJBrG4ao.CacheOptions(name, clonedParameters, GetSpan());
+            cacheOptions = new MemberNames.CacheOptions(name, clonedParameters, GetSpan());
          }
          return new Expressions.Compilation.ExpressionRewriter.ClosureBuilder(host, this, target, new Rewriting.PassthroughNode(TargetType, GetSpan()), modifiers, cacheOptions, OwnerScope);
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      protected override Trees2.Expression2 Match(Data.Options.OptionSet options)
+      protected override ExpressionModel.Expression2 Match(Data.Options.OptionSet options)
       {
          if (!CanMatch(options))
          {
             return null;
          }
-         State = Trees2.EmitState.Resolved;
+         State = ExpressionModel.EmitState.Resolved;
          return this;
       }
       
       [MethodImpl(MethodImplOptions.NoInlining)]
-      public override void EmitIl(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+      public override void EmitIl(ILWriting.ILWriter writer)
       {
          // Building happens once, so later EmitIl calls reuse the same generated method.
          if (closure == null)
@@ -267,12 +267,12 @@ namespace CodeEmit
             int cacheIndex = proxy.CacheFieldCount++;
             // When the target has a type map, the field type is ResultType with that map's
             // substitutions applied.
-            Descriptors2.TypeInfo fieldType = target != null && target.GetTypeMap() != null ? target.GetTypeMap().Substitute(ResultType) : ResultType;
+            ModelTypes.TypeInfo fieldType = target != null && target.GetTypeMap() != null ? target.GetTypeMap().Substitute(ResultType) : ResultType;
             cacheField = new AttributeRecords.AccessorMethod(
                proxy,
                new Rewriting.PassthroughNode(fieldType, Location),
                ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.STATIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED,
-               new eDFXroMjh9sgJBrG4ao.CacheOptions(Naming.ConstructorBuilder2.MakeName(null, Messages.StringTable.GetString(6338), Messages.StringTable.GetString(6344), cacheIndex), Location),
+               new MemberNames.CacheOptions(Naming.ConstructorBuilder2.MakeName(null, Messages.StringTable.GetString(6338), Messages.StringTable.GetString(6344), cacheIndex), Location),
                null);
             cacheField.Define();
             proxy.AddMember(cacheField);
@@ -303,13 +303,13 @@ namespace CodeEmit
          }
          else
          {
-            Trees2.Expression2 receiver = target.GetReceiver(writer).Bind(new Data.Options.OptionSet(writer.GetVisitContext()));
+            ExpressionModel.Expression2 receiver = target.GetReceiver(writer).Bind(new Data.Options.OptionSet(writer.GetVisitContext()));
             if (receiver != null)
             {
                receiver.EmitIl(writer);
             }
          }
-         Metadata2.AttributeBuilderSource method = closure.GetMethodSource();
+         ModelMethods.AttributeBuilderSource method = closure.GetMethodSource();
          // On a generic target type, ldftn needs the method on the constructed type. Outside a
          // generic context, TypeBuilder.GetMethod maps it onto the target's runtime type.
          if (target != null && target.GetDeclaringType().IsGeneric())
@@ -320,7 +320,7 @@ namespace CodeEmit
             }
             else
             {
-               Descriptors2.TypeInfo targetType = target.Definition.Type;
+               ModelTypes.TypeInfo targetType = target.Definition.Type;
                writer.EmitMethod(OpCodes.Ldftn, TypeBuilder.GetMethod(targetType.GetRuntimeType(), method.GetMethodInfo()));
             }
          }
@@ -344,7 +344,7 @@ namespace CodeEmit
             }
             writer.EmitMember(OpCodes.Ldftn, method);
          }
-         Metadata2.AttributeBuilderSource delegateConstructor = Generated.Proxies.SecuredProxyType.ToRuntimeHandle(ResultType);
+         ModelMethods.AttributeBuilderSource delegateConstructor = Generated.Proxies.SecuredProxyType.ToRuntimeHandle(ResultType);
          // newobj consumes the receiver and the function pointer and leaves the new delegate on
          // the stack.
          writer.EmitMember(OpCodes.Newobj, delegateConstructor);

@@ -14,7 +14,7 @@ namespace Codegen
 		{
 		}
 
-		protected override Trees2.Expression2 ResolveFallbackWith(Data.Options.OptionSet options, Descriptors2.TypeInfo resultType)
+		protected override ExpressionModel.Expression2 ResolveFallbackWith(Data.Options.OptionSet options, ModelTypes.TypeInfo resultType)
 		{
 			// Deferred options return this node unchanged, so resolution is put off to a later
 			// pass.
@@ -23,9 +23,9 @@ namespace Codegen
 				return this;
 			}
 
-			Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, options.GetReferenceInfo(), (Descriptors2.TypeInfo)options.GetSelection().StageNodeU) { Node = options.Node };
-			Trees2.Expression2 boundArguments = GetOwnerType().BindArguments(context, Location);
-			Trees2.Expression2 target = Host.Evaluate(options);
+			Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, options.GetReferenceInfo(), (ModelTypes.TypeInfo)options.GetSelection().StageNodeU) { Node = options.Node };
+			ExpressionModel.Expression2 boundArguments = GetOwnerType().BindArguments(context, Location);
+			ExpressionModel.Expression2 target = Host.Evaluate(options);
 			// A null target means evaluation failed, so no invocation is built.
 			if (target == null)
 			{
@@ -37,7 +37,7 @@ namespace Codegen
 			Compilation.NodeList items = new Compilation.NodeList(2);
 			items.Add(new Ast.ListItem(target));
 			items.Add(new Ast.ListItem(boundArguments));
-			return BuildInvocation(options, Messages.StringTable.Get(137146), new CodeModel2.TypeGroup(new Syntax.ExpressionNode[] { new Rewriting.PassthroughNode(resultType, Location) }), items);
+			return BuildInvocation(options, Messages.StringTable.Get(137146), new TypeArgumentLists.TypeGroup(new Syntax.ExpressionNode[] { new Rewriting.PassthroughNode(resultType, Location) }), items);
 		}
 
 		public override bool HasResolvedOwner()
@@ -48,14 +48,14 @@ namespace Codegen
 				&& !(GetOwnerType().GetParameters()[0] is DefaultValueEmit.DefaultValueParameter);
 		}
 
-		protected override Signatures.MethodSignature CollectParameters(Data.Options.OptionSet options, Cursors.FieldCursor cursor, Descriptors2.TypeInfo type)
+		protected override Signatures.MethodSignature CollectParameters(Data.Options.OptionSet options, Cursors.FieldCursor cursor, ModelTypes.TypeInfo type)
 		{
 			if (!type.IsCallable())
 			{
 				return null;
 			}
 
-			QaTqLB1EvvyuDneDeVP.ContextHandle owner = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
+			ParameterLists.ContextHandle owner = Generated.Proxies.SecuredProxyType.GetMemberOwner(type);
 			// Concrete parameters already exist, so the arguments are only checked and nothing is
 			// inferred.
 			if (HasResolvedOwner())
@@ -73,17 +73,17 @@ namespace Codegen
 				return null;
 			}
 
-			Descriptors2.TypeInfo[] argumentTypes = new Descriptors2.TypeInfo[GetOwnerType().ParameterCount()];
+			ModelTypes.TypeInfo[] argumentTypes = new ModelTypes.TypeInfo[GetOwnerType().ParameterCount()];
 			for (int index = 0; index < owner.ParameterCount(); index++)
 			{
 				// Any ref or out parameter stops inference with null, so only by-value parameters
 				// are ever inferred.
-				if ((owner.GetParameters()[index].GetBindingKind() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) != 0)
+				if ((owner.GetParameters()[index].GetBindingKind() & ParameterDeclarations.Argument.BindingKind.RefOutMask) != 0)
 				{
 					return null;
 				}
 
-				Descriptors2.TypeInfo argumentType = owner.GetParameterTypes()[index];
+				ModelTypes.TypeInfo argumentType = owner.GetParameterTypes()[index];
 				// The cursor is optional; when present, each parameter type is mapped through it
 				// before being stored.
 				if (cursor != null)
@@ -103,7 +103,7 @@ namespace Codegen
 			return GetOwnerType();
 		}
 
-		protected override CodeEmit.ExpressionEmitter CreateResult(Descriptors2.TypeInfo sourceType, Descriptors2.TypeInfo resultType, Signatures.MethodSignature signature, Hosting.EmitterHost host)
+		protected override CodeEmit.ExpressionEmitter CreateResult(ModelTypes.TypeInfo sourceType, ModelTypes.TypeInfo resultType, Signatures.MethodSignature signature, Hosting.EmitterHost host)
 		{
 			return new Delegation.StubEmitter(signature, host, sourceType, resultType, Location);
 		}

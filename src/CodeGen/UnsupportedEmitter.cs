@@ -9,9 +9,9 @@ using System.Runtime.CompilerServices;
 
 namespace CodeGen
 {
-    internal class UnsupportedEmitter : Trees2.Expression2
+    internal class UnsupportedEmitter : ExpressionModel.Expression2
     {
-        public UnsupportedEmitter(Trees2.Expression2 inner)
+        public UnsupportedEmitter(ExpressionModel.Expression2 inner)
         {
             location = inner.GetLocation();
         }
@@ -19,14 +19,14 @@ namespace CodeGen
         #region Indirect Callers
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 VisitUnsupported(
+        protected override ExpressionModel.Expression2 VisitUnsupported(
           Data.Options.OptionSet options)
         {
             throw new NotSupportedException();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void EmitOpcode(Visitation2.CanHandleContext context)
+        public override void EmitOpcode(FlowAnalysis.CanHandleContext context)
         {
             // Nothing is written to any IL writer here, so the diagnostic alone records that this
             // construct could not be emitted.
@@ -35,13 +35,13 @@ namespace CodeGen
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void VisitLabel(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void VisitLabel(ILWriting.ILWriter writer)
         {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void EmitBranch(
-          DQt3pIdq8jZQtE08W4t.ILWriter writer,
+          ILWriting.ILWriter writer,
           Label label,
           bool condition)
         {

@@ -14,9 +14,9 @@ namespace CodeModel
 	{
 		public Context.SourceLocation Target;
 		protected bool isStopped;
-		protected abstract void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer);
-		protected abstract void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeNode target);
-		protected abstract bool TryMatch(Visitation2.CanHandleContext matchContext);
+		protected abstract void EmitBody(ILWriting.ILWriter writer);
+		protected abstract void CopyTo(TreeCloning.CloneContext cloneContext, CodeNode target);
+		protected abstract bool TryMatch(FlowAnalysis.CanHandleContext matchContext);
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Runtime.CompilerServices.SpecialName]
 		public bool IsActive()
@@ -29,7 +29,7 @@ namespace CodeModel
 			return true;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public virtual void Generate(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		public virtual void Generate(ILWriting.ILWriter writer)
 		{
 			// KgMWXJiaHy receives Target before the body is written, and HP4WSw3nNu follows only
 			// when ye2FRrfnfB() is non-null afterwards.
@@ -41,7 +41,7 @@ namespace CodeModel
 			}
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public CodeNode Clone(LfCKQxlS38jLdna0WE4.CloneContext cloneContext)
+		public CodeNode Clone(TreeCloning.CloneContext cloneContext)
 		{
 			// The memberwise copy still shares child nodes with the original until the subclass's
 			// CopyTo replaces them.
@@ -51,7 +51,7 @@ namespace CodeModel
 			return clone;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public virtual Trees2.Expression2 ReportError(Data.Options.OptionSet options)
+		public virtual ExpressionModel.Expression2 ReportError(Data.Options.OptionSet options)
 		{
 			// The base version reports diagnostic 834 at Target and gives callers null.
 			options.GetSiblingCursor().t754Bqt9pBo(834, Target, Messages.StringTable.XXj41KveaYT(184896));
@@ -63,7 +63,7 @@ namespace CodeModel
 			return visitor.Visit(this);
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public bool Match(Visitation2.CanHandleContext matchContext)
+		public bool Match(FlowAnalysis.CanHandleContext matchContext)
 		{
 			// A stopped node clears the context flag and checks its own body, and a LayoutNode
 			// always checks its body. Any other node returns true, and it reaches the report below
@@ -97,7 +97,7 @@ namespace CodeModel
 			return true;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public virtual QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+		public virtual Reachability.ExpressionNode Transform(Reachability.ExpressionNode state)
 		{
 			// The state is returned unchanged, and isStopped is only ever set here, never cleared.
 			if (!state.PNpSX6xx0Y())

@@ -5,10 +5,10 @@
  * EmitInstructions, TryMatch onto IsReachable and Transform onto Rewrite. A break records its
  * assignment state here through Match, which hands it to Collect.
  */
-using DQt3pIdq8jZQtE08W4t;
-using QeA0fnKvjbD54yZCTKH;
+using ILWriting;
+using Reachability;
 using Visitation;
-using Visitation2;
+using FlowAnalysis;
 namespace CodeModel
 {
 	public abstract class Emitter : CodeNode

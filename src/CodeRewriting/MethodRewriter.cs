@@ -5,7 +5,7 @@
  */
 namespace CodeRewriting
 {
-    public class MethodRewriter : Rewriting5.BaseRewriter
+    public class MethodRewriter : ProtectedRegionStatements.BaseRewriter
     {
         public App.Tree.LayoutNode innerRewriter;
 
@@ -79,14 +79,14 @@ namespace CodeRewriting
         }
 
         // The end is reached when the end of the try block or of any catch block is.
-        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        public override Reachability.ExpressionNode Transform(Reachability.ExpressionNode state)
         {
             if (state.IsUnreachable())
             {
                 return state;
             }
             base.Transform(state);
-            QeA0fnKvjbD54yZCTKH.ExpressionNode end = innerRewriter.Transform(state);
+            Reachability.ExpressionNode end = innerRewriter.Transform(state);
             foreach (global::Instructions.Instruction handler in instructions)
             {
                 end &= handler.Transform(state);
@@ -95,7 +95,7 @@ namespace CodeRewriting
         }
 
         // Inside a try-finally the enclosing region already opened the exception block.
-        protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        protected override void EmitBody(ILWriting.ILWriter writer)
         {
             if (!isTopLevel)
             {
@@ -112,7 +112,7 @@ namespace CodeRewriting
             }
         }
 
-        protected override bool TryMatch(Visitation2.CanHandleContext context)
+        protected override bool TryMatch(FlowAnalysis.CanHandleContext context)
         {
             bool ok = innerRewriter.Match(context);
             foreach (global::Instructions.Instruction handler in instructions)
@@ -122,7 +122,7 @@ namespace CodeRewriting
             return ok;
         }
 
-        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeModel.CodeNode target)
+        protected override void CopyTo(TreeCloning.CloneContext cloneContext, CodeModel.CodeNode target)
         {
             MethodRewriter copy = (MethodRewriter)target;
             copy.innerRewriter = (App.Tree.LayoutNode)innerRewriter.Clone(cloneContext);

@@ -24,7 +24,7 @@ using System.Security.Permissions;
 using System.Security.Principal;
 using System.Linq.Expressions;
 using App.Visitors;
-using Binding3;
+using NewDelegateExpressions;
 using Compilation;
 using Data.Options;
 using DoubleLiterals;
@@ -36,18 +36,18 @@ using SingleLiterals;
 using TreeModel;
 using TypeAnalysis;
 using Wrappers;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Binder = Binding.Binder;
-using JsGdx7KuSjImLkxCiUQ;
-using O5tjZ3WUbmD2l2lhOuF;
+using VarianceAndAddressFlags;
+using AddressableValues;
 using ObjectFactories;
 using Generics;
-using qxRBtpW89jxRHqw9ots;
-using Hi8H1sjmYQ4Heigl8Gv; using hwndnSjVGsCWxKd2B7r; using A0LKVwjnHfDp1L4Dg8q; using PCZLO7jzGFGj8i7qmIH; using Int16Literals; using UInt16Literals; using SByteLiterals; using ByteLiterals; using m00Ci1jh3hrJamRrtFy; using KOZgCNjBL8i7Q9LD7BG; using CallResolution; using ArgumentWrappers;
+using EnumLiterals;
+using Int32Literals; using UInt32Literals; using Int64Literals; using UInt64Literals; using Int16Literals; using UInt16Literals; using SByteLiterals; using ByteLiterals; using CharLiterals; using BoolLiterals; using CallResolution; using ArgumentWrappers;
 
 namespace CodeWrapping
 {
-    public partial class CallEmitter : Visitors2.BaseHandler, BoxingSite
+    public partial class CallEmitter : StatementExpressions.BaseHandler, BoxingSite
     {
         /// <summary>
         /// Argument list of the creation. Null means no argument list was written, which alone
@@ -59,15 +59,15 @@ namespace CodeWrapping
         /// Expression naming the type to create. ResolveTarget resolves it, and for interfaces
         /// replaces it with the result of ResolveMember.
         /// </summary>
-        protected Trees2.Expression2 Resolved;
+        protected ExpressionModel.Expression2 Resolved;
 
         /// <summary>
         /// Constructor chosen by FindConstructor. It stays null for value types built without one,
         /// and emission then uses initobj instead of a call.
         /// </summary>
-        protected Metadata2.AttributeBuilderSource TargetMethod;
+        protected ModelMethods.AttributeBuilderSource TargetMethod;
 
-        public CallEmitter(Trees2.Expression2 resolved, NodeList inner, Context.SourceLocation location) { this.Resolved = resolved; this.Inner = inner; this.location = location; }
+        public CallEmitter(ExpressionModel.Expression2 resolved, NodeList inner, Context.SourceLocation location) { this.Resolved = resolved; this.Inner = inner; this.location = location; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NodeList GetInner()
@@ -90,13 +90,13 @@ namespace CodeWrapping
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Trees2.Expression2 GetResolved()
+        public ExpressionModel.Expression2 GetResolved()
         {
             return this.Resolved;
         }
 
         /// <summary>
-        /// Builds a zero-valued constant of the given type, which must be a Descriptors2.TypeInfo
+        /// Builds a zero-valued constant of the given type, which must be a ModelTypes.TypeInfo
         /// or the cast throws. Each numeric type code maps to its constant class with 0, char to
         /// '\0', bool to false and decimal to 0m. Enums recurse on the type from
         /// TargetHolder.GetTargetOf and wrap the result in a CompositeNode typed as the enum; if
@@ -106,42 +106,42 @@ namespace CodeWrapping
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ValueNode WrapValue(object type, Context.SourceLocation location)
         {
-            switch (((Descriptors2.TypeInfo) type).TypeCode())
+            switch (((ModelTypes.TypeInfo) type).TypeCode())
             {
                 case FieldDescriptor.FieldTypeCode.Int32:
-                    return new Int32Constant((Descriptors2.TypeInfo) type, 0, location);
+                    return new Int32Constant((ModelTypes.TypeInfo) type, 0, location);
                 case FieldDescriptor.FieldTypeCode.UInt32:
-                    return new UInt32Constant((Descriptors2.TypeInfo) type, 0U, location);
+                    return new UInt32Constant((ModelTypes.TypeInfo) type, 0U, location);
                 case FieldDescriptor.FieldTypeCode.Int64:
-                    return new Int64Constant((Descriptors2.TypeInfo) type, 0L, location);
+                    return new Int64Constant((ModelTypes.TypeInfo) type, 0L, location);
                 case FieldDescriptor.FieldTypeCode.UInt64:
-                    return new UInt64Constant((Descriptors2.TypeInfo) type, 0UL, location);
+                    return new UInt64Constant((ModelTypes.TypeInfo) type, 0UL, location);
                 case FieldDescriptor.FieldTypeCode.Double:
-                    return new DoubleConstant((Descriptors2.TypeInfo) type, 0.0, location);
+                    return new DoubleConstant((ModelTypes.TypeInfo) type, 0.0, location);
                 case FieldDescriptor.FieldTypeCode.Single:
-                    return new FloatConstant((Descriptors2.TypeInfo) type, 0.0, location);
+                    return new FloatConstant((ModelTypes.TypeInfo) type, 0.0, location);
                 case FieldDescriptor.FieldTypeCode.Int16:
-                    return new Int16Constant((Descriptors2.TypeInfo) type, 0, location);
+                    return new Int16Constant((ModelTypes.TypeInfo) type, 0, location);
                 case FieldDescriptor.FieldTypeCode.UInt16:
-                    return new UInt16Constant((Descriptors2.TypeInfo) type, 0, location);
+                    return new UInt16Constant((ModelTypes.TypeInfo) type, 0, location);
                 case FieldDescriptor.FieldTypeCode.SByte:
-                    return new SByteConstant((Descriptors2.TypeInfo) type, 0, location);
+                    return new SByteConstant((ModelTypes.TypeInfo) type, 0, location);
                 case FieldDescriptor.FieldTypeCode.Byte:
-                    return new ByteConstant((Descriptors2.TypeInfo) type, 0, location);
+                    return new ByteConstant((ModelTypes.TypeInfo) type, 0, location);
                 case FieldDescriptor.FieldTypeCode.Char:
-                    return new CharConstant((Descriptors2.TypeInfo) type, '\0', location);
+                    return new CharConstant((ModelTypes.TypeInfo) type, '\0', location);
                 case FieldDescriptor.FieldTypeCode.Boolean:
-                    return new BoolNodeBase((Descriptors2.TypeInfo) type, false, location);
+                    return new BoolNodeBase((ModelTypes.TypeInfo) type, false, location);
                 case FieldDescriptor.FieldTypeCode.Decimal:
-                    return new DecimalConstant((Descriptors2.TypeInfo) type, 0m, location);
+                    return new DecimalConstant((ModelTypes.TypeInfo) type, 0m, location);
             }
-            if (((Descriptors2.TypeInfo) type).IsEnum())
+            if (((ModelTypes.TypeInfo) type).IsEnum())
             {
-                return new CompositeNode(CallEmitter.WrapValue(TargetHolder.GetTargetOf(type), location), (Descriptors2.TypeInfo) type);
+                return new CompositeNode(CallEmitter.WrapValue(TargetHolder.GetTargetOf(type), location), (ModelTypes.TypeInfo) type);
             }
-            if (((Descriptors2.TypeInfo) type).IsNullable())
+            if (((ModelTypes.TypeInfo) type).IsNullable())
             {
-                return Trees2.NodeFactory.Create(type, location);
+                return ExpressionModel.NodeFactory.Create(type, location);
             }
             return null;
         }
@@ -162,13 +162,13 @@ namespace CodeWrapping
         /// ResolveTarget then reports an error.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Trees2.Expression2 ResolveMember(OptionSet options)
+        public ExpressionModel.Expression2 ResolveMember(OptionSet options)
         {
             if (!this.ResultType.IsImportedInterface())
             {
                 return null;
             }
-            Descriptors2.TypeInfo implementationType = this.ResultType.GetImportInfo().GetImplementationType();
+            ModelTypes.TypeInfo implementationType = this.ResultType.GetImportInfo().GetImplementationType();
             if (implementationType == null)
             {
                 return null;
@@ -178,7 +178,7 @@ namespace CodeWrapping
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 ResolveCall(OptionSet options)
+        public override ExpressionModel.Expression2 ResolveCall(OptionSet options)
         {
             // With a constructor, the existing arguments are combined with an ArgumentEmitter for
             // it appended at the end. Without one, the only argument is an ArgumentWrapper of
@@ -186,7 +186,7 @@ namespace CodeWrapping
             NodeList arguments;
             if (this.TargetMethod != null)
             {
-                arguments = NodeList.Combine(options, this.Inner, new Trees2.Expression2[]
+                arguments = NodeList.Combine(options, this.Inner, new ExpressionModel.Expression2[]
                 {
                     new ArgumentEmitter(this.TargetMethod, this.Location)
                 });
@@ -200,7 +200,7 @@ namespace CodeWrapping
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 ResolveTarget(OptionSet options)
+        public override ExpressionModel.Expression2 ResolveTarget(OptionSet options)
         {
             // A HeaderMatcher type expression only draws a warning; resolution goes on.
             if (this.Resolved is HeaderParsing.HeaderMatcher)
@@ -215,7 +215,7 @@ namespace CodeWrapping
             }
             // State becomes Resolved before the abstract, static and interface checks, so it stays
             // Resolved on those error returns.
-            this.State = Trees2.EmitState.Resolved;
+            this.State = ExpressionModel.EmitState.Resolved;
             if (this.ResultType.IsAbstract())
             {
                 options.GetSiblingCursor().ReportError(1919, this.Location, Messages.StringTable.Get(114308), this.ResultType.GetName());
@@ -241,7 +241,7 @@ namespace CodeWrapping
             TreeNode treeNode = this.ResultType as TreeNode;
             if (treeNode != null)
             {
-                if ((treeNode.Flags() & (MemberFlags.HasConstructor | MemberFlags.HasDefaultConstructor)) == 0 && !Descriptors2.TypeInfo.IsStructType(treeNode))
+                if ((treeNode.Flags() & (MemberFlags.HasConstructor | MemberFlags.HasDefaultConstructor)) == 0 && !ModelTypes.TypeInfo.IsStructType(treeNode))
                 {
                     options.GetSiblingCursor().ReportError(304, this.Location, Messages.StringTable.Get(114442), this.ResultType.GetName());
                 }
@@ -283,7 +283,7 @@ namespace CodeWrapping
                 this.Inner.ValidateTypes(options, out needsInstance);
             }
             // FindConstructor takes Inner by reference and may replace the argument list it holds.
-            this.TargetMethod = Trees2.Expression2.FindConstructor(options, this.ResultType, ref this.Inner, this.Location);
+            this.TargetMethod = ExpressionModel.Expression2.FindConstructor(options, this.ResultType, ref this.Inner, this.Location);
             if (!needsInstance)
             {
                 return this;
@@ -301,12 +301,12 @@ namespace CodeWrapping
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EmitActivatorCall(ILWriter writer)
         {
-            Metadata2.AttributeBuilderSource activator = writer.GetModule().GetContext().Builtins.FindActivator(this.Location);
+            ModelMethods.AttributeBuilderSource activator = writer.GetModule().GetContext().Builtins.FindActivator(this.Location);
             if (activator == null)
             {
                 return;
             }
-            Metadata2.AttributeBuilderSource method = activator.MakeGeneric(writer.GetTypeContext(), new Descriptors2.TypeInfo[]
+            ModelMethods.AttributeBuilderSource method = activator.MakeGeneric(writer.GetTypeContext(), new ModelTypes.TypeInfo[]
             {
                 this.ResultType
             });
@@ -399,7 +399,7 @@ namespace CodeWrapping
         {
             // A temporary is made only for struct types without a constructor. Any value that
             // EmitWithContext leaves on the stack is popped.
-            Binder temporary = (this.TargetMethod != null || !Descriptors2.TypeInfo.IsStructType(this.ResultType)) ? null : new Binder(this.ResultType);
+            Binder temporary = (this.TargetMethod != null || !ModelTypes.TypeInfo.IsStructType(this.ResultType)) ? null : new Binder(this.ResultType);
             if (this.EmitWithContext(writer, temporary))
             {
                 writer.EmitOp(OpCodes.Pop);
@@ -413,7 +413,7 @@ namespace CodeWrapping
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void PrepareEmit(Visitation2.CanHandleContext context)
+        public override void PrepareEmit(FlowAnalysis.CanHandleContext context)
         {
             // With no argument list there is nothing to prepare.
             if (this.Inner != null)
@@ -464,7 +464,7 @@ namespace CodeWrapping
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void CopyStateTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        protected override void CopyStateTo(TreeCloning.CloneContext context, ExpressionModel.Expression2 target)
         {
             // Only Resolved and Inner are copied here, and Inner is converted with the same clone
             // context when present.

@@ -7,11 +7,11 @@
 using Compilation;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 
 namespace CodeWrapping
 {
-    public class DispatchEmitter : Trees2.Expression2
+    public class DispatchEmitter : ExpressionModel.Expression2
     {
         private readonly NodeList arguments;
 
@@ -27,9 +27,9 @@ namespace CodeWrapping
             return arguments;
         }
 
-        protected override Trees2.Expression2 ResolveNode(OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(OptionSet options)
         {
-            State = Trees2.EmitState.Value;
+            State = ExpressionModel.EmitState.Value;
             return this;
         }
     }

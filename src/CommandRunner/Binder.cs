@@ -3,7 +3,7 @@
  * compilation's errors and warnings go to, which the printer writes on the command's output.
  */
 using Diagnostics.Reporting;
-using l9ocdNoZ0HDOudcDOPt;
+using DiagnosticPrinters;
 using Sinks;
 
 namespace CommandRunner

@@ -40,7 +40,7 @@ namespace CommandRunner
             AssemblyName name = new AssemblyName(Path.GetFileNameWithoutExtension(output));
             AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.RunAndSave, Path.GetDirectoryName(output));
             ModuleBuilder moduleBuilder = assembly.DefineDynamicModule(name.Name, fileName);
-            Metadata3.EmitContext module = new Metadata3.EmitContext(moduleBuilder, new NtnMs8JYFVbcWofXY8V.AssemblyHandle(assembly), report, settings);
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(moduleBuilder, new AssemblyHandles.AssemblyHandle(assembly), report, settings);
 
             // The core library first: it fills the module's core types.
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, settings.References);
@@ -66,7 +66,7 @@ namespace CommandRunner
         /// The stages after parsing: every type declared in the module's source files is defined,
         /// emitted and closed, and the assembly is saved at output.
         /// </summary>
-        internal bool Build(Metadata3.EmitContext module, AssemblyBuilder assembly, string output)
+        internal bool Build(ModuleCompilation.EmitContext module, AssemblyBuilder assembly, string output)
         {
             DispatchQueue settings = binder.GetSettings();
             DiagnosticSink report = binder.GetReport();
@@ -114,7 +114,7 @@ namespace CommandRunner
         /// Reads one source file and parses it into a source file of the module; a file that
         /// can't be opened is reported (2001) and skipped.
         /// </summary>
-        private void Parse(string path, Metadata3.EmitContext module, DiagnosticSink report, Hashing.HashState state)
+        private void Parse(string path, ModuleCompilation.EmitContext module, DiagnosticSink report, Hashing.HashState state)
         {
             Stream input;
             try
@@ -133,7 +133,7 @@ namespace CommandRunner
             }
             using (input)
             {
-                hoL9Lg2d2HmPguGHvIc.BufferedStreamReader reader = new hoL9Lg2d2HmPguGHvIc.BufferedStreamReader(input, binder.GetSettings().Encoding, state.Symbols);
+                BufferedReaders.BufferedStreamReader reader = new BufferedReaders.BufferedStreamReader(input, binder.GetSettings().Encoding, state.Symbols);
                 DocumentTree.ResourceNode file = new DocumentTree.ResourceNode(module, path);
                 module.AddMember(file);
                 new Scripting.Runtime.StackMachine(reader, file, report, state).Run();
@@ -143,9 +143,9 @@ namespace CommandRunner
         /// <summary>
         /// The declared types under a container, each before the types nested in it.
         /// </summary>
-        private static void CollectTypes(ApJBE7dUI6rwduyLZNQ.ArrayType container, List<ProxyTypeBase> types)
+        private static void CollectTypes(TypeContainers.ArrayType container, List<ProxyTypeBase> types)
         {
-            foreach (ApJBE7dUI6rwduyLZNQ.ArrayType child in container.GetChildren())
+            foreach (TypeContainers.ArrayType child in container.GetChildren())
             {
                 ProxyTypeBase type = child as ProxyTypeBase;
                 if (type != null)

@@ -9,22 +9,22 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Abstractions;
-using Collections2;
+using CompilationContexts;
 using CommandRunner;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Diagnostics.Reporting;
 using ExpressionNodes;
 using Flags;
-using l9ocdNoZ0HDOudcDOPt;
-using O5tjZ3WUbmD2l2lhOuF;
-using Reflection2;
+using DiagnosticPrinters;
+using AddressableValues;
+using MemberContexts;
 using Sinks;
 using StateTransitions;
-using Trees2;
+using ExpressionModel;
 using Typing;
-using Visitors3;
+using VisitableNodes;
 
 namespace CommandRunner
 {
@@ -118,7 +118,7 @@ namespace ExpressionNodes
         /// The value lives only in the scope's LINQ expression, so the placeholder has no IL
         /// value or address to emit.
         /// </summary>
-        public void EmitWithTarget(DQt3pIdq8jZQtE08W4t.ILWriter writer, JsGdx7KuSjImLkxCiUQ.EmitFlags flags) => throw new NotSupportedException();
+        public void EmitWithTarget(ILWriting.ILWriter writer, VarianceAndAddressFlags.EmitFlags flags) => throw new NotSupportedException();
 
         public class ScopeInfo
         {

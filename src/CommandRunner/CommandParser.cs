@@ -13,7 +13,7 @@ using System.IO;
 using System.Text;
 using Context;
 using Diagnostics.Reporting;
-using l9ocdNoZ0HDOudcDOPt;
+using DiagnosticPrinters;
 using Sinks;
 
 namespace CommandRunner

@@ -6,7 +6,7 @@
  */
 using System.Collections.Generic;
 using System.Reflection;
-using Metadata2;
+using ModelMethods;
 
 namespace ComparisonSupport
 {

@@ -11,9 +11,9 @@
 using System.Reflection.Emit;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-using eXL4UJMq26cbZcgfogk;
-using Trees2;
+using ILWriting;
+using OperationBindingFlags;
+using ExpressionModel;
 
 namespace Compilation
 {
@@ -77,7 +77,7 @@ namespace Compilation
 		protected override Expression2 ResolveNode(OptionSet options)
 		{
 			// The run-time binder and its flags enum must be found among the references.
-			Metadata3.EmitContext module = options.GetCursor().GetModule();
+			ModuleCompilation.EmitContext module = options.GetCursor().GetModule();
 			if (module.HelperType == null || module.HelperType.GetOrResolveTarget() == null || module.OperatorType == null || module.OperatorType.GetOrResolveTarget() == null)
 			{
 				options.GetSiblingCursor().Error(1969, location, "");

@@ -5,8 +5,8 @@
  * found through its declaring type's token too.
  */
 using Context;
-using Metadata2;
-using Trees2;
+using ModelMethods;
+using ExpressionModel;
 
 namespace Compilation
 {
@@ -22,13 +22,13 @@ namespace Compilation
 
         protected override Expression2 ResolveNode(Data.Options.OptionSet options)
         {
-            Metadata3.CoreTypes types = options.GetCursor().CoreTypes;
+            ModuleCompilation.CoreTypes types = options.GetCursor().CoreTypes;
             type = (method.GetInfo() is System.Reflection.ConstructorInfo ? types.ConstructorInfoType : types.MethodInfoType).GetOrResolveTarget();
             state = EmitState.Value;
             return this;
         }
 
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             System.Reflection.MethodBase info = method.GetInfo();
             writer.Emit(System.Reflection.Emit.OpCodes.Ldtoken, info);

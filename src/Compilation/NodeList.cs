@@ -11,28 +11,28 @@ using System.Reflection.Emit;
 using Arguments;
 using Ast;
 using Blocks;
-using LfCKQxlS38jLdna0WE4;
+using TreeCloning;
 using CodeGen;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using ConditionalNodes;
 using Context;
 using Data.Options;
 using Deferral;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using Dynamic.Conversion;
 using ExpressionRewriting;
-using Expressions2;
-using deAGXGyztDnnCg6w7SE;
+using MethodGroups;
+using MemberKinds;
 using Flags;
 using Literals.String;
 using Markers;
 using Messages;
 using Nodes;
-using Resolution2;
+using IntLiteralNodes;
 using Scanning;
-using Trees2;
-using Visitation2;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace Compilation
 {
@@ -235,7 +235,7 @@ namespace Compilation
         /// Items with no type are skipped; each invalid type raises a level 1 warning at that
         /// argument's location, and nothing is removed.
         /// </summary>
-        public void ReportInvalidTypes(Collections2.Binder binder)
+        public void ReportInvalidTypes(CompilationContexts.Binder binder)
         {
             foreach (ListItem item in items)
             {

@@ -7,12 +7,12 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ILWriting;
+using ExpressionModel;
 
 namespace Completion
 {
-    internal abstract class StringCompletionSource : Visitors2.BaseHandler
+    internal abstract class StringCompletionSource : StatementExpressions.BaseHandler
     {
         /// <summary>
         /// Appends each non-null candidate that starts with prefix, adding only the text after the

@@ -7,14 +7,14 @@ using System.Reflection.Emit;
 using Checksums;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Generics;
-using Trees2;
-using Visitation2;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace Components
 {
-    public class ComponentBase : P228XmisICvLpRiCwRd.Comparer, O5tjZ3WUbmD2l2lhOuF.BoxingSite
+    public class ComponentBase : MemberExpressions.Comparer, AddressableValues.BoxingSite
     {
         private readonly ChecksumCalculator field;
 
@@ -42,26 +42,26 @@ namespace Components
         /// A field known by its spec alone, as the globals of earlier evaluations are: it may have
         /// no declaration in this compilation.
         /// </summary>
-        public ComponentBase(qthUJsKbGN9FWN4iZfm.CallbackHandle spec, SourceLocation location)
+        public ComponentBase(ModelFields.CallbackHandle spec, SourceLocation location)
         {
             this.spec = spec;
             field = spec.GetDefinition() as ChecksumCalculator;
             this.location = location;
         }
 
-        private qthUJsKbGN9FWN4iZfm.CallbackHandle spec;
+        private ModelFields.CallbackHandle spec;
 
         /// <summary>
         /// The spec of the field accessed; a node that learns its field late sets it before it
         /// resolves.
         /// </summary>
-        public qthUJsKbGN9FWN4iZfm.CallbackHandle HostLocator
+        public ModelFields.CallbackHandle HostLocator
         {
             get { return spec ?? (this.field == null ? null : this.field.GetFieldHandle()); }
             set { spec = value; }
         }
 
-        private Descriptors2.TypeInfo FieldType()
+        private ModelTypes.TypeInfo FieldType()
         {
             return field != null ? field.GetMemberType() : spec.GetMemberType();
         }
@@ -124,7 +124,7 @@ namespace Components
         protected override Expression2 ResolveNode(OptionSet options)
         {
             // A declared constant (or enum member) is the value its holder resolves.
-            Resolution4.ValueHolder holder = spec as Resolution4.ValueHolder;
+            ConstantFields.ValueHolder holder = spec as ConstantFields.ValueHolder;
             if (holder != null)
             {
                 return holder.Resolve(options);
@@ -208,9 +208,9 @@ namespace Components
         /// Loads the field, or with EmitFlags.Address its address: ldsflda for a static field,
         /// ldflda through the instance otherwise.
         /// </summary>
-        public void EmitWithTarget(ILWriter writer, JsGdx7KuSjImLkxCiUQ.EmitFlags flags)
+        public void EmitWithTarget(ILWriter writer, VarianceAndAddressFlags.EmitFlags flags)
         {
-            if ((flags & JsGdx7KuSjImLkxCiUQ.EmitFlags.Address) == 0)
+            if ((flags & VarianceAndAddressFlags.EmitFlags.Address) == 0)
             {
                 Emit(writer);
                 return;
@@ -228,9 +228,9 @@ namespace Components
         // element, a field) by its address, so that the field of the variable itself is reached.
         private void EmitInstance(ILWriter writer)
         {
-            O5tjZ3WUbmD2l2lhOuF.BoxingSite site = VjNfUrHync as O5tjZ3WUbmD2l2lhOuF.BoxingSite;
+            AddressableValues.BoxingSite site = VjNfUrHync as AddressableValues.BoxingSite;
             if (site != null && VjNfUrHync.Type != null && VjNfUrHync.Type.IsValueType())
-                site.EmitWithTarget(writer, JsGdx7KuSjImLkxCiUQ.EmitFlags.Address);
+                site.EmitWithTarget(writer, VarianceAndAddressFlags.EmitFlags.Address);
             else
                 VjNfUrHync.Emit(writer);
         }
@@ -249,7 +249,7 @@ namespace Components
 
         // ---- the member-node view (Comparer) of a field access ----
 
-        private Storage2.ArrayNode Member()
+        private ModelMembers.ArrayNode Member()
         {
             return HostLocator;
         }
@@ -275,7 +275,7 @@ namespace Components
             return !CanRead();
         }
 
-        protected override Descriptors2.TypeInfo GetSourceInfo()
+        protected override ModelTypes.TypeInfo GetSourceInfo()
         {
             return Member().GetDeclaringType();
         }
@@ -303,14 +303,14 @@ namespace Components
         /// <summary>
         /// A field access keeps no holder state.
         /// </summary>
-        public override void SetState(OptionSet a, P228XmisICvLpRiCwRd.StateValue b)
+        public override void SetState(OptionSet a, MemberExpressions.StateValue b)
         {
         }
 
         /// <summary>
         /// Type arguments written after a field's name are reported.
         /// </summary>
-        public override void Register(OptionSet a, CodeModel2.TypeGroup b)
+        public override void Register(OptionSet a, TypeArgumentLists.TypeGroup b)
         {
             Expression2.ReportTypeArgumentsMisused(a, Caption(), Identifier(), location);
         }
@@ -318,9 +318,9 @@ namespace Components
         /// <summary>
         /// Keeps a value written before an instance field as the instance it is reached through.
         /// </summary>
-        public override P228XmisICvLpRiCwRd.Comparer Finish(OptionSet a, Expression2 instance, Expression2 original)
+        public override MemberExpressions.Comparer Finish(OptionSet a, Expression2 instance, Expression2 original)
         {
-            P228XmisICvLpRiCwRd.Comparer member = base.Finish(a, instance, original);
+            MemberExpressions.Comparer member = base.Finish(a, instance, original);
             if (member != null && TakesInstance(instance))
                 VjNfUrHync = instance;
             return member;

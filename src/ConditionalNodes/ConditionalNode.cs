@@ -1,22 +1,22 @@
 /*
  * A member access written as left.Name, optionally with type arguments: a name expression
- * (MLXyVAiHFi9DUA91Lsu.NamedNode, as a simple name is). As a type name it is looked up in the
+ * (NameExpressions.NamedNode, as a simple name is). As a type name it is looked up in the
  * namespace its left side names; as a value the left side is resolved and the member is looked up
  * on its type (a type or namespace in a namespace), then completed for the left side.
  */
-using CodeModel2;
+using TypeArgumentLists;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Lookup;
 using LookupModes;
-using Reflection2;
+using MemberContexts;
 using Syntax;
-using Trees2;
+using ExpressionModel;
 
 namespace ConditionalNodes
 {
-    public class ConditionalNode : MLXyVAiHFi9DUA91Lsu.NamedNode
+    public class ConditionalNode : NameExpressions.NamedNode
     {
         private readonly Expression2 left;
         private readonly string name;
@@ -78,13 +78,13 @@ namespace ConditionalNodes
             if (leftNode == null)
                 return null;
             ExpressionNode leftScope = leftNode.Simplify(context, allowUnbound);
-            Binding2.BindingNode namespaceScope = leftScope as Binding2.BindingNode;
+            NamespaceExpressions.BindingNode namespaceScope = leftScope as NamespaceExpressions.BindingNode;
             if (namespaceScope == null)
             {
                 // A type on the left gives its nested type of the name and arity.
                 if (!(leftScope is Typing.TypedNode) || leftScope.Type == null)
                     return null;
-                TypeInfo nested = O1ijN5Tl4jIwuC7wf63.BindingContext.FindNestedType(leftScope.Type, name, typeArguments == null ? 0 : typeArguments.Count, false);
+                TypeInfo nested = MemberTables.BindingContext.FindNestedType(leftScope.Type, name, typeArguments == null ? 0 : typeArguments.Count, false);
                 if (nested == null)
                 {
                     FgVaMvr9F5l(context as OptionSet ?? new OptionSet(context), leftScope.Type, name);
@@ -96,7 +96,7 @@ namespace ConditionalNodes
         }
 
         // The name as a type or namespace in the namespace scope, with the written arity.
-        private ExpressionNode LookupInNamespace(VisitContext context, Binding2.BindingNode scope, bool allowUnbound)
+        private ExpressionNode LookupInNamespace(VisitContext context, NamespaceExpressions.BindingNode scope, bool allowUnbound)
         {
             int arity = typeArguments == null ? 0 : typeArguments.Count;
             ExpressionNode found = scope.Wrap(context, name, arity, BindingKind.Any, location);
@@ -112,7 +112,7 @@ namespace ConditionalNodes
                     typeArguments.ResolveMembers(context, allowUnbound);
                     return new Rewriting.PassthroughNode(found.Type, location);
                 }
-                rUjBrg6GgtDCAglaCNR.NodeMatcher matcher = new rUjBrg6GgtDCAglaCNR.NodeMatcher(found.Type, typeArguments, location);
+                GenericTypeExpressions.NodeMatcher matcher = new GenericTypeExpressions.NodeMatcher(found.Type, typeArguments, location);
                 return matcher.Resolve(context, false) != null ? matcher : null;
             }
             return found;
@@ -148,11 +148,11 @@ namespace ConditionalNodes
         /// </summary>
         private Expression2 ResolveLeft(OptionSet options)
         {
-            MLXyVAiHFi9DUA91Lsu.NamedNode leftName = left as MLXyVAiHFi9DUA91Lsu.NamedNode;
+            NameExpressions.NamedNode leftName = left as NameExpressions.NamedNode;
             if (leftName == null)
                 return left.Resolve(options);
             Expression2 found = leftName.Resolve(options, ExpressionFlags.Standalone | ExpressionFlags.AllowType);
-            if (found == null || found is Typing.TypedNode || found is Binding2.BindingNode || found is global::Emit.Operands.Identity.IdentityOperand)
+            if (found == null || found is Typing.TypedNode || found is NamespaceExpressions.BindingNode || found is global::Emit.Operands.Identity.IdentityOperand)
                 return found;
             return found.Resolve(options);
         }
@@ -169,7 +169,7 @@ namespace ConditionalNodes
             Expression2 expr = ResolveLeft(options);
             if (expr == null || expr is global::Emit.Operands.Identity.IdentityOperand)
                 return expr;
-            Binding2.BindingNode namespaceScope = expr as Binding2.BindingNode;
+            NamespaceExpressions.BindingNode namespaceScope = expr as NamespaceExpressions.BindingNode;
             if (namespaceScope != null)
                 return LookupInNamespace(options, namespaceScope, false);
             TypeInfo exprType = expr.Type;
@@ -182,7 +182,7 @@ namespace ConditionalNodes
                 FgVaMvr9F5l(options, exprType, name);
                 return global::Emit.Operands.Identity.IdentityOperand.Instance;
             }
-            P228XmisICvLpRiCwRd.Comparer found = member as P228XmisICvLpRiCwRd.Comparer;
+            MemberExpressions.Comparer found = member as MemberExpressions.Comparer;
             if (found == null)
                 return member;
             found = found.Finish(options, expr, this);

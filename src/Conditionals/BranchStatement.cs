@@ -3,11 +3,11 @@
  * option a non-runnable branch looks up its enclosing nodes for a pinned one. Matching passes the
  * current state onward only when the branch cannot run.
  */
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Visitation;
-using LfCKQxlS38jLdna0WE4;
-using Visitation2;
-using QeA0fnKvjbD54yZCTKH;
+using TreeCloning;
+using FlowAnalysis;
+using Reachability;
 using CodeModel;
 using App.Visitors;
 using App.Tree;

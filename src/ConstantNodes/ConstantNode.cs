@@ -4,7 +4,7 @@
  * typed.
  */
 using Context;
-using Trees2;
+using ExpressionModel;
 
 namespace ConstantNodes
 {

@@ -7,8 +7,8 @@
 using System;
 using System.Globalization;
 using Context;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using ModelTypes;
+using ILWriting;
 using Dynamic.Conversion;
 
 namespace Constants

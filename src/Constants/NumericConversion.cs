@@ -6,7 +6,7 @@
  */
 using System;
 using Context;
-using Descriptors2;
+using ModelTypes;
 using Dynamic.Conversion;
 
 namespace Constants

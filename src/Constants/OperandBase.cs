@@ -11,12 +11,12 @@ using System.Runtime.CompilerServices;
 using Context;
 using Data.Options;
 using App.Visitors;
-using Trees2;
+using ExpressionModel;
 using Descriptors;
-using Descriptors2;
-using LfCKQxlS38jLdna0WE4;
+using ModelTypes;
+using TreeCloning;
 using Modes;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Flags;
 using System;
 

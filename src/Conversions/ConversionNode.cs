@@ -5,15 +5,15 @@
  * their overflow-checking opcodes. A constant operand is the result itself.
  */
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 
 namespace Conversions
 {
-    public class ConversionNode : global::Trees2.Expression2
+    public class ConversionNode : global::ExpressionModel.Expression2
     {
-        private Trees2.Expression2 operand;
+        private ExpressionModel.Expression2 operand;
 
-        public ConversionNode(Trees2.Expression2 operand, Context.SourceLocation location)
+        public ConversionNode(ExpressionModel.Expression2 operand, Context.SourceLocation location)
         {
             this.operand = operand;
             this.location = location;
@@ -22,7 +22,7 @@ namespace Conversions
         /// <summary>
         /// The expression the node applies to; null where the parser recovered from a missing one.
         /// </summary>
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
@@ -40,7 +40,7 @@ namespace Conversions
             return true;
         }
 
-        protected override Trees2.Expression2 ResolveNode(OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(OptionSet options)
         {
             if (operand == null)
             {
@@ -83,7 +83,7 @@ namespace Conversions
             }
         }
 
-        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        protected override void CopyTo(TreeCloning.CloneContext context, ExpressionModel.Expression2 target)
         {
             if (operand != null)
             {

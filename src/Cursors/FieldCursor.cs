@@ -9,7 +9,7 @@
  * fixed types.
  */
 using System.Collections.Generic;
-using Descriptors2;
+using ModelTypes;
 namespace Cursors
 {
 	public class FieldCursor
@@ -53,7 +53,7 @@ namespace Cursors
 		}
 
 		// Collects bounds from an argument expression passed for a parameter of the given type.
-		public void TD8444EfWhO(object options, Trees2.Expression2 argument, TypeInfo parameterType)
+		public void TD8444EfWhO(object options, ExpressionModel.Expression2 argument, TypeInfo parameterType)
 		{
 			AddBounds(argument.Type, parameterType);
 		}
@@ -110,7 +110,7 @@ namespace Cursors
 
 		// An output type inference from the argument expression: a lower-bound inference from
 		// its type when it has one.
-		public int ScoreConversion(object options, Trees2.Expression2 argument, TypeInfo parameterType)
+		public int ScoreConversion(object options, ExpressionModel.Expression2 argument, TypeInfo parameterType)
 		{
 			return argument.Type == null ? 0 : AddBounds(argument.Type, parameterType);
 		}
@@ -149,7 +149,7 @@ namespace Cursors
 		// Marks the slot that a delegate type's invoke method returns (through array element types).
 		private void MarkDependentReturn(TypeInfo delegateType, bool[] dependent)
 		{
-			Metadata2.AttributeBuilderSource invoke = Generated.Proxies.SecuredProxyType.InvokeNamedMember(delegateType);
+			ModelMethods.AttributeBuilderSource invoke = Generated.Proxies.SecuredProxyType.InvokeNamedMember(delegateType);
 			TypeInfo returnType = invoke == null ? null : invoke.GetReturnType();
 			while (returnType != null && returnType.IsArray())
 			{
@@ -183,7 +183,7 @@ namespace Cursors
 		// Whether the return type of a delegate's invoke method can be inferred now: its
 		// parameters' types are all fixed and the return type is not (then an output inference
 		// from a lambda argument can add bounds for it).
-		public bool TryBind(Metadata2.AttributeBuilderSource invoke, TypeInfo returnType)
+		public bool TryBind(ModelMethods.AttributeBuilderSource invoke, TypeInfo returnType)
 		{
 			TypeInfo[] inputs = invoke.GetParameters().GetTypes();
 			if (inputs.Length == 0)

@@ -8,8 +8,8 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using ComparisonSupport;
-using Metadata2;
-using Metadata3;
+using ModelMethods;
+using ModuleCompilation;
 using Scopes;
 using Serialization;
 

@@ -4,7 +4,7 @@
  */
 namespace DSvpcJoWOVZRIasehkH
 {
-    public abstract class EmitHelper : MO1Eqt18IbyG4pjBDkK.CodeLengthSet
+    public abstract class EmitHelper : PropertyDeclarationBases.CodeLengthSet
     {
         protected Signatures.MethodSignature parameters;
 

@@ -4,7 +4,7 @@
  * temporary, and the call then reads the temporary.
  */
 using Ast;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 
 namespace Deferral
 {
@@ -16,7 +16,7 @@ namespace Deferral
         {
         }
 
-        protected DeferredItem(Trees2.Expression2 expr, string name, Context.SourceLocation location) : base(expr, name, location)
+        protected DeferredItem(ExpressionModel.Expression2 expr, string name, Context.SourceLocation location) : base(expr, name, location)
         {
         }
 

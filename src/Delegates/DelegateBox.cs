@@ -6,17 +6,17 @@
  * cannot stand as a statement; nothing is emitted for it.
  */
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Visitation2;
+using ILWriting;
+using TreeCloning;
+using FlowAnalysis;
 
 namespace Delegates
 {
     public class DelegateBox : CodeNode
     {
-        private Trees2.Expression2 expression;
+        private ExpressionModel.Expression2 expression;
 
-        public DelegateBox(Trees2.Expression2 expression)
+        public DelegateBox(ExpressionModel.Expression2 expression)
         {
             this.expression = expression;
             if (expression != null)
@@ -25,7 +25,7 @@ namespace Delegates
             }
         }
 
-        public Trees2.Expression2 GetExpression()
+        public ExpressionModel.Expression2 GetExpression()
         {
             return expression;
         }

@@ -8,7 +8,7 @@ namespace Delegation
 {
 	internal class StubEmitter : CodeEmit.ExpressionEmitter
 	{
-		public StubEmitter(Signatures.MethodSignature signature, Hosting.EmitterHost host, Descriptors2.TypeInfo sourceType, Descriptors2.TypeInfo resultType, Context.SourceLocation location)
+		public StubEmitter(Signatures.MethodSignature signature, Hosting.EmitterHost host, ModelTypes.TypeInfo sourceType, ModelTypes.TypeInfo resultType, Context.SourceLocation location)
 			: base(signature, host, sourceType, resultType, location)
 		{
 		}
@@ -18,15 +18,15 @@ namespace Delegation
 			return Messages.StringTable.Get(137162);
 		}
 
-		protected override void ApplyArguments(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 expression)
+		protected override void ApplyArguments(TreeCloning.CloneContext context, ExpressionModel.Expression2 expression)
 		{
 		}
 
-		public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
+		public override ExpressionModel.Expression2 VisitCallSite(Data.Options.OptionSet options)
 		{
 			Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, (EmitNodes.EmitNodeType)GetContext(), TargetType);
-			Trees2.Expression2 boundArguments = OwnerScope.BindArguments(context, Location);
-			Trees2.Expression2 target = GetContext().Evaluate(options);
+			ExpressionModel.Expression2 boundArguments = OwnerScope.BindArguments(context, Location);
+			ExpressionModel.Expression2 target = GetContext().Evaluate(options);
 			// A null target aborts the whole invocation rather than building it with a missing
 			// item.
 			if (target == null)
@@ -37,7 +37,7 @@ namespace Delegation
 			Compilation.NodeList items = new Compilation.NodeList(2);
 			items.Add(new Ast.ListItem(target));
 			items.Add(new Ast.ListItem(boundArguments));
-			return BuildInvocation(options, Messages.StringTable.Get(137146), new CodeModel2.TypeGroup(new Syntax.ExpressionNode[] { new Rewriting.PassthroughNode(ResultType, Location) }), items);
+			return BuildInvocation(options, Messages.StringTable.Get(137146), new TypeArgumentLists.TypeGroup(new Syntax.ExpressionNode[] { new Rewriting.PassthroughNode(ResultType, Location) }), items);
 		}
 	}
 }

@@ -6,13 +6,13 @@
  * IsKnown checks whether a value is one of a particular subset of these singletons.
  */
 using System;
-using e2FVNPMyeKI2MNVgxT8;
-using EMWBtC2Ae10MjWSPnUc;
+using DefinitionAttributes;
+using TypeDefinitions;
 using TreeModel;
 
 namespace Descriptors
 {
-    internal class TypeDescriptor : Descriptors2.TypeInfo, FieldSource, ICustomAttributes
+    internal class TypeDescriptor : ModelTypes.TypeInfo, FieldSource, ICustomAttributes
     {
         /// <summary>
         /// Each field is created once during static initialization, with its display name looked up
@@ -114,12 +114,12 @@ namespace Descriptors
             return name;
         }
 
-        Descriptors2.TypeInfo FieldSource.Parent()
+        ModelTypes.TypeInfo FieldSource.Parent()
         {
             return null;
         }
 
-        Descriptors2.TypeInfo FieldSource.ElementType()
+        ModelTypes.TypeInfo FieldSource.ElementType()
         {
             return null;
         }

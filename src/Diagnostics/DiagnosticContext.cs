@@ -45,7 +45,7 @@ namespace Diagnostics
             return false;
         }
 
-        public virtual Trees2.Expression2 CreateReference(Data.Options.OptionSet options, SourceLocation location)
+        public virtual ExpressionModel.Expression2 CreateReference(Data.Options.OptionSet options, SourceLocation location)
         {
             throw new System.NotSupportedException();
         }

@@ -5,13 +5,13 @@ namespace Diagnostics
 	/// name, and unsupported types get warning 37 with the short name. Either warning ends the
 	/// check, and a type that is both gets only 403. The writer is always enabled.
 	/// </summary>
-	internal class DiagnosticWriter : AHvW0olaB7owHWxTtMC.LogWriterBase
+	internal class DiagnosticWriter : NullLiterals.LogWriterBase
 	{
 		public DiagnosticWriter(Context.SourceLocation location) : base(Descriptors.TypeDescriptor.Quaternary, location)
 		{
 		}
 
-		public override void WriteDiagnostics(Data.Options.OptionSet options, Descriptors2.TypeInfo type, bool strict)
+		public override void WriteDiagnostics(Data.Options.OptionSet options, ModelTypes.TypeInfo type, bool strict)
 		{
 			if (type.IsRestricted())
 			{
@@ -19,7 +19,7 @@ namespace Diagnostics
 				return;
 			}
 
-			if (Descriptors2.TypeInfo.IsUnsupported(type))
+			if (ModelTypes.TypeInfo.IsUnsupported(type))
 			{
 				options.GetSiblingCursor().ReportWarning(37, Location, Messages.StringTable.Get(137786), type.GetName());
 				return;

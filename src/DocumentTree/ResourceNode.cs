@@ -10,7 +10,7 @@ namespace DocumentTree
     {
         private readonly string fileName;
 
-        public ResourceNode(Metadata3.EmitContext module, string fileName) : base(module, module.GetGlobalNamespace(), null, null)
+        public ResourceNode(ModuleCompilation.EmitContext module, string fileName) : base(module, module.GetGlobalNamespace(), null, null)
         {
             this.fileName = fileName;
         }

@@ -19,7 +19,7 @@ namespace DoubleLiterals
         /// </summary>
         public readonly double RawValue;
 
-        public DoubleConstant(Descriptors2.TypeInfo type, double value, Context.SourceLocation location) : base(location)
+        public DoubleConstant(ModelTypes.TypeInfo type, double value, Context.SourceLocation location) : base(location)
         {
             this.type = type;
             RawValue = value;
@@ -33,8 +33,8 @@ namespace DoubleLiterals
         /// Writes RawValue as a double; the other arguments are not read.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, 
-                                            Descriptors2.TypeInfo sourceType, Descriptors2.TypeInfo targetType)
+        public override void EmitPush(MemberContexts.VisitContext context, Serialization.BinaryBufferWriter writer, 
+                                            ModelTypes.TypeInfo sourceType, ModelTypes.TypeInfo targetType)
         {
             writer.WriteDouble(this.RawValue);
         }
@@ -43,7 +43,7 @@ namespace DoubleLiterals
         /// ldc.r8 carries the full double, the same value that EmitPush writes.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void EmitLoadConstant(DQt3pIdq8jZQtE08W4t.ILWriter il)
+        public override void EmitLoadConstant(ILWriting.ILWriter il)
         {
             il.EmitDouble(OpCodes.Ldc_R8, this.RawValue);
         }
@@ -103,7 +103,7 @@ namespace DoubleLiterals
         /// for an int target.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Dynamic.Conversion.ValueNode ConvertTo(bool isChecked, Descriptors2.TypeInfo targetType)
+        public override Dynamic.Conversion.ValueNode ConvertTo(bool isChecked, ModelTypes.TypeInfo targetType)
         {
             switch (targetType.TypeCode())
             {
@@ -139,19 +139,19 @@ namespace DoubleLiterals
                     {
                         throw new OverflowException();
                     }
-                    return new m00Ci1jh3hrJamRrtFy.CharConstant(targetType, (char)(ushort)this.RawValue, this.GetSource());
+                    return new CharLiterals.CharConstant(targetType, (char)(ushort)this.RawValue, this.GetSource());
                 case FieldDescriptor.FieldTypeCode.Int:
                     if (isChecked && (this.RawValue < -2147483648.0 || this.RawValue > 2147483647.0 || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
-                    return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(targetType, (int)this.RawValue, this.GetSource());
+                    return new Int32Literals.Int32Constant(targetType, (int)this.RawValue, this.GetSource());
                 case FieldDescriptor.FieldTypeCode.Uint:
                     if (isChecked && (this.RawValue < 0.0 || this.RawValue > 4294967295.0 || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
-                    return new hwndnSjVGsCWxKd2B7r.UInt32Constant(targetType, (uint)this.RawValue, this.GetSource());
+                    return new UInt32Literals.UInt32Constant(targetType, (uint)this.RawValue, this.GetSource());
                 case FieldDescriptor.FieldTypeCode.Long:
                     // The long and ulong bounds are written as double literals because the
                     // comparison is done in double.
@@ -159,13 +159,13 @@ namespace DoubleLiterals
                     {
                         throw new OverflowException();
                     }
-                    return new A0LKVwjnHfDp1L4Dg8q.Int64Constant(targetType, (long)this.RawValue, this.GetSource());
+                    return new Int64Literals.Int64Constant(targetType, (long)this.RawValue, this.GetSource());
                 case FieldDescriptor.FieldTypeCode.Ulong:
                     if (isChecked && (this.RawValue < 0.0 || this.RawValue > 1.8446744073709552E+19 || double.IsNaN(this.RawValue)))
                     {
                         throw new OverflowException();
                     }
-                    return new PCZLO7jzGFGj8i7qmIH.UInt64Constant(targetType, (ulong)this.RawValue, this.GetSource());
+                    return new UInt64Literals.UInt64Constant(targetType, (ulong)this.RawValue, this.GetSource());
                 // Narrowing has no range test. A value too large for float becomes infinity, and
                 // smaller differences are rounded, so 0.1 becomes the nearest float to 0.1.
                 case FieldDescriptor.FieldTypeCode.Float:

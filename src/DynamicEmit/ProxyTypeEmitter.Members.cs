@@ -10,7 +10,7 @@ namespace DynamicEmit
 {
     public partial class ProxyTypeEmitter
     {
-        public ProxyTypeEmitter(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
+        public ProxyTypeEmitter(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, MemberNames.CacheOptions name, ItemRegistry.ItemCollection attributes)
             : base(owner, type, modifiers, name, attributes)
         {
             // A constant belongs to its type, not to an instance.

@@ -10,20 +10,20 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using App.Visitors;
 using Data.Options;
-using eDFXroMjh9sgJBrG4ao;
+using MemberNames;
 using Sinks;
 using KOXnEBKewMiGJULmyJa;
 using Context;
 using Naming;
 using Checksums;
 using Pipeline;
-using Resolution4;
+using ConstantFields;
 using Rewriting;
-using Storage2;
+using ModelMembers;
 using MemberModel;
 using Dynamic.Conversion;
 using Messages;
-using Reflection2;
+using MemberContexts;
 
 
 namespace DynamicEmit
@@ -46,7 +46,7 @@ namespace DynamicEmit
 
             // Static is always set, and the remaining attribute bits are derived from this
             // member's modifier flags.
-            FieldAttributes attributes = FieldAttributes.Static | WpB2fJTPcmQwfduM5CX.FieldAccessMapper.GNR4VoOQlt9(gFT8yvuNrQ());
+            FieldAttributes attributes = FieldAttributes.Static | FieldAccessMapping.FieldAccessMapper.GNR4VoOQlt9(gFT8yvuNrQ());
             // Decimal cannot be stored as a metadata literal, so a decimal becomes a static
             // read-only field set while the type initialises, and every other type becomes a
             // literal constant.
@@ -120,7 +120,7 @@ namespace DynamicEmit
             DiagnosticSink diagnostics = (DiagnosticSink)sink;
             // This check on the field chooses which of two diagnostics is reported, and both carry
             // the field's display text.
-            if (((Descriptors2.TypeInfo)field).ftl4aUBG524())
+            if (((ModelTypes.TypeInfo)field).ftl4aUBG524())
             {
                 diagnostics.QtI4BKvky1N(1959, location, StringTable.XXj41KveaYT(42590), ((ArrayNode)field).GetDiagnosticText());
             }

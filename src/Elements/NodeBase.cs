@@ -11,9 +11,9 @@ using Ast;
 using Compilation;
 using Constants;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
-using Visitors3;
+using ILWriting;
+using ExpressionModel;
+using VisitableNodes;
 
 namespace Elements
 {

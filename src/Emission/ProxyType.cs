@@ -14,16 +14,16 @@ using App.Visitors;
 using CodeWrapping;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Emit.Generated;
 using Messages;
-using Proxies2;
-using Resolution4;
+using EnumMemberDeclarations;
+using ConstantFields;
 using Syntax;
-using Trees2;
+using ExpressionModel;
 using Wrappers;
-using qxRBtpW89jxRHqw9ots;
-using TypeInfo = Descriptors2.TypeInfo;
+using EnumLiterals;
+using TypeInfo = ModelTypes.TypeInfo;
 using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
 namespace Emission
@@ -243,7 +243,7 @@ namespace Emission
 		/// An enum declared in owner: the underlying type as written (null when none was), modifiers,
 		/// name and attributes.
 		/// </summary>
-		public ProxyType(ApJBE7dUI6rwduyLZNQ.ArrayType owner, ExpressionNode underlyingType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, ItemRegistry.ItemCollection attributes)
+		public ProxyType(TypeContainers.ArrayType owner, ExpressionNode underlyingType, ModifierFlags.ModifierFlags modifiers, MemberNames.CacheOptions name, ItemRegistry.ItemCollection attributes)
 			: base(owner, modifiers, name, attributes)
 		{
 			resolver = underlyingType;

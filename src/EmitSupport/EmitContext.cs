@@ -5,7 +5,7 @@
  * constructor and the encoded blob when it is emitted.
  */
 using Context;
-using Descriptors2;
+using ModelTypes;
 
 namespace EmitSupport
 {
@@ -14,7 +14,7 @@ namespace EmitSupport
         private readonly Syntax.ExpressionNode typeExpression;
         private readonly SourceLocation location;
         private EventHandling.HandlerOwner owner;
-        private Reflection2.VisitContext context;
+        private MemberContexts.VisitContext context;
         private bool resolveError;
         private readonly System.Collections.Generic.Dictionary<string, ConstantNodes.ConstantNode> namedValues = new System.Collections.Generic.Dictionary<string, ConstantNodes.ConstantNode>();
 
@@ -82,7 +82,7 @@ namespace EmitSupport
         /// <summary>
         /// Resolves the attribute class in context for owner a.
         /// </summary>
-        public void Process(EventHandling.HandlerOwner a, Reflection2.VisitContext context)
+        public void Process(EventHandling.HandlerOwner a, MemberContexts.VisitContext context)
         {
             owner = a;
             this.context = context;
@@ -139,7 +139,7 @@ namespace EmitSupport
                     emitted[first].Add(this);
                 }
             }
-            Metadata2.AttributeBuilderSource constructor = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(AttributeType, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(TypeInfo.EmptyTypes)), Bindings.BindingMode.DeclaredOnly) as Metadata2.AttributeBuilderSource;
+            ModelMethods.AttributeBuilderSource constructor = MemberTables.BindingContext.Lookup(AttributeType, MemberFilters.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(TypeInfo.EmptyTypes)), Bindings.BindingMode.DeclaredOnly) as ModelMethods.AttributeBuilderSource;
             LAGbpMl7ehLMrm3ihES.CustomAttributeTarget target = owner as LAGbpMl7ehLMrm3ihES.CustomAttributeTarget;
             if (constructor == null || target == null)
             {
@@ -205,7 +205,7 @@ namespace EmitSupport
         /// Adds the permission of a valid security attribute to the set of its action; no
         /// attribute without arguments is valid (XoX9mFyYpX), so this is never reached.
         /// </summary>
-        public void gokHlqX6ni(Metadata2.AttributeBuilderSource constructor, ref System.Collections.Generic.Dictionary<System.Security.Permissions.SecurityAction, System.Security.PermissionSet> permissions)
+        public void gokHlqX6ni(ModelMethods.AttributeBuilderSource constructor, ref System.Collections.Generic.Dictionary<System.Security.Permissions.SecurityAction, System.Security.PermissionSet> permissions)
         {
             throw new System.InvalidOperationException(AttributeType.GetName());
         }
@@ -237,7 +237,7 @@ namespace EmitSupport
         /// <summary>
         /// Ties the attribute to the context it is resolved in, without resolving it yet.
         /// </summary>
-        public void AttachTo(Reflection2.VisitContext context)
+        public void AttachTo(MemberContexts.VisitContext context)
         {
             this.context = context;
         }

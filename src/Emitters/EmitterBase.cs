@@ -7,8 +7,8 @@
  * read GetReturnLabel(); GetTarget() is the generated type, and such a body is never complete.
  */
 using System.Reflection.Emit;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using ModelTypes;
+using ILWriting;
 using Emit.Generated;
 using Hosting;
 
@@ -59,7 +59,7 @@ namespace Emitters
 		{
 		}
 
-		public virtual QeA0fnKvjbD54yZCTKH.ExpressionNode TransformOperand(QeA0fnKvjbD54yZCTKH.ExpressionNode operand)
+		public virtual Reachability.ExpressionNode TransformOperand(Reachability.ExpressionNode operand)
 		{
 			return operand;
 		}

@@ -16,30 +16,30 @@ using Bindings;
 using BindingSupport;
 using Calls;
 using CodeGen;
-using P228XmisICvLpRiCwRd;
+using MemberExpressions;
 using Compilation;
 using Components;
 using Constants;
 using Context;
 using Data.Options;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using Expressions.Wrapping;
 using Matching;
 using Messages;
-using MLXyVAiHFi9DUA91Lsu;
+using NameExpressions;
 using Nodes.Composite;
 using Nodes.Sequence;
 using Nodes.Visiting;
 using ObjectFactories;
 using PropertyBinding;
-using lmYIY1tvMo1dUvNlCfK;
+using EmptyInitializers;
 using InexactMatching; using ArgumentWrappers;
 using Symbols;
-using Trees2;
+using ExpressionModel;
 using TypeAnalysis;
 using TypeResolution;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 
 namespace Emitters
 {

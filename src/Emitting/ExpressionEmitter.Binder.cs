@@ -5,7 +5,7 @@ namespace Emitting
 {
 	internal partial class ExpressionEmitter
 	{
-		protected override Trees2.Expression2 CreateCallSiteBinder(Data.Options.OptionSet options, Compilation.NodeList arguments)
+		protected override ExpressionModel.Expression2 CreateCallSiteBinder(Data.Options.OptionSet options, Compilation.NodeList arguments)
 		{
 			return BuildMembers(options, arguments);
 		}

@@ -7,7 +7,7 @@
  */
 using System.Runtime.CompilerServices;
 
-using App.Rewriting2;
+using App.InitializedCreations;
 using Compilation;
 using Data.Options;
 using Ast;
@@ -15,10 +15,10 @@ using BinaryNodes;
 using Bindings;
 using ConditionalNodes;
 using Context;
-using eXL4UJMq26cbZcgfogk;
+using OperationBindingFlags;
 using Messages;
-using Trees2;
-using ArgumentWrappers; using Visitors3;
+using ExpressionModel;
+using ArgumentWrappers; using VisitableNodes;
 
 namespace Emitting
 {

@@ -11,14 +11,14 @@ using System.Collections.Generic;
 using System.Reflection.Emit;
 using CodeModel;
 using Context;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using EmitNodes;
 using LabelRewriting;
 namespace Emitting
 {
 	public class IEmitState : Emitter
 	{
-		private Trees2.Expression2 value;
+		private ExpressionModel.Expression2 value;
 
 		private EmitNodeType block;
 
@@ -26,9 +26,9 @@ namespace Emitting
 
 		private LabelStatement defaultLabel;
 
-		public Descriptors2.TypeInfo TargetType;
+		public ModelTypes.TypeInfo TargetType;
 
-		public IEmitState(Trees2.Expression2 value, EmitNodeType block, SourceLocation location)
+		public IEmitState(ExpressionModel.Expression2 value, EmitNodeType block, SourceLocation location)
 		{
 			this.value = value;
 			this.block = block;
@@ -42,7 +42,7 @@ namespace Emitting
 		}
 
 		// The governing value, which pattern cases test.
-		public Trees2.Expression2 GetCallTarget()
+		public ExpressionModel.Expression2 GetCallTarget()
 		{
 			return value;
 		}
@@ -143,7 +143,7 @@ namespace Emitting
 		}
 
 		// The end after the switch is reachable through the sections or when no label matches.
-		protected override bool IsReachable(Visitation2.CanHandleContext context)
+		protected override bool IsReachable(FlowAnalysis.CanHandleContext context)
 		{
 			return block != null && block.Match(context) && defaultLabel != null;
 		}
@@ -161,7 +161,7 @@ namespace Emitting
 		// reaches (other than the one right before it) is a fall-through (163), as is the end of
 		// the last section. The end after the switch is reached when no label matches (no
 		// default) or a break leaves the block.
-		public override QeA0fnKvjbD54yZCTKH.ExpressionNode Rewrite(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+		public override Reachability.ExpressionNode Rewrite(Reachability.ExpressionNode state)
 		{
 			if (state.IsUnreachable())
 			{
@@ -172,7 +172,7 @@ namespace Emitting
 			{
 				return state;
 			}
-			QeA0fnKvjbD54yZCTKH.ExpressionNode flow = QeA0fnKvjbD54yZCTKH.ExpressionNode.CreateUnreachable();
+			Reachability.ExpressionNode flow = Reachability.ExpressionNode.CreateUnreachable();
 			CodeNode previous = null;
 			foreach (CodeNode child in block.GetChildren())
 			{
@@ -191,10 +191,10 @@ namespace Emitting
 			{
 				sink.Error(163, previous.Target, "");
 			}
-			return defaultLabel == null || hasBreak ? state : QeA0fnKvjbD54yZCTKH.ExpressionNode.CreateUnreachable();
+			return defaultLabel == null || hasBreak ? state : Reachability.ExpressionNode.CreateUnreachable();
 		}
 
-		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeNode target)
+		protected override void CopyTo(TreeCloning.CloneContext cloneContext, CodeNode target)
 		{
 			IEmitState copy = (IEmitState)target;
 			copy.value = value.Clone(cloneContext);

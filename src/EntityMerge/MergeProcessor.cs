@@ -18,7 +18,7 @@ namespace EntityMerge
     /// </summary>
     public class MergeProcessor
     {
-        private readonly e3qSG4MMuHUi5heuXuq.SourceSpan span;
+        private readonly LocatedNames.SourceSpan span;
         private readonly List<Syntax.ExpressionNode> entries;
         private readonly Context.SourceLocation location;
         /// <summary>
@@ -33,9 +33,9 @@ namespace EntityMerge
         private bool isMerging;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public MergeProcessor(e3qSG4MMuHUi5heuXuq.SourceSpan span, List<Syntax.ExpressionNode> entries, Context.SourceLocation location)
+        public MergeProcessor(LocatedNames.SourceSpan span, List<Syntax.ExpressionNode> entries, Context.SourceLocation location)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
             this.span = span;
             this.entries = entries;
             this.location = location;
@@ -54,7 +54,7 @@ namespace EntityMerge
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public e3qSG4MMuHUi5heuXuq.SourceSpan Context()
+        public LocatedNames.SourceSpan Context()
         {
             return span;
         }
@@ -66,21 +66,21 @@ namespace EntityMerge
             // reported with a fixed string in place of a second type name, and no compatibility
             // check runs. The node object must pass the TreeNode, ArrayNode and TypeInfo casts, or
             // an InvalidCastException is thrown.
-            if (((TreeModel.TreeNode)node).IsSelected() && ((Descriptors2.TypeInfo)baseType).dLo4u4liC63())
+            if (((TreeModel.TreeNode)node).IsSelected() && ((ModelTypes.TypeInfo)baseType).dLo4u4liC63())
             {
                 ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62().V744BhMujCt(455, loc, Messages.StringTable.XXj41KveaYT(128230),
                     new string[]
                     {
-                        ((Storage2.ArrayNode)node).NdwaPBBGKFe(),
+                        ((ModelMembers.ArrayNode)node).NdwaPBBGKFe(),
                         Messages.StringTable.XXj41KveaYT(40896),
-                        ((Storage2.ArrayNode)baseType).GetDiagnosticText(),
+                        ((ModelMembers.ArrayNode)baseType).GetDiagnosticText(),
                     });
                 return false;
             }
 
             // Otherwise the node's own eIwaqfFtswQ() is compared with baseType, and any mismatch
             // is reported inside IsCompatible.
-            return IsCompatible(node, ((Descriptors2.TypeInfo)node).eIwaqfFtswQ(), baseType, context, loc);
+            return IsCompatible(node, ((ModelTypes.TypeInfo)node).eIwaqfFtswQ(), baseType, context, loc);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -94,12 +94,12 @@ namespace EntityMerge
 
             // euk4aFneaEN is tried in both argument orders, so the check is symmetric: the pair
             // passes if either type is accepted against the other.
-            if (Descriptors2.TypeInfo.euk4aFneaEN(first, second, false))
+            if (ModelTypes.TypeInfo.euk4aFneaEN(first, second, false))
             {
                 return true;
             }
 
-            if (Descriptors2.TypeInfo.euk4aFneaEN(second, first, false))
+            if (ModelTypes.TypeInfo.euk4aFneaEN(second, first, false))
             {
                 return true;
             }
@@ -120,14 +120,14 @@ namespace EntityMerge
             ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62().V744BhMujCt(455, loc, Messages.StringTable.XXj41KveaYT(128230),
                 new string[]
                 {
-                    ((Storage2.ArrayNode)node).NdwaPBBGKFe(),
-                    ((Storage2.ArrayNode)first).GetDiagnosticText(),
-                    ((Storage2.ArrayNode)second).GetDiagnosticText(),
+                    ((ModelMembers.ArrayNode)node).NdwaPBBGKFe(),
+                    ((ModelMembers.ArrayNode)first).GetDiagnosticText(),
+                    ((ModelMembers.ArrayNode)second).GetDiagnosticText(),
                 });
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void ApplyChanges(Reflection2.VisitContext context, bool visitDescendants)
+        public void ApplyChanges(MemberContexts.VisitContext context, bool visitDescendants)
         {
             // Null slots are placeholders that MergeEntries removed. Entries with no Type are
             // skipped as well.
@@ -151,12 +151,12 @@ namespace EntityMerge
                     type.TSfa6ljLiSx(context, entry.m7vyGV3LWM());
                 }
 
-                Oh7nT86IkwfsKFZpAiy.ValueWriter.CheckObsoleteType(context, type, entry.m7vyGV3LWM());
+                ObsoleteTypeChecks.ValueWriter.CheckObsoleteType(context, type, entry.m7vyGV3LWM());
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public bool MergeEntries(Reflection2.VisitContext context, DNSL3I6YNCPckk6vM2G.CallNode owner)
+        public bool MergeEntries(MemberContexts.VisitContext context, TypeParameterDeclarations.CallNode owner)
         {
             // Order matters: the finished check comes first, so a completed merge always returns
             // true even if it is called again.
@@ -184,9 +184,9 @@ namespace EntityMerge
                 var entry = entries[index];
                 // Placeholder entries only OR their Handler() bits into the target's flags, then
                 // clear their slot so ApplyChanges and ReportOrphans skip them.
-                if (entry is Visitors4.PlaceholderVisitor)
+                if (entry is SpecialConstraints.PlaceholderVisitor)
                 {
-                    target.sXezJP93up(target.Flags() | ((Visitors4.PlaceholderVisitor)(object)entry).Handler());
+                    target.sXezJP93up(target.Flags() | ((SpecialConstraints.PlaceholderVisitor)(object)entry).Handler());
                     if (target.IsExpanded())
                     {
                         target.jXoagfuD5O1(context.GetCursor().WQja61UN5vD().G7lnXCPPq9().pBA4qUbktL1);
@@ -197,7 +197,7 @@ namespace EntityMerge
                 }
 
                 // An entry that resolves to null is skipped here without any diagnostic.
-                Descriptors2.TypeInfo resolved = entry.Resolve(context, false);
+                ModelTypes.TypeInfo resolved = entry.Resolve(context, false);
                 if (resolved == null)
                 {
                     continue;
@@ -254,12 +254,12 @@ namespace EntityMerge
                     if (owner.jgDorbutA7())
                     {
                         // ~0 sets every EmitFlags bit.
-                        Resolution5.Resolver.Resolve(resolved, ~(JsGdx7KuSjImLkxCiUQ.EmitFlags)0, context);
+                        TypeParameterVariance.Resolver.Resolve(resolved, ~(VarianceAndAddressFlags.EmitFlags)0, context);
                     }
 
                     // A node whose AMN4uXapeNY() is a CallNode that fails DQxo3YafGO reports 454
                     // and is not collected.
-                    DNSL3I6YNCPckk6vM2G.CallNode call = node.AMN4uXapeNY() as DNSL3I6YNCPckk6vM2G.CallNode;
+                    TypeParameterDeclarations.CallNode call = node.AMN4uXapeNY() as TypeParameterDeclarations.CallNode;
                     if (call != null && !call.DQxo3YafGO(context))
                     {
                         context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(454, entry.m7vyGV3LWM(),
@@ -302,7 +302,7 @@ namespace EntityMerge
 
                     if (node.Links() != null)
                     {
-                        Descriptors2.TypeInfo clone = node.CloneTree();
+                        ModelTypes.TypeInfo clone = node.CloneTree();
                         // This break leaves the whole entry loop, so the remaining entries are not
                         // examined. The collected nodes are still applied, and the processor is
                         // still marked as merged.

@@ -5,9 +5,9 @@
  * a boxed type-parameter value needs no castclass unless the cast is forced (to an interface).
  */
 using System.Reflection.Emit;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace ExactMatching
 {

@@ -11,32 +11,32 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using App.Dynamic.Expressions;
 using Ast;
 using Binding;
 using CallEmission;
-using kQ6lLEiph6qBvDDEKMl;
+using OverloadResolution;
 using Compilation;
 using Context;
 using Conversions;
 using Data.Options;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using ExpressionRewriting;
 using ExpressionWrappers;
-using KOZgCNjBL8i7Q9LD7BG;
-using Hi8H1sjmYQ4Heigl8Gv;
+using BoolLiterals;
+using Int32Literals;
 using Flags;
 using Generics;
-using Metadata2;
+using ModelMethods;
 using Nodes;
 using ConditionalNodes;
 using ConstantNodes;
 using ReflectionHelpers;
-using Storage2;
-using Trees2;
-using Visitation2;
+using ModelMembers;
+using ExpressionModel;
+using FlowAnalysis;
 using BinaryOperator = ExpressionRewriting.BinaryExpression.BinaryOperator;
 
 namespace ExpressionCompiling
@@ -147,7 +147,7 @@ namespace ExpressionCompiling
                 // Resolve takes the argument list by ref, so it may replace it.
                 if (Left.Type.TypeCode() == FieldDescriptor.FieldTypeCode.Object)
                 {
-                    IList<ArrayNode> candidates = O1ijN5Tl4jIwuC7wf63.BindingContext.GetOperatorMethods(Left.Type,
+                    IList<ArrayNode> candidates = MemberTables.BindingContext.GetOperatorMethods(Left.Type,
                         BinaryExpression.GetPrecedence(Operation.GetOperation()), false);
                     var arguments = new NodeList(2);
                     arguments.Add(new ListItem(Left));

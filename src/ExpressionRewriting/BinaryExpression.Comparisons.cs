@@ -13,7 +13,7 @@ using Bindings;
 using BindingSupport;
 using Conversions;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Diagnostics;
 using Emission;
 using ExpressionCompiling;
@@ -24,11 +24,11 @@ using InexactMatching;
 using Nodes;
 using OpCodeRewriting;
 using ReflectionHelpers;
-using qxRBtpW89jxRHqw9ots;
+using EnumLiterals;
 using TreeModel;
-using Trees2;
-using deAGXGyztDnnCg6w7SE;
-using Visitors3;
+using ExpressionModel;
+using MemberKinds;
+using VisitableNodes;
 using Wrappers;
 
 namespace ExpressionRewriting
@@ -254,7 +254,7 @@ namespace ExpressionRewriting
             if (leftType.TypeCode() == FieldDescriptor.FieldTypeCode.String
                 || leftType.TypeCode() == FieldDescriptor.FieldTypeCode.Delegate
                 || leftType.IsDelegate()
-                || O1ijN5Tl4jIwuC7wf63.BindingContext.FindOperator(leftType, ElementDescriptor.NodeKind.EqualityOperator, false) != null)
+                || MemberTables.BindingContext.FindOperator(leftType, ElementDescriptor.NodeKind.EqualityOperator, false) != null)
             {
                 options.GetSiblingCursor().Report(253, 2, location, StringTable.GetString(108838), leftType.GetName());
             }
@@ -262,7 +262,7 @@ namespace ExpressionRewriting
             if (rightType.TypeCode() == FieldDescriptor.FieldTypeCode.String
                 || rightType.TypeCode() == FieldDescriptor.FieldTypeCode.Delegate
                 || rightType.IsDelegate()
-                || O1ijN5Tl4jIwuC7wf63.BindingContext.FindOperator(rightType, ElementDescriptor.NodeKind.EqualityOperator, false) != null)
+                || MemberTables.BindingContext.FindOperator(rightType, ElementDescriptor.NodeKind.EqualityOperator, false) != null)
             {
                 options.GetSiblingCursor().Report(252, 2, location, StringTable.GetString(109086), rightType.GetName());
             }

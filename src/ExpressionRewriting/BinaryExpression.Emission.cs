@@ -7,13 +7,13 @@
  * the handled set raises a ConfigurationException.
  */
 using System.Reflection.Emit;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Configuration;
 using Constants;
-using Descriptors2;
+using ModelTypes;
 using Emitting;
 using Flags;
-using Hi8H1sjmYQ4Heigl8Gv;
+using Int32Literals;
 using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
 namespace ExpressionRewriting
@@ -21,7 +21,7 @@ namespace ExpressionRewriting
     /// <summary>
     /// Expression node for binary operators
     /// </summary>
-    public partial class BinaryExpression : Trees2.Expression2, Visitors3.IVisitable
+    public partial class BinaryExpression : ExpressionModel.Expression2, VisitableNodes.IVisitable
     {
         /// <summary>
         /// Emits the IL instructions for a binary operator

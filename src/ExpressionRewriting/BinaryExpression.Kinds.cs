@@ -11,8 +11,8 @@
  * step (operands, then BindBinary) and EmitTo writes the bound operation's value.
  */
 using System;
-using Descriptors2;
-using Trees2;
+using ModelTypes;
+using ExpressionModel;
 
 namespace ExpressionRewriting
 {
@@ -84,7 +84,7 @@ namespace ExpressionRewriting
 		/// Emits this node's operator over the two operands already on the stack, choosing the
 		/// instruction by the left operand's type.
 		/// </summary>
-		public void EmitOperator(DQt3pIdq8jZQtE08W4t.ILWriter writer, Expression2 left, Expression2 right)
+		public void EmitOperator(ILWriting.ILWriter writer, Expression2 left, Expression2 right)
 		{
 			EmitBinaryOperation(writer, operatorKind, left.Type, right);
 		}
@@ -199,12 +199,12 @@ namespace ExpressionRewriting
 		private Expression2 BindUserOperator(Data.Options.OptionSet options, Expression2 left, Expression2 right)
 		{
 			Metadata.Descriptors.ElementDescriptor.NodeKind kind = GetPrecedence(operatorKind);
-			System.Collections.Generic.List<Storage2.ArrayNode> candidates = new System.Collections.Generic.List<Storage2.ArrayNode>();
+			System.Collections.Generic.List<ModelMembers.ArrayNode> candidates = new System.Collections.Generic.List<ModelMembers.ArrayNode>();
 			foreach (TypeInfo operandType in new TypeInfo[] { left.Type, ReferenceEquals(left.Type, right.Type) ? null : right.Type })
 			{
 				if (operandType == null)
 					continue;
-				System.Collections.Generic.IList<Storage2.ArrayNode> found = O1ijN5Tl4jIwuC7wf63.BindingContext.FindOperator(operandType, kind, false);
+				System.Collections.Generic.IList<ModelMembers.ArrayNode> found = MemberTables.BindingContext.FindOperator(operandType, kind, false);
 				if (found != null)
 					candidates.AddRange(found);
 			}
@@ -213,8 +213,8 @@ namespace ExpressionRewriting
 			Compilation.NodeList arguments = new Compilation.NodeList(2);
 			arguments.Add(new Ast.ListItem(left));
 			arguments.Add(new Ast.ListItem(right));
-			kQ6lLEiph6qBvDDEKMl.CollectionNode lookup = new kQ6lLEiph6qBvDDEKMl.CollectionNode(candidates, (kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags)0, location);
-			Metadata2.AttributeBuilderSource method = lookup.Resolve(options, ref arguments) as Metadata2.AttributeBuilderSource;
+			OverloadResolution.CollectionNode lookup = new OverloadResolution.CollectionNode(candidates, (OverloadResolution.CollectionNode.ResolutionFlags)0, location);
+			ModelMethods.AttributeBuilderSource method = lookup.Resolve(options, ref arguments) as ModelMethods.AttributeBuilderSource;
 			if (method == null)
 				return null;
 			ExpressionCompiling.ExpressionEmitter emitter = new ExpressionCompiling.ExpressionEmitter(this);
@@ -288,7 +288,7 @@ namespace ExpressionRewriting
 		/// the left one does not decide the result; any other operator emits both operands, then
 		/// its instruction, then the narrowing that binding recorded (cachedRule).
 		/// </summary>
-		public override void EmitTo(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		public override void EmitTo(ILWriting.ILWriter writer)
 		{
 			if ((operatorKind & BinaryOperator.LogicalMask) != 0)
 			{

@@ -12,15 +12,15 @@ using Compilation;
 using Constants;
 using Data.Options;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using Flags;
 using ExactMatching;
-using Metadata2;
+using ModelMethods;
 using StructuralComparers;
 using System;
 using System.Runtime.CompilerServices;
-using Trees2;
-using Visitors3;
+using ExpressionModel;
+using VisitableNodes;
 using LinqExpression = System.Linq.Expressions.Expression;
 
 namespace ExpressionRewriting

@@ -10,14 +10,14 @@ using System.Runtime.CompilerServices;
 using Bindings;
 using BindingSupport;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using ExpressionCompiling;
 using ExpressionWrappers;
 using ReflectionHelpers;
-using Resolution3;
-using Trees2;
+using WellKnownTypeLookups;
+using ExpressionModel;
 using TypeResolution;
-using Visitors3;
+using VisitableNodes;
 using Wrappers;
 
 namespace ExpressionRewriting

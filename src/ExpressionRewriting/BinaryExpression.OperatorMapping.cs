@@ -9,8 +9,8 @@ using System.Runtime.CompilerServices;
 using Configuration;
 using Messages;
 using Metadata.Descriptors;
-using Trees2;
-using Visitors3;
+using ExpressionModel;
+using VisitableNodes;
 
 namespace ExpressionRewriting
 {

@@ -13,15 +13,15 @@ namespace ExpressionRewriting
 	using Binding;
 	using Data.Options;
 	using Descriptors;
-	using Descriptors2;
+	using ModelTypes;
 	using Dynamic.Conversion;
 	using Emission;
 	using Instructions;
 	using Messages;
 	using Pipeline.Stages;
 	using ReflectionHelpers;
-	using Trees2;
-	using Visitors3;
+	using ExpressionModel;
+	using VisitableNodes;
 	using Bindings;
 
 	public partial class BinaryExpression : Expression2, IVisitable

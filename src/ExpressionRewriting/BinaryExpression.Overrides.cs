@@ -7,33 +7,33 @@
  * four-argument call on the module's helper type, and MemberEntry records an operator signature
  * whose constructors fill in omitted types.
  */
-using App.Rewriting2;
+using App.InitializedCreations;
 using App.Visitors;
 using ArgumentWrappers;
 using Arguments;
 using Ast;
 using BinaryNodes;
 using Bindings;
-using LfCKQxlS38jLdna0WE4;
-using DQt3pIdq8jZQtE08W4t;
+using TreeCloning;
+using ILWriting;
 using Compilation;
-using qxRBtpW89jxRHqw9ots;
+using EnumLiterals;
 using Conditionals;
 using Configuration;
 using Constants;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Dynamic.Conversion;
 using Emitting;
 using Flags;
-using eXL4UJMq26cbZcgfogk;
+using OperationBindingFlags;
 using Lookup;
 using Messages;
 using Nodes;
-using Resolution2;
+using IntLiteralNodes;
 using Rewriting;
-using Trees2;
-using Visitors3;
+using ExpressionModel;
+using VisitableNodes;
 using ConditionalNodes;
 using ConstantNodes;
 

@@ -10,15 +10,15 @@
 using BindingSupport;
 using Data.Options;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using Dynamic.Conversion;
 using MemberModel;
-using Metadata3;
+using ModuleCompilation;
 using Pipeline.Stages;
 using ReflectionHelpers;
 using Binding;
-using Trees2;
-using Visitors3;
+using ExpressionModel;
+using VisitableNodes;
 using LAGbpMl7ehLMrm3ihES;
 
 namespace ExpressionRewriting

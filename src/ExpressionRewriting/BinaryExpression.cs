@@ -15,9 +15,9 @@ using Descriptors;
 using Dynamic.Conversion;
 using Messages;
 using OpCodeRewriting;
-using Trees2;
-using Visitation2;
-using Visitors3;
+using ExpressionModel;
+using FlowAnalysis;
+using VisitableNodes;
 
 namespace ExpressionRewriting
 {

@@ -6,7 +6,7 @@ namespace ExpressionWrappers
 {
 	internal partial class ExpressionWrapper
 	{
-		public ExpressionWrapper(Trees2.Expression2 inner, bool useDefaultValue)
+		public ExpressionWrapper(ExpressionModel.Expression2 inner, bool useDefaultValue)
 		{
 			this.inner = inner;
 			this.useDefaultValue = useDefaultValue;

@@ -10,7 +10,7 @@ using System.Runtime.CompilerServices;
 #pragma warning disable 109
 namespace ExpressionWrappers
 {
-	internal partial class ExpressionWrapper : Trees2.Expression2, O5tjZ3WUbmD2l2lhOuF.BoxingSite
+	internal partial class ExpressionWrapper : ExpressionModel.Expression2, AddressableValues.BoxingSite
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool CanReduce()
@@ -19,11 +19,11 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Trees2.Expression2 Create(object expr)
+		public static ExpressionModel.Expression2 Create(object expr)
 		{
 			// Nodes that provide their own expression skip wrapping; everything else gets a
 			// wrapper with useDefaultValue false, whereas WrapOrCreate passes true.
-			kw4dyW7kB8Uw0Xx5A0u.IWrappedExpressionProvider provider = expr as kw4dyW7kB8Uw0Xx5A0u.IWrappedExpressionProvider;
+			WrappedExpressionProviders.IWrappedExpressionProvider provider = expr as WrappedExpressionProviders.IWrappedExpressionProvider;
 			if (provider != null)
 			{
 				return provider.QwSyOUIWLs();
@@ -32,9 +32,9 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Trees2.Expression2 WrapOrCreate(object a)
+		public static ExpressionModel.Expression2 WrapOrCreate(object a)
 		{
-			kw4dyW7kB8Uw0Xx5A0u.IWrappedExpressionProvider provider = a as kw4dyW7kB8Uw0Xx5A0u.IWrappedExpressionProvider;
+			WrappedExpressionProviders.IWrappedExpressionProvider provider = a as WrappedExpressionProviders.IWrappedExpressionProvider;
 			if (provider != null)
 			{
 				return provider.QwSyOUIWLs();
@@ -45,23 +45,23 @@ namespace ExpressionWrappers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static ExpressionWrapper Create(object expr, bool useDefaultValue)
 		{
-			return new ExpressionWrapper((Trees2.Expression2)expr, useDefaultValue);
+			return new ExpressionWrapper((ExpressionModel.Expression2)expr, useDefaultValue);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet a)
+		public override ExpressionModel.Expression2 VisitCallSite(Data.Options.OptionSet a)
 		{
 			return inner.VisitCallSite(a);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override Trees2.Expression2 ResolveSelf(Data.Options.OptionSet a)
+		protected override ExpressionModel.Expression2 ResolveSelf(Data.Options.OptionSet a)
 		{
 			return this;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Trees2.Expression2 loJaMpadeK8(Data.Options.OptionSet a, Trees2.Expression2 b)
+		public override ExpressionModel.Expression2 loJaMpadeK8(Data.Options.OptionSet a, ExpressionModel.Expression2 b)
 		{
 			// Replaces the inner node but returns the wrapper itself, so callers keep referring to
 			// the same wrapper.
@@ -70,7 +70,7 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter a)
+		public override void Emit(ILWriting.ILWriter a)
 		{
 			EmitChain(a);
 			CallEmission.MethodCallEmitter emitter = default(CallEmission.MethodCallEmitter);
@@ -88,7 +88,7 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void EmitWithCache(DQt3pIdq8jZQtE08W4t.ILWriter a)
+		public void EmitWithCache(ILWriting.ILWriter a)
 		{
 			EmitChain(a);
 			CallEmission.MethodCallEmitter emitter = default(CallEmission.MethodCallEmitter);
@@ -97,13 +97,13 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void Prepare(DQt3pIdq8jZQtE08W4t.ILWriter a)
+		public override void Prepare(ILWriting.ILWriter a)
 		{
 			inner.Prepare(a);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Trees2.Expression2 Analyze(DQt3pIdq8jZQtE08W4t.ILWriter a)
+		public override ExpressionModel.Expression2 Analyze(ILWriting.ILWriter a)
 		{
 			// Only the first call analyzes; later calls return at once with the cached result.
 			if (analyzed == null)
@@ -123,14 +123,14 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void Bind(Visitation2.CanHandleContext a)
+		public override void Bind(FlowAnalysis.CanHandleContext a)
 		{
 			inner.Bind(a);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[SpecialName]
-		public Trees2.Expression2 Inner()
+		public ExpressionModel.Expression2 Inner()
 		{
 			return inner;
 		}
@@ -149,7 +149,7 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void EmitChain(DQt3pIdq8jZQtE08W4t.ILWriter a)
+		public void EmitChain(ILWriting.ILWriter a)
 		{
 			// Returns early when a binder already exists, when an analyzed node exists, or when
 			// inner is a generic parameter reference; otherwise it emits inner and then hands the
@@ -171,7 +171,7 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void EmitCollection(DQt3pIdq8jZQtE08W4t.ILWriter a)
+		public void EmitCollection(ILWriting.ILWriter a)
 		{
 			// Picks the source in this order: the analyzed node, then a generic parameter
 			// reference emitted directly, and only otherwise the binder.
@@ -195,15 +195,15 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void EmitWithTarget(DQt3pIdq8jZQtE08W4t.ILWriter a, JsGdx7KuSjImLkxCiUQ.EmitFlags b)
+		public void EmitWithTarget(ILWriting.ILWriter a, VarianceAndAddressFlags.EmitFlags b)
 		{
-			O5tjZ3WUbmD2l2lhOuF.BoxingSite site;
+			AddressableValues.BoxingSite site;
 			// An analyzed node that is not itself a boxing site is emitted first into a fresh
 			// binder over its type. Without an analyzed node, only a generic parameter reference
 			// can serve as the site, and anything else falls back to the shared binder.
 			if (analyzed != null)
 			{
-				site = analyzed as O5tjZ3WUbmD2l2lhOuF.BoxingSite;
+				site = analyzed as AddressableValues.BoxingSite;
 				if (site == null)
 				{
 					Binding.Binder boxer = new Binding.Binder(analyzed.Type);
@@ -237,11 +237,11 @@ namespace ExpressionWrappers
 			return binder;
 		}
 
-		private Trees2.Expression2 inner;
+		private ExpressionModel.Expression2 inner;
 
 		private Binding.Binder binder;
 
-		private Trees2.Expression2 analyzed;
+		private ExpressionModel.Expression2 analyzed;
 
 		private readonly bool useDefaultValue;
 	}

@@ -10,13 +10,13 @@ using System;
 using Ast;
 using Binding;
 using Compilation;
-using QaTqLB1EvvyuDneDeVP;
+using ParameterLists;
 using Cursors;
 using Data.Options;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using Generated.Proxies;
-using Metadata2;
+using ModelMethods;
 using TypeAnalysis;
 
 namespace FieldLayouts

@@ -4,17 +4,17 @@
  */
 using System.Runtime.CompilerServices;
 using Data.Options;
-using kQ6lLEiph6qBvDDEKMl;
-using P228XmisICvLpRiCwRd;
+using OverloadResolution;
+using MemberExpressions;
 
 namespace Filtering
 {
 	internal struct PredicateStep : CollectionNode.IPredicate
 	{
-		private Descriptors2.TypeInfo target;
+		private ModelTypes.TypeInfo target;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public PredicateStep(Descriptors2.TypeInfo target)
+		public PredicateStep(ModelTypes.TypeInfo target)
 		{
 			// Zeroing the whole struct first is required, since a struct constructor must assign
 			// every field before calling an instance method such as SetTarget.
@@ -23,19 +23,19 @@ namespace Filtering
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public Descriptors2.TypeInfo GetTarget()
+		public ModelTypes.TypeInfo GetTarget()
 		{
 			return target;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SetTarget(Descriptors2.TypeInfo value)
+		private void SetTarget(ModelTypes.TypeInfo value)
 		{
 			target = value;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool Matches(OptionSet a, Storage2.ArrayNode b) => Comparer.jjRfRfnHsU<Storage2.ArrayNode>(a, b, GetTarget());
+		public bool Matches(OptionSet a, ModelMembers.ArrayNode b) => Comparer.jjRfRfnHsU<ModelMembers.ArrayNode>(a, b, GetTarget());
 
 		internal static bool AlwaysTrue()
 		{

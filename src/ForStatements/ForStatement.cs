@@ -12,18 +12,18 @@ using System.Reflection.Emit;
 using BitSets;
 using CodeModel;
 using Dynamic.Conversion;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using QeA0fnKvjbD54yZCTKH;
+using ILWriting;
+using TreeCloning;
+using Reachability;
 using Visitation;
-using Visitation2;
+using FlowAnalysis;
 
 namespace ForStatements
 {
     public class ForStatement : Emitter
     {
         private CodeNode initializer;
-        public Trees2.Expression2 Condition;
+        public ExpressionModel.Expression2 Condition;
         public CodeNode Iterator;
 
         private bool neverRuns;

@@ -9,37 +9,37 @@
  */
 using System;
 using System.Collections.Generic;
-using e2FVNPMyeKI2MNVgxT8;
-using EMWBtC2Ae10MjWSPnUc;
+using DefinitionAttributes;
+using TypeDefinitions;
 using Metadata.Importers;
 using TreeModel;
-using BindingContext = O1ijN5Tl4jIwuC7wf63.BindingContext;
+using BindingContext = MemberTables.BindingContext;
 
 namespace Forwarding
 {
-    public abstract class ForwardingDescriptor : Descriptors2.TypeInfo, FieldSource, ICustomAttributes
+    public abstract class ForwardingDescriptor : ModelTypes.TypeInfo, FieldSource, ICustomAttributes
     {
         /// <summary>
         /// Assigned only through SetInner, which this class calls only on the copy made in Accept.
         /// </summary>
-        private Descriptors2.TypeInfo inner;
+        private ModelTypes.TypeInfo inner;
 
-        protected ForwardingDescriptor(Descriptors2.TypeInfo inner)
+        protected ForwardingDescriptor(ModelTypes.TypeInfo inner)
         {
             this.inner = inner;
         }
 
-        public Descriptors2.TypeInfo Inner()
+        public ModelTypes.TypeInfo Inner()
         {
             return inner;
         }
 
-        private void SetInner(Descriptors2.TypeInfo value)
+        private void SetInner(ModelTypes.TypeInfo value)
         {
             inner = value;
         }
 
-        public override void SetAncestors(IList<Descriptors2.TypeInfo> ancestors)
+        public override void SetAncestors(IList<ModelTypes.TypeInfo> ancestors)
         {
             throw new NotSupportedException();
         }
@@ -69,7 +69,7 @@ namespace Forwarding
             throw new NotSupportedException();
         }
 
-        public override void Execute(Reflection2.VisitContext context, Context.SourceLocation location)
+        public override void Execute(MemberContexts.VisitContext context, Context.SourceLocation location)
         {
             Inner().Execute(context, location);
         }
@@ -99,10 +99,10 @@ namespace Forwarding
             return Inner().GetName() + GetExtraText();
         }
 
-        public override Descriptors2.TypeInfo Accept(TypeImporter importer)
+        public override ModelTypes.TypeInfo Accept(TypeImporter importer)
         {
             // Importing the inner type first decides whether this wrapper needs replacing.
-            Descriptors2.TypeInfo imported = Inner().Accept(importer);
+            ModelTypes.TypeInfo imported = Inner().Accept(importer);
             // Getting the same reference back means nothing changed, so the existing wrapper is
             // returned and no copy is made.
             if (ReferenceEquals(imported, Inner()))
@@ -142,12 +142,12 @@ namespace Forwarding
             throw new NotSupportedException();
         }
 
-        public Descriptors2.TypeInfo Parent()
+        public ModelTypes.TypeInfo Parent()
         {
             return null;
         }
 
-        public Descriptors2.TypeInfo ElementType()
+        public ModelTypes.TypeInfo ElementType()
         {
             return Inner().AsFieldSource().ElementType();
         }
@@ -161,7 +161,7 @@ namespace Forwarding
         /// context is passed by reference, so any changes the inner binding makes to it reach the
         /// caller.
         /// </summary>
-        public void Bind(Descriptors2.TypeInfo target, bool strict, ref BindingContext context)
+        public void Bind(ModelTypes.TypeInfo target, bool strict, ref BindingContext context)
         {
             Inner().AsFieldSource().Bind(target, strict, ref context);
         }

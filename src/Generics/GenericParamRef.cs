@@ -4,13 +4,13 @@
  * entry of what they name, and tell how their value is emitted through an emit handler.
  */
 using BindingNodes;
-using JsGdx7KuSjImLkxCiUQ;
-using DQt3pIdq8jZQtE08W4t;
+using VarianceAndAddressFlags;
+using ILWriting;
 using Expressions.Compilation;
-using O5tjZ3WUbmD2l2lhOuF;
+using AddressableValues;
 using ProxyCore;
 using SymbolModel;
-using Trees2;
+using ExpressionModel;
 
 namespace Generics
 {

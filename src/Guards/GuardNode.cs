@@ -4,7 +4,7 @@
  */
 namespace Guards
 {
-    public abstract class GuardNode : global::Trees2.Expression2
+    public abstract class GuardNode : global::ExpressionModel.Expression2
     {
     }
 }

@@ -5,7 +5,7 @@
  */
 using System.Runtime.CompilerServices;
 using Statements;
-using Trees2;
+using ExpressionModel;
 using Generics;
 using Data.Options;
 
@@ -35,7 +35,7 @@ namespace Handlers
         /// Emits the assignment and leaves the assigned value on the stack (the value a wrapping
         /// constructor call takes).
         /// </summary>
-        public void KJjaMNQJrV6(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public void KJjaMNQJrV6(ILWriting.ILWriter writer)
         {
             Emit(writer);
         }

@@ -8,13 +8,13 @@
  */
 namespace HeaderParsing
 {
-    using CodeModel2;
+    using TypeArgumentLists;
     using Context;
-    using Descriptors2;
-    using Trees2;
+    using ModelTypes;
+    using ExpressionModel;
     using HeaderValues;
     using Messages;
-    using Reflection2;
+    using MemberContexts;
     using System.Runtime.CompilerServices;
     using Typing;
     using SCG = System.Collections.Generic;
@@ -51,7 +51,7 @@ namespace HeaderParsing
             if (elementType == null) {
                 return null;
             }
-            rUjBrg6GgtDCAglaCNR.NodeMatcher matcher = new rUjBrg6GgtDCAglaCNR.NodeMatcher(elementType, this.group, this.Location);
+            GenericTypeExpressions.NodeMatcher matcher = new GenericTypeExpressions.NodeMatcher(elementType, this.group, this.Location);
             this.ResolvedType = matcher.Resolve(context, false);
             // Names are validated only when present, and validation runs and reports its
             // diagnostics before the resolved type is checked for null. The unnamed type is

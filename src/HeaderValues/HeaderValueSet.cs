@@ -9,12 +9,12 @@ namespace HeaderValues
 {
     using Bindings;
     using Context;
-    using gOvvgJTdYY2XTYm8bVf;
-    using O1ijN5Tl4jIwuC7wf63;
-    using Descriptors2;
+    using MemberFilters;
+    using MemberTables;
+    using ModelTypes;
     using Messages;
-    using Reflection2;
-    using Storage2;
+    using MemberContexts;
+    using ModelMembers;
     using System.Runtime.CompilerServices;
     using TypeResolution;
     using SCG = System.Collections.Generic;

@@ -5,17 +5,17 @@
  * aliases, and last the enclosing scope.
  */
 using System.Collections.Generic;
-using ApJBE7dUI6rwduyLZNQ;
+using TypeContainers;
 using Context;
-using Descriptors2;
-using eDFXroMjh9sgJBrG4ao;
+using ModelTypes;
+using MemberNames;
 using Lookup;
 using MemberModel;
 using MethodDispatch;
-using Reflection2;
+using MemberContexts;
 using Syntax;
 using TypeEmit;
-using VVWfsQTRl5ZQW3oEKJ1;
+using NamespaceScopes;
 
 namespace Hosting
 {
@@ -30,7 +30,7 @@ namespace Hosting
         /// </summary>
         public readonly VisitContext bvn4rfvTZuU;
 
-        public BindingScope(Metadata3.EmitContext host, LookupScope declared, CacheOptions name, VisitContext parent)
+        public BindingScope(ModuleCompilation.EmitContext host, LookupScope declared, CacheOptions name, VisitContext parent)
         {
             module = host;
             // The declarations of the namespace report where the module does.
@@ -40,7 +40,7 @@ namespace Hosting
             bvn4rfvTZuU = parent;
         }
 
-        public Metadata3.EmitContext Host()
+        public ModuleCompilation.EmitContext Host()
         {
             return module;
         }
@@ -50,7 +50,7 @@ namespace Hosting
         /// enclosing namespace parts import. The namespace parts built here record no static
         /// imports, so there is never such a member and the result is null.
         /// </summary>
-        public static Trees2.Expression2 Lookup(Data.Options.OptionSet options, string name, int arity, SourceLocation location)
+        public static ExpressionModel.Expression2 Lookup(Data.Options.OptionSet options, string name, int arity, SourceLocation location)
         {
             return null;
         }
@@ -170,7 +170,7 @@ namespace Hosting
             return (System.AttributeTargets)0;
         }
 
-        public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+        public override void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
         {
             throw new System.NotSupportedException();
         }

@@ -30,7 +30,7 @@ namespace Hosting
 				Index = index;
 			}
 
-			public yQSiTq12uwquu6rRWQX.Argument Parameter
+			public ParameterDeclarations.Argument Parameter
 			{
 				get { return Host.Signature[Index]; }
 			}
@@ -51,7 +51,7 @@ namespace Hosting
 				return true;
 			}
 
-			public override Trees2.Expression2 CreateReference(Data.Options.OptionSet options, SourceLocation location)
+			public override ExpressionModel.Expression2 CreateReference(Data.Options.OptionSet options, SourceLocation location)
 			{
 				return Host.GetParameter(Index, location).Resolve(options);
 			}
@@ -305,7 +305,7 @@ namespace Hosting
 			return CanApply(context);
 		}
 
-		public QeA0fnKvjbD54yZCTKH.ExpressionNode VisitNode(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+		public Reachability.ExpressionNode VisitNode(Reachability.ExpressionNode state)
 		{
 			return Transform(state);
 		}
@@ -323,13 +323,13 @@ namespace Hosting
 			return new ParameterNode(this, index, location);
 		}
 
-		public Trees2.Expression2 CreateReference(int index, SourceLocation location)
+		public ExpressionModel.Expression2 CreateReference(int index, SourceLocation location)
 		{
 			return GetParameter(index, location);
 		}
 
 		// The parameter slot of the given parameter of this body, null when it is not one of them.
-		public ParameterNode ForArgument(yQSiTq12uwquu6rRWQX.Argument parameter)
+		public ParameterNode ForArgument(ParameterDeclarations.Argument parameter)
 		{
 			for (int i = 0; Signature != null && i < Signature.GetCount(); i++)
 			{
@@ -342,7 +342,7 @@ namespace Hosting
 		}
 
 		// The reference to the given parameter of this body, null when it is not one of them.
-		public Trees2.Expression2 Lookup(yQSiTq12uwquu6rRWQX.Argument parameter)
+		public ExpressionModel.Expression2 Lookup(ParameterDeclarations.Argument parameter)
 		{
 			for (int i = 0; Signature != null && i < Signature.GetCount(); i++)
 			{
@@ -364,7 +364,7 @@ namespace Hosting
 		// enclosing blocks are not copied (the copy's parent is the original's parent).
 		public EmitNodes.EmitNodeType Specialize(ref HashSet<BindingNodes.BindingNode> bindings)
 		{
-			LfCKQxlS38jLdna0WE4.CloneContext cloneContext = new LfCKQxlS38jLdna0WE4.CloneContext();
+			TreeCloning.CloneContext cloneContext = new TreeCloning.CloneContext();
 			if (Parent != null)
 			{
 				cloneContext.Associate(Parent, Parent);
@@ -375,7 +375,7 @@ namespace Hosting
 		// The body as an expression tree (a lambda converted to an expression type): a body of one
 		// statement gives that statement's tree; any other body cannot be one (834, through
 		// ReportError).
-		public Trees2.Expression2 Evaluate(Data.Options.OptionSet options)
+		public ExpressionModel.Expression2 Evaluate(Data.Options.OptionSet options)
 		{
 			List<CodeModel.CodeNode> statements = GetChildren();
 			if (statements.Count == 1)
@@ -389,14 +389,14 @@ namespace Hosting
 		// (1988) nor pointers (4005); the state machine (nested in the type of the member being
 		// compiled) returns the delegate's return type, and the new body holds only the statement
 		// that starts it. Null when a parameter is refused.
-		public EmitterHost Rebind(Data.Options.OptionSet options, Metadata3.EmitContext module, MethodSignature signature, Descriptors2.TypeInfo targetType, Descriptors2.TypeInfo type, SourceLocation location)
+		public EmitterHost Rebind(Data.Options.OptionSet options, ModuleCompilation.EmitContext module, MethodSignature signature, ModelTypes.TypeInfo targetType, ModelTypes.TypeInfo type, SourceLocation location)
 		{
 			for (int i = 0; i < signature.GetCount(); i++)
 			{
-				t2KvS81kgVPyGwF8pFO.TypeReference parameter = signature.GetParameters()[i];
-				yQSiTq12uwquu6rRWQX.Argument argument = parameter as yQSiTq12uwquu6rRWQX.Argument;
+				SignatureParameters.TypeReference parameter = signature.GetParameters()[i];
+				ParameterDeclarations.Argument argument = parameter as ParameterDeclarations.Argument;
 				SourceLocation parameterLocation = argument != null ? argument.GetLocation() : location;
-				if ((parameter.GetModifiers() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) != 0)
+				if ((parameter.GetModifiers() & ParameterDeclarations.Argument.BindingKind.RefOutMask) != 0)
 				{
 					options.GetSiblingCursor().Error(1988, parameterLocation, "{0}", parameter.GetName());
 					return null;
@@ -408,7 +408,7 @@ namespace Hosting
 				}
 			}
 			Emit.Generated.ProxyTypeBase host = options.GetStringTable().ContainingType;
-			Descriptors2.TypeInfo voidType = module.G7lnXCPPq9().Void;
+			ModelTypes.TypeInfo voidType = module.G7lnXCPPq9().Void;
 			ILWeaving.TypeEmitter stateMachine = new ILWeaving.TypeEmitter(this, host, targetType);
 			host.YcEePfJ7lW().Add(stateMachine);
 			scope = stateMachine;

@@ -7,11 +7,11 @@ using System.Reflection.Emit;
 using App.Tree;
 using BindingNodes;
 using Context;
-using DQt3pIdq8jZQtE08W4t;
-using JsGdx7KuSjImLkxCiUQ;
+using ILWriting;
+using VarianceAndAddressFlags;
 namespace Hosting
 {
-	public class LocalSlot : Trees2.Expression2, O5tjZ3WUbmD2l2lhOuF.BoxingSite
+	public class LocalSlot : ExpressionModel.Expression2, AddressableValues.BoxingSite
 	{
 		private readonly BindingNode local;
 
@@ -22,7 +22,7 @@ namespace Hosting
 			Type = local.Type;
 		}
 
-		public static LocalSlot Create(Descriptors2.TypeInfo type, LayoutNode block, SourceLocation location, bool writeToSymbols)
+		public static LocalSlot Create(ModelTypes.TypeInfo type, LayoutNode block, SourceLocation location, bool writeToSymbols)
 		{
 			return new LocalSlot(BindingNode.FromType(type, block, location, writeToSymbols), location);
 		}

@@ -6,10 +6,10 @@
 using System.Reflection.Emit;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 namespace Hosting
 {
-	public class ParameterNode : Trees2.Expression2
+	public class ParameterNode : ExpressionModel.Expression2
 	{
 		public readonly EmitterHost Host;
 
@@ -23,16 +23,16 @@ namespace Hosting
 		}
 
 		// A resolved reference to the same parameter at another place.
-		public Trees2.Expression2 Bind(OptionSet options, SourceLocation location)
+		public ExpressionModel.Expression2 Bind(OptionSet options, SourceLocation location)
 		{
 			return new ParameterNode(Host, Index, location).Resolve(options);
 		}
 
-		public override Trees2.Expression2 Resolve(OptionSet options)
+		public override ExpressionModel.Expression2 Resolve(OptionSet options)
 		{
 			// In the body of a method that moved into a generated class (an iterator's MoveNext),
 			// the parameter is read from the field of that class that keeps it.
-			HrPCc1TyuJdlOR1vNAA.DescriptorBase method = options.Inner as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
+			MethodDeclarations.DescriptorBase method = options.Inner as MethodDeclarations.DescriptorBase;
 			Scopes.EmitScope scope = method == null ? null : method.ContainingType as Scopes.EmitScope;
 			AttributeRecords.AccessorMethod field = scope == null ? null : scope.GetHoistedParameter(Host, Index);
 			if (field != null)
@@ -68,12 +68,12 @@ namespace Hosting
 
 		private bool IsByReference()
 		{
-			return Host.Signature != null && Index < Host.Signature.GetCount() && (Host.Signature[Index].y09agIGNjhf() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) != 0;
+			return Host.Signature != null && Index < Host.Signature.GetCount() && (Host.Signature[Index].y09agIGNjhf() & ParameterDeclarations.Argument.BindingKind.RefOutMask) != 0;
 		}
 
 		// As an assignment target (the last step of Assign and of a name's Bind): resolved like
 		// a read.
-		public override Trees2.Expression2 Rewrite(OptionSet options, Trees2.Expression2 value)
+		public override ExpressionModel.Expression2 Rewrite(OptionSet options, ExpressionModel.Expression2 value)
 		{
 			return Resolve(options);
 		}

@@ -7,7 +7,7 @@ namespace ILWeaving
 {
 	internal static class ObjectExtensions
 	{
-		public static bool HasCustomBuilder(Descriptors2.TypeInfo type)
+		public static bool HasCustomBuilder(ModelTypes.TypeInfo type)
 		{
 			return false;
 		}

@@ -2,11 +2,11 @@
  * A parameter list made by the compiler for a member it looks up (the builder methods a state
  * machine calls): the parameters' kinds and types, and whether the last takes a params array.
  */
-using Descriptors2;
-using t2KvS81kgVPyGwF8pFO;
+using ModelTypes;
+using SignatureParameters;
 namespace ILWeaving
 {
-	internal class ParameterList : QaTqLB1EvvyuDneDeVP.ContextHandle
+	internal class ParameterList : ParameterLists.ContextHandle
 	{
 		private readonly bool hasParams;
 

@@ -18,37 +18,37 @@ using Compilation;
 using Constants;
 using Emit.Generated;
 using Flags;
-using G5WFhI1Chw2tshDRqQK;
+using ModelProperties;
 using ItemRegistry;
 using LazyBindings;
 using Pipeline.Stages;
 using PropertyBinding;
-using Resolution3;
+using WellKnownTypeLookups;
 using Rewriting;
 using Signatures;
 using TreeModel;
 using TypeResolution;
-using deAGXGyztDnnCg6w7SE;
-using Trees2;
+using MemberKinds;
+using ExpressionModel;
 using Arguments;
-using eDFXroMjh9sgJBrG4ao;
+using MemberNames;
 using Bindings;
 using Checksums;
 using Components;
-using DQt3pIdq8jZQtE08W4t;
-using EMWBtC2Ae10MjWSPnUc;
-using FJWQYbT1qJ2ZAB99GZ8;
-using gOvvgJTdYY2XTYm8bVf;
-using O1ijN5Tl4jIwuC7wf63;
-using qthUJsKbGN9FWN4iZfm;
+using ILWriting;
+using TypeDefinitions;
+using GeneratedMethods;
+using MemberFilters;
+using MemberTables;
+using ModelFields;
 using Scopes;
 using Targets;
 using Wrappers;
 using Hosting;
-using yQSiTq12uwquu6rRWQX;
-using JsGdx7KuSjImLkxCiUQ;
-using t2KvS81kgVPyGwF8pFO;
-using tpIQrD1U0APuiNkN2GE;
+using ParameterDeclarations;
+using VarianceAndAddressFlags;
+using SignatureParameters;
+using GeneratedParameters;
 
 namespace ILWeaving
 {
@@ -68,23 +68,23 @@ namespace ILWeaving
 		/// then returns at once.
 		/// </summary>
 		private AttributeRecords.AccessorMethod _builderField;
-		private readonly Descriptors2.TypeInfo _returnType;
-		private Metadata2.AttributeBuilderSource _setResultMethod;
-		private Metadata2.AttributeBuilderSource _setExceptionMethod;
-		private Metadata2.AttributeBuilderSource _createMethod;
-		private Metadata2.AttributeBuilderSource _startMethod;
+		private readonly ModelTypes.TypeInfo _returnType;
+		private ModelMethods.AttributeBuilderSource _setResultMethod;
+		private ModelMethods.AttributeBuilderSource _setExceptionMethod;
+		private ModelMethods.AttributeBuilderSource _createMethod;
+		private ModelMethods.AttributeBuilderSource _startMethod;
 		private PropertyDefinition _taskProperty;
 		private int _hoistedFieldCount;
 		/// <summary>
 		/// Pools of hoisted fields keyed by the TypeMap-mapped type; created on the first
 		/// GetHoistedField call.
 		/// </summary>
-		private Dictionary<Descriptors2.TypeInfo, List<AttributeRecords.AccessorMethod>> _hoistedFields;
+		private Dictionary<ModelTypes.TypeInfo, List<AttributeRecords.AccessorMethod>> _hoistedFields;
 		/// <summary>
 		/// Pools of awaiter fields keyed by the mapped type; each list holds every field made for
 		/// that type, whether in use or not.
 		/// </summary>
-		private Dictionary<Descriptors2.TypeInfo, List<AttributeRecords.AccessorMethod>> _awaiterFields;
+		private Dictionary<ModelTypes.TypeInfo, List<AttributeRecords.AccessorMethod>> _awaiterFields;
 		/// <summary>
 		/// When true and the return type is generic, CanEmitMembers stores the result in a field
 		/// rather than a local of the owner method.
@@ -94,7 +94,7 @@ namespace ILWeaving
 		/// The value passed to set-result; it is null for void and non-generic task builders, so
 		/// set-result is then called with no argument.
 		/// </summary>
-		private Trees2.Expression2 _resultExpression;
+		private ExpressionModel.Expression2 _resultExpression;
 
 		[ThreadStatic]
 		private static int count;
@@ -103,10 +103,10 @@ namespace ILWeaving
 		/// The state machine of the async body block, nested in host, for a body that returns
 		/// returnType (void, a task, or a task-like type with its own builder).
 		/// </summary>
-		public TypeEmitter(EmitterHost block, ProxyTypeBase host, Descriptors2.TypeInfo returnType)
+		public TypeEmitter(EmitterHost block, ProxyTypeBase host, ModelTypes.TypeInfo returnType)
 		{
 			_returnType = returnType;
-			_awaiterFields = new Dictionary<Descriptors2.TypeInfo, List<AttributeRecords.AccessorMethod>>();
+			_awaiterFields = new Dictionary<ModelTypes.TypeInfo, List<AttributeRecords.AccessorMethod>>();
 			((MemberModel.CacheBackend)this).Parent = host;
 			ContainingType = host;
 			module = host.WQja61UN5vD();
@@ -130,7 +130,7 @@ namespace ILWeaving
 			}
 		}
 
-		public Trees2.Expression2 ResultExpression
+		public ExpressionModel.Expression2 ResultExpression
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
@@ -144,7 +144,7 @@ namespace ILWeaving
 			}
 		}
 
-		public Descriptors2.TypeInfo ReturnType
+		public ModelTypes.TypeInfo ReturnType
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
@@ -171,7 +171,7 @@ namespace ILWeaving
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public AttributeRecords.AccessorMethod GetAwaiterField(Descriptors2.TypeInfo type)
+		public AttributeRecords.AccessorMethod GetAwaiterField(ModelTypes.TypeInfo type)
 		{
 			// Mapping first makes the pool key the substituted type, so two requests that map to
 			// the same type share one pool.
@@ -210,7 +210,7 @@ namespace ILWeaving
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public AttributeRecords.AccessorMethod GetHoistedField(Descriptors2.TypeInfo type, bool forceNew = false)
+		public AttributeRecords.AccessorMethod GetHoistedField(ModelTypes.TypeInfo type, bool forceNew = false)
 		{
 			if (TypeMap != null)
 			{
@@ -221,7 +221,7 @@ namespace ILWeaving
 			// field.
 			if (_hoistedFields == null)
 			{
-				_hoistedFields = new Dictionary<Descriptors2.TypeInfo, List<AttributeRecords.AccessorMethod>>();
+				_hoistedFields = new Dictionary<ModelTypes.TypeInfo, List<AttributeRecords.AccessorMethod>>();
 			}
 			else if (_hoistedFields.TryGetValue(type, out fields) && !forceNew)
 			{
@@ -251,15 +251,15 @@ namespace ILWeaving
 		{
 			bool isGeneric = false;
 			LazySymbol stateMachineInterface = GetEmitContext().GetWellKnownTypes().AsyncStateMachine;
-			Descriptors2.TypeInfo builderType;
-			Metadata2.AttributeBuilderSource setStateMachine;
+			ModelTypes.TypeInfo builderType;
+			ModelMethods.AttributeBuilderSource setStateMachine;
 			// Custom-builder path: the return type's definition names its own builder type, and
 			// every member is looked up on it by name and signature.
 			if (ObjectExtensions.HasCustomBuilder(_returnType))
 			{
 				PipelineStage stage = GetCompilation().GetStage();
 				builderType = _returnType.GetDefinition().GetBuilderType();
-				Descriptors2.TypeInfo builtType;
+				ModelTypes.TypeInfo builtType;
 				if (_returnType.IsGeneric())
 				{
 					// For a generic return type the builder is constructed over its own type
@@ -273,12 +273,12 @@ namespace ILWeaving
 				// Set-result takes the builder's type parameters as its parameter list, so a
 				// non-generic builder gets a parameterless set-result.
 				FieldAccess setResultAccess = FieldAccess.Method(Messages.StringTable.Get(15934), 0, MethodSignature.CreateFromTypes(builderType.GetDefinition().GetTypeParameters()), stage.StageNodeU);
-				_setResultMethod = new LazyBinding<Metadata2.AttributeBuilderSource>(GetEmitContext(), builderType, setResultAccess).ReportFailure(GetLocation());
-				FieldAccess setExceptionAccess = FieldAccess.Method(Messages.StringTable.Get(15956), 0, MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[] { stage.StageNodeAe }), stage.StageNodeU);
-				_setExceptionMethod = new LazyBinding<Metadata2.AttributeBuilderSource>(GetEmitContext(), builderType, setExceptionAccess).ReportFailure(GetLocation());
+				_setResultMethod = new LazyBinding<ModelMethods.AttributeBuilderSource>(GetEmitContext(), builderType, setResultAccess).ReportFailure(GetLocation());
+				FieldAccess setExceptionAccess = FieldAccess.Method(Messages.StringTable.Get(15956), 0, MethodSignature.CreateFromTypes(new ModelTypes.TypeInfo[] { stage.StageNodeAe }), stage.StageNodeU);
+				_setExceptionMethod = new LazyBinding<ModelMethods.AttributeBuilderSource>(GetEmitContext(), builderType, setExceptionAccess).ReportFailure(GetLocation());
 				FieldAccess createAccess = FieldAccess.Method(Messages.StringTable.Get(7920), 0, MethodSignature.Empty, builtType);
-				_createMethod = new LazyBinding<Metadata2.AttributeBuilderSource>(GetEmitContext(), builderType, createAccess).ReportFailure(GetLocation());
-				Storage2.ArrayNode createNode = (Storage2.ArrayNode)_createMethod;
+				_createMethod = new LazyBinding<ModelMethods.AttributeBuilderSource>(GetEmitContext(), builderType, createAccess).ReportFailure(GetLocation());
+				ModelMembers.ArrayNode createNode = (ModelMembers.ArrayNode)_createMethod;
 				// Create is called in EmitStart with no instance on the stack, so an instance
 				// create method is rejected here.
 				if (createNode != null && !createNode.IsStatic())
@@ -291,21 +291,21 @@ namespace ILWeaving
 				{
 					new ArgumentInfo((string)null, Argument.BindingKind.REF)
 				};
-				Descriptors2.TypeInfo[] startParameters = new TreeNode[]
+				ModelTypes.TypeInfo[] startParameters = new TreeNode[]
 				{
 					new TreeNode(0, (FieldSource)null, MemberFlags.None, EmitFlags.None, (Type)null)
 				};
 				FieldAccess startAccess = FieldAccess.Method(Messages.StringTable.Get(16042), 1, new ParameterList(startArguments, startParameters, false), stage.StageNodeU);
-				_startMethod = new LazyBinding<Metadata2.AttributeBuilderSource>(GetEmitContext(), builderType, startAccess).ReportFailure(GetLocation());
+				_startMethod = new LazyBinding<ModelMethods.AttributeBuilderSource>(GetEmitContext(), builderType, startAccess).ReportFailure(GetLocation());
 				// Without the async state machine interface neither set-state-machine nor the
 				// hookup method can be typed, so emission stops here.
 				if (!stateMachineInterface.TryResolve())
 				{
 					return false;
 				}
-				FieldAccess setStateMachineAccess = FieldAccess.Method(Messages.StringTable.Get(16056), 0, MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[] { stateMachineInterface.GetTarget() }), stage.StageNodeU);
-				setStateMachine = new LazyBinding<Metadata2.AttributeBuilderSource>(GetEmitContext(), builderType, setStateMachineAccess).ReportFailure(GetLocation());
-				FieldAccess taskAccess = FieldAccess.Property(Messages.StringTable.Get(16090), (object)_returnType.GetDefinition() as Descriptors2.TypeInfo);
+				FieldAccess setStateMachineAccess = FieldAccess.Method(Messages.StringTable.Get(16056), 0, MethodSignature.CreateFromTypes(new ModelTypes.TypeInfo[] { stateMachineInterface.GetTarget() }), stage.StageNodeU);
+				setStateMachine = new LazyBinding<ModelMethods.AttributeBuilderSource>(GetEmitContext(), builderType, setStateMachineAccess).ReportFailure(GetLocation());
+				FieldAccess taskAccess = FieldAccess.Property(Messages.StringTable.Get(16090), (object)_returnType.GetDefinition() as ModelTypes.TypeInfo);
 				_taskProperty = new LazyBinding<PropertyDefinition>(GetEmitContext(), builderType, taskAccess).ReportFailure(GetLocation());
 				// Any member that failed to bind (ReportFailure gave null) makes the type
 				// unemittable.
@@ -323,11 +323,11 @@ namespace ILWeaving
 			{
 				ServiceHost services = GetEmitContext().GetServices();
 				LazySymbol builderSymbol;
-				LazyBinding<Metadata2.AttributeBuilderSource> createBinding;
-				LazyBinding<Metadata2.AttributeBuilderSource> startBinding;
-				LazyBinding<Metadata2.AttributeBuilderSource> setResultBinding;
-				LazyBinding<Metadata2.AttributeBuilderSource> setExceptionBinding;
-				LazyBinding<Metadata2.AttributeBuilderSource> setStateMachineBinding;
+				LazyBinding<ModelMethods.AttributeBuilderSource> createBinding;
+				LazyBinding<ModelMethods.AttributeBuilderSource> startBinding;
+				LazyBinding<ModelMethods.AttributeBuilderSource> setResultBinding;
+				LazyBinding<ModelMethods.AttributeBuilderSource> setExceptionBinding;
+				LazyBinding<ModelMethods.AttributeBuilderSource> setStateMachineBinding;
 				// Void methods use the void builder and have no task property, so EmitStart leaves
 				// nothing on the stack after Start.
 				if (_returnType.Kind == TypeKind.Void)
@@ -379,15 +379,15 @@ namespace ILWeaving
 			// constructed builder; create and start are rebound later, in EmitStart.
 			if (isGeneric)
 			{
-				Descriptors2.TypeInfo[] typeArguments = _returnType.GetTypeArguments();
+				ModelTypes.TypeInfo[] typeArguments = _returnType.GetTypeArguments();
 				if (TypeMap != null)
 				{
 					typeArguments = TypeMap.MapAll(typeArguments);
 				}
 				builderType = builderType.Construct(GetEmitContext(), typeArguments);
-				_setResultMethod = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(builderType, _setResultMethod);
-				_setExceptionMethod = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(builderType, _setExceptionMethod);
-				setStateMachine = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(builderType, setStateMachine);
+				_setResultMethod = BindingContext.GetMember<ModelMethods.AttributeBuilderSource>(builderType, _setResultMethod);
+				_setExceptionMethod = BindingContext.GetMember<ModelMethods.AttributeBuilderSource>(builderType, _setExceptionMethod);
+				setStateMachine = BindingContext.GetMember<ModelMethods.AttributeBuilderSource>(builderType, setStateMachine);
 				if (_taskProperty != null)
 				{
 					_taskProperty = BindingContext.GetMember<PropertyDefinition>(builderType, _taskProperty);
@@ -420,7 +420,7 @@ namespace ILWeaving
 			}
 			// The body forwards its parameter to the builder's set-state-machine, called on the
 			// builder field.
-			Expressions2.ExpressionNode call = Expressions2.ExpressionNode.Call(setStateMachine, builderType, GetLocation());
+			MethodGroups.ExpressionNode call = MethodGroups.ExpressionNode.Call(setStateMachine, builderType, GetLocation());
 			call.Target = new ComponentBase((ChecksumCalculator)_builderField, GetLocation());
 			ParameterNode parameter = parameters.GetParameter(0, GetLocation());
 			parameter.Type = stateMachineInterface.GetTarget();
@@ -428,8 +428,8 @@ namespace ILWeaving
 			// not from parsed source.
 			parameter.State = EmitState.Bound;
 			NodeList arguments = new NodeList(1);
-			arguments.Add(new Ast.ListItem((Trees2.Expression2)parameter));
-			method.GetBody().AppendChild(new ValueWrapper((Visitors2.BaseHandler)new BindingNode(call, arguments)));
+			arguments.Add(new Ast.ListItem((ExpressionModel.Expression2)parameter));
+			method.GetBody().AppendChild(new ValueWrapper((StatementExpressions.BaseHandler)new BindingNode(call, arguments)));
 			if (isGeneric)
 			{
 				if (resultField != null)
@@ -504,10 +504,10 @@ namespace ILWeaving
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void EmitBuilderAwait(ILWriter writer, Trees2.Expression2 awaiter, bool unsafeOnCompleted)
+		private void EmitBuilderAwait(ILWriter writer, ExpressionModel.Expression2 awaiter, bool unsafeOnCompleted)
 		{
 			ServiceHost services = GetEmitContext().GetServices();
-			LazyBinding<Metadata2.AttributeBuilderSource> binding;
+			LazyBinding<ModelMethods.AttributeBuilderSource> binding;
 			bool rebind = false;
 			if (_returnType.Kind == TypeKind.Void)
 			{
@@ -531,7 +531,7 @@ namespace ILWeaving
 					new ArgumentInfo((string)null, Argument.BindingKind.REF),
 					new ArgumentInfo((string)null, Argument.BindingKind.REF)
 				};
-				Descriptors2.TypeInfo[] signatureParameters = new TreeNode[]
+				ModelTypes.TypeInfo[] signatureParameters = new TreeNode[]
 				{
 					new TreeNode(0, (FieldSource)null, MemberFlags.None, EmitFlags.None, (Type)null),
 					new TreeNode(1, (FieldSource)null, MemberFlags.None, EmitFlags.None, (Type)null)
@@ -546,12 +546,12 @@ namespace ILWeaving
 				{
 					access = FieldAccess.Method(Messages.StringTable.Get(16408), 2, signature, GetCompilation().GetStage().StageNodeU);
 				}
-				binding = new LazyBinding<Metadata2.AttributeBuilderSource>(GetEmitContext(), _returnType.GetDefinition().GetBuilderType(), access);
+				binding = new LazyBinding<ModelMethods.AttributeBuilderSource>(GetEmitContext(), _returnType.GetDefinition().GetBuilderType(), access);
 				// A generic custom return type needs the method moved onto the constructed builder
 				// that CanEmitMembers built.
 				rebind = _returnType.IsGeneric();
 			}
-			Metadata2.AttributeBuilderSource method = binding.ReportFailure(GetLocation());
+			ModelMethods.AttributeBuilderSource method = binding.ReportFailure(GetLocation());
 			if (method == null)
 			{
 				// A failed binding emits nothing; the failure was already passed to ReportFailure.
@@ -561,19 +561,19 @@ namespace ILWeaving
 			{
 				// _setResultMethod's declaring type is the constructed builder, so the await
 				// method is bound on the same instantiation.
-				method = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(_setResultMethod.GetDeclaringType(), method);
+				method = BindingContext.GetMember<ModelMethods.AttributeBuilderSource>(_setResultMethod.GetDeclaringType(), method);
 			}
 			// Type arguments are the awaiter's type and the type being written, for example an
 			// awaiter of type A inside state machine S gives the instantiation with A and S.
-			method = method.Instantiate(this, new Descriptors2.TypeInfo[] { awaiter.Type, writer.GetCurrentType() });
-			Expressions2.ExpressionNode call = Expressions2.ExpressionNode.Call(method, method.GetDeclaringType(), GetLocation());
+			method = method.Instantiate(this, new ModelTypes.TypeInfo[] { awaiter.Type, writer.GetCurrentType() });
+			MethodGroups.ExpressionNode call = MethodGroups.ExpressionNode.Call(method, method.GetDeclaringType(), GetLocation());
 			call.Target = new ComponentBase((ChecksumCalculator)_builderField, GetLocation())
 			{
 				Target = new PassThroughVisitor(writer.GetCurrentType(), GetLocation())
 			};
 			NodeList arguments = new NodeList(2);
 			arguments.Add(new Ast.ListItem(awaiter, Ast.ListItem.ArgumentKind.Ref));
-			arguments.Add(new Ast.ListItem((Trees2.Expression2)new PassThroughVisitor(GetSelfType(), GetLocation()), Ast.ListItem.ArgumentKind.Ref));
+			arguments.Add(new Ast.ListItem((ExpressionModel.Expression2)new PassThroughVisitor(GetSelfType(), GetLocation()), Ast.ListItem.ArgumentKind.Ref));
 			// Debug info is suppressed for the call, and the finally block restores the writer
 			// flag even if emitting throws.
 			BitFlags.FlagScope scope = writer.ApplyFlag(BitFlags.EmitFlag.NoDebugInfo, true);
@@ -608,10 +608,10 @@ namespace ILWeaving
 			{
 				// The create method's builder type is constructed with the return type's type
 				// arguments, and start is rebound onto the same type.
-				Descriptors2.TypeInfo[] typeArguments = _returnType.GetTypeArguments();
+				ModelTypes.TypeInfo[] typeArguments = _returnType.GetTypeArguments();
 				ConstructedType builderType = _createMethod.GetDeclaringType().Construct(GetEmitContext(), typeArguments);
-				_createMethod = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(builderType, _createMethod);
-				_startMethod = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(builderType, _startMethod);
+				_createMethod = BindingContext.GetMember<ModelMethods.AttributeBuilderSource>(builderType, _createMethod);
+				_startMethod = BindingContext.GetMember<ModelMethods.AttributeBuilderSource>(builderType, _startMethod);
 			}
 			stateMachine.EmitLoad(writer, EmitFlags.Address);
 			writer.EmitMethod(OpCodes.Call, _createMethod);
@@ -630,18 +630,18 @@ namespace ILWeaving
 				writer.Emit(OpCodes.Dup);
 			}
 			stateMachine.EmitLoad(writer, EmitFlags.Address);
-			writer.EmitMethod(isValueType ? OpCodes.Call : OpCodes.Callvirt, _startMethod.Instantiate(GetEmitContext(), new Descriptors2.TypeInfo[] { stateMachine.Type }));
+			writer.EmitMethod(isValueType ? OpCodes.Call : OpCodes.Callvirt, _startMethod.Instantiate(GetEmitContext(), new ModelTypes.TypeInfo[] { stateMachine.Type }));
 			// Void builders have no task to return, so the sequence ends after Start.
 			if (Task == null)
 			{
 				return;
 			}
-			Metadata2.AttributeBuilderSource taskGetter = Task.Get;
+			ModelMethods.AttributeBuilderSource taskGetter = Task.Get;
 			if (GetGenericParameters().Count > 0)
 			{
 				// The task getter is rebound onto the builder field's type (GetOwner gives a
 				// field's value type), which in the generic case is the constructed builder.
-				taskGetter = BindingContext.GetMember<Metadata2.AttributeBuilderSource>(builderField.GetOwner(), taskGetter);
+				taskGetter = BindingContext.GetMember<ModelMethods.AttributeBuilderSource>(builderField.GetOwner(), taskGetter);
 			}
 			PropertyAccessor accessor = new PropertyAccessor(Task, GetLocation())
 			{
@@ -654,13 +654,13 @@ namespace ILWeaving
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void EmitSetException(ILWriter writer, ArgumentBinding exception)
 		{
-			Expressions2.ExpressionNode call = Expressions2.ExpressionNode.Call(_setExceptionMethod, _setExceptionMethod.GetDeclaringType(), GetLocation());
+			MethodGroups.ExpressionNode call = MethodGroups.ExpressionNode.Call(_setExceptionMethod, _setExceptionMethod.GetDeclaringType(), GetLocation());
 			call.Target = new ComponentBase((ChecksumCalculator)_builderField, GetLocation())
 			{
 				Target = new PassThroughVisitor(writer.GetCurrentType(), GetLocation())
 			};
 			NodeList arguments = new NodeList(1);
-			arguments.Add(new Ast.ListItem((Trees2.Expression2)exception));
+			arguments.Add(new Ast.ListItem((ExpressionModel.Expression2)exception));
 			BitFlags.FlagScope scope = writer.ApplyFlag(BitFlags.EmitFlag.NoDebugInfo, true);
 			try
 			{
@@ -675,7 +675,7 @@ namespace ILWeaving
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void EmitSetResult(ILWriter writer)
 		{
-			Expressions2.ExpressionNode call = Expressions2.ExpressionNode.Call(_setResultMethod, _setResultMethod.GetDeclaringType(), GetLocation());
+			MethodGroups.ExpressionNode call = MethodGroups.ExpressionNode.Call(_setResultMethod, _setResultMethod.GetDeclaringType(), GetLocation());
 			call.Target = new ComponentBase((ChecksumCalculator)_builderField, GetLocation())
 			{
 				Target = new PassThroughVisitor(writer.GetCurrentType(), GetLocation())
@@ -710,7 +710,7 @@ namespace ILWeaving
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseTypeNode)
+		protected override ModelTypes.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseTypeNode)
 		{
 			// The owner is set here, before the interface list is read.
 			Owner = GetCompilation().GetStage().StageNodeB;
@@ -722,7 +722,7 @@ namespace ILWeaving
 			{
 				return null;
 			}
-			return new Descriptors2.TypeInfo[] { stateMachineInterface.GetTarget() };
+			return new ModelTypes.TypeInfo[] { stateMachineInterface.GetTarget() };
 		}
 	}
 }

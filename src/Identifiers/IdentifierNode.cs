@@ -13,7 +13,7 @@ namespace Identifiers
         /// <summary>
         /// The module the property is declared in.
         /// </summary>
-        public Metadata3.EmitContext Registry;
+        public ModuleCompilation.EmitContext Registry;
 
         /// <summary>
         /// The backing field; null until the declaration has been defined (or when the property

@@ -97,7 +97,7 @@ namespace IlEmit
 		/// registered only for branches emitted inside that window.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		protected override void EmitBody(ILWriting.ILWriter writer)
 		{
 			if (!body.RequiresDispatch())
 			{
@@ -125,7 +125,7 @@ namespace IlEmit
 		/// Dispatching regions return false here rather than use the base completion.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override bool CompleteEmit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		protected override bool CompleteEmit(ILWriting.ILWriter writer)
 		{
 			if (body.RequiresDispatch())
 			{
@@ -140,14 +140,14 @@ namespace IlEmit
 		/// otherwise control reaches the label and the exit switch.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override void EmitEntry(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		public override void EmitEntry(ILWriting.ILWriter writer)
 		{
 			if (!body.RequiresDispatch())
 			{
 				body.Generate(writer);
 				return;
 			}
-			Descriptors2.TypeInfo temp = writer.GetMethod().ReturnType;
+			ModelTypes.TypeInfo temp = writer.GetMethod().ReturnType;
 			writer.EmitDefault(temp);
 			LocalBuilder locObj = writer.DeclareLocal(temp);
 			writer.EmitLocal(OpCodes.Stloc, locObj);
@@ -197,7 +197,7 @@ namespace IlEmit
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static Label FindOrCreateLabel(object writer, object emitter, Label label, object target, bool flag)
 		{
-			DQt3pIdq8jZQtE08W4t.ILWriter ilWriter = (DQt3pIdq8jZQtE08W4t.ILWriter)writer;
+			ILWriting.ILWriter ilWriter = (ILWriting.ILWriter)writer;
 			int index;
 			if (target == null)
 			{
@@ -246,7 +246,7 @@ namespace IlEmit
 		/// that first scope emits the store of the index.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void RegisterExit(DQt3pIdq8jZQtE08W4t.ILWriter writer, Label label, MethodBodyRewriting.MethodBodyEmitter emitter, bool isFirst, bool flag)
+		private void RegisterExit(ILWriting.ILWriter writer, Label label, MethodBodyRewriting.MethodBodyEmitter emitter, bool isFirst, bool flag)
 		{
 			LabelMatcher matcher = new LabelMatcher();
 			matcher.Target = label;
@@ -269,7 +269,7 @@ namespace IlEmit
 			}
 			if (isFirst)
 			{
-				Hi8H1sjmYQ4Heigl8Gv.Int32Constant constant = new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(emitter.GetHandlerTable().Type, num, Context.SourceLocation.None);
+				Int32Literals.Int32Constant constant = new Int32Literals.Int32Constant(emitter.GetHandlerTable().Type, num, Context.SourceLocation.None);
 				emitter.GetHandlerTable().EmitAssign(writer, constant, false, false);
 			}
 		}
@@ -280,7 +280,7 @@ namespace IlEmit
 		/// gives the table [L0, R, S], where S leaves to X.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void EmitDispatch(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		private void EmitDispatch(ILWriting.ILWriter writer)
 		{
 			if (exitLabels == null)
 			{
@@ -323,7 +323,7 @@ namespace IlEmit
 		/// makes sure both always run. The flags left after the target are ORed back in at the end.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override bool TryRelease(Visitation2.CanHandleContext context)
+		protected override bool TryRelease(FlowAnalysis.CanHandleContext context)
 		{
 			BitSets.BitVector saved = context.GetSavedFlags();
 			EmitNode previous = context.GetCurrentScope();
@@ -346,7 +346,7 @@ namespace IlEmit
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override QeA0fnKvjbD54yZCTKH.ExpressionNode VisitNode(QeA0fnKvjbD54yZCTKH.ExpressionNode node)
+		public override Reachability.ExpressionNode VisitNode(Reachability.ExpressionNode node)
 		{
 			// Both calls always run; their results are combined with the node type's | operator.
 			return body.Transform(node) | base.VisitNode(node);
@@ -357,7 +357,7 @@ namespace IlEmit
 		/// not copied here.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeModel.CodeNode target)
+		protected override void CopyTo(TreeCloning.CloneContext cloneContext, CodeModel.CodeNode target)
 		{
 			EmitNode copy = (EmitNode)target;
 			copy.Inner = Inner.Clone(cloneContext);

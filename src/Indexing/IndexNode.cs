@@ -4,7 +4,7 @@
  */
 using Context;
 using Statements;
-using Trees2;
+using ExpressionModel;
 
 namespace Indexing
 {

@@ -4,9 +4,9 @@
  * own type (box leaves a reference unchanged), and the result takes the target type.
  */
 using System.Reflection.Emit;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace InexactMatching
 {

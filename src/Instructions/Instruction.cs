@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Reflection.Emit;
 using CodeModel;
 using Context;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using EmitNodes;
 namespace Instructions
 {
@@ -17,7 +17,7 @@ namespace Instructions
 
 		private Syntax.ExpressionNode typeExpression;
 
-		private Descriptors2.TypeInfo caughtType;
+		private ModelTypes.TypeInfo caughtType;
 
 		private BindingNodes.BindingNode binding;
 
@@ -54,7 +54,7 @@ namespace Instructions
 		}
 
 		// The filters, resolved to bool in CanApply.
-		private List<Trees2.Expression2> filters;
+		private List<ExpressionModel.Expression2> filters;
 
 		public override bool CanApply(Visitation.EmitContext context)
 		{
@@ -72,10 +72,10 @@ namespace Instructions
 			}
 			if (entries != null)
 			{
-				filters = new List<Trees2.Expression2>();
+				filters = new List<ExpressionModel.Expression2>();
 				foreach (object entry in entries)
 				{
-					Trees2.Expression2 filter = ((ArgumentLexing.KeyedEntry)entry).GetExpression().Resolve(context);
+					ExpressionModel.Expression2 filter = ((ArgumentLexing.KeyedEntry)entry).GetExpression().Resolve(context);
 					if (filter != null && !ReferenceEquals(filter.Type, context.GetSelection().Boolean))
 					{
 						filter = BindingSupport.ExpressionBuilder.Convert(context, filter, context.GetSelection().Boolean, ((ArgumentLexing.KeyedEntry)entry).GetLocation());
@@ -113,7 +113,7 @@ namespace Instructions
 			{
 				writer.Emit(OpCodes.Pop);
 			}
-			foreach (Trees2.Expression2 filter in filters)
+			foreach (ExpressionModel.Expression2 filter in filters)
 			{
 				filter.Emit(writer);
 				writer.Emit(OpCodes.Brfalse, reject);
@@ -163,19 +163,19 @@ namespace Instructions
 			}
 		}
 
-		protected override bool TryMatch(Visitation2.CanHandleContext context)
+		protected override bool TryMatch(FlowAnalysis.CanHandleContext context)
 		{
 			return block != null && block.Match(context);
 		}
 
 		// The end of the clause is the end of its handler block.
-		public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+		public override Reachability.ExpressionNode Transform(Reachability.ExpressionNode state)
 		{
 			base.Transform(state);
 			return block == null ? state : block.Transform(state);
 		}
 
-		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeNode target)
+		protected override void CopyTo(TreeCloning.CloneContext cloneContext, CodeNode target)
 		{
 			Instruction copy = (Instruction)target;
 			if (block != null)

@@ -3,7 +3,7 @@
  * blob (EmitPush); the rest is IntegerConstant's.
  */
 using Context;
-using Descriptors2;
+using ModelTypes;
 
 namespace Int16Literals
 {
@@ -22,7 +22,7 @@ namespace Int16Literals
 
 		public override object GetValue() { return Value; }
 
-		public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
+		public override void EmitPush(MemberContexts.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
 		{
 			writer.WriteInt16(Value);
 		}

@@ -12,8 +12,8 @@ namespace Interception
 		/// The group holds context's candidate methods, queried on the receiver's type; the receiver
 		/// is kept in CurrentNode until RewriteNode binds it and puts it first.
 		/// </summary>
-		public ProxyInterceptor(MethodDispatch.CallContext context, Trees2.Expression2 receiver, Context.SourceLocation location)
-			: base(context.Methods.Cast<Storage2.ArrayNode>().ToList(), receiver.Type, location)
+		public ProxyInterceptor(MethodDispatch.CallContext context, ExpressionModel.Expression2 receiver, Context.SourceLocation location)
+			: base(context.Methods.Cast<ModelMembers.ArrayNode>().ToList(), receiver.Type, location)
 		{
 			callContext = context;
 			CurrentNode = receiver;

@@ -12,22 +12,22 @@ using System.Runtime.CompilerServices;
 
 namespace Interception {
 	internal partial class ProxyInterceptor
-		: Expressions2.ExpressionNode
-		, kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor
+		: MethodGroups.ExpressionNode
+		, OverloadResolution.CollectionNode.IExpressionVisitor
 	{
 		/// <summary>
 		/// GetMethods overwrites this field. RewriteNode saves it and restores it so that anything
 		/// resolved during a rewrite is not kept.
 		/// </summary>
 		private MethodDispatch.CallContext callContext;
-		public Trees2.Expression2 CurrentNode;
+		public ExpressionModel.Expression2 CurrentNode;
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[SpecialName]
 		public override bool CanIntercept() { return true; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override IList<Storage2.ArrayNode> GetMethods(Descriptors2.TypeInfo type) {
+		public override IList<ModelMembers.ArrayNode> GetMethods(ModelTypes.TypeInfo type) {
 			// Without a context there is nothing to resolve, so null stands for "no candidates".
 			if (callContext == null) {
 				return null;
@@ -50,7 +50,7 @@ namespace Interception {
 
 			// Builds a new list. Cast throws InvalidCastException if any element is not an
 			// ArrayNode.
-			return callContext.Methods.Cast<Storage2.ArrayNode>().ToList();
+			return callContext.Methods.Cast<ModelMembers.ArrayNode>().ToList();
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -76,12 +76,12 @@ namespace Interception {
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Expressions2.ExpressionNode CreateChild(Data.Options.OptionSet options) { return null; }
+		public override MethodGroups.ExpressionNode CreateChild(Data.Options.OptionSet options) { return null; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Expressions2.ExpressionNode RewriteNode(Data.Options.OptionSet options, ref Compilation.NodeList arguments,
-		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor visitor,
-		                                                        kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags mode) {
+		public override MethodGroups.ExpressionNode RewriteNode(Data.Options.OptionSet options, ref Compilation.NodeList arguments,
+		                                                        OverloadResolution.CollectionNode.IExpressionVisitor visitor,
+		                                                        OverloadResolution.CollectionNode.ResolutionFlags mode) {
 			MethodDispatch.CallContext savedContext = null;
 
 			// A new list is created so the receiver always has a place to go.
@@ -117,7 +117,7 @@ namespace Interception {
                 return null;
             }
 
-            P228XmisICvLpRiCwRd.Comparer comparer = (object)CurrentNode as P228XmisICvLpRiCwRd.Comparer;
+            MemberExpressions.Comparer comparer = (object)CurrentNode as MemberExpressions.Comparer;
 
 			if (comparer != null) {
 				comparer.Prepare(options, null);
@@ -133,11 +133,11 @@ namespace Interception {
         }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.L2Pa6QuuGP9(Data.Options.OptionSet options, Storage2.ArrayNode source,
-		                                                                      Storage2.ArrayNode destination) { return false; }
+		bool OverloadResolution.CollectionNode.IExpressionVisitor.L2Pa6QuuGP9(Data.Options.OptionSet options, ModelMembers.ArrayNode source,
+		                                                                      ModelMembers.ArrayNode destination) { return false; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.jNDa6P162NW(Data.Options.OptionSet options, Storage2.ArrayNode method, Ast.ListItem argument, int reason) {
+		bool OverloadResolution.CollectionNode.IExpressionVisitor.jNDa6P162NW(Data.Options.OptionSet options, ModelMembers.ArrayNode method, Ast.ListItem argument, int reason) {
 			options.GetSiblingCursor().MarkUsed(method);
 
 			// A nonzero reason gives error 1928. Zero gives 1929, which also names the method's
@@ -145,16 +145,16 @@ namespace Interception {
 			if (reason != 0) {
 				options.GetSiblingCursor().ReportErrorFormat(1928, Location, "The String Operator Is Not Defined", new string[]{DeclaringType.GetName(), GetOperatorName(), method.GetName()});
 			} else {
-				options.GetSiblingCursor().ReportErrorFormat(1929, Location, "The Type Expected For String Operator Is Not Suitable", new string[]{DeclaringType.GetName(), GetOperatorName(), method.GetName(), ((Metadata2.AttributeBuilderSource)(object)method).GetReturnInfo().GetValueType().GetName()});
+				options.GetSiblingCursor().ReportErrorFormat(1929, Location, "The Type Expected For String Operator Is Not Suitable", new string[]{DeclaringType.GetName(), GetOperatorName(), method.GetName(), ((ModelMethods.AttributeBuilderSource)(object)method).GetReturnInfo().GetValueType().GetName()});
 			}
 			// Returning true means the mismatch has been reported.
 			return true;
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.dCWa6M96cDU(Data.Options.OptionSet options, Storage2.ArrayNode method) { return false; }
+		bool OverloadResolution.CollectionNode.IExpressionVisitor.dCWa6M96cDU(Data.Options.OptionSet options, ModelMembers.ArrayNode method) { return false; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool kQ6lLEiph6qBvDDEKMl.CollectionNode.IExpressionVisitor.PPva6o2hSif(Data.Options.OptionSet options, Storage2.ArrayNode method) { return false; }
+		bool OverloadResolution.CollectionNode.IExpressionVisitor.PPva6o2hSif(Data.Options.OptionSet options, ModelMembers.ArrayNode method) { return false; }
 	}
 }

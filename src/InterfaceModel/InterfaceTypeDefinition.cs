@@ -23,7 +23,7 @@ namespace InterfaceModel
             visitor.Visit(this);
         }
 
-        public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+        public override void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
         {
             // The while(true) serves as a breakable block: a break falls through to emission,
             // while the return skips it.

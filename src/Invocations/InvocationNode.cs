@@ -9,13 +9,13 @@
  */
 namespace Invocations
 {
-    public class InvocationNode : global::Trees2.Expression2
+    public class InvocationNode : global::ExpressionModel.Expression2
     {
         private readonly CallTargets.CallTarget target;
-        private readonly Trees2.Expression2 member;
-        private readonly Trees2.Expression2 arguments;
+        private readonly ExpressionModel.Expression2 member;
+        private readonly ExpressionModel.Expression2 arguments;
 
-        public InvocationNode(CallTargets.CallTarget target, Trees2.Expression2 member, Trees2.Expression2 arguments, Context.SourceLocation location)
+        public InvocationNode(CallTargets.CallTarget target, ExpressionModel.Expression2 member, ExpressionModel.Expression2 arguments, Context.SourceLocation location)
         {
             this.target = target;
             this.member = member;
@@ -28,21 +28,21 @@ namespace Invocations
             return target;
         }
 
-        public Trees2.Expression2 GetMember()
+        public ExpressionModel.Expression2 GetMember()
         {
             return member;
         }
 
-        public Trees2.Expression2 GetArguments()
+        public ExpressionModel.Expression2 GetArguments()
         {
             return arguments;
         }
 
-        private Trees2.Expression2 condition;
-        private Trees2.Expression2 whenTrue;
-        private Trees2.Expression2 whenFalse;
+        private ExpressionModel.Expression2 condition;
+        private ExpressionModel.Expression2 whenTrue;
+        private ExpressionModel.Expression2 whenFalse;
 
-        protected override Trees2.Expression2 ResolveNode(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(Data.Options.OptionSet options)
         {
             if (arguments == null)
             {
@@ -55,13 +55,13 @@ namespace Invocations
             {
                 return null;
             }
-            Descriptors2.TypeInfo trueType = whenTrue.Type;
-            Descriptors2.TypeInfo falseType = whenFalse.Type;
+            ModelTypes.TypeInfo trueType = whenTrue.Type;
+            ModelTypes.TypeInfo falseType = whenFalse.Type;
             type = trueType;
             if (!ReferenceEquals(trueType, falseType))
             {
-                Trees2.Expression2 falseConverted = BindingSupport.ExpressionBuilder.Resolve(options, whenFalse, trueType, location);
-                Trees2.Expression2 trueConverted = BindingSupport.ExpressionBuilder.Resolve(options, whenTrue, falseType, location);
+                ExpressionModel.Expression2 falseConverted = BindingSupport.ExpressionBuilder.Resolve(options, whenFalse, trueType, location);
+                ExpressionModel.Expression2 trueConverted = BindingSupport.ExpressionBuilder.Resolve(options, whenTrue, falseType, location);
                 if (falseConverted != null && trueConverted != null)
                 {
                     options.GetSiblingCursor().Error(172, location, "{0} {1}", trueType.GetName(), falseType.GetName());
@@ -87,11 +87,11 @@ namespace Invocations
             {
                 return (bool)constant.GetValue() ? whenTrue : whenFalse;
             }
-            state = Trees2.EmitState.Value;
+            state = ExpressionModel.EmitState.Value;
             return this;
         }
 
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             System.Reflection.Emit.Label falseTarget = writer.DefineLabel();
             System.Reflection.Emit.Label end = writer.DefineLabel();
@@ -105,7 +105,7 @@ namespace Invocations
 
         // Each branch starts from the state the condition leaves when it holds or fails; after the
         // node, what both branches assigned is assigned.
-        public override void Analyze(Visitation2.CanHandleContext context)
+        public override void Analyze(FlowAnalysis.CanHandleContext context)
         {
             condition.VisitCondition(context);
             BitSets.BitVector onTrue = context.GetStateWhenTrue();

@@ -8,13 +8,13 @@
  */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ApJBE7dUI6rwduyLZNQ;
+using TypeContainers;
 using ComparisonSupport;
 using EmitSupport;
 using EventHandling;
 using Hosting;
 using Messages;
-using Reflection2;
+using MemberContexts;
 using Startup;
 
 namespace ItemRegistry

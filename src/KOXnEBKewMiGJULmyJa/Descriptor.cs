@@ -7,10 +7,10 @@ namespace KOXnEBKewMiGJULmyJa
 {
     public class Descriptor
     {
-        private readonly e3qSG4MMuHUi5heuXuq.SourceSpan name;
+        private readonly LocatedNames.SourceSpan name;
         private readonly Syntax.ExpressionNode initializer;
 
-        public Descriptor(e3qSG4MMuHUi5heuXuq.SourceSpan name, Syntax.ExpressionNode initializer)
+        public Descriptor(LocatedNames.SourceSpan name, Syntax.ExpressionNode initializer)
         {
             this.name = name;
             this.initializer = initializer;
@@ -19,7 +19,7 @@ namespace KOXnEBKewMiGJULmyJa
         /// <summary>
         /// The declarator's name and location.
         /// </summary>
-        public e3qSG4MMuHUi5heuXuq.SourceSpan GetName()
+        public LocatedNames.SourceSpan GetName()
         {
             return name;
         }

@@ -6,6 +6,6 @@ namespace LAGbpMl7ehLMrm3ihES
 {
     public interface BindingContext
     {
-        Metadata3.EmitContext HhBaotKT1xM();
+        ModuleCompilation.EmitContext HhBaotKT1xM();
     }
 }

@@ -18,7 +18,7 @@ namespace LAGbpMl7ehLMrm3ihES
         /// Emits one applied attribute: constructor is the bound attribute constructor and data
         /// its encoded blob.
         /// </summary>
-        public abstract void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry);
+        public abstract void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry);
 
         /// <summary>
         /// Whether CLS-compliance checks apply to this target; targets that are never visible

@@ -4,7 +4,7 @@
  */
 namespace Lambdas
 {
-    public abstract class LambdaNode : global::Trees2.Expression2
+    public abstract class LambdaNode : global::ExpressionModel.Expression2
     {
     }
 }

@@ -6,24 +6,24 @@
  */
 using System;
 using System.Runtime.CompilerServices;
-using SIL = Metadata3;
-using Resolution3;
+using SIL = ModuleCompilation;
+using WellKnownTypeLookups;
 
 namespace LazyBindings
 {
-    internal class LazyBinding<TNode> where TNode : Storage2.ArrayNode
+    internal class LazyBinding<TNode> where TNode : ModelMembers.ArrayNode
     {
         private readonly SIL::EmitContext context;
         private TNode node;
-        private Descriptors2.TypeInfo target;
+        private ModelTypes.TypeInfo target;
         private readonly LazySymbol symbol;
-        private gOvvgJTdYY2XTYm8bVf.FieldAccess access;
-        private readonly Func<Descriptors2.TypeInfo[]> typeArgumentsFactory;
+        private MemberFilters.FieldAccess access;
+        private readonly Func<ModelTypes.TypeInfo[]> typeArgumentsFactory;
 
         /// <summary>
         /// The member that access describes, looked up on a type already known.
         /// </summary>
-        public LazyBinding(SIL::EmitContext context, Descriptors2.TypeInfo type, gOvvgJTdYY2XTYm8bVf.FieldAccess access)
+        public LazyBinding(SIL::EmitContext context, ModelTypes.TypeInfo type, MemberFilters.FieldAccess access)
         {
             this.context = context;
             this.target = type;
@@ -35,7 +35,7 @@ namespace LazyBindings
         /// resolved; typeArguments, when given, supplies the parameter types (or the field type)
         /// at that time.
         /// </summary>
-        public LazyBinding(SIL::EmitContext context, LazySymbol symbol, gOvvgJTdYY2XTYm8bVf.FieldAccess access, Func<Descriptors2.TypeInfo[]> typeArguments)
+        public LazyBinding(SIL::EmitContext context, LazySymbol symbol, MemberFilters.FieldAccess access, Func<ModelTypes.TypeInfo[]> typeArguments)
         {
             this.context = context;
             this.symbol = symbol;
@@ -56,19 +56,19 @@ namespace LazyBindings
                     target = symbol.GetTarget();
             if (typeArgumentsFactory != null)
             {
-                Descriptors2.TypeInfo[] typeArguments = typeArgumentsFactory.Invoke();
+                ModelTypes.TypeInfo[] typeArguments = typeArgumentsFactory.Invoke();
                 // A Field-kind access gets only the first type argument and a null handle. Other
                 // kinds get a MethodSignature built from all type arguments and keep mGp4lNDFCPg.
-                if (access.Atr4lFXmici == deAGXGyztDnnCg6w7SE.TypeKind.Field)
-                    this.access = new gOvvgJTdYY2XTYm8bVf.FieldAccess(access.Nui4lWqrBrP, this.access.bsy4l67jcbJ, this.access.Atr4lFXmici, (QaTqLB1EvvyuDneDeVP.ContextHandle)null,
+                if (access.Atr4lFXmici == MemberKinds.TypeKind.Field)
+                    this.access = new MemberFilters.FieldAccess(access.Nui4lWqrBrP, this.access.bsy4l67jcbJ, this.access.Atr4lFXmici, (ParameterLists.ContextHandle)null,
                         typeArguments[0]);
                 else
-                    this.access = new gOvvgJTdYY2XTYm8bVf.FieldAccess(access.Nui4lWqrBrP, this.access.bsy4l67jcbJ, this.access.Atr4lFXmici,
+                    this.access = new MemberFilters.FieldAccess(access.Nui4lWqrBrP, this.access.bsy4l67jcbJ, this.access.Atr4lFXmici,
                         Signatures.MethodSignature.CreateFromTypes(typeArguments), this.access.mGp4lNDFCPg);
             }
 
             // Binding uses mode 2; the as cast yields null when the result is not a TNode.
-            this.node = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(this.target, this.access, (Bindings.BindingMode)2) as TNode;
+            this.node = MemberTables.BindingContext.FindMember(this.target, this.access, (Bindings.BindingMode)2) as TNode;
                 if (this.node == null)
                     return null;
                 // SNd0JRjn3N must accept the context, otherwise the caller gets null.
@@ -90,7 +90,7 @@ namespace LazyBindings
             if (target == null && symbol.GetOrResolveTarget() == null)
                 return null;
             if (this.typeArgumentsFactory != null)
-                access = new gOvvgJTdYY2XTYm8bVf.FieldAccess(access.Nui4lWqrBrP, access.bsy4l67jcbJ, access.Atr4lFXmici,
+                access = new MemberFilters.FieldAccess(access.Nui4lWqrBrP, access.bsy4l67jcbJ, access.Atr4lFXmici,
                     Signatures.MethodSignature.CreateFromTypes(this.typeArgumentsFactory.Invoke()), access.mGp4lNDFCPg);
             String signature = null;
             // The signature text stays null when the access carries no dLI4lCdp2hS.
@@ -109,9 +109,9 @@ namespace LazyBindings
             public LazySymbol[] items;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal Descriptors2.TypeInfo[] ResolveAll()
+            internal ModelTypes.TypeInfo[] ResolveAll()
             {
-                Descriptors2.TypeInfo[] result = new Descriptors2.TypeInfo[items.Length];
+                ModelTypes.TypeInfo[] result = new ModelTypes.TypeInfo[items.Length];
                 for (int index = 0; index < result.Length; index++)
                 {
                     LazySymbol item = items[index];

@@ -5,9 +5,9 @@
  * is tested, then the conversion reads the value from that temporary.
  */
 using System.Reflection.Emit;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace Lifting
 {

@@ -4,7 +4,7 @@ namespace Literals
 	/// Character literal node that is always constant and reaches visitors through their ValueNode
 	/// overload of Visit, like the other literal nodes.
 	/// </summary>
-	internal class CharLiteralNode : m00Ci1jh3hrJamRrtFy.CharConstant, Visitors3.IVisitable
+	internal class CharLiteralNode : CharLiterals.CharConstant, VisitableNodes.IVisitable
 	{
 		public CharLiteralNode(Pipeline.Stages.PipelineStage stage, char value, Context.SourceLocation location)
 			: base(stage, value, location)

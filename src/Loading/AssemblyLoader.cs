@@ -10,28 +10,28 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Descriptors2;
-using deAGXGyztDnnCg6w7SE;
-using Metadata3;
-using Storage2;
+using ModelTypes;
+using MemberKinds;
+using ModuleCompilation;
+using ModelMembers;
 using FieldTypeCode = FieldDescriptor.FieldTypeCode;
-using TypeInfo = Descriptors2.TypeInfo;
+using TypeInfo = ModelTypes.TypeInfo;
 
 namespace Loading
 {
     public class AssemblyLoader : Attributes.Base.IMemberImporter
     {
         private readonly EmitContext module;
-        private readonly NGvR696pHg8unw12iSx.PatchInfo patchInfo;
+        private readonly ImportContexts.PatchInfo patchInfo;
         private readonly Dictionary<Type, TypeInfo> types = new Dictionary<Type, TypeInfo>();
         private readonly Dictionary<Type, FieldDescriptor> builtins = new Dictionary<Type, FieldDescriptor>();
         private readonly HashSet<Type> incomplete = new HashSet<Type>();
-        private readonly Dictionary<Assembly, NtnMs8JYFVbcWofXY8V.AssemblyHandle> assemblies = new Dictionary<Assembly, NtnMs8JYFVbcWofXY8V.AssemblyHandle>();
+        private readonly Dictionary<Assembly, AssemblyHandles.AssemblyHandle> assemblies = new Dictionary<Assembly, AssemblyHandles.AssemblyHandle>();
 
         public AssemblyLoader(EmitContext module)
         {
             this.module = module;
-            patchInfo = new NGvR696pHg8unw12iSx.PatchInfo(this);
+            patchInfo = new ImportContexts.PatchInfo(this);
         }
 
         /// <summary>
@@ -90,12 +90,12 @@ namespace Loading
             }
         }
 
-        public NtnMs8JYFVbcWofXY8V.AssemblyHandle sbE44KLScna(Assembly assembly)
+        public AssemblyHandles.AssemblyHandle sbE44KLScna(Assembly assembly)
         {
-            NtnMs8JYFVbcWofXY8V.AssemblyHandle handle;
+            AssemblyHandles.AssemblyHandle handle;
             if (!assemblies.TryGetValue(assembly, out handle))
             {
-                handle = new NtnMs8JYFVbcWofXY8V.AssemblyHandle(assembly);
+                handle = new AssemblyHandles.AssemblyHandle(assembly);
                 assemblies.Add(assembly, handle);
             }
             return handle;
@@ -180,7 +180,7 @@ namespace Loading
 
         public ArrayNode RoG44FRxLTB(MethodBase method, TypeInfo declaringType)
         {
-            Metadata2.AttributeBuilderSource result = new Metadata2.AttributeBuilderSource();
+            ModelMethods.AttributeBuilderSource result = new ModelMethods.AttributeBuilderSource();
             result.Kind = TypeKind.Method;
             result.SetName(method.Name);
             result.SetDeclaringType(declaringType);
@@ -200,25 +200,25 @@ namespace Loading
                 result.SetArity(method.GetGenericArguments().Length);
             }
             ParameterInfo[] parameters = method.GetParameters();
-            t2KvS81kgVPyGwF8pFO.TypeReference[] arguments = new t2KvS81kgVPyGwF8pFO.TypeReference[parameters.Length];
+            SignatureParameters.TypeReference[] arguments = new SignatureParameters.TypeReference[parameters.Length];
             TypeInfo[] parameterTypes = new TypeInfo[parameters.Length];
             for (int i = 0; i < parameters.Length; i++)
             {
-                yQSiTq12uwquu6rRWQX.Argument.BindingKind kind = yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE;
+                ParameterDeclarations.Argument.BindingKind kind = ParameterDeclarations.Argument.BindingKind.NONE;
                 if (parameters[i].ParameterType.IsByRef)
-                    kind = parameters[i].IsOut ? yQSiTq12uwquu6rRWQX.Argument.BindingKind.OUT : yQSiTq12uwquu6rRWQX.Argument.BindingKind.REF;
+                    kind = parameters[i].IsOut ? ParameterDeclarations.Argument.BindingKind.OUT : ParameterDeclarations.Argument.BindingKind.REF;
                 else if (parameters[i].IsDefined(typeof(ParamArrayAttribute), false))
-                    kind = yQSiTq12uwquu6rRWQX.Argument.BindingKind.PARAMS;
-                arguments[i] = new tpIQrD1U0APuiNkN2GE.ArgumentInfo(parameters[i].Name, kind, parameters[i].HasDefaultValue ? parameters[i].RawDefaultValue : null);
+                    kind = ParameterDeclarations.Argument.BindingKind.PARAMS;
+                arguments[i] = new GeneratedParameters.ArgumentInfo(parameters[i].Name, kind, parameters[i].HasDefaultValue ? parameters[i].RawDefaultValue : null);
                 parameterTypes[i] = GxG44xrI9t0(parameters[i].ParameterType);
             }
             result.SetParameters(new Signatures.MethodSignature(arguments, parameterTypes));
             return result;
         }
 
-        public AHMLp9olY5x4AnKLJ0y.ImportedEvent zMD44BvlypJ(EventInfo eventInfo, TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover)
+        public ImportedEvents.ImportedEvent zMD44BvlypJ(EventInfo eventInfo, TypeInfo declaringType, ModelMethods.AttributeBuilderSource adder, ModelMethods.AttributeBuilderSource remover)
         {
-            AHMLp9olY5x4AnKLJ0y.ImportedEvent result = new AHMLp9olY5x4AnKLJ0y.ImportedEvent(eventInfo, declaringType, adder, remover);
+            ImportedEvents.ImportedEvent result = new ImportedEvents.ImportedEvent(eventInfo, declaringType, adder, remover);
             result.SetElementType(GxG44xrI9t0(eventInfo.EventHandlerType));
             return result;
         }
@@ -237,15 +237,15 @@ namespace Loading
                 modifiers |= ModifierFlags.ModifierFlags.STATIC;
             if (field.IsInitOnly)
                 modifiers |= ModifierFlags.ModifierFlags.READONLY;
-            qthUJsKbGN9FWN4iZfm.CallbackHandle result = new qthUJsKbGN9FWN4iZfm.CallbackHandle(declaringType, null, GxG44xrI9t0(field.FieldType), field, modifiers);
+            ModelFields.CallbackHandle result = new ModelFields.CallbackHandle(declaringType, null, GxG44xrI9t0(field.FieldType), field, modifiers);
             result.Kind = TypeKind.Field;
             result.SetName(field.Name);
             return result;
         }
 
-        public ArrayNode SFA4462Lwic(PropertyInfo property, TypeInfo declaringType, Metadata2.AttributeBuilderSource getter, Metadata2.AttributeBuilderSource setter)
+        public ArrayNode SFA4462Lwic(PropertyInfo property, TypeInfo declaringType, ModelMethods.AttributeBuilderSource getter, ModelMethods.AttributeBuilderSource setter)
         {
-            G5WFhI1Chw2tshDRqQK.PropertyDefinition result = new G5WFhI1Chw2tshDRqQK.PropertyDefinition(property, declaringType, GxG44xrI9t0(property.PropertyType), getter, setter);
+            ModelProperties.PropertyDefinition result = new ModelProperties.PropertyDefinition(property, declaringType, GxG44xrI9t0(property.PropertyType), getter, setter);
             result.Kind = TypeKind.Property;
             result.SetName(property.Name);
             return result;
@@ -353,16 +353,16 @@ namespace Loading
             return flags;
         }
 
-        private static JsGdx7KuSjImLkxCiUQ.EmitFlags Variance(Type parameter)
+        private static VarianceAndAddressFlags.EmitFlags Variance(Type parameter)
         {
             switch (parameter.GenericParameterAttributes & GenericParameterAttributes.VarianceMask)
             {
                 case GenericParameterAttributes.Covariant:
-                    return JsGdx7KuSjImLkxCiUQ.EmitFlags.Covariant;
+                    return VarianceAndAddressFlags.EmitFlags.Covariant;
                 case GenericParameterAttributes.Contravariant:
-                    return JsGdx7KuSjImLkxCiUQ.EmitFlags.Contravariant;
+                    return VarianceAndAddressFlags.EmitFlags.Contravariant;
                 default:
-                    return JsGdx7KuSjImLkxCiUQ.EmitFlags.None;
+                    return VarianceAndAddressFlags.EmitFlags.None;
             }
         }
 
@@ -490,34 +490,34 @@ namespace Loading
             MethodInfo compareExchange = interlocked == null || int32 == null ? null : interlocked.GetMethod(nameof(System.Threading.Interlocked.CompareExchange), new Type[] { int32.MakeByRefType(), int32, int32 });
             if (compareExchange != null)
             {
-                module.fR0457L91DA().InterlockedCompareExchange.Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(compareExchange, GxG44xrI9t0(interlocked)));
+                module.fR0457L91DA().InterlockedCompareExchange.Set((ModelMethods.AttributeBuilderSource)RoG44FRxLTB(compareExchange, GxG44xrI9t0(interlocked)));
             }
             // The constructors a decimal constant is built with: from an int, from a long, and
             // from its parts (three words, the sign and the scale).
             Type decimalType = library.GetType(typeof(decimal).FullName);
             Type[][] decimalParts = { new[] { int32 }, new[] { library.GetType(typeof(long).FullName) }, new[] { int32, int32, int32, library.GetType(typeof(bool).FullName), library.GetType(typeof(byte).FullName) } };
-            Metadata3.PredefinedMember<Metadata2.AttributeBuilderSource>[] decimalConstructors = { module.fR0457L91DA().DecimalFromIntConstructor, module.fR0457L91DA().DecimalFromLongConstructor, module.fR0457L91DA().DecimalFromPartsConstructor };
+            ModuleCompilation.PredefinedMember<ModelMethods.AttributeBuilderSource>[] decimalConstructors = { module.fR0457L91DA().DecimalFromIntConstructor, module.fR0457L91DA().DecimalFromLongConstructor, module.fR0457L91DA().DecimalFromPartsConstructor };
             for (int i = 0; decimalType != null && i < decimalParts.Length; i++)
             {
                 ConstructorInfo constructor = decimalType.GetConstructor(decimalParts[i]);
                 if (constructor != null)
                 {
-                    decimalConstructors[i].Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(constructor, stage.Decimal));
+                    decimalConstructors[i].Set((ModelMethods.AttributeBuilderSource)RoG44FRxLTB(constructor, stage.Decimal));
                 }
             }
             // The Dispose that a using statement calls on release.
             MethodInfo dispose = library.GetType(typeof(IDisposable).FullName).GetMethod(nameof(IDisposable.Dispose), Type.EmptyTypes);
             if (dispose != null)
             {
-                module.fR0457L91DA().Dispose.Set((Metadata2.AttributeBuilderSource)RoG44FRxLTB(dispose, stage.ReleaseType));
+                module.fR0457L91DA().Dispose.Set((ModelMethods.AttributeBuilderSource)RoG44FRxLTB(dispose, stage.ReleaseType));
             }
         }
 
-        private Resolution3.LazySymbol Lazy(Type type, TypeKind kind)
+        private WellKnownTypeLookups.LazySymbol Lazy(Type type, TypeKind kind)
         {
             string name = type.Name;
             int tick = name.IndexOf('`');
-            return new Resolution3.LazySymbol(module, kind, type.Namespace, tick > 0 ? name.Substring(0, tick) : name, type.IsGenericTypeDefinition ? type.GetGenericArguments().Length : 0);
+            return new WellKnownTypeLookups.LazySymbol(module, kind, type.Namespace, tick > 0 ? name.Substring(0, tick) : name, type.IsGenericTypeDefinition ? type.GetGenericArguments().Length : 0);
         }
     }
 }

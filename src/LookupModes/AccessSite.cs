@@ -1,6 +1,6 @@
 /*
  * A name written in the source, alone or after a dot, possibly with type arguments: the form that
- * a member or type is looked up by, and that nameof takes. MLXyVAiHFi9DUA91Lsu.NamedNode (the name
+ * a member or type is looked up by, and that nameof takes. NameExpressions.NamedNode (the name
  * and its type arguments) derives from it, so simple names (ScopedResolver) and member accesses
  * (ConditionalNode) are both sites.
  */

@@ -8,10 +8,10 @@
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 namespace Lowering
 {
-    internal class StaticFieldHoister : CodeEmission2.MethodEmitterBase
+    internal class StaticFieldHoister : DelegateCreation.MethodEmitterBase
     {
         /// <summary>
         /// Null unless PrepareCall chose to cache; EmitBody reads it to decide whether to emit the
@@ -19,7 +19,7 @@ namespace Lowering
         /// </summary>
         private AttributeRecords.AccessorMethod hoistedField;
 
-        public StaticFieldHoister(Descriptors2.TypeInfo delegateType, Expressions2.ExpressionNode methodGroup, Context.SourceLocation location) { type = delegateType; slot = methodGroup; this.location = location; }
+        public StaticFieldHoister(ModelTypes.TypeInfo delegateType, MethodGroups.ExpressionNode methodGroup, Context.SourceLocation location) { type = delegateType; slot = methodGroup; this.location = location; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsTreeConstant(object value)
@@ -30,14 +30,14 @@ namespace Lowering
             Forwarding.ForwardingDescriptor forwarding = value as Forwarding.ForwardingDescriptor;
             if (forwarding != null)
                 return IsTreeConstant(forwarding.Inner());
-            Descriptors2.TypeInfo[] arguments = ((Descriptors2.TypeInfo)value).GetGenericArguments();
+            ModelTypes.TypeInfo[] arguments = ((ModelTypes.TypeInfo)value).GetGenericArguments();
             for (int i = 0; i < arguments.Length; i++)
             {
                 if (IsTreeConstant(arguments[i]))
                     return true;
             }
-            if (((Descriptors2.TypeInfo)value).IsArray())
-                return IsTreeConstant(((Storage2.ArrayNode)value).GetElementType());
+            if (((ModelTypes.TypeInfo)value).IsArray())
+                return IsTreeConstant(((ModelMembers.ArrayNode)value).GetElementType());
             return false;
         }
 
@@ -48,12 +48,12 @@ namespace Lowering
             // arguments involves a root tree node.
             if (IsTreeConstant(resultType))
                 return false;
-            Metadata2.AttributeBuilderSource source = slot.GetSource();
+            ModelMethods.AttributeBuilderSource source = slot.GetSource();
             if (IsTreeConstant(source.GetElementType()))
                 return false;
             if (source.GetTypeArguments() == null)
                 return true;
-            Descriptors2.TypeInfo[] arguments = source.GetTypeArguments();
+            ModelTypes.TypeInfo[] arguments = source.GetTypeArguments();
             for (int i = 0; i < arguments.Length; i++)
             {
                 if (IsTreeConstant(arguments[i]))
@@ -63,9 +63,9 @@ namespace Lowering
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 PrepareCall(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 PrepareCall(Data.Options.OptionSet options)
         {
-            Trees2.Expression2 result = base.PrepareCall(options);
+            ExpressionModel.Expression2 result = base.PrepareCall(options);
             if (result == null)
                 return global::Emit.Operands.Identity.IdentityOperand.Instance;
             // Deferred preparation is never cached.
@@ -81,7 +81,7 @@ namespace Lowering
             // Post-increment gives each hoisted field a distinct index on the shared helper type:
             // a FieldCount of 2 yields index 2 and leaves 3 for the next field.
             int index = proxyType.FieldCount++;
-            hoistedField = new AttributeRecords.AccessorMethod(proxyType, new Rewriting.PassthroughNode(resultType, location), ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.STATIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED, new eDFXroMjh9sgJBrG4ao.CacheOptions(Naming.ConstructorBuilder2.MakeName(null, Messages.StringTable.Get(6338), Messages.StringTable.Get(75234), index), location), null);
+            hoistedField = new AttributeRecords.AccessorMethod(proxyType, new Rewriting.PassthroughNode(resultType, location), ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.STATIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED, new MemberNames.CacheOptions(Naming.ConstructorBuilder2.MakeName(null, Messages.StringTable.Get(6338), Messages.StringTable.Get(75234), index), location), null);
             hoistedField.Define();
             proxyType.AddMember(hoistedField);
             return result;

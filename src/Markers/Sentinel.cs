@@ -4,7 +4,7 @@
  */
 using Context;
 using Deferral;
-using Trees2;
+using ExpressionModel;
 
 namespace Markers
 {

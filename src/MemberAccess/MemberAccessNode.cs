@@ -4,7 +4,7 @@
  */
 namespace MemberAccess
 {
-    public abstract class MemberAccessNode : global::Trees2.Expression2
+    public abstract class MemberAccessNode : global::ExpressionModel.Expression2
     {
     }
 }

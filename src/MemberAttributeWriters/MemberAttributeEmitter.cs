@@ -13,10 +13,10 @@ using ArrayTypeProxies;
 using ComparisonSupport;
 using Context;
 using Descriptors;
-using Descriptors2;
-using Metadata2;
-using Metadata3;
-using Storage2;
+using ModelTypes;
+using ModelMethods;
+using ModuleCompilation;
+using ModelMembers;
 
 namespace MemberAttributeWriters
 {

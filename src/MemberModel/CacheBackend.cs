@@ -3,11 +3,11 @@
  * modifiers, parent declaration and bookkeeping flags, with the validation and description steps
  * that declarations override.
  */
-using Descriptors2;
+using ModelTypes;
 
 namespace MemberModel
 {
-    public abstract partial class CacheBackend : LAGbpMl7ehLMrm3ihES.CustomAttributeTarget, Reflection2.VisitContext
+    public abstract partial class CacheBackend : LAGbpMl7ehLMrm3ihES.CustomAttributeTarget, MemberContexts.VisitContext
     {
         /// <summary>
         /// How a member came to be.
@@ -62,10 +62,10 @@ namespace MemberModel
         /// Compilation the member belongs to and where its diagnostics go; members without their
         /// own take their parent's.
         /// </summary>
-        protected Metadata3.EmitContext module;
+        protected ModuleCompilation.EmitContext module;
         protected Sinks.DiagnosticSink diagnostics;
 
-        public Metadata3.EmitContext WQja61UN5vD()
+        public ModuleCompilation.EmitContext WQja61UN5vD()
         {
             CacheBackend outer = Outer();
             return module == null && outer != null ? outer.WQja61UN5vD() : module;
@@ -84,7 +84,7 @@ namespace MemberModel
         /// <summary>
         /// The compilation (module) the member belongs to, under the names callers use.
         /// </summary>
-        public Metadata3.EmitContext ModuleRegistry
+        public ModuleCompilation.EmitContext ModuleRegistry
         {
             get { return WQja61UN5vD(); }
         }
@@ -92,7 +92,7 @@ namespace MemberModel
         /// <summary>
         /// The binder the member's declarations are bound with: its compilation.
         /// </summary>
-        public Collections2.Binder GetBinder()
+        public CompilationContexts.Binder GetBinder()
         {
             return WQja61UN5vD();
         }
@@ -100,22 +100,22 @@ namespace MemberModel
         /// <summary>
         /// The compilation's current scope (it gives the pipeline stage).
         /// </summary>
-        public Metadata3.EmitContext GetOptions()
+        public ModuleCompilation.EmitContext GetOptions()
         {
             return WQja61UN5vD().GetScope();
         }
 
-        public Metadata3.PredefinedMembers fR0457L91DA()
+        public ModuleCompilation.PredefinedMembers fR0457L91DA()
         {
             return WQja61UN5vD().fR0457L91DA();
         }
 
-        public Metadata3.EmitContext GetState()
+        public ModuleCompilation.EmitContext GetState()
         {
             return WQja61UN5vD();
         }
 
-        public Metadata3.EmitContext GetTypeSystem()
+        public ModuleCompilation.EmitContext GetTypeSystem()
         {
             return WQja61UN5vD();
         }
@@ -154,21 +154,21 @@ namespace MemberModel
         // As a lookup context a member answers like the type that declares it; type
         // declarations and members with type parameters override the parts they add.
 
-        private Reflection2.VisitContext DeclaringContext()
+        private MemberContexts.VisitContext DeclaringContext()
         {
             object outer = (object)ContainingType ?? Parent;
-            return ReferenceEquals(outer, this) ? null : outer as Reflection2.VisitContext;
+            return ReferenceEquals(outer, this) ? null : outer as MemberContexts.VisitContext;
         }
 
         public virtual TypeInfo GetDocumentRange()
         {
-            Reflection2.VisitContext outer = DeclaringContext();
+            MemberContexts.VisitContext outer = DeclaringContext();
             return outer == null ? handle : outer.GetDocumentRange();
         }
 
         public virtual TypeEmit.TypeParameterSet GetSourceSpan()
         {
-            Reflection2.VisitContext outer = DeclaringContext();
+            MemberContexts.VisitContext outer = DeclaringContext();
             return outer == null ? null : outer.GetSourceSpan();
         }
 
@@ -179,7 +179,7 @@ namespace MemberModel
 
         public virtual bool IsEmpty()
         {
-            Reflection2.VisitContext outer = DeclaringContext();
+            MemberContexts.VisitContext outer = DeclaringContext();
             return outer != null && outer.IsEmpty();
         }
 
@@ -196,30 +196,30 @@ namespace MemberModel
         /// </summary>
         public virtual bool IsFinalized()
         {
-            Reflection2.VisitContext outer = DeclaringContext();
+            MemberContexts.VisitContext outer = DeclaringContext();
             return (modifiers & ModifierFlags.ModifierFlags.UNSAFE) != 0 || outer != null && outer.IsFinalized();
         }
 
-        public virtual Metadata3.EmitContext GetCursor()
+        public virtual ModuleCompilation.EmitContext GetCursor()
         {
             return WQja61UN5vD();
         }
 
         public virtual MethodDispatch.CallContext LookupEntry(string name, int arity)
         {
-            Reflection2.VisitContext outer = DeclaringContext();
+            MemberContexts.VisitContext outer = DeclaringContext();
             return outer == null ? null : outer.LookupEntry(name, arity);
         }
 
         public virtual Syntax.ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)
         {
-            Reflection2.VisitContext outer = DeclaringContext();
+            MemberContexts.VisitContext outer = DeclaringContext();
             return outer == null ? null : outer.EvaluateQuery(name, arity, kind, location);
         }
 
         public virtual Syntax.ExpressionNode FindByName(string name)
         {
-            Reflection2.VisitContext outer = DeclaringContext();
+            MemberContexts.VisitContext outer = DeclaringContext();
             return outer == null ? null : outer.FindByName(name);
         }
 
@@ -405,7 +405,7 @@ namespace MemberModel
         /// <summary>
         /// The compilation the member is compiled in (its diagnostics and settings).
         /// </summary>
-        public Metadata3.EmitContext GetSession()
+        public ModuleCompilation.EmitContext GetSession()
         {
             return WQja61UN5vD();
         }

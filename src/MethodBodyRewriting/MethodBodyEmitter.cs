@@ -7,7 +7,7 @@
 using System.Reflection.Emit;
 using CodeEmit;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Emit.Generated;
 using ILWeaving;
 using App.Nodes;
@@ -15,9 +15,9 @@ using Emitters;
 using Arguments;
 using BindingNodes;
 using Cursors;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Hosting;
-using QeA0fnKvjbD54yZCTKH;
+using Reachability;
 using Visitation;
 
 namespace MethodBodyRewriting {

@@ -14,15 +14,15 @@ namespace MethodDispatch {
         /// The caller's list reference is stored as given, so later changes to that list show
         /// through Methods.
         /// </summary>
-        private readonly IList<Metadata2.AttributeBuilderSource> methods;
+        private readonly IList<ModelMethods.AttributeBuilderSource> methods;
         /// <summary>
         /// Passed back unchanged to ResolveCall through GetPosition each time the interceptor
         /// resolves the call again.
         /// </summary>
         private readonly int position;
-        private readonly Reflection2.VisitContext target;
+        private readonly MemberContexts.VisitContext target;
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public CallContext(Reflection2.VisitContext target, IList<Metadata2.AttributeBuilderSource> methods,
+        public CallContext(MemberContexts.VisitContext target, IList<ModelMethods.AttributeBuilderSource> methods,
                            Hosting.BindingScope scope, int position) {
             this.target = target;
             this.methods = methods;
@@ -35,12 +35,12 @@ namespace MethodDispatch {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        public Reflection2.VisitContext GetTarget() { return target; }
+        public MemberContexts.VisitContext GetTarget() { return target; }
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
         public int GetPosition() { return position; }
         
-        public IList<Metadata2.AttributeBuilderSource> Methods {
+        public IList<ModelMethods.AttributeBuilderSource> Methods {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return methods; }
         }

@@ -9,13 +9,13 @@ using App.Visitors;
 using CodeWrapping;
 using Data.Options;
 using Dynamic.Conversion;
-using Descriptors2;
+using ModelTypes;
 using Messages;
 using Checksums;
 using NewArrays;
-using Proxies2;
-using Reflection2;
-using Trees2;
+using EnumMemberDeclarations;
+using MemberContexts;
+using ExpressionModel;
 
 namespace Naming
 {

@@ -38,7 +38,7 @@ namespace NativeInterop
             visitor.Visit(this);
         }
 
-        public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+        public override void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
         {
             base.WriteDefinition(attribute, constructor, data, registry);
             // Only the attribute in slot 48 gets the CharSet handling; any other attribute is only
@@ -75,7 +75,7 @@ namespace NativeInterop
 
                     // Type arguments are checked as well, so a field of type S<T> whose T leads
                     // back here is caught; the break reports only the first failing argument.
-                    Descriptors2.TypeInfo[] typeArguments = fieldType.GetTypeArguments();
+                    ModelTypes.TypeInfo[] typeArguments = fieldType.GetTypeArguments();
                     for (int index = 0; index < typeArguments.Length; ++index)
                     {
                         if (!CheckFieldTypeCycle(typeArguments[index]))
@@ -104,7 +104,7 @@ namespace NativeInterop
 
         private static bool CheckFieldTypeCycle(object type)
         {
-            var definition = ((Descriptors2.TypeInfo)type).GetMemberDefinition() as PInvokeMethod;
+            var definition = ((ModelTypes.TypeInfo)type).GetMemberDefinition() as PInvokeMethod;
             // A type with no PInvokeMethod definition cannot take part in a cycle.
             if (definition == null) return true;
             return definition.CheckStructCycles();
@@ -173,7 +173,7 @@ namespace NativeInterop
                         var field = enumerator.Current as AttributeRecords.AccessorMethod;
                         if (field == null) continue;
                         if (field.IsStatic()) continue;
-                        Descriptors2.TypeInfo fieldType = field.GetMemberType();
+                        ModelTypes.TypeInfo fieldType = field.GetMemberType();
                         // An unresolved field type returns true and leaves delayedUnmanagedCheck
                         // set, so later calls also return true at the earlier check without
                         // scanning again.
@@ -194,9 +194,9 @@ namespace NativeInterop
             return true;
         }
 
-        protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
+        protected override ModelTypes.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
         {
-            Descriptors2.TypeInfo[] interfaces = base.GetInterfaces(out baseClass);
+            ModelTypes.TypeInfo[] interfaces = base.GetInterfaces(out baseClass);
             // A ref declaration that also has an interface list gets error 8343.
             if (interfaces != null && (GetModifiers() & ModifierFlags.ModifierFlags.REF) != 0)
             {

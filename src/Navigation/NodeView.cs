@@ -22,13 +22,13 @@ namespace Navigation {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public NodeView FindRoot() {
-			{for(ApJBE7dUI6rwduyLZNQ.ArrayType node = this; node != null; node = node.HIY8SilY7q)if(node.NraaoRYj7Nw() != null)return node as NodeView;}
+			{for(TypeContainers.ArrayType node = this; node != null; node = node.HIY8SilY7q)if(node.NraaoRYj7Nw() != null)return node as NodeView;}
 			return null;
 		}
 
 		public sealed class HostRule: AttributeRecords.AccessorMethod {
 			public HostRule(NodeView owner, Syntax.ExpressionNode type, ModifierFlags.ModifierFlags modifiers, string name, ItemRegistry.ItemCollection attributes, Context.SourceLocation location)
-				: base(owner, type, modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(name, location), attributes) {
+				: base(owner, type, modifiers, new MemberNames.CacheOptions(name, location), attributes) {
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

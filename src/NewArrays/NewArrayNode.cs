@@ -6,7 +6,7 @@
  * constant's initializer of this kind fails conversion without a report of its own.
  */
 using Context;
-using Trees2;
+using ExpressionModel;
 
 namespace NewArrays
 {

@@ -21,21 +21,21 @@ namespace NoOpNodes
 		/// never reached through this path.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override void Generate(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		public override void Generate(ILWriting.ILWriter writer)
 		{
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+		protected override void EmitBody(ILWriting.ILWriter writer)
 		{
 			throw new System.NotSupportedException();
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override bool TryMatch(Visitation2.CanHandleContext matchContext)
+		protected override bool TryMatch(FlowAnalysis.CanHandleContext matchContext)
 		{
 			return false;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeNode target)
+		protected override void CopyTo(TreeCloning.CloneContext cloneContext, CodeNode target)
 		{
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -4,7 +4,7 @@ namespace Nodes
 	/// Boolean literal node that is always constant and reaches visitors through their ValueNode
 	/// overload of Visit rather than a type-specific one.
 	/// </summary>
-	internal class BoolLiteralNode : KOZgCNjBL8i7Q9LD7BG.BoolNodeBase, Visitors3.IVisitable
+	internal class BoolLiteralNode : BoolLiterals.BoolNodeBase, VisitableNodes.IVisitable
 	{
 		public BoolLiteralNode(Pipeline.Stages.PipelineStage stage, bool value, Context.SourceLocation location)
 			: base(stage, value, location)
@@ -25,7 +25,7 @@ namespace Nodes
 		/// The literal as the parser builds it, with the module's core types (the pipeline stage that
 		/// holds them).
 		/// </summary>
-		public BoolLiteralNode(Metadata3.CoreTypes types, bool value, Context.SourceLocation location)
+		public BoolLiteralNode(ModuleCompilation.CoreTypes types, bool value, Context.SourceLocation location)
 			: this((Pipeline.Stages.PipelineStage)types, value, location)
 		{
 		}

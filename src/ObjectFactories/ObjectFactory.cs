@@ -2,7 +2,7 @@
  * Puts a node built in place of an object creation or cast (a zero constant for `new T()`, a
  * bound conversion) where the original node stood.
  */
-using Trees2;
+using ExpressionModel;
 
 namespace ObjectFactories
 {

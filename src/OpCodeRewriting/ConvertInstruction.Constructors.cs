@@ -2,8 +2,8 @@
  * The constructor of ConvertInstruction: the operand, the converted type and the conversion
  * written after the operand. The node is already resolved to a value.
  */
-using Descriptors2;
-using Trees2;
+using ModelTypes;
+using ExpressionModel;
 
 namespace OpCodeRewriting
 {

@@ -9,7 +9,7 @@
  * .un form for an unsigned source.
  */
 using System.Reflection.Emit;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 
 namespace OpCodeRewriting
 {

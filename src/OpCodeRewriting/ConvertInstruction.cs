@@ -4,10 +4,10 @@
  */
 using System.Runtime.CompilerServices;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-using EBWHqPW0AONoywNvRLU;
+using ILWriting;
+using ConversionWrappers;
 using Messages;
-using Trees2;
+using ExpressionModel;
 
 namespace OpCodeRewriting
 {

@@ -5,17 +5,17 @@
  */
 namespace Pairs
 {
-    internal class ValuePair : Visitors2.BaseHandler
+    internal class ValuePair : StatementExpressions.BaseHandler
     {
-        private readonly Trees2.Expression2 expression;
+        private readonly ExpressionModel.Expression2 expression;
 
-        public ValuePair(Trees2.Expression2 expression, Context.SourceLocation position)
+        public ValuePair(ExpressionModel.Expression2 expression, Context.SourceLocation position)
         {
             this.expression = expression;
             location = position;
         }
 
-        public Trees2.Expression2 GetExpression()
+        public ExpressionModel.Expression2 GetExpression()
         {
             return expression;
         }

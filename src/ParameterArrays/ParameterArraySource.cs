@@ -6,7 +6,7 @@
  */
 namespace ParameterArrays
 {
-    public class ParameterArraySource : global::Trees2.Expression2
+    public class ParameterArraySource : global::ExpressionModel.Expression2
     {
         private readonly Compilation.NodeList arguments;
 

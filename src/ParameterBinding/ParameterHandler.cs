@@ -14,7 +14,7 @@ namespace ParameterBinding
         /// <summary>
         /// The parameter's value in the method the body came from; a copy reads the original's.
         /// </summary>
-        private readonly Trees2.Expression2 parameter;
+        private readonly ExpressionModel.Expression2 parameter;
 
         /// <summary>
         /// True when the body assigns the parameter, so that an enumerable's GetEnumerator must
@@ -22,7 +22,7 @@ namespace ParameterBinding
         /// </summary>
         private bool isEnabled;
 
-        public ParameterHandler(Scopes.EmitScope scope, AttributeRecords.AccessorMethod field, Trees2.Expression2 parameter, bool isAssigned)
+        public ParameterHandler(Scopes.EmitScope scope, AttributeRecords.AccessorMethod field, ExpressionModel.Expression2 parameter, bool isAssigned)
         {
             this.scope = scope;
             Field = field;
@@ -50,7 +50,7 @@ namespace ParameterBinding
         /// Stores the parameter's value into the field of instance; a null instance is the one
         /// already on the stack.
         /// </summary>
-        public void EmitStore(DQt3pIdq8jZQtE08W4t.ILWriter writer, Trees2.Expression2 instance)
+        public void EmitStore(ILWriting.ILWriter writer, ExpressionModel.Expression2 instance)
         {
             if (instance != null)
             {

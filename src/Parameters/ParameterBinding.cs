@@ -9,9 +9,9 @@
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Visitation2;
+using ILWriting;
+using TreeCloning;
+using FlowAnalysis;
 
 namespace Parameters
 {
@@ -25,14 +25,14 @@ namespace Parameters
             {
             }
 
-            protected override Trees2.Expression2 ResolveMember(Visitation.EmitContext context, BindingNodes.BindingNode node, Trees2.Expression2 value)
+            protected override ExpressionModel.Expression2 ResolveMember(Visitation.EmitContext context, BindingNodes.BindingNode node, ExpressionModel.Expression2 value)
             {
-                Trees2.Expression2 resolved = value.Resolve(context);
+                ExpressionModel.Expression2 resolved = value.Resolve(context);
                 if (resolved == null)
                 {
                     return null;
                 }
-                Descriptors2.TypeInfo element = null;
+                ModelTypes.TypeInfo element = null;
                 if (resolved.Type.IsString())
                 {
                     element = context.GetCursor().GetStage().Char;
@@ -66,13 +66,13 @@ namespace Parameters
         /// The address of an array's first element or a string's first character, kept pinned in
         /// a local.
         /// </summary>
-        public sealed class Pinned : Trees2.Expression2
+        public sealed class Pinned : ExpressionModel.Expression2
         {
-            private readonly Trees2.Expression2 operand;
-            private readonly Descriptors2.TypeInfo element;
+            private readonly ExpressionModel.Expression2 operand;
+            private readonly ModelTypes.TypeInfo element;
             private LocalBuilder local;
 
-            public Pinned(Trees2.Expression2 operand, Descriptors2.TypeInfo element, Descriptors2.TypeInfo pointer)
+            public Pinned(ExpressionModel.Expression2 operand, ModelTypes.TypeInfo element, ModelTypes.TypeInfo pointer)
             {
                 this.operand = operand;
                 this.element = element;
@@ -171,7 +171,7 @@ namespace Parameters
             return body.Match(matchContext);
         }
 
-        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        public override Reachability.ExpressionNode Transform(Reachability.ExpressionNode state)
         {
             base.Transform(state);
             return body.Transform(declaration.Transform(state));

@@ -15,7 +15,7 @@ using System.Runtime.CompilerServices;
 
 namespace PathRewriting
 {
-    internal class EnvironmentPathRewriter : l9ocdNoZ0HDOudcDOPt.RewriterBase
+    internal class EnvironmentPathRewriter : DiagnosticPrinters.RewriterBase
     {
         /// <summary>
         /// Stays null unless every check in the static constructor passes; Rewrite then returns
@@ -31,7 +31,7 @@ namespace PathRewriting
         [MethodImpl(MethodImplOptions.NoInlining)]
         static EnvironmentPathRewriter()
         {
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
 
             var mode = Environment.GetEnvironmentVariable(Messages.StringTable.XXj41KveaYT(166808));
             bool isActive = false;
@@ -87,7 +87,7 @@ namespace PathRewriting
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EnvironmentPathRewriter(TextWriter f) : base(f)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -247,7 +247,7 @@ namespace Configuration
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ConfigurationException(string message) : base(message)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
         }
 
         public ConfigurationException()
@@ -285,7 +285,7 @@ namespace Validation
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ValidationException(string message) : base(message)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
         }
     }
 }

@@ -9,18 +9,18 @@
 using System.Runtime.CompilerServices;
 using Statements;
 using Context;
-using Trees2;
+using ExpressionModel;
 using Data.Options;
 using Visitation;
 using Emit;
 using EmitNodes;
 using Flags;
-using Visitation2;
+using FlowAnalysis;
 using Components;
-using Visitors2;
+using StatementExpressions;
 using Checksums;
 using Dynamic.Conversion;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 
 namespace Pipeline
 {

@@ -6,33 +6,33 @@
  */
 namespace Placeholders
 {
-    internal class PlaceholderNode : zKMewuijJm6wTtcb1wB.ForwardingExpression
+    internal class PlaceholderNode : ForwardingExpressions.ForwardingExpression
     {
         /// <summary>
         /// Holds the alignment expression, and null means there is no alignment part.
         /// ResolveAlignment dereferences it, and CompositeNode calls ResolveAlignment only when
         /// this field is set.
         /// </summary>
-        private Trees2.Expression2 innerNode;
+        private ExpressionModel.Expression2 innerNode;
         /// <summary>
         /// Written as-is after the colon. Null omits the format part.
         /// </summary>
         private string format;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public PlaceholderNode(Trees2.Expression2 expression) : base(expression)
+        public PlaceholderNode(ExpressionModel.Expression2 expression) : base(expression)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public Trees2.Expression2 GetInnerNode()
+        public ExpressionModel.Expression2 GetInnerNode()
         {
             return innerNode;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void SetInnerNode(Trees2.Expression2 value)
+        public void SetInnerNode(ExpressionModel.Expression2 value)
         {
             innerNode = value;
         }
@@ -53,7 +53,7 @@ namespace Placeholders
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override void Transform(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        protected override void Transform(TreeCloning.CloneContext context, ExpressionModel.Expression2 target)
         {
             PlaceholderNode copy = (PlaceholderNode)target;
             // Qs2frgl8h5 is always cloned, while the inner node is cloned only when present.
@@ -65,11 +65,11 @@ namespace Placeholders
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 ParseTemplate(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ParseTemplate(Data.Options.OptionSet options)
         {
             // A null base result is passed on as null. Otherwise ResolveWithCache resolves the
             // value against NiO4qtMor7T, keeping the base result's m7vyGV3LWM value.
-            Trees2.Expression2 b = base.ParseTemplate(options);
+            ExpressionModel.Expression2 b = base.ParseTemplate(options);
             if (b == null)
             {
                 return null;
@@ -78,7 +78,7 @@ namespace Placeholders
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Visit(Visitation2.CanHandleContext context)
+        public override void Visit(FlowAnalysis.CanHandleContext context)
         {
             // Visiting goes only to GetWrappedExpression(), and the inner node is not visited.
             GetWrappedExpression().Visit(context);

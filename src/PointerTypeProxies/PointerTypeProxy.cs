@@ -5,7 +5,7 @@ namespace PointerTypeProxies
 {
 	internal partial class PointerTypeProxy
 	{
-		public PointerTypeProxy (Descriptors2.TypeInfo elementType) : base (elementType) {
+		public PointerTypeProxy (ModelTypes.TypeInfo elementType) : base (elementType) {
 			SetElementType (elementType);
 		}
 	}

@@ -4,9 +4,9 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Trees2;
-using y5lotm2WBY9Bo6PSTC6;
-using LfCKQxlS38jLdna0WE4;
+using ExpressionModel;
+using MessageExceptions;
+using TreeCloning;
 using Completion;
 using Data.Options;
 using System.Collections.Generic;

@@ -10,15 +10,15 @@ using BindingsNamespace = Bindings;
 
 namespace PropertyAccessors
 {
-    public abstract class AccessorEmitterBase : agZypmd0NLwhnKu75fo.AttributeSpec
+    public abstract class AccessorEmitterBase : MemberDeclarations.AttributeSpec
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected AccessorEmitterBase(Emit.Generated.ProxyTypeBase declaringType, Syntax.ExpressionNode expression,
             ModifierFlags.ModifierFlags modifiers, ModifierFlags.ModifierFlags accessModifiers,
-            eDFXroMjh9sgJBrG4ao.CacheOptions cacheOptions, ItemRegistry.ItemCollection items)
+            MemberNames.CacheOptions cacheOptions, ItemRegistry.ItemCollection items)
             : base(declaringType, expression, modifiers, accessModifiers, cacheOptions, items)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
         }
 
         /// <summary>
@@ -26,13 +26,13 @@ namespace PropertyAccessors
         /// setter ('s') from a getter.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected void EmitAccessorBody(string prefix, Metadata2.AttributeBuilderSource source)
+        protected void EmitAccessorBody(string prefix, ModelMethods.AttributeBuilderSource source)
         {
             string name;
-            QaTqLB1EvvyuDneDeVP.ContextHandle signature;
-            Storage2.ArrayNode member;
-            t2KvS81kgVPyGwF8pFO.TypeReference[] parameters;
-            Descriptors2.TypeInfo[] parameterTypes;
+            ParameterLists.ContextHandle signature;
+            ModelMembers.ArrayNode member;
+            SignatureParameters.TypeReference[] parameters;
+            ModelTypes.TypeInfo[] parameterTypes;
 
             // A supplied source fixes both name and signature, so the prefix and all setter logic
             // below are skipped.
@@ -62,16 +62,16 @@ namespace PropertyAccessors
                         // With a helper signature of two parameters, both arrays get length 3:
                         // indexes 0 and 1 are copied, and index 2 takes the value argument typed
                         // LihWrgMHvn.
-                        parameters = new t2KvS81kgVPyGwF8pFO.TypeReference[signature.iqp494qclif() + 1];
+                        parameters = new SignatureParameters.TypeReference[signature.iqp494qclif() + 1];
                         Array.Copy(signature.nC649l0R7qc(), parameters, parameters.Length - 1);
-                        parameters[parameters.Length - 1] = new tpIQrD1U0APuiNkN2GE.ArgumentInfo(
+                        parameters[parameters.Length - 1] = new GeneratedParameters.ArgumentInfo(
                             Messages.StringTable.XXj41KveaYT(51178),
-                            (yQSiTq12uwquu6rRWQX.Argument.BindingKind)0);
+                            (ParameterDeclarations.Argument.BindingKind)0);
 
-                        parameterTypes = new Descriptors2.TypeInfo[parameters.Length];
+                        parameterTypes = new ModelTypes.TypeInfo[parameters.Length];
                         Array.Copy(signature.vDN49BcqYP9(), parameterTypes, parameters.Length - 1);
                         parameterTypes[parameters.Length - 1] = LihWrgMHvn;
-                        signature = new xhewEX1ehA5SDgdhDrd.ResolvedMethodSignature(parameters, parameterTypes, false);
+                        signature = new ResolvedSignatures.ResolvedMethodSignature(parameters, parameterTypes, false);
                     }
                 }
                 else if (prefix[0] != 's')
@@ -83,12 +83,12 @@ namespace PropertyAccessors
                 else
                 {
                     signature = Signatures.MethodSignature.CreateFromTypes(
-                        new Descriptors2.TypeInfo[] { LihWrgMHvn });
+                        new ModelTypes.TypeInfo[] { LihWrgMHvn });
                 }
             }
 
-            member = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(ContainingType.kweelg6FpS(),
-                new gOvvgJTdYY2XTYm8bVf.FieldAccess(name, 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, signature,
+            member = MemberTables.BindingContext.FindMember(ContainingType.kweelg6FpS(),
+                new MemberFilters.FieldAccess(name, 0, MemberKinds.TypeKind.Method, signature,
                     null), (BindingsNamespace.BindingMode)10);
             // Only a non-null member is handed to Tkx8iTinMg() and then reported with code 82.
             if (member != null)

@@ -2,7 +2,7 @@
  * Constructor of the property access expression.
  */
 using Context;
-using G5WFhI1Chw2tshDRqQK;
+using ModelProperties;
 
 namespace PropertyBinding
 {

@@ -19,29 +19,29 @@ using BitSets;
 using CallEmission;
 using Checksums;
 using CodeGeneration.Emit;
-using CodeModel2;
+using TypeArgumentLists;
 using Compilation;
 using Components;
 using Context;
 using Data.Options;
-using deAGXGyztDnnCg6w7SE;
+using MemberKinds;
 using Descriptors;
-using Descriptors2;
+using ModelTypes;
 using Diagnostics;
-using DQt3pIdq8jZQtE08W4t;
-using Expressions2;
+using ILWriting;
+using MethodGroups;
 using Flags;
-using G5WFhI1Chw2tshDRqQK;
+using ModelProperties;
 using Generics;
 using Identifiers;
-using kQ6lLEiph6qBvDDEKMl;
+using OverloadResolution;
 using Lookup;
 using LookupModes;
 using Messages;
-using MLXyVAiHFi9DUA91Lsu;
+using NameExpressions;
 using Nodes;
-using Trees2;
-using Visitation2;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace PropertyBinding
 {
@@ -400,8 +400,8 @@ namespace PropertyBinding
             if ((Member.GetModifiers() & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.VIRTUAL)) != 0
                 && !ReferenceEquals(Member.GetDeclaringType(), Target.Type))
             {
-                var lookup = new gOvvgJTdYY2XTYm8bVf.FieldAccess(Member.GetMemberName(), 0, TypeKind.Property, null, null);
-                var overriding = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(Target.Type, lookup, BindingMode.Overrides) as PropertyDefinition;
+                var lookup = new MemberFilters.FieldAccess(Member.GetMemberName(), 0, TypeKind.Property, null, null);
+                var overriding = MemberTables.BindingContext.Lookup(Target.Type, lookup, BindingMode.Overrides) as PropertyDefinition;
                 if (overriding != null)
                 {
                     Owner = overriding.GetOwner();
@@ -448,7 +448,7 @@ namespace PropertyBinding
             // method fails if that lookup finds nothing.
             if (backingField == null || !ReferenceEquals(backingField.Registry.GetRoot(), options.GetStringTable().ModuleRegistry.GetRoot()))
             {
-                var declared = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(options.GetDocumentRange(), gOvvgJTdYY2XTYm8bVf.FieldAccess.Property(Member.GetMemberName(), Member.GetOwner()), BindingMode.DeclaredOnly) as PropertyDefinition;
+                var declared = MemberTables.BindingContext.Lookup(options.GetDocumentRange(), MemberFilters.FieldAccess.Property(Member.GetMemberName(), Member.GetOwner()), BindingMode.DeclaredOnly) as PropertyDefinition;
                 if (declared == null)
                 {
                     return false;

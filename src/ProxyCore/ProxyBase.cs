@@ -15,14 +15,14 @@ using CallEmission;
 using Compilation;
 using Data.Options;
 using Emission;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ILWriting;
+using ExpressionModel;
 
 
 namespace ProxyCore
 {
 
-    public abstract class ProxyBase : Visitors2.BaseHandler
+    public abstract class ProxyBase : StatementExpressions.BaseHandler
     {
         /// <summary>
         /// Child nodes, which may be null, in which case validation and dispatch skip them;
@@ -33,7 +33,7 @@ namespace ProxyCore
         /// Stays null unless resolution gets as far as CreateSource; when non-null, EmitBody emits
         /// a call through it instead of initobj.
         /// </summary>
-        private Metadata2.AttributeBuilderSource _source;
+        private ModelMethods.AttributeBuilderSource _source;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected ProxyBase(NodeList nodes, Context.SourceLocation location)
@@ -56,13 +56,13 @@ namespace ProxyCore
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 VisitCallSite(OptionSet options)
+        public override ExpressionModel.Expression2 VisitCallSite(OptionSet options)
         {
             throw new NotSupportedException(Messages.StringTable.Get(14504));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 ResolveWithHandler(OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveWithHandler(OptionSet options)
         {
             // The state is set before any check, so it stays Resolving even when an early return
             // follows.
@@ -108,7 +108,7 @@ namespace ProxyCore
                     }
                 }
 
-                _source = Trees2.Expression2.CreateSource(options, ResultType, ref _nodes, Location);
+                _source = ExpressionModel.Expression2.CreateSource(options, ResultType, ref _nodes, Location);
             }
 
             // Warns when the created source's definition is the same object as the binding
@@ -147,7 +147,7 @@ namespace ProxyCore
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Dispatch(Visitation2.CanHandleContext context)
+        public override void Dispatch(FlowAnalysis.CanHandleContext context)
         {
             if (_nodes != null)
                 _nodes.EmitItems(context, null);

@@ -8,7 +8,7 @@ using AttributeRecords;
 using Context;
 using Messages;
 using Navigation;
-using qthUJsKbGN9FWN4iZfm;
+using ModelFields;
 using Syntax;
 
 namespace Proxying

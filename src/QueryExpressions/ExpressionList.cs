@@ -7,7 +7,7 @@
  */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using App.Rewriting2;
+using App.InitializedCreations;
 using Completion;
 using Configuration;
 using Data.Options;
@@ -16,12 +16,12 @@ using Rewriting;
 using TypeAnalysis;
 
 namespace QueryExpressions {
-	public class ExpressionList : Visitors2.BaseHandler {
+	public class ExpressionList : StatementExpressions.BaseHandler {
 		/// <summary>
 		/// The list is stored as given, not copied, so removals and replacements made in Rewrite
 		/// also change the caller's list.
 		/// </summary>
-		private IList<Trees2.Expression2> expressions;
+		private IList<ExpressionModel.Expression2> expressions;
 
 		/// <summary>
 		/// Set only in Rewrite, and only when the first item is not a field assignment and passes
@@ -30,14 +30,14 @@ namespace QueryExpressions {
 		private bool matched;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public ExpressionList(IList<Trees2.Expression2> conditions, Context.SourceLocation location) {
+		public ExpressionList(IList<ExpressionModel.Expression2> conditions, Context.SourceLocation location) {
 			expressions = conditions;
 			fVQyfuNfgR = location;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[SpecialName]
-		public IList<Trees2.Expression2> Children() {
+		public IList<ExpressionModel.Expression2> Children() {
 			return expressions;
 		}
 
@@ -54,19 +54,19 @@ namespace QueryExpressions {
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override void CloneInto(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 parent) {
+		protected override void CloneInto(TreeCloning.CloneContext context, ExpressionModel.Expression2 parent) {
 			ExpressionList target = (ExpressionList)parent;
 			// A fresh list, filled with a per-item copy made through the same context, keeps the
 			// clone's later in-place rewrites from changing this node's items.
-			target.expressions = new List<Trees2.Expression2>(expressions.Count);
-			foreach (Trees2.Expression2 item in expressions) {
+			target.expressions = new List<ExpressionModel.Expression2>(expressions.Count);
+			foreach (ExpressionModel.Expression2 item in expressions) {
 				target.expressions.Add(item.QYLa6n1wXyt(context));
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool HasMatch() {
-			foreach (Trees2.Expression2 expression in expressions) {
+			foreach (ExpressionModel.Expression2 expression in expressions) {
 				if (expression.HasMatch()) {
 					return true;
 				}
@@ -75,15 +75,15 @@ namespace QueryExpressions {
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Trees2.Expression2 Resolve(OptionSet context) {
+		public override ExpressionModel.Expression2 Resolve(OptionSet context) {
 			return ResolveChildren(context, expandAlternation: false);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public Trees2.Expression2 ResolveChildren(OptionSet context, bool expandAlternation) {
+		public ExpressionModel.Expression2 ResolveChildren(OptionSet context, bool expandAlternation) {
 			Blocks.CompiledBlock block = new Blocks.CompiledBlock(expressions.Count, fVQyfuNfgR);
-			foreach (Trees2.Expression2 expression in expressions) {
-				Trees2.Expression2 resolved = expression.Resolve(context);
+			foreach (ExpressionModel.Expression2 expression in expressions) {
+				ExpressionModel.Expression2 resolved = expression.Resolve(context);
 				// Children that resolve to null are dropped, so three children with one null
 				// result give a block of two.
 				if (resolved != null) {
@@ -98,13 +98,13 @@ namespace QueryExpressions {
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Trees2.Expression2 Rewrite(OptionSet context) {
+		public override ExpressionModel.Expression2 Rewrite(OptionSet context) {
 			// Holds the names seen so far; it is created only when the first item is an
 			// assignment, which is the only mode in which later items read it.
 			List<string> list = null;
 			for (int i = 0; i < expressions.Count; i++) {
-				Trees2.Expression2 expression = expressions[i];
-				URmWSqaQVyEVLdbIXb9.FieldAssignment assignment = expression as URmWSqaQVyEVLdbIXb9.FieldAssignment;
+				ExpressionModel.Expression2 expression = expressions[i];
+				MemberInitializers.FieldAssignment assignment = expression as MemberInitializers.FieldAssignment;
 				// The first item fixes the mode for the whole list.
 				if (i == 0) {
 					if (assignment == null) {
@@ -112,7 +112,7 @@ namespace QueryExpressions {
 							expression.TSpy9abYHL(context);
 							throw new ConfigurationException(Messages.StringTable.XXj41KveaYT(122562));
 						}
-						Descriptors2.TypeInfo type = context.Sink.Type;
+						ModelTypes.TypeInfo type = context.Sink.Type;
 						// A positional list needs the sink type to accept the selection's type
 						// unless its type code is Any; otherwise a diagnostic is reported and the
 						// rewrite returns null.
@@ -141,7 +141,7 @@ namespace QueryExpressions {
 					context.GetSiblingCursor().QtI4BKvky1N(747, expression.m7vyGV3LWM(), Messages.StringTable.XXj41KveaYT(122912), matched ? Messages.StringTable.XXj41KveaYT(123030) : Messages.StringTable.XXj41KveaYT(122990));
 					continue;
 				}
-				Trees2.Expression2 rewritten = expression.TSpy9abYHL(context);
+				ExpressionModel.Expression2 rewritten = expression.TSpy9abYHL(context);
 				if (object.ReferenceEquals(rewritten, NullOperand.Shared)) {
 					// Removing at i and then stepping i back makes the next loop pass read the
 					// item that moved into index i.
@@ -154,28 +154,28 @@ namespace QueryExpressions {
 			if (matched && TypeHelpers.IsResolvableType(gQSyyqMeb0)) {
 				context.GetSiblingCursor().QtI4BKvky1N(1925, fVQyfuNfgR, Messages.StringTable.XXj41KveaYT(123226), gQSyyqMeb0.MapName());
 			}
-			NODyITWjuS = Trees2.EmitState.Rewritten;
+			NODyITWjuS = ExpressionModel.EmitState.Rewritten;
 			return this;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void Accept(DQt3pIdq8jZQtE08W4t.ILWriter segments) {
+		public override void Accept(ILWriting.ILWriter segments) {
 			EmitStatement(segments);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void EmitStatement(DQt3pIdq8jZQtE08W4t.ILWriter segments) {
+		public override void EmitStatement(ILWriting.ILWriter segments) {
 			// Each item is cast to BaseHandler, so a child of any other type throws
 			// InvalidCastException.
-			foreach (Visitors2.BaseHandler item in expressions) {
+			foreach (StatementExpressions.BaseHandler item in expressions) {
 				segments.KgMWXJiaHy(item.m7vyGV3LWM());
 				item.EmitStatement(segments);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override void Traverse(Visitation2.CanHandleContext collector) {
-			foreach (Trees2.Expression2 expression in expressions) {
+		public override void Traverse(FlowAnalysis.CanHandleContext collector) {
+			foreach (ExpressionModel.Expression2 expression in expressions) {
 				// Null entries are skipped rather than traversed.
 				if (expression != null) {
 					expression.Traverse(collector);
@@ -186,7 +186,7 @@ namespace QueryExpressions {
 		/// <summary>
 		/// An empty list (an initializer written with no items) at location.
 		/// </summary>
-		public ExpressionList(Context.SourceLocation location) : this(new List<Trees2.Expression2>(), location) {
+		public ExpressionList(Context.SourceLocation location) : this(new List<ExpressionModel.Expression2>(), location) {
 		}
 	}
 }

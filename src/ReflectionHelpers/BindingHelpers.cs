@@ -13,34 +13,34 @@ namespace ReflectionHelpers
 	internal static class BindingHelpers
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Metadata2.AttributeBuilderSource CastToExpression(object a)
+		public static ModelMethods.AttributeBuilderSource CastToExpression(object a)
 		{
-			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[]
+			return (ModelMethods.AttributeBuilderSource)MemberTables.BindingContext.FindMember(a, MemberFilters.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new ModelTypes.TypeInfo[]
 			{
 				GetFirstArgument(a)
 			})), Bindings.BindingMode.Exact);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Metadata2.AttributeBuilderSource CastToBinding(object a)
+		public static ModelMethods.AttributeBuilderSource CastToBinding(object a)
 		{
-			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201876), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
+			return (ModelMethods.AttributeBuilderSource)MemberTables.BindingContext.FindMember(a, MemberFilters.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201876), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Metadata2.AttributeBuilderSource CastToMember(object a)
+		public static ModelMethods.AttributeBuilderSource CastToMember(object a)
 		{
-			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201904), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
+			return (ModelMethods.AttributeBuilderSource)MemberTables.BindingContext.FindMember(a, MemberFilters.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201904), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Metadata2.AttributeBuilderSource CastToCall(object a)
+		public static ModelMethods.AttributeBuilderSource CastToCall(object a)
 		{
-			return (Metadata2.AttributeBuilderSource)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(a, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201942), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
+			return (ModelMethods.AttributeBuilderSource)MemberTables.BindingContext.FindMember(a, MemberFilters.FieldAccess.iFc4lgsVNYH(Messages.StringTable.XXj41KveaYT(201942), 0, Signatures.MethodSignature.Empty, null), Bindings.BindingMode.Default);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Descriptors2.TypeInfo GetFirstArgument(object a)
+		public static ModelTypes.TypeInfo GetFirstArgument(object a)
 		{
 			// Precondition: a must be a ConstructedType with at least one type argument; otherwise
 			// the cast or the index throws.
@@ -48,19 +48,19 @@ namespace ReflectionHelpers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Descriptors2.TypeInfo CallMethodOnFirstArgument(object a, object b)
+		public static ModelTypes.TypeInfo CallMethodOnFirstArgument(object a, object b)
 		{
 			return InvokeMethod(a, Wrappers.TargetHolder.GetTargetOf(GetFirstArgument(b)));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static Descriptors2.TypeInfo InvokeMethod(object a, object b)
+		public static ModelTypes.TypeInfo InvokeMethod(object a, object b)
 		{
 			// a is cast to two types here, so the same object must be both an EmitContext and that
 			// BindingContext; b becomes the single element of the type array.
-			return ((Metadata3.EmitContext)a).LUD45EsaD0V().mRo4KvLqH67.v0Y4hsxxReS().dGa4axsCx65((LAGbpMl7ehLMrm3ihES.BindingContext)a, new Descriptors2.TypeInfo[]
+			return ((ModuleCompilation.EmitContext)a).LUD45EsaD0V().mRo4KvLqH67.v0Y4hsxxReS().dGa4axsCx65((LAGbpMl7ehLMrm3ihES.BindingContext)a, new ModelTypes.TypeInfo[]
 			{
-				(Descriptors2.TypeInfo)b
+				(ModelTypes.TypeInfo)b
 			});
 		}
 	}

@@ -7,14 +7,14 @@ namespace Rendering
 {
    internal partial class SequenceBuilder
    {
-      public SequenceBuilder(MLXyVAiHFi9DUA91Lsu.NamedNode target, Compilation.NodeList arguments, bool isSealed, Context.SourceLocation location)
+      public SequenceBuilder(NameExpressions.NamedNode target, Compilation.NodeList arguments, bool isSealed, Context.SourceLocation location)
          : base(arguments, location)
       {
          this.target = target;
          this.isSealed = isSealed;
       }
 
-      protected override Trees2.Expression2 CreateCallSiteBinder(Data.Options.OptionSet options, Compilation.NodeList arguments)
+      protected override ExpressionModel.Expression2 CreateCallSiteBinder(Data.Options.OptionSet options, Compilation.NodeList arguments)
       {
          return BuildSequence(options, arguments);
       }

@@ -6,28 +6,28 @@
  * class writes, and IsBlock is true only for a TypedAssignment target.
  */
 using System.Runtime.CompilerServices;
-using App.Rewriting2;
+using App.InitializedCreations;
 using Ast;
-using CodeModel2;
+using TypeArgumentLists;
 using Compilation;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Diagnostics;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Literals.String;
 using Messages;
-using MLXyVAiHFi9DUA91Lsu;
+using NameExpressions;
 using Resolvers;
-using Trees2;
-using Visitors3;
+using ExpressionModel;
+using VisitableNodes;
 using ArgumentWrappers;
 using Blocks;
 using Calls;
 using Bindings;
 using ConditionalNodes;
-using NamedNode = MLXyVAiHFi9DUA91Lsu.NamedNode;
-using eXL4UJMq26cbZcgfogk;
+using NamedNode = NameExpressions.NamedNode;
+using OperationBindingFlags;
 
 namespace Rendering
 {

@@ -9,7 +9,7 @@ namespace Reporting
 {
     public class ReportSink : CilModel.MethodDefinition
     {
-        public ReportSink(ApJBE7dUI6rwduyLZNQ.ArrayType owner, eDFXroMjh9sgJBrG4ao.CacheOptions name, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes)
+        public ReportSink(TypeContainers.ArrayType owner, MemberNames.CacheOptions name, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes)
             : base(owner, modifiers, name, attributes)
         {
         }
@@ -37,9 +37,9 @@ namespace Reporting
             return attributes;
         }
 
-        protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
+        protected override ModelTypes.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
         {
-            Descriptors2.TypeInfo[] interfaces = base.GetInterfaces(out baseClass);
+            ModelTypes.TypeInfo[] interfaces = base.GetInterfaces(out baseClass);
             if (baseClass == null)
             {
                 Owner = GetModule().GetBuiltinTypes().Object;

@@ -5,8 +5,8 @@
 using System.Reflection.Emit;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ILWriting;
+using ExpressionModel;
 
 namespace Resolvers
 {

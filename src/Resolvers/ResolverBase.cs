@@ -7,7 +7,7 @@
  */
 using System.Collections.Generic;
 using App.Trees;
-using Metadata3;
+using ModuleCompilation;
 using Tuples;
 
 namespace Resolvers

@@ -27,7 +27,7 @@ namespace Resolvers
         /// <summary>
         /// The type a core library defines (System.Object), looked up by its full name.
         /// </summary>
-        public readonly Resolution3.LazySymbol MarkerType = new Resolution3.LazySymbol(null, deAGXGyztDnnCg6w7SE.TypeKind.Class, typeof(object).Namespace, typeof(object).Name);
+        public readonly WellKnownTypeLookups.LazySymbol MarkerType = new WellKnownTypeLookups.LazySymbol(null, MemberKinds.TypeKind.Class, typeof(object).Namespace, typeof(object).Name);
 
         public ResolverSettings(AccessModes.AccessMode level, IEnumerable<string> references)
         {

@@ -13,13 +13,13 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Diagnostics;
 using Lookup;
-using P228XmisICvLpRiCwRd;
+using MemberExpressions;
 using Components;
 using Identifiers;
 using App.Lookup;
 using Checksums;
 using Tuples;
-using qthUJsKbGN9FWN4iZfm;
+using ModelFields;
 
 namespace Resolvers
 {
@@ -27,7 +27,7 @@ namespace Resolvers
 	/// A named reference whose constructors only forward to the base, which holds the name, scope,
 	/// count and location used by every lookup below.
 	/// </summary>
-	public class ScopedResolver : MLXyVAiHFi9DUA91Lsu.NamedReference
+	public class ScopedResolver : NameExpressions.NamedReference
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ScopedResolver(string name, Context.SourceLocation location)
@@ -36,7 +36,7 @@ namespace Resolvers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public ScopedResolver(string name, CodeModel2.TypeGroup scope, Context.SourceLocation location)
+		public ScopedResolver(string name, TypeArgumentLists.TypeGroup scope, Context.SourceLocation location)
 			: base(name, scope, location)
 		{
 		}
@@ -62,7 +62,7 @@ namespace Resolvers
 		/// than bound.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override Trees2.Expression2 ResolveValue(Data.Options.OptionSet options)
+		protected override ExpressionModel.Expression2 ResolveValue(Data.Options.OptionSet options)
 		{
 			return ResolveCore(options, null);
 		}
@@ -71,7 +71,7 @@ namespace Resolvers
 		/// With a target, Resolve runs with no flags and the result is bound to that target.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Trees2.Expression2 ResolveAgainst(Data.Options.OptionSet options, Trees2.Expression2 target)
+		public override ExpressionModel.Expression2 ResolveAgainst(Data.Options.OptionSet options, ExpressionModel.Expression2 target)
 		{
 			return ResolveCore(options, target);
 		}
@@ -89,14 +89,14 @@ namespace Resolvers
 		/// 246 built from spelling suggestions.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected virtual void ProcessPending(Reflection2.VisitContext context)
+		protected virtual void ProcessPending(MemberContexts.VisitContext context)
 		{
 			if (context.GetDocumentRange() != null)
 			{
-				Comparer member = Trees2.Expression2.LookupMember(context, false, context.GetDocumentRange(), Name(), 0, Trees2.Expression2.ExpressionFlags.Silent, location) as Comparer;
+				Comparer member = ExpressionModel.Expression2.LookupMember(context, false, context.GetDocumentRange(), Name(), 0, ExpressionModel.Expression2.ExpressionFlags.Silent, location) as Comparer;
 				if (member != null)
 				{
-					Trees2.Expression2.ReportWarning(context, member, Messages.StringTable.Get(30920), member.GetLookupKey(), location);
+					ExpressionModel.Expression2.ReportWarning(context, member, Messages.StringTable.Get(30920), member.GetLookupKey(), location);
 					return;
 				}
 			}
@@ -105,7 +105,7 @@ namespace Resolvers
 			if (found != null)
 			{
 				sink.NoteType(found.Type);
-				Trees2.Expression2.ReportNotInvocable(context, found.GetName(), location);
+				ExpressionModel.Expression2.ReportNotInvocable(context, found.GetName(), location);
 				return;
 			}
 			// The count is negated and at least one in size: Count 0 gives -1, and Count 2 gives
@@ -139,7 +139,7 @@ namespace Resolvers
 		/// matching fails). Any other non-binding node is returned as is.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Syntax.ExpressionNode Simplify(Reflection2.VisitContext context, bool strict)
+		public override Syntax.ExpressionNode Simplify(MemberContexts.VisitContext context, bool strict)
 		{
 			Syntax.ExpressionNode node = context.EvaluateQuery(Name(), Count(), BindingKind.Any, location);
 			if (node != null)
@@ -151,7 +151,7 @@ namespace Resolvers
 						scope.ResolveMembers(context, strict);
 						return new Rewriting.PassthroughNode(node.Type, location);
 					}
-					rUjBrg6GgtDCAglaCNR.NodeMatcher matcher = new rUjBrg6GgtDCAglaCNR.NodeMatcher(node.Type, scope, location);
+					GenericTypeExpressions.NodeMatcher matcher = new GenericTypeExpressions.NodeMatcher(node.Type, scope, location);
 					if (matcher.Resolve(context, false) != null)
 					{
 						return matcher;
@@ -161,7 +161,7 @@ namespace Resolvers
 				// A BindingNode is not returned here so that the reserved-name branch below can
 				// replace it. If that branch does not apply, the check after it still returns the
 				// binding node.
-				if (!(node is Binding2.BindingNode))
+				if (!(node is NamespaceExpressions.BindingNode))
 				{
 					return node;
 				}
@@ -192,13 +192,13 @@ namespace Resolvers
 		/// path.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private bool HasLocalBinding(Reflection2.VisitContext context)
+		private bool HasLocalBinding(MemberContexts.VisitContext context)
 		{
 			return context.EvaluateQuery(Name(), Count(), BindingKind.Type | BindingKind.Local, location) != null;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool IsTypeMatch(Reflection2.VisitContext context)
+		public bool IsTypeMatch(MemberContexts.VisitContext context)
 		{
 			return context.EvaluateQuery(Name(), Count(), BindingKind.Type, location) is Typing.TypedNode;
 		}
@@ -208,7 +208,7 @@ namespace Resolvers
 		/// shared IdentityOperand instance, so callers get a non-null value.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override Trees2.Expression2 Resolve(Data.Options.OptionSet options, Trees2.Expression2.ExpressionFlags flags)
+		public override ExpressionModel.Expression2 Resolve(Data.Options.OptionSet options, ExpressionModel.Expression2.ExpressionFlags flags)
 		{
 			// Arity starts at the reference's own count and is reset to 0 for the widened second
 			// pass.
@@ -217,7 +217,7 @@ namespace Resolvers
 			App.Tree.LayoutNode reference = options.Reference;
 			DiagnosticContext diagnosticContext = null;
 			bool restricted = false;
-			Trees2.Expression2 result;
+			ExpressionModel.Expression2 result;
 			// Runs at most twice: a normal pass, then, if nothing was found and no global matched,
 			// one widened pass with arity 0.
 			while (true)
@@ -235,7 +235,7 @@ namespace Resolvers
 							// variable: the error is reported but the reference is still returned.
 							if (Count() > 0)
 							{
-								Trees2.Expression2.ReportError(options, Messages.StringTable.Get(84796), Name(), location);
+								ExpressionModel.Expression2.ReportError(options, Messages.StringTable.Get(84796), Name(), location);
 							}
 							return result;
 						}
@@ -249,12 +249,12 @@ namespace Resolvers
 
 				Comparer member = null;
 				bool completeMember = false;
-				Descriptors2.TypeInfo owner = options.GetDocumentRange();
+				ModelTypes.TypeInfo owner = options.GetDocumentRange();
 				// Walks outward through declaring types. The first Comparer or TypedNode result
 				// stops the walk, and any other non-null result lets it continue.
 				while (owner != null)
 				{
-					result = Trees2.Expression2.LookupMember(options, widened, owner, Name(), arity, flags, location);
+					result = ExpressionModel.Expression2.LookupMember(options, widened, owner, Name(), arity, flags, location);
 					if (result != null)
 					{
 						member = result as Comparer;
@@ -267,7 +267,7 @@ namespace Resolvers
 							{
 								if (diagnosticContext != null)
 								{
-									if (member is ComponentBase || member is Pipeline3.WrappedReader || member is Expressions2.ExpressionNode || member is PropertyBinding.PropertyAccessor)
+									if (member is ComponentBase || member is ConstantMemberExpressions.WrappedReader || member is MethodGroups.ExpressionNode || member is PropertyBinding.PropertyAccessor)
 									{
 										options.GetSiblingCursor().ReportDetailed(844, location, Messages.StringTable.Get(87490), Name(), member.GetName());
 										completeMember = true;
@@ -275,9 +275,9 @@ namespace Resolvers
 								}
 								else
 								{
-									if (!(member is Expressions2.ExpressionNode) && !(member is PropertyBinding.PropertyAccessor) && !(member is Enumerator2))
+									if (!(member is MethodGroups.ExpressionNode) && !(member is PropertyBinding.PropertyAccessor) && !(member is Enumerator2))
 									{
-										Trees2.Expression2.ReportNotInvocable(options, member.GetName(), location);
+										ExpressionModel.Expression2.ReportNotInvocable(options, member.GetName(), location);
 									}
 									completeMember = true;
 								}
@@ -291,7 +291,7 @@ namespace Resolvers
 							{
 								completeMember = true;
 							}
-							else if ((flags & Trees2.Expression2.ExpressionFlags.Standalone) != 0)
+							else if ((flags & ExpressionModel.Expression2.ExpressionFlags.Standalone) != 0)
 							{
 								if (accessor.GetMemberInfo().CanRead() && accessor.GetMemberInfo().Get.IsAccessibleFrom(options))
 								{
@@ -349,12 +349,12 @@ namespace Resolvers
 
 				// Local and type bindings go through Simplify unless only types are wanted or
 				// access was already restricted.
-				if ((flags & Trees2.Expression2.ExpressionFlags.TypesOnly) == 0 && !restricted && HasLocalBinding(options))
+				if ((flags & ExpressionModel.Expression2.ExpressionFlags.TypesOnly) == 0 && !restricted && HasLocalBinding(options))
 				{
 					return Simplify(options, false);
 				}
 
-				Trees2.Expression2 scoped = Hosting.BindingScope.Lookup(options, Name(), Count(), location);
+				ExpressionModel.Expression2 scoped = Hosting.BindingScope.Lookup(options, Name(), Count(), location);
 				if (scoped != null)
 				{
 					if (Count() > 0)
@@ -369,14 +369,14 @@ namespace Resolvers
 					return scoped;
 				}
 
-				if ((flags & Trees2.Expression2.ExpressionFlags.NoFallback) == 0 && Name() == Messages.StringTable.Get(87750))
+				if ((flags & ExpressionModel.Expression2.ExpressionFlags.NoFallback) == 0 && Name() == Messages.StringTable.Get(87750))
 				{
 					return new IL.Resolution.ConstantResolver(this);
 				}
 
 				// Outside Standalone this reserved name yields a discard. Language versions below
 				// 7 get a diagnostic, but the discard is still returned.
-				if ((flags & Trees2.Expression2.ExpressionFlags.Standalone) == 0 && Name() == Messages.StringTable.Get(56448))
+				if ((flags & ExpressionModel.Expression2.ExpressionFlags.Standalone) == 0 && Name() == Messages.StringTable.Get(56448))
 				{
 					if ((int)options.GetCursor().GetCompilation().GetSettings().LanguageVersion < 7)
 					{
@@ -417,10 +417,10 @@ namespace Resolvers
 				TypeEmit.TypeParameterSet parameters = options.GetSourceSpan();
 				if (parameters != null && parameters.FindByName(Name()) != null)
 				{
-					Trees2.Expression2.ReportError(options, Messages.StringTable.Get(84938), Name(), location);
+					ExpressionModel.Expression2.ReportError(options, Messages.StringTable.Get(84938), Name(), location);
 					return null;
 				}
-				Descriptors2.TypeInfo declaring = options.GetDocumentRange();
+				ModelTypes.TypeInfo declaring = options.GetDocumentRange();
 				while (declaring != null)
 				{
 					if (declaring.GetGenericInfo().GetParameterCount() > 0)
@@ -430,7 +430,7 @@ namespace Resolvers
 						{
 							if (typeParameters[index].ToString() == Name())
 							{
-								Trees2.Expression2.ReportError(options, Messages.StringTable.Get(84938), Name(), location);
+								ExpressionModel.Expression2.ReportError(options, Messages.StringTable.Get(84938), Name(), location);
 								return null;
 							}
 						}
@@ -441,12 +441,12 @@ namespace Resolvers
 
 			// When only types are wanted, a member with this name that is found anyway produces a
 			// warning instead of a binding.
-			if ((flags & Trees2.Expression2.ExpressionFlags.TypesOnly) != 0)
+			if ((flags & ExpressionModel.Expression2.ExpressionFlags.TypesOnly) != 0)
 			{
-				Comparer member = Trees2.Expression2.LookupMember(options, false, options.GetDocumentRange(), Name(), Count(), flags & ~Trees2.Expression2.ExpressionFlags.TypesOnly, location) as Comparer;
+				Comparer member = ExpressionModel.Expression2.LookupMember(options, false, options.GetDocumentRange(), Name(), Count(), flags & ~ExpressionModel.Expression2.ExpressionFlags.TypesOnly, location) as Comparer;
 				if (member != null)
 				{
-					Trees2.Expression2.ReportWarning(options, member, Messages.StringTable.Get(84816), member.GetLookupKey(), location);
+					ExpressionModel.Expression2.ReportWarning(options, member, Messages.StringTable.Get(84816), member.GetLookupKey(), location);
 					return global::Emit.Operands.Identity.IdentityOperand.Instance;
 				}
 			}
@@ -456,7 +456,7 @@ namespace Resolvers
 				if (result != null)
 				{
 					options.GetSiblingCursor().NoteType(result.Type);
-					Trees2.Expression2.ReportNotInvocable(options, result.GetName(), location);
+					ExpressionModel.Expression2.ReportNotInvocable(options, result.GetName(), location);
 					return result;
 				}
 			}
@@ -468,7 +468,7 @@ namespace Resolvers
 				return global::Emit.Operands.Identity.IdentityOperand.Instance;
 			}
 			// An arity mismatch is validated and reported, yet the found type is still returned.
-			if (result.Type.GetArity() != Count() && (flags & Trees2.Expression2.ExpressionFlags.AllowArityMismatch) == 0)
+			if (result.Type.GetArity() != Count() && (flags & ExpressionModel.Expression2.ExpressionFlags.AllowArityMismatch) == 0)
 			{
 				ValidateType(options, result.Type, location);
 				return result;
@@ -491,16 +491,16 @@ namespace Resolvers
 		/// and returned without binding or evaluation.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private Trees2.Expression2 ResolveCore(Data.Options.OptionSet options, Trees2.Expression2 target)
+		private ExpressionModel.Expression2 ResolveCore(Data.Options.OptionSet options, ExpressionModel.Expression2 target)
 		{
-			Trees2.Expression2 result = Resolve(options, target == null ? Trees2.Expression2.ExpressionFlags.Standalone : Trees2.Expression2.ExpressionFlags.None);
+			ExpressionModel.Expression2 result = Resolve(options, target == null ? ExpressionModel.Expression2.ExpressionFlags.Standalone : ExpressionModel.Expression2.ExpressionFlags.None);
 			if (result == null)
 			{
 				return null;
 			}
 			if (result is Syntax.ExpressionNode && result.Status != 0)
 			{
-				Trees2.Expression2.ReportWarning(options, result, Messages.StringTable.Get(84796), result.GetDisplayName(), location);
+				ExpressionModel.Expression2.ReportWarning(options, result, Messages.StringTable.Get(84796), result.GetDisplayName(), location);
 				return result;
 			}
 			if (target != null)

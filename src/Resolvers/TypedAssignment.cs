@@ -7,7 +7,7 @@ namespace Resolvers
 {
     public class TypedAssignment : ConditionalNodes.ConditionalNode
     {
-        public TypedAssignment(Trees2.Expression2 left, string name, CodeModel2.TypeGroup typeArguments, Context.SourceLocation location)
+        public TypedAssignment(ExpressionModel.Expression2 left, string name, TypeArgumentLists.TypeGroup typeArguments, Context.SourceLocation location)
             : base(left, name, typeArguments, location)
         {
         }

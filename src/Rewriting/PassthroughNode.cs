@@ -3,8 +3,8 @@
  */
 using System.Runtime.CompilerServices;
 using Context;
-using Descriptors2;
-using Reflection2;
+using ModelTypes;
+using MemberContexts;
 using Typing;
 
 namespace Rewriting

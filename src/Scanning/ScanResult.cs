@@ -5,7 +5,7 @@
  */
 using BindingNodes;
 using Context;
-using Trees2;
+using ExpressionModel;
 
 namespace Scanning
 {

@@ -5,8 +5,8 @@
  * CodeNode passes map onto the region's members: CanApply onto EmitScope, TryMatch onto TryRelease
  * and Transform onto VisitNode.
  */
-using DQt3pIdq8jZQtE08W4t;
-using QeA0fnKvjbD54yZCTKH;
+using ILWriting;
+using Reachability;
 namespace ScopeEmission
 {
 	public abstract class ScopeEmitter : CodeModel.CodeNode
@@ -16,7 +16,7 @@ namespace ScopeEmission
 		// Position of this region among the open regions of the method; -1 until assigned.
 		public int ScopeIndex = -1;
 
-		protected abstract bool TryRelease(Visitation2.CanHandleContext context);
+		protected abstract bool TryRelease(FlowAnalysis.CanHandleContext context);
 
 		public abstract void EmitEntry(ILWriter writer);
 
@@ -80,7 +80,7 @@ namespace ScopeEmission
 			return EmitScope(context);
 		}
 
-		protected sealed override bool TryMatch(Visitation2.CanHandleContext context)
+		protected sealed override bool TryMatch(FlowAnalysis.CanHandleContext context)
 		{
 			return TryRelease(context);
 		}

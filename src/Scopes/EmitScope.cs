@@ -12,7 +12,7 @@ namespace Scopes
         /// </summary>
         protected EmitScope()
         {
-            Kind = deAGXGyztDnnCg6w7SE.TypeKind.Class;
+            Kind = MemberKinds.TypeKind.Class;
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Scopes
         /// <summary>
         /// The compilation context the generated members are bound in.
         /// </summary>
-        public Metadata3.EmitContext GetEmitContext()
+        public ModuleCompilation.EmitContext GetEmitContext()
         {
             return GetModule();
         }
@@ -63,7 +63,7 @@ namespace Scopes
             {
                 modifiers |= ModifierFlags.ModifierFlags.COMPILER_GENERATED;
             }
-            AttributeRecords.AccessorMethod field = new AttributeRecords.AccessorMethod(this, type, modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(name, GetLocation()), null);
+            AttributeRecords.AccessorMethod field = new AttributeRecords.AccessorMethod(this, type, modifiers, new MemberNames.CacheOptions(name, GetLocation()), null);
             AddMember(field);
             return field;
         }
@@ -76,7 +76,7 @@ namespace Scopes
             return DefineField(name, type, false);
         }
 
-        public Metadata3.EmitContext GetCompilation()
+        public ModuleCompilation.EmitContext GetCompilation()
         {
             return GetModule();
         }
@@ -84,7 +84,7 @@ namespace Scopes
         /// <summary>
         /// The TypeInfo of this generated class.
         /// </summary>
-        public Descriptors2.TypeInfo GetSelfType()
+        public ModelTypes.TypeInfo GetSelfType()
         {
             return Parent;
         }
@@ -100,9 +100,9 @@ namespace Scopes
         /// <summary>
         /// The method whose body this class carries.
         /// </summary>
-        protected FJWQYbT1qJ2ZAB99GZ8.MethodBody ownerMethod;
+        protected GeneratedMethods.MethodBody ownerMethod;
 
-        public FJWQYbT1qJ2ZAB99GZ8.MethodBody GetOwnerMethod()
+        public GeneratedMethods.MethodBody GetOwnerMethod()
         {
             return ownerMethod;
         }
@@ -158,7 +158,7 @@ namespace Scopes
         /// for a lambda that uses this; target is the class that hosts the lambda and supplies
         /// the value.
         /// </summary>
-        public void AddThisReference(DQt3pIdq8jZQtE08W4t.ILWriter writer, Targets.EmitTarget target)
+        public void AddThisReference(ILWriting.ILWriter writer, Targets.EmitTarget target)
         {
             if (ThisSlot == null)
             {
@@ -189,7 +189,7 @@ namespace Scopes
         /// Writes, into the instance of this class that the code being written reaches, the value of
         /// each kept parameter (null entries are skipped).
         /// </summary>
-        protected virtual void AddMembers(DQt3pIdq8jZQtE08W4t.ILWriter writer, System.Collections.Generic.List<ParameterBinding.ParameterHandler> parameters)
+        protected virtual void AddMembers(ILWriting.ILWriter writer, System.Collections.Generic.List<ParameterBinding.ParameterHandler> parameters)
         {
             foreach (ParameterBinding.ParameterHandler parameter in parameters)
             {

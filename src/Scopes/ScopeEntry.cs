@@ -4,7 +4,7 @@
  */
 using App.Tree;
 using Context;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using System.Reflection.Emit;
 namespace Scopes
 {
@@ -62,13 +62,13 @@ namespace Scopes
 			writer.MarkLabel(GetLabel(writer));
 		}
 
-		protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, CodeModel.CodeNode target)
+		protected override void CopyTo(TreeCloning.CloneContext cloneContext, CodeModel.CodeNode target)
 		{
 			((ScopeEntry)target).defined = false;
 		}
 
 		// A label never ends the flow through it.
-		protected override bool TryMatch(Visitation2.CanHandleContext context)
+		protected override bool TryMatch(FlowAnalysis.CanHandleContext context)
 		{
 			return false;
 		}

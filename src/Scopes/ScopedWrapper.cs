@@ -5,15 +5,15 @@
  */
 using System.Runtime.CompilerServices;
 using Generics;
-using Trees2;
+using ExpressionModel;
 using Indexing;
 using EmitNodes;
 using AttributeRecords;
 using Data.Options;
 using Arguments;
-using yQSiTq12uwquu6rRWQX;
+using ParameterDeclarations;
 using Emit;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Flags;
 using Components;
 using Checksums;

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Dynamic.Conversion;
-using G5WFhI1Chw2tshDRqQK;
+using ModelProperties;
 using TypeAnalysis;
 using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
@@ -23,7 +23,7 @@ namespace Serialization
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static BinaryBufferWriter()
 		{
-			RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+			ModuleStartup.Initializer.EnsureInitialized();
 			// Prologue is four bytes: the first is 1 and the rest stay at zero from the array
 			// allocation. Nothing in this class writes it into the buffer.
 			BinaryBufferWriter.Prologue = new byte[4];
@@ -154,7 +154,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public BinaryBufferWriter.ElementType WriteTypeSignature(Descriptors2.TypeInfo type)
+		public BinaryBufferWriter.ElementType WriteTypeSignature(ModelTypes.TypeInfo type)
 		{
 			// Each known primitive code writes one tag byte and returns Direct. Only Boxed returns
 			// Boxed, even though it shares Object's tag, so callers tell the two apart from the
@@ -223,7 +223,7 @@ namespace Serialization
 			}
 			// An enum writes a tag followed by its type name. Any other type falls through, writes
 			// nothing at all, and is reported as Direct.
-			if (type.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Enum)
+			if (type.Kind == MemberKinds.TypeKind.Enum)
 			{
 				this.WriteByte(85);
 				this.WriteTypeReference(type);
@@ -232,7 +232,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteTypeReference(Descriptors2.TypeInfo typeInfo)
+		public void WriteTypeReference(ModelTypes.TypeInfo typeInfo)
 		{
 			Type type = typeInfo.GetRuntimeType();
 			// A type from an outside scope is written by assembly-qualified name and its assembly
@@ -252,7 +252,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteAssemblyName(ApJBE7dUI6rwduyLZNQ.ArrayType type)
+		public void WriteAssemblyName(TypeContainers.ArrayType type)
 		{
 			this.WriteString(type.GetName());
 		}
@@ -271,7 +271,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteField(qthUJsKbGN9FWN4iZfm.CallbackHandle handle, ValueNode value)
+		public void WriteField(ModelFields.CallbackHandle handle, ValueNode value)
 		{
 			this.WriteUInt16(1);
 			this.WriteByte(83);
@@ -281,7 +281,7 @@ namespace Serialization
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void WriteMembers<TMember>(TMember[] members, ValueNode[] values) where TMember : Storage2.ArrayNode, zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource
+		public void WriteMembers<TMember>(TMember[] members, ValueNode[] values) where TMember : ModelMembers.ArrayNode, CustomAttributeSources.ICustomAttributeSource
 		{
 			// members and values are parallel arrays: values[i] is written for members[i], so
 			// values must be at least as long. A kind other than Field or Property throws partway
@@ -290,13 +290,13 @@ namespace Serialization
 			for (int i = 0; i < members.Length; i++)
 			{
 				TMember member = members[i];
-				if (member.Kind == deAGXGyztDnnCg6w7SE.TypeKind.Field)
+				if (member.Kind == MemberKinds.TypeKind.Field)
 				{
 					this.WriteByte(83);
 				}
 				else
 				{
-					if (member.Kind != deAGXGyztDnnCg6w7SE.TypeKind.Property)
+					if (member.Kind != MemberKinds.TypeKind.Property)
 					{
 						throw new NotImplementedException(member.Kind.ToString());
 					}

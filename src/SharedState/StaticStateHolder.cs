@@ -1,7 +1,7 @@
 /*
  * Keeps one EmitContext in a static field that any caller can read or replace.
  */
-using Metadata3;
+using ModuleCompilation;
 namespace SharedState
 {
 	internal class StaticStateHolder

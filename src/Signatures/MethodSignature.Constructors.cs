@@ -1,8 +1,8 @@
 /*
  * Constructors of a signature from its parameters and their (possibly still unresolved) types.
  */
-using Descriptors2;
-using t2KvS81kgVPyGwF8pFO;
+using ModelTypes;
+using SignatureParameters;
 
 namespace Signatures
 {
@@ -37,7 +37,7 @@ namespace Signatures
 		/// </summary>
 		public void ApplyAttributes(Generated.Emit.IMethodData owner, System.Reflection.Emit.MethodBuilder builder)
 		{
-			DefineParameters((Reflection2.VisitContext)owner, builder);
+			DefineParameters((MemberContexts.VisitContext)owner, builder);
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Signatures
 		/// </summary>
 		public void DVH49PioloY(object owner, System.Reflection.MethodBase builder)
 		{
-			DefineParameters((Reflection2.VisitContext)owner, builder);
+			DefineParameters((MemberContexts.VisitContext)owner, builder);
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace SingleLiterals
         /// </summary>
         public readonly double RawValue;
 
-        public FloatConstant(Descriptors2.TypeInfo type, double value, Context.SourceLocation location) : base(location)
+        public FloatConstant(ModelTypes.TypeInfo type, double value, Context.SourceLocation location) : base(location)
         {
             this.type = type;
             RawValue = value;
@@ -36,7 +36,7 @@ namespace SingleLiterals
         /// target is passed to the base class.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Dynamic.Conversion.ValueNode FindConversion(Descriptors2.TypeInfo targetType)
+        public override Dynamic.Conversion.ValueNode FindConversion(ModelTypes.TypeInfo targetType)
         {
             if (targetType.TypeCode() == FieldDescriptor.FieldTypeCode.Double)
             {
@@ -51,8 +51,8 @@ namespace SingleLiterals
         /// type are not consulted.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, 
-                                            Descriptors2.TypeInfo sourceType, Descriptors2.TypeInfo targetType)
+        public override void EmitPush(MemberContexts.VisitContext context, Serialization.BinaryBufferWriter writer, 
+                                            ModelTypes.TypeInfo sourceType, ModelTypes.TypeInfo targetType)
         {
             writer.WriteSingle(this.Value);
         }
@@ -61,7 +61,7 @@ namespace SingleLiterals
         /// Emits ldc.r4, so the IL stack receives the same rounded Value that EmitPush writes.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void EmitLoadConstant(DQt3pIdq8jZQtE08W4t.ILWriter il)
+        public override void EmitLoadConstant(ILWriting.ILWriter il)
         {
             il.EmitSingle(OpCodes.Ldc_R4, this.Value);
         }
@@ -134,7 +134,7 @@ namespace SingleLiterals
         /// is cast from RawValue, truncating toward zero, so 3.7 becomes 3.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Dynamic.Conversion.ValueNode ConvertTo(bool isChecked, Descriptors2.TypeInfo targetType)
+        public override Dynamic.Conversion.ValueNode ConvertTo(bool isChecked, ModelTypes.TypeInfo targetType)
         {
             switch (targetType.TypeCode())
             {
@@ -170,7 +170,7 @@ namespace SingleLiterals
                     {
                         throw new OverflowException();
                     }
-                    return new m00Ci1jh3hrJamRrtFy.CharConstant(targetType, (char)(ushort)this.RawValue, this.GetSource());
+                    return new CharLiterals.CharConstant(targetType, (char)(ushort)this.RawValue, this.GetSource());
                 case FieldDescriptor.FieldTypeCode.Int:
                     // The bounds are written as float literals because they are compared with the
                     // float Value.
@@ -178,25 +178,25 @@ namespace SingleLiterals
                     {
                         throw new OverflowException();
                     }
-                    return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(targetType, (int)this.RawValue, this.GetSource());
+                    return new Int32Literals.Int32Constant(targetType, (int)this.RawValue, this.GetSource());
                 case FieldDescriptor.FieldTypeCode.Uint:
                     if (isChecked && (this.Value < 0f || this.Value > 4.2949673E+09f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
-                    return new hwndnSjVGsCWxKd2B7r.UInt32Constant(targetType, (uint)this.RawValue, this.GetSource());
+                    return new UInt32Literals.UInt32Constant(targetType, (uint)this.RawValue, this.GetSource());
                 case FieldDescriptor.FieldTypeCode.Long:
                     if (isChecked && (this.Value < -9.223372E+18f || this.Value > 9.223372E+18f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
-                    return new A0LKVwjnHfDp1L4Dg8q.Int64Constant(targetType, (long)this.RawValue, this.GetSource());
+                    return new Int64Literals.Int64Constant(targetType, (long)this.RawValue, this.GetSource());
                 case FieldDescriptor.FieldTypeCode.Ulong:
                     if (isChecked && (this.Value < 0f || this.Value > 1.8446744E+19f || float.IsNaN(this.Value)))
                     {
                         throw new OverflowException();
                     }
-                    return new PCZLO7jzGFGj8i7qmIH.UInt64Constant(targetType, (ulong)this.RawValue, this.GetSource());
+                    return new UInt64Literals.UInt64Constant(targetType, (ulong)this.RawValue, this.GetSource());
                 // A float target is this node's own type, so no new node is made and null is
                 // returned.
                 case FieldDescriptor.FieldTypeCode.Float:

@@ -51,7 +51,7 @@ namespace Sinks
         /// A sink for reports made within the compilation session, with its own listener and its
         /// own error count (nothing of the session is needed to pass reports on).
         /// </summary>
-        public DiagnosticSink(Metadata3.EmitContext session, DiagnosticListener listener) : this(listener)
+        public DiagnosticSink(ModuleCompilation.EmitContext session, DiagnosticListener listener) : this(listener)
         {
         }
 

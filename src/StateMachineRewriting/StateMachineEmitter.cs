@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace StateMachineRewriting
 {
-	public class StateMachineEmitter : FJWQYbT1qJ2ZAB99GZ8.MethodBody
+	public class StateMachineEmitter : GeneratedMethods.MethodBody
 	{
 		private readonly Emitters.EmitterBase emitter;
 
@@ -16,7 +16,7 @@ namespace StateMachineRewriting
 		/// is emitted for emitter (null when the body does not need one); the body block starts
 		/// empty, with blockFlags.
 		/// </summary>
-		public StateMachineEmitter(Scopes.EmitScope host, Emitters.EmitterBase emitter, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, App.Tree.LayoutNode.NodeFlags blockFlags)
+		public StateMachineEmitter(Scopes.EmitScope host, Emitters.EmitterBase emitter, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, MemberNames.CacheOptions name, App.Tree.LayoutNode.NodeFlags blockFlags)
 			: base(host, returnType, modifiers | ModifierFlags.ModifierFlags.COMPILER_GENERATED, name, Signatures.MethodSignature.Empty, null)
 		{
 			this.emitter = emitter;
@@ -24,10 +24,10 @@ namespace StateMachineRewriting
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override DQt3pIdq8jZQtE08W4t.ILWriter CreateBuilder(ILGenerator generator, TreeBuilding.TreeBuilder tree)
+		public override ILWriting.ILWriter CreateBuilder(ILGenerator generator, TreeBuilding.TreeBuilder tree)
 		{
-			DQt3pIdq8jZQtE08W4t.ILWriter writer = default(DQt3pIdq8jZQtE08W4t.ILWriter);
-			writer = new DQt3pIdq8jZQtE08W4t.ILWriter(this, generator, GetParameters(), tree);
+			ILWriting.ILWriter writer = default(ILWriting.ILWriter);
+			writer = new ILWriting.ILWriter(this, generator, GetParameters(), tree);
 			writer.Emitter = emitter;
 			// A null emitter fails this type test, so neither a null nor any other emitter type
 			// sets the flag.

@@ -3,9 +3,9 @@
  */
 using System.Runtime.CompilerServices;
 using Context;
-using Descriptors2;
-using Reflection2;
-using Trees2;
+using ModelTypes;
+using MemberContexts;
+using ExpressionModel;
 using Typing;
 
 namespace StateTransitions

@@ -4,13 +4,13 @@
  * fixed values or from the last child, not from combining what the children return.
  */
 using Visitation;
-using QeA0fnKvjbD54yZCTKH;
-using LfCKQxlS38jLdna0WE4;
-using DQt3pIdq8jZQtE08W4t;
+using Reachability;
+using TreeCloning;
+using ILWriting;
 using System;
 using System.Collections.Generic;
 using CodeModel;
-using Visitation2;
+using FlowAnalysis;
 using App.Visitors;
 namespace Statements
 {

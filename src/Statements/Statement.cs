@@ -7,12 +7,12 @@ using System;
 using System.Reflection.Emit;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ILWriting;
+using ExpressionModel;
 
 namespace Statements
 {
-    public abstract class Statement : Visitors2.BaseHandler
+    public abstract class Statement : StatementExpressions.BaseHandler
     {
         /// <summary>
         /// What is assigned to.

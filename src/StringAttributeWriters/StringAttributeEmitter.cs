@@ -11,11 +11,11 @@ using System.Runtime.CompilerServices;
 using ArrayTypeProxies;
 using ComparisonSupport;
 using Context;
-using Descriptors2;
+using ModelTypes;
 using HeaderValues;
-using Metadata2;
-using Metadata3;
-using Storage2;
+using ModelMethods;
+using ModuleCompilation;
+using ModelMembers;
 
 namespace StringAttributeWriters
 {

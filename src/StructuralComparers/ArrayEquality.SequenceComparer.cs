@@ -4,7 +4,7 @@
  */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Descriptors2;
+using ModelTypes;
 
 namespace StructuralComparers
 {

@@ -10,13 +10,13 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ArrayTypeProxies;
 using BindingSupport;
-using EMWBtC2Ae10MjWSPnUc;
-using Descriptors2;
-using JsGdx7KuSjImLkxCiUQ;
-using QaTqLB1EvvyuDneDeVP;
+using TypeDefinitions;
+using ModelTypes;
+using VarianceAndAddressFlags;
+using ParameterLists;
 using TreeModel;
 using TypeAnalysis;
-using Storage2;
+using ModelMembers;
 
 namespace StructuralComparers
 {

@@ -7,8 +7,8 @@
 using System;
 using System.Runtime.CompilerServices;
 using ArrayTypeProxies;
-using Descriptors2;
-using Storage2;
+using ModelTypes;
+using ModelMembers;
 
 namespace StructuralComparers
 {
@@ -54,7 +54,7 @@ namespace StructuralComparers
 		{
 			if (a == b)
 			{
-				if (((ArrayNode)a).EXT02dbFP2 != deAGXGyztDnnCg6w7SE.TypeKind.InternalCompilerType)
+				if (((ArrayNode)a).EXT02dbFP2 != MemberKinds.TypeKind.InternalCompilerType)
 				{
 					return true;
 				}

@@ -2,7 +2,7 @@
  * Writes the value of a storage location: the usual path, a fallback path (used when the address is
  * wanted or the usual slot is not there), and a failure for locations that cannot be written.
  */
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 
 namespace SymbolModel
 {

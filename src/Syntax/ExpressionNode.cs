@@ -10,16 +10,16 @@ using System.Runtime.CompilerServices;
 using Bindings;
 using Configuration;
 using Data.Options;
-using Descriptors2;
-using Diagnostics2;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
+using ModelTypes;
+using ObsoleteReporting;
+using ILWriting;
+using TreeCloning;
 using Messages;
-using Reflection2;
-using Trees2;
+using MemberContexts;
+using ExpressionModel;
 using Typing;
 using TypeMapping;
-using deAGXGyztDnnCg6w7SE;
+using MemberKinds;
 
 namespace Syntax
 {

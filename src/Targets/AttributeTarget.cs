@@ -31,9 +31,9 @@ namespace Targets
         {
             this.compilation = compilation;
             MemberModel.CacheBackend member = compilation as MemberModel.CacheBackend;
-            if (member == null && compilation is Reflection2.VisitContext)
+            if (member == null && compilation is MemberContexts.VisitContext)
             {
-                member = ((Reflection2.VisitContext)compilation).GetStringTable();
+                member = ((MemberContexts.VisitContext)compilation).GetStringTable();
             }
             if (member != null)
             {
@@ -65,7 +65,7 @@ namespace Targets
         /// <summary>
         /// Writes the body's IL.
         /// </summary>
-        public void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public void Emit(ILWriting.ILWriter writer)
         {
             Generate(writer);
         }

@@ -30,14 +30,14 @@ namespace Targets
         /// the enclosing body has created it, or this for a state machine, whose bodies are its own
         /// methods (set when it defines its members); null before that.
         /// </summary>
-        public Trees2.Expression2 Definition;
+        public ExpressionModel.Expression2 Definition;
 
         /// <summary>
         /// The expression that reaches the storey instance from the code being written. Code in
         /// the body that created the storey reads Definition directly; a subclass whose bodies
         /// reach it through another storey's field overrides this.
         /// </summary>
-        public virtual Trees2.Expression2 GetReceiver(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public virtual ExpressionModel.Expression2 GetReceiver(ILWriting.ILWriter writer)
         {
             return Definition;
         }

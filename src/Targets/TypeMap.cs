@@ -3,7 +3,7 @@
  * type. Types that are not mapped stay as they are.
  */
 using System.Collections.Generic;
-using Descriptors2;
+using ModelTypes;
 
 namespace Targets
 {

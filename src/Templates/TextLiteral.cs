@@ -5,8 +5,8 @@
 using System.Runtime.CompilerServices;
 using Compilation;
 using Context;
-using RshyRysgjUuL2GLkcA7;
-using Serialization3;
+using ModuleStartup;
+using DynamicMemberAccess;
 
 namespace Templates
 {

@@ -13,7 +13,7 @@ using System.Linq;
 
 namespace Templating
 {
-    internal class CompositeNode : Trees2.Expression2
+    internal class CompositeNode : ExpressionModel.Expression2
     {
         private readonly Literals.String.StringLiteral startLiteral;
 
@@ -23,7 +23,7 @@ namespace Templating
         /// Placeholders sit at even indices and literal pieces at odd ones, as the casts in
         /// ParseTemplate require. Null means the text had no placeholders.
         /// </summary>
-        private List<Trees2.Expression2> parts;
+        private List<ExpressionModel.Expression2> parts;
 
         /// <summary>
         /// ParseTemplate fills this list. Slot 0 holds the finished format string, followed by one
@@ -32,9 +32,9 @@ namespace Templating
         /// </summary>
         private Compilation.NodeList arguments;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public CompositeNode(Literals.String.StringLiteral start, List<Trees2.Expression2> items, Literals.String.StringLiteral end)
+		public CompositeNode(Literals.String.StringLiteral start, List<ExpressionModel.Expression2> items, Literals.String.StringLiteral end)
 			{
-			RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+			ModuleStartup.Initializer.EnsureInitialized();
 			startLiteral = start;
 			endLiteral = end;
 				parts = items;
@@ -43,29 +43,29 @@ namespace Templating
 				fVQyfuNfgR = start.m7vyGV3LWM();
 				}
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override void TransformChildren(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        protected override void TransformChildren(TreeCloning.CloneContext context, ExpressionModel.Expression2 target)
         {
             CompositeNode copy = (CompositeNode)target;
             if (parts != null)
             {
                 // A fresh list keeps the clone from sharing its parts with the original, and each
                 // part is cloned through QYLa6n1wXyt with the same context.
-                copy.parts = new List<Trees2.Expression2>();
-                foreach (Trees2.Expression2 part in parts)
+                copy.parts = new List<ExpressionModel.Expression2>();
+                foreach (ExpressionModel.Expression2 part in parts)
                     copy.parts.Add(part.QYLa6n1wXyt(context));
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public Trees2.Expression2 Resolve(Data.Options.OptionSet options, Descriptors2.TypeInfo targetType)
+        public ExpressionModel.Expression2 Resolve(Data.Options.OptionSet options, ModelTypes.TypeInfo targetType)
         {
-            Descriptors2.TypeInfo formattableType = options.GetCursor().LUD45EsaD0V().FormattableStringType.NI14hqvgvcl();
+            ModelTypes.TypeInfo formattableType = options.GetCursor().LUD45EsaD0V().FormattableStringType.NI14hqvgvcl();
             // When this chain yields no type, Resolve gives null and nothing is bound.
             if (formattableType != null)
             {
                 // Wraps formattableType and a string-table name in a binding node over the
                 // arguments from ParseTemplate, then resolves that node through TSpy9abYHL.
-                Trees2.Expression2 result = new Bindings.BindingNode(new ConditionalNodes.ConditionalNode(new Rewriting.PassthroughNode(formattableType, fVQyfuNfgR), Messages.StringTable.XXj41KveaYT(7920), fVQyfuNfgR), arguments).TSpy9abYHL(options);
+                ExpressionModel.Expression2 result = new Bindings.BindingNode(new ConditionalNodes.ConditionalNode(new Rewriting.PassthroughNode(formattableType, fVQyfuNfgR), Messages.StringTable.XXj41KveaYT(7920), fVQyfuNfgR), arguments).TSpy9abYHL(options);
                 // A conversion is added only when the bound type differs from targetType. A null
                 // result is returned unchanged.
                 if (result != null && result.Type != targetType)
@@ -83,7 +83,7 @@ namespace Templating
             // reports placeholders.
             if (parts != null)
             {
-                foreach (Trees2.Expression2 part in parts)
+                foreach (ExpressionModel.Expression2 part in parts)
                     if (part.HasPlaceholders()) {
 						return true;
 					}
@@ -92,20 +92,20 @@ namespace Templating
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
+        public override ExpressionModel.Expression2 VisitCallSite(Data.Options.OptionSet options)
         {
-            Metadata2.AttributeBuilderSource formatMethod = FindFormatMethod(options);
+            ModelMethods.AttributeBuilderSource formatMethod = FindFormatMethod(options);
             // Without a matching format method the expansion gives null.
             if(formatMethod == null) return null;
-            Trees2.Expression2 writer = new Diagnostics.DiagnosticWriter(fVQyfuNfgR);
+            ExpressionModel.Expression2 writer = new Diagnostics.DiagnosticWriter(fVQyfuNfgR);
             // CreateBound combines the writer and an emitter for the chosen method with the
             // placeholder arguments before the call is built.
-            Compilation.NodeList callArguments = Compilation.NodeList.CreateBound(options, arguments, new Trees2.Expression2[] { writer, new Compilation.ArgumentEmitter(formatMethod, fVQyfuNfgR) });
+            Compilation.NodeList callArguments = Compilation.NodeList.CreateBound(options, arguments, new ExpressionModel.Expression2[] { writer, new Compilation.ArgumentEmitter(formatMethod, fVQyfuNfgR) });
             return CreateCall(options, Messages.StringTable.XXj41KveaYT(103152), callArguments);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 ParseTemplate(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ParseTemplate(Data.Options.OptionSet options)
         {
             string text;
             if (parts is null)
@@ -163,13 +163,13 @@ namespace Templating
             // Inserting at 0 puts the format string ahead of the placeholder values, the order the
             // format call takes.
             arguments.InsertAt(0, new Ast.ListItem(new Literals.String.StringLiteral(options.GetSelection(), text, startLiteral.m7vyGV3LWM())));
-            NODyITWjuS = Trees2.EmitState.Value;
+            NODyITWjuS = ExpressionModel.EmitState.Value;
             // gQSyyqMeb0 takes the same FUE4Kln6Co9 value whose members FindFormatMethod searches.
             gQSyyqMeb0 = options.GetSelection().FUE4Kln6Co9;
             return this;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             if (this.parts == null)
             {
@@ -190,7 +190,7 @@ namespace Templating
             }
             // Emit receives no options, so an option set is rebuilt from the writer. A missing
             // method means nothing is emitted.
-            Metadata2.AttributeBuilderSource formatMethod = FindFormatMethod(new Data.Options.OptionSet(writer.eo1FjKmTtJ()));
+            ModelMethods.AttributeBuilderSource formatMethod = FindFormatMethod(new Data.Options.OptionSet(writer.eo1FjKmTtJ()));
             if (formatMethod == null)
             {
                 return;
@@ -200,25 +200,25 @@ namespace Templating
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Visit(Visitation2.CanHandleContext context)
+        public override void Visit(FlowAnalysis.CanHandleContext context)
         {
             // Text without placeholders has no children to visit.
             if (parts is null) {
                 return;
 			}
-            foreach (Trees2.Expression2 part in parts)
+            foreach (ExpressionModel.Expression2 part in parts)
                 part.Visit(context);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Metadata2.AttributeBuilderSource FindFormatMethod(Data.Options.OptionSet options)
+        private ModelMethods.AttributeBuilderSource FindFormatMethod(Data.Options.OptionSet options)
         {
             // Gathers the candidate members named by a string-table entry on FUE4Kln6Co9. The
             // CollectionNode then picks one against the current arguments, and callers treat a
             // null result as no match.
-            IList<Storage2.ArrayNode> members = O1ijN5Tl4jIwuC7wf63.BindingContext.rhx4luc0fgd(options.GetSelection().FUE4Kln6Co9, Messages.StringTable.XXj41KveaYT(123816), true);
-            kQ6lLEiph6qBvDDEKMl.CollectionNode resolver = new kQ6lLEiph6qBvDDEKMl.CollectionNode(members, kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.rTq3jqSFlA, fVQyfuNfgR);
-            return resolver.FQ27TVtGEc<Metadata2.AttributeBuilderSource>(options, ref arguments);
+            IList<ModelMembers.ArrayNode> members = MemberTables.BindingContext.rhx4luc0fgd(options.GetSelection().FUE4Kln6Co9, Messages.StringTable.XXj41KveaYT(123816), true);
+            OverloadResolution.CollectionNode resolver = new OverloadResolution.CollectionNode(members, OverloadResolution.CollectionNode.ResolutionFlags.rTq3jqSFlA, fVQyfuNfgR);
+            return resolver.FQ27TVtGEc<ModelMethods.AttributeBuilderSource>(options, ref arguments);
         }
     }
 }

@@ -9,9 +9,9 @@ namespace Throws
 {
     public class ThrowNode : global::CodeModel.CodeNode
     {
-        private Trees2.Expression2 value;
+        private ExpressionModel.Expression2 value;
 
-        public ThrowNode(Trees2.Expression2 value, Context.SourceLocation location)
+        public ThrowNode(ExpressionModel.Expression2 value, Context.SourceLocation location)
         {
             this.value = value;
             Target = location;
@@ -29,7 +29,7 @@ namespace Throws
             {
                 return false;
             }
-            Descriptors2.TypeInfo exceptionType = emitContext.GetSelection().StageNodeAe;
+            ModelTypes.TypeInfo exceptionType = emitContext.GetSelection().StageNodeAe;
             if (exceptionType != null && !ReferenceEquals(value.Type, exceptionType))
             {
                 value = BindingSupport.ExpressionBuilder.Convert(emitContext, value, exceptionType, Target);
@@ -37,7 +37,7 @@ namespace Throws
             return value != null;
         }
 
-        protected override void EmitBody(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        protected override void EmitBody(ILWriting.ILWriter writer)
         {
             if (value == null)
             {
@@ -48,7 +48,7 @@ namespace Throws
             writer.Emit(OpCodes.Throw);
         }
 
-        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext cloneContext, global::CodeModel.CodeNode target)
+        protected override void CopyTo(TreeCloning.CloneContext cloneContext, global::CodeModel.CodeNode target)
         {
             if (value != null)
             {
@@ -56,15 +56,15 @@ namespace Throws
             }
         }
 
-        protected override bool TryMatch(Visitation2.CanHandleContext matchContext)
+        protected override bool TryMatch(FlowAnalysis.CanHandleContext matchContext)
         {
             return true;
         }
 
-        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        public override Reachability.ExpressionNode Transform(Reachability.ExpressionNode state)
         {
             base.Transform(state);
-            return QeA0fnKvjbD54yZCTKH.ExpressionNode.CreateUnreachable();
+            return Reachability.ExpressionNode.CreateUnreachable();
         }
     }
 }

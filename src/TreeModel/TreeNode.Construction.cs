@@ -3,9 +3,9 @@
  * a root node).
  */
 using System;
-using EMWBtC2Ae10MjWSPnUc;
-using JsGdx7KuSjImLkxCiUQ;
-using TypeInfo = Descriptors2.TypeInfo;
+using TypeDefinitions;
+using VarianceAndAddressFlags;
+using TypeInfo = ModelTypes.TypeInfo;
 
 namespace TreeModel
 {
@@ -14,7 +14,7 @@ namespace TreeModel
         private TypeInfo parent;
 
         public TreeNode(TypeInfo parent, int index, FieldSource source, MemberFlags flags, EmitFlags owner, Type clrType)
-            : base(source, deAGXGyztDnnCg6w7SE.TypeKind.TypeParameter, default(FieldDescriptor.FieldTypeCode), clrType)
+            : base(source, MemberKinds.TypeKind.TypeParameter, default(FieldDescriptor.FieldTypeCode), clrType)
         {
             this.parent = parent;
             this.index = index;

@@ -12,15 +12,15 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using BindingSupport;
-using EMWBtC2Ae10MjWSPnUc;
-using JsGdx7KuSjImLkxCiUQ;
+using TypeDefinitions;
+using VarianceAndAddressFlags;
 using Emit.Generated;
 using Metadata.Importers;
 using Metadata.Signatures;
 using StructuralComparers;
-using ArrayNode = Storage2.ArrayNode;
-using TypeInfo = Descriptors2.TypeInfo;
-using BindingContext = O1ijN5Tl4jIwuC7wf63.BindingContext;
+using ArrayNode = ModelMembers.ArrayNode;
+using TypeInfo = ModelTypes.TypeInfo;
+using BindingContext = MemberTables.BindingContext;
 
 namespace TreeModel
 {

@@ -4,7 +4,7 @@
  */
 namespace Tuples
 {
-    public abstract class TupleNode : global::Trees2.Expression2
+    public abstract class TupleNode : global::ExpressionModel.Expression2
     {
     }
 }

@@ -23,13 +23,13 @@ namespace TypeCheckSamples {
         /// <returns>True if the expression's type qualifies; else false</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsNamedValueType(object val) {
-            // The cast throws InvalidCastException unless val is a Trees2.Expression2.
-            Descriptors2.TypeInfo type = ((Trees2.Expression2)val).Type;
+            // The cast throws InvalidCastException unless val is a ExpressionModel.Expression2.
+            ModelTypes.TypeInfo type = ((ExpressionModel.Expression2)val).Type;
 
             // Only a non-BoundSymbol can take the first arm, and only when ftl4aUBG524 and
             // wcG4aCyqQFe both hold; every other case returns f9T4udSJOdC for the type.
             return type switch {
-                _ when type.ftl4aUBG524() && !(val is BoundSymbol) && Descriptors2.TypeInfo.wcG4aCyqQFe(type) => true,
+                _ when type.ftl4aUBG524() && !(val is BoundSymbol) && ModelTypes.TypeInfo.wcG4aCyqQFe(type) => true,
                 _ => type.f9T4udSJOdC()
             };
         }
@@ -45,7 +45,7 @@ namespace TypeCheckSamples {
             // value-type check, and that check runs before the GenericParamRef, Binder and
             // ComponentBase arms.
             return val switch {
-                Dynamic.Conversion.ValueNode _ => ((Trees2.Expression2)val).IsBindable(),
+                Dynamic.Conversion.ValueNode _ => ((ExpressionModel.Expression2)val).IsBindable(),
                 _ when IsNamedValueType(val) => false,
                 GenericParamRef paramRef => !paramRef.IsRef && !paramRef.xUAa6fyjsqF(),
                 Binding.Binder _ => true,

@@ -2,7 +2,7 @@
  * Constructors of a type parameter list: empty, or with room for a known number of parameters.
  */
 using System.Collections.Generic;
-using DNSL3I6YNCPckk6vM2G;
+using TypeParameterDeclarations;
 
 namespace TypeEmit
 {

@@ -9,13 +9,13 @@ using System.Collections.Generic;
 using System.Reflection.Emit;
 using System.Text;
 using System.Linq;
-using DNSL3I6YNCPckk6vM2G;
-using Descriptors2;
+using TypeParameterDeclarations;
+using ModelTypes;
 using TreeModel;
-using ApJBE7dUI6rwduyLZNQ;
-using FJWQYbT1qJ2ZAB99GZ8;
+using TypeContainers;
+using GeneratedMethods;
 using Emit.Generated;
-using deAGXGyztDnnCg6w7SE;
+using MemberKinds;
 using Messages;
 
 namespace TypeEmit

@@ -4,7 +4,7 @@
  */
 using System;
 using System.Reflection;
-using EMWBtC2Ae10MjWSPnUc;
+using TypeDefinitions;
 using TreeModel;
 
 namespace TypeMapping
@@ -75,10 +75,10 @@ namespace TypeMapping
             return nodes;
         }
 
-        System.Collections.Generic.IList<Descriptors2.TypeInfo> FieldSource.GetInterfaces()
+        System.Collections.Generic.IList<ModelTypes.TypeInfo> FieldSource.GetInterfaces()
         {
             Type[] interfaces = ReflectedSystemType().GetInterfaces();
-            Descriptors2.TypeInfo[] result = new Descriptors2.TypeInfo[interfaces.Length];
+            ModelTypes.TypeInfo[] result = new ModelTypes.TypeInfo[interfaces.Length];
             for (int i = 0; i < interfaces.Length; i++)
             {
                 result[i] = this.typeResolver.GxG44xrI9t0(interfaces[i]);
@@ -94,17 +94,17 @@ namespace TypeMapping
         /// <summary>
         /// Reflected types name no async builder the compiler can use.
         /// </summary>
-        Descriptors2.TypeInfo FieldSource.GetBuilderType()
+        ModelTypes.TypeInfo FieldSource.GetBuilderType()
         {
             return null;
         }
 
-        Descriptors2.TypeInfo FieldSource.Parent()
+        ModelTypes.TypeInfo FieldSource.Parent()
         {
             return GetDeclaringType();
         }
 
-        Descriptors2.TypeInfo FieldSource.ElementType()
+        ModelTypes.TypeInfo FieldSource.ElementType()
         {
             return GetElementType();
         }
@@ -132,7 +132,7 @@ namespace TypeMapping
             return ((FieldSource)this).Descriptor().IsCompatible(descriptor);
         }
 
-        void FieldSource.Bind(Descriptors2.TypeInfo target, bool strict, ref O1ijN5Tl4jIwuC7wf63.BindingContext context)
+        void FieldSource.Bind(ModelTypes.TypeInfo target, bool strict, ref MemberTables.BindingContext context)
         {
             LoadMembers(target, strict, ref context);
         }
@@ -140,7 +140,7 @@ namespace TypeMapping
         /// <summary>
         /// A value type counts as read-only when all its instance fields are.
         /// </summary>
-        bool e2FVNPMyeKI2MNVgxT8.ICustomAttributes.IsReadOnly()
+        bool DefinitionAttributes.ICustomAttributes.IsReadOnly()
         {
             Type type = ReflectedSystemType();
             if (!type.IsValueType)
@@ -160,7 +160,7 @@ namespace TypeMapping
         /// <summary>
         /// The conditions of an attribute class marked [Conditional].
         /// </summary>
-        string[] e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetNames()
+        string[] DefinitionAttributes.ICustomAttributes.GetNames()
         {
             object[] conditions = ReflectedSystemType().GetCustomAttributes(typeof(System.Diagnostics.ConditionalAttribute), false);
             if (conditions.Length == 0)
@@ -175,7 +175,7 @@ namespace TypeMapping
             return names;
         }
 
-        ObsoleteAttribute e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetObsolete()
+        ObsoleteAttribute DefinitionAttributes.ICustomAttributes.GetObsolete()
         {
             object[] obsolete = ReflectedSystemType().GetCustomAttributes(typeof(ObsoleteAttribute), false);
             return obsolete.Length == 0 ? null : (ObsoleteAttribute)obsolete[0];
@@ -185,7 +185,7 @@ namespace TypeMapping
         /// CLS compliance as declared on the type, else on its declaring types, else on its
         /// assembly; null when none of them says anything.
         /// </summary>
-        bool? e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetFlag()
+        bool? DefinitionAttributes.ICustomAttributes.GetFlag()
         {
             object[] flags;
             for (Type type = ReflectedSystemType(); type != null; type = type.DeclaringType)
@@ -200,12 +200,12 @@ namespace TypeMapping
             return flags.Length == 0 ? (bool?)null : ((CLSCompliantAttribute)flags[0]).IsCompliant;
         }
 
-        void e2FVNPMyeKI2MNVgxT8.ICustomAttributes.Reset()
+        void DefinitionAttributes.ICustomAttributes.Reset()
         {
             this.attributeCache = null;
         }
 
-        void e2FVNPMyeKI2MNVgxT8.ICustomAttributes.Refresh()
+        void DefinitionAttributes.ICustomAttributes.Refresh()
         {
             this.LoadAttributes();
         }

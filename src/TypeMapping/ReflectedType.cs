@@ -15,7 +15,7 @@ namespace TypeMapping
     /// Every cast of this.member to System.Type below assumes the base was built with the Type
     /// passed to the constructor.
     /// </summary>
-    internal partial class ReflectedType : Attributes.Base.MemberBase, EMWBtC2Ae10MjWSPnUc.FieldSource, e2FVNPMyeKI2MNVgxT8.ICustomAttributes
+    internal partial class ReflectedType : Attributes.Base.MemberBase, TypeDefinitions.FieldSource, DefinitionAttributes.ICustomAttributes
     {
         /// <summary>
         /// Null until SetMembers runs; GetMemberCount reports null as zero, and MemberName strips
@@ -28,12 +28,12 @@ namespace TypeMapping
         /// </summary>
         private string cachedName;
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public ReflectedType(System.Type type, NGvR696pHg8unw12iSx.PatchInfo patchInfo) : base(type, patchInfo)
+        public ReflectedType(System.Type type, ImportContexts.PatchInfo patchInfo) : base(type, patchInfo)
         {
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialNameAttribute]
-        public NtnMs8JYFVbcWofXY8V.AssemblyHandle Assembly()
+        public AssemblyHandles.AssemblyHandle Assembly()
         {
             // Maps the reflection assembly of the type's module to the resolver's assembly object;
             // IJGaoQrjje9 repeats the same lookup.
@@ -41,20 +41,20 @@ namespace TypeMapping
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialNameAttribute]
-        bool EMWBtC2Ae10MjWSPnUc.FieldSource.f56aoKfHBtL()
+        bool TypeDefinitions.FieldSource.f56aoKfHBtL()
         {
             // Type.IsImport is true when the type carries ComImportAttribute.
             return ((System.Type)this.member).IsImport;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialNameAttribute]
-        bool EMWBtC2Ae10MjWSPnUc.FieldSource.I2Zaox1gQlR()
+        bool TypeDefinitions.FieldSource.I2Zaox1gQlR()
         {
             return false;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialNameAttribute]
-        bool EMWBtC2Ae10MjWSPnUc.FieldSource.UnjaosJJmqj()
+        bool TypeDefinitions.FieldSource.UnjaosJJmqj()
         {
             // Constant false for reflected types; in ReportUnresolvedTypes this sends a
             // ReflectedType source to the code 12 or 7069 branch, never 1070 or 731.
@@ -62,7 +62,7 @@ namespace TypeMapping
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialNameAttribute]
-        bool EMWBtC2Ae10MjWSPnUc.FieldSource.sfSaoLNIOUS()
+        bool TypeDefinitions.FieldSource.sfSaoLNIOUS()
         {
             return false;
         }
@@ -121,7 +121,7 @@ namespace TypeMapping
             this.members = value;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void CollectInterfaces(Descriptors2.TypeInfo target)
+        public void CollectInterfaces(ModelTypes.TypeInfo target)
         {
             // GetInterfaces returns inherited interfaces as well as those declared directly, so
             // the target receives the full set.
@@ -146,20 +146,20 @@ namespace TypeMapping
             Sinks.DiagnosticSink sink = ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62();
             for(int i = 0;i < bindings.Count;i++)
             {
-                Descriptors2.TypeInfo type = bindings[i].Type;
+                ModelTypes.TypeInfo type = bindings[i].Type;
                 // Bindings whose type source passes the sink's ye34Z3Nq0oM check are skipped
                 // without a report.
                 if(!sink.DMZ4Byk8w17().ye34Z3Nq0oM(type.AMN4uXapeNY()))
                 {
                     string typeName = type.GetName();
-                    Storage2.ArrayNode target = bindings[i].GetTarget();
+                    ModelMembers.ArrayNode target = bindings[i].GetTarget();
                     // Targets already of kind MissingType are not passed to BbP4BXOnDa0 again, but
                     // a diagnostic is still issued for them below.
-                    if(target.EXT02dbFP2 != deAGXGyztDnnCg6w7SE.TypeKind.MissingType)
+                    if(target.EXT02dbFP2 != MemberKinds.TypeKind.MissingType)
                     {
                         sink.BbP4BXOnDa0(target);
                     }
-                    EMWBtC2Ae10MjWSPnUc.FieldSource source = type.AMN4uXapeNY();
+                    TypeDefinitions.FieldSource source = type.AMN4uXapeNY();
                     // A type from the context's own GetCompiledAssembly assembly gets code 1683 with only
                     // the type name. Otherwise eqfaMkQOdMB on the assembly and UnjaosJJmqj on the
                     // source choose among 1070, 12, 731 and 7069, and each of these also receives
@@ -199,7 +199,7 @@ namespace TypeMapping
             }
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public Descriptors2.TypeInfo GetDeclaringType()
+        public ModelTypes.TypeInfo GetDeclaringType()
         {
             // This getter and the three below share the same pattern: the first access calls
             // LoadAttributes, and later accesses read the existing attributeCache directly.
@@ -210,7 +210,7 @@ namespace TypeMapping
             return this.attributeCache.U6k4JFLmlox;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public Descriptors2.TypeInfo GetElementType()
+        public ModelTypes.TypeInfo GetElementType()
         {
             if(this.attributeCache == null)
             {
@@ -237,26 +237,26 @@ namespace TypeMapping
             return this.attributeCache.P4A4JXuVfN7;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle assembly)
+        bool TypeDefinitions.FieldSource.IJGaoQrjje9(AssemblyHandles.AssemblyHandle assembly)
         {
             // Returns true when the given assembly is this type's own assembly object, tested with
             // == first, or when GrantsInternalsAccessTo on the own assembly accepts it.
-            NtnMs8JYFVbcWofXY8V.AssemblyHandle own = this.typeResolver.sbE44KLScna(this.member.Module.Assembly);
+            AssemblyHandles.AssemblyHandle own = this.typeResolver.sbE44KLScna(this.member.Module.Assembly);
             return own == assembly || own.GrantsInternalsAccessTo(assembly);
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void LoadMembers(Descriptors2.TypeInfo typeInfo, bool nestedOnly, ref O1ijN5Tl4jIwuC7wf63.BindingContext context)
+        public void LoadMembers(ModelTypes.TypeInfo typeInfo, bool nestedOnly, ref MemberTables.BindingContext context)
         {
             // When typeInfo.TG50xXI5Fb() and the resolver flag ydJ44I3ca8Z both hold, context is
             // replaced by the shared Empty value and no member is read.
             if(typeInfo.TG50xXI5Fb() && this.typeResolver.ydJ44I3ca8Z())
             {
-                context = O1ijN5Tl4jIwuC7wf63.BindingContext.Empty;
+                context = MemberTables.BindingContext.Empty;
                 return;
             }
             System.Type type = (System.Type)this.member;
-            System.Collections.Generic.Dictionary<System.Reflection.MethodBase, Metadata2.AttributeBuilderSource> accessors = null;
-            System.Collections.Generic.List<AHMLp9olY5x4AnKLJ0y.ImportedEvent> pendingEvents = null;
+            System.Collections.Generic.Dictionary<System.Reflection.MethodBase, ModelMethods.AttributeBuilderSource> accessors = null;
+            System.Collections.Generic.List<ImportedEvents.ImportedEvent> pendingEvents = null;
             System.Reflection.MemberInfo[] allMembers;
             try
             {
@@ -278,7 +278,7 @@ namespace TypeMapping
             // supplied by the caller skips both loops and keeps whatever it already holds.
             if(context == null)
             {
-                context = new O1ijN5Tl4jIwuC7wf63.BindingContext(allMembers.Length);
+                context = new MemberTables.BindingContext(allMembers.Length);
                 for(int i = 0;i < allMembers.Length;i++)
                 {
                     if(allMembers[i].MemberType != System.Reflection.MemberTypes.NestedType)
@@ -292,7 +292,7 @@ namespace TypeMapping
                     {
                         continue;
                     }
-                    Storage2.ArrayNode nestedEntity;
+                    ModelMembers.ArrayNode nestedEntity;
                     try
                     {
                         nestedEntity = this.typeResolver.v3x44nn6tv7(nestedType, typeInfo);
@@ -329,7 +329,7 @@ namespace TypeMapping
             // well, whether the context is new or supplied by the caller.
             if(typeInfo.PsY4ast5FQX() && typeInfo.GetChildren() != null)
             {
-                foreach(Descriptors2.TypeInfo child in typeInfo.GetChildren())
+                foreach(ModelTypes.TypeInfo child in typeInfo.GetChildren())
                 {
                     context.BYs4lnKoHMY(child);
                 }
@@ -347,7 +347,7 @@ namespace TypeMapping
             {
                 System.Reflection.MemberInfo memberInfo = allMembers[i];
                 System.Reflection.MemberTypes memberType = memberInfo.MemberType;
-                Storage2.ArrayNode entity;
+                ModelMembers.ArrayNode entity;
                 if(memberType == System.Reflection.MemberTypes.Constructor || memberType == System.Reflection.MemberTypes.Method)
                 {
                     // Constructors are skipped entirely when typeInfo.PsY4ast5FQX() holds.
@@ -374,7 +374,7 @@ namespace TypeMapping
                         {
                             continue;
                         }
-                        if(NGvR696pHg8unw12iSx.PatchInfo.HasAttributeNamed(System.Reflection.CustomAttributeData.GetCustomAttributes(method), Messages.StringTable.XXj41KveaYT(22116), NGvR696pHg8unw12iSx.PatchInfo.AttributeNameComparison))
+                        if(ImportContexts.PatchInfo.HasAttributeNamed(System.Reflection.CustomAttributeData.GetCustomAttributes(method), Messages.StringTable.XXj41KveaYT(22116), ImportContexts.PatchInfo.AttributeNameComparison))
                         {
                             continue;
                         }
@@ -383,14 +383,14 @@ namespace TypeMapping
                     // Only entities of kind Method for which op70gVYNOR() is false are recorded as
                     // possible accessors. Every built method or constructor entity still reaches
                     // the context check at the end of the loop.
-                    if(entity.EXT02dbFP2 == deAGXGyztDnnCg6w7SE.TypeKind.Method && !entity.op70gVYNOR())
+                    if(entity.EXT02dbFP2 == MemberKinds.TypeKind.Method && !entity.op70gVYNOR())
                     {
                         if(accessors == null)
                         {
-                            accessors = new System.Collections.Generic.Dictionary<System.Reflection.MethodBase, Metadata2.AttributeBuilderSource>(AiLZPc4rFLGpldRqMaP.ReferenceComparer<System.Reflection.MethodBase>.Instance);
+                            accessors = new System.Collections.Generic.Dictionary<System.Reflection.MethodBase, ModelMethods.AttributeBuilderSource>(ReferenceComparers.ReferenceComparer<System.Reflection.MethodBase>.Instance);
                         }
                         // Dictionary.Add throws if the same MethodBase key is added twice.
-                        accessors.Add(method, (Metadata2.AttributeBuilderSource)entity);
+                        accessors.Add(method, (ModelMethods.AttributeBuilderSource)entity);
                     }
                 }
                 else if(memberType == System.Reflection.MemberTypes.Event)
@@ -401,8 +401,8 @@ namespace TypeMapping
                         continue;
                     }
                     System.Reflection.EventInfo eventInfo = (System.Reflection.EventInfo)memberInfo;
-                    Metadata2.AttributeBuilderSource adder = null;
-                    Metadata2.AttributeBuilderSource remover = null;
+                    ModelMethods.AttributeBuilderSource adder = null;
+                    ModelMethods.AttributeBuilderSource remover = null;
                     // The argument true lets GetAddMethod and GetRemoveMethod return non-public
                     // accessors as well.
                     System.Reflection.MethodInfo accessor = eventInfo.GetAddMethod(true);
@@ -421,14 +421,14 @@ namespace TypeMapping
                     {
                         continue;
                     }
-                    AHMLp9olY5x4AnKLJ0y.ImportedEvent eventEntity = this.typeResolver.zMD44BvlypJ(eventInfo, typeInfo, adder, remover);
+                    ImportedEvents.ImportedEvent eventEntity = this.typeResolver.zMD44BvlypJ(eventInfo, typeInfo, adder, remover);
                     // Unless the resolver flag is set, the event waits in pendingEvents to be
                     // paired with a field of the same name later in the pass.
                     if(!this.typeResolver.ydJ44I3ca8Z())
                     {
                         if(pendingEvents == null)
                         {
-                            pendingEvents = new System.Collections.Generic.List<AHMLp9olY5x4AnKLJ0y.ImportedEvent>();
+                            pendingEvents = new System.Collections.Generic.List<ImportedEvents.ImportedEvent>();
                         }
                         pendingEvents.Add(eventEntity);
                     }
@@ -453,12 +453,12 @@ namespace TypeMapping
                         bool linked = false;
                         for(int n = 0;n < pendingEvents.Count;n++)
                         {
-                            AHMLp9olY5x4AnKLJ0y.ImportedEvent pendingEvent = pendingEvents[n];
+                            ImportedEvents.ImportedEvent pendingEvent = pendingEvents[n];
                             if(pendingEvent.MemberName() == field.Name)
                             {
-                                // The field entity must be a qthUJsKbGN9FWN4iZfm.CallbackHandle,
+                                // The field entity must be a ModelFields.CallbackHandle,
                                 // or this cast throws.
-                                pendingEvent.Xhg4XPA8LPO((qthUJsKbGN9FWN4iZfm.CallbackHandle)entity);
+                                pendingEvent.Xhg4XPA8LPO((ModelFields.CallbackHandle)entity);
                                 pendingEvents.RemoveAt(n);
                                 linked = true;
                                 break;
@@ -478,8 +478,8 @@ namespace TypeMapping
                         continue;
                     }
                     System.Reflection.PropertyInfo property = (System.Reflection.PropertyInfo)memberInfo;
-                    Metadata2.AttributeBuilderSource getter = null;
-                    Metadata2.AttributeBuilderSource setter = null;
+                    ModelMethods.AttributeBuilderSource getter = null;
+                    ModelMethods.AttributeBuilderSource setter = null;
                     System.Reflection.MethodInfo accessor = property.GetGetMethod(true);
                     if(accessor != null)
                     {

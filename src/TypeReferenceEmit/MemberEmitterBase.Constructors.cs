@@ -5,7 +5,7 @@
  * VisitContext members of FallbackEmitter.ScopeWrapper that answer from the wrapped scope.
  */
 using Context;
-using e3qSG4MMuHUi5heuXuq;
+using LocatedNames;
 using Syntax;
 
 namespace EmitterCore
@@ -49,7 +49,7 @@ namespace FallbackEmit
                 return false;
             }
 
-            public Metadata3.EmitContext HhBaotKT1xM()
+            public ModuleCompilation.EmitContext HhBaotKT1xM()
             {
                 return GetCursor();
             }

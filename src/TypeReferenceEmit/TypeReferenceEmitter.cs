@@ -11,26 +11,26 @@
 using System.Reflection.Emit;
 using App.Trees;
 using AttributeEmission;
-using Binding2;
-using Collections2;
+using NamespaceExpressions;
+using CompilationContexts;
 using Configuration;
 using Context;
 using Descriptors;
-using Descriptors2;
-using e3qSG4MMuHUi5heuXuq;
+using ModelTypes;
+using LocatedNames;
 using EventHandling;
 using Hosting;
 using LAGbpMl7ehLMrm3ihES;
 using MemberModel;
 using Messages;
-using Metadata2;
+using ModelMethods;
 using MethodDispatch;
-using MLXyVAiHFi9DUA91Lsu;
-using Reflection2;
+using NameExpressions;
+using MemberContexts;
 using Rewriting;
 using Syntax;
 using TypeEmit;
-using yQSiTq12uwquu6rRWQX;
+using ParameterDeclarations;
 
 namespace TypeReferenceEmit
 {
@@ -228,7 +228,7 @@ namespace FallbackEmit
                 return false;
             }
 
-            public Metadata3.EmitContext GetCursor()
+            public ModuleCompilation.EmitContext GetCursor()
             {
                 return scope.Host();
             }
@@ -258,8 +258,8 @@ namespace FallbackEmit
                 // Two chains advance in lockstep. s follows VNC81qbyLr and o follows b3j4DLKedSG,
                 // and each o is queried with this wrapper. If s has two links, o is queried at
                 // most twice.
-                VVWfsQTRl5ZQW3oEKJ1.LookupScope o = scope.jIR4rGykQyc().b3j4DLKedSG();
-                eDFXroMjh9sgJBrG4ao.CacheOptions s = scope.KyJ8v4JUUG().VNC81qbyLr;
+                NamespaceScopes.LookupScope o = scope.jIR4rGykQyc().b3j4DLKedSG();
+                MemberNames.CacheOptions s = scope.KyJ8v4JUUG().VNC81qbyLr;
                 while (s != null)
                 {
                     if ((i = o.iVw4DfbZ4Zp(this, a, b, c, e)) != null)

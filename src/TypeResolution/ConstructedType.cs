@@ -6,14 +6,14 @@
  */
 namespace TypeResolution
 {
-    public class ConstructedType : Descriptors2.TypeInfo
+    public class ConstructedType : ModelTypes.TypeInfo
     {
-        public ConstructedType(Descriptors2.TypeInfo definition, Descriptors2.TypeInfo[] arguments)
+        public ConstructedType(ModelTypes.TypeInfo definition, ModelTypes.TypeInfo[] arguments)
         {
             SetConstruction(definition, arguments);
         }
 
-        public static bool IsOpenType(Descriptors2.TypeInfo type)
+        public static bool IsOpenType(ModelTypes.TypeInfo type)
         {
             return type.IsOpenType();
         }
@@ -23,7 +23,7 @@ namespace TypeResolution
         /// </summary>
         public bool ContainsUnresolvedType()
         {
-            foreach (Descriptors2.TypeInfo argument in GetTypeArguments())
+            foreach (ModelTypes.TypeInfo argument in GetTypeArguments())
             {
                 if (IsUnresolved(argument) || argument is ConstructedType && ((ConstructedType)argument).ContainsUnresolvedType())
                 {

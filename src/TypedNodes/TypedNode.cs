@@ -5,18 +5,18 @@
  * has no size and is reported.
  */
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using ModelTypes;
+using ILWriting;
 using Code = FieldDescriptor.FieldTypeCode;
 
 namespace TypedNodes
 {
-    public class TypedNode : global::Trees2.Expression2
+    public class TypedNode : global::ExpressionModel.Expression2
     {
-        private readonly Trees2.Expression2 operand;
+        private readonly ExpressionModel.Expression2 operand;
         private TypeInfo measured;
 
-        public TypedNode(Trees2.Expression2 operand, Context.SourceLocation location)
+        public TypedNode(ExpressionModel.Expression2 operand, Context.SourceLocation location)
         {
             this.operand = operand;
             this.location = location;
@@ -25,7 +25,7 @@ namespace TypedNodes
         /// <summary>
         /// The expression the node applies to; null where the parser recovered from a missing one.
         /// </summary>
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
@@ -49,7 +49,7 @@ namespace TypedNodes
             }
         }
 
-        protected override Trees2.Expression2 ResolveNode(OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(OptionSet options)
         {
             if (operand == null)
             {
@@ -72,7 +72,7 @@ namespace TypedNodes
                 : PredefinedSize(measured.TypeCode());
             if (size != 0)
             {
-                return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(type, size, location);
+                return new Int32Literals.Int32Constant(type, size, location);
             }
             return this;
         }

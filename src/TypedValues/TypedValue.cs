@@ -6,9 +6,9 @@
  */
 using System.Reflection.Emit;
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using QeA0fnKvjbD54yZCTKH;
+using ILWriting;
+using TreeCloning;
+using Reachability;
 using Visitation;
 
 namespace TypedValues

@@ -6,9 +6,9 @@
 using System;
 using System.Runtime.CompilerServices;
 using Data.Options;
-using Reflection2;
+using MemberContexts;
 using Syntax;
-using Trees2;
+using ExpressionModel;
 
 namespace Typing
 {

@@ -3,7 +3,7 @@
  * blob (EmitPush); the rest is IntegerConstant's.
  */
 using Context;
-using Descriptors2;
+using ModelTypes;
 
 namespace UInt16Literals
 {
@@ -22,7 +22,7 @@ namespace UInt16Literals
 
 		public override object GetValue() { return Value; }
 
-		public override void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
+		public override void EmitPush(MemberContexts.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType)
 		{
 			writer.WriteUInt16(Value);
 		}

@@ -7,23 +7,23 @@
  */
 using System.Reflection.Emit;
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Dynamic.Conversion;
-using LfCKQxlS38jLdna0WE4;
-using QeA0fnKvjbD54yZCTKH;
+using TreeCloning;
+using Reachability;
 using Visitation;
 
 namespace UnaryExpressions
 {
     public class UnaryExpression : Conditionals.BranchStatement
     {
-        private Trees2.Expression2 operand;
+        private ExpressionModel.Expression2 operand;
 
         private ValueNode value;
 
         private LabelRewriting.LabelStatement label;
 
-        public UnaryExpression(Trees2.Expression2 operand, Context.SourceLocation location)
+        public UnaryExpression(ExpressionModel.Expression2 operand, Context.SourceLocation location)
         {
             this.operand = operand;
             Target = location;
@@ -32,7 +32,7 @@ namespace UnaryExpressions
         /// <summary>
         /// The expression the node applies to; null where the parser recovered from a missing one.
         /// </summary>
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
@@ -54,7 +54,7 @@ namespace UnaryExpressions
             {
                 return false;
             }
-            Trees2.Expression2 resolved = operand.Resolve(context);
+            ExpressionModel.Expression2 resolved = operand.Resolve(context);
             if (resolved == null)
             {
                 return false;

@@ -11,14 +11,14 @@
 using System.Reflection.Emit;
 using Compilation;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using ModelTypes;
+using ILWriting;
 using Dynamic.Conversion;
 using Code = FieldDescriptor.FieldTypeCode;
 
 namespace UnaryNodes
 {
-    public class UnaryNode : global::Trees2.Expression2
+    public class UnaryNode : global::ExpressionModel.Expression2
     {
         public enum UnaryOperator
         {
@@ -30,9 +30,9 @@ namespace UnaryNodes
         }
 
         private readonly UnaryOperator op;
-        private Trees2.Expression2 operand;
+        private ExpressionModel.Expression2 operand;
 
-        public UnaryNode(UnaryOperator op, Trees2.Expression2 operand, Context.SourceLocation location)
+        public UnaryNode(UnaryOperator op, ExpressionModel.Expression2 operand, Context.SourceLocation location)
         {
             this.op = op;
             this.operand = operand;
@@ -44,7 +44,7 @@ namespace UnaryNodes
             return op;
         }
 
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
@@ -95,7 +95,7 @@ namespace UnaryNodes
             }
         }
 
-        protected override Trees2.Expression2 ResolveNode(OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(OptionSet options)
         {
             if (operand == null)
             {
@@ -116,9 +116,9 @@ namespace UnaryNodes
             if (operandType.IsNullable())
             {
                 // The lifted operator: the operator on the value inside, and no value when there is none.
-                Trees2.Expression2 unwrapped = ExpressionWrappers.ExpressionWrapper.Create(operand);
-                Trees2.Expression2 value = Bindings.BindingFactory.Create(unwrapped, ReflectionHelpers.BindingHelpers.GetFirstArgument(operandType));
-                Trees2.Expression2 inner = new UnaryNode(op, value, location).Resolve(options);
+                ExpressionModel.Expression2 unwrapped = ExpressionWrappers.ExpressionWrapper.Create(operand);
+                ExpressionModel.Expression2 value = Bindings.BindingFactory.Create(unwrapped, ReflectionHelpers.BindingHelpers.GetFirstArgument(operandType));
+                ExpressionModel.Expression2 inner = new UnaryNode(op, value, location).Resolve(options);
                 if (inner == null)
                 {
                     return null;
@@ -128,7 +128,7 @@ namespace UnaryNodes
             if (op == UnaryOperator.OnesComplement && operandType.IsEnum())
             {
                 type = operandType;
-                return (Trees2.Expression2)Fold(options) ?? this;
+                return (ExpressionModel.Expression2)Fold(options) ?? this;
             }
             // The negation of a ulong has no operator (no signed type holds all its values).
             if (!(op == UnaryOperator.UnaryNegation && operandType.TypeCode() == Code.UInt64))
@@ -140,7 +140,7 @@ namespace UnaryNodes
                         continue;
                     }
                     ValueNode constant = operand as ValueNode;
-                    Trees2.Expression2 converted = constant != null ? constant.FindConversion(candidate) : null;
+                    ExpressionModel.Expression2 converted = constant != null ? constant.FindConversion(candidate) : null;
                     operand = converted ?? BindingSupport.ExpressionBuilder.Convert(options, operand, candidate, location);
                     if (operand == null)
                     {
@@ -151,10 +151,10 @@ namespace UnaryNodes
                     {
                         return operand;
                     }
-                    return (Trees2.Expression2)Fold(options) ?? this;
+                    return (ExpressionModel.Expression2)Fold(options) ?? this;
                 }
             }
-            Trees2.Expression2 call = BindUserOperator(options);
+            ExpressionModel.Expression2 call = BindUserOperator(options);
             if (call != null)
             {
                 return call;
@@ -164,14 +164,14 @@ namespace UnaryNodes
         }
 
         // The operand type's user-defined operator called with the operand; null when it has none.
-        private Trees2.Expression2 BindUserOperator(OptionSet options)
+        private ExpressionModel.Expression2 BindUserOperator(OptionSet options)
         {
             TypeInfo operandType = operand.Type;
             if ((int)operandType.TypeCode() != 0)
             {
                 return null;
             }
-            Trees2.Expression2 group = LookupMember(options, false, operandType, OperatorMethodName(), 0, ExpressionFlags.None, location);
+            ExpressionModel.Expression2 group = LookupMember(options, false, operandType, OperatorMethodName(), 0, ExpressionFlags.None, location);
             if (group == null)
             {
                 return null;
@@ -194,7 +194,7 @@ namespace UnaryNodes
             {
                 TypeInfo underlying = BindingSupport.ExpressionBuilder.GetEnumUnderlyingType(options, type);
                 ValueNode inner = underlying == null ? null : ValueNode.CreateNodeFromValue(underlying, Compute(System.Convert.ChangeType(value, underlying.TypeFromHandle()), underlying.TypeCode()), location);
-                return inner == null ? null : new qxRBtpW89jxRHqw9ots.CompositeNode(inner, type);
+                return inner == null ? null : new EnumLiterals.CompositeNode(inner, type);
             }
             return ValueNode.CreateNodeFromValue(type, Compute(value, type.TypeCode()), location);
         }
@@ -283,7 +283,7 @@ namespace UnaryNodes
             base.EmitChildren(writer, label, onTrue);
         }
 
-        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        protected override void CopyTo(TreeCloning.CloneContext context, ExpressionModel.Expression2 target)
         {
             if (operand != null)
             {

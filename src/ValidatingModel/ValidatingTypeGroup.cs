@@ -3,9 +3,9 @@
  * message 7003 at the stored location unless quiet is set, always returns true and never touches
  * slots.
  */
-using CodeModel2;
+using TypeArgumentLists;
 using Context;
-using Reflection2;
+using MemberContexts;
 using Messages;
 
 namespace ValidatingModel

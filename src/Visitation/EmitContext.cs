@@ -4,7 +4,7 @@
  * how deeply it is nested, the statements a break or continue inside it goes to, and the switch
  * whose case labels are being checked.
  */
-using Descriptors2;
+using ModelTypes;
 
 namespace Visitation
 {
@@ -34,7 +34,7 @@ namespace Visitation
         /// </summary>
         public App.Tree.LayoutNode CurrentNode { get { return Reference; } set { Reference = value; } }
 
-        public EmitContext(Reflection2.VisitContext inner, EmitNodes.EmitNodeType source, TypeInfo returnType)
+        public EmitContext(MemberContexts.VisitContext inner, EmitNodes.EmitNodeType source, TypeInfo returnType)
             : base(inner)
         {
             this.source = source;

@@ -4,7 +4,7 @@
  */
 using System.Runtime.CompilerServices;
 using Configuration;
-using Descriptors2;
+using ModelTypes;
 using Messages;
 using FieldTypeCode = FieldDescriptor.FieldTypeCode;
 
@@ -21,8 +21,8 @@ namespace Wrappers
 		/// <summary>
 		/// The type of an enum declaration, over its builder.
 		/// </summary>
-		public TargetHolder(EMWBtC2Ae10MjWSPnUc.FieldSource source, System.Type type)
-			: base(source, deAGXGyztDnnCg6w7SE.TypeKind.Enum, default(FieldTypeCode), type)
+		public TargetHolder(TypeDefinitions.FieldSource source, System.Type type)
+			: base(source, MemberKinds.TypeKind.Enum, default(FieldTypeCode), type)
 		{
 		}
 

@@ -4,23 +4,23 @@
  */
 using CodeModel;
 using Context;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Visitation2;
+using ILWriting;
+using TreeCloning;
+using FlowAnalysis;
 
 namespace Wrappers
 {
     public class ValueWrapper : CodeNode
     {
-        private Trees2.Expression2 expression;
+        private ExpressionModel.Expression2 expression;
 
-        public ValueWrapper(Visitors2.BaseHandler expression)
+        public ValueWrapper(StatementExpressions.BaseHandler expression)
         {
             this.expression = expression;
             Target = expression.GetLocation();
         }
 
-        public ValueWrapper(Visitors2.BaseHandler expression, SourceLocation location)
+        public ValueWrapper(StatementExpressions.BaseHandler expression, SourceLocation location)
         {
             this.expression = expression;
             Target = location;
@@ -37,7 +37,7 @@ namespace Wrappers
 
         protected override void EmitBody(ILWriter writer)
         {
-            Visitors2.BaseHandler statement = expression as Visitors2.BaseHandler;
+            StatementExpressions.BaseHandler statement = expression as StatementExpressions.BaseHandler;
             if (statement != null)
             {
                 statement.EmitStatement(writer);

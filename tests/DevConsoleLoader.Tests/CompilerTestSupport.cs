@@ -5,9 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using Context;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 
 namespace DevConsoleLoader.Tests
 {
@@ -40,7 +40,7 @@ namespace DevConsoleLoader.Tests
         // A type to declare methods in, as a class declaration would be.
         internal class Holder : CilModel.MethodDefinition
         {
-            public Holder(Metadata3.EmitContext module)
+            public Holder(ModuleCompilation.EmitContext module)
             {
                 this.module = module;
                 diagnostics = module.GetDiagnosticSink();

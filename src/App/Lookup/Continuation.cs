@@ -12,14 +12,14 @@ using Ast;
 using Compilation;
 using Context;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
-using Visitation2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace App.Lookup
 {
-    public class Continuation : Expression2, O5tjZ3WUbmD2l2lhOuF.BoxingSite
+    public class Continuation : Expression2, AddressableValues.BoxingSite
     {
         private readonly ProxyNode call;
         /// <summary>
@@ -145,9 +145,9 @@ namespace App.Lookup
         /// Loads the element, or with EmitFlags.Address its address (ldelema; the Address method of
         /// a multi-dimensional array), as a field of a struct element is reached through.
         /// </summary>
-        public void EmitWithTarget(ILWriter writer, JsGdx7KuSjImLkxCiUQ.EmitFlags flags)
+        public void EmitWithTarget(ILWriter writer, VarianceAndAddressFlags.EmitFlags flags)
         {
-            if ((flags & JsGdx7KuSjImLkxCiUQ.EmitFlags.Address) == 0)
+            if ((flags & VarianceAndAddressFlags.EmitFlags.Address) == 0)
             {
                 Emit(writer);
                 return;

@@ -8,13 +8,13 @@ using System.Collections.Generic;
 using Ast;
 using Compilation;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using G5WFhI1Chw2tshDRqQK;
-using Metadata2;
-using Storage2;
-using Trees2;
-using Visitation2;
+using ModelTypes;
+using ILWriting;
+using ModelProperties;
+using ModelMethods;
+using ModelMembers;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace App.Lookup
 {
@@ -73,7 +73,7 @@ namespace App.Lookup
                 return null;
             }
             NodeList arguments = call.Context;
-            AttributeBuilderSource getter = new kQ6lLEiph6qBvDDEKMl.CollectionNode(getters, kQ6lLEiph6qBvDDEKMl.CollectionNode.ResolutionFlags.None, location).BindArguments<AttributeBuilderSource>(options, ref arguments);
+            AttributeBuilderSource getter = new OverloadResolution.CollectionNode(getters, OverloadResolution.CollectionNode.ResolutionFlags.None, location).BindArguments<AttributeBuilderSource>(options, ref arguments);
             if (getter == null)
             {
                 return null;

@@ -6,7 +6,7 @@ namespace App.Lookup
 {
     public partial class ProxyNode
     {
-        public ProxyNode(Trees2.Expression2 inner, Compilation.NodeList context, Context.SourceLocation location)
+        public ProxyNode(ExpressionModel.Expression2 inner, Compilation.NodeList context, Context.SourceLocation location)
         {
             Inner = inner;
             Context = context;

@@ -13,12 +13,12 @@ using Context;
 using Components;
 using Data.Options;
 using Descriptors;
-using LfCKQxlS38jLdna0WE4;
-using DQt3pIdq8jZQtE08W4t;
+using TreeCloning;
+using ILWriting;
 using Messages;
-using Storage2;
-using Trees2;
-using Visitation2;
+using ModelMembers;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace App.Lookup
 {
@@ -36,7 +36,7 @@ namespace App.Lookup
 
         private bool strict;
 
-        private Descriptors2.TypeInfo CachedType;
+        private ModelTypes.TypeInfo CachedType;
 
         public bool Strict
         {
@@ -117,7 +117,7 @@ namespace App.Lookup
                 }
             }
 
-            IList<ArrayNode> bindings = O1ijN5Tl4jIwuC7wf63.BindingContext.FindBindings(CachedType, O1ijN5Tl4jIwuC7wf63.BindingContext.Default, false);
+            IList<ArrayNode> bindings = MemberTables.BindingContext.FindBindings(CachedType, MemberTables.BindingContext.Default, false);
             // A null lookup is an error only for non-Dynamic type codes. A Dynamic type reaches
             // the enumerator with null bindings.
             if (bindings == null && CachedType.TypeCode() != FieldDescriptor.FieldTypeCode.Dynamic)

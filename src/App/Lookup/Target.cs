@@ -3,8 +3,8 @@
  * that delegate, whose type is its descriptor.
  */
 using Checksums;
-using Descriptors2;
-using eDFXroMjh9sgJBrG4ao;
+using ModelTypes;
+using MemberNames;
 using Emit.Generated;
 using ItemRegistry;
 using Syntax;

@@ -12,7 +12,7 @@ namespace App.MemberSearch
 	{
 			private string prefix;
 
-			protected override void Bind(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 descriptor)
+			protected override void Bind(TreeCloning.CloneContext context, ExpressionModel.Expression2 descriptor)
 			{
 			}
 

@@ -11,14 +11,14 @@ using App.Visitors;
 using Compilation;
 using Emit.Expressions;
 using IlEmit;
-using HrPCc1TyuJdlOR1vNAA;
-using O1ijN5Tl4jIwuC7wf63;
-using gOvvgJTdYY2XTYm8bVf;
-using deAGXGyztDnnCg6w7SE;
+using MethodDeclarations;
+using MemberTables;
+using MemberFilters;
+using MemberKinds;
 using Bindings;
 using Wrappers;
 using EmitNodes;
-using RshyRysgjUuL2GLkcA7;
+using ModuleStartup;
 
 namespace App.Model
 {
@@ -28,7 +28,7 @@ namespace App.Model
 
         public static readonly string DefaultName;
 
-        public ModelNode(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, Signatures.MethodSignature parameters, ItemRegistry.ItemCollection attributes)
+        public ModelNode(Emit.Generated.ProxyTypeBase owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, MemberNames.CacheOptions name, Signatures.MethodSignature parameters, ItemRegistry.ItemCollection attributes)
             : base(owner, returnType, modifiers, name, parameters, attributes)
         {
         }
@@ -48,7 +48,7 @@ namespace App.Model
             { a.Visit(this); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void WriteDefinition(EmitSupport.EmitContext a, Metadata2.AttributeBuilderSource b, byte[] c, AttributeEmission.AttributeRegistry e)
+        public override void WriteDefinition(EmitSupport.EmitContext a, ModelMethods.AttributeBuilderSource b, byte[] c, AttributeEmission.AttributeRegistry e)
         {
             // Only the slot equal to e.AttributeSlot09 is handled here; any other slot goes to the
             // base and returns early, so yZG4wcXRZbY never runs for it.
@@ -82,7 +82,7 @@ namespace App.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void opPaoHAa3kZ()
         {
-            Descriptors2.TypeInfo typeInfo = ContainingType.V5RZZ0yZya().QeJe7AMrSK();
+            ModelTypes.TypeInfo typeInfo = ContainingType.V5RZZ0yZya().QeJe7AMrSK();
             // If the type info or WOTagagJ3bF() is null, no node is added and only the base
             // controls are built.
             if (typeInfo == null || WOTagagJ3bF() == null)
@@ -93,10 +93,10 @@ namespace App.Model
 
             // The field access for DefaultName is bound in declared mode against the resolved type
             // info, and the result is cast with as.
-            Metadata2.AttributeBuilderSource source = BindingContext.FindMember(typeInfo,
+            ModelMethods.AttributeBuilderSource source = BindingContext.FindMember(typeInfo,
                     new FieldAccess(DefaultName, 0, TypeKind.Destructor, null, null),
-                    BindingMode.Declared) as Metadata2.AttributeBuilderSource;
-            Expressions2.ExpressionNode expression = Expressions2.ExpressionNode.Tng7l9Mw66(source, typeInfo, irVa6s446EH());
+                    BindingMode.Declared) as ModelMethods.AttributeBuilderSource;
+            MethodGroups.ExpressionNode expression = MethodGroups.ExpressionNode.Tng7l9Mw66(source, typeInfo, irVa6s446EH());
             expression.VjNfUrHync = new ExpressionEmitter(
                     typeInfo, irVa6s446EH());
 

@@ -5,17 +5,17 @@
  * back to the pool, unless reuse was switched off.
  */
 using System.Reflection.Emit;
-using DQt3pIdq8jZQtE08W4t;
-using JsGdx7KuSjImLkxCiUQ;
+using ILWriting;
+using VarianceAndAddressFlags;
 namespace App.Nodes
 {
-	public class TraversalNode : Trees2.Expression2, O5tjZ3WUbmD2l2lhOuF.BoxingSite
+	public class TraversalNode : ExpressionModel.Expression2, AddressableValues.BoxingSite
 	{
 		private readonly Checksums.ChecksumCalculator field;
 
 		private bool reusable = true;
 
-		public TraversalNode(Checksums.ChecksumCalculator field, Descriptors2.TypeInfo type)
+		public TraversalNode(Checksums.ChecksumCalculator field, ModelTypes.TypeInfo type)
 		{
 			this.field = field;
 			Type = type;
@@ -61,7 +61,7 @@ namespace App.Nodes
 			writer.ReleaseLocal(value, Type);
 		}
 
-		public void EmitAssign(ILWriter writer, Trees2.Expression2 source, bool leaveCopy, bool isCompound)
+		public void EmitAssign(ILWriter writer, ExpressionModel.Expression2 source, bool leaveCopy, bool isCompound)
 		{
 			writer.Emit(OpCodes.Ldarg_0);
 			source.Emit(writer);

@@ -9,15 +9,15 @@ namespace App.NullResolving
 {
 	class EmptyResolver : Completion.StringCompletionSource
 	{
-			protected override void Bind(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 descriptor)
+			protected override void Bind(TreeCloning.CloneContext context, ExpressionModel.Expression2 descriptor)
 			{
 			}
 
-			public override Trees2.Expression2 Evaluate(Data.Options.OptionSet descriptor)
+			public override ExpressionModel.Expression2 Evaluate(Data.Options.OptionSet descriptor)
 			{
 					// Every call throws here, carrying an empty message list, so no expression is
 					// returned.
-					throw new y5lotm2WBY9Bo6PSTC6.MultiMessageException("", new string[0]);
+					throw new MessageExceptions.MultiMessageException("", new string[0]);
 			}
 	}
 }

@@ -9,9 +9,9 @@ namespace App.Resolving
 {
 	class PathResolver : Completion.StringCompletionSource
 	{
-			private Trees2.Expression2 inner;
+			private ExpressionModel.Expression2 inner;
 			private string prefix;
-			private CodeModel2.TypeGroup typeGroup;
+			private TypeArgumentLists.TypeGroup typeGroup;
 
 			/// <summary>
 			/// Drops the first prefix.Length characters, so z must be at least that long.
@@ -22,7 +22,7 @@ namespace App.Resolving
 			/// The expression whose members are completed, the word typed so far after it (null
 			/// when nothing is typed yet) and where the completion stands.
 			/// </summary>
-			public PathResolver(Trees2.Expression2 inner, string prefix, Context.SourceLocation location) : base(location)
+			public PathResolver(ExpressionModel.Expression2 inner, string prefix, Context.SourceLocation location) : base(location)
 			{
 				this.inner = inner;
 				this.prefix = prefix;

@@ -14,7 +14,7 @@ using Deserialization;
 using ModuleArchive;
 using PacketData;
 using Serialization2;
-using sprebODUIeTV7NQvpT;
+using ResourceIndexRecords;
 
 namespace App.ResourceArchive
 {

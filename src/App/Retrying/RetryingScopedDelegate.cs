@@ -3,9 +3,9 @@
  * Only the applicability check changes state. It may first call t9wyhRGnKn with the context and
  * Target, then sets an option flag for the length of the wrapped check.
  */
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using QeA0fnKvjbD54yZCTKH;
+using ILWriting;
+using TreeCloning;
+using Reachability;
 namespace App.Retrying
 {
     public class RetryingScopedDelegate : CodeModel.CodeNode
@@ -22,7 +22,7 @@ namespace App.Retrying
             // the flag is set.
             if (a.AsTargetNode() != null)
             {
-                Trees2.Expression2.t9wyhRGnKn(a, Target);
+                ExpressionModel.Expression2.t9wyhRGnKn(a, Target);
             }
             // Set takes no value argument here; the returned scope is disposed after
             // RetryTarget.CanApply returns.
@@ -40,7 +40,7 @@ namespace App.Retrying
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override bool TryMatch(Visitation2.CanHandleContext a)
+        protected override bool TryMatch(FlowAnalysis.CanHandleContext a)
         {
             return RetryTarget.Match(a);
         }

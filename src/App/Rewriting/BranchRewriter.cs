@@ -10,16 +10,16 @@ using System.Runtime.CompilerServices;
 using App.Visitors;
 using CodeGen;
 using CodeModel;
-using LfCKQxlS38jLdna0WE4;
+using TreeCloning;
 using Context;
 using Dynamic.Conversion;
 using Expressions;
-using DQt3pIdq8jZQtE08W4t;
-using QeA0fnKvjbD54yZCTKH;
+using ILWriting;
+using Reachability;
 using Statements;
-using Trees2;
+using ExpressionModel;
 using Visitation;
-using Visitation2;
+using FlowAnalysis;
 
 namespace App.Rewriting
 {

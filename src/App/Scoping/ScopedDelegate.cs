@@ -4,9 +4,9 @@
  * using block that ends once the wrapped call returns.
  */
 using System;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using QeA0fnKvjbD54yZCTKH;
+using ILWriting;
+using TreeCloning;
+using Reachability;
 
 namespace App.Scoping
 {
@@ -41,7 +41,7 @@ namespace App.Scoping
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override bool TryMatch(Visitation2.CanHandleContext a)
+        protected override bool TryMatch(FlowAnalysis.CanHandleContext a)
         {
             // Matching is forwarded with no flag set.
             return Target4.Match(a);

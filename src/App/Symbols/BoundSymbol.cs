@@ -10,7 +10,7 @@ using System;
 using System.Runtime.CompilerServices;
 using App.Tree;
 using App.Visitors;
-using LfCKQxlS38jLdna0WE4;
+using TreeCloning;
 using Constants;
 using Data.Options;
 using Emission;
@@ -23,9 +23,9 @@ using ProxyCore;
 using Scopes;
 using SymbolModel;
 using Targets;
-using Trees2;
-using Visitation2;
-using DQt3pIdq8jZQtE08W4t;
+using ExpressionModel;
+using FlowAnalysis;
+using ILWriting;
 
 namespace App.Symbols
 {

@@ -12,23 +12,23 @@ using App.Visitors;
 using AttributeRecords;
 using CodeModel;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using dVD5Ngt7n8PfV77IP5R;
+using ModelTypes;
+using ILWriting;
+using HoistedLocals;
 using DynamicEmit;
-using eDFXroMjh9sgJBrG4ao;
+using MemberNames;
 using Emit.Generated;
-using h7ppBoK4K4SnpeCZQFp;
-using LfCKQxlS38jLdna0WE4;
+using RefExpressions;
+using TreeCloning;
 using Messages;
 using MethodBodyRewriting;
 using Checksums;
 using Rewriting;
 using Targets;
-using Trees2;
+using ExpressionModel;
 using Visitation;
-using Visitation2;
-using Visitors2;
+using FlowAnalysis;
+using StatementExpressions;
 using Indexing;
 using BindingNodes;
 using Weaving.Trees;
@@ -358,7 +358,7 @@ namespace App.Traversal
         /// Runs the base transform first. With a binding, the binding's result is returned; without
         /// one, the input node comes back unchanged.
         /// </summary>
-        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode node)
+        public override Reachability.ExpressionNode Transform(Reachability.ExpressionNode node)
         {
             base.Transform(node);
             if (this.binding != null)

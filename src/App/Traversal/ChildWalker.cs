@@ -4,12 +4,12 @@
  * type as the type this expression names.
  */
 using Context;
-using Reflection2;
+using MemberContexts;
 namespace App.Traversal
 {
 	public class ChildWalker : Syntax.ExpressionNode
 	{
-		private Descriptors2.TypeInfo inferred;
+		private ModelTypes.TypeInfo inferred;
 
 		public ChildWalker(SourceLocation location)
 		{
@@ -22,7 +22,7 @@ namespace App.Traversal
 			return inferred != null;
 		}
 
-		public void Bind(Visitation.EmitContext context, Trees2.Expression2 initializer)
+		public void Bind(Visitation.EmitContext context, ExpressionModel.Expression2 initializer)
 		{
 			inferred = initializer.Type;
 			type = inferred;

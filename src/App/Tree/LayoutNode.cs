@@ -11,11 +11,11 @@ using System;
 using System.Collections.Generic;
 using BindingNodes;
 using Diagnostics;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
+using ILWriting;
+using TreeCloning;
 using EmitNodes;
 using Hosting;
-using QeA0fnKvjbD54yZCTKH;
+using Reachability;
 using Scopes;
 using UnaryExpressions;
 
@@ -338,7 +338,7 @@ namespace App.Tree
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		protected override bool TryMatch(Visitation2.CanHandleContext context)
+		protected override bool TryMatch(FlowAnalysis.CanHandleContext context)
 		{
 			// Extras are matched first with their results ignored, then the children are matched
 			// from the first one.
@@ -353,7 +353,7 @@ namespace App.Tree
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private bool MatchFrom(Visitation2.CanHandleContext context, int index)
+		private bool MatchFrom(FlowAnalysis.CanHandleContext context, int index)
 		{
 			// Set when matching resumes part-way, as from ProcessAfter. Only then can a unary
 			// expression end the walk.
@@ -459,7 +459,7 @@ namespace App.Tree
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public void ProcessAfter(CodeModel.CodeNode child, Visitation2.CanHandleContext context)
+		public void ProcessAfter(CodeModel.CodeNode child, FlowAnalysis.CanHandleContext context)
 		{
 			int index = 0;
 			while (index < Children.Count && Children[index] != child)

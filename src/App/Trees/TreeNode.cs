@@ -6,7 +6,7 @@
 using System.Collections.Generic;
 using Lookup;
 using Sinks;
-using VVWfsQTRl5ZQW3oEKJ1;
+using NamespaceScopes;
 
 namespace App.Trees
 {
@@ -36,7 +36,7 @@ namespace App.Trees
             _subSources.Add(source.GetName(), source);
         }
 
-        public List<string> FindMatchingKeys(Reflection2.VisitContext info, string value, int argIndex)
+        public List<string> FindMatchingKeys(MemberContexts.VisitContext info, string value, int argIndex)
         {
             // This stays null until the first match, so callers get null rather than an empty list
             // when no child answers.
@@ -56,7 +56,7 @@ namespace App.Trees
             return result;
         }
 
-        public List<string> FindNamedMatches(Reflection2.VisitContext info, string value, int argIndex)
+        public List<string> FindNamedMatches(MemberContexts.VisitContext info, string value, int argIndex)
         {
             List<string> result = null;
             foreach (KeyValuePair<string, LookupScope> pair in _subSources)

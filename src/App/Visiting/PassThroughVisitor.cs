@@ -12,7 +12,7 @@ using Emission;
 using Expressions.Compilation;
 using ProxyCore;
 using Targets;
-using Trees2;
+using ExpressionModel;
 
 namespace App.Visiting
 {
@@ -22,7 +22,7 @@ namespace App.Visiting
         /// A compiler-made `this` of the given type (the receiver of a generated call), at
         /// location.
         /// </summary>
-        public PassThroughVisitor(Descriptors2.TypeInfo type, Context.SourceLocation location)
+        public PassThroughVisitor(ModelTypes.TypeInfo type, Context.SourceLocation location)
             : base(location)
         {
             this.type = type;

@@ -37,13 +37,13 @@ namespace App.Visitors
         /// base skips this descent for that node kind.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void VisitChildren(global::ApJBE7dUI6rwduyLZNQ.ArrayType node)
+        private void VisitChildren(global::TypeContainers.ArrayType node)
         {
             // The sequence from GetChildren is cast explicitly. If it does not implement
             // IEnumerable<ArrayType>, the cast throws InvalidCastException before any child is
             // visited. An empty sequence makes the loop do nothing, and a null node or a null
             // sequence throws NullReferenceException.
-            foreach (global::ApJBE7dUI6rwduyLZNQ.ArrayType child in (IEnumerable<global::ApJBE7dUI6rwduyLZNQ.ArrayType>)node.GetChildren())
+            foreach (global::TypeContainers.ArrayType child in (IEnumerable<global::TypeContainers.ArrayType>)node.GetChildren())
             {
                 // Each child receives this same visitor, so subclass overrides and fields carry
                 // into the subtree. One child's Accept returns before the next child's starts, in
@@ -75,7 +75,7 @@ namespace App.Visitors
         /// as well should call base.Visit(node).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual void Visit(global::Metadata3.EmitContext node)
+        public virtual void Visit(global::ModuleCompilation.EmitContext node)
         {
             VisitChildren(node);
         }
@@ -187,7 +187,7 @@ namespace App.Visitors
         /// walk it itself from an override.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual void Visit(global::FJWQYbT1qJ2ZAB99GZ8.MethodBody node)
+        public virtual void Visit(global::GeneratedMethods.MethodBody node)
         {
         }
 
@@ -227,7 +227,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual void Visit(global::Proxies2.ProxyBuilder node)
+        public virtual void Visit(global::EnumMemberDeclarations.ProxyBuilder node)
         {
         }
 
@@ -323,7 +323,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase node)
+        public virtual object Visit(global::ReturnStatements.EmitterBlockBase node)
         {
             return null;
         }
@@ -469,7 +469,7 @@ namespace App.Visitors
         /// caller then needs a cast to get it back.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::Trees2.Expression2 node)
+        public virtual object Visit(global::ExpressionModel.Expression2 node)
         {
             return null;
         }
@@ -523,7 +523,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::RslFl6twdcKUfKPvZhe.NumericNode node)
+        public virtual object Visit(global::IncrementOperators.NumericNode node)
         {
             return null;
         }
@@ -564,7 +564,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::iM3j7Xl65TXE6DOkduV.ChainedResolver node)
+        public virtual object Visit(global::DefaultValueExpressions.ChainedResolver node)
         {
             return null;
         }
@@ -612,7 +612,7 @@ namespace App.Visitors
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual object Visit(global::Rewriting2.TreeRewriter node)
+        public virtual object Visit(global::InitializedCreations.TreeRewriter node)
         {
             return null;
         }

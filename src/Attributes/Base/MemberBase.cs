@@ -14,7 +14,7 @@ namespace Attributes.Base
         /// </summary>
         protected AttributeCache attributeCache;
 
-        protected MemberBase(System.Reflection.MemberInfo member, NGvR696pHg8unw12iSx.PatchInfo patchInfo)
+        protected MemberBase(System.Reflection.MemberInfo member, ImportContexts.PatchInfo patchInfo)
         {
             this.member = member;
             this.typeResolver = patchInfo.Importer;
@@ -37,9 +37,9 @@ namespace Attributes.Base
     public class AttributeCache
     {
         /// <summary>Declaring type.</summary>
-        public readonly Descriptors2.TypeInfo U6k4JFLmlox;
+        public readonly ModelTypes.TypeInfo U6k4JFLmlox;
         /// <summary>Element type of an array, pointer or by-reference type.</summary>
-        public readonly Descriptors2.TypeInfo HnD4JWCn0hE;
+        public readonly ModelTypes.TypeInfo HnD4JWCn0hE;
         /// <summary>Name that indexer lookups use (DefaultMemberAttribute).</summary>
         public readonly string UPR4JehaZgh;
         /// <summary>AttributeUsage of an attribute class.</summary>
@@ -77,17 +77,17 @@ namespace Attributes.Base
     public interface IMemberImporter
     {
         /// <summary>The model's handle on a reflected assembly.</summary>
-        NtnMs8JYFVbcWofXY8V.AssemblyHandle sbE44KLScna(System.Reflection.Assembly assembly);
+        AssemblyHandles.AssemblyHandle sbE44KLScna(System.Reflection.Assembly assembly);
         /// <summary>The model type of a reflected type.</summary>
-        Descriptors2.TypeInfo GxG44xrI9t0(System.Type type);
+        ModelTypes.TypeInfo GxG44xrI9t0(System.Type type);
         /// <summary>True when private members are left out of imports.</summary>
         bool ydJ44I3ca8Z();
-        Storage2.ArrayNode v3x44nn6tv7(System.Type nestedType, Descriptors2.TypeInfo declaringType);
+        ModelMembers.ArrayNode v3x44nn6tv7(System.Type nestedType, ModelTypes.TypeInfo declaringType);
         /// <summary>Completes the import of a nested type registered before.</summary>
         void Me744hPfMvP(System.Type nestedType);
-        Storage2.ArrayNode RoG44FRxLTB(System.Reflection.MethodBase method, Descriptors2.TypeInfo declaringType);
-        AHMLp9olY5x4AnKLJ0y.ImportedEvent zMD44BvlypJ(System.Reflection.EventInfo eventInfo, Descriptors2.TypeInfo declaringType, Metadata2.AttributeBuilderSource adder, Metadata2.AttributeBuilderSource remover);
-        Storage2.ArrayNode v8G44H9up9h(System.Reflection.FieldInfo field, Descriptors2.TypeInfo declaringType);
-        Storage2.ArrayNode SFA4462Lwic(System.Reflection.PropertyInfo property, Descriptors2.TypeInfo declaringType, Metadata2.AttributeBuilderSource getter, Metadata2.AttributeBuilderSource setter);
+        ModelMembers.ArrayNode RoG44FRxLTB(System.Reflection.MethodBase method, ModelTypes.TypeInfo declaringType);
+        ImportedEvents.ImportedEvent zMD44BvlypJ(System.Reflection.EventInfo eventInfo, ModelTypes.TypeInfo declaringType, ModelMethods.AttributeBuilderSource adder, ModelMethods.AttributeBuilderSource remover);
+        ModelMembers.ArrayNode v8G44H9up9h(System.Reflection.FieldInfo field, ModelTypes.TypeInfo declaringType);
+        ModelMembers.ArrayNode SFA4462Lwic(System.Reflection.PropertyInfo property, ModelTypes.TypeInfo declaringType, ModelMethods.AttributeBuilderSource getter, ModelMethods.AttributeBuilderSource setter);
     }
 }

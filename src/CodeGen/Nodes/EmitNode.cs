@@ -15,35 +15,35 @@ namespace CodeGen.Nodes
     /// IsConstant is always false and Transform always throws, so this node is only ever resolved
     /// and then emitted.
     /// </summary>
-    public class EmitNode : Trees2.Expression2
+    public class EmitNode : ExpressionModel.Expression2
     {
         /// <summary>
         /// Filled by ResolveType from typeExpression and null until then.
         /// </summary>
-        private Descriptors2.TypeInfo elementType;
+        private ModelTypes.TypeInfo elementType;
 
-        private Trees2.Expression2 typeExpression;
+        private ExpressionModel.Expression2 typeExpression;
 
-        private Trees2.Expression2 countExpression;
+        private ExpressionModel.Expression2 countExpression;
 
         /// <summary>
         /// Set only by TryBindConstructor. While it is null, EmitIl leaves the raw localloc pointer
         /// as the result.
         /// </summary>
-        private Metadata2.AttributeBuilderSource constructorSource;
+        private ModelMethods.AttributeBuilderSource constructorSource;
 
-        public EmitNode(Trees2.Expression2 typeExpression, Trees2.Expression2 countExpression, Context.SourceLocation location) : base(location) { this.typeExpression = typeExpression; this.countExpression = countExpression; }
+        public EmitNode(ExpressionModel.Expression2 typeExpression, ExpressionModel.Expression2 countExpression, Context.SourceLocation location) : base(location) { this.typeExpression = typeExpression; this.countExpression = countExpression; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        public Trees2.Expression2 GetLeft()
+        public ExpressionModel.Expression2 GetLeft()
         {
             return typeExpression;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [SpecialName]
-        public Trees2.Expression2 GetRight()
+        public ExpressionModel.Expression2 GetRight()
         {
             return countExpression;
         }
@@ -55,13 +55,13 @@ namespace CodeGen.Nodes
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options)
+        public override ExpressionModel.Expression2 VisitCallSite(Data.Options.OptionSet options)
         {
             throw new NotSupportedException(Messages.StringTable.Get(14504));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 ResolveType(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveType(Data.Options.OptionSet options)
         {
             // A null count or element type ends resolution with null. The two Report calls below
             // do not stop resolution.
@@ -108,18 +108,18 @@ namespace CodeGen.Nodes
             // The state becomes Value after binding, even when an override of BindMember has
             // fallen back to Septenary.
             BindMember(options, elementType);
-            state = Trees2.EmitState.Value;
+            state = ExpressionModel.EmitState.Value;
             return this;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected virtual void BindMember(Data.Options.OptionSet options, Descriptors2.TypeInfo memberType)
+        protected virtual void BindMember(Data.Options.OptionSet options, ModelTypes.TypeInfo memberType)
         {
             resolvedType = PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(options.GetCursor(), memberType);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void EmitIl(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void EmitIl(ILWriting.ILWriter writer)
         {
             // A known byte size is emitted as a constant, so an element of 4 bytes with a count of
             // 10 makes localloc reserve 40 bytes. A size of 0 falls back to the sizeof opcode at
@@ -164,16 +164,16 @@ namespace CodeGen.Nodes
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void EmitTypeCheck(Data.Options.OptionSet options, Descriptors2.TypeInfo targetType, bool isExplicit)
+        public override void EmitTypeCheck(Data.Options.OptionSet options, ModelTypes.TypeInfo targetType, bool isExplicit)
         {
             // The cast relies on resolvedType being the PointerTypeProxy set by the base
             // BindMember, and it throws for any other type.
-            Descriptors2.TypeInfo pointedType = ((PointerTypeProxies.PointerTypeProxy)resolvedType).Inner();
+            ModelTypes.TypeInfo pointedType = ((PointerTypeProxies.PointerTypeProxy)resolvedType).Inner();
             options.GetSiblingCursor().ReportFormatted(8346, location, Messages.StringTable.Get(121710), pointedType.GetName(), targetType.GetName());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void CopyTo(LfCKQxlS38jLdna0WE4.CloneContext context, Trees2.Expression2 target)
+        protected override void CopyTo(TreeCloning.CloneContext context, ExpressionModel.Expression2 target)
         {
             // Only the two source expressions are copied. elementType and constructorSource stay
             // unset, so the copy must be resolved again.
@@ -189,15 +189,15 @@ namespace CodeGen.Nodes
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool TryBindConstructor(Data.Options.OptionSet options, Descriptors2.TypeInfo containerType)
+        public bool TryBindConstructor(Data.Options.OptionSet options, ModelTypes.TypeInfo containerType)
         {
             // Looks only at members declared on containerType whose signature is a void pointer
             // followed by an int.
-            constructorSource = O1ijN5Tl4jIwuC7wf63.BindingContext.Lookup(containerType, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new Descriptors2.TypeInfo[]
+            constructorSource = MemberTables.BindingContext.Lookup(containerType, MemberFilters.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new ModelTypes.TypeInfo[]
             {
                 PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(options.GetCursor(), options.GetCursor().GetCompiler().GetBuiltinTypes().VoidType),
                 options.GetCursor().GetCompiler().GetBuiltinTypes().IntType
-            })), Bindings.BindingMode.DeclaredOnly) as Metadata2.AttributeBuilderSource;
+            })), Bindings.BindingMode.DeclaredOnly) as ModelMethods.AttributeBuilderSource;
 
             if (constructorSource == null)
             {

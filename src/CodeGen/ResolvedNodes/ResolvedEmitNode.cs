@@ -10,26 +10,26 @@ namespace CodeGen.ResolvedNodes
     internal class ResolvedEmitNode : EmitNode
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ResolvedEmitNode(Trees2.Expression2 left, Trees2.Expression2 right, Context.SourceLocation location)
+        public ResolvedEmitNode(ExpressionModel.Expression2 left, ExpressionModel.Expression2 right, Context.SourceLocation location)
             : base(left, right, location)
         {
             Startup.Initializer.EnsureInitialized();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void BindMember(Data.Options.OptionSet options, Descriptors2.TypeInfo memberType)
+        protected override void BindMember(Data.Options.OptionSet options, ModelTypes.TypeInfo memberType)
         {
             // If the container type cannot be resolved, the result falls back to Septenary.
             // Otherwise TryBindConstructor binds its (void*, int) constructor, and it also sets
             // Septenary when no such constructor exists.
-            Descriptors2.TypeInfo containerType = options.GetCursor().GetWellKnownTypes().ContainerType.Resolve();
+            ModelTypes.TypeInfo containerType = options.GetCursor().GetWellKnownTypes().ContainerType.Resolve();
             if (containerType == null)
             {
                 resolvedType = Descriptors.TypeDescriptor.Septenary;
                 return;
             }
 
-            resolvedType = containerType.MakeGenericType(options, new Descriptors2.TypeInfo[] { memberType });
+            resolvedType = containerType.MakeGenericType(options, new ModelTypes.TypeInfo[] { memberType });
             TryBindConstructor(options, resolvedType);
         }
     }

@@ -14,17 +14,17 @@ using ByRefTypeProxies;
 using CodeGeneration.Emit;
 using Compilation;
 using Context;
-using Descriptors2;
+using ModelTypes;
 using Emit.Expressions;
 using ExpressionWrappers;
 using Flags;
-using Metadata2;
-using Trees2;
+using ModelMethods;
+using ExpressionModel;
 using TypeCheckSamples;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Binding;
-using JsGdx7KuSjImLkxCiUQ;
-using O5tjZ3WUbmD2l2lhOuF;
+using VarianceAndAddressFlags;
+using AddressableValues;
 using Generics;
 using ParameterArrays;
 
@@ -248,7 +248,7 @@ namespace CallEmission
 			{
 				writer.EmitCall(opcode, method);
 			}
-			if (discardResult && method.GetReturnType().Kind != deAGXGyztDnnCg6w7SE.TypeKind.Void)
+			if (discardResult && method.GetReturnType().Kind != MemberKinds.TypeKind.Void)
 			{
 				writer.Emit(OpCodes.Pop);
 			}
@@ -257,7 +257,7 @@ namespace CallEmission
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static Type[] GetParamArrayTypes(AttributeBuilderSource method, NodeList arguments)
 		{
-			QaTqLB1EvvyuDneDeVP.ContextHandle parameters = method.GetParameters();
+			ParameterLists.ContextHandle parameters = method.GetParameters();
 			// With three parameters, arguments[2] must be a ParameterArraySource, or the cast
 			// throws.
 			ParameterArraySource paramArray = (ParameterArraySource)(object)arguments[parameters.Count() - 1].Expr;
@@ -400,7 +400,7 @@ namespace ArgumentEmission
 				if (nullCheck)
 				{
 					// A type parameter is boxed so brtrue tests a reference.
-					if (receiver.Type.Kind == deAGXGyztDnnCg6w7SE.TypeKind.TypeParameter)
+					if (receiver.Type.Kind == MemberKinds.TypeKind.TypeParameter)
 					{
 						writer.EmitType(OpCodes.Box, receiver.Type);
 					}

@@ -8,26 +8,26 @@
 using Ast;
 using BindingSupport;
 using Codegen;
-using CodeModel2;
+using TypeArgumentLists;
 using Compilation;
 using Context;
 using Data.Options;
-using Descriptors2;
-using Expressions2;
+using ModelTypes;
+using MethodGroups;
 using Interception;
-using kQ6lLEiph6qBvDDEKMl;
-using LfCKQxlS38jLdna0WE4;
+using OverloadResolution;
+using TreeCloning;
 using Messages;
-using Metadata2;
+using ModelMethods;
 using ConditionalNodes;
-using Rewriting3;
+using ExpressionBodyReturns;
 using Cursors;
-using Storage2;
+using ModelMembers;
 using Syntax.Checks;
-using Trees2;
+using ExpressionModel;
 using TypeAnalysis;
 using TypeResolution;
-using yQSiTq12uwquu6rRWQX;
+using ParameterDeclarations;
 using Bindings;
 
 namespace Compiler.Core {

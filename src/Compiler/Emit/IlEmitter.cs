@@ -8,12 +8,12 @@ using System.Reflection.Emit;
 using CallEmission;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using ExpressionWrappers;
 using ReflectionHelpers;
-using RslFl6twdcKUfKPvZhe;
+using IncrementOperators;
 using Binding;
-using Trees2;
+using ExpressionModel;
 
 namespace Compiler.Emit {
 

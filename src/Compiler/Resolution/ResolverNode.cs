@@ -5,8 +5,8 @@
 using System;
 using Compiler.Core;
 using Data.Options;
-using Trees2;
-using yQSiTq12uwquu6rRWQX;
+using ExpressionModel;
+using ParameterDeclarations;
 
 namespace Compiler.Resolution {
 

@@ -4,8 +4,8 @@
  */
 using System.Reflection.Emit;
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
+using ILWriting;
+using TreeCloning;
 
 namespace Compiler.Rewriting
 {
@@ -22,7 +22,7 @@ namespace Compiler.Rewriting
             a.u2OWRnvA47(OpCodes.Br_S, label);
         }
 
-        protected override bool TryMatch(Visitation2.CanHandleContext a)
+        protected override bool TryMatch(FlowAnalysis.CanHandleContext a)
         {
             return true;
         }

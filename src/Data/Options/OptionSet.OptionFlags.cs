@@ -8,11 +8,11 @@ namespace Data.Options
 {
     public partial class OptionSet
     {
-        public OptionSet(Reflection2.VisitContext inner) : this(inner, 0)
+        public OptionSet(MemberContexts.VisitContext inner) : this(inner, 0)
         {
         }
 
-        public OptionSet(Reflection2.VisitContext inner, OptionSet.OptionFlags flags)
+        public OptionSet(MemberContexts.VisitContext inner, OptionSet.OptionFlags flags)
         {
             this.Inner = inner;
             this.Flags = flags;

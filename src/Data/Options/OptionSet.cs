@@ -9,20 +9,20 @@ using System;
 
 namespace Data.Options
 {
-    public partial class OptionSet : Reflection2.VisitContext, LAGbpMl7ehLMrm3ihES.BindingContext
+    public partial class OptionSet : MemberContexts.VisitContext, LAGbpMl7ehLMrm3ihES.BindingContext
     {
         /// <summary>
         /// Read by HasAll, HasAny and the Is checks; FlagScope writes it directly.
         /// </summary>
         protected OptionSet.OptionFlags Flags;
         public Expressions.Compilation.ExpressionRewriter Node;
-        public Trees2.Expression2 Sink;
+        public ExpressionModel.Expression2 Sink;
         public App.Tree.LayoutNode Reference;
-        public readonly Reflection2.VisitContext Inner;
+        public readonly MemberContexts.VisitContext Inner;
         public Pipeline.Stages.PipelineStage GetSelection() => this.Inner.GetCursor().GetScope().GetStage();
         public virtual EmitNodes.EmitNodeType GetReferenceInfo() => this.Reference.Root;
-        public MNeJ8Ly4T2iNhY6X1O5.OwnerType AsTargetNode() => (object) this.Node as MNeJ8Ly4T2iNhY6X1O5.OwnerType;
-        public Descriptors2.TypeInfo GetDocumentRange() => this.Inner.GetDocumentRange();
+        public IteratorMethods.OwnerType AsTargetNode() => (object) this.Node as IteratorMethods.OwnerType;
+        public ModelTypes.TypeInfo GetDocumentRange() => this.Inner.GetDocumentRange();
         public TypeEmit.TypeParameterSet GetSourceSpan() => this.Inner.GetSourceSpan();
         public MemberModel.CacheBackend GetStringTable() => this.Inner.GetStringTable();
         public bool IsRetained() { return (this.Flags & OptionSet.OptionFlags.Retained) != 0; }
@@ -36,8 +36,8 @@ namespace Data.Options
         public bool IsFinalized() => this.HasAll(OptionSet.OptionFlags.Finalized) || this.Inner.IsFinalized();
         public bool HasChildren() => this.GetCursor().GetScope().HasChildren();
         public bool IsImmediate() => !this.IsDeferred();
-        public Metadata3.EmitContext GetCursor() => this.Inner.GetCursor();
-        public Metadata3.EmitContext HhBaotKT1xM() => this.GetCursor();
+        public ModuleCompilation.EmitContext GetCursor() => this.Inner.GetCursor();
+        public ModuleCompilation.EmitContext HhBaotKT1xM() => this.GetCursor();
         public Sinks.DiagnosticSink GetSiblingCursor() => this.GetCursor().GetScope().GetDiagnosticSink();
 
         /// <summary>

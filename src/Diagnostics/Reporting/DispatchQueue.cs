@@ -2,7 +2,7 @@
  * The settings of one compilation as the compile command reads them from its arguments: the
  * source files, the output assembly, the referenced assemblies, the encoding the sources are read
  * in and whether unsafe code is allowed, on top of the switches and levels that binding and
- * emitting read (Metadata3.CompilerSettings). The module being compiled hands these settings to
+ * emitting read (ModuleCompilation.CompilerSettings). The module being compiled hands these settings to
  * every declaration; the parser reads the unsafe switch under the names its actions use.
  */
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ using System.Text;
 
 namespace Diagnostics.Reporting
 {
-    public class DispatchQueue : Metadata3.CompilerSettings
+    public class DispatchQueue : ModuleCompilation.CompilerSettings
     {
         /// <summary>
         /// The source files, in the order given; each is read, tokenized and parsed in turn.

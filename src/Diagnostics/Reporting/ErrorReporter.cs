@@ -23,7 +23,7 @@ using Messages;
 using Hosting;
 using Resolution;
 using Signatures;
-using yQSiTq12uwquu6rRWQX;
+using ParameterDeclarations;
 
 namespace Diagnostics.Reporting
 {

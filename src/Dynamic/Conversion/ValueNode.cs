@@ -19,28 +19,28 @@ using Compilation;
 using Configuration;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Diagnostics;
 using DoubleLiterals;
 using Flags;
 using IL.Constants;
 using IL.Strings;
 using SingleLiterals;
-using Trees2;
+using ExpressionModel;
 using Wrappers;
 using ArgumentWrappers;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using A0LKVwjnHfDp1L4Dg8q;
-using qxRBtpW89jxRHqw9ots;
-using AHvW0olaB7owHWxTtMC;
+using ILWriting;
+using TreeCloning;
+using Int64Literals;
+using EnumLiterals;
+using NullLiterals;
 using ByteLiterals;
-using Hi8H1sjmYQ4Heigl8Gv;
-using hwndnSjVGsCWxKd2B7r;
+using Int32Literals;
+using UInt32Literals;
 using Int16Literals;
-using KOZgCNjBL8i7Q9LD7BG;
-using m00Ci1jh3hrJamRrtFy;
-using PCZLO7jzGFGj8i7qmIH;
+using BoolLiterals;
+using CharLiterals;
+using UInt64Literals;
 using SByteLiterals;
 using UInt16Literals;
 
@@ -72,11 +72,11 @@ namespace Dynamic.Conversion
         /// <summary>
         /// Writes the value into an attribute blob; constant kinds override EmitPush or WriteTo.
         /// </summary>
-        public void WriteValue(object context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => EmitPush((Reflection2.VisitContext)context, writer, sourceType, targetType);
+        public void WriteValue(object context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => EmitPush((MemberContexts.VisitContext)context, writer, sourceType, targetType);
 
-        public virtual void EmitPush(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => WriteTo(context, writer, sourceType, targetType);
+        public virtual void EmitPush(MemberContexts.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => WriteTo(context, writer, sourceType, targetType);
 
-        public virtual void WriteTo(Reflection2.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => throw new NotSupportedException(GetType().FullName);
+        public virtual void WriteTo(MemberContexts.VisitContext context, Serialization.BinaryBufferWriter writer, TypeInfo sourceType, TypeInfo targetType) => throw new NotSupportedException(GetType().FullName);
 
 
         public abstract object GetValue();

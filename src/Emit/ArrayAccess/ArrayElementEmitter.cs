@@ -5,12 +5,12 @@
 namespace Emit.ArrayAccess {
     internal class ArrayElementEmitter : Emit.Wrapping.WrapperEmitter {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public ArrayElementEmitter(Trees2.Expression2 inner, Descriptors2.TypeInfo elementType, Context.SourceLocation origin) : base(inner, elementType, origin)
+        public ArrayElementEmitter(ExpressionModel.Expression2 inner, ModelTypes.TypeInfo elementType, Context.SourceLocation origin) : base(inner, elementType, origin)
         {
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer) {
+        public override void Emit(ILWriting.ILWriter writer) {
             base.Emit(writer);
             writer.EmitInt(0);
             // The cast holds only once type has become a PointerTypeProxy, as VisitWrapped makes

@@ -11,9 +11,9 @@ using System.Runtime.CompilerServices;
 using Context;
 using Data.Options;
 using App.Visitors;
-using Trees2;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using ExpressionModel;
+using ModelTypes;
+using ILWriting;
 using Flags;
 
 namespace Emit.Expressions

@@ -8,7 +8,7 @@
  * attributes and runs the declaration's checks, and CloseContainer creates the runtime type.
  */
 using System.Reflection.Emit;
-using Descriptors2;
+using ModelTypes;
 
 namespace Emit.Generated
 {
@@ -19,14 +19,14 @@ namespace Emit.Generated
 
 		public void CreateContainer(ModuleBuilder moduleBuilder)
 		{
-			string typeName = JGG6qM2tWxfHUSCmT3Y.CommandLineEscaper.EscapeArgument(GetName());
+			string typeName = TypeNameEscaping.CommandLineEscaper.EscapeArgument(GetName());
 			// A generic type's metadata name carries the number of its type parameters.
 			if (typeParameters != null && typeParameters.Count > 0)
 			{
 				typeName += "`" + typeParameters.Count;
 			}
 			// The container the parser declared the type in: a type, or a namespace part.
-			ApJBE7dUI6rwduyLZNQ.ArrayType container = HIY8SilY7q;
+			TypeContainers.ArrayType container = HIY8SilY7q;
 			ProxyTypeBase outer = container as ProxyTypeBase;
 			if (outer != null && outer.Builder != null)
 			{
@@ -82,27 +82,27 @@ namespace Emit.Generated
 		/// </summary>
 		private TypeInfo CreateTypeInfo(System.Type builder)
 		{
-			TypeInfo type = Kind == deAGXGyztDnnCg6w7SE.TypeKind.Enum ? new Wrappers.TargetHolder(this, builder) : new TypeInfo(this, Kind, default(FieldDescriptor.FieldTypeCode), builder);
+			TypeInfo type = Kind == MemberKinds.TypeKind.Enum ? new Wrappers.TargetHolder(this, builder) : new TypeInfo(this, Kind, default(FieldDescriptor.FieldTypeCode), builder);
 			// Named as declared, with the number of its type parameters.
 			type.SetName(GetName());
 			type.SetArity(typeParameters == null ? 0 : typeParameters.Count);
 			return type;
 		}
 
-		private static deAGXGyztDnnCg6w7SE.TypeKind KindOf(System.AttributeTargets target)
+		private static MemberKinds.TypeKind KindOf(System.AttributeTargets target)
 		{
 			switch (target)
 			{
 			case System.AttributeTargets.Struct:
-				return deAGXGyztDnnCg6w7SE.TypeKind.Struct;
+				return MemberKinds.TypeKind.Struct;
 			case System.AttributeTargets.Interface:
-				return deAGXGyztDnnCg6w7SE.TypeKind.Interface;
+				return MemberKinds.TypeKind.Interface;
 			case System.AttributeTargets.Enum:
-				return deAGXGyztDnnCg6w7SE.TypeKind.Enum;
+				return MemberKinds.TypeKind.Enum;
 			case System.AttributeTargets.Delegate:
-				return deAGXGyztDnnCg6w7SE.TypeKind.Delegate;
+				return MemberKinds.TypeKind.Delegate;
 			default:
-				return deAGXGyztDnnCg6w7SE.TypeKind.Class;
+				return MemberKinds.TypeKind.Class;
 			}
 		}
 
@@ -122,7 +122,7 @@ namespace Emit.Generated
 					Owner = resolved;
 				}
 			}
-			if (Owner != null && Kind != deAGXGyztDnnCg6w7SE.TypeKind.Interface)
+			if (Owner != null && Kind != MemberKinds.TypeKind.Interface)
 			{
 				Builder.SetParent(Owner.GetSystemType());
 				// The type's base, for conversions and lookups on it.
@@ -158,7 +158,7 @@ namespace Emit.Generated
 			membersDefinedResult = CanEmitMembers();
 			foreach (MemberModel.CacheBackend member in childNodes)
 			{
-				HrPCc1TyuJdlOR1vNAA.DescriptorBase method = member as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
+				MethodDeclarations.DescriptorBase method = member as MethodDeclarations.DescriptorBase;
 				if (method != null && method.rFA4wTAJSrr() == null && !method.iQYaoXkXj2g())
 				{
 					membersDefinedResult = false;
@@ -171,7 +171,7 @@ namespace Emit.Generated
 		{
 			foreach (MemberModel.CacheBackend member in childNodes)
 			{
-				HrPCc1TyuJdlOR1vNAA.DescriptorBase method = member as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
+				MethodDeclarations.DescriptorBase method = member as MethodDeclarations.DescriptorBase;
 				if (method != null && method.rFA4wTAJSrr() != null)
 				{
 					method.opPaoHAa3kZ();
@@ -189,7 +189,7 @@ namespace Emit.Generated
 					field.ApplyConstantValue();
 				}
 				// A property's accessor is written with the methods.
-				MO1Eqt18IbyG4pjBDkK.CodeLengthSet property = member as MO1Eqt18IbyG4pjBDkK.CodeLengthSet;
+				PropertyDeclarationBases.CodeLengthSet property = member as PropertyDeclarationBases.CodeLengthSet;
 				if (property != null && property.Get != null && property.Get.rFA4wTAJSrr() != null)
 				{
 					property.Get.opPaoHAa3kZ();

@@ -5,8 +5,8 @@
  * a declaration that takes them, where its body starts, and the nodes listed in its body.
  */
 using System.Collections.Generic;
-using ApJBE7dUI6rwduyLZNQ;
-using eDFXroMjh9sgJBrG4ao;
+using TypeContainers;
+using MemberNames;
 using ItemRegistry;
 
 namespace Emit.Generated

@@ -15,7 +15,7 @@ namespace Emit.Generated
 	/// A data structure that contains the information to define and construct an object
 	/// represents a class.
 	/// </summary>
-	public abstract partial class ProxyTypeBase : ApJBE7dUI6rwduyLZNQ.ArrayType, EMWBtC2Ae10MjWSPnUc.FieldSource, e2FVNPMyeKI2MNVgxT8.ICustomAttributes
+	public abstract partial class ProxyTypeBase : TypeContainers.ArrayType, TypeDefinitions.FieldSource, DefinitionAttributes.ICustomAttributes
 	{
 		/// <summary>
 		/// Fills the two static name tables once per process. "void" appears in both ModifierNames
@@ -44,22 +44,22 @@ namespace Emit.Generated
 		/// Forwards each query to the wrapped ArrayType. Member lookups that the wrapped type's
 		/// member table cannot answer fall back to its module registry.
 		/// </summary>
-		public struct TypeWrapper : Reflection2.VisitContext, LAGbpMl7ehLMrm3ihES.BindingContext
+		public struct TypeWrapper : MemberContexts.VisitContext, LAGbpMl7ehLMrm3ihES.BindingContext
 		{
 			// The class being wrapped.
-			private ApJBE7dUI6rwduyLZNQ.ArrayType wrapped;
+			private TypeContainers.ArrayType wrapped;
 
-			public TypeWrapper(ApJBE7dUI6rwduyLZNQ.ArrayType cls)
+			public TypeWrapper(TypeContainers.ArrayType cls)
 			{
 				wrapped = cls;
 			}
 
-			public Collections2.Binder GetContext()
+			public CompilationContexts.Binder GetContext()
 			{
 				return wrapped.WQja61UN5vD();
 			}
 
-			public Descriptors2.TypeInfo GetDocumentRange()
+			public ModelTypes.TypeInfo GetDocumentRange()
 			{
 				return wrapped.V5RZZ0yZya().GetBaseType();
 			}
@@ -89,12 +89,12 @@ namespace Emit.Generated
 				return wrapped.IsReady();
 			}
 
-			public Metadata3.EmitContext GetCursor()
+			public ModuleCompilation.EmitContext GetCursor()
 			{
 				return wrapped.GetOwner();
 			}
 
-			public Metadata3.EmitContext HhBaotKT1xM()
+			public ModuleCompilation.EmitContext HhBaotKT1xM()
 			{
 				return GetCursor();
 			}
@@ -134,7 +134,7 @@ namespace Emit.Generated
 					return wrapped.ModuleRegistry.FindMember(name, paramCount, kind, location);
 				}
 
-				DNSL3I6YNCPckk6vM2G.CallNode call = parameters.FindByName(name);
+				TypeParameterDeclarations.CallNode call = parameters.FindByName(name);
 
 				if (call == null)
 				{
@@ -210,22 +210,22 @@ namespace Emit.Generated
 			return base.IsResolved();
 		}
 
-		bool EMWBtC2Ae10MjWSPnUc.FieldSource.IJGaoQrjje9(NtnMs8JYFVbcWofXY8V.AssemblyHandle target)
+		bool TypeDefinitions.FieldSource.IJGaoQrjje9(AssemblyHandles.AssemblyHandle target)
 		{
 			return GetOwner().GetCompiledAssembly() == target;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool ContainsMember(agZypmd0NLwhnKu75fo.AttributeSpec symbol)
+		public bool ContainsMember(MemberDeclarations.AttributeSpec symbol)
 		{
 			// Searches the member list and one level of nested members, comparing each by
 			// reference to the symbol's QrtW4sVE6j.
-			Descriptors2.TypeInfo[] members = V5RZZ0yZya().OCkexVVWaS();
+			ModelTypes.TypeInfo[] members = V5RZZ0yZya().OCkexVVWaS();
 
 			if (members != null)
 			{
 				// Is it in this type; a member?
-				foreach (Descriptors2.TypeInfo member in members)
+				foreach (ModelTypes.TypeInfo member in members)
 				{
 					if (member == symbol.QrtW4sVE6j)
 					{
@@ -237,11 +237,11 @@ namespace Emit.Generated
 						return true;
 					}
 
-					IList<Descriptors2.TypeInfo> nested = member.ODGaqpOqIZP();
+					IList<ModelTypes.TypeInfo> nested = member.ODGaqpOqIZP();
 
 					if (nested != null)
 					{
-						foreach (Descriptors2.TypeInfo nestedMember in nested)
+						foreach (ModelTypes.TypeInfo nestedMember in nested)
 						{
 							if (nestedMember == symbol.QrtW4sVE6j)
 							{
@@ -267,7 +267,7 @@ namespace Emit.Generated
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool DerivesFrom(Descriptors2.TypeInfo other)
+		public bool DerivesFrom(ModelTypes.TypeInfo other)
 		{
 			// Discontinue the search when the actual
 			// declarations are not found.
@@ -278,7 +278,7 @@ namespace Emit.Generated
 
 			// Walk the 'super' chain, checking to see if we 
 			//  are a subtype of the other type
-			Descriptors2.TypeInfo temp = Parent;
+			ModelTypes.TypeInfo temp = Parent;
 			// The search starts at Parent, not this type, and compares AMN4uXapeNY() values. For C
 			// : B : A, DerivesFrom(A) checks B, then A, and returns true.
 			do
@@ -322,7 +322,7 @@ namespace Emit.Generated
 
 				if (parameters != null)
 				{
-					DNSL3I6YNCPckk6vM2G.CallNode call = parameters.FindByName(name);
+					TypeParameterDeclarations.CallNode call = parameters.FindByName(name);
 
 					if (call != null)
 						symbol = new Metadata.Helpers.TypeLookup(call, global::Context.SourceLocation.gtw43pt4v0B);
@@ -333,7 +333,7 @@ namespace Emit.Generated
 			{
 				// If the base type yields a member, it is used when SNd0JRjn3N(this) accepts it or
 				// the binding is Direct. Otherwise the registry is asked.
-				Descriptors2.TypeInfo member = CreateRuntimeMember(name, paramCount);
+				ModelTypes.TypeInfo member = CreateRuntimeMember(name, paramCount);
 
 				if (member != null && (member.SNd0JRjn3N(this) || relationship == Lookup.BindingKind.Direct))
 				{
@@ -368,13 +368,13 @@ namespace Emit.Generated
 		/// <summary>
 		/// Builds the member from V5RZZ0yZya().GetBaseType(), passing false as the last argument.
 		/// </summary>
-		private Descriptors2.TypeInfo CreateRuntimeMember(string name, int paramCount)
+		private ModelTypes.TypeInfo CreateRuntimeMember(string name, int paramCount)
 		{
-			return O1ijN5Tl4jIwuC7wf63.BindingContext.FindNestedType(V5RZZ0yZya().GetBaseType(), name, paramCount, false);
+			return MemberTables.BindingContext.FindNestedType(V5RZZ0yZya().GetBaseType(), name, paramCount, false);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void Bind(Descriptors2.TypeInfo symbol, bool throwErrorOnNoMemRep, ref O1ijN5Tl4jIwuC7wf63.BindingContext gen)
+		public void Bind(ModelTypes.TypeInfo symbol, bool throwErrorOnNoMemRep, ref MemberTables.BindingContext gen)
 		{
 			// Every call throws, and the type's name is included in the message.
 			throw new System.NotSupportedException("Not a runtime type: " + GetName());

@@ -5,8 +5,8 @@
  * cache, which Reset and Refresh drop.
  */
 using System;
-using Descriptors2;
-using EMWBtC2Ae10MjWSPnUc;
+using ModelTypes;
+using TypeDefinitions;
 using TreeModel;
 
 namespace Emit.Generated
@@ -104,7 +104,7 @@ namespace Emit.Generated
 			return false;
 		}
 
-		NtnMs8JYFVbcWofXY8V.AssemblyHandle FieldSource.Assembly()
+		AssemblyHandles.AssemblyHandle FieldSource.Assembly()
 		{
 			return GetOwner().GetCompiledAssembly();
 		}
@@ -149,27 +149,27 @@ namespace Emit.Generated
 			return null;
 		}
 
-		bool e2FVNPMyeKI2MNVgxT8.ICustomAttributes.IsReadOnly()
+		bool DefinitionAttributes.ICustomAttributes.IsReadOnly()
 		{
 			return false;
 		}
 
-		ObsoleteAttribute e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetObsolete()
+		ObsoleteAttribute DefinitionAttributes.ICustomAttributes.GetObsolete()
 		{
 			return null;
 		}
 
-		bool? e2FVNPMyeKI2MNVgxT8.ICustomAttributes.GetFlag()
+		bool? DefinitionAttributes.ICustomAttributes.GetFlag()
 		{
 			return null;
 		}
 
-		void e2FVNPMyeKI2MNVgxT8.ICustomAttributes.Reset()
+		void DefinitionAttributes.ICustomAttributes.Reset()
 		{
 			memberCache.Clear();
 		}
 
-		void e2FVNPMyeKI2MNVgxT8.ICustomAttributes.Refresh()
+		void DefinitionAttributes.ICustomAttributes.Refresh()
 		{
 			memberCache.Clear();
 		}

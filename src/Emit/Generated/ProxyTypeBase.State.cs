@@ -51,9 +51,9 @@ namespace Emit.Generated
 		/// <summary>
 		/// The declared name of this type with its type parameters and location.
 		/// </summary>
-		public eDFXroMjh9sgJBrG4ao.CacheOptions KyJ8v4JUUG()
+		public MemberNames.CacheOptions KyJ8v4JUUG()
 		{
-			return new eDFXroMjh9sgJBrG4ao.CacheOptions(name, typeParameters, location);
+			return new MemberNames.CacheOptions(name, typeParameters, location);
 		}
 
 		public int GetLambdaCount()
@@ -91,7 +91,7 @@ namespace Emit.Generated
 		/// The member whose declaration names the base class while members are defined; null
 		/// when none does.
 		/// </summary>
-		protected agZypmd0NLwhnKu75fo.AttributeSpec activeMember;
+		protected MemberDeclarations.AttributeSpec activeMember;
 
 		/// <summary>
 		/// The attributes applied to this declaration.
@@ -107,7 +107,7 @@ namespace Emit.Generated
 		/// <summary>
 		/// The compilation context whose options (warning level) apply to this declaration.
 		/// </summary>
-		private Metadata3.EmitContext Context()
+		private ModuleCompilation.EmitContext Context()
 		{
 			return GetModule();
 		}
@@ -172,7 +172,7 @@ namespace Emit.Generated
 		/// <summary>
 		/// Puts an applied attribute on the TypeBuilder.
 		/// </summary>
-		public override void WriteDefinition(EmitSupport.EmitContext attribute, Metadata2.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
+		public override void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
 		{
 			Builder.SetCustomAttribute(constructor.GetConstructor(), data);
 		}
@@ -217,7 +217,7 @@ namespace Emit.Generated
 		/// the list has one. Kinds with a fixed base (enums, delegates) set Owner themselves and
 		/// return null.
 		/// </summary>
-		protected virtual Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
+		protected virtual ModelTypes.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode baseClass)
 		{
 			baseClass = null;
 			List<Syntax.ExpressionNode> bases = GetDeclaredBases();
@@ -227,15 +227,15 @@ namespace Emit.Generated
 			}
 			// The bases written after the name: a class's first one names its base class unless
 			// it is an interface; the others are interfaces.
-			List<Descriptors2.TypeInfo> interfaces = new List<Descriptors2.TypeInfo>();
+			List<ModelTypes.TypeInfo> interfaces = new List<ModelTypes.TypeInfo>();
 			for (int i = 0; i < bases.Count; i++)
 			{
-				Descriptors2.TypeInfo resolved = bases[i].Resolve(this, false);
+				ModelTypes.TypeInfo resolved = bases[i].Resolve(this, false);
 				if (resolved == null)
 				{
 					continue;
 				}
-				if (i == 0 && Kind == deAGXGyztDnnCg6w7SE.TypeKind.Class && !resolved.IsInterface())
+				if (i == 0 && Kind == MemberKinds.TypeKind.Class && !resolved.IsInterface())
 				{
 					baseClass = bases[i];
 					continue;

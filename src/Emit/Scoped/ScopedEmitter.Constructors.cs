@@ -4,8 +4,8 @@
  */
 namespace Emit.Scoped {
     internal partial class ScopedEmitter {
-        public ScopedEmitter(Trees2.Expression2 expr, Descriptors2.TypeInfo returnType) : base(expr, returnType) {
-            state = Trees2.EmitState.Value;
+        public ScopedEmitter(ExpressionModel.Expression2 expr, ModelTypes.TypeInfo returnType) : base(expr, returnType) {
+            state = ExpressionModel.EmitState.Value;
         }
     }
 }

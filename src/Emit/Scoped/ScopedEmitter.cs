@@ -6,9 +6,9 @@
  * emitted.
  */
 namespace Emit.Scoped {
-    internal partial class ScopedEmitter : EBWHqPW0AONoywNvRLU.EmitterBase {
+    internal partial class ScopedEmitter : ConversionWrappers.EmitterBase {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options) {
+        public override ExpressionModel.Expression2 VisitCallSite(Data.Options.OptionSet options) {
             using (Data.Options.OptionSet.FlagScope scope = options.Set(Data.Options.OptionSet.OptionFlags.CheckedScope))
             {
                 return base.VisitCallSite(options);
@@ -16,7 +16,7 @@ namespace Emit.Scoped {
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer) {
+        public override void Emit(ILWriting.ILWriter writer) {
             expr.Emit(writer);
             switch (expr.Type.TypeCode())
             {

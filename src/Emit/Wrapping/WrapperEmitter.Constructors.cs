@@ -4,7 +4,7 @@
  */
 namespace Emit.Wrapping {
     internal partial class WrapperEmitter {
-        public WrapperEmitter(Trees2.Expression2 inner, Descriptors2.TypeInfo elementType, Context.SourceLocation origin) {
+        public WrapperEmitter(ExpressionModel.Expression2 inner, ModelTypes.TypeInfo elementType, Context.SourceLocation origin) {
             this.inner = inner;
             type = elementType;
             location = origin;

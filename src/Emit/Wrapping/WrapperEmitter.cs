@@ -4,24 +4,24 @@
  * node as a value.
  */
 namespace Emit.Wrapping {
-    internal partial class WrapperEmitter : Trees2.Expression2 {
-        private readonly Trees2.Expression2 inner;
+    internal partial class WrapperEmitter : ExpressionModel.Expression2 {
+        private readonly ExpressionModel.Expression2 inner;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Trees2.Expression2 VisitCallSite(Data.Options.OptionSet options) {
+        public override ExpressionModel.Expression2 VisitCallSite(Data.Options.OptionSet options) {
             ReportError(options);
             return null;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer) => inner.Emit(writer);
+        public override void Emit(ILWriting.ILWriter writer) => inner.Emit(writer);
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override Trees2.Expression2 VisitWrapped(Data.Options.OptionSet options) {
+        protected override ExpressionModel.Expression2 VisitWrapped(Data.Options.OptionSet options) {
             // The pointer type built here is what ArrayElementEmitter later casts back to reach
             // the element type.
             type = PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(options.GetCursor(), type);
-            state = Trees2.EmitState.Value;
+            state = ExpressionModel.EmitState.Value;
             return this;
         }
     }

@@ -3,8 +3,8 @@
  */
 using Ast;
 using Resolution;
-using Trees2;
-using yQSiTq12uwquu6rRWQX;
+using ExpressionModel;
+using ParameterDeclarations;
 
 namespace Expressions.Builders
 {

@@ -2,7 +2,7 @@
  * Constructor of the anonymous-body base: the host block whose body is rewritten, the type the
  * body must produce (TargetType) and the location of the expression.
  */
-using Descriptors2;
+using ModelTypes;
 using Hosting;
 
 namespace Expressions.Compilation

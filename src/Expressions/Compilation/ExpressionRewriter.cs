@@ -10,24 +10,24 @@
 using BitSets;
 using CodeEmit;
 using Data.Options;
-using deAGXGyztDnnCg6w7SE;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using MemberKinds;
+using ModelTypes;
+using ILWriting;
 using EmitNodes;
-using FJWQYbT1qJ2ZAB99GZ8;
+using GeneratedMethods;
 using Sinks;
 using IlEmit;
 using Hosting;
 using Messages;
-using QeA0fnKvjbD54yZCTKH;
+using Reachability;
 using Cursors;
 using Signatures;
 using Targets;
 using TreeBuilding;
 using Visitation;
-using Visitation2;
-using Visitors2;
-using yQSiTq12uwquu6rRWQX;
+using FlowAnalysis;
+using StatementExpressions;
+using ParameterDeclarations;
 
 namespace Expressions.Compilation
 {
@@ -76,7 +76,7 @@ namespace Expressions.Compilation
             public readonly ExpressionRewriter Owner;
             public readonly EmitTarget Source;
 
-            public ClosureBuilder(Emit.Generated.ProxyTypeBase host, ExpressionRewriter owner, EmitTarget source, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, MethodSignature signature)
+            public ClosureBuilder(Emit.Generated.ProxyTypeBase host, ExpressionRewriter owner, EmitTarget source, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, MemberNames.CacheOptions name, MethodSignature signature)
                 : base(host, returnType, modifiers, name, signature, null)
             {
                 Owner = owner;
@@ -96,7 +96,7 @@ namespace Expressions.Compilation
             /// <summary>
             /// The method as calls and ldftn bind it.
             /// </summary>
-            public Metadata2.AttributeBuilderSource GetMethodSource()
+            public ModelMethods.AttributeBuilderSource GetMethodSource()
             {
                 return GetTarget();
             }

@@ -5,13 +5,13 @@
  * Parent.
  */
 using System.Runtime.CompilerServices;
-using LfCKQxlS38jLdna0WE4;
+using TreeCloning;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using Emission;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
-using Visitation2;
+using ILWriting;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace Expressions.Wrapping
 {

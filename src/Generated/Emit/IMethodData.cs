@@ -13,8 +13,8 @@ namespace Generated.Emit
         bool IsAccessor();
         Signatures.MethodSignature GetParameters();
         System.Reflection.CallingConventions GetCallingConventions();
-        Descriptors2.TypeInfo GetMemberType();
+        ModelTypes.TypeInfo GetMemberType();
         Targets.AttributeTarget GetBlock();
-        DQt3pIdq8jZQtE08W4t.ILWriter CreateEmitContext(System.Reflection.Emit.ILGenerator generator, TreeBuilding.TreeBuilder builder);
+        ILWriting.ILWriter CreateEmitContext(System.Reflection.Emit.ILGenerator generator, TreeBuilding.TreeBuilder builder);
     }
 }

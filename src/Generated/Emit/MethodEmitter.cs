@@ -7,9 +7,9 @@
  * resolved block. WriteToken runs last and hands the method token to the tree builder that
  * EmitBody created; if no body was emitted, it does nothing.
  */
-using agZypmd0NLwhnKu75fo;
-using MO1Eqt18IbyG4pjBDkK;
-using DQt3pIdq8jZQtE08W4t;
+using MemberDeclarations;
+using PropertyDeclarationBases;
+using ILWriting;
 using Targets;
 using EmitNodes;
 
@@ -24,7 +24,7 @@ public class MethodEmitter {
   /// Member this method implements or overrides. TryEmitInvocation sets it, and it is null when no
   /// match is kept; DefineOverride and the attribute flags depend on it.
   /// </summary>
-  public Metadata2.AttributeBuilderSource currentMember;
+  public ModelMethods.AttributeBuilderSource currentMember;
   protected AttributeSpec declaringType;
   /// <summary>
   /// Source modifiers (STATIC, OVERRIDE, ABSTRACT, VIRTUAL and so on) that decide whether a match
@@ -36,7 +36,7 @@ public class MethodEmitter {
   /// HideBySig and Final, so it must run before DefineMethodBuilder.
   /// </summary>
   protected System.Reflection.MethodAttributes attributes;
-  protected Descriptors2.TypeInfo returnType;
+  protected ModelTypes.TypeInfo returnType;
   /// <summary>
   /// Stays null unless EmitBody resolves a block; WriteToken uses that null to skip methods without
   /// emitted bodies.
@@ -58,7 +58,7 @@ public class MethodEmitter {
   [System.Runtime.CompilerServices.MethodImpl(
       System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   [System.Runtime.CompilerServices.SpecialName]
-  public Descriptors2.TypeInfo ReturnType() {
+  public ModelTypes.TypeInfo ReturnType() {
     return this.returnType;
   }
 
@@ -78,7 +78,7 @@ public class MethodEmitter {
       System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   public bool TryEmitInvocation(global::Emit.Generated.ProxyTypeBase container, string fullName) {
     TypeWrapperFactory pending;
-    Metadata2.AttributeBuilderSource ambiguousMember;
+    ModelMethods.AttributeBuilderSource ambiguousMember;
     bool optional;
     IAttributeSource ownerSource, memberSource;
     CodeLengthSet.AccessorMethod accessor;
@@ -244,7 +244,7 @@ public class MethodEmitter {
           currentMember = null;
         } else if (optional && 
                    (container.GetDeclaredInterfaces() == null || 
-                    !((System.Collections.Generic.ICollection<Descriptors2.TypeInfo>)container.
+                    !((System.Collections.Generic.ICollection<ModelTypes.TypeInfo>)container.
                                                                              GetDefinition().
                                                                              GetInterfaces()).
                       Contains(currentMember.GetDeclaringType()))) {
@@ -367,7 +367,7 @@ public class MethodEmitter {
       return;
     }
     context = new Visitation.EmitContext(
-            (Reflection2.VisitContext)(this.Owner), 
+            (MemberContexts.VisitContext)(this.Owner), 
             (EmitNodeType)(block), 
             this.Owner.GetMemberType());
     // Resolution failure stops before any IL is written, leaving treeBuilder null so WriteToken

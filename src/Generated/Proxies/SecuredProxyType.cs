@@ -10,7 +10,7 @@
  * CanEmitMembers having returned true.
  */
 namespace Generated.Proxies {
-    public class SecuredProxyType : global::Emit.Generated.ProxyTypeBase, IAttributeSource, zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource {
+    public class SecuredProxyType : global::Emit.Generated.ProxyTypeBase, IAttributeSource, CustomAttributeSources.ICustomAttributeSource {
         /// <summary>
         /// Expression for the delegate's return type: CanEmitMembers resolves it, and
         /// ApplyMethodSettings reads its Type.
@@ -26,16 +26,16 @@ namespace Generated.Proxies {
         /// as runtime-implemented.
         /// </summary>
         private AttributeModel.BindingOptions constructorOptions;
-        private FJWQYbT1qJ2ZAB99GZ8.MethodBody invokeMethod;
+        private GeneratedMethods.MethodBody invokeMethod;
         /// <summary>
         /// Null when DefineAsyncMethods did not run or returned early; endInvokeMethod is assigned
         /// in the same pass, so checks of this field cover both.
         /// </summary>
-        private FJWQYbT1qJ2ZAB99GZ8.MethodBody beginInvokeMethod;
-        private FJWQYbT1qJ2ZAB99GZ8.MethodBody endInvokeMethod;
+        private GeneratedMethods.MethodBody beginInvokeMethod;
+        private GeneratedMethods.MethodBody endInvokeMethod;
         private static readonly string[] AliasNames;
         public static readonly string ProxyMethodName;
-        private Trees2.Expression2 handler;
+        private ExpressionModel.Expression2 handler;
         private ConstantEmit.ConstantAttributeWriter constantWriter;
         /// <summary>
         /// Filled only through the ref argument in WriteDefinition, so it stays null when no
@@ -47,27 +47,27 @@ namespace Generated.Proxies {
         /// Returns the resolved return type, not the built type, and is null until typeExpression
         /// has been resolved.
         /// </summary>
-        public Descriptors2.TypeInfo GetBuiltType() {
+        public ModelTypes.TypeInfo GetBuiltType() {
             return typeExpression.Type;
         }
 
-        public QaTqLB1EvvyuDneDeVP.ContextHandle GetParameterList() {
+        public ParameterLists.ContextHandle GetParameterList() {
             return signature;
         }
 
-        QaTqLB1EvvyuDneDeVP.ContextHandle IAttributeSource.GetContext() {
+        ParameterLists.ContextHandle IAttributeSource.GetContext() {
             return signature;
         }
 
-        Descriptors2.TypeInfo IAttributeSource.GetOwner() {
+        ModelTypes.TypeInfo IAttributeSource.GetOwner() {
             return typeExpression.Type;
         }
 
-        Descriptors2.TypeInfo zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource.GetOwner() {
+        ModelTypes.TypeInfo CustomAttributeSources.ICustomAttributeSource.GetOwner() {
             return typeExpression.Type;
         }
 
-        string zKj8YbM2EGwGjFnCjNH.ICustomAttributeSource.Suffix() {
+        string CustomAttributeSources.ICustomAttributeSource.Suffix() {
             return GetName();
         }
 
@@ -79,7 +79,7 @@ namespace Generated.Proxies {
             visitor.Visit(this);
         }
 
-        public override void WriteDefinition(EmitSupport.EmitContext context, Metadata2.AttributeBuilderSource source, byte[] data, AttributeEmission.AttributeRegistry registry) {
+        public override void WriteDefinition(EmitSupport.EmitContext context, ModelMethods.AttributeBuilderSource source, byte[] data, AttributeEmission.AttributeRegistry registry) {
             // Return-value attributes go to the constant writer, which is tied to the invoke
             // method's builder; this must not run before CanEmitMembers sets invokeMethod.
             if (context.JNRHTe3QXm == System.AttributeTargets.ReturnValue) {
@@ -108,12 +108,12 @@ namespace Generated.Proxies {
         protected override bool CanEmitMembers() {
             // The pipeline stage supplies the two constructor parameter types and the extra begin
             // parameter type.
-            Metadata3.CoreTypes stage = WQja61UN5vD().G7lnXCPPq9();
-            yQSiTq12uwquu6rRWQX.Argument[] constructorArguments = new yQSiTq12uwquu6rRWQX.Argument[] {
-                new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(stage.StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH()),
-                new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(stage.StageNodeAa, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(19080), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH())
+            ModuleCompilation.CoreTypes stage = WQja61UN5vD().G7lnXCPPq9();
+            ParameterDeclarations.Argument[] constructorArguments = new ParameterDeclarations.Argument[] {
+                new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(stage.StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH()),
+                new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(stage.StageNodeAa, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(19080), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH())
             };
-            Descriptors2.TypeInfo[] constructorTypes = new Descriptors2.TypeInfo[] {stage.StageNodeA, stage.StageNodeAa};
+            ModelTypes.TypeInfo[] constructorTypes = new ModelTypes.TypeInfo[] {stage.StageNodeA, stage.StageNodeAa};
             Signatures.MethodSignature constructorSignature = Signatures.MethodSignature.FromArrays(constructorArguments, constructorTypes);
             // The constructor is set up before any parameter or return type check, so it exists
             // even when this method returns false.
@@ -126,11 +126,11 @@ namespace Generated.Proxies {
                 return false;
             }
 
-            Descriptors2.TypeInfo[] parameterTypes = invokeSignature.vDN49BcqYP9();
+            ModelTypes.TypeInfo[] parameterTypes = invokeSignature.vDN49BcqYP9();
             // A bad parameter type is reported with code 59 but does not stop the loop or the
             // method, so every bad parameter gets reported and building goes on.
             for (int index = 0; index < parameterTypes.Length; index++) {
-                Descriptors2.TypeInfo parameterType = parameterTypes[index];
+                ModelTypes.TypeInfo parameterType = parameterTypes[index];
                 if (HasConsistentAccessibility(parameterType)) {
                     continue;
                 }
@@ -139,7 +139,7 @@ namespace Generated.Proxies {
             }
 
             // A null result ends the build without any message from this method.
-            Descriptors2.TypeInfo returnType = typeExpression.Resolve(this, false);
+            ModelTypes.TypeInfo returnType = typeExpression.Resolve(this, false);
             if (returnType == null) {
                 return false;
             }
@@ -154,15 +154,15 @@ namespace Generated.Proxies {
             // The return type is rejected only when both its own check and the option flag hold;
             // kqm4wRnXY1m receives the reporter for the message.
             if (returnType.SEo4aokW5gO() && WQja61UN5vD().rt1nCyjQKH().StdLib) {
-                HrPCc1TyuJdlOR1vNAA.DescriptorBase.kqm4wRnXY1m(irVa6s446EH(), returnType, Tkx8iTinMg());
+                MethodDeclarations.DescriptorBase.kqm4wRnXY1m(irVa6s446EH(), returnType, Tkx8iTinMg());
                 return false;
             }
 
-            Resolution5.Resolver.Resolve(returnType, (JsGdx7KuSjImLkxCiUQ.EmitFlags)1, this);
+            TypeParameterVariance.Resolver.Resolve(returnType, (VarianceAndAddressFlags.EmitFlags)1, this);
             Rewriting.PassthroughNode returnNode = new Rewriting.PassthroughNode(returnType, irVa6s446EH());
             // Public and virtual, with the return type wrapped as a node and the original
             // signature reused unchanged.
-            invokeMethod = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new eDFXroMjh9sgJBrG4ao.CacheOptions(ProxyMethodName), invokeSignature, (ItemRegistry.ItemCollection)null);
+            invokeMethod = new GeneratedMethods.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new MemberNames.CacheOptions(ProxyMethodName), invokeSignature, (ItemRegistry.ItemCollection)null);
             invokeMethod.iQYaoXkXj2g();
             // The returned node is shared so that the end method gets the same return type as the
             // invoke method.
@@ -173,8 +173,8 @@ namespace Generated.Proxies {
         }
 
         private void DefineAsyncMethods(Rewriting.PassthroughNode returnNode) {
-            Resolution3.LazySymbol asyncResultSymbol = GetCursor().LUD45EsaD0V().IAsyncResultType;
-            Resolution3.LazySymbol asyncCallbackSymbol = GetCursor().LUD45EsaD0V().AsyncCallbackType;
+            WellKnownTypeLookups.LazySymbol asyncResultSymbol = GetCursor().LUD45EsaD0V().IAsyncResultType;
+            WellKnownTypeLookups.LazySymbol asyncCallbackSymbol = GetCursor().LUD45EsaD0V().AsyncCallbackType;
             // If either symbol cannot be resolved, no begin or end method exists, and later steps
             // skip them through the null beginInvokeMethod.
             if (!asyncResultSymbol.TryResolve()) {
@@ -188,10 +188,10 @@ namespace Generated.Proxies {
             // Each parameter is copied with a fresh type node, its name, its binding kind masked
             // with 6 and a Copy of its YtjaM8i0P6B value when present.
             if (GetParameterList().iqp494qclif() != 0) {
-                yQSiTq12uwquu6rRWQX.Argument[] beginArguments = new yQSiTq12uwquu6rRWQX.Argument[GetParameterList().iqp494qclif()];
+                ParameterDeclarations.Argument[] beginArguments = new ParameterDeclarations.Argument[GetParameterList().iqp494qclif()];
                 for (int index = 0; index < beginArguments.Length; index++) {
-                    yQSiTq12uwquu6rRWQX.Argument parameter = signature[index];
-                    beginArguments[index] = new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(signature.vDN49BcqYP9()[index], irVa6s446EH()), parameter.NdwaPBBGKFe(), (yQSiTq12uwquu6rRWQX.Argument.BindingKind)((byte)parameter.y09agIGNjhf() & 6), parameter.YtjaM8i0P6B() == null ? null : parameter.YtjaM8i0P6B().Copy(), irVa6s446EH());
+                    ParameterDeclarations.Argument parameter = signature[index];
+                    beginArguments[index] = new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(signature.vDN49BcqYP9()[index], irVa6s446EH()), parameter.NdwaPBBGKFe(), (ParameterDeclarations.Argument.BindingKind)((byte)parameter.y09agIGNjhf() & 6), parameter.YtjaM8i0P6B() == null ? null : parameter.YtjaM8i0P6B().Copy(), irVa6s446EH());
                 }
                 beginSignature = new Signatures.MethodSignature(beginArguments);
             } else {
@@ -200,36 +200,36 @@ namespace Generated.Proxies {
             // Two arguments are added to the copied parameters: one typed by the callback symbol
             // and one typed by the stage's StageNodeA. For (int a, ref string b) the begin method
             // therefore has four parameters.
-            beginSignature = Signatures.MethodSignature.CreateWithArguments(WQja61UN5vD(), beginSignature, false, new yQSiTq12uwquu6rRWQX.Argument[] {
-                new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(asyncCallbackSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73676), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH()),
-                new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(WQja61UN5vD().G7lnXCPPq9().StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH())
-            }, new Descriptors2.TypeInfo[] {asyncCallbackSymbol.GetTarget(), WQja61UN5vD().G7lnXCPPq9().StageNodeA});
+            beginSignature = Signatures.MethodSignature.CreateWithArguments(WQja61UN5vD(), beginSignature, false, new ParameterDeclarations.Argument[] {
+                new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(asyncCallbackSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73676), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH()),
+                new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(WQja61UN5vD().G7lnXCPPq9().StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH())
+            }, new ModelTypes.TypeInfo[] {asyncCallbackSymbol.GetTarget(), WQja61UN5vD().G7lnXCPPq9().StageNodeA});
             // Returns the async-result symbol's type.
-            beginInvokeMethod = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(this, (Syntax.ExpressionNode)new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(73696)), beginSignature, (ItemRegistry.ItemCollection)null);
+            beginInvokeMethod = new GeneratedMethods.MethodBody(this, (Syntax.ExpressionNode)new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(73696)), beginSignature, (ItemRegistry.ItemCollection)null);
             beginInvokeMethod.iQYaoXkXj2g();
 
             // Only parameters whose binding kind intersects RefOutMask become end parameters; for
             // (int a, ref string b), byRefCount is 1 and only b is kept.
             int byRefCount = 0;
-            t2KvS81kgVPyGwF8pFO.TypeReference[] parameters = GetParameterList().nC649l0R7qc();
+            SignatureParameters.TypeReference[] parameters = GetParameterList().nC649l0R7qc();
             for (int index = 0; index < parameters.Length; index++) {
-                if ((((yQSiTq12uwquu6rRWQX.Argument)(object)parameters[index]).y09agIGNjhf() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) != 0) {
+                if ((((ParameterDeclarations.Argument)(object)parameters[index]).y09agIGNjhf() & ParameterDeclarations.Argument.BindingKind.RefOutMask) != 0) {
                     byRefCount++;
                 }
             }
 
             Signatures.MethodSignature endSignature;
             if (byRefCount > 0) {
-                yQSiTq12uwquu6rRWQX.Argument[] endArguments = new yQSiTq12uwquu6rRWQX.Argument[byRefCount];
+                ParameterDeclarations.Argument[] endArguments = new ParameterDeclarations.Argument[byRefCount];
                 int position = 0;
                 for (int index = 0; index < GetParameterList().nC649l0R7qc().Length; index++) {
-                    yQSiTq12uwquu6rRWQX.Argument parameter = signature[index];
-                    if ((parameter.y09agIGNjhf() & yQSiTq12uwquu6rRWQX.Argument.BindingKind.RefOutMask) == 0) {
+                    ParameterDeclarations.Argument parameter = signature[index];
+                    if ((parameter.y09agIGNjhf() & ParameterDeclarations.Argument.BindingKind.RefOutMask) == 0) {
                         continue;
                     }
                     // position advances only for kept parameters, so endArguments is filled
                     // densely up to byRefCount.
-                    endArguments[position++] = new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(parameter.GetTypeInfo(), irVa6s446EH()), parameter.NdwaPBBGKFe(), (yQSiTq12uwquu6rRWQX.Argument.BindingKind)((byte)parameter.y09agIGNjhf() & 6), parameter.YtjaM8i0P6B() == null ? null : parameter.YtjaM8i0P6B().Copy(), irVa6s446EH());
+                    endArguments[position++] = new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(parameter.GetTypeInfo(), irVa6s446EH()), parameter.NdwaPBBGKFe(), (ParameterDeclarations.Argument.BindingKind)((byte)parameter.y09agIGNjhf() & 6), parameter.YtjaM8i0P6B() == null ? null : parameter.YtjaM8i0P6B().Copy(), irVa6s446EH());
                 }
                 endSignature = new Signatures.MethodSignature(endArguments);
             } else {
@@ -237,9 +237,9 @@ namespace Generated.Proxies {
             }
             // One argument typed by the async-result symbol is added to the kept by-ref
             // parameters.
-            endSignature = Signatures.MethodSignature.CreateWithModifier(WQja61UN5vD(), endSignature, false, new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73722), yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, irVa6s446EH()), asyncResultSymbol.GetTarget());
+            endSignature = Signatures.MethodSignature.CreateWithModifier(WQja61UN5vD(), endSignature, false, new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73722), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH()), asyncResultSymbol.GetTarget());
             // Shares returnNode with the invoke method, so both return the same type.
-            endInvokeMethod = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new eDFXroMjh9sgJBrG4ao.CacheOptions(Messages.StringTable.XXj41KveaYT(73738)), endSignature, (ItemRegistry.ItemCollection)null);
+            endInvokeMethod = new GeneratedMethods.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(73738)), endSignature, (ItemRegistry.ItemCollection)null);
             endInvokeMethod.iQYaoXkXj2g();
         }
 
@@ -271,7 +271,7 @@ namespace Generated.Proxies {
                 }
             }
 
-            Descriptors2.TypeInfo type = typeExpression.Type;
+            ModelTypes.TypeInfo type = typeExpression.Type;
             if (type != null) {
                 // At most one of these three branches runs, tried in this order; the hOd4ahUSikJ
                 // check below is independent of them. Each uses the constant writer's builder,
@@ -286,7 +286,7 @@ namespace Generated.Proxies {
                 if (type.hOd4ahUSikJ()) {
                     GetCursor().e4Y45ycTSXG().ModuleEmitter.ApplyParameterAttributes(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
                 }
-                Oh7nT86IkwfsKFZpAiy.ValueWriter.CheckObsoleteType(this, typeExpression.Type, typeExpression.m7vyGV3LWM());
+                ObsoleteTypeChecks.ValueWriter.CheckObsoleteType(this, typeExpression.Type, typeExpression.m7vyGV3LWM());
             }
 
             // Runtime implementation means the runtime supplies these method bodies, so no IL is
@@ -309,7 +309,7 @@ namespace Generated.Proxies {
             endInvokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
         }
 
-        protected override Descriptors2.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode enclosing) {
+        protected override ModelTypes.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode enclosing) {
             // The owner always comes from the stage's StageNodeT, and no enclosing expression or
             // types are returned.
             Owner = WQja61UN5vD().G7lnXCPPq9().StageNodeT;
@@ -339,18 +339,18 @@ namespace Generated.Proxies {
             return true;
         }
 
-        public static Metadata2.AttributeBuilderSource ToRuntimeHandle(object target) {
+        public static ModelMethods.AttributeBuilderSource ToRuntimeHandle(object target) {
             // Binds target with mode 2, using the field access from mLQ4leCUtB8(null).
-            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.mLQ4leCUtB8(null), (Bindings.BindingMode)2);
+            return (ModelMethods.AttributeBuilderSource)(object)MemberTables.BindingContext.FindMember(target, MemberFilters.FieldAccess.mLQ4leCUtB8(null), (Bindings.BindingMode)2);
         }
 
-        public static Metadata2.AttributeBuilderSource InvokeNamedMember(object target) {
+        public static ModelMethods.AttributeBuilderSource InvokeNamedMember(object target) {
             // Looks up the member named ProxyMethodName with argument 0, the name the invoke
             // method was created with in CanEmitMembers.
-            return (Metadata2.AttributeBuilderSource)(object)O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(target, gOvvgJTdYY2XTYm8bVf.FieldAccess.iFc4lgsVNYH(ProxyMethodName, 0, null, null), (Bindings.BindingMode)2);
+            return (ModelMethods.AttributeBuilderSource)(object)MemberTables.BindingContext.FindMember(target, MemberFilters.FieldAccess.iFc4lgsVNYH(ProxyMethodName, 0, null, null), (Bindings.BindingMode)2);
         }
 
-        public static QaTqLB1EvvyuDneDeVP.ContextHandle GetMemberOwner(object target) {
+        public static ParameterLists.ContextHandle GetMemberOwner(object target) {
             return InvokeNamedMember(target).KQba6DhrOSg();
         }
 
@@ -367,7 +367,7 @@ namespace Generated.Proxies {
             }
             // Reaching this line means the references differ, so when both types pass ftl4aUBG524
             // the result is false.
-            if (((Descriptors2.TypeInfo)left).ftl4aUBG524() && ((Descriptors2.TypeInfo)right).ftl4aUBG524()) {
+            if (((ModelTypes.TypeInfo)left).ftl4aUBG524() && ((ModelTypes.TypeInfo)right).ftl4aUBG524()) {
                 return left == right;
             }
             return BindingSupport.ExpressionBuilder.AreEquivalent2(left, right);
@@ -379,18 +379,18 @@ namespace Generated.Proxies {
             return TypeAnalysis.TypeHelpers.FormatReference(target).Replace(Messages.StringTable.XXj41KveaYT(73846), "");
         }
 
-        public Trees2.Expression2 GetHandler() {
+        public ExpressionModel.Expression2 GetHandler() {
             return handler;
         }
 
-        public void SetHandler(Trees2.Expression2 value) {
+        public void SetHandler(ExpressionModel.Expression2 value) {
             handler = value;
         }
 
         static SecuredProxyType() {
             // The initializer runs before the string table is read for the two aliases and the
             // invoke method name.
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
             AliasNames = new string[] {Messages.StringTable.XXj41KveaYT(30920), Messages.StringTable.XXj41KveaYT(19036)};
             ProxyMethodName = Messages.StringTable.XXj41KveaYT(40266);
         }
@@ -399,7 +399,7 @@ namespace Generated.Proxies {
         /// A delegate declared in owner: the return type as written, modifiers, name, parameters and
         /// attributes.
         /// </summary>
-        public SecuredProxyType(ApJBE7dUI6rwduyLZNQ.ArrayType owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, eDFXroMjh9sgJBrG4ao.CacheOptions name, Signatures.MethodSignature signature, ItemRegistry.ItemCollection attributes)
+        public SecuredProxyType(TypeContainers.ArrayType owner, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, MemberNames.CacheOptions name, Signatures.MethodSignature signature, ItemRegistry.ItemCollection attributes)
             : base(owner, modifiers, name, attributes)
         {
             typeExpression = returnType;

@@ -7,14 +7,14 @@
 using System;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
-using AHvW0olaB7owHWxTtMC;
+using NullLiterals;
 using Context;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using ModelTypes;
+using ILWriting;
 using Dynamic.Conversion;
 using Messages;
-using qthUJsKbGN9FWN4iZfm;
-using Reflection2;
+using ModelFields;
+using MemberContexts;
 using Serialization;
 
 namespace IL.Strings

@@ -7,16 +7,16 @@ using System.Reflection.Emit;
 
 namespace Interception.Emit
 {
-    internal class MethodOverrideEmitter : yQSiTq12uwquu6rRWQX.Argument
+    internal class MethodOverrideEmitter : ParameterDeclarations.Argument
     {
         private bool emitParamArrayAttribute;
 
         public MethodOverrideEmitter(Syntax.ExpressionNode type, string name, ItemRegistry.ItemCollection attributes, Context.SourceLocation location)
-            : base(type, name, yQSiTq12uwquu6rRWQX.Argument.BindingKind.PARAMS, attributes, location)
+            : base(type, name, ParameterDeclarations.Argument.BindingKind.PARAMS, attributes, location)
         {
         }
 
-        public override Descriptors2.TypeInfo ResolveMethod(Reflection2.VisitContext context, int index)
+        public override ModelTypes.TypeInfo ResolveMethod(MemberContexts.VisitContext context, int index)
         {
             // A null from the base resolution means it has already failed, so none of the checks
             // below run.

@@ -6,10 +6,10 @@ using System.Reflection.Emit;
 
 namespace Interception.Stubs
 {
-    internal class NullMethodEmitter : yQSiTq12uwquu6rRWQX.Argument
+    internal class NullMethodEmitter : ParameterDeclarations.Argument
     {
         public NullMethodEmitter(Context.SourceLocation location)
-            : base(null, null, yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE, null, location)
+            : base(null, null, ParameterDeclarations.Argument.BindingKind.NONE, null, location)
         {
         }
 
@@ -17,12 +17,12 @@ namespace Interception.Stubs
         {
         }
 
-        public override bool AcceptsAttribute(agZypmd0NLwhnKu75fo.AttributeSpec attribute)
+        public override bool AcceptsAttribute(MemberDeclarations.AttributeSpec attribute)
         {
             return true;
         }
 
-        public override Descriptors2.TypeInfo ResolveMethod(Reflection2.VisitContext context, int index)
+        public override ModelTypes.TypeInfo ResolveMethod(MemberContexts.VisitContext context, int index)
         {
             // No base resolution runs here, so ResolvedType is returned as it already stands.
             return ResolvedType;

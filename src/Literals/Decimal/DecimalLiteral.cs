@@ -3,8 +3,8 @@ using Context;
 using Dynamic.Conversion;
 using IL.Constants;
 using Pipeline.Stages;
-using RshyRysgjUuL2GLkcA7;
-using Visitors3;
+using ModuleStartup;
+using VisitableNodes;
 
 namespace Literals.Decimal
 {

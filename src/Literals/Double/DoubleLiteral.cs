@@ -5,13 +5,13 @@
 using App.Visitors;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using DoubleLiterals;
 using Dynamic.Conversion;
 using Messages;
 using Pipeline.Stages;
-using RshyRysgjUuL2GLkcA7;
-using Visitors3;
+using ModuleStartup;
+using VisitableNodes;
 
 namespace Literals.Double
 {

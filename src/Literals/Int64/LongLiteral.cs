@@ -2,13 +2,13 @@
  * Represents a signed 64-bit literal in the expression pipeline as a node that always reports
  * itself constant and hands itself to visitors.
  */
-using A0LKVwjnHfDp1L4Dg8q;
+using Int64Literals;
 using App.Visitors;
 using Context;
 using Dynamic.Conversion;
 using Pipeline.Stages;
-using RshyRysgjUuL2GLkcA7;
-using Visitors3;
+using ModuleStartup;
+using VisitableNodes;
 
 namespace Literals.Int64
 {

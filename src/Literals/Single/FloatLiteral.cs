@@ -6,9 +6,9 @@ using App.Visitors;
 using Context;
 using Dynamic.Conversion;
 using Pipeline.Stages;
-using RshyRysgjUuL2GLkcA7;
+using ModuleStartup;
 using SingleLiterals;
-using Visitors3;
+using VisitableNodes;
 
 namespace Literals.Single
 {

@@ -5,10 +5,10 @@
 using App.Visitors;
 using Context;
 using Dynamic.Conversion;
-using PCZLO7jzGFGj8i7qmIH;
+using UInt64Literals;
 using Pipeline.Stages;
-using RshyRysgjUuL2GLkcA7;
-using Visitors3;
+using ModuleStartup;
+using VisitableNodes;
 
 namespace Literals.UInt64
 {

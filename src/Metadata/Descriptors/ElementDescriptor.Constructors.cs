@@ -9,7 +9,7 @@ namespace Metadata.Descriptors
     public partial class ElementDescriptor
     {
         public ElementDescriptor(Emit.Generated.ProxyTypeBase owner, ElementDescriptor.NodeKind kind, Syntax.ExpressionNode returnType, ModifierFlags.ModifierFlags modifiers, global::Signatures.MethodSignature parameters, ItemRegistry.ItemCollection attributes, SourceLocation location)
-            : base(owner, returnType, modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(GetName(kind), location), parameters, attributes)
+            : base(owner, returnType, modifiers, new MemberNames.CacheOptions(GetName(kind), location), parameters, attributes)
         {
             this.Kind = kind;
         }

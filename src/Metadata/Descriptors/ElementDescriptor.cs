@@ -10,14 +10,14 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using App.Visitors;
 using EmitSupport;
-using Descriptors2;
-using HrPCc1TyuJdlOR1vNAA;
-using MNeJ8Ly4T2iNhY6X1O5;
+using ModelTypes;
+using MethodDeclarations;
+using IteratorMethods;
 using Messages;
-using Metadata2;
+using ModelMethods;
 using ReflectionHelpers;
-using RshyRysgjUuL2GLkcA7;
-using Storage2;
+using ModuleStartup;
+using ModelMembers;
 using ComparisonSupport;
 
 namespace Metadata.Descriptors

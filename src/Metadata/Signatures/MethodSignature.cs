@@ -19,15 +19,15 @@ namespace Metadata.Signatures
     /// </summary>
     public struct MethodSignature
     {
-        private readonly Descriptors2.TypeInfo returnType;
+        private readonly ModelTypes.TypeInfo returnType;
         private readonly TreeModel.TreeNode[] typeParameters;
-        private readonly Descriptors2.TypeInfo[] typeArguments;
+        private readonly ModelTypes.TypeInfo[] typeArguments;
         private readonly LAGbpMl7ehLMrm3ihES.BindingContext owner;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public MethodSignature(LAGbpMl7ehLMrm3ihES.BindingContext owner, Descriptors2.TypeInfo returnType, TreeModel.TreeNode[] typeParameters, Descriptors2.TypeInfo[] typeArguments)
+        public MethodSignature(LAGbpMl7ehLMrm3ihES.BindingContext owner, ModelTypes.TypeInfo returnType, TreeModel.TreeNode[] typeParameters, ModelTypes.TypeInfo[] typeArguments)
         {
-            RshyRysgjUuL2GLkcA7.Initializer.EnsureInitialized();
+            ModuleStartup.Initializer.EnsureInitialized();
             // MapParameter pairs the two arrays by index, so unequal lengths are rejected here
             // rather than risking an out-of-range read later.
             if (typeParameters.Length != typeArguments.Length) throw new ArgumentException(Messages.StringTable.XXj41KveaYT(130760));
@@ -44,7 +44,7 @@ namespace Metadata.Signatures
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Descriptors2.TypeInfo ReturnType()
+        public ModelTypes.TypeInfo ReturnType()
         {
             return returnType;
         }
@@ -56,7 +56,7 @@ namespace Metadata.Signatures
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Descriptors2.TypeInfo ResolveType(Descriptors2.TypeInfo type)
+        public ModelTypes.TypeInfo ResolveType(ModelTypes.TypeInfo type)
         {
             TreeModel.TreeNode node = type as TreeModel.TreeNode;
             if (node != null)
@@ -65,7 +65,7 @@ namespace Metadata.Signatures
             Forwarding.ForwardingDescriptor forwarding = type as Forwarding.ForwardingDescriptor;
             if (forwarding != null)
             {
-                Descriptors2.TypeInfo inner = ResolveType(forwarding.Inner());
+                ModelTypes.TypeInfo inner = ResolveType(forwarding.Inner());
                 // Compares by reference. If the wrapped type came back as the same object, the
                 // original wrapper is returned and no new proxy is created, so int[] stays the
                 // same instance when int is not a parameter.
@@ -86,25 +86,25 @@ namespace Metadata.Signatures
             }
 
             // Missing types are returned as they are, with no substitution attempted.
-            if (type.EXT02dbFP2 == deAGXGyztDnnCg6w7SE.TypeKind.MissingType)
+            if (type.EXT02dbFP2 == MemberKinds.TypeKind.MissingType)
                 return type;
 
             if (type.yV14aQ008KN())
             {
                 // The declaring type is resolved first, then the type is looked up again on it
                 // through FindNestedType with its NdwaPBBGKFe and ahua6BB3Rod values.
-                Descriptors2.TypeInfo declaringType = ResolveType(type.tAK0lwYG05());
-                Descriptors2.TypeInfo[] arguments = type.NFsaqdRo0Bn();
+                ModelTypes.TypeInfo declaringType = ResolveType(type.tAK0lwYG05());
+                ModelTypes.TypeInfo[] arguments = type.NFsaqdRo0Bn();
                 // With no explicit arguments but a positive ahua6BB3Rod, the parameter nodes from
                 // AMN4uXapeNY().EwJaoAW9YEo() are used as arguments, so the resolve loop below can
                 // map them to this signature's arguments.
                 if (arguments.Length == 0 && type.ahua6BB3Rod() > 0)
                     arguments = type.AMN4uXapeNY().EwJaoAW9YEo();
-                type = O1ijN5Tl4jIwuC7wf63.BindingContext.FindNestedType(declaringType, type.NdwaPBBGKFe(), type.ahua6BB3Rod(), false);
+                type = MemberTables.BindingContext.FindNestedType(declaringType, type.NdwaPBBGKFe(), type.ahua6BB3Rod(), false);
                 if (arguments.Length == 0)
                     return type;
 
-                var resolved = new Descriptors2.TypeInfo[arguments.Length];
+                var resolved = new ModelTypes.TypeInfo[arguments.Length];
                 for (int i = 0; i < arguments.Length; i++) resolved[i] = ResolveType(arguments[i]);
                 return type.dGa4axsCx65(owner, resolved);
             }
@@ -114,7 +114,7 @@ namespace Metadata.Signatures
             if (type.ahua6BB3Rod() == 0)
                 return type;
 
-            var substituted = new Descriptors2.TypeInfo[type.ahua6BB3Rod()];
+            var substituted = new ModelTypes.TypeInfo[type.ahua6BB3Rod()];
             // A constructed type has each of its existing arguments resolved recursively and is
             // replaced by its PiPaqZsbLNT result before rebuilding. Otherwise its parameter nodes
             // are mapped directly through MapParameter without recursion.
@@ -132,7 +132,7 @@ namespace Metadata.Signatures
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Descriptors2.TypeInfo MapParameter(TreeModel.TreeNode parameter)
+        public ModelTypes.TypeInfo MapParameter(TreeModel.TreeNode parameter)
         {
             // Linear search by == on the parameter node; the first match wins, and an unmatched
             // parameter is returned itself.
@@ -157,7 +157,7 @@ namespace Metadata.Importers
         /// <summary>
         /// Created lazily on the first import.
         /// </summary>
-        private Dictionary<Descriptors2.TypeInfo, Descriptors2.TypeInfo> imported;
+        private Dictionary<ModelTypes.TypeInfo, ModelTypes.TypeInfo> imported;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TypeEmit.TypeParameterSet ParameterList()
@@ -166,31 +166,31 @@ namespace Metadata.Importers
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Descriptors2.TypeInfo ResolveReference(object reference)
+        public static ModelTypes.TypeInfo ResolveReference(object reference)
         {
             // A constructed type with a non-null tAK0lwYG05 resolves that value recursively and
             // looks the member up on it; one without it reduces to PiPaqZsbLNT; anything else is
             // cast and returned.
             if (reference is TypeResolution.ConstructedType)
             {
-                if (((Storage2.ArrayNode)reference).tAK0lwYG05() != null)
-                    return O1ijN5Tl4jIwuC7wf63.BindingContext.GetMember<Descriptors2.TypeInfo>(ResolveReference(((Storage2.ArrayNode)reference).tAK0lwYG05()),
-                        (Descriptors2.TypeInfo)reference);
-                return ((Descriptors2.TypeInfo)reference).PiPaqZsbLNT();
+                if (((ModelMembers.ArrayNode)reference).tAK0lwYG05() != null)
+                    return MemberTables.BindingContext.GetMember<ModelTypes.TypeInfo>(ResolveReference(((ModelMembers.ArrayNode)reference).tAK0lwYG05()),
+                        (ModelTypes.TypeInfo)reference);
+                return ((ModelTypes.TypeInfo)reference).PiPaqZsbLNT();
             }
-            return (Descriptors2.TypeInfo)reference;
+            return (ModelTypes.TypeInfo)reference;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Descriptors2.TypeInfo ImportType(Descriptors2.TypeInfo type)
+        public ModelTypes.TypeInfo ImportType(ModelTypes.TypeInfo type)
         {
-            Descriptors2.TypeInfo result;
+            ModelTypes.TypeInfo result;
             // A type seen before returns the cached result, so repeated imports give the same
             // object.
             if (imported != null && imported.TryGetValue(type, out result)) return result;
             // Passes this importer to the type, letting Uc9aqt7erKB call back into these methods.
             result = type.Uc9aqt7erKB(this);
-            if (imported == null) imported = new Dictionary<Descriptors2.TypeInfo, Descriptors2.TypeInfo>();
+            if (imported == null) imported = new Dictionary<ModelTypes.TypeInfo, ModelTypes.TypeInfo>();
             imported.Add(type, result);
             return result;
         }
@@ -214,9 +214,9 @@ namespace Metadata.Importers
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Descriptors2.TypeInfo[] ImportTypes(Descriptors2.TypeInfo[] types)
+        public ModelTypes.TypeInfo[] ImportTypes(ModelTypes.TypeInfo[] types)
         {
-            var result = new Descriptors2.TypeInfo[types.Length];
+            var result = new ModelTypes.TypeInfo[types.Length];
             for (int i = 0; i < types.Length; i++) result[i] = ImportType(types[i]);
 
             // For [int, T] with T imported as string, changed becomes true and the new array is
@@ -235,7 +235,7 @@ namespace Metadata.Helpers
 {
     internal class TypeLookup : Rewriting.PassthroughNode
     {
-        public TypeLookup(DNSL3I6YNCPckk6vM2G.CallNode parameter, Context.SourceLocation location)
+        public TypeLookup(TypeParameterDeclarations.CallNode parameter, Context.SourceLocation location)
             : base(parameter.Type, location)
         {
         }

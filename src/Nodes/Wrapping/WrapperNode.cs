@@ -12,15 +12,15 @@ using UnityEngine;
 using Bindings;
 using Context;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using gOvvgJTdYY2XTYm8bVf;
+using ModelTypes;
+using ILWriting;
+using MemberFilters;
 using Handlers;
 using Messages;
-using Metadata2;
+using ModelMethods;
 using Nodes.Sequence;
-using O1ijN5Tl4jIwuC7wf63;
-using Trees2;
+using MemberTables;
+using ExpressionModel;
 
 namespace Nodes.Wrapping
 {

@@ -1,14 +1,14 @@
 /*
  * The predefined types of the compilation as the expression pipeline reads them
- * (OptionSet.GetSelection()): the core types of Metadata3.CoreTypes plus the built-in value types
+ * (OptionSet.GetSelection()): the core types of ModuleCompilation.CoreTypes plus the built-in value types
  * the literal and conversion nodes are typed with, the null and pointer types, the release
  * (disposable) type, and the operator tables binary operators are bound against.
  */
-using Descriptors2;
+using ModelTypes;
 
 namespace Pipeline.Stages
 {
-	public class PipelineStage : Metadata3.CoreTypes
+	public class PipelineStage : ModuleCompilation.CoreTypes
 	{
 		public TypeInfo Boolean;
 		public TypeInfo Char;

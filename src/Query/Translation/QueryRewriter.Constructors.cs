@@ -14,7 +14,7 @@ namespace Query.Translation {
             this.Target = location;
         }
 
-        public QueryRewriter(Trees2.Expression2 expression, CodeNode body, SourceLocation location) {
+        public QueryRewriter(ExpressionModel.Expression2 expression, CodeNode body, SourceLocation location) {
             this.rewriter = new ScopedRewriter((Syntax.ExpressionNode)null, (BindingNodes.BindingNode)null);
             this.rewriter.Binding(expression);
             this.Inner = body;

@@ -20,23 +20,23 @@ namespace Query.Translation {
     using Context;
     using Data.Options;
     using Descriptors;
-    using Descriptors2;
+    using ModelTypes;
     using Diagnostics;
     using ExpressionRewriting;
     using Messages;
     using Rewriting;
     using ScopeEmission;
     using TreeModel;
-    using Trees2;
+    using ExpressionModel;
     using Visitation;
-    using Visitation2;
+    using FlowAnalysis;
     using Weaving.Trees;
     using Wrappers;
-    using DQt3pIdq8jZQtE08W4t;
-    using LfCKQxlS38jLdna0WE4;
-    using eXL4UJMq26cbZcgfogk;
+    using ILWriting;
+    using TreeCloning;
+    using OperationBindingFlags;
     using Generics;
-    using rbPg50MzwGYFdSGX7B1;
+    using TargetTypeConversions;
     using Indexing;
     
     public partial class QueryRewriter : ScopeEmitter {
@@ -101,7 +101,7 @@ namespace Query.Translation {
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override QeA0fnKvjbD54yZCTKH.ExpressionNode VisitNode(QeA0fnKvjbD54yZCTKH.ExpressionNode a) {
+        public override Reachability.ExpressionNode VisitNode(Reachability.ExpressionNode a) {
             // The acquisition is transformed before the base node visit.
             this.rewriter.Transform(a);
             return base.VisitNode(a);
@@ -319,7 +319,7 @@ namespace Query.Translation {
                 FieldDescriptor releaseType = a.GetSelection().ReleaseType;
                 // Builds a built-in call on the release type, with the variable reference as its
                 // instance.
-                Expressions2.ExpressionNode call = Expressions2.ExpressionNode.CreateBuiltin(a.GetCursor().GetOwner().Registry.Lookup(location), releaseType, location);
+                MethodGroups.ExpressionNode call = MethodGroups.ExpressionNode.CreateBuiltin(a.GetCursor().GetOwner().Registry.Lookup(location), releaseType, location);
                 // For nullable types, the reference is first passed through a CallResolver over
                 // the release type before being used as the instance.
                 call.Instance = (type.IsNullable() ? new CallResolver(new PassthroughNode(releaseType, location), reference, location).Resolve(a) : reference);

@@ -6,11 +6,11 @@
  */
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using agZypmd0NLwhnKu75fo;
-using JsGdx7KuSjImLkxCiUQ;
-using QaTqLB1EvvyuDneDeVP;
+using MemberDeclarations;
+using VarianceAndAddressFlags;
+using ParameterLists;
 using Targets;
-using zKj8YbM2EGwGjFnCjNH;
+using CustomAttributeSources;
 
 namespace Reflection.Descriptors;
 
@@ -23,7 +23,7 @@ public abstract class MemberDescriptor : AttributeSpec, IAttributeSource, ICusto
 
 	protected AttributeTarget binder;
 
-	protected Metadata2.AttributeBuilderSource info;
+	protected ModelMethods.AttributeBuilderSource info;
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	[SpecialName]
@@ -34,7 +34,7 @@ public abstract class MemberDescriptor : AttributeSpec, IAttributeSource, ICusto
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	[SpecialName]
-	public Descriptors2.TypeInfo[] ResolveEntries()
+	public ModelTypes.TypeInfo[] ResolveEntries()
 	{
 		return resolver.GetEntries();
 	}
@@ -82,7 +82,7 @@ public abstract class MemberDescriptor : AttributeSpec, IAttributeSource, ICusto
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	protected override bool IsMatch(Storage2.ArrayNode returnType)
+	protected override bool IsMatch(ModelMembers.ArrayNode returnType)
 	{
 		bool flag = base.IsMatch(returnType);
 		// The base check always runs first, but its result counts only when the types are
@@ -165,7 +165,7 @@ public abstract class MemberDescriptor : AttributeSpec, IAttributeSource, ICusto
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	[SpecialName]
-	public Metadata2.AttributeBuilderSource GetInfo()
+	public ModelMethods.AttributeBuilderSource GetInfo()
 	{
 		return info;
 	}

@@ -5,12 +5,12 @@
  */
 namespace Scripting.Runtime
 {
-    internal class CallFrame : Trees2.Expression2
+    internal class CallFrame : ExpressionModel.Expression2
     {
         private readonly Compilation.NodeList arguments;
-        private readonly Trees2.Expression2 operand;
+        private readonly ExpressionModel.Expression2 operand;
 
-        public CallFrame(Compilation.NodeList arguments, Trees2.Expression2 operand, Context.SourceLocation location)
+        public CallFrame(Compilation.NodeList arguments, ExpressionModel.Expression2 operand, Context.SourceLocation location)
         {
             this.arguments = arguments;
             this.operand = operand;
@@ -22,7 +22,7 @@ namespace Scripting.Runtime
             return arguments;
         }
 
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }

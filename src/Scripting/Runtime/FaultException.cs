@@ -5,12 +5,12 @@
  */
 namespace Scripting.Runtime
 {
-    internal class FaultException : Trees2.Expression2
+    internal class FaultException : ExpressionModel.Expression2
     {
-        private readonly Trees2.Expression2 operand;
-        private readonly System.Collections.Generic.List<Trees2.Expression2> items;
+        private readonly ExpressionModel.Expression2 operand;
+        private readonly System.Collections.Generic.List<ExpressionModel.Expression2> items;
 
-        public FaultException(Trees2.Expression2 operand)
+        public FaultException(ExpressionModel.Expression2 operand)
         {
             this.operand = operand;
             if (operand != null)
@@ -19,7 +19,7 @@ namespace Scripting.Runtime
             }
         }
 
-        public FaultException(System.Collections.Generic.List<Trees2.Expression2> items, Context.SourceLocation location)
+        public FaultException(System.Collections.Generic.List<ExpressionModel.Expression2> items, Context.SourceLocation location)
         {
             this.items = items;
             this.location = location;
@@ -30,12 +30,12 @@ namespace Scripting.Runtime
             this.location = location;
         }
 
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
 
-        public System.Collections.Generic.List<Trees2.Expression2> GetItems()
+        public System.Collections.Generic.List<ExpressionModel.Expression2> GetItems()
         {
             return items;
         }

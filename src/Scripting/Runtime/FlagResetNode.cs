@@ -4,9 +4,9 @@
  * lowering: the state, the resume points and MoveNext's answer).
  */
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Visitation2;
+using ILWriting;
+using TreeCloning;
+using FlowAnalysis;
 
 namespace Scripting.Runtime
 {
@@ -27,7 +27,7 @@ namespace Scripting.Runtime
 
         protected override void EmitBody(ILWriter writer)
         {
-            MNeJ8Ly4T2iNhY6X1O5.OwnerType.EmitYieldBreak(writer);
+            IteratorMethods.OwnerType.EmitYieldBreak(writer);
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)

@@ -9,10 +9,10 @@ using ModifierFlagSet = ModifierFlags.ModifierFlags;
 
 namespace Scripting.Runtime
 {
-    internal class MemberScope : FJWQYbT1qJ2ZAB99GZ8.MethodBody
+    internal class MemberScope : GeneratedMethods.MethodBody
     {
         public MemberScope(ProxyTypeBase type, Rewriting.PassthroughNode returnType, ModifierFlagSet modifiers, Signatures.MethodSignature signature)
-            : base(type, returnType, modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(type.GetName()), signature, null)
+            : base(type, returnType, modifiers, new MemberNames.CacheOptions(type.GetName()), signature, null)
         {
         }
 

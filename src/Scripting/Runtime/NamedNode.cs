@@ -2,23 +2,23 @@
  * The parser's node for __refvalue(e, T) (the rule before __reftype and __makeref): the expression,
  * the type expression, and the place the construct was written. The expression is converted to
  * System.TypedReference; the node is the value of type T it refers to (refanyval, then a load).
- * Not a name expression: names are MLXyVAiHFi9DUA91Lsu.NamedNode.
+ * Not a name expression: names are NameExpressions.NamedNode.
  */
 namespace Scripting.Runtime
 {
-    internal class NamedNode : Trees2.Expression2
+    internal class NamedNode : ExpressionModel.Expression2
     {
-        private readonly Trees2.Expression2 operand;
+        private readonly ExpressionModel.Expression2 operand;
         private readonly Syntax.ExpressionNode type;
 
-        public NamedNode(Trees2.Expression2 operand, Syntax.ExpressionNode type, Context.SourceLocation location)
+        public NamedNode(ExpressionModel.Expression2 operand, Syntax.ExpressionNode type, Context.SourceLocation location)
         {
             this.operand = operand;
             this.type = type;
             this.location = location;
         }
 
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
@@ -28,21 +28,21 @@ namespace Scripting.Runtime
             return type;
         }
 
-        private Trees2.Expression2 reference;
+        private ExpressionModel.Expression2 reference;
 
-        protected override Trees2.Expression2 ResolveNode(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(Data.Options.OptionSet options)
         {
             if (operand == null || type == null)
             {
                 return null;
             }
             reference = operand.Resolve(options);
-            Descriptors2.TypeInfo valueType = this.type.Resolve(options, false);
+            ModelTypes.TypeInfo valueType = this.type.Resolve(options, false);
             if (reference == null || valueType == null)
             {
                 return null;
             }
-            Descriptors2.TypeInfo typedReference = TypedReferenceType(options, location);
+            ModelTypes.TypeInfo typedReference = TypedReferenceType(options, location);
             if (typedReference == null)
             {
                 return null;
@@ -53,11 +53,11 @@ namespace Scripting.Runtime
                 return null;
             }
             base.type = valueType;
-            state = Trees2.EmitState.Value;
+            state = ExpressionModel.EmitState.Value;
             return this;
         }
 
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
             reference.Emit(writer);
             writer.Emit(System.Reflection.Emit.OpCodes.Refanyval, base.type);
@@ -67,10 +67,10 @@ namespace Scripting.Runtime
         /// <summary>
         /// System.TypedReference as the module imported it (reported as a missing type when it did not).
         /// </summary>
-        internal static Descriptors2.TypeInfo TypedReferenceType(Data.Options.OptionSet options, Context.SourceLocation location)
+        internal static ModelTypes.TypeInfo TypedReferenceType(Data.Options.OptionSet options, Context.SourceLocation location)
         {
-            VVWfsQTRl5ZQW3oEKJ1.LookupScope system = options.GetCursor().GetGlobalNamespace().GM24DvPV06m(typeof(System.TypedReference).Namespace, false);
-            Descriptors2.TypeInfo found = system == null ? null : system.LookupType(options, typeof(System.TypedReference).Name, 0, Lookup.BindingKind.Default, location);
+            NamespaceScopes.LookupScope system = options.GetCursor().GetGlobalNamespace().GM24DvPV06m(typeof(System.TypedReference).Namespace, false);
+            ModelTypes.TypeInfo found = system == null ? null : system.LookupType(options, typeof(System.TypedReference).Name, 0, Lookup.BindingKind.Default, location);
             if (found == null)
             {
                 options.GetSiblingCursor().Error(518, location, "{0}", typeof(System.TypedReference).FullName);

@@ -5,24 +5,24 @@
  */
 namespace Scripting.Runtime
 {
-    internal class SimpleExpressionNode : Trees2.Expression2
+    internal class SimpleExpressionNode : ExpressionModel.Expression2
     {
-        private readonly Trees2.Expression2 operand;
+        private readonly ExpressionModel.Expression2 operand;
 
-        public SimpleExpressionNode(Trees2.Expression2 operand, Context.SourceLocation location)
+        public SimpleExpressionNode(ExpressionModel.Expression2 operand, Context.SourceLocation location)
         {
             this.operand = operand;
             this.location = location;
         }
 
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
 
-        private Trees2.Expression2 variable;
+        private ExpressionModel.Expression2 variable;
 
-        protected override Trees2.Expression2 ResolveNode(Data.Options.OptionSet options)
+        protected override ExpressionModel.Expression2 ResolveNode(Data.Options.OptionSet options)
         {
             if (operand == null)
             {
@@ -33,7 +33,7 @@ namespace Scripting.Runtime
             {
                 return null;
             }
-            if (!(variable is O5tjZ3WUbmD2l2lhOuF.BoxingSite))
+            if (!(variable is AddressableValues.BoxingSite))
             {
                 options.GetSiblingCursor().Error(131, location, "{0}", variable.Describe());
                 return null;
@@ -43,14 +43,14 @@ namespace Scripting.Runtime
             {
                 return null;
             }
-            state = Trees2.EmitState.Value;
+            state = ExpressionModel.EmitState.Value;
             return this;
         }
 
         // The variable's address, made a typed reference.
-        public override void Emit(DQt3pIdq8jZQtE08W4t.ILWriter writer)
+        public override void Emit(ILWriting.ILWriter writer)
         {
-            ((O5tjZ3WUbmD2l2lhOuF.BoxingSite)variable).EmitWithTarget(writer, JsGdx7KuSjImLkxCiUQ.EmitFlags.Address);
+            ((AddressableValues.BoxingSite)variable).EmitWithTarget(writer, VarianceAndAddressFlags.EmitFlags.Address);
             writer.Emit(System.Reflection.Emit.OpCodes.Mkrefany, variable.Type);
         }
     }

@@ -14,7 +14,7 @@ namespace Scripting.Runtime
         // no file tells; they are absent in the same way.
         partial void llhsIvdj1E(Context.SourceLocation location);
         partial void g1ssOen6yY(Context.SourceLocation location);
-        partial void U5msvLUTLi(Context.SourceLocation location, yQSiTq12uwquu6rRWQX.Argument.BindingKind kind);
+        partial void U5msvLUTLi(Context.SourceLocation location, ParameterDeclarations.Argument.BindingKind kind);
 
         partial void AGy1iHmiec();
         partial void ApplyTemplate();

@@ -31,7 +31,7 @@ namespace Scripting.Runtime
             {
                 ReportUnsupportedFeature(ResolveTarget(operandStack[-4 + stackTop]), Messages.StringTable.Get(54554));
             }
-            result = new CallFrame((Compilation.NodeList)operandStack[-3 + stackTop], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-4 + stackTop]));
+            result = new CallFrame((Compilation.NodeList)operandStack[-3 + stackTop], (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-4 + stackTop]));
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace Scripting.Runtime
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PushFirstArgument()
         {
-            result = new Ast.ListItem((Trees2.Expression2)operandStack[stackTop], Ast.ListItem.ArgumentKind.Ref);
+            result = new Ast.ListItem((ExpressionModel.Expression2)operandStack[stackTop], Ast.ListItem.ArgumentKind.Ref);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Scripting.Runtime
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PushSecondArgument()
         {
-            result = new Ast.ListItem((Trees2.Expression2)operandStack[stackTop], Ast.ListItem.ArgumentKind.Out);
+            result = new Ast.ListItem((ExpressionModel.Expression2)operandStack[stackTop], Ast.ListItem.ArgumentKind.Out);
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace Scripting.Runtime
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void CreateContinuationFromOperands()
         {
-            result = new App.Lookup.ProxyNode((Trees2.Expression2)operandStack[-3 + stackTop], (Compilation.NodeList)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+            result = new App.Lookup.ProxyNode((ExpressionModel.Expression2)operandStack[-3 + stackTop], (Compilation.NodeList)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace Scripting.Runtime
             {
                 ReportUnsupportedFeature(ResolveTarget(operandStack[-3 + stackTop]), Messages.StringTable.Get(54486));
             }
-            App.Lookup.ProxyNode node = new App.Lookup.ProxyNode((Trees2.Expression2)operandStack[-4 + stackTop], (Compilation.NodeList)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+            App.Lookup.ProxyNode node = new App.Lookup.ProxyNode((ExpressionModel.Expression2)operandStack[-4 + stackTop], (Compilation.NodeList)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
             node.Strict = true;
             result = node;
         }
@@ -213,7 +213,7 @@ namespace Scripting.Runtime
         private void RestoreAndCreateContinuation()
         {
             ReportError(depth);
-            result = new App.Lookup.ProxyNode((Trees2.Expression2)operandStack[-3 + stackTop], (Compilation.NodeList)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+            result = new App.Lookup.ProxyNode((ExpressionModel.Expression2)operandStack[-3 + stackTop], (Compilation.NodeList)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace Scripting.Runtime
         private void CreateUnguardedContinuation()
         {
             ReportError(depth);
-            result = new App.Lookup.ProxyNode((Trees2.Expression2)operandStack[-2 + stackTop], null, ResolveTarget(operandStack[-1 + stackTop]));
+            result = new App.Lookup.ProxyNode((ExpressionModel.Expression2)operandStack[-2 + stackTop], null, ResolveTarget(operandStack[-1 + stackTop]));
         }
 
         /// <summary>
@@ -234,8 +234,8 @@ namespace Scripting.Runtime
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void BuildValueList()
         {
-            List<Trees2.Expression2> values = new List<Trees2.Expression2>(4);
-            values.Add((Trees2.Expression2)operandStack[stackTop]);
+            List<ExpressionModel.Expression2> values = new List<ExpressionModel.Expression2>(4);
+            values.Add((ExpressionModel.Expression2)operandStack[stackTop]);
             result = values;
         }
 
@@ -246,8 +246,8 @@ namespace Scripting.Runtime
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void AppendToValueList()
         {
-            List<Trees2.Expression2> values = (List<Trees2.Expression2>)operandStack[-2 + stackTop];
-            values.Add((Trees2.Expression2)operandStack[stackTop]);
+            List<ExpressionModel.Expression2> values = (List<ExpressionModel.Expression2>)operandStack[-2 + stackTop];
+            values.Add((ExpressionModel.Expression2)operandStack[stackTop]);
             result = values;
         }
 
@@ -317,7 +317,7 @@ namespace Scripting.Runtime
             {
                 ReportUnsupportedFeature(ResolveTarget(operandStack[-5 + stackTop]), Messages.StringTable.Get(54876));
             }
-            result = new Rewriting2.TreeRewriter((Syntax.ExpressionNode)operandStack[-4 + stackTop], (Compilation.NodeList)operandStack[-2 + stackTop], (QueryExpressions.ExpressionList)operandStack[stackTop], ResolveTarget(operandStack[-5 + stackTop]));
+            result = new InitializedCreations.TreeRewriter((Syntax.ExpressionNode)operandStack[-4 + stackTop], (Compilation.NodeList)operandStack[-2 + stackTop], (QueryExpressions.ExpressionList)operandStack[stackTop], ResolveTarget(operandStack[-5 + stackTop]));
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace Scripting.Runtime
             {
                 ReportUnsupportedFeature(ResolveTarget(operandStack[-2 + stackTop]), Messages.StringTable.Get(54918));
             }
-            result = new Rewriting2.TreeRewriter((Syntax.ExpressionNode)operandStack[-1 + stackTop], null, (QueryExpressions.ExpressionList)operandStack[stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+            result = new InitializedCreations.TreeRewriter((Syntax.ExpressionNode)operandStack[-1 + stackTop], null, (QueryExpressions.ExpressionList)operandStack[stackTop], ResolveTarget(operandStack[-2 + stackTop]));
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace Scripting.Runtime
         private void StartExecution()
         {
             Syntax.ExpressionNode target = (Syntax.ExpressionNode)operandStack[-5 + stackTop];
-            List<Trees2.Expression2> arguments = (List<Trees2.Expression2>)operandStack[-3 + stackTop];
+            List<ExpressionModel.Expression2> arguments = (List<ExpressionModel.Expression2>)operandStack[-3 + stackTop];
             Text.Chaining.Fragment fragment = new Text.Chaining.Fragment(arguments.Count, ResolveTarget(operandStack[-4 + stackTop]));
             fragment.SetNext((Text.Chaining.Fragment)operandStack[-1 + stackTop]);
             CallNode call = new CallNode(target, arguments, fragment, (CompiledBlock)operandStack[stackTop], ResolveTarget(operandStack[-6 + stackTop]));

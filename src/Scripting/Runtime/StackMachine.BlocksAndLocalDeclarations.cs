@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 using App.Traversal;
 using App.Tree;
 using ArgumentLexing;
-using MLXyVAiHFi9DUA91Lsu;
+using NameExpressions;
 using NoOpNodes;
 using Resolvers;
 using Syntax;
@@ -23,7 +23,7 @@ using Hashing;
 using BindingNodes;
 using BoundEntries;
 using Scopes;
-using NameExpression = MLXyVAiHFi9DUA91Lsu.NamedReference;
+using NameExpression = NameExpressions.NamedReference;
 using AccessModes;
 
 namespace Scripting.Runtime
@@ -47,14 +47,14 @@ namespace Scripting.Runtime
 		{
 			// Slot -2 holds the list built so far, -1 the separator and the top slot the new item.
 			List<ExpressionNode> list = (List<ExpressionNode>)operandStack[-2 + stackTop];
-			Visitors4.PlaceholderVisitor placeholder = list[list.Count - 1] as Visitors4.PlaceholderVisitor;
+			SpecialConstraints.PlaceholderVisitor placeholder = list[list.Count - 1] as SpecialConstraints.PlaceholderVisitor;
 			// A Variadic placeholder already in last position must stay last, so anything after it
 			// reports error 401 at the separator.
 			if (placeholder != null && (placeholder.Handler() & MemberFlags.Variadic) != 0)
 			{
 				diagnostics.Error(401, ResolveTarget(operandStack[-1 + stackTop]), Messages.StringTable.GetString(57256));
 			}
-			placeholder = operandStack[stackTop] as Visitors4.PlaceholderVisitor;
+			placeholder = operandStack[stackTop] as SpecialConstraints.PlaceholderVisitor;
 			if (placeholder != null)
 			{
 				// A ByReference or Output placeholder arriving as a later item reports error 449.
@@ -66,7 +66,7 @@ namespace Scripting.Runtime
 				}
 				else
 				{
-					Visitors4.PlaceholderVisitor first = list[0] as Visitors4.PlaceholderVisitor;
+					SpecialConstraints.PlaceholderVisitor first = list[0] as SpecialConstraints.PlaceholderVisitor;
 					if (first != null && (first.Handler() & MemberFlags.Output) != 0)
 					{
 						diagnostics.Error(451, ResolveTarget(operandStack[stackTop]), Messages.StringTable.GetString(57530));
@@ -93,7 +93,7 @@ namespace Scripting.Runtime
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ReduceVariadicMarker()
 		{
-			result = new Visitors4.PlaceholderVisitor(MemberFlags.Variadic, ResolveTarget(operandStack[-2 + stackTop]));
+			result = new SpecialConstraints.PlaceholderVisitor(MemberFlags.Variadic, ResolveTarget(operandStack[-2 + stackTop]));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -258,7 +258,7 @@ namespace Scripting.Runtime
 			{
 				ReportUnsupportedFeature(ResolveTarget(operandStack[-2 + stackTop]), Messages.StringTable.GetString(54292));
 			}
-			Pair<CodeModel2.TypeGroup, List<string>> pair = (Pair<CodeModel2.TypeGroup, List<string>>)operandStack[-1 + stackTop];
+			Pair<TypeArgumentLists.TypeGroup, List<string>> pair = (Pair<TypeArgumentLists.TypeGroup, List<string>>)operandStack[-1 + stackTop];
 			result = new HeaderParsing.HeaderMatcher(pair.get_First(), pair.get_Second(), ResolveTarget(operandStack[-2 + stackTop]));
 		}
 
@@ -268,7 +268,7 @@ namespace Scripting.Runtime
 			// Slots -4 and -1 hold the two expressions, and -3 and the top slot their optional
 			// names. A missing name adds null, so names stays index-aligned with the group: "X a,
 			// Y" gives [X, Y] and [a, null].
-			CodeModel2.TypeGroup group = new CodeModel2.TypeGroup(new ExpressionNode[0]);
+			TypeArgumentLists.TypeGroup group = new TypeArgumentLists.TypeGroup(new ExpressionNode[0]);
 			group.Add((ExpressionNode)operandStack[-4 + stackTop]);
 			group.Add((ExpressionNode)operandStack[-1 + stackTop]);
 			List<string> names = new List<string>(2);
@@ -276,7 +276,7 @@ namespace Scripting.Runtime
 			names.Add(argument?.Value);
 			argument = (ArgumentSpec)operandStack[stackTop];
 			names.Add(argument?.Value);
-			result = TupleFactory.Create<CodeModel2.TypeGroup, List<string>>(group, names);
+			result = TupleFactory.Create<TypeArgumentLists.TypeGroup, List<string>>(group, names);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -284,7 +284,7 @@ namespace Scripting.Runtime
 		{
 			// The pair sits at -3 and is mutated in place, so every append extends the object
 			// created by StartTypeGroup.
-			Pair<CodeModel2.TypeGroup, List<string>> pair = (Pair<CodeModel2.TypeGroup, List<string>>)operandStack[-3 + stackTop];
+			Pair<TypeArgumentLists.TypeGroup, List<string>> pair = (Pair<TypeArgumentLists.TypeGroup, List<string>>)operandStack[-3 + stackTop];
 			pair.get_First().Add((ExpressionNode)operandStack[-1 + stackTop]);
 			ArgumentSpec argument = (ArgumentSpec)operandStack[stackTop];
 			pair.get_Second().Add(argument?.Value);

@@ -15,15 +15,15 @@ using ItemRegistry;
 using Signatures;
 using Syntax;
 using Hashing;
-using eDFXroMjh9sgJBrG4ao;
+using MemberNames;
 using Hosting;
-using Trees2;
+using ExpressionModel;
 using Reporting;
-using e3qSG4MMuHUi5heuXuq;
+using LocatedNames;
 using TypedNodes;
 using AccessModes;
 using Messages;
-using deAGXGyztDnnCg6w7SE;
+using MemberKinds;
 
 namespace Scripting.Runtime
 {

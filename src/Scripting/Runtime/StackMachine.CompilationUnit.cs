@@ -9,16 +9,16 @@
  */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using ApJBE7dUI6rwduyLZNQ;
+using TypeContainers;
 using App.Trees;
-using e3qSG4MMuHUi5heuXuq;
-using eDFXroMjh9sgJBrG4ao;
+using LocatedNames;
+using MemberNames;
 using EmitterCore;
 using FallbackEmit;
 using ItemEmit;
 using ItemRegistry;
 using LocalEmit;
-using MLXyVAiHFi9DUA91Lsu;
+using NameExpressions;
 using TypeReferenceEmit;
 using Hashing;
 using TypeReference = Syntax.ExpressionNode;

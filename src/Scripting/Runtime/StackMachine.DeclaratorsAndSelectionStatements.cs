@@ -65,7 +65,7 @@ namespace Scripting.Runtime {
         {
             // This expects actionQueue to have been set by an earlier step, because a null group
             // would throw here. The group becomes result, but actionQueue is not cleared.
-            actionQueue.Binding((Trees2.Expression2)operandStack[stackTop]);
+            actionQueue.Binding((ExpressionModel.Expression2)operandStack[stackTop]);
             result = actionQueue;
         }
 
@@ -113,7 +113,7 @@ namespace Scripting.Runtime {
             // right side of the child.
             Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[-2 + stackTop];
             BindingNodes.BindingNode binding = new BindingNodes.BindingNode(actionQueue.Target2(), spec.Value, spec.GetLocation());
-            Weaving.Trees.BinaryNode item = new Weaving.Trees.BinaryNode(binding, (Trees2.Expression2)operandStack[stackTop]);
+            Weaving.Trees.BinaryNode item = new Weaving.Trees.BinaryNode(binding, (ExpressionModel.Expression2)operandStack[stackTop]);
             actionQueue.AddChild(item);
             Scope.ReportError(binding);
         }
@@ -124,7 +124,7 @@ namespace Scripting.Runtime {
             // Unlike the other flush steps, this one binds in Scope with InvocationFlags.Out while
             // still adding to the current group.
             BindingNodes.BindingNode binding = new BindingNodes.BindingNode(Scope, spec.Value, BindingNodes.BindingNode.InvocationFlags.Out, spec.GetLocation());
-            Weaving.Trees.BinaryNode item = new Weaving.Trees.BinaryNode(binding, (Trees2.Expression2)operandStack[stackTop]);
+            Weaving.Trees.BinaryNode item = new Weaving.Trees.BinaryNode(binding, (ExpressionModel.Expression2)operandStack[stackTop]);
             actionQueue.AddChild(item);
             Scope.ReportError(binding);
         }
@@ -133,7 +133,7 @@ namespace Scripting.Runtime {
         {
             // The two expressions are taken from -3 and -1, skipping the separator tokens between
             // them. The location comes from the leading token at -4.
-            result = new CodeGen.Nodes.EmitNode((Trees2.Expression2)operandStack[-3 + stackTop], (Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-4 + stackTop]));
+            result = new CodeGen.Nodes.EmitNode((ExpressionModel.Expression2)operandStack[-3 + stackTop], (ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-4 + stackTop]));
         }
 
         private void LogAndBindSource()
@@ -141,7 +141,7 @@ namespace Scripting.Runtime {
             // The diagnostic is reported at the token below the top, but an EmitNode with a null
             // second operand is still produced so later reductions always receive a node.
             diagnostics.Report(1575, ResolveTarget(operandStack[-1 + stackTop]), Messages.StringTable.Get(58448));
-            result = new CodeGen.Nodes.EmitNode((Trees2.Expression2)operandStack[stackTop], null, ResolveTarget(operandStack[-1 + stackTop]));
+            result = new CodeGen.Nodes.EmitNode((ExpressionModel.Expression2)operandStack[stackTop], null, ResolveTarget(operandStack[-1 + stackTop]));
         }
 
         private void CreateLink()
@@ -151,7 +151,7 @@ namespace Scripting.Runtime {
                 ReportFeatureUnavailable(ResolveTarget(operandStack[-4 + stackTop]), Messages.StringTable.Get(47332));
             }
             // This mirrors CreateBinding2 but builds a ResolvedEmitNode and needs CSharp7_2.
-            result = new CodeGen.ResolvedNodes.ResolvedEmitNode((Trees2.Expression2)operandStack[-3 + stackTop], (Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-4 + stackTop]));
+            result = new CodeGen.ResolvedNodes.ResolvedEmitNode((ExpressionModel.Expression2)operandStack[-3 + stackTop], (ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-4 + stackTop]));
         }
 
         private void LogAndBindTarget()
@@ -159,7 +159,7 @@ namespace Scripting.Runtime {
             diagnostics.Report(1575, ResolveTarget(operandStack[-1 + stackTop]), Messages.StringTable.Get(58448));
             // This is identical to LogAndBindSource: a report at -1, then a node with a null
             // second operand.
-            result = new CodeGen.Nodes.EmitNode((Trees2.Expression2)operandStack[stackTop], null, ResolveTarget(operandStack[-1 + stackTop]));
+            result = new CodeGen.Nodes.EmitNode((ExpressionModel.Expression2)operandStack[stackTop], null, ResolveTarget(operandStack[-1 + stackTop]));
         }
 
         private void CreateWrapper()
@@ -170,7 +170,7 @@ namespace Scripting.Runtime {
             }
             // The type expression on top is wrapped, and the preceding token at -1 supplies both
             // the version-check location and the node location.
-            result = new h7ppBoK4K4SnpeCZQFp.ByRefType((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+            result = new RefExpressions.ByRefType((ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
         }
 
         private void LoadLocal()
@@ -193,22 +193,22 @@ namespace Scripting.Runtime {
             // The top may be a BaseHandler or an expression. A handler is wrapped directly.
             // Otherwise the as-cast result, which is null if the top is neither, goes into a
             // DelegateBox.
-            Visitors2.BaseHandler handler = operandStack[stackTop] as Visitors2.BaseHandler;
+            StatementExpressions.BaseHandler handler = operandStack[stackTop] as StatementExpressions.BaseHandler;
             if (handler != null)
             {
                 result = new Wrappers.ValueWrapper(handler);
                 return;
             }
-            Trees2.Expression2 expression = operandStack[stackTop] as Trees2.Expression2;
+            ExpressionModel.Expression2 expression = operandStack[stackTop] as ExpressionModel.Expression2;
             result = new Delegates.DelegateBox(expression);
         }
 
         private void WrapSource()
         {
-            Trees2.Expression2 expression = (Trees2.Expression2)operandStack[stackTop];
+            ExpressionModel.Expression2 expression = (ExpressionModel.Expression2)operandStack[stackTop];
             // The ValuePair joins the expression with the current token position. The cast lets it
             // use the same ValueWrapper constructor as WrapValue.
-            result = new Wrappers.ValueWrapper((Visitors2.BaseHandler)new Pairs.ValuePair(expression, tokenSource.GetLocation()));
+            result = new Wrappers.ValueWrapper((StatementExpressions.BaseHandler)new Pairs.ValuePair(expression, tokenSource.GetLocation()));
         }
 
         private void CreateHandle()
@@ -227,7 +227,7 @@ namespace Scripting.Runtime {
             {
                 ReportMissingOperand(ResolveTarget(operandStack[stackTop]));
             }
-            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(CallTargets.CallTarget)operandStack[-2 + stackTop], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[-4 + stackTop]));
+            result = new BinaryNodes.BinaryCodeNode((ExpressionModel.Expression2)(CallTargets.CallTarget)operandStack[-2 + stackTop], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[-4 + stackTop]));
         }
 
         private void CreateCallChain()
@@ -235,7 +235,7 @@ namespace Scripting.Runtime {
             // The node is built first. Then each of the two code slots is checked separately, so
             // two placeholders give two reports. The target is at -4, the bodies at -2 and top,
             // and the location at -6.
-            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(CallTargets.CallTarget)operandStack[-4 + stackTop], (CodeModel.CodeNode)operandStack[-2 + stackTop], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[-6 + stackTop]));
+            result = new BinaryNodes.BinaryCodeNode((ExpressionModel.Expression2)(CallTargets.CallTarget)operandStack[-4 + stackTop], (CodeModel.CodeNode)operandStack[-2 + stackTop], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[-6 + stackTop]));
             if (operandStack[-2 + stackTop] is NoOpNodes.NoOpCodeNode)
             {
                 ReportMissingOperand(ResolveTarget(operandStack[-2 + stackTop]));
@@ -251,14 +251,14 @@ namespace Scripting.Runtime {
             ReportError(depth);
             // This path has no code operand, so null is passed as the second child after the depth
             // error is reported.
-            result = new BinaryNodes.BinaryCodeNode((Trees2.Expression2)(CallTargets.CallTarget)operandStack[-1 + stackTop], (CodeModel.CodeNode)null, ResolveTarget(operandStack[-3 + stackTop]));
+            result = new BinaryNodes.BinaryCodeNode((ExpressionModel.Expression2)(CallTargets.CallTarget)operandStack[-1 + stackTop], (CodeModel.CodeNode)null, ResolveTarget(operandStack[-3 + stackTop]));
         }
 
         private void CreateInvocation()
         {
             // The expression at -5 is bound to Scope.Root and located at -7. The closing token on
             // top is then passed to DetachHandler.
-            result = new Emitting.IEmitState((Trees2.Expression2)operandStack[-5 + stackTop], Scope.Root, ResolveTarget(operandStack[-7 + stackTop]));
+            result = new Emitting.IEmitState((ExpressionModel.Expression2)operandStack[-5 + stackTop], Scope.Root, ResolveTarget(operandStack[-7 + stackTop]));
             DetachHandler(ResolveTarget(operandStack[stackTop]));
         }
 
@@ -266,7 +266,7 @@ namespace Scripting.Runtime {
         {
             ReportError(depth);
             // This path passes null instead of Scope.Root.
-            result = new Emitting.IEmitState((Trees2.Expression2)operandStack[-1 + stackTop], null, ResolveTarget(operandStack[-3 + stackTop]));
+            result = new Emitting.IEmitState((ExpressionModel.Expression2)operandStack[-1 + stackTop], null, ResolveTarget(operandStack[-3 + stackTop]));
         }
 
         private void CommitAndRelease()

@@ -12,12 +12,12 @@ using EntityMerge;
 using Generated.Proxies;
 using ItemRegistry;
 using Naming;
-using Proxies2;
+using EnumMemberDeclarations;
 using Resolvers;
 using Signatures;
 using Syntax;
 using Text.Chaining;
-using eDFXroMjh9sgJBrG4ao;
+using MemberNames;
 using Hashing;
 using BinaryNodes;
 using ConditionalNodes;
@@ -129,7 +129,7 @@ namespace Scripting.Runtime
             ArgumentSpec spec = (ArgumentSpec)operandStack[-3 + stackTop];
             ProxyBuilder builder = new ProxyBuilder((ProxyType)(object)TypeBuilderRef, new CacheOptions(spec.Value, spec.G1OReIexya()), (ItemCollection)operandStack[-4 + stackTop]);
             // The NamedReference is attached before ValidateField, so validation sees the child.
-            builder.SetInitialValue(new NamedReference(builder, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop])));
+            builder.SetInitialValue(new NamedReference(builder, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop])));
             ((ProxyType)(object)TypeBuilderRef).ValidateField(builder);
             if (isCached)
             {
@@ -211,7 +211,7 @@ namespace Scripting.Runtime
             ArgumentSpec right = (ArgumentSpec)operandStack[-1 + stackTop];
             // Left value at -2, right value at -1, TypeGroup at the top; the G1OReIexya value is
             // taken from the left spec only.
-            result = new BinaryNode(left.Value, right.Value, (CodeModel2.TypeGroup)operandStack[stackTop], left.G1OReIexya());
+            result = new BinaryNode(left.Value, right.Value, (TypeArgumentLists.TypeGroup)operandStack[stackTop], left.G1OReIexya());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -229,7 +229,7 @@ namespace Scripting.Runtime
         {
             ArgumentSpec spec = (ArgumentSpec)operandStack[-1 + stackTop];
             // The condition expression is at -3 and the spec at -1; slot -2 is not read.
-            result = new ConditionalNode((Trees2.Expression2)operandStack[-3 + stackTop], spec.Value, (CodeModel2.TypeGroup)operandStack[stackTop], spec.G1OReIexya());
+            result = new ConditionalNode((ExpressionModel.Expression2)operandStack[-3 + stackTop], spec.Value, (TypeArgumentLists.TypeGroup)operandStack[stackTop], spec.G1OReIexya());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -238,7 +238,7 @@ namespace Scripting.Runtime
             ArgumentSpec spec = (ArgumentSpec)operandStack[-1 + stackTop];
             // Int variant of the conditional: an unboxing cast that fails if the top slot is not a
             // boxed int.
-            result = new ConditionalNode((Trees2.Expression2)operandStack[-3 + stackTop], spec.Value, (int)operandStack[stackTop], spec.G1OReIexya());
+            result = new ConditionalNode((ExpressionModel.Expression2)operandStack[-3 + stackTop], spec.Value, (int)operandStack[stackTop], spec.G1OReIexya());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -246,7 +246,7 @@ namespace Scripting.Runtime
         {
             ArgumentSpec spec = (ArgumentSpec)operandStack[-1 + stackTop];
             // Scoped resolver from the spec at -1 and the TypeGroup on top.
-            result = new ScopedResolver(spec.Value, (CodeModel2.TypeGroup)operandStack[stackTop], spec.G1OReIexya());
+            result = new ScopedResolver(spec.Value, (TypeArgumentLists.TypeGroup)operandStack[stackTop], spec.G1OReIexya());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -274,14 +274,14 @@ namespace Scripting.Runtime
         {
             // Hands the token reader's wKcTofT3h4 value to llhsIvdj1E and starts an empty group.
             llhsIvdj1E(tokenSource.wKcTofT3h4());
-            result = new CodeModel2.TypeGroup(new ExpressionNode[0]);
+            result = new TypeArgumentLists.TypeGroup(new ExpressionNode[0]);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void CollectItems()
         {
             // Starts a group holding exactly one element, the expression on top.
-            CodeModel2.TypeGroup group = new CodeModel2.TypeGroup(new ExpressionNode[0]);
+            TypeArgumentLists.TypeGroup group = new TypeArgumentLists.TypeGroup(new ExpressionNode[0]);
             group.Add((ExpressionNode)operandStack[stackTop]);
             result = group;
         }
@@ -289,7 +289,7 @@ namespace Scripting.Runtime
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void CollectValues2()
         {
-            CodeModel2.TypeGroup group = (CodeModel2.TypeGroup)operandStack[-2 + stackTop];
+            TypeArgumentLists.TypeGroup group = (TypeArgumentLists.TypeGroup)operandStack[-2 + stackTop];
             // Appends to the existing group at -2 and returns the same instance, so a group of 2
             // elements becomes 3 without being copied.
             group.Add((ExpressionNode)operandStack[stackTop]);

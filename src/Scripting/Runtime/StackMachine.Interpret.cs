@@ -32,7 +32,7 @@ namespace Scripting.Runtime
         /// method into its callers, so it always runs as its own frame.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal object Interpret(TQmSH4sThUe1yHeL4Lf.LexerBase lexer)
+        internal object Interpret(TokenSources.LexerBase lexer)
         {
             // limit is both the starting capacity of the two stacks and the step by which they
             // grow. A zero or negative value becomes 256, so the arrays are never empty and growth
@@ -257,10 +257,10 @@ namespace Scripting.Runtime
                         case 1062:
                             ProcessChainedCalls();
                             break;
-                        // Builds a Resolution5.Resolver at the rightmost value's location. Case
+                        // Builds a TypeParameterVariance.Resolver at the rightmost value's location. Case
                         // 834 is identical apart from the EmitFlags value it casts.
                         case 835:
-                            result = new Resolution5.Resolver((JsGdx7KuSjImLkxCiUQ.EmitFlags)(-1), ResolveTarget(operandStack[stackTop]));
+                            result = new TypeParameterVariance.Resolver((VarianceAndAddressFlags.EmitFlags)(-1), ResolveTarget(operandStack[stackTop]));
                             break;
                         case 649:
                             BuildMultiplyPartial();
@@ -359,10 +359,10 @@ namespace Scripting.Runtime
                             CreateNamedContinuation();
                             break;
                         // Wraps the rightmost value in a CallTarget. The cast to
-                        // Trees2.Expression2 fails for any other node type, while a null value
+                        // ExpressionModel.Expression2 fails for any other node type, while a null value
                         // passes the cast.
                         case 780:
-                            result = new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop]);
+                            result = new CallTargets.CallTarget((ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 374:
                             CreateFromValues();
@@ -536,7 +536,7 @@ namespace Scripting.Runtime
                         // Wraps the rightmost expression in a PlaceholderNode and discards the
                         // default leftmost value.
                         case 485:
-                            result = new Placeholders.PlaceholderNode((Trees2.Expression2)operandStack[stackTop]);
+                            result = new Placeholders.PlaceholderNode((ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 500:
                             PushTypedOperationPlain();
@@ -617,7 +617,7 @@ namespace Scripting.Runtime
                         // one-argument constructor, and case 90 yields ArgumentKind 1 as a bare
                         // value.
                         case 543:
-                            result = new Ast.ListItem((Trees2.Expression2)operandStack[stackTop], (Ast.ListItem.ArgumentKind)2);
+                            result = new Ast.ListItem((ExpressionModel.Expression2)operandStack[stackTop], (Ast.ListItem.ArgumentKind)2);
                             break;
                         case 1053:
                             TransferResult();
@@ -716,7 +716,7 @@ namespace Scripting.Runtime
                         // skipping the slot between them. Case 1139 uses fixed values for the last
                         // two arguments.
                         case 1146:
-                            result = new eDFXroMjh9sgJBrG4ao.CacheOptions((eDFXroMjh9sgJBrG4ao.CacheOptions)operandStack[-2 + stackTop], (eDFXroMjh9sgJBrG4ao.CacheOptions)operandStack[stackTop]);
+                            result = new MemberNames.CacheOptions((MemberNames.CacheOptions)operandStack[-2 + stackTop], (MemberNames.CacheOptions)operandStack[stackTop]);
                             break;
                         case 183:
                             tXgqov51I7();
@@ -763,7 +763,7 @@ namespace Scripting.Runtime
                         // Hands the rightmost expression to actionQueue.wOW4FVcqarJ. result keeps
                         // the default.
                         case 923:
-                            actionQueue.wOW4FVcqarJ((Trees2.Expression2)operandStack[stackTop]);
+                            actionQueue.wOW4FVcqarJ((ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 990:
                             result = null;
@@ -778,7 +778,7 @@ namespace Scripting.Runtime
                             PushWrappedValue();
                             break;
                         case 831:
-                            result = new Visitors4.PlaceholderVisitor((global::MemberFlags)16, ResolveTarget(operandStack[stackTop]));
+                            result = new SpecialConstraints.PlaceholderVisitor((global::MemberFlags)16, ResolveTarget(operandStack[stackTop]));
                             break;
                         case 503:
                             zL4hasU3Df();
@@ -908,7 +908,7 @@ namespace Scripting.Runtime
                         // Yields BindingKind.NONE. Case 218 passes BindingKind.PARAMS to
                         // U5msvLUTLi together with the location of the second-to-last value.
                         case 205:
-                            result = yQSiTq12uwquu6rRWQX.Argument.BindingKind.NONE;
+                            result = ParameterDeclarations.Argument.BindingKind.NONE;
                             break;
                         // Calls BkYRos11o0 on tokenSource with a fixed argument of 125. result
                         // keeps the default.
@@ -973,7 +973,7 @@ namespace Scripting.Runtime
                         // 633 is identical. 667 and 634 build UnaryNegation, 624 OnesComplement,
                         // 623 LogicalNot and 638 AddressOf in the same way.
                         case 666:
-                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryPlus, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryPlus, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 828:
                             few2k8QYGR();
@@ -1120,7 +1120,7 @@ namespace Scripting.Runtime
                         // offsets, taking the operand from stackTop - 1 and the location from
                         // stackTop.
                         case 636:
-                            result = new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)1, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new IncrementOperators.NumericNode((IncrementOperators.NumericNode.NumericKind)1, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         // Builds a NoOpCodeNode at tokenSource.wKcTofT3h4() rather than at a
                         // stacked value. Case 992 is identical.
@@ -1137,7 +1137,7 @@ namespace Scripting.Runtime
                             result = operandStack[stackTop];
                             break;
                         case 667:
-                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryNegation, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryNegation, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 69:
                             tokenSource.LBNGC6Rbkc++;
@@ -1289,7 +1289,7 @@ namespace Scripting.Runtime
                         // Casts Scope to ErrorReporter. This throws InvalidCastException if Scope
                         // holds another non-null type. A null Scope passes the cast.
                         case 1114:
-                            result = new Syntax.Values.LiteralNode((ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop]);
+                            result = new Syntax.Values.LiteralNode((ErrorReporter)Scope, (ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 605:
                             Unia2PHbEZ();
@@ -1300,7 +1300,7 @@ namespace Scripting.Runtime
                             tokenSource.tYoTihGSN1(false);
                             break;
                         case 624:
-                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.OnesComplement, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.OnesComplement, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 1055:
                             ProcessSwitchBlock();
@@ -1339,7 +1339,7 @@ namespace Scripting.Runtime
                             state = (ExecutionState)134;
                             break;
                         case 633:
-                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryPlus, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryPlus, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 742:
                             CollectElements();
@@ -1348,7 +1348,7 @@ namespace Scripting.Runtime
                             Scope = new ErrorReporter(Scope, tokenSource.wKcTofT3h4());
                             break;
                         case 635:
-                            result = new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)0, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new IncrementOperators.NumericNode((IncrementOperators.NumericNode.NumericKind)0, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 383:
                             PushNewValue();
@@ -1367,7 +1367,7 @@ namespace Scripting.Runtime
                         // second argument. Case 194 uses the stacked Argument itself and the
                         // one-argument constructor.
                         case 195:
-                            result = new MethodSignature(new yQSiTq12uwquu6rRWQX.Argument[] { new Interception.Stubs.NullMethodEmitter(ResolveTarget(operandStack[stackTop])) }, true);
+                            result = new MethodSignature(new ParameterDeclarations.Argument[] { new Interception.Stubs.NullMethodEmitter(ResolveTarget(operandStack[stackTop])) }, true);
                             break;
                         case 583:
                             BuildKeyValueWithCopy();
@@ -1461,7 +1461,7 @@ namespace Scripting.Runtime
                             break;
                         // Builds a ConstantSource from only the rightmost value's location.
                         case 671:
-                            result = new lmYIY1tvMo1dUvNlCfK.ConstantSource(ResolveTarget(operandStack[stackTop]));
+                            result = new EmptyInitializers.ConstantSource(ResolveTarget(operandStack[stackTop]));
                             break;
                         case 158:
                             N6jq7CpopX();
@@ -1501,7 +1501,7 @@ namespace Scripting.Runtime
                         // object from MetadataBuilder.irX45q8JHbY(). Case 1134 passes a
                         // CacheOptions to ej8vhF2t0v on the same object.
                         case 1135:
-                            MetadataBuilder.irX45q8JHbY().AQ0v2DWMT1((List<XYvQHqMpMfGD55GfERr.PageLoaderBinding>)operandStack[stackTop]);
+                            MetadataBuilder.irX45q8JHbY().AQ0v2DWMT1((List<CrossReferenceParameters.PageLoaderBinding>)operandStack[stackTop]);
                             break;
                         case 210:
                             JJGKetVZOR();
@@ -1551,7 +1551,7 @@ namespace Scripting.Runtime
                         // Builds an IntegerLiteralNode with Scope cast to ErrorReporter, under the
                         // same cast rule as case 1114.
                         case 1117:
-                            result = new Syntax.Integers.IntegerLiteralNode((ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop]);
+                            result = new Syntax.Integers.IntegerLiteralNode((ErrorReporter)Scope, (ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 504:
                             PushPairOperationInt();
@@ -1581,7 +1581,7 @@ namespace Scripting.Runtime
                         // the middle slot, so the node sits at the symbol between its two
                         // operands.
                         case 657:
-                            result = new Expressions.Boxing.BoxingRewriter((Trees2.Expression2)operandStack[-2 + stackTop], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new Expressions.Boxing.BoxingRewriter((ExpressionModel.Expression2)operandStack[-2 + stackTop], (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 686:
                             EmitGreaterThan();
@@ -1705,7 +1705,7 @@ namespace Scripting.Runtime
                         // Wraps the rightmost expression in a Binding4. The leftmost default is
                         // replaced.
                         case 479:
-                            result = new Bindings2.Binding4((Trees2.Expression2)operandStack[stackTop]);
+                            result = new TupleLiteralElements.Binding4((ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 776:
                             CreateNamedNode();
@@ -1720,7 +1720,7 @@ namespace Scripting.Runtime
                             oKRasr6mb6();
                             break;
                         case 638:
-                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.AddressOf, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.AddressOf, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 554:
                             BuildSegmentList();
@@ -1768,7 +1768,7 @@ namespace Scripting.Runtime
                             M9Kq5bnVMr();
                             break;
                         case 79:
-                            result = new Ast.ListItem((Trees2.Expression2)operandStack[stackTop]);
+                            result = new Ast.ListItem((ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 236:
                             pktKslHacC();
@@ -1806,7 +1806,7 @@ namespace Scripting.Runtime
                             SetIteratorAndReport();
                             break;
                         case 834:
-                            result = new Resolution5.Resolver((JsGdx7KuSjImLkxCiUQ.EmitFlags)1, ResolveTarget(operandStack[stackTop]));
+                            result = new TypeParameterVariance.Resolver((VarianceAndAddressFlags.EmitFlags)1, ResolveTarget(operandStack[stackTop]));
                             break;
                         case 243:
                             cogKTN7puC();
@@ -1883,7 +1883,7 @@ namespace Scripting.Runtime
                             fXSKV5Hb9H();
                             break;
                         case 562:
-                            result = new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)3, (Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[stackTop]));
+                            result = new IncrementOperators.NumericNode((IncrementOperators.NumericNode.NumericKind)3, (ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[stackTop]));
                             break;
                         case 300:
                             BuildChildren();
@@ -2003,7 +2003,7 @@ namespace Scripting.Runtime
                         // string, placed at the rightmost value's location. Case 507 uses
                         // tokenSource.wKcTofT3h4() for the location instead.
                         case 505:
-                            result = new App.Resolving.PathResolver((Trees2.Expression2)operandStack[-2 + stackTop], (string)null, ResolveTarget(operandStack[stackTop]));
+                            result = new App.Resolving.PathResolver((ExpressionModel.Expression2)operandStack[-2 + stackTop], (string)null, ResolveTarget(operandStack[stackTop]));
                             break;
                         case 1070:
                             ProcessResultWrap();
@@ -2033,7 +2033,7 @@ namespace Scripting.Runtime
                             CreateNamedResult();
                             break;
                         case 218:
-                            U5msvLUTLi(ResolveTarget(operandStack[-1 + stackTop]), yQSiTq12uwquu6rRWQX.Argument.BindingKind.PARAMS);
+                            U5msvLUTLi(ResolveTarget(operandStack[-1 + stackTop]), ParameterDeclarations.Argument.BindingKind.PARAMS);
                             break;
                         case 753:
                             ReleaseLocal();
@@ -2059,7 +2059,7 @@ namespace Scripting.Runtime
                             NewValueWithoutType();
                             break;
                         case 1134:
-                            MetadataBuilder.irX45q8JHbY().ej8vhF2t0v((eDFXroMjh9sgJBrG4ao.CacheOptions)operandStack[stackTop]);
+                            MetadataBuilder.irX45q8JHbY().ej8vhF2t0v((MemberNames.CacheOptions)operandStack[stackTop]);
                             break;
                         case 895:
                             zI3PXErxQv();
@@ -2161,7 +2161,7 @@ namespace Scripting.Runtime
                         // Uses only the CacheOptions at stackTop - 2. The other two arguments are
                         // fixed members, not stack values.
                         case 1139:
-                            result = new eDFXroMjh9sgJBrG4ao.CacheOptions((eDFXroMjh9sgJBrG4ao.CacheOptions)operandStack[-2 + stackTop], O1ijN5Tl4jIwuC7wf63.BindingContext.Default, Context.SourceLocation.gtw43pt4v0B);
+                            result = new MemberNames.CacheOptions((MemberNames.CacheOptions)operandStack[-2 + stackTop], MemberTables.BindingContext.Default, Context.SourceLocation.gtw43pt4v0B);
                             break;
                         case 906:
                             JJmPCstDI1();
@@ -2257,7 +2257,7 @@ namespace Scripting.Runtime
                             EmitLogicalOr();
                             break;
                         case 1044:
-                            result = new O0mtt44eDN554HMtcWN.UncheckedStatement((App.Tree.LayoutNode)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UncheckedStatements.UncheckedStatement((App.Tree.LayoutNode)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 978:
                             SetForCondition();
@@ -2355,7 +2355,7 @@ namespace Scripting.Runtime
                         // Builds an ArgumentNode with the expression at stackTop and the location
                         // from the symbol before it.
                         case 637:
-                            result = new ArgumentNodes.ArgumentNode((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new ArgumentNodes.ArgumentNode((ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 296:
                             result = (ElementDescriptor.NodeKind)22;
@@ -2382,7 +2382,7 @@ namespace Scripting.Runtime
                             BuildDivide();
                             break;
                         case 537:
-                            result = new Ast.ListItem((Trees2.Expression2)operandStack[stackTop]);
+                            result = new Ast.ListItem((ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 248:
                             keqK05npOK();
@@ -2412,7 +2412,7 @@ namespace Scripting.Runtime
                             ProcessSegments();
                             break;
                         case 556:
-                            result = new Ast.ListItem((Trees2.Expression2)operandStack[stackTop]);
+                            result = new Ast.ListItem((ExpressionModel.Expression2)operandStack[stackTop]);
                             break;
                         case 301:
                             state = (ExecutionState)192;
@@ -2439,7 +2439,7 @@ namespace Scripting.Runtime
                             BARMeWeIfW();
                             break;
                         case 830:
-                            result = new Visitors4.PlaceholderVisitor((global::MemberFlags)8, ResolveTarget(operandStack[stackTop]));
+                            result = new SpecialConstraints.PlaceholderVisitor((global::MemberFlags)8, ResolveTarget(operandStack[stackTop]));
                             break;
                         case 1014:
                             NewValueFromStack();
@@ -2586,7 +2586,7 @@ namespace Scripting.Runtime
                             TGTqXJNdn7();
                             break;
                         case 561:
-                            result = new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)2, (Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[stackTop]));
+                            result = new IncrementOperators.NumericNode((IncrementOperators.NumericNode.NumericKind)2, (ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[stackTop]));
                             break;
                         case 1043:
                             result = new App.Scoping.ScopedDelegate((App.Tree.LayoutNode)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
@@ -2610,7 +2610,7 @@ namespace Scripting.Runtime
                             EmitObjectInitializer();
                             break;
                         case 507:
-                            result = new App.Resolving.PathResolver((Trees2.Expression2)operandStack[-2 + stackTop], (string)null, tokenSource.wKcTofT3h4());
+                            result = new App.Resolving.PathResolver((ExpressionModel.Expression2)operandStack[-2 + stackTop], (string)null, tokenSource.wKcTofT3h4());
                             break;
                         case 891:
                             gRuP9MKPNa();
@@ -2651,7 +2651,7 @@ namespace Scripting.Runtime
                         // Builds a TypeResolver from the expression at stackTop - 1, with the
                         // location from stackTop - 2. The rightmost slot is unused.
                         case 496:
-                            result = new App.Dynamic.Reducers.TypeResolver((Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+                            result = new App.Dynamic.Reducers.TypeResolver((ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
                             break;
                         case 724:
                             EmitArrayIndex();
@@ -2718,7 +2718,7 @@ namespace Scripting.Runtime
                             break;
                         // Yields a new empty list of PageLoaderBinding with capacity 0.
                         case 1150:
-                            result = new List<XYvQHqMpMfGD55GfERr.PageLoaderBinding>(0);
+                            result = new List<CrossReferenceParameters.PageLoaderBinding>(0);
                             break;
                         case 1036:
                             InvokeItemMethodOnStack();
@@ -2757,7 +2757,7 @@ namespace Scripting.Runtime
                             jB8qwqAIUJ();
                             break;
                         case 623:
-                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.LogicalNot, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.LogicalNot, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 251:
                             pHoKIqmo25();
@@ -2829,7 +2829,7 @@ namespace Scripting.Runtime
                             break;
                         // Builds a DefaultLabelStatement from only the rightmost value's location.
                         case 775:
-                            result = new qrWZJkHNX6M5bIq8Jvb.DefaultLabelStatement(ResolveTarget(operandStack[stackTop]));
+                            result = new DefaultLabels.DefaultLabelStatement(ResolveTarget(operandStack[stackTop]));
                             break;
                         case 30:
                             StoreValueResult();
@@ -2865,7 +2865,7 @@ namespace Scripting.Runtime
                             BuildAdd();
                             break;
                         case 194:
-                            result = new MethodSignature(new yQSiTq12uwquu6rRWQX.Argument[] { (yQSiTq12uwquu6rRWQX.Argument)operandStack[stackTop] });
+                            result = new MethodSignature(new ParameterDeclarations.Argument[] { (ParameterDeclarations.Argument)operandStack[stackTop] });
                             break;
                         // Builds a Pair whose first item is resolved from stackTop - 2 and whose
                         // second is cast directly from stackTop, so the rightmost slot must
@@ -2904,7 +2904,7 @@ namespace Scripting.Runtime
                             result = operandStack[stackTop];
                             break;
                         case 634:
-                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryNegation, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
+                            result = new UnaryNodes.UnaryNode(UnaryNodes.UnaryNode.UnaryOperator.UnaryNegation, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[-1 + stackTop]));
                             break;
                         case 825:
                             CreateWrappedItemWithoutList();

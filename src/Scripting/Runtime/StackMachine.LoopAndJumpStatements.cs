@@ -19,7 +19,7 @@ using Statements;
 using Tuples;
 using Weaving.Emitters.Branching;
 using Weaving.Emitters.Fields;
-using WyMi2Ukgw0MiywQ9BiK;
+using ReturnStatements;
 using Hashing;
 using BindingNodes;
 using CallTargets;
@@ -38,7 +38,7 @@ internal partial class StackMachine
     private void PushBinary()
     {
         // The last value is the expression and the symbol before it supplies the location.
-        result = new LabelStatement((Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+        result = new LabelStatement((ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -46,7 +46,7 @@ internal partial class StackMachine
     {
         // Recovery variant: after reporting, it builds exactly the same node as PushBinary.
         ReportError(depth);
-        result = new LabelStatement((Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+        result = new LabelStatement((ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -239,7 +239,7 @@ internal partial class StackMachine
         diagnostics.Report(230, ResolveTarget(operandStack[-3 + stackTop]), Messages.StringTable.GetString(58724));
         AttachHandler(ResolveTarget(operandStack[-2 + stackTop]));
         Scope.SetExpanded(true);
-        CallSite callSite = new CallSite((Trees2.Expression2)operandStack[-1 + stackTop], null, null, null, null, ResolveTarget(operandStack[-3 + stackTop]));
+        CallSite callSite = new CallSite((ExpressionModel.Expression2)operandStack[-1 + stackTop], null, null, null, null, ResolveTarget(operandStack[-3 + stackTop]));
         Scope.AppendChild(callSite);
         result = DetachHandler(ResolveTarget(operandStack[stackTop]));
     }
@@ -254,7 +254,7 @@ internal partial class StackMachine
         // The binding is marked Local, Scoped and Deferred before it is registered with Scope.
         BindingNode binding = new BindingNode(Scope, argument.Value, BindingNode.InvocationFlags.Local | BindingNode.InvocationFlags.Scoped | BindingNode.InvocationFlags.Deferred, argument.GetLocation());
         Scope.ReportError(binding);
-        CallSite callSite = new CallSite((Trees2.Expression2)operandStack[-2 + stackTop], binding, null, null, null, ResolveTarget(operandStack[-4 + stackTop]));
+        CallSite callSite = new CallSite((ExpressionModel.Expression2)operandStack[-2 + stackTop], binding, null, null, null, ResolveTarget(operandStack[-4 + stackTop]));
         Scope.AppendChild(callSite);
         result = DetachHandler(ResolveTarget(operandStack[stackTop]));
     }
@@ -281,7 +281,7 @@ internal partial class StackMachine
         }
         // The rule spans at least nine symbols: location at -8, expressions at -6 and -3, binding
         // at -1, body at the top.
-        CallSite callSite = new CallSite((Trees2.Expression2)operandStack[-6 + stackTop], (BindingNode)operandStack[-1 + stackTop], (Trees2.Expression2)operandStack[-3 + stackTop], (CodeNode)operandStack[stackTop], Scope, ResolveTarget(operandStack[-8 + stackTop]));
+        CallSite callSite = new CallSite((ExpressionModel.Expression2)operandStack[-6 + stackTop], (BindingNode)operandStack[-1 + stackTop], (ExpressionModel.Expression2)operandStack[-3 + stackTop], (CodeNode)operandStack[stackTop], Scope, ResolveTarget(operandStack[-8 + stackTop]));
         // The handler is closed, and its return value is dropped in favour of the call site.
         DetachHandler(ResolveTarget(operandStack[-2 + stackTop]));
         result = callSite;
@@ -320,7 +320,7 @@ internal partial class StackMachine
     private void PushUnary()
     {
         // The operand is at -1; the location is taken two symbols further down.
-        result = new UnaryExpression((Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-3 + stackTop]));
+        result = new UnaryExpression((ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-3 + stackTop]));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -333,6 +333,6 @@ internal partial class StackMachine
     private void PushIndexAccess()
     {
         // The expression at -1 and the location at -2 make up this node.
-        result = new EmitterBlockBase((Trees2.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
+        result = new EmitterBlockBase((ExpressionModel.Expression2)operandStack[-1 + stackTop], ResolveTarget(operandStack[-2 + stackTop]));
     }
 }

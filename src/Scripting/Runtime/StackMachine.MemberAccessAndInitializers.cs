@@ -19,15 +19,15 @@ using PrefixCompletion;
 using QueryExpressions;
 using Resolvers;
 using Templating;
-using Binding4 = Bindings2.Binding4;
-using Expression2 = Trees2.Expression2;
+using Binding4 = TupleLiteralElements.Binding4;
+using Expression2 = ExpressionModel.Expression2;
 using StringTable = Messages.StringTable;
-using TypeGroup = CodeModel2.TypeGroup;
+using TypeGroup = TypeArgumentLists.TypeGroup;
 using Hashing;
 using BinaryNodes;
 using Bindings;
 using ConditionalNodes;
-using URmWSqaQVyEVLdbIXb9;
+using MemberInitializers;
 using AccessModes;
 
 namespace Scripting.Runtime

@@ -23,7 +23,7 @@ using Naming;
 using Parameters;
 using Resolution;
 using Rewriting;
-using Rewriting3;
+using ExpressionBodyReturns;
 using Signatures;
 using Syntax;
 using Syntax.Identifiers;
@@ -31,14 +31,14 @@ using Syntax.Integers;
 using Syntax.Nodes;
 using Syntax.Qualified;
 using Syntax.Values;
-using Trees2;
-using yQSiTq12uwquu6rRWQX;
+using ExpressionModel;
+using ParameterDeclarations;
 using ArgumentSpec = Hashing.ArgumentSpec;
 using Targets;
-using eDFXroMjh9sgJBrG4ao;
+using MemberNames;
 using Reporting;
-using XYvQHqMpMfGD55GfERr;
-using O1ijN5Tl4jIwuC7wf63;
+using CrossReferenceParameters;
+using MemberTables;
 
 namespace Scripting.Runtime
 {

@@ -20,11 +20,11 @@ using EmitNodes;
 using Emitting;
 using Messages;
 using Signatures;
-using Trees2;
+using ExpressionModel;
 using Hosting;
 using Hashing;
 using Targets;
-using eDFXroMjh9sgJBrG4ao;
+using MemberNames;
 using AccessModes;
 
 namespace Scripting.Runtime

@@ -18,7 +18,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitRightShift2()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.RightShift, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.RightShift, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -29,13 +29,13 @@ namespace Scripting.Runtime
         private void FlushAndEmitLeftShift()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LeftShift, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LeftShift, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         private void FlushAndEmitRightShift()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.RightShift, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.RightShift, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         /// <summary>
@@ -45,22 +45,22 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitLessThan()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LessThan, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LessThan, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void EmitGreaterThan()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.GreaterThan, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.GreaterThan, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void EmitLessThanOrEqual()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LessThanOrEqual, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LessThanOrEqual, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void EmitGreaterThanOrEqual()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.GreaterThanOrEqual, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.GreaterThanOrEqual, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -70,25 +70,25 @@ namespace Scripting.Runtime
         private void FlushAndEmitLessThan()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LessThan, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LessThan, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         private void FlushAndEmitGreaterThan()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.GreaterThan, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.GreaterThan, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         private void FlushAndEmitLessThanOrEqual()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LessThanOrEqual, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LessThanOrEqual, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         private void FlushAndEmitGreaterThanOrEqual()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.GreaterThanOrEqual, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.GreaterThanOrEqual, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         /// <summary>
@@ -96,24 +96,24 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitEquality()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.Equality, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.Equality, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void EmitInequality()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.Inequality, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.Inequality, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void FlushAndEmitEquality()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.Equality, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.Equality, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         private void FlushAndEmitInequality()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.Inequality, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.Inequality, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         /// <summary>
@@ -122,13 +122,13 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitBitwiseAnd2()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.BitwiseAnd, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.BitwiseAnd, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void FlushAndEmitBitwiseAnd()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.BitwiseAnd, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.BitwiseAnd, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         /// <summary>
@@ -136,24 +136,24 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitExclusiveOr()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.ExclusiveOr, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.ExclusiveOr, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void FlushAndEmitExclusiveOr()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.ExclusiveOr, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.ExclusiveOr, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         private void EmitBitwiseOr()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.BitwiseOr, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.BitwiseOr, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void FlushAndEmitBitwiseOr()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.BitwiseOr, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.BitwiseOr, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         /// <summary>
@@ -162,24 +162,24 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitLogicalAnd()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LogicalAnd, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LogicalAnd, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void FlushAndEmitLogicalAnd()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LogicalAnd, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LogicalAnd, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         private void EmitLogicalOr()
         {
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LogicalOr, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LogicalOr, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void FlushAndEmitLogicalOr()
         {
             ReportError(depth);
-            result = new BinaryExpression(BinaryExpression.BinaryOperator.LogicalOr, (Trees2.Expression2)operandStack[stackTop - 2], null);
+            result = new BinaryExpression(BinaryExpression.BinaryOperator.LogicalOr, (ExpressionModel.Expression2)operandStack[stackTop - 2], null);
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Scripting.Runtime
                 ReportErrorAt(ResolveTarget(operandStack[stackTop - 1]), Messages.StringTable.Get(56396));
             }
 
-            result = new CallExpressions.CallExpression((Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new CallExpressions.CallExpression((ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitInvocation2()
         {
-            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 3]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((ExpressionModel.Expression2)operandStack[stackTop - 4]), (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 3]));
         }
 
         /// <summary>
@@ -223,8 +223,8 @@ namespace Scripting.Runtime
                 ReportErrorAt(ResolveTarget(operandStack[stackTop - 1]), Messages.StringTable.Get(56324));
             }
 
-            xvFUTPKoDOPErg4Kxv3.ArrayNode arguments = new xvFUTPKoDOPErg4Kxv3.ArrayNode((Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 1]));
-            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 5]), (Trees2.Expression2)operandStack[stackTop - 3], arguments, ResolveTarget(operandStack[stackTop - 4]));
+            ThrowExpressions.ArrayNode arguments = new ThrowExpressions.ArrayNode((ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 1]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((ExpressionModel.Expression2)operandStack[stackTop - 5]), (ExpressionModel.Expression2)operandStack[stackTop - 3], arguments, ResolveTarget(operandStack[stackTop - 4]));
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitInvocationDirect()
         {
-            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 3]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((ExpressionModel.Expression2)operandStack[stackTop - 4]), (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 3]));
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace Scripting.Runtime
         private void FlushAndEmitParameter()
         {
             ReportError(depth);
-            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 3]), (Trees2.Expression2)operandStack[stackTop - 1], null, ResolveTarget(operandStack[stackTop - 2]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((ExpressionModel.Expression2)operandStack[stackTop - 3]), (ExpressionModel.Expression2)operandStack[stackTop - 1], null, ResolveTarget(operandStack[stackTop - 2]));
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Scripting.Runtime
         private void FlushAndEmitInvocation()
         {
             ReportError(depth);
-            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], null, ResolveTarget(operandStack[stackTop - 3]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((ExpressionModel.Expression2)operandStack[stackTop - 4]), (ExpressionModel.Expression2)operandStack[stackTop - 2], null, ResolveTarget(operandStack[stackTop - 3]));
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace Scripting.Runtime
         private void EmitStatementSequence()
         {
             ReportError(374);
-            result = new Invocations.InvocationNode(new CallTargets.CallTarget((Trees2.Expression2)operandStack[stackTop - 4]), (Trees2.Expression2)operandStack[stackTop - 2], null, ResolveTarget(operandStack[stackTop - 3]));
+            result = new Invocations.InvocationNode(new CallTargets.CallTarget((ExpressionModel.Expression2)operandStack[stackTop - 4]), (ExpressionModel.Expression2)operandStack[stackTop - 2], null, ResolveTarget(operandStack[stackTop - 3]));
             tokenSource.UnreadChar(125);
         }
 
@@ -274,7 +274,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitArrayIndex()
         {
-            result = new Indexing.IndexNode((Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Indexing.IndexNode((ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitMultiply()
         {
-            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Multiply, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Multiply, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitDivision()
         {
-            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Division, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Division, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitModulus()
         {
-            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Modulus, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Modulus, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         /// <summary>
@@ -310,12 +310,12 @@ namespace Scripting.Runtime
         /// </summary>
         private void EmitAddition()
         {
-            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Addition, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Addition, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
 
         private void EmitSubtraction()
         {
-            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Subtraction, (Trees2.Expression2)operandStack[stackTop - 2], (Trees2.Expression2)operandStack[stackTop]);
+            result = new Arithmetic.ArithmeticNode(BinaryExpression.BinaryOperator.Subtraction, (ExpressionModel.Expression2)operandStack[stackTop - 2], (ExpressionModel.Expression2)operandStack[stackTop]);
         }
     }
 }

@@ -11,7 +11,7 @@ using ArgumentLexing;
 using Context;
 using DocumentTree;
 using Emit.Generated;
-using hoL9Lg2d2HmPguGHvIc;
+using BufferedReaders;
 using Hashing;
 using Markers;
 using Sinks;

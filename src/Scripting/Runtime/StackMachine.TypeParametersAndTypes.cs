@@ -9,14 +9,14 @@
  */
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Bindings2;
-using CodeModel2;
-using DNSL3I6YNCPckk6vM2G;
-using eDFXroMjh9sgJBrG4ao;
+using TupleLiteralElements;
+using TypeArgumentLists;
+using TypeParameterDeclarations;
+using MemberNames;
 using HeaderParsing;
 using ItemRegistry;
 using Messages;
-using MLXyVAiHFi9DUA91Lsu;
+using NameExpressions;
 using Nodes.Sequence;
 using PrefixCompletion;
 using Resolvers;
@@ -24,7 +24,7 @@ using Rewriting;
 using Syntax;
 using Text.Chaining;
 using Text.Rewriting;
-using Trees2;
+using ExpressionModel;
 using TupleFactories;
 using Tuples;
 using TypeEmit;
@@ -135,7 +135,7 @@ namespace Scripting.Runtime
 			ArgumentSpec spec = (ArgumentSpec)this.operandStack[this.stackTop];
 			// The spec on top becomes the CallNode's CacheOptions, the collection comes from
 			// stackTop - 2, and the resolver from stackTop - 1.
-			this.result = new CallNode(new CacheOptions(spec.Value, spec.G1OReIexya()), (ItemCollection)this.operandStack[-2 + this.stackTop], (Resolution5.Resolver)this.operandStack[-1 + this.stackTop]);
+			this.result = new CallNode(new CacheOptions(spec.Value, spec.G1OReIexya()), (ItemCollection)this.operandStack[-2 + this.stackTop], (TypeParameterVariance.Resolver)this.operandStack[-1 + this.stackTop]);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -153,7 +153,7 @@ namespace Scripting.Runtime
 			}
 			// On both branches, result is a CallNode with the shared ULU8hMV5rU options and no
 			// collection or resolver.
-			this.result = new CallNode(CacheOptions.ULU8hMV5rU, (ItemCollection)null, (Resolution5.Resolver)null);
+			this.result = new CallNode(CacheOptions.ULU8hMV5rU, (ItemCollection)null, (TypeParameterVariance.Resolver)null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

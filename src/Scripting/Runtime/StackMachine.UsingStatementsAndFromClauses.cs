@@ -82,7 +82,7 @@ namespace Scripting.Runtime
             }
             // Unlike ProcessCatchBlock, the rewriter is not appended to Scope; it is returned
             // directly, with the expression at stackTop-2 and the target at stackTop-4.
-            result = new Query.Translation.QueryRewriter((Trees2.Expression2)operandStack[stackTop - 2], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 4]));
+            result = new Query.Translation.QueryRewriter((ExpressionModel.Expression2)operandStack[stackTop - 2], (CodeModel.CodeNode)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 4]));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -92,7 +92,7 @@ namespace Scripting.Runtime
             ReportError(depth);
             // The explicit null cast picks the constructor overload that takes a CodeNode, giving
             // a rewriter with no body.
-            result = new Query.Translation.QueryRewriter((Trees2.Expression2)operandStack[stackTop - 1], (CodeModel.CodeNode)null, ResolveTarget(operandStack[stackTop - 3]));
+            result = new Query.Translation.QueryRewriter((ExpressionModel.Expression2)operandStack[stackTop - 1], (CodeModel.CodeNode)null, ResolveTarget(operandStack[stackTop - 3]));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -107,7 +107,7 @@ namespace Scripting.Runtime
         {
             // actionQueue is not cleared here, so repeated calls keep adding expressions to the
             // same rewriter.
-            actionQueue.Binding((Trees2.Expression2)operandStack[stackTop]);
+            actionQueue.Binding((ExpressionModel.Expression2)operandStack[stackTop]);
             result = actionQueue;
         }
 
@@ -169,7 +169,7 @@ namespace Scripting.Runtime
             // The path is built from the ArgumentSpec two slots below the top; the target comes
             // from stackTop-3.
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
-            Expressions.Defaults.DefaultNodeBuilder item = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 3]));
+            Expressions.Defaults.DefaultNodeBuilder item = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (ExpressionModel.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 3]));
             result = new Compiler.Resolution.ResolverNode(item);
         }
 
@@ -179,7 +179,7 @@ namespace Scripting.Runtime
             Scope = new Diagnostics.Reporting.ErrorReporter(Scope, tokenSource.GetCurrentText());
             Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 2];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
-            Expressions.Defaults.DefaultNodeBuilder builder = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 4]));
+            Expressions.Defaults.DefaultNodeBuilder builder = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (ExpressionModel.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 4]));
             // Same as ProcessDelegateCreation, except that a condition sits at stackTop-3, which
             // moves the target down to stackTop-4.
             builder.SetCondition((Syntax.ExpressionNode)operandStack[stackTop - 3]);
@@ -193,7 +193,7 @@ namespace Scripting.Runtime
             Scope = new Diagnostics.Reporting.ErrorReporter(Scope, tokenSource.GetCurrentText());
             Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 2];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
-            Expressions.Defaults.DefaultNodeBuilder item = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 3]));
+            Expressions.Defaults.DefaultNodeBuilder item = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (ExpressionModel.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 3]));
             result = new Compiler.Resolution.ResolverNode(item);
         }
 
@@ -204,7 +204,7 @@ namespace Scripting.Runtime
             Scope = new Diagnostics.Reporting.ErrorReporter(Scope, tokenSource.GetCurrentText());
             Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 2];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
-            Expressions.Defaults.DefaultNodeBuilder builder = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (Trees2.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 4]));
+            Expressions.Defaults.DefaultNodeBuilder builder = new Expressions.Defaults.DefaultNodeBuilder((Diagnostics.Reporting.ErrorReporter)Scope, (ExpressionModel.Expression2)operandStack[stackTop], path, ResolveTarget(operandStack[stackTop - 4]));
             builder.SetCondition((Syntax.ExpressionNode)operandStack[stackTop - 3]);
             result = new Compiler.Resolution.ResolverNode(builder);
         }
@@ -216,7 +216,7 @@ namespace Scripting.Runtime
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
             // The loop node is built with the inner reporter while it is still Scope, before the
             // pop below.
-            result = new Syntax.Loops.LoopNode((Diagnostics.Reporting.ErrorReporter)Scope, path, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 4]));
+            result = new Syntax.Loops.LoopNode((Diagnostics.Reporting.ErrorReporter)Scope, path, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 4]));
             Scope.SetText(tokenSource.GetCurrentText());
             // After the pop, the path is attached to the enclosing scope, which must also be an
             // ErrorReporter or the cast throws.
@@ -229,7 +229,7 @@ namespace Scripting.Runtime
         {
             Hashing.ArgumentSpec spec = (Hashing.ArgumentSpec)operandStack[stackTop - 3];
             Resolution.PathResolver path = new Resolution.PathResolver(spec.Value, spec.GetLocation());
-            Syntax.Loops.LoopNode loop = new Syntax.Loops.LoopNode((Diagnostics.Reporting.ErrorReporter)Scope, path, (Trees2.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 5]));
+            Syntax.Loops.LoopNode loop = new Syntax.Loops.LoopNode((Diagnostics.Reporting.ErrorReporter)Scope, path, (ExpressionModel.Expression2)operandStack[stackTop], ResolveTarget(operandStack[stackTop - 5]));
             // Like ProcessResultWrap, but the condition at stackTop-4 shifts the target to
             // stackTop-5.
             loop.SetCondition((Syntax.ExpressionNode)operandStack[stackTop - 4]);

@@ -4,23 +4,23 @@
  * lowering: the state, the resume points and MoveNext's answer).
  */
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Visitation2;
+using ILWriting;
+using TreeCloning;
+using FlowAnalysis;
 
 namespace Scripting.Runtime
 {
     internal class StatusCheckNode : CodeNode
     {
-        private Trees2.Expression2 operand;
+        private ExpressionModel.Expression2 operand;
 
-        public StatusCheckNode(Trees2.Expression2 operand, Context.SourceLocation location)
+        public StatusCheckNode(ExpressionModel.Expression2 operand, Context.SourceLocation location)
         {
             this.operand = operand;
             Target = location;
         }
 
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
@@ -35,8 +35,8 @@ namespace Scripting.Runtime
             {
                 return false;
             }
-            HrPCc1TyuJdlOR1vNAA.DescriptorBase method = emitContext.Inner as HrPCc1TyuJdlOR1vNAA.DescriptorBase;
-            llLMSPyMXAnEFE43BUp.IteratorEmitScope iterator = method == null ? null : method.ContainingType as llLMSPyMXAnEFE43BUp.IteratorEmitScope;
+            MethodDeclarations.DescriptorBase method = emitContext.Inner as MethodDeclarations.DescriptorBase;
+            StoreyClasses.IteratorEmitScope iterator = method == null ? null : method.ContainingType as StoreyClasses.IteratorEmitScope;
             if (iterator != null && !ReferenceEquals(operand.Type, iterator.owner.ElementType))
             {
                 operand = BindingSupport.ExpressionBuilder.Convert(emitContext, operand, iterator.owner.ElementType, Target);
@@ -54,7 +54,7 @@ namespace Scripting.Runtime
 
         protected override void EmitBody(ILWriter writer)
         {
-            ((MNeJ8Ly4T2iNhY6X1O5.OwnerType)writer.sxKFAu1xoA).EmitYieldReturn(writer, operand);
+            ((IteratorMethods.OwnerType)writer.sxKFAu1xoA).EmitYieldReturn(writer, operand);
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)

@@ -5,25 +5,25 @@
  * body in a protected region whose finally part exits the monitor.
  */
 using CodeModel;
-using DQt3pIdq8jZQtE08W4t;
-using LfCKQxlS38jLdna0WE4;
-using Visitation2;
+using ILWriting;
+using TreeCloning;
+using FlowAnalysis;
 
 namespace Scripting.Runtime
 {
     internal class TypedCastNode : CodeNode
     {
-        private Trees2.Expression2 operand;
+        private ExpressionModel.Expression2 operand;
         private CodeNode body;
 
-        public TypedCastNode(Trees2.Expression2 operand, CodeNode body, Context.SourceLocation location)
+        public TypedCastNode(ExpressionModel.Expression2 operand, CodeNode body, Context.SourceLocation location)
         {
             this.operand = operand;
             this.body = body;
             Target = location;
         }
 
-        public Trees2.Expression2 GetOperand()
+        public ExpressionModel.Expression2 GetOperand()
         {
             return operand;
         }
@@ -45,7 +45,7 @@ namespace Scripting.Runtime
             {
                 return false;
             }
-            if (!Descriptors2.TypeInfo.IsReferenceType(operand.Type))
+            if (!ModelTypes.TypeInfo.IsReferenceType(operand.Type))
             {
                 context.GetSiblingCursor().Error(185, Target, "{0}", operand.Type.GetName());
                 return false;
@@ -63,7 +63,7 @@ namespace Scripting.Runtime
             return body.Match(matchContext);
         }
 
-        public override QeA0fnKvjbD54yZCTKH.ExpressionNode Transform(QeA0fnKvjbD54yZCTKH.ExpressionNode state)
+        public override Reachability.ExpressionNode Transform(Reachability.ExpressionNode state)
         {
             base.Transform(state);
             return body == null ? state : body.Transform(state);

@@ -3,7 +3,7 @@
  * and the node resolves to whatever that target resolves to.
  */
 using Data.Options;
-using Trees2;
+using ExpressionModel;
 
 namespace Semantics.Deferred
 {

@@ -12,7 +12,7 @@ using Syntax.Qualified;
 using Data.Options;
 using Messages;
 using ConditionalNodes;
-using Trees2;
+using ExpressionModel;
 
 namespace Semantics.References
 {

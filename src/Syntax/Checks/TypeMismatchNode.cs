@@ -20,8 +20,8 @@ using Context;
 using Diagnostics.Reporting;
 using Messages;
 using Resolvers;
-using Trees2;
-using yQSiTq12uwquu6rRWQX;
+using ExpressionModel;
+using ParameterDeclarations;
 
 namespace Syntax.Checks
 {

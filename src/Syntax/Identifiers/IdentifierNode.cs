@@ -22,7 +22,7 @@ namespace Syntax.Identifiers
   /// </summary>
   public class IdentifierNode : ResolverBase
   {
-    public IdentifierNode(Diagnostics.Reporting.ErrorReporter reporter, Trees2.Expression2 expression)
+    public IdentifierNode(Diagnostics.Reporting.ErrorReporter reporter, ExpressionModel.Expression2 expression)
       : base(reporter, expression, expression.GetLocation())
     {
     }

@@ -5,7 +5,7 @@
 using System.Collections.Generic;
 using Ast;
 using Context;
-using Trees2;
+using ExpressionModel;
 
 namespace Syntax.Initializers
 {

@@ -16,7 +16,7 @@ using Syntax.Qualified;
 using App.Visitors;
 using Diagnostics.Reporting;
 using Messages;
-using Trees2;
+using ExpressionModel;
 
 namespace Syntax.Integers
 {

@@ -14,7 +14,7 @@ using Compiler.Core;
 using Context;
 using Diagnostics.Reporting;
 using Messages;
-using Trees2;
+using ExpressionModel;
 
 namespace Syntax.Literals
 {

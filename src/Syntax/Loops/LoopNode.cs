@@ -29,9 +29,9 @@ using Expressions.Builders;
 using Messages;
 using Resolution;
 using Resolvers;
-using Rewriting3;
-using Trees2;
-using yQSiTq12uwquu6rRWQX;
+using ExpressionBodyReturns;
+using ExpressionModel;
+using ParameterDeclarations;
 
 namespace Syntax.Loops
 {

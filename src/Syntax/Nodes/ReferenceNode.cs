@@ -28,7 +28,7 @@ namespace Syntax.Nodes
     /// </summary>
     private readonly PathResolver rootResolver;
 
-    public ReferenceNode(Diagnostics.Reporting.ErrorReporter block, PathResolver resolver, Trees2.Expression2 expression, Diagnostics.Reporting.ErrorReporter firstItem, Diagnostics.Reporting.ErrorReporter lastItem, PathResolver rootResolver, Context.SourceLocation location)
+    public ReferenceNode(Diagnostics.Reporting.ErrorReporter block, PathResolver resolver, ExpressionModel.Expression2 expression, Diagnostics.Reporting.ErrorReporter firstItem, Diagnostics.Reporting.ErrorReporter lastItem, PathResolver rootResolver, Context.SourceLocation location)
       : base(block, resolver, expression, firstItem, lastItem, location)
     {
       this.rootResolver = rootResolver;

@@ -23,8 +23,8 @@ using Diagnostics.Reporting;
 using Expressions.Builders;
 using Messages;
 using Resolution;
-using Trees2;
-using yQSiTq12uwquu6rRWQX;
+using ExpressionModel;
+using ParameterDeclarations;
 
 namespace Syntax.Statements
 {

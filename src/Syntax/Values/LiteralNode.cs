@@ -22,7 +22,7 @@ namespace Syntax.Values
   /// </summary>
   public class LiteralNode : ResolverBase
   {
-    public LiteralNode(Diagnostics.Reporting.ErrorReporter reporter, Trees2.Expression2 expression)
+    public LiteralNode(Diagnostics.Reporting.ErrorReporter reporter, ExpressionModel.Expression2 expression)
       : base(reporter, expression, expression.GetLocation())
     {
     }

@@ -9,14 +9,14 @@ namespace Text.Fallback {
         private readonly bool useCache;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Descriptors2.TypeInfo Resolve(Reflection2.VisitContext context, bool silent = false)
+        public override ModelTypes.TypeInfo Resolve(MemberContexts.VisitContext context, bool silent = false)
         {
             // On a null inner type, state and the wrapping are left untouched and null is
             // returned.
             type = expression.Resolve(context, false);
             if (type != null)
             {
-                state = Trees2.EmitState.Type;
+                state = ExpressionModel.EmitState.Type;
                 type = (useCache ? CachedByRefTypeProxies.CachedByRefTypeProxy.GetOrCreateCachedByRef(context.GetCursor(), type) : ByRefTypeProxies.ByRefTypeProxy.GetOrCreateByRef(context.GetCursor(), type));
                 return type;
             }
@@ -32,6 +32,6 @@ namespace Text.Fallback {
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override object Accept(App.Visitors.NodeVisitor visitor)
-            => visitor.Visit((Trees2.Expression2)this);
+            => visitor.Visit((ExpressionModel.Expression2)this);
     }
 }

@@ -11,19 +11,19 @@ namespace Text.Rewriting {
         private Text.Chaining.Fragment specifier;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public override Descriptors2.TypeInfo Resolve(Reflection2.VisitContext context, bool silent)
+        public override ModelTypes.TypeInfo Resolve(MemberContexts.VisitContext context, bool silent)
         {
             type = expression.Resolve(context, false);
             if (type == null)
             {
                 return null;
             }
-            state = Trees2.EmitState.Type;
+            state = ExpressionModel.EmitState.Type;
             // specifier is dereferenced unconditionally, so it must never be null here.
             Text.Chaining.Fragment current = specifier;
             if (current.IsOpen())
             {
-                type = new ExpressionRewriting2.ExpressionRewriter(type, location).Resolve(context, false);
+                type = new NullableTypeExpressions.ExpressionRewriter(type, location).Resolve(context, false);
                 if (type == null)
                 {
                     return null;
@@ -39,15 +39,15 @@ namespace Text.Rewriting {
                     return null;
                 }
                 Data.Options.OptionSet options = context as Data.Options.OptionSet;
-                MNeJ8Ly4T2iNhY6X1O5.OwnerType owner = options != null ? options.AsTargetNode() : null;
+                IteratorMethods.OwnerType owner = options != null ? options.AsTargetNode() : null;
                 // Owner and context errors are only reported; wrapping still goes ahead.
                 if (owner != null)
                 {
-                    Trees2.Expression2.ReportOwnerError(context.GetCursor().GetCompiler().GetReport(), location);
+                    ExpressionModel.Expression2.ReportOwnerError(context.GetCursor().GetCompiler().GetReport(), location);
                 }
                 else if (!context.IsFinalized())
                 {
-                    Trees2.Expression2.ReportContextError(context.GetCursor().GetCompiler().GetReport(), location);
+                    ExpressionModel.Expression2.ReportContextError(context.GetCursor().GetCompiler().GetReport(), location);
                 }
                 // Each consecutive sealed fragment adds a level, so two sealed fragments over T
                 // give a pointer to a pointer to T.
@@ -82,7 +82,7 @@ namespace Text.Rewriting {
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void MakeArrays(Metadata3.EmitContext context, Text.Chaining.Fragment fragment)
+        private void MakeArrays(ModuleCompilation.EmitContext context, Text.Chaining.Fragment fragment)
         {
             if (fragment.GetNext() != null)
             {

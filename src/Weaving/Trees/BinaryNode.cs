@@ -3,8 +3,8 @@
  * and only it gets a deep copy when the node is cloned.
  */
 using BindingNodes;
-using LfCKQxlS38jLdna0WE4;
-using Trees2;
+using TreeCloning;
+using ExpressionModel;
 
 namespace Weaving.Trees
 {

@@ -22,16 +22,16 @@ namespace DevConsoleLoader.Tests.CompileCommand
             File.Delete(output);
             DispatchQueue settings = new DispatchQueue();
             StringWriter printed = new StringWriter();
-            CommandRunner.Binder binder = new CommandRunner.Binder(settings, new l9ocdNoZ0HDOudcDOPt.RewriterBase(printed));
+            CommandRunner.Binder binder = new CommandRunner.Binder(settings, new DiagnosticPrinters.RewriterBase(printed));
             AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("Built"), AssemblyBuilderAccess.RunAndSave, dir);
-            Metadata3.EmitContext module = new Metadata3.EmitContext(assembly.DefineDynamicModule("Built", "Built.dll"), new NtnMs8JYFVbcWofXY8V.AssemblyHandle(assembly), binder.GetReport(), settings);
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(assembly.DefineDynamicModule("Built", "Built.dll"), new AssemblyHandles.AssemblyHandle(assembly), binder.GetReport(), settings);
             new AssemblyResolution.AssemblyResolver(module, settings.References).RegisterReferences(module);
 
             DocumentTree.ResourceNode file = new DocumentTree.ResourceNode(module, "a.cs");
             module.AddMember(file);
-            Reporting.ReportSink outer = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions("Outer"), ModifierFlags.ModifierFlags.PUBLIC, null);
+            Reporting.ReportSink outer = new Reporting.ReportSink(file, new MemberNames.CacheOptions("Outer"), ModifierFlags.ModifierFlags.PUBLIC, null);
             file.G2baMz8i3NU(outer);
-            outer.G2baMz8i3NU(new Reporting.ReportSink(outer, new eDFXroMjh9sgJBrG4ao.CacheOptions("Inner"), ModifierFlags.ModifierFlags.PUBLIC, null));
+            outer.G2baMz8i3NU(new Reporting.ReportSink(outer, new MemberNames.CacheOptions("Inner"), ModifierFlags.ModifierFlags.PUBLIC, null));
 
             Assert.True(new CommandExecutor(binder).Build(module, assembly, output));
             Assembly saved = Assembly.Load(File.ReadAllBytes(output));

@@ -7,7 +7,7 @@ using ArgumentLexing;
 using Context;
 using Dynamic.Conversion;
 using Hashing;
-using hoL9Lg2d2HmPguGHvIc;
+using BufferedReaders;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
 
@@ -19,7 +19,7 @@ namespace DevConsoleLoader.Tests.CompileCommand
         {
             Sinks.DiagnosticSink sink = new Sinks.DiagnosticSink(listener);
             BufferedStreamReader reader = new BufferedStreamReader(new MemoryStream(Encoding.UTF8.GetBytes(text)), Encoding.UTF8, null);
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, sink);
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, sink);
             ArgumentLexer lexer = new ArgumentLexer(reader, new DocumentTree.ResourceNode(module, "a.cs"), module, sink, new HashState());
             lexer.Line = block;
             List<KeyValuePair<int, object>> tokens = new List<KeyValuePair<int, object>>();

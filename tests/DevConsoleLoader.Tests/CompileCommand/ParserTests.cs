@@ -6,7 +6,7 @@ using System.Text;
 using Context;
 using DocumentTree;
 using Hashing;
-using hoL9Lg2d2HmPguGHvIc;
+using BufferedReaders;
 using Scripting.Runtime;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
@@ -20,7 +20,7 @@ namespace DevConsoleLoader.Tests.CompileCommand
         {
             Listener listener = new Listener();
             Sinks.DiagnosticSink sink = new Sinks.DiagnosticSink(listener);
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, sink);
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, sink);
             ResourceNode file = new ResourceNode(module, "a.cs");
             byte[] source = Encoding.UTF8.GetBytes("class A { static int F() { return 1 + 2; } }");
             BufferedStreamReader reader = new BufferedStreamReader(new MemoryStream(source), Encoding.UTF8, null);

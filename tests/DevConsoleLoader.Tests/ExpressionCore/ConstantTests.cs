@@ -4,10 +4,10 @@ using System;
 using System.Reflection.Emit;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using DoubleLiterals;
 using Dynamic.Conversion;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using SingleLiterals;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
@@ -25,7 +25,7 @@ namespace DevConsoleLoader.Tests.ExpressionCore
 
         static TypeInfo Type(Code code, System.Type clr)
         {
-            return new TypeInfo(null, deAGXGyztDnnCg6w7SE.TypeKind.Struct, code, clr);
+            return new TypeInfo(null, MemberKinds.TypeKind.Struct, code, clr);
         }
 
         [Fact]
@@ -42,10 +42,10 @@ namespace DevConsoleLoader.Tests.ExpressionCore
         [Fact]
         public void IntegerConvertsWithCastRules()
         {
-            Hi8H1sjmYQ4Heigl8Gv.Int32Constant value = new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 300, SourceLocation.Null);
+            Int32Literals.Int32Constant value = new Int32Literals.Int32Constant(IntType, 300, SourceLocation.Null);
             Assert.Throws<OverflowException>(() => value.ConvertTo(true, ByteType));
             Assert.Equal((byte)44, value.ConvertTo(false, ByteType).GetValue());
-            PCZLO7jzGFGj8i7qmIH.UInt64Constant huge = new PCZLO7jzGFGj8i7qmIH.UInt64Constant(Type(Code.UInt64, typeof(ulong)), ulong.MaxValue, SourceLocation.Null);
+            UInt64Literals.UInt64Constant huge = new UInt64Literals.UInt64Constant(Type(Code.UInt64, typeof(ulong)), ulong.MaxValue, SourceLocation.Null);
             Assert.False(huge.IsNullable());
             Assert.Throws<OverflowException>(() => huge.ConvertTo(true, LongType));
             Assert.Equal(-1L, huge.ConvertTo(false, LongType).GetValue());
@@ -65,7 +65,7 @@ namespace DevConsoleLoader.Tests.ExpressionCore
         public void ConvertCheckedReportsOverflowAndGoesOn()
         {
             Listener listener = new Listener();
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             ValueNode result = new DoubleConstant(DoubleType, -1.0, SourceLocation.Null).ConvertChecked(new OptionSet(module, OptionSet.OptionFlags.Retained), ByteType);
             Assert.Equal(new[] { 221 }, listener.Codes.ToArray());
             Assert.Same(ByteType, result.Type);
@@ -75,13 +75,13 @@ namespace DevConsoleLoader.Tests.ExpressionCore
         public void IntLiteralWidensImplicitlyOnly()
         {
             Pipeline.Stages.PipelineStage stage = new Pipeline.Stages.PipelineStage { Int = IntType, Long = LongType };
-            Resolution2.IntLiteralNode five = new Resolution2.IntLiteralNode(stage, 5, SourceLocation.Null);
+            IntLiteralNodes.IntLiteralNode five = new IntLiteralNodes.IntLiteralNode(stage, 5, SourceLocation.Null);
             Assert.Same(five, five.Resolve(new OptionSet(null)));
             Assert.Equal(5L, five.FindConversion(LongType).GetValue());
-            Wrappers.TargetHolder enumType = new Wrappers.TargetHolder { Kind = deAGXGyztDnnCg6w7SE.TypeKind.Enum };
+            Wrappers.TargetHolder enumType = new Wrappers.TargetHolder { Kind = MemberKinds.TypeKind.Enum };
             enumType.SetTarget(IntType);
             Assert.Null(five.FindConversion(enumType));
-            ValueNode zero = new Resolution2.IntLiteralNode(stage, 0, SourceLocation.Null).FindConversion(enumType);
+            ValueNode zero = new IntLiteralNodes.IntLiteralNode(stage, 0, SourceLocation.Null).FindConversion(enumType);
             Assert.Same(enumType, zero.Type);
             Assert.Equal(0, zero.GetValue());
         }
@@ -89,13 +89,13 @@ namespace DevConsoleLoader.Tests.ExpressionCore
         [Fact]
         public void ConstantsEmitTheirValue()
         {
-            Assert.Equal(-7, Run(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, -7, SourceLocation.Null)));
-            Assert.Equal(5000000000L, Run(new A0LKVwjnHfDp1L4Dg8q.Int64Constant(LongType, 5000000000L, SourceLocation.Null)));
+            Assert.Equal(-7, Run(new Int32Literals.Int32Constant(IntType, -7, SourceLocation.Null)));
+            Assert.Equal(5000000000L, Run(new Int64Literals.Int64Constant(LongType, 5000000000L, SourceLocation.Null)));
             Assert.Equal(2.5, Run(new DoubleConstant(DoubleType, 2.5, SourceLocation.Null)));
             Assert.Equal(0.1f, Run(new FloatConstant(FloatType, 0.1, SourceLocation.Null)));
-            TypeInfo dayType = new TypeInfo(null, deAGXGyztDnnCg6w7SE.TypeKind.Enum, 0, typeof(DayOfWeek));
-            Assert.Equal(DayOfWeek.Wednesday, Run(new qxRBtpW89jxRHqw9ots.CompositeNode(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 3, SourceLocation.Null), dayType)));
-            Assert.Null(Run(new AHvW0olaB7owHWxTtMC.LogWriterBase(Type(Code.String, typeof(string)), SourceLocation.Null)));
+            TypeInfo dayType = new TypeInfo(null, MemberKinds.TypeKind.Enum, 0, typeof(DayOfWeek));
+            Assert.Equal(DayOfWeek.Wednesday, Run(new EnumLiterals.CompositeNode(new Int32Literals.Int32Constant(IntType, 3, SourceLocation.Null), dayType)));
+            Assert.Null(Run(new NullLiterals.LogWriterBase(Type(Code.String, typeof(string)), SourceLocation.Null)));
         }
 
         static object Run(ValueNode constant)

@@ -9,12 +9,12 @@ using BindingSupport;
 using Compilation;
 using Context;
 using Data.Options;
-using Descriptors2;
-using Trees2;
+using ModelTypes;
+using ExpressionModel;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
 using Code = FieldDescriptor.FieldTypeCode;
-using Kind = deAGXGyztDnnCg6w7SE.TypeKind;
+using Kind = MemberKinds.TypeKind;
 
 namespace DevConsoleLoader.Tests.MemberAccessAndCalls
 {
@@ -27,7 +27,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
 
         static OptionSet Options()
         {
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
             Pipeline.Stages.PipelineStage stage = module.GetStage();
             stage.Int = IntType;
             stage.UInt = new TypeInfo(null, Kind.Struct, Code.UInt32, typeof(uint));
@@ -49,13 +49,13 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             OptionSet options = Options();
             TypeInfo arrayType = new ArrayTypeProxy(null, IntType, 1);
             // a[1L] = 7 (a long index is cast to a native int), then a[2] is the result.
-            Expression2 store = new Indexing.IndexNode(Element(arrayType, new A0LKVwjnHfDp1L4Dg8q.Int64Constant(LongType, 1, SourceLocation.Null)), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 7, SourceLocation.Null), SourceLocation.Null).Resolve(options);
-            Expression2 load = Element(arrayType, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 2, SourceLocation.Null)).Resolve(options);
+            Expression2 store = new Indexing.IndexNode(Element(arrayType, new Int64Literals.Int64Constant(LongType, 1, SourceLocation.Null)), new Int32Literals.Int32Constant(IntType, 7, SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            Expression2 load = Element(arrayType, new Int32Literals.Int32Constant(IntType, 2, SourceLocation.Null)).Resolve(options);
             Assert.IsType<Continuation>(load);
             Assert.Same(IntType, load.Type);
             Func<int[], int> run = Compile<int[], int>(writer =>
             {
-                ((Visitors2.BaseHandler)store).EmitStatement(writer);
+                ((StatementExpressions.BaseHandler)store).EmitStatement(writer);
                 load.Emit(writer);
             });
             int[] array = { 10, 20, 30 };
@@ -67,20 +67,20 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         [Fact]
         public void IndexerIsWrittenThenRead()
         {
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ElementAccessTests).Assembly.Location });
             resolver.RegisterReferences(module);
             OptionSet options = new OptionSet(module);
             Pipeline.Stages.PipelineStage stage = module.GetStage();
             TypeInfo builderType = resolver.GetLoader().GxG44xrI9t0(typeof(System.Text.StringBuilder));
             // b[0] = 'J', then b[1] through the StringBuilder's indexer.
-            Expression2 store = new Indexing.IndexNode(Element(builderType, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(stage.Int32, 0, SourceLocation.Null)), new m00Ci1jh3hrJamRrtFy.CharConstant(stage, 'J', SourceLocation.Null), SourceLocation.Null).Resolve(options);
-            Expression2 load = Element(builderType, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(stage.Int32, 1, SourceLocation.Null)).Resolve(options);
+            Expression2 store = new Indexing.IndexNode(Element(builderType, new Int32Literals.Int32Constant(stage.Int32, 0, SourceLocation.Null)), new CharLiterals.CharConstant(stage, 'J', SourceLocation.Null), SourceLocation.Null).Resolve(options);
+            Expression2 load = Element(builderType, new Int32Literals.Int32Constant(stage.Int32, 1, SourceLocation.Null)).Resolve(options);
             Assert.IsType<Enumerator2>(load);
             Assert.Same(stage.Char, load.Type);
             Func<System.Text.StringBuilder, char> run = Compile<System.Text.StringBuilder, char>(writer =>
             {
-                ((Visitors2.BaseHandler)store).EmitStatement(writer);
+                ((StatementExpressions.BaseHandler)store).EmitStatement(writer);
                 load.Emit(writer);
             });
             System.Text.StringBuilder text = new System.Text.StringBuilder("jo");
@@ -92,8 +92,8 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         public void WrongNumberOfIndexesFailsToResolve()
         {
             NodeList indexes = new NodeList(2);
-            indexes.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 0, SourceLocation.Null)));
-            indexes.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(IntType, 0, SourceLocation.Null)));
+            indexes.Add(new ListItem(new Int32Literals.Int32Constant(IntType, 0, SourceLocation.Null)));
+            indexes.Add(new ListItem(new Int32Literals.Int32Constant(IntType, 0, SourceLocation.Null)));
             Assert.Null(new ProxyNode(new Argument(new ArrayTypeProxy(null, IntType, 1)), indexes, SourceLocation.Null).Resolve(Options()));
         }
 
@@ -113,16 +113,16 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         [Fact]
         public void GenericMethodCallInfersItsTypeArgument()
         {
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(new Reporting.Silent.NullListener()));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ElementAccessTests).Assembly.Location });
             resolver.RegisterReferences(module);
             TypeInfo intType = module.GetStage().Int32;
             TypeInfo enumerable = resolver.GetLoader().GxG44xrI9t0(typeof(System.Linq.Enumerable));
-            Storage2.ArrayNode repeat = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(enumerable, new gOvvgJTdYY2XTYm8bVf.FieldAccess("Repeat", 1, Kind.Method, null, null), Bindings.BindingMode.Default);
+            ModelMembers.ArrayNode repeat = MemberTables.BindingContext.FindMember(enumerable, new MemberFilters.FieldAccess("Repeat", 1, Kind.Method, null, null), Bindings.BindingMode.Default);
             NodeList arguments = new NodeList(2);
-            arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 5, SourceLocation.Null)));
-            arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 3, SourceLocation.Null)));
-            Expression2 call = new Bindings.BindingNode(Expressions2.ExpressionNode.Create(repeat, enumerable, SourceLocation.Null), arguments).Resolve(new OptionSet(module));
+            arguments.Add(new ListItem(new Int32Literals.Int32Constant(intType, 5, SourceLocation.Null)));
+            arguments.Add(new ListItem(new Int32Literals.Int32Constant(intType, 3, SourceLocation.Null)));
+            Expression2 call = new Bindings.BindingNode(MethodGroups.ExpressionNode.Create(repeat, enumerable, SourceLocation.Null), arguments).Resolve(new OptionSet(module));
             Assert.Same(intType, call.Type.GetTypeArguments()[0]);
             Assert.Equal(new[] { 5, 5, 5 }, Compile<object, System.Collections.Generic.IEnumerable<int>>(call.Emit)(null));
         }
@@ -131,10 +131,10 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         public void DynamicCallWithoutRuntimeBinderIsReported()
         {
             Listener listener = new Listener();
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ElementAccessTests).Assembly.Location }).RegisterReferences(module);
             NodeList arguments = new NodeList(1);
-            arguments.Add(new ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 1, SourceLocation.Null)));
+            arguments.Add(new ListItem(new Int32Literals.Int32Constant(module.GetStage().Int32, 1, SourceLocation.Null)));
             Assert.Null(new Bindings.BindingNode(new Argument(module.GetStage().DynamicType), arguments).Resolve(new OptionSet(module)));
             Assert.Equal(new[] { 1969 }, listener.Codes.ToArray());
         }

@@ -12,8 +12,8 @@ using Compilation;
 using ConditionalNodes;
 using Context;
 using Data.Options;
-using Descriptors2;
-using Trees2;
+using ModelTypes;
+using ExpressionModel;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
 
@@ -29,12 +29,12 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         static readonly SourceLocation At = SourceLocation.Null;
 
         readonly Listener listener = new Listener();
-        readonly Metadata3.EmitContext module;
+        readonly ModuleCompilation.EmitContext module;
         readonly AssemblyResolution.AssemblyResolver resolver;
 
         public MemberAccessTests()
         {
-            module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(MemberAccessTests).Assembly.Location });
             resolver.RegisterReferences(module);
         }
@@ -74,7 +74,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             // System.Math.Max(2, 7)
             TypeInfo intType = module.GetStage().Int32;
             Expression2 max = new ConditionalNode(new ConditionalNode(new Resolvers.ScopedResolver("System", At), "Math", At), "Max", At);
-            Expression2 call = new Bindings.BindingNode(max, Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 2, At), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 7, At))).Resolve(new OptionSet(module));
+            Expression2 call = new Bindings.BindingNode(max, Arguments(new Int32Literals.Int32Constant(intType, 2, At), new Int32Literals.Int32Constant(intType, 7, At))).Resolve(new OptionSet(module));
             Assert.Equal(new int[0], listener.Codes.ToArray());
             Assert.Same(intType, call.Type);
             Assert.Equal(7, Compile<object, int>(call)(null));
@@ -84,7 +84,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         public void InstanceMethodIsCalledAndItsResultsPropertyRead()
         {
             // b.Append(42).Length
-            Expression2 append = new Bindings.BindingNode(new ConditionalNode(new Argument(Import(typeof(System.Text.StringBuilder))), "Append", At), Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 42, At)));
+            Expression2 append = new Bindings.BindingNode(new ConditionalNode(new Argument(Import(typeof(System.Text.StringBuilder))), "Append", At), Arguments(new Int32Literals.Int32Constant(module.GetStage().Int32, 42, At)));
             Expression2 length = new ConditionalNode(append, "Length", At).Resolve(new OptionSet(module));
             Assert.Empty(listener.Codes);
             Assert.Same(module.GetStage().Int32, length.Type);
@@ -112,8 +112,8 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             // b.Capacity = (b.Length = 1), then b.Length += 2
             TypeInfo builder = Import(typeof(System.Text.StringBuilder));
             Func<Expression2> length = () => new ConditionalNode(new Argument(builder), "Length", At);
-            Expression2 assign = new Indexing.IndexNode(new ConditionalNode(new Argument(builder), "Capacity", At), new Indexing.IndexNode(length(), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 1, At), At), At).Resolve(new OptionSet(module));
-            Expression2 compound = new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, length(), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 2, At)).Resolve(new OptionSet(module));
+            Expression2 assign = new Indexing.IndexNode(new ConditionalNode(new Argument(builder), "Capacity", At), new Indexing.IndexNode(length(), new Int32Literals.Int32Constant(module.GetStage().Int32, 1, At), At), At).Resolve(new OptionSet(module));
+            Expression2 compound = new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, length(), new Int32Literals.Int32Constant(module.GetStage().Int32, 2, At)).Resolve(new OptionSet(module));
             System.Text.StringBuilder text = new System.Text.StringBuilder("abc");
             Assert.Equal(1, Compile<System.Text.StringBuilder, int>(assign)(text));
             Assert.Equal("a", text.ToString());
@@ -125,7 +125,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         public void GenericMethodTakesItsWrittenTypeArguments()
         {
             // Enumerable.Empty<int>()
-            CodeModel2.TypeGroup typeArguments = new CodeModel2.TypeGroup(new Syntax.ExpressionNode[] { new Rewriting.PassthroughNode(module.GetStage().Int32, At) });
+            TypeArgumentLists.TypeGroup typeArguments = new TypeArgumentLists.TypeGroup(new Syntax.ExpressionNode[] { new Rewriting.PassthroughNode(module.GetStage().Int32, At) });
             Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(System.Linq.Enumerable)), At), "Empty", typeArguments, At), Arguments()).Resolve(new OptionSet(module));
             Assert.Empty(listener.Codes);
             Assert.Empty(Compile<object, System.Collections.Generic.IEnumerable<int>>(call)(null));
@@ -146,7 +146,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         {
             // Math.Max(1, 2L): the overloads of long, ulong, float, double and decimal fit; long wins
             Pipeline.Stages.PipelineStage stage = module.GetStage();
-            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Math)), At), "Max", At), Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(stage.Int32, 1, At), new A0LKVwjnHfDp1L4Dg8q.Int64Constant(stage.Long, 2, At))).Resolve(new OptionSet(module));
+            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Math)), At), "Max", At), Arguments(new Int32Literals.Int32Constant(stage.Int32, 1, At), new Int64Literals.Int64Constant(stage.Long, 2, At))).Resolve(new OptionSet(module));
             Assert.Empty(listener.Codes);
             Assert.Same(stage.Long, call.Type);
             Assert.Equal(2L, Compile<object, long>(call)(null));
@@ -170,7 +170,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         public void OmittedOptionalParametersTakeTheirDefaults()
         {
             // Box.Scaled(2)
-            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Box)), At), "Scaled", At), Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 2, At))).Resolve(new OptionSet(module));
+            Expression2 call = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Box)), At), "Scaled", At), Arguments(new Int32Literals.Int32Constant(module.GetStage().Int32, 2, At))).Resolve(new OptionSet(module));
             Assert.Empty(listener.Codes);
             Assert.Equal("6 Friday", Compile<object, string>(call)(null));
         }
@@ -186,8 +186,8 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             Assert.Equal(5, Compile<Box, int>(increment)(box));
             Assert.Equal(5, box.Value);
             TypeInfo intType = module.GetStage().Int32;
-            NodeList outs = Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 7, At), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 2, At));
-            outs.Add(new ListItem(new App.Lookup.ProxyNode(new Argument(Import(typeof(int[]))), Arguments(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 1, At)), At), ListItem.ArgumentKind.Out));
+            NodeList outs = Arguments(new Int32Literals.Int32Constant(intType, 7, At), new Int32Literals.Int32Constant(intType, 2, At));
+            outs.Add(new ListItem(new App.Lookup.ProxyNode(new Argument(Import(typeof(int[]))), Arguments(new Int32Literals.Int32Constant(intType, 1, At)), At), ListItem.ArgumentKind.Out));
             Expression2 divide = new Bindings.BindingNode(new ConditionalNode(new Rewriting.PassthroughNode(Import(typeof(Math)), At), "DivRem", At), outs).Resolve(new OptionSet(module));
             int[] numbers = new int[2];
             Assert.Equal(3, Compile<int[], int>(divide)(numbers));
@@ -200,7 +200,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         {
             // c ? 1 : 2L is a long
             Pipeline.Stages.PipelineStage stage = module.GetStage();
-            Expression2 conditional = new Invocations.InvocationNode(new CallTargets.CallTarget(new Argument(stage.Boolean)), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(stage.Int32, 1, At), new A0LKVwjnHfDp1L4Dg8q.Int64Constant(stage.Long, 2, At), At).Resolve(new OptionSet(module));
+            Expression2 conditional = new Invocations.InvocationNode(new CallTargets.CallTarget(new Argument(stage.Boolean)), new Int32Literals.Int32Constant(stage.Int32, 1, At), new Int64Literals.Int64Constant(stage.Long, 2, At), At).Resolve(new OptionSet(module));
             Assert.Same(stage.Long, conditional.Type);
             Func<bool, long> run = Compile<bool, long>(conditional);
             Assert.Equal(1L, run(true));

@@ -6,8 +6,8 @@ using System.Collections.Generic;
 using System.Reflection.Emit;
 using Context;
 using Data.Options;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ILWriting;
+using ExpressionModel;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
 
@@ -20,12 +20,12 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         {
             SourceLocation at = SourceLocation.Null;
             Listener listener = new Listener();
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
             resolver.RegisterReferences(module);
             Expression2 type = new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(typeof(System.Text.StringBuilder)), at);
-            QueryExpressions.ExpressionList members = new QueryExpressions.ExpressionList(new List<Expression2> { new URmWSqaQVyEVLdbIXb9.FieldAssignment("Capacity", new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage().Int32, 100, at), at) }, at);
-            Expression2 creation = new Rewriting2.TreeRewriter(type, null, members, at).Resolve(new OptionSet(module));
+            QueryExpressions.ExpressionList members = new QueryExpressions.ExpressionList(new List<Expression2> { new MemberInitializers.FieldAssignment("Capacity", new Int32Literals.Int32Constant(module.GetStage().Int32, 100, at), at) }, at);
+            Expression2 creation = new InitializedCreations.TreeRewriter(type, null, members, at).Resolve(new OptionSet(module));
 
             Assert.Empty(listener.Codes);
             DynamicMethod method = new DynamicMethod("c3", typeof(object), Type.EmptyTypes);
@@ -41,7 +41,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
         {
             // new DateTime(): DateTime has constructors, none without parameters.
             Listener listener = new Listener();
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
             resolver.RegisterReferences(module);
             Expression2 creation = new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(typeof(DateTime)), SourceLocation.Null), null, SourceLocation.Null).Resolve(new OptionSet(module));

@@ -6,9 +6,9 @@
 using System;
 using Context;
 using Data.Options;
-using Descriptors2;
+using ModelTypes;
 using ExpressionRewriting;
-using Trees2;
+using ExpressionModel;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
 using Op = ExpressionRewriting.BinaryExpression.BinaryOperator;
@@ -19,14 +19,14 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
     {
         static OptionSet Options(Listener listener)
         {
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             new AssemblyResolution.AssemblyResolver(module, new[] { typeof(BinaryOperatorTests).Assembly.Location }).RegisterReferences(module);
             return new OptionSet(module);
         }
 
         static Expression2 Int(OptionSet options, int value)
         {
-            return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(options.GetSelection(), value, SourceLocation.Null);
+            return new Int32Literals.Int32Constant(options.GetSelection(), value, SourceLocation.Null);
         }
 
         [Fact]
@@ -38,7 +38,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             // x * 3 with a long x: the int constant becomes a long constant, and the product is long.
             BinaryExpression product = (BinaryExpression)new BinaryExpression(Op.Multiply, new Argument(longType), Int(options, 3)).Resolve(options);
             Assert.Same(longType, product.Type);
-            A0LKVwjnHfDp1L4Dg8q.Int64Constant constant = Assert.IsType<A0LKVwjnHfDp1L4Dg8q.Int64Constant>(product.GetRightOperand());
+            Int64Literals.Int64Constant constant = Assert.IsType<Int64Literals.Int64Constant>(product.GetRightOperand());
             Assert.Equal(3L, constant.GetValue());
             Assert.Equal(15000000000L, Compile<long, long>(product)(5000000000L));
             Assert.Empty(listener.Codes);
@@ -71,7 +71,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
         {
             Listener listener = new Listener();
             OptionSet options = Options(listener);
-            Loading.AssemblyLoader loader = new AssemblyResolution.AssemblyResolver((Metadata3.EmitContext)options.GetCursor().GetModule(), new string[0]).GetLoader();
+            Loading.AssemblyLoader loader = new AssemblyResolution.AssemblyResolver((ModuleCompilation.EmitContext)options.GetCursor().GetModule(), new string[0]).GetLoader();
             TypeInfo builder = loader.GxG44xrI9t0(typeof(System.Text.StringBuilder)), day = loader.GxG44xrI9t0(typeof(DayOfWeek));
             Func<System.Text.StringBuilder, bool> notNull = Compile<System.Text.StringBuilder, bool>(new BinaryExpression(Op.Inequality, new Argument(builder), new Diagnostics.DiagnosticWriter(SourceLocation.Null)).Resolve(options));
             Func<DayOfWeek, bool> before = Compile<DayOfWeek, bool>(new BinaryExpression(Op.LessThan, new Argument(day), new Argument(day)).Resolve(options));

@@ -10,10 +10,10 @@ using System.Reflection.Emit;
 using CallResolution;
 using Context;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
+using ModelTypes;
+using ILWriting;
 using Dynamic.Conversion;
-using Trees2;
+using ExpressionModel;
 using UnaryNodes;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
@@ -30,7 +30,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
 
         public UnaryAndCastTests()
         {
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(UnaryAndCastTests).Assembly.Location });
             resolver.RegisterReferences(module);
             options = new OptionSet(module);
@@ -192,7 +192,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
         {
             Expression2 zero = BindingSupport.ExpressionBuilder.Convert(options, new NewArrays.NewArrayNode(SourceLocation.Null).Resolve(options), stage.Int32, SourceLocation.Null);
             Assert.Equal(0, Compile<object, int>(zero)(null));
-            Expression2 thrown = new xvFUTPKoDOPErg4Kxv3.ArrayNode(new NewException(stage.StageNodeAe), SourceLocation.Null).Resolve(options);
+            Expression2 thrown = new ThrowExpressions.ArrayNode(new NewException(stage.StageNodeAe), SourceLocation.Null).Resolve(options);
             Func<object, string> run = Compile<object, string>(BindingSupport.ExpressionBuilder.Convert(options, thrown, stage.String, SourceLocation.Null));
             Assert.Throws<InvalidOperationException>(() => run(null));
         }
@@ -238,8 +238,8 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             Func<Expression2> value = () => new ConditionalNodes.ConditionalNode(m.CreateReference(context, SourceLocation.Null), "Value", SourceLocation.Null);
             CodeModel.CodeNode body = new Statements.CompositeStatement(new Statements.CompositeStatement(
                 new Wrappers.ValueWrapper(new Indexing.IndexNode(value(), new Argument(stage.Int32), SourceLocation.Null)),
-                new Wrappers.ValueWrapper(new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)2, value(), SourceLocation.Null))),
-                new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(value(), SourceLocation.Null));
+                new Wrappers.ValueWrapper(new IncrementOperators.NumericNode((IncrementOperators.NumericNode.NumericKind)2, value(), SourceLocation.Null))),
+                new ReturnStatements.EmitterBlockBase(value(), SourceLocation.Null));
             Assert.True(body.CanApply(context));
             DynamicMethod method = new DynamicMethod("c4", typeof(int), new[] { typeof(int) });
             body.Generate(new ILWriter(null, method.GetILGenerator(), null, null));
@@ -266,7 +266,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             Compilation.NodeList index = new Compilation.NodeList(1);
             index.Add(new Ast.ListItem(Int(0)));
             Expression2 element = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(byte[]))), index, SourceLocation.Null);
-            Func<byte[], byte> run = Compile<byte[], byte>(new Conversions.ConversionNode(new RslFl6twdcKUfKPvZhe.NumericNode(RslFl6twdcKUfKPvZhe.NumericNode.NumericKind.Zero, element, SourceLocation.Null), SourceLocation.Null).Resolve(options));
+            Func<byte[], byte> run = Compile<byte[], byte>(new Conversions.ConversionNode(new IncrementOperators.NumericNode(IncrementOperators.NumericNode.NumericKind.Zero, element, SourceLocation.Null), SourceLocation.Null).Resolve(options));
             byte[] array = { 5 };
             Assert.Equal(6, run(array));
             array[0] = 255;
@@ -275,7 +275,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             Compilation.NodeList first = new Compilation.NodeList(1);
             first.Add(new Ast.ListItem(Int(0)));
             Expression2 day = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(DayOfWeek[]))), first, SourceLocation.Null);
-            Assert.Equal(DayOfWeek.Monday, Compile<DayOfWeek[], DayOfWeek>(new RslFl6twdcKUfKPvZhe.NumericNode(RslFl6twdcKUfKPvZhe.NumericNode.NumericKind.One, day, SourceLocation.Null).Resolve(options))(new[] { DayOfWeek.Tuesday }));
+            Assert.Equal(DayOfWeek.Monday, Compile<DayOfWeek[], DayOfWeek>(new IncrementOperators.NumericNode(IncrementOperators.NumericNode.NumericKind.One, day, SourceLocation.Null).Resolve(options))(new[] { DayOfWeek.Tuesday }));
         }
 
         public class Tally
@@ -306,7 +306,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             };
             Func<Expression2, Func<Tally, int>> addFive = target => Compile<Tally, int>(new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, target, Int(5)).Resolve(options));
             Tally counted = new Tally();
-            Assert.Equal(0, Compile<Tally, int>(new RslFl6twdcKUfKPvZhe.NumericNode((RslFl6twdcKUfKPvZhe.NumericNode.NumericKind)2, member("Value"), SourceLocation.Null).Resolve(options))(counted));
+            Assert.Equal(0, Compile<Tally, int>(new IncrementOperators.NumericNode((IncrementOperators.NumericNode.NumericKind)2, member("Value"), SourceLocation.Null).Resolve(options))(counted));
             Assert.Equal(6, addFive(member("Value"))(counted));
             Assert.Equal(5, addFive(element("Values"))(counted));
             Assert.Equal(5, addFive(element("Items"))(counted));
@@ -319,7 +319,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
         {
             // byte b = 14; string s = null; checked((byte)300) is reported, unchecked((byte)300) wraps.
             Assert.Equal((byte)14, ((ValueNode)BindingSupport.ExpressionBuilder.Convert(options, Int(14), stage.Byte, SourceLocation.Null)).GetValue());
-            Assert.Equal(5UL, ((ValueNode)BindingSupport.ExpressionBuilder.Convert(options, new A0LKVwjnHfDp1L4Dg8q.Int64Constant(stage.Long, 5, SourceLocation.Null), stage.ULong, SourceLocation.Null)).GetValue());
+            Assert.Equal(5UL, ((ValueNode)BindingSupport.ExpressionBuilder.Convert(options, new Int64Literals.Int64Constant(stage.Long, 5, SourceLocation.Null), stage.ULong, SourceLocation.Null)).GetValue());
             Assert.Null(Compile<object, string>(BindingSupport.ExpressionBuilder.Convert(options, new Diagnostics.DiagnosticWriter(SourceLocation.Null), stage.String, SourceLocation.Null))(null));
             Assert.Equal((byte)44, ((ValueNode)new Casts.CastNode(new CallResolver(new Argument(stage.Byte), Int(300), SourceLocation.Null), SourceLocation.Null).Resolve(options)).GetValue());
             Assert.Empty(listener.Codes);
@@ -331,10 +331,10 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
         public void ImplicitlyTypedArrayTakesTheTypeTheOtherElementsConvertTo()
         {
             // new[] { 1, 2L } and new[] { o, null }
-            Blocks.CompiledBlock numbers = new Blocks.CompiledBlock(new System.Collections.Generic.List<Expression2> { Int(1), new A0LKVwjnHfDp1L4Dg8q.Int64Constant(stage.Long, 2, SourceLocation.Null) }, SourceLocation.Null);
-            Assert.Equal(new[] { 1L, 2L }, Compile<object, long[]>(new App.Rewriting2.ExpressionRewriter(Text.Chaining.Fragment.Create(1, SourceLocation.Null), numbers, SourceLocation.Null).Resolve(options))(null));
+            Blocks.CompiledBlock numbers = new Blocks.CompiledBlock(new System.Collections.Generic.List<Expression2> { Int(1), new Int64Literals.Int64Constant(stage.Long, 2, SourceLocation.Null) }, SourceLocation.Null);
+            Assert.Equal(new[] { 1L, 2L }, Compile<object, long[]>(new App.InitializedCreations.ExpressionRewriter(Text.Chaining.Fragment.Create(1, SourceLocation.Null), numbers, SourceLocation.Null).Resolve(options))(null));
             Blocks.CompiledBlock objects = new Blocks.CompiledBlock(new System.Collections.Generic.List<Expression2> { new Argument(stage.Object), new Diagnostics.DiagnosticWriter(SourceLocation.Null) }, SourceLocation.Null);
-            Assert.Equal(new object[] { 3, null }, Compile<object, object[]>(new App.Rewriting2.ExpressionRewriter(Text.Chaining.Fragment.Create(1, SourceLocation.Null), objects, SourceLocation.Null).Resolve(options))(3));
+            Assert.Equal(new object[] { 3, null }, Compile<object, object[]>(new App.InitializedCreations.ExpressionRewriter(Text.Chaining.Fragment.Create(1, SourceLocation.Null), objects, SourceLocation.Null).Resolve(options))(3));
         }
 
         [Fact]

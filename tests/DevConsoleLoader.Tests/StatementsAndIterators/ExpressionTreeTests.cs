@@ -12,14 +12,14 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         public void OnlyAnExpressionBodyConvertsToATree()
         {
             Listener listener = new Listener();
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             Data.Options.OptionSet options = new Data.Options.OptionSet(module);
             Targets.AttributeTarget twoStatements = new Targets.AttributeTarget(module, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0);
-            twoStatements.AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(null, Context.SourceLocation.Null));
-            twoStatements.AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(null, Context.SourceLocation.Null));
+            twoStatements.AppendChild(new ReturnStatements.EmitterBlockBase(null, Context.SourceLocation.Null));
+            twoStatements.AppendChild(new ReturnStatements.EmitterBlockBase(null, Context.SourceLocation.Null));
             Assert.Null(twoStatements.Evaluate(options));
             Targets.AttributeTarget returnStatement = new Targets.AttributeTarget(module, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0);
-            returnStatement.AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(null, Context.SourceLocation.Null));
+            returnStatement.AppendChild(new ReturnStatements.EmitterBlockBase(null, Context.SourceLocation.Null));
             Assert.Null(returnStatement.Evaluate(options));
             Assert.Equal(new[] { 834, 834 }, listener.Codes.ToArray());
         }
@@ -28,10 +28,10 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         public void AsyncBodyRefusesRefParameter()
         {
             Listener listener = new Listener();
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             Signatures.MethodSignature signature = new Signatures.MethodSignature(
-                new t2KvS81kgVPyGwF8pFO.TypeReference[] { new yQSiTq12uwquu6rRWQX.Argument(null, "value", yQSiTq12uwquu6rRWQX.Argument.BindingKind.REF, null, Context.SourceLocation.Null) },
-                new Descriptors2.TypeInfo[1]);
+                new SignatureParameters.TypeReference[] { new ParameterDeclarations.Argument(null, "value", ParameterDeclarations.Argument.BindingKind.REF, null, Context.SourceLocation.Null) },
+                new ModelTypes.TypeInfo[1]);
             Hosting.EmitterHost body = new Hosting.EmitterHost(null, signature, Context.SourceLocation.Null, 0);
             Assert.Null(body.Rebind(new Data.Options.OptionSet(module), module, signature, null, null, Context.SourceLocation.Null));
             Assert.Equal(new[] { 1988 }, listener.Codes.ToArray());

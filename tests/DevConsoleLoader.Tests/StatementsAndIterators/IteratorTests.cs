@@ -9,8 +9,8 @@ using System.Reflection;
 using System.Reflection.Emit;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
-using TypeInfo = Descriptors2.TypeInfo;
-using Iterator = MNeJ8Ly4T2iNhY6X1O5.OwnerType;
+using TypeInfo = ModelTypes.TypeInfo;
+using Iterator = IteratorMethods.OwnerType;
 
 namespace DevConsoleLoader.Tests.StatementsAndIterators
 {
@@ -25,7 +25,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         {
             AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("C5Iterators"), AssemblyBuilderAccess.Run);
             moduleBuilder = assembly.DefineDynamicModule("C5Iterators");
-            Metadata3.EmitContext module = new Metadata3.EmitContext(moduleBuilder, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(moduleBuilder, null, new Sinks.DiagnosticSink(listener));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new string[0]);
             resolver.RegisterReferences(module);
             loader = resolver.GetLoader();
@@ -33,15 +33,15 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             holder.CreateContainer(moduleBuilder);
         }
 
-        Iterator MakeIterator(Type returnType, yQSiTq12uwquu6rRWQX.Argument.BindingKind parameterKind = 0, Type parameterType = null)
+        Iterator MakeIterator(Type returnType, ParameterDeclarations.Argument.BindingKind parameterKind = 0, Type parameterType = null)
         {
             TypeInfo type = loader.GxG44xrI9t0(returnType);
             Syntax.ExpressionNode typeNode = new Rewriting.PassthroughNode(type, Context.SourceLocation.Null);
             TypeInfo valueType = loader.GxG44xrI9t0(parameterType ?? returnType);
             Signatures.MethodSignature parameters = new Signatures.MethodSignature(
-                new t2KvS81kgVPyGwF8pFO.TypeReference[] { new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(valueType, Context.SourceLocation.Null), "value", parameterKind, null, Context.SourceLocation.Null) },
+                new SignatureParameters.TypeReference[] { new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(valueType, Context.SourceLocation.Null), "value", parameterKind, null, Context.SourceLocation.Null) },
                 new[] { valueType });
-            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, typeNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("Items"), parameters, null);
+            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, typeNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new MemberNames.CacheOptions("Items"), parameters, null);
             method.ReturnType = type;
             return Iterator.CreateIterator(method, holder, 0);
         }
@@ -73,7 +73,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             Assert.Empty(listener.Codes);
 
             Assert.Null(MakeIterator(typeof(List<string>)));
-            Assert.Null(MakeIterator(typeof(IEnumerable<string>), yQSiTq12uwquu6rRWQX.Argument.BindingKind.REF));
+            Assert.Null(MakeIterator(typeof(IEnumerable<string>), ParameterDeclarations.Argument.BindingKind.REF));
             Assert.Equal(new[] { 1624, 1623 }, listener.Codes.ToArray());
 
             // An enumerable's class implements the enumerable interfaces before the enumerator ones.
@@ -96,11 +96,11 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             List<MemberModel.CacheBackend> members = storey.GetMembers();
             Assert.Equal(10, members.Count);
             Assert.IsType<AttributeModel.BindingOptions>(members[8]);
-            Assert.Equal(typeof(bool), ((FJWQYbT1qJ2ZAB99GZ8.MethodBody)members[9]).rFA4wTAJSrr().ReturnType);
+            Assert.Equal(typeof(bool), ((GeneratedMethods.MethodBody)members[9]).rFA4wTAJSrr().ReturnType);
             Assert.Equal(new[] { typeof(IEnumerator<string>), typeof(string), typeof(bool), typeof(int) }, new[] { members[0], members[1], members[2], members[7] }.Select(m => ((Checksums.ChecksumCalculator)m).GetFieldInfo().FieldType));
-            Assert.Equal(new[] { typeof(string), typeof(object) }, members.GetRange(3, 2).Select(m => ((eWJoTp1RSBidqJiUew5.IdentifierNode)m).Get.rFA4wTAJSrr().ReturnType));
+            Assert.Equal(new[] { typeof(string), typeof(object) }, members.GetRange(3, 2).Select(m => ((PropertyDeclarations.IdentifierNode)m).Get.rFA4wTAJSrr().ReturnType));
             Assert.Equal(nameof(IDisposable.Dispose), members[5].GetName());
-            Assert.Equal(typeof(void), ((FJWQYbT1qJ2ZAB99GZ8.MethodBody)members[6]).rFA4wTAJSrr().ReturnType);
+            Assert.Equal(typeof(void), ((GeneratedMethods.MethodBody)members[6]).rFA4wTAJSrr().ReturnType);
             storey.Emit();
             Assert.Empty(listener.Codes);
             storey.CloseContainer();
@@ -140,7 +140,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         {
             Iterator iterator = MakeIterator(typeof(IEnumerator<string>));
             Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
-            Func<string, Trees2.Expression2> text = value => new Literals.String.StringLiteral(stage, value, Context.SourceLocation.Null);
+            Func<string, ExpressionModel.Expression2> text = value => new Literals.String.StringLiteral(stage, value, Context.SourceLocation.Null);
             BindingNodes.BindingNode local = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "x", Context.SourceLocation.Null) { Type = stage.String };
             EmitNodes.EmitNodeType cleanup = new EmitNodes.EmitNodeType(null, Context.SourceLocation.Null, Context.SourceLocation.Null);
             cleanup.AppendChild(new Wrappers.ValueWrapper(new Indexing.IndexNode(local.CreateReference(null, Context.SourceLocation.Null), text("f"), Context.SourceLocation.Null)));
@@ -172,7 +172,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         public void AsyncStateMachineFindsNoBuilderMembersByHiddenNames()
         {
             TypeInfo task = loader.GxG44xrI9t0(typeof(System.Threading.Tasks.Task));
-            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, new Rewriting.PassthroughNode(task, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("Run"), Signatures.MethodSignature.Empty, null);
+            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, new Rewriting.PassthroughNode(task, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("Run"), Signatures.MethodSignature.Empty, null);
             Hosting.EmitterHost body = new Hosting.EmitterHost(null, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0);
             Assert.NotNull(body.Rebind(new Data.Options.OptionSet(method), holder.WQja61UN5vD(), Signatures.MethodSignature.Empty, task, null, Context.SourceLocation.Null));
             Scopes.EmitScope stateMachine = holder.GetChildren().OfType<ILWeaving.TypeEmitter>().Single();
@@ -198,7 +198,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             Assert.True(storey.Define());
             storey.Emit();
             // The iterator method itself makes the iterator and returns it.
-            HrPCc1TyuJdlOR1vNAA.DescriptorBase method = iterator.Method;
+            MethodDeclarations.DescriptorBase method = iterator.Method;
             Assert.True(method.iQYaoXkXj2g());
             method.opPaoHAa3kZ();
             Assert.Empty(listener.Codes);

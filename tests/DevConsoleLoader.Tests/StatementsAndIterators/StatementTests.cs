@@ -15,9 +15,9 @@ using BindingNodes;
 using CodeModel;
 using Context;
 using Data.Options;
-using Descriptors2;
-using DQt3pIdq8jZQtE08W4t;
-using Trees2;
+using ModelTypes;
+using ILWriting;
+using ExpressionModel;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
 
@@ -57,7 +57,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
 
         readonly Listener listener = new Listener();
         readonly ModuleBuilder moduleBuilder;
-        readonly Metadata3.EmitContext module;
+        readonly ModuleCompilation.EmitContext module;
         readonly Loading.AssemblyLoader loader;
         readonly Visitation.EmitContext context;
         readonly TypeInfo intType;
@@ -65,7 +65,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         public StatementTests()
         {
             moduleBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("C5Statements"), AssemblyBuilderAccess.Run).DefineDynamicModule("C5Statements");
-            module = new Metadata3.EmitContext(moduleBuilder, null, new Sinks.DiagnosticSink(listener));
+            module = new ModuleCompilation.EmitContext(moduleBuilder, null, new Sinks.DiagnosticSink(listener));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(StatementTests).Assembly.Location });
             resolver.RegisterReferences(module);
             loader = resolver.GetLoader();
@@ -85,7 +85,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
 
         Expression2 Int(int value)
         {
-            return new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, value, SourceLocation.Null);
+            return new Int32Literals.Int32Constant(intType, value, SourceLocation.Null);
         }
 
         CodeNode Assign(BindingNode local, Expression2 value)
@@ -96,10 +96,10 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         // sum = 0; <loop>; return sum; checked, emitted and made a delegate.
         Func<TArg, int> Compile<TArg>(BindingNode sum, CodeNode loop)
         {
-            CodeNode body = new Statements.CompositeStatement(new Statements.CompositeStatement(Assign(sum, Int(0)), loop), new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(Read(sum), SourceLocation.Null));
+            CodeNode body = new Statements.CompositeStatement(new Statements.CompositeStatement(Assign(sum, Int(0)), loop), new ReturnStatements.EmitterBlockBase(Read(sum), SourceLocation.Null));
             Assert.True(body.CanApply(context));
             Assert.Empty(listener.Codes);
-            body.Transform(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
+            body.Transform(default(Reachability.ExpressionNode));
             DynamicMethod method = new DynamicMethod("c5", typeof(int), new[] { typeof(TArg) });
             body.Generate(new ILWriter(null, method.GetILGenerator(), null, null));
             return (Func<TArg, int>)method.CreateDelegate(typeof(Func<TArg, int>));
@@ -219,7 +219,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             // while (true) { sum = sum + 1; break; }
             sum = Local("sum", intType);
             CodeNode body = new Statements.CompositeStatement(Assign(sum, new Op(intType, Read(sum), Int(1), OpCodes.Add)), new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null));
-            Assert.Equal(1, Compile<int>(sum, new App.Conditions.ConditionRewriter(new CallTargets.CallTarget(new KOZgCNjBL8i7Q9LD7BG.BoolNodeBase(module.GetStage().Boolean, true, SourceLocation.Null)), body, SourceLocation.Null))(0));
+            Assert.Equal(1, Compile<int>(sum, new App.Conditions.ConditionRewriter(new CallTargets.CallTarget(new BoolLiterals.BoolNodeBase(module.GetStage().Boolean, true, SourceLocation.Null)), body, SourceLocation.Null))(0));
 
             Assert.False(new Weaving.Emitters.Branching.BranchEmitter(SourceLocation.Null).CanApply(context));
             Assert.Equal(new[] { 139 }, listener.Codes.ToArray());
@@ -255,7 +255,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             Expression2 element = new App.Lookup.ProxyNode(new Argument(new ArrayTypeProxies.ArrayTypeProxy(null, intType, 1)), index, SourceLocation.Null);
             CodeNode statement = new Wrappers.ValueWrapper(new Arithmetic.ArithmeticNode(ExpressionRewriting.BinaryExpression.BinaryOperator.Addition, element, Int(10)));
             Assert.True(statement.CanApply(context));
-            statement.Transform(default(QeA0fnKvjbD54yZCTKH.ExpressionNode));
+            statement.Transform(default(Reachability.ExpressionNode));
             DynamicMethod method = new DynamicMethod("c5", null, new[] { typeof(int[]) });
             ILWriter writer = new ILWriter(null, method.GetILGenerator(), null, null);
             statement.Generate(writer);
@@ -274,8 +274,8 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             Holder holder = new Holder(module);
             holder.CreateContainer(moduleBuilder);
             TypeInfo argType = loader.GxG44xrI9t0(typeof(TArg));
-            Signatures.MethodSignature parameters = new Signatures.MethodSignature(new t2KvS81kgVPyGwF8pFO.TypeReference[] { new yQSiTq12uwquu6rRWQX.Argument(new Rewriting.PassthroughNode(argType, SourceLocation.Null), "value", 0, null, SourceLocation.Null) }, new[] { argType });
-            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, new Rewriting.PassthroughNode(loader.GxG44xrI9t0(typeof(TResult)), SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("M"), parameters, null);
+            Signatures.MethodSignature parameters = new Signatures.MethodSignature(new SignatureParameters.TypeReference[] { new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(argType, SourceLocation.Null), "value", 0, null, SourceLocation.Null) }, new[] { argType });
+            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, new Rewriting.PassthroughNode(loader.GxG44xrI9t0(typeof(TResult)), SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new MemberNames.CacheOptions("M"), parameters, null);
             Targets.AttributeTarget body = new Targets.AttributeTarget(holder, parameters, SourceLocation.Null, 0);
             fill(body);
             method.vWDagmd6Acw(body);
@@ -300,7 +300,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
 
         CodeNode Return(Expression2 value)
         {
-            return new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(value, SourceLocation.Null);
+            return new ReturnStatements.EmitterBlockBase(value, SourceLocation.Null);
         }
 
         Expression2 Less(Expression2 left, int right)
@@ -451,7 +451,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
                     BindingNode e = new BindingNode(handler, "e", SourceLocation.Null);
                     handler.ReportError(e);
                     filtered.AddBinding(e);
-                    filtered.AddEntry(new ArgumentLexing.KeyedEntry(new KOZgCNjBL8i7Q9LD7BG.BoolNodeBase(module.GetStage().Boolean, filter, SourceLocation.Null), SourceLocation.Null));
+                    filtered.AddEntry(new ArgumentLexing.KeyedEntry(new BoolLiterals.BoolNodeBase(module.GetStage().Boolean, filter, SourceLocation.Null), SourceLocation.Null));
                     List<Instructions.Instruction> clauses = new List<Instructions.Instruction> { filtered, new Instructions.Instruction(Block(body, Return(Int(2))), SourceLocation.Null) };
                     Add(body, new CodeRewriting.MethodRewriter(Block(body, new Scripting.Runtime.WrappedReference(Name("value"), SourceLocation.Null)), clauses, SourceLocation.Null, false));
                 });

@@ -1,5 +1,5 @@
 // Enum, delegate and class declarations as the parser builds them (Emission.ProxyType with its
-// Proxies2.ProxyBuilder members, Generated.Proxies.SecuredProxyType over a parameter list,
+// EnumMemberDeclarations.ProxyBuilder members, Generated.Proxies.SecuredProxyType over a parameter list,
 // Reporting.ReportSink with its base list), taken through the compile command's stages after
 // parsing and loaded from the saved assembly.
 using System;
@@ -9,7 +9,7 @@ using System.Reflection.Emit;
 using CommandRunner;
 using Diagnostics.Reporting;
 using Xunit;
-using Argument = yQSiTq12uwquu6rRWQX.Argument;
+using Argument = ParameterDeclarations.Argument;
 
 namespace DevConsoleLoader.Tests.TypeDeclarations
 {
@@ -17,9 +17,9 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "C6Declarations");
         readonly string name = "D" + Guid.NewGuid().ToString("N");
-        readonly CommandRunner.Binder binder = new CommandRunner.Binder(new DispatchQueue(), new l9ocdNoZ0HDOudcDOPt.RewriterBase(new StringWriter()));
+        readonly CommandRunner.Binder binder = new CommandRunner.Binder(new DispatchQueue(), new DiagnosticPrinters.RewriterBase(new StringWriter()));
         readonly AssemblyBuilder assembly;
-        readonly Metadata3.EmitContext module;
+        readonly ModuleCompilation.EmitContext module;
         readonly AssemblyResolution.AssemblyResolver resolver;
         readonly DocumentTree.ResourceNode file;
 
@@ -27,7 +27,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         {
             Directory.CreateDirectory(dir);
             assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.RunAndSave, dir);
-            module = new Metadata3.EmitContext(assembly.DefineDynamicModule(name, name + ".dll"), new NtnMs8JYFVbcWofXY8V.AssemblyHandle(assembly), binder.GetReport(), new DispatchQueue());
+            module = new ModuleCompilation.EmitContext(assembly.DefineDynamicModule(name, name + ".dll"), new AssemblyHandles.AssemblyHandle(assembly), binder.GetReport(), new DispatchQueue());
             resolver = new AssemblyResolution.AssemblyResolver(module, new string[0]);
             resolver.RegisterReferences(module);
             file = new DocumentTree.ResourceNode(module, "a.cs");
@@ -51,13 +51,13 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         [Fact]
         public void EnumMembersGetTheirValues()
         {
-            Emission.ProxyType declared = new Emission.ProxyType(file, TypeOf(typeof(byte)), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("E"), null);
+            Emission.ProxyType declared = new Emission.ProxyType(file, TypeOf(typeof(byte)), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("E"), null);
             file.G2baMz8i3NU(declared);
             foreach (string member in new[] { "A", "B", "C" })
             {
-                Proxies2.ProxyBuilder builder = new Proxies2.ProxyBuilder(declared, new eDFXroMjh9sgJBrG4ao.CacheOptions(member), null);
+                EnumMemberDeclarations.ProxyBuilder builder = new EnumMemberDeclarations.ProxyBuilder(declared, new MemberNames.CacheOptions(member), null);
                 if (member == "A")
-                    builder.SetInitialValue(new Naming.NamedReference(builder, new Resolution2.IntLiteralNode(module.GetStage(), 7, Context.SourceLocation.Null), Context.SourceLocation.Null));
+                    builder.SetInitialValue(new Naming.NamedReference(builder, new IntLiteralNodes.IntLiteralNode(module.GetStage(), 7, Context.SourceLocation.Null), Context.SourceLocation.Null));
                 declared.ValidateField(builder);
             }
             Type type = Build("E");
@@ -74,7 +74,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
             Signatures.MethodSignature parameters = new Signatures.MethodSignature(new Argument[] {
                 new Argument(TypeOf(typeof(int)), "x", Argument.BindingKind.NONE, null, Context.SourceLocation.Null),
                 new Argument(TypeOf(typeof(int)), "y", Argument.BindingKind.REF, null, Context.SourceLocation.Null) });
-            Generated.Proxies.SecuredProxyType declared = new Generated.Proxies.SecuredProxyType(file, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("D"), parameters, null);
+            Generated.Proxies.SecuredProxyType declared = new Generated.Proxies.SecuredProxyType(file, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("D"), parameters, null);
             parameters.ResolveMembers(declared);
             file.G2baMz8i3NU(declared);
             MethodInfo[] methods = Build("D").GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
@@ -88,17 +88,17 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
 
         Reporting.ReportSink Class(string name, Syntax.ExpressionNode baseType, ModifierFlags.ModifierFlags modifiers = 0)
         {
-            Reporting.ReportSink declared = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC | modifiers, null);
+            Reporting.ReportSink declared = new Reporting.ReportSink(file, new MemberNames.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC | modifiers, null);
             if (baseType != null)
                 declared.ursaoWikHEO(new System.Collections.Generic.List<Syntax.ExpressionNode> { baseType });
             file.G2baMz8i3NU(declared);
             return declared;
         }
 
-        void Method(Reporting.ReportSink owner, string name, Type returnType, ModifierFlags.ModifierFlags modifiers, Trees2.Expression2 value)
+        void Method(Reporting.ReportSink owner, string name, Type returnType, ModifierFlags.ModifierFlags modifiers, ExpressionModel.Expression2 value)
         {
-            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(owner, TypeOf(returnType), ModifierFlags.ModifierFlags.PUBLIC | modifiers, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), Signatures.MethodSignature.Empty, null);
-            method.GetBody().AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(value, Context.SourceLocation.Null));
+            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(owner, TypeOf(returnType), ModifierFlags.ModifierFlags.PUBLIC | modifiers, new MemberNames.CacheOptions(name), Signatures.MethodSignature.Empty, null);
+            method.GetBody().AppendChild(new ReturnStatements.EmitterBlockBase(value, Context.SourceLocation.Null));
             owner.AddMember(method);
         }
 
@@ -109,9 +109,9 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         public void ClassesTakeTheirBasesAndADefaultConstructor()
         {
             Reporting.ReportSink a = Class("A", null, ModifierFlags.ModifierFlags.ABSTRACT);
-            Method(a, "V", typeof(int), ModifierFlags.ModifierFlags.VIRTUAL, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 1, Context.SourceLocation.Null));
+            Method(a, "V", typeof(int), ModifierFlags.ModifierFlags.VIRTUAL, new Int32Literals.Int32Constant(module.GetStage(), 1, Context.SourceLocation.Null));
             Reporting.ReportSink b = Class("B", new Rewriting.PassthroughNode(a.Parent, Context.SourceLocation.Null));
-            Method(b, "V", typeof(int), ModifierFlags.ModifierFlags.OVERRIDE, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 2, Context.SourceLocation.Null));
+            Method(b, "V", typeof(int), ModifierFlags.ModifierFlags.OVERRIDE, new Int32Literals.Int32Constant(module.GetStage(), 2, Context.SourceLocation.Null));
             Method(Class("C", TypeOf(typeof(ICloneable))), "Clone", typeof(object), 0, new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(b.Parent, Context.SourceLocation.Null), null, Context.SourceLocation.Null));
             Type type = Build("C");
             object made = ((ICloneable)Activator.CreateInstance(type)).Clone();
@@ -129,7 +129,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
             AttributeModel.BindingOptions constructor = new AttributeModel.BindingOptions(declared, AttributeModel.BindingOptions.ConstructorName, ModifierFlags.ModifierFlags.PUBLIC, null, Signatures.MethodSignature.Empty, Context.SourceLocation.Null);
             constructor.IiRWVZ13Q6(new Targets.AttributeTarget(declared, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0));
             declared.AddMember(constructor);
-            DynamicEmit.ProxyTypeEmitter constant = new DynamicEmit.ProxyTypeEmitter(declared, TypeOf(typeof(decimal)), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("M"), null);
+            DynamicEmit.ProxyTypeEmitter constant = new DynamicEmit.ProxyTypeEmitter(declared, TypeOf(typeof(decimal)), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("M"), null);
             constant.SetInitializer(new IL.Constants.DecimalConstant(module.GetStage(), 1.5m, Context.SourceLocation.Null));
             declared.AddMember(constant);
             Type type = Build("K");
@@ -140,11 +140,11 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         static TypeEmit.TypeParameterSet TypeParameters(string name)
         {
             TypeEmit.TypeParameterSet parameters = new TypeEmit.TypeParameterSet();
-            parameters.Add(new DNSL3I6YNCPckk6vM2G.CallNode(new eDFXroMjh9sgJBrG4ao.CacheOptions(name), null, null));
+            parameters.Add(new TypeParameterDeclarations.CallNode(new MemberNames.CacheOptions(name), null, null));
             return parameters;
         }
 
-        static Trees2.Expression2 Name(string name)
+        static ExpressionModel.Expression2 Name(string name)
         {
             return new Resolvers.ScopedResolver(name, Context.SourceLocation.Null);
         }
@@ -155,13 +155,13 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         [Fact]
         public void GenericTypesAndMethodsTakeTheirTypeParameters()
         {
-            Reporting.ReportSink declared = new Reporting.ReportSink(file, new eDFXroMjh9sgJBrG4ao.CacheOptions("G", TypeParameters("T"), Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, null);
+            Reporting.ReportSink declared = new Reporting.ReportSink(file, new MemberNames.CacheOptions("G", TypeParameters("T"), Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, null);
             file.G2baMz8i3NU(declared);
             foreach (string[] names in new[] { new[] { "Id", "T", "x" }, new[] { "Pass", "U", "u" } })
             {
                 Signatures.MethodSignature parameters = new Signatures.MethodSignature(new Argument[] { new Argument((Syntax.ExpressionNode)Name(names[1]), names[2], Argument.BindingKind.NONE, null, Context.SourceLocation.Null) });
-                FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(declared, (Syntax.ExpressionNode)Name(names[1]), ModifierFlags.ModifierFlags.PUBLIC | (names[1] == "U" ? ModifierFlags.ModifierFlags.STATIC : 0), new eDFXroMjh9sgJBrG4ao.CacheOptions(names[0], names[1] == "U" ? TypeParameters("U") : null, Context.SourceLocation.Null), parameters, null);
-                method.GetBody().AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(Name(names[2]), Context.SourceLocation.Null));
+                GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(declared, (Syntax.ExpressionNode)Name(names[1]), ModifierFlags.ModifierFlags.PUBLIC | (names[1] == "U" ? ModifierFlags.ModifierFlags.STATIC : 0), new MemberNames.CacheOptions(names[0], names[1] == "U" ? TypeParameters("U") : null, Context.SourceLocation.Null), parameters, null);
+                method.GetBody().AppendChild(new ReturnStatements.EmitterBlockBase(Name(names[2]), Context.SourceLocation.Null));
                 declared.AddMember(method);
             }
             Type type = Build("G`1").MakeGenericType(typeof(string));
@@ -180,7 +180,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
             Scripting.Runtime.MemberScope method = new Scripting.Runtime.MemberScope(wrapper, new Rewriting.PassthroughNode(module.GetBuiltinTypes().VoidType, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, parameters);
             wrapper.AddMember(method);
             Targets.AttributeTarget body = new Targets.AttributeTarget(module, parameters, Context.SourceLocation.Null, 0);
-            body.AppendChild(new Wrappers.ValueWrapper(new Indexing.IndexNode(Name("result"), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 9, Context.SourceLocation.Null))));
+            body.AppendChild(new Wrappers.ValueWrapper(new Indexing.IndexNode(Name("result"), new Int32Literals.Int32Constant(module.GetStage(), 9, Context.SourceLocation.Null))));
             method.Complete(body);
             object[] arguments = { null };
             Build("W").GetMethod("W").Invoke(null, arguments);
@@ -193,18 +193,18 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         [Fact]
         public void DeclaredTypesAndConstantsAreFoundByName()
         {
-            Emission.ProxyType declared = new Emission.ProxyType(file, null, ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("E"), null);
+            Emission.ProxyType declared = new Emission.ProxyType(file, null, ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("E"), null);
             file.G2baMz8i3NU(declared);
             foreach (string member in new[] { "A", "B" })
-                declared.ValidateField(new Proxies2.ProxyBuilder(declared, new eDFXroMjh9sgJBrG4ao.CacheOptions(member), null));
+                declared.ValidateField(new EnumMemberDeclarations.ProxyBuilder(declared, new MemberNames.CacheOptions(member), null));
             Reporting.ReportSink holder = Class("K", null);
-            DynamicEmit.ProxyTypeEmitter constant = new DynamicEmit.ProxyTypeEmitter(holder, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC, new eDFXroMjh9sgJBrG4ao.CacheOptions("I"), null);
-            constant.SetInitializer(new Resolution2.IntLiteralNode(module.GetStage(), 5, Context.SourceLocation.Null));
+            DynamicEmit.ProxyTypeEmitter constant = new DynamicEmit.ProxyTypeEmitter(holder, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("I"), null);
+            constant.SetInitializer(new IntLiteralNodes.IntLiteralNode(module.GetStage(), 5, Context.SourceLocation.Null));
             holder.AddMember(constant);
             foreach (string[] names in new[] { new[] { "GetE", "E", "B" }, new[] { "GetI", "K", "I" } })
             {
-                FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, names[1] == "E" ? (Syntax.ExpressionNode)Name("E") : TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions(names[0]), Signatures.MethodSignature.Empty, null);
-                method.GetBody().AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(new ConditionalNodes.ConditionalNode(Name(names[1]), names[2], Context.SourceLocation.Null), Context.SourceLocation.Null));
+                GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, names[1] == "E" ? (Syntax.ExpressionNode)Name("E") : TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new MemberNames.CacheOptions(names[0]), Signatures.MethodSignature.Empty, null);
+                method.GetBody().AppendChild(new ReturnStatements.EmitterBlockBase(new ConditionalNodes.ConditionalNode(Name(names[1]), names[2], Context.SourceLocation.Null), Context.SourceLocation.Null));
                 holder.AddMember(method);
             }
             Type type = Build("K");
@@ -218,18 +218,18 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         public void NestedTypesOverridesAndExplicitImplementationsAreBound()
         {
             Reporting.ReportSink outer = Class("O", null);
-            outer.G2baMz8i3NU(new Reporting.ReportSink(outer, new eDFXroMjh9sgJBrG4ao.CacheOptions("In"), ModifierFlags.ModifierFlags.PUBLIC, null));
+            outer.G2baMz8i3NU(new Reporting.ReportSink(outer, new MemberNames.CacheOptions("In"), ModifierFlags.ModifierFlags.PUBLIC, null));
             Method(outer, "Make", typeof(object), ModifierFlags.ModifierFlags.STATIC, new CodeWrapping.CallEmitter(Name("In"), null, Context.SourceLocation.Null));
             Reporting.ReportSink a = Class("A", null, ModifierFlags.ModifierFlags.ABSTRACT);
-            FJWQYbT1qJ2ZAB99GZ8.MethodBody abstractV = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(a, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.ABSTRACT, new eDFXroMjh9sgJBrG4ao.CacheOptions("V"), Signatures.MethodSignature.Empty, null);
+            GeneratedMethods.MethodBody abstractV = new GeneratedMethods.MethodBody(a, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.ABSTRACT, new MemberNames.CacheOptions("V"), Signatures.MethodSignature.Empty, null);
             abstractV.IiRWVZ13Q6(null);
             a.AddMember(abstractV);
             Reporting.ReportSink b = Class("B", (Syntax.ExpressionNode)Name("A"));
             b.GetDeclaredBases().Add(TypeOf(typeof(ICloneable)));
-            Method(b, "V", typeof(int), ModifierFlags.ModifierFlags.OVERRIDE, new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 8, Context.SourceLocation.Null));
+            Method(b, "V", typeof(int), ModifierFlags.ModifierFlags.OVERRIDE, new Int32Literals.Int32Constant(module.GetStage(), 8, Context.SourceLocation.Null));
             Method(b, "W", typeof(int), 0, new Bindings.BindingNode(Name("V"), new Compilation.NodeList(0)));
-            FJWQYbT1qJ2ZAB99GZ8.MethodBody clone = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(b, TypeOf(typeof(object)), 0, new eDFXroMjh9sgJBrG4ao.CacheOptions("Clone", null, TypeOf(typeof(ICloneable)), Context.SourceLocation.Null), Signatures.MethodSignature.Empty, null);
-            clone.GetBody().AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(module.GetStage(), 4, Context.SourceLocation.Null), Context.SourceLocation.Null));
+            GeneratedMethods.MethodBody clone = new GeneratedMethods.MethodBody(b, TypeOf(typeof(object)), 0, new MemberNames.CacheOptions("Clone", null, TypeOf(typeof(ICloneable)), Context.SourceLocation.Null), Signatures.MethodSignature.Empty, null);
+            clone.GetBody().AppendChild(new ReturnStatements.EmitterBlockBase(new Int32Literals.Int32Constant(module.GetStage(), 4, Context.SourceLocation.Null), Context.SourceLocation.Null));
             b.AddMember(clone);
             Type type = Build("B");
             Assert.Equal("O+In", type.Assembly.GetType("O").GetMethod("Make").Invoke(null, null).GetType().FullName);
@@ -242,10 +242,10 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         [Fact]
         public void TypesOfANamespaceFindEachOtherBySimpleName()
         {
-            Hosting.BindingScope scope = new Hosting.BindingScope(new eDFXroMjh9sgJBrG4ao.CacheOptions("N"), file);
+            Hosting.BindingScope scope = new Hosting.BindingScope(new MemberNames.CacheOptions("N"), file);
             file.G2baMz8i3NU(scope);
             foreach (string name in new[] { "K", "P" })
-                scope.G2baMz8i3NU(new Reporting.ReportSink(scope, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC, null));
+                scope.G2baMz8i3NU(new Reporting.ReportSink(scope, new MemberNames.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC, null));
             Method((Reporting.ReportSink)scope.GetMembers()[1], "Make", typeof(object), ModifierFlags.ModifierFlags.STATIC, new CodeWrapping.CallEmitter(Name("K"), null, Context.SourceLocation.Null));
             Assert.Equal("N.K", Build("N.P").GetMethod("Make").Invoke(null, null).GetType().FullName);
         }

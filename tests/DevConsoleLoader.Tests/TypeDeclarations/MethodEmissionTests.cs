@@ -8,21 +8,21 @@ using System.Reflection;
 using System.Reflection.Emit;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
-using TypeInfo = Descriptors2.TypeInfo;
+using TypeInfo = ModelTypes.TypeInfo;
 
 namespace DevConsoleLoader.Tests.TypeDeclarations
 {
     public class MethodEmissionTests
     {
         readonly Listener listener = new Listener();
-        readonly Metadata3.EmitContext module;
+        readonly ModuleCompilation.EmitContext module;
         readonly AssemblyResolution.AssemblyResolver resolver;
         readonly Holder holder;
 
         public MethodEmissionTests()
         {
             ModuleBuilder moduleBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("C6Methods"), AssemblyBuilderAccess.Run).DefineDynamicModule("C6Methods");
-            module = new Metadata3.EmitContext(moduleBuilder, null, new Sinks.DiagnosticSink(listener));
+            module = new ModuleCompilation.EmitContext(moduleBuilder, null, new Sinks.DiagnosticSink(listener));
             resolver = new AssemblyResolution.AssemblyResolver(module, new string[0]);
             resolver.RegisterReferences(module);
             holder = new Holder(module);
@@ -30,12 +30,12 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         }
 
         // A public static method of the holder, defined and emitted; a null value leaves its body empty.
-        void Define(string name, TypeInfo returnType, Signatures.MethodSignature parameters, Trees2.Expression2 value)
+        void Define(string name, TypeInfo returnType, Signatures.MethodSignature parameters, ExpressionModel.Expression2 value)
         {
-            FJWQYbT1qJ2ZAB99GZ8.MethodBody method = new FJWQYbT1qJ2ZAB99GZ8.MethodBody(holder, new Rewriting.PassthroughNode(returnType, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), parameters, null);
+            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, new Rewriting.PassthroughNode(returnType, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new MemberNames.CacheOptions(name), parameters, null);
             Targets.AttributeTarget body = new Targets.AttributeTarget(holder, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0);
             if (value != null)
-                body.AppendChild(new WyMi2Ukgw0MiywQ9BiK.EmitterBlockBase(value, Context.SourceLocation.Null));
+                body.AppendChild(new ReturnStatements.EmitterBlockBase(value, Context.SourceLocation.Null));
             method.vWDagmd6Acw(body);
             Assert.True(method.iQYaoXkXj2g());
             method.opPaoHAa3kZ();
@@ -53,7 +53,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         {
             TypeInfo array = resolver.GetLoader().GxG44xrI9t0(typeof(int[]));
             Define("Take", module.GetStage().Void, new Signatures.MethodSignature(
-                new t2KvS81kgVPyGwF8pFO.TypeReference[] { new Interception.Emit.MethodOverrideEmitter(new Rewriting.PassthroughNode(array, Context.SourceLocation.Null), "values", null, Context.SourceLocation.Null) }), null);
+                new SignatureParameters.TypeReference[] { new Interception.Emit.MethodOverrideEmitter(new Rewriting.PassthroughNode(array, Context.SourceLocation.Null), "values", null, Context.SourceLocation.Null) }), null);
             ParameterInfo values = Close().GetMethod("Take").GetParameters()[0];
             Assert.Equal("values", values.Name);
             Assert.Equal(typeof(int[]), values.ParameterType);

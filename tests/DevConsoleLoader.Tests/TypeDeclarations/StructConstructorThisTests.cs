@@ -12,9 +12,9 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         public void ThisIsReadOnlyOnceAFieldIsAssigned()
         {
             Listener listener = new Listener();
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             NativeInterop.PInvokeMethod structure = new NativeInterop.PInvokeMethod();
-            structure.Parent = new Descriptors2.TypeInfo(structure, deAGXGyztDnnCg6w7SE.TypeKind.Struct, default(FieldDescriptor.FieldTypeCode), null);
+            structure.Parent = new ModelTypes.TypeInfo(structure, MemberKinds.TypeKind.Struct, default(FieldDescriptor.FieldTypeCode), null);
             AttributeModel.BindingOptions constructor = new AttributeModel.BindingOptions(structure, AttributeModel.BindingOptions.ConstructorName, ModifierFlags.ModifierFlags.PUBLIC, null, Signatures.MethodSignature.Empty, Context.SourceLocation.Null);
             Targets.AttributeTarget body = new Targets.AttributeTarget(module, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0);
             Assert.True(body.Resolve(new Visitation.EmitContext(constructor, body, null), null));
@@ -24,7 +24,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
             options.Reference = body;
             App.Symbols.BoundSymbol read = new App.Symbols.BoundSymbol(Context.SourceLocation.Null);
             read.Bind(options);
-            Visitation2.CanHandleContext flow = new Visitation2.CanHandleContext(module);
+            FlowAnalysis.CanHandleContext flow = new FlowAnalysis.CanHandleContext(module);
             read.Accept(flow);
             Assert.Equal(new[] { 188 }, listener.Codes);
 

@@ -3,7 +3,7 @@
 // generic type's base type and interfaces.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Descriptors2;
+using ModelTypes;
 using Loading;
 using Xunit;
 using static DevConsoleLoader.Tests.CompilerTestSupport;
@@ -18,16 +18,16 @@ namespace DevConsoleLoader.Tests.TypeImport
         {
         }
 
-        static Metadata3.EmitContext Module(Listener listener)
+        static ModuleCompilation.EmitContext Module(Listener listener)
         {
-            return new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            return new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
         }
 
         [Fact]
         public void CoreLibraryImportFillsCoreTypes()
         {
             Listener listener = new Listener();
-            Metadata3.EmitContext module = Module(listener);
+            ModuleCompilation.EmitContext module = Module(listener);
             new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ImportTests).Assembly.Location }).RegisterReferences(module);
             Pipeline.Stages.PipelineStage stage = module.GetStage();
             Assert.Equal(Code.Int32, stage.Int32.TypeCode());
@@ -43,7 +43,7 @@ namespace DevConsoleLoader.Tests.TypeImport
         public void MissingReferenceIsReported()
         {
             Listener listener = new Listener();
-            Metadata3.EmitContext module = Module(listener);
+            ModuleCompilation.EmitContext module = Module(listener);
             new AssemblyResolution.AssemblyResolver(module, new[] { "/nowhere/missing.dll" }).RegisterReferences(module);
             Assert.Contains(6, listener.Codes);
             Assert.NotNull(module.GetStage().Object);
@@ -55,18 +55,18 @@ namespace DevConsoleLoader.Tests.TypeImport
             AssemblyLoader loader = new AssemblyLoader(Module(new Listener()));
             TypeInfo list = loader.GxG44xrI9t0(typeof(List<>));
             Assert.Equal(1, list.ahua6BB3Rod());
-            Storage2.ArrayNode add = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(list, new gOvvgJTdYY2XTYm8bVf.FieldAccess("Add", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default);
+            ModelMembers.ArrayNode add = MemberTables.BindingContext.FindMember(list, new MemberFilters.FieldAccess("Add", 0, MemberKinds.TypeKind.Method, null, null), Bindings.BindingMode.Default);
             Assert.Same(list, add.GetDeclaringType());
-            Assert.Equal(1, ((Metadata2.AttributeBuilderSource)add).GetParameters().GetCount());
+            Assert.Equal(1, ((ModelMethods.AttributeBuilderSource)add).GetParameters().GetCount());
             // Private members are left out; ToString is found on the base type.
-            Assert.Null(O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(list, gOvvgJTdYY2XTYm8bVf.FieldAccess.Field("_items", null), Bindings.BindingMode.Default));
-            Assert.NotNull(O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(list, new gOvvgJTdYY2XTYm8bVf.FieldAccess("ToString", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default));
+            Assert.Null(MemberTables.BindingContext.FindMember(list, MemberFilters.FieldAccess.Field("_items", null), Bindings.BindingMode.Default));
+            Assert.NotNull(MemberTables.BindingContext.FindMember(list, new MemberFilters.FieldAccess("ToString", 0, MemberKinds.TypeKind.Method, null, null), Bindings.BindingMode.Default));
         }
 
         [Fact]
         public void TypeArgumentsGoIntoBaseAndInterfaces()
         {
-            Metadata3.EmitContext module = Module(new Listener());
+            ModuleCompilation.EmitContext module = Module(new Listener());
             AssemblyLoader loader = new AssemblyLoader(module);
             TypeInfo intType = loader.GxG44xrI9t0(typeof(int));
             TypeInfo stringType = loader.GxG44xrI9t0(typeof(string));
@@ -84,22 +84,22 @@ namespace DevConsoleLoader.Tests.TypeImport
         [Fact]
         public void ConstructedTypeMembersTakeTypeArguments()
         {
-            Metadata3.EmitContext module = Module(new Listener());
+            ModuleCompilation.EmitContext module = Module(new Listener());
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ImportTests).Assembly.Location });
             resolver.RegisterReferences(module);
             TypeInfo intType = module.GetStage().Int32;
             TypeInfo listOfInt = resolver.GetLoader().GxG44xrI9t0(typeof(List<int>));
-            Storage2.ArrayNode count = O1ijN5Tl4jIwuC7wf63.BindingContext.FindMember(listOfInt, new gOvvgJTdYY2XTYm8bVf.FieldAccess("get_Count", 0, deAGXGyztDnnCg6w7SE.TypeKind.Method, null, null), Bindings.BindingMode.Default);
+            ModelMembers.ArrayNode count = MemberTables.BindingContext.FindMember(listOfInt, new MemberFilters.FieldAccess("get_Count", 0, MemberKinds.TypeKind.Method, null, null), Bindings.BindingMode.Default);
             Assert.Same(listOfInt, count.GetDeclaringType());
-            Assert.Same(typeof(List<int>), ((Metadata2.AttributeBuilderSource)count).GetMethodInfo().DeclaringType);
+            Assert.Same(typeof(List<int>), ((ModelMethods.AttributeBuilderSource)count).GetMethodInfo().DeclaringType);
             // list[1] through List<int>'s indexer, read as an int and run.
             Compilation.NodeList indexes = new Compilation.NodeList(1);
-            indexes.Add(new Ast.ListItem(new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 1, Context.SourceLocation.Null)));
-            Trees2.Expression2 load = new App.Lookup.ProxyNode(new Argument(listOfInt), indexes, Context.SourceLocation.Null).Resolve(new Data.Options.OptionSet(module));
+            indexes.Add(new Ast.ListItem(new Int32Literals.Int32Constant(intType, 1, Context.SourceLocation.Null)));
+            ExpressionModel.Expression2 load = new App.Lookup.ProxyNode(new Argument(listOfInt), indexes, Context.SourceLocation.Null).Resolve(new Data.Options.OptionSet(module));
             Assert.Same(intType, load.Type);
             System.Reflection.Emit.DynamicMethod method = new System.Reflection.Emit.DynamicMethod("c2", typeof(int), new[] { typeof(List<int>) });
             System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
-            load.Emit(new DQt3pIdq8jZQtE08W4t.ILWriter(null, il, null, null));
+            load.Emit(new ILWriting.ILWriter(null, il, null, null));
             il.Emit(System.Reflection.Emit.OpCodes.Ret);
             Assert.Equal(20, ((System.Func<List<int>, int>)method.CreateDelegate(typeof(System.Func<List<int>, int>)))(new List<int> { 10, 20 }));
         }
@@ -107,17 +107,17 @@ namespace DevConsoleLoader.Tests.TypeImport
         [Fact]
         public void ImportedNullableIsLifted()
         {
-            Metadata3.EmitContext module = Module(new Listener());
+            ModuleCompilation.EmitContext module = Module(new Listener());
             new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ImportTests).Assembly.Location }).RegisterReferences(module);
             TypeInfo intType = module.GetStage().Int32;
             TypeInfo nullableInt = module.G7lnXCPPq9().GetNullableType().MakeGeneric(module, new[] { intType });
             Assert.True(nullableInt.IsNullable());
             Assert.Same(intType, ReflectionHelpers.BindingHelpers.GetFirstArgument(nullableInt));
             // int to int?, wrapped through Nullable<int>'s constructor and run.
-            Trees2.Expression2 wrap = BindingSupport.ExpressionBuilder.EmitConversion(new Data.Options.OptionSet(module), new Hi8H1sjmYQ4Heigl8Gv.Int32Constant(intType, 7, Context.SourceLocation.Null), nullableInt, Context.SourceLocation.Null);
+            ExpressionModel.Expression2 wrap = BindingSupport.ExpressionBuilder.EmitConversion(new Data.Options.OptionSet(module), new Int32Literals.Int32Constant(intType, 7, Context.SourceLocation.Null), nullableInt, Context.SourceLocation.Null);
             System.Reflection.Emit.DynamicMethod method = new System.Reflection.Emit.DynamicMethod("c2", typeof(int?), System.Type.EmptyTypes);
             System.Reflection.Emit.ILGenerator il = method.GetILGenerator();
-            wrap.Emit(new DQt3pIdq8jZQtE08W4t.ILWriter(null, il, null, null));
+            wrap.Emit(new ILWriting.ILWriter(null, il, null, null));
             il.Emit(System.Reflection.Emit.OpCodes.Ret);
             Assert.Equal(7, ((System.Func<int?>)method.CreateDelegate(typeof(System.Func<int?>)))());
         }

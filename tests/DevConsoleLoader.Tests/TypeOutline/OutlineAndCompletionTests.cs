@@ -7,7 +7,7 @@ using Context;
 using Data.Options;
 using PrefixCompletion;
 using Xunit;
-using y5lotm2WBY9Bo6PSTC6;
+using MessageExceptions;
 
 namespace DevConsoleLoader.Tests.TypeOutline
 {
@@ -56,10 +56,10 @@ namespace DevConsoleLoader.Tests.TypeOutline
         [Fact]
         public void PrefixCompletionAnswersTheRestOfEachNameOnce()
         {
-            Metadata3.EmitContext module = new Metadata3.EmitContext(null, null, new Sinks.DiagnosticSink(null));
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(null));
             foreach (string name in new[] { "player", "score", "plane", "player" })
             {
-                module.AddMember(new Checksums.ChecksumCalculator(null, null, ModifierFlags.ModifierFlags.STATIC, new eDFXroMjh9sgJBrG4ao.CacheOptions(name), null));
+                module.AddMember(new Checksums.ChecksumCalculator(null, null, ModifierFlags.ModifierFlags.STATIC, new MemberNames.CacheOptions(name), null));
             }
             MultiMessageException answer = Assert.Throws<MultiMessageException>(() => new PrefixCompletionSource("pl", SourceLocation.Null).Resolve(new OptionSet(module)));
             Assert.Equal("pl", answer.Detail);

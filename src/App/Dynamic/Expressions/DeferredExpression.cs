@@ -14,13 +14,13 @@ using Compilation;
 using Context;
 using Data.Options;
 using Diagnostics;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Flags;
-using LfCKQxlS38jLdna0WE4;
+using TreeCloning;
 using Messages;
-using Metadata2;
-using Trees2;
-using Visitation2;
+using ModelMethods;
+using ExpressionModel;
+using FlowAnalysis;
 
 namespace App.Dynamic.Expressions
 {

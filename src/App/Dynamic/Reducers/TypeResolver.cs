@@ -9,7 +9,7 @@ using App.Visitors;
 using Data.Options;
 using Diagnostics;
 using Dynamic.Conversion;
-using Trees2;
+using ExpressionModel;
 
 namespace App.Dynamic.Reducers
 {

@@ -12,7 +12,7 @@ using System.Security.Cryptography;
 using Messages;
 using ModuleArchive;
 using Persistence;
-using RshyRysgjUuL2GLkcA7;
+using ModuleStartup;
 using Serialization2;
 
 namespace App.ResourceArchive.Entries

@@ -2,7 +2,7 @@
  * The outermost lookup scope, the unnamed global namespace. Errors about names missing from it
  * mention no enclosing namespace.
  */
-using VVWfsQTRl5ZQW3oEKJ1;
+using NamespaceScopes;
 
 namespace App.Trees.Leaves
 {

@@ -9,11 +9,11 @@ using Context;
 using Data.Options;
 using App.Visitors;
 using Modes;
-using Trees2;
-using Descriptors2;
+using ExpressionModel;
+using ModelTypes;
 using Emit.Forwarding;
 using Constants;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Flags;
 
 namespace Emit.Operands.Flags

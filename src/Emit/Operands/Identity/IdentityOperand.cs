@@ -10,11 +10,11 @@ using System.Runtime.CompilerServices;
 using Context;
 using Data.Options;
 using App.Visitors;
-using Trees2;
-using Descriptors2;
+using ExpressionModel;
+using ModelTypes;
 using Modes;
 using Constants;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 using Flags;
 
 namespace Emit.Operands.Identity

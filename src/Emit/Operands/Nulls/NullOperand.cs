@@ -6,11 +6,11 @@
 using System.Linq.Expressions;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
-using Visitors2;
+using StatementExpressions;
 using Data.Options;
 using App.Visitors;
-using Trees2;
-using DQt3pIdq8jZQtE08W4t;
+using ExpressionModel;
+using ILWriting;
 using Flags;
 
 namespace Emit.Operands.Nulls

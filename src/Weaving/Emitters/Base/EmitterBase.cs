@@ -4,7 +4,7 @@
  * target was found, and otherwise processes the target's layout node.
  */
 using App.Tree;
-using LfCKQxlS38jLdna0WE4;
+using TreeCloning;
 using CodeModel;
 using Conditionals;
 using Emitting;

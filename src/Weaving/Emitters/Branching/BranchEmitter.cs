@@ -9,14 +9,14 @@ using System.Reflection.Emit;
 using App.Tree;
 using App.Visitors;
 using Context;
-using QeA0fnKvjbD54yZCTKH;
+using Reachability;
 using IlEmit;
 using MethodBodyRewriting;
 using Startup;
 using Visitation;
-using Visitation2;
+using FlowAnalysis;
 using Weaving.Emitters.Base;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 
 namespace Weaving.Emitters.Branching
 {

@@ -4,14 +4,14 @@
  * Transform runs the base logic but always hands back an empty expression, and ReportDiagnostic
  * raises a fixed error against Target.
  */
-using LfCKQxlS38jLdna0WE4;
+using TreeCloning;
 using CodeModel;
 using Data.Options;
 using Emitting;
-using QeA0fnKvjbD54yZCTKH;
+using Reachability;
 using Messages;
 using Visitation;
-using Visitation2;
+using FlowAnalysis;
 
 namespace Weaving.Emitters.Core
 {

@@ -8,13 +8,13 @@ using System.Reflection.Emit;
 using App.Tree;
 using App.Visitors;
 using Context;
-using QeA0fnKvjbD54yZCTKH;
+using Reachability;
 using IlEmit;
 using MethodBodyRewriting;
 using Startup;
 using Visitation;
 using Weaving.Emitters.Base;
-using DQt3pIdq8jZQtE08W4t;
+using ILWriting;
 
 namespace Weaving.Emitters.Fields
 {

@@ -1,0 +1,76 @@
+/*
+ * The base of nodes that stand for another expression and work through it (an interpolation
+ * placeholder, a deferred call target): it keeps the wrapped expression (Qs2frgl8h5, handed out by
+ * GetWrappedExpression()) and its location, and a clone gets its own copy of the wrapped expression.
+ * Resolving resolves the wrapped expression and takes its type and state (ResolveDeferred, the
+ * step the subclasses extend); emitting emits it (EmitDeferred); its expression-tree form is the
+ * wrapped expression's.
+ */
+using TreeCloning;
+using ExpressionModel;
+
+namespace ForwardingExpressions
+{
+    public abstract class ForwardingExpression : Expression2
+    {
+        protected Expression2 Qs2frgl8h5;
+
+        protected ForwardingExpression(Expression2 expression)
+        {
+            Qs2frgl8h5 = expression;
+            location = expression.GetLocation();
+        }
+
+        public Expression2 GetWrappedExpression()
+        {
+            return Qs2frgl8h5;
+        }
+
+        protected override Expression2 ParseTemplate(Data.Options.OptionSet options)
+        {
+            return ResolveDeferred(options);
+        }
+
+        protected virtual Expression2 ResolveDeferred(Data.Options.OptionSet options)
+        {
+            Qs2frgl8h5 = Qs2frgl8h5.Resolve(options);
+            if (Qs2frgl8h5 == null)
+            {
+                return null;
+            }
+            type = Qs2frgl8h5.Type;
+            NODyITWjuS = Qs2frgl8h5.NODyITWjuS;
+            return this;
+        }
+
+        public override void Emit(ILWriting.ILWriter writer)
+        {
+            EmitDeferred(writer);
+        }
+
+        public virtual void EmitDeferred(ILWriting.ILWriter writer)
+        {
+            Qs2frgl8h5.Emit(writer);
+        }
+
+        public override Expression2 VisitCallSite(Data.Options.OptionSet options)
+        {
+            return Qs2frgl8h5.VisitCallSite(options);
+        }
+
+        public override bool IsNullLiteral()
+        {
+            return Qs2frgl8h5.IsNullLiteral();
+        }
+
+        protected override void TransformChildren(CloneContext context, Expression2 target)
+        {
+            Transform(context, target);
+        }
+
+        protected virtual void Transform(CloneContext context, Expression2 target)
+        {
+            ((ForwardingExpression)target).Qs2frgl8h5 = Qs2frgl8h5.QYLa6n1wXyt(context);
+        }
+    }
+}
