@@ -144,16 +144,16 @@ namespace ArgumentLexing
             textBuilder = new System.Text.StringBuilder();
             stateStack = new Stack<SavedState>(2);
             // Documentation comments are gathered only when the settings name a documentation file.
-            strict = factory.rt1nCyjQKH().DocumentationFile != null;
+            strict = factory.GetCompilerSettings().DocumentationFile != null;
         }
 
         // LexerBase: the parser reads tokens through these.
-        public bool FVUa6EU2NbJ()
+        public bool HasMoreInput()
         {
             return HasPendingChars();
         }
 
-        public int nG7a6xTK3Hc()
+        public int NextToken()
         {
             return ReadRecordedChar();
         }
@@ -235,7 +235,7 @@ namespace ArgumentLexing
         /// Gives the documentation comment gathered since the last call (null when there is none)
         /// and empties the buffer.
         /// </summary>
-        public string XnqTvLnRM9()
+        public string TakeDocumentationComment()
         {
             if (textBuilder.Length == 0)
             {
@@ -248,7 +248,7 @@ namespace ArgumentLexing
 
         public string ReadBuffer()
         {
-            return XnqTvLnRM9();
+            return TakeDocumentationComment();
         }
 
         private static bool IsIdentifierStartChar(char a)

@@ -16,7 +16,7 @@ namespace AssemblyResolution
         {
             Loader = new AssemblyLoader(module);
             SearchDirectories.Add(GetRuntimeDirectory());
-            ResolverSettings.SetCurrent(new ResolverSettings(module.rt1nCyjQKH().Version, references));
+            ResolverSettings.SetCurrent(new ResolverSettings(module.GetCompilerSettings().Version, references));
         }
     }
 }

@@ -141,7 +141,7 @@ namespace Ast
         /// How the argument is named in messages: a method group by its kind, any other value by
         /// the full name of its type.
         /// </summary>
-        public string v0n5WZxuy8()
+        public string DescribeForMessages()
         {
             if (Expr.State == EmitState.MethodGroup)
                 return Expr.KindDescription();

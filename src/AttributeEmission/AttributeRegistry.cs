@@ -43,7 +43,7 @@ namespace AttributeEmission
     /// </summary>
     public class AttributeRegistry
     {
-        public readonly CustomAttributeBase AttributeSlot01;
+        public readonly CustomAttributeBase ParamArrayAttribute;
         public readonly CustomAttributeBase AttributeSlot02;
         public readonly CustomAttributeBase AttributeSlot03;
         public readonly CustomAttributeBase AttributeSlot04;
@@ -52,17 +52,17 @@ namespace AttributeEmission
         public readonly CustomAttributeBase AttributeSlot07;
         public readonly CustomAttributeBase AttributeSlot08;
         public readonly CustomAttributeBase AttributeSlot09;
-        public readonly CustomAttributeBase AttributeSlot10;
+        public readonly CustomAttributeBase CLSCompliantAttribute;
         public readonly CustomAttributeBase AttributeSlot11;
         public readonly CustomAttributeBase AttributeSlot12;
-        public readonly CustomAttributeBase AttributeSlot13;
+        public readonly CustomAttributeBase GuidAttribute;
         public readonly CustomAttributeBase AttributeSlot14;
         public readonly CustomAttributeBase AttributeSlot15;
         public readonly CustomAttributeBase AttributeSlot16;
         public readonly CustomAttributeBase AttributeSlot17;
         public readonly CustomAttributeBase AttributeSlot18;
         public readonly CustomAttributeBase AttributeSlot19;
-        public readonly CustomAttributeBase AttributeSlot20;
+        public readonly CustomAttributeBase ComImportAttribute;
         public readonly CustomAttributeBase AttributeSlot21;
         public readonly CustomAttributeBase AttributeSlot22;
         public readonly CustomAttributeBase AttributeSlot23;
@@ -86,11 +86,11 @@ namespace AttributeEmission
         public readonly MethodAttributeEmitter MethodEmitter;
         public readonly StringAttributeEmitter StringEmitter;
         public readonly CustomAttributeBase AttributeSlot43;
-        public readonly CustomAttributeBase AttributeSlot44;
-        public readonly CustomAttributeBase AttributeSlot45;
+        public readonly CustomAttributeBase IsReadOnlyAttribute;
+        public readonly CustomAttributeBase IsByRefLikeAttribute;
         public readonly CustomAttributeBase AttributeSlot46;
         public readonly DecimalConstantEmitter DecimalConstantEmitter;
-        public readonly CustomAttributeBase AttributeSlot48;
+        public readonly CustomAttributeBase StructLayoutAttribute;
         public readonly CustomAttributeBase AttributeSlot49;
         public readonly CustomAttributeBase AttributeSlot50;
         public readonly CustomAttributeBase AttributeSlot51;
@@ -103,17 +103,17 @@ namespace AttributeEmission
         public readonly CustomAttributeBase Host;
 
         /// <summary>
-        /// The handles of module that the compiler applies: params arrays (AttributeSlot01),
-        /// read-only and by-ref-like types (AttributeSlot44, AttributeSlot45), dynamic positions,
+        /// The handles of module that the compiler applies: params arrays (ParamArrayAttribute),
+        /// read-only and by-ref-like types (IsReadOnlyAttribute, IsByRefLikeAttribute), dynamic positions,
         /// element names, decimal constants, the debuggable mode and the one that dynamic needs
         /// (Host). No line of the first commit names their types, so each names none: it resolves
         /// to nothing, as an attribute type the references lack, and attaches nothing.
         /// </summary>
         public AttributeRegistry(EmitContext module)
         {
-            AttributeSlot01 = new CustomAttributeBase(module, string.Empty, string.Empty);
-            AttributeSlot44 = new CustomAttributeBase(module, string.Empty, string.Empty);
-            AttributeSlot45 = new CustomAttributeBase(module, string.Empty, string.Empty);
+            ParamArrayAttribute = new CustomAttributeBase(module, string.Empty, string.Empty);
+            IsReadOnlyAttribute = new CustomAttributeBase(module, string.Empty, string.Empty);
+            IsByRefLikeAttribute = new CustomAttributeBase(module, string.Empty, string.Empty);
             ModuleEmitter = new MemberAttributeEmitter(module, string.Empty, string.Empty);
             StringEmitter = new StringAttributeEmitter(module, string.Empty, string.Empty);
             DecimalConstantEmitter = new DecimalConstantEmitter(module, string.Empty, string.Empty);

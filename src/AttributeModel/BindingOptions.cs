@@ -21,7 +21,7 @@ namespace AttributeModel
         // parameter list looks its constructors up.
         public static readonly string DefaultKey = bBN4VDSnwgN;
 
-        public ConstructorBuilder Qt04VdaBpyx;
+        public ConstructorBuilder ConstructorBuilder;
 
         public BindingOptions(Emit.Generated.ProxyTypeBase owner, string name, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Signatures.MethodSignature parameters, Context.SourceLocation location)
             : base(owner, null, modifiers, new MemberNames.CacheOptions(name, location), parameters, attributes)
@@ -43,20 +43,20 @@ namespace AttributeModel
             return System.AttributeTargets.Constructor;
         }
 
-        public override void opPaoHAa3kZ()
+        public override void EmitMethodBody()
         {
             // The default constructor a class makes for itself runs its base class's parameterless
             // constructor; other constructors without a body (a delegate's) are the runtime's.
             if (X2C4wJpbE90 == null && ContainingType.Kind == MemberKinds.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
             {
-                ILGenerator generator = Qt04VdaBpyx.GetILGenerator();
+                ILGenerator generator = ConstructorBuilder.GetILGenerator();
                 generator.Emit(OpCodes.Ldarg_0);
                 generator.Emit(OpCodes.Call, GetBaseConstructor());
                 generator.Emit(OpCodes.Ret);
             }
             else if (X2C4wJpbE90 == null)
             {
-                Qt04VdaBpyx.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
+                ConstructorBuilder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }
             else
             {
@@ -72,7 +72,7 @@ namespace AttributeModel
         {
             if (vxx4w4plOsk != null)
             {
-                vxx4w4plOsk.DefineParameters(this, Qt04VdaBpyx);
+                vxx4w4plOsk.DefineParameters(this, ConstructorBuilder);
             }
             Visitation.EmitContext context = new Visitation.EmitContext(this, X2C4wJpbE90, WQja61UN5vD().GetStage().Void);
             if (!X2C4wJpbE90.Resolve(context, null))
@@ -80,7 +80,7 @@ namespace AttributeModel
                 return;
             }
             X2C4wJpbE90.VisitNode(default(Reachability.ExpressionNode));
-            ILWriting.ILWriter writer = CreateBuilder(Qt04VdaBpyx.GetILGenerator(), CreateTreeBuilder());
+            ILWriting.ILWriter writer = CreateBuilder(ConstructorBuilder.GetILGenerator(), CreateTreeBuilder());
             if (ContainingType.Kind == MemberKinds.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
             {
                 writer.Emit(OpCodes.Ldarg_0);
@@ -119,7 +119,7 @@ namespace AttributeModel
                 BindingOptions constructor = member as BindingOptions;
                 if (constructor != null && !constructor.IsStatic() && constructor.GetParameters().IsEmpty())
                 {
-                    return constructor.Qt04VdaBpyx;
+                    return constructor.ConstructorBuilder;
                 }
             }
             return null;
@@ -132,14 +132,14 @@ namespace AttributeModel
 
         public override void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
         {
-            Qt04VdaBpyx.SetCustomAttribute(constructor.GetConstructor(), data);
+            ConstructorBuilder.SetCustomAttribute(constructor.GetConstructor(), data);
         }
 
         /// <summary>
         /// Defines the ConstructorBuilder with the attributes MarkSpecialName computes plus
         /// SpecialName and RTSpecialName.
         /// </summary>
-        public override bool iQYaoXkXj2g()
+        public override bool DefineBuilder()
         {
             if (!BindParameters() || !ShouldEmit() || !MarkSpecialName())
             {
@@ -148,8 +148,8 @@ namespace AttributeModel
 
             System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
 
-            Qt04VdaBpyx = ContainingType.Builder.DefineConstructor(uyaW3PZh3w | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
-            spec.SetInfo(Qt04VdaBpyx);
+            ConstructorBuilder = ContainingType.Builder.DefineConstructor(uyaW3PZh3w | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
+            spec.SetInfo(ConstructorBuilder);
             spec.SetDeclaringType(ContainingType.Parent);
             spec.SetModifiers(modifiers);
             // Lookups of the type's constructors (new) find it in the type's member table.

@@ -18,7 +18,7 @@ namespace AttributeRecords
         }
 
         // Defines the field on the declaring type, under the name a proxy method builder calls.
-        public bool iQYaoXkXj2g()
+        public bool DefineBuilder()
         {
             return Define();
         }

@@ -75,7 +75,7 @@ namespace Binding
         /// <summary>
         /// Loads the local's address (for a call on the value it holds).
         /// </summary>
-        public void xIgrv7ZGxZ(ILWriter writer)
+        public void EmitAddress(ILWriter writer)
         {
             EmitWithTarget(writer, EmitFlags.Address);
         }

@@ -77,7 +77,7 @@ namespace BindingNodes
             // As an assignment target: the value on the stack goes into the local.
             public override void Assign(ILWriter writer)
             {
-                local.PsMaMgmpL6J(writer);
+                local.EmitStore(writer);
             }
         }
 
@@ -330,7 +330,7 @@ namespace BindingNodes
         /// <summary>
         /// Stores the value on the stack into the local: its static field or its slot.
         /// </summary>
-        public void PsMaMgmpL6J(ILWriter writer)
+        public void EmitStore(ILWriter writer)
         {
             System.Reflection.FieldInfo field = GetStaticField();
             if (field != null)

@@ -18,26 +18,26 @@ namespace Bindings
         /// <summary>
         /// The arguments; overload resolution may replace the list.
         /// </summary>
-        protected NodeList cqYQno7o0E;
+        protected NodeList argumentList;
 
         /// <summary>
         /// The method group the target resolved to; null until then.
         /// </summary>
-        protected MethodGroups.ExpressionNode kKBQqJKq39;
+        protected MethodGroups.ExpressionNode methodGroup;
 
         public BindingNode(Expression2 target, NodeList arguments)
         {
             this.target = target;
-            cqYQno7o0E = arguments;
+            argumentList = arguments;
             location = target == null ? location : target.GetLocation();
         }
 
         /// <summary>
         /// Picks the overload of the method group for the arguments.
         /// </summary>
-        protected virtual MethodGroups.ExpressionNode hUAaqC2RF6k(OptionSet options)
+        protected virtual MethodGroups.ExpressionNode ResolveOverload(OptionSet options)
         {
-            return kKBQqJKq39.RewriteNode(options, ref cqYQno7o0E, null, OverloadResolution.CollectionNode.ResolutionFlags.None);
+            return methodGroup.RewriteNode(options, ref argumentList, null, OverloadResolution.CollectionNode.ResolutionFlags.None);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Bindings
                 // The name-of operator is bound over the arguments rather than called.
                 IL.Resolution.ConstantResolver nameOf = member as IL.Resolution.ConstantResolver;
                 if (nameOf != null)
-                    return nameOf.Bind(options, cqYQno7o0E);
+                    return nameOf.Bind(options, argumentList);
                 if (member != null)
                     member = member.Resolve(options);
             }
@@ -67,13 +67,13 @@ namespace Bindings
             if (member == null)
                 return null;
             bool dynamicArgument = false;
-            if (cqYQno7o0E != null)
-                cqYQno7o0E.ValidateTypes(options, out dynamicArgument);
+            if (argumentList != null)
+                argumentList.ValidateTypes(options, out dynamicArgument);
             ModelTypes.TypeInfo memberType = member.Type;
             if (memberType != null && memberType.IsDynamic())
                 return NhRaqjhvliq(options, member);
-            kKBQqJKq39 = member as MethodGroups.ExpressionNode;
-            if (kKBQqJKq39 == null)
+            methodGroup = member as MethodGroups.ExpressionNode;
+            if (methodGroup == null)
             {
                 if (memberType == null || !memberType.IsDelegate())
                 {
@@ -82,17 +82,17 @@ namespace Bindings
                         ReportNotInvocable(options, member.Describe(), location);
                     return null;
                 }
-                Expression2 invoke = new DelegateInvocations.ScopeRewriter(member, cqYQno7o0E, false, location).Resolve(options);
+                Expression2 invoke = new DelegateInvocations.ScopeRewriter(member, argumentList, false, location).Resolve(options);
                 if (invoke == null || !dynamicArgument)
                     return invoke;
                 return NhRaqjhvliq(options, member);
             }
-            kKBQqJKq39 = hUAaqC2RF6k(options);
-            if (kKBQqJKq39 == null)
+            methodGroup = ResolveOverload(options);
+            if (methodGroup == null)
                 return null;
             if (dynamicArgument)
                 return NhRaqjhvliq(options, member);
-            ModelMethods.AttributeBuilderSource method = kKBQqJKq39.GetBestCandidate();
+            ModelMethods.AttributeBuilderSource method = methodGroup.GetBestCandidate();
             if (CheckSpecialMethod(options, method, location))
                 return null;
             type = method.GetReturnType();
@@ -102,13 +102,13 @@ namespace Bindings
 
         public override void Emit(ILWriting.ILWriter writer)
         {
-            kKBQqJKq39.EmitCall(writer, cqYQno7o0E, false);
+            methodGroup.EmitCall(writer, argumentList, false);
         }
 
         // As a statement the call leaves nothing on the stack.
         public override void EmitStatement(ILWriting.ILWriter writer)
         {
-            kKBQqJKq39.EmitCall(writer, cqYQno7o0E, true);
+            methodGroup.EmitCall(writer, argumentList, true);
         }
 
         public override void EmitDiscard(ILWriting.ILWriter writer)
@@ -118,25 +118,25 @@ namespace Bindings
 
         public override void Analyze(FlowAnalysis.CanHandleContext context)
         {
-            if (kKBQqJKq39 != null && kKBQqJKq39.Instance != null)
-                kKBQqJKq39.Instance.Analyze(context);
-            if (cqYQno7o0E != null)
-                cqYQno7o0E.EmitItems(context, null);
+            if (methodGroup != null && methodGroup.Instance != null)
+                methodGroup.Instance.Analyze(context);
+            if (argumentList != null)
+                argumentList.EmitItems(context, null);
         }
 
         // The expression-tree form: a call of the chosen method on the instance (null for a static
         // method) with the arguments.
         public override Expression2 VisitCallSite(OptionSet options)
         {
-            ModelMethods.AttributeBuilderSource method = kKBQqJKq39.GetBestCandidate();
-            Expression2 instance = method.IsStatic() || kKBQqJKq39.Instance == null ? new Diagnostics.DiagnosticWriter(location) : kKBQqJKq39.Instance.VisitCallSite(options);
-            NodeList arguments = NodeList.CreateBound(options, cqYQno7o0E, instance, new ArgumentEmitter(method, location));
+            ModelMethods.AttributeBuilderSource method = methodGroup.GetBestCandidate();
+            Expression2 instance = method.IsStatic() || methodGroup.Instance == null ? new Diagnostics.DiagnosticWriter(location) : methodGroup.Instance.VisitCallSite(options);
+            NodeList arguments = NodeList.CreateBound(options, argumentList, instance, new ArgumentEmitter(method, location));
             return CreateMemberCall(options, Messages.StringTable.Get(103152), arguments);
         }
 
         public override System.Linq.Expressions.Expression BuildExpression(Flags.BitFlags flags)
         {
-            return Build(flags, kKBQqJKq39.Instance, kKBQqJKq39.GetBestCandidate(), cqYQno7o0E);
+            return Build(flags, methodGroup.Instance, methodGroup.GetBestCandidate(), argumentList);
         }
 
         /// <summary>
@@ -147,25 +147,25 @@ namespace Bindings
         /// </summary>
         protected virtual Expression2 NhRaqjhvliq(OptionSet options, Expression2 resolvedTarget)
         {
-            NodeList arguments = cqYQno7o0E ?? new NodeList(1);
+            NodeList arguments = argumentList ?? new NodeList(1);
             Expression2 receiver;
-            if (kKBQqJKq39 == null)
+            if (methodGroup == null)
             {
                 receiver = resolvedTarget;
                 target = null;
             }
-            else if (kKBQqJKq39.IsNonVirtual())
+            else if (methodGroup.IsNonVirtual())
             {
-                options.GetSiblingCursor().Error(1971, location, "{0}", kKBQqJKq39.Name());
+                options.GetSiblingCursor().Error(1971, location, "{0}", methodGroup.Name());
                 return null;
             }
-            else if (kKBQqJKq39.Instance != null)
+            else if (methodGroup.Instance != null)
             {
-                receiver = kKBQqJKq39.Instance;
+                receiver = methodGroup.Instance;
             }
             else
             {
-                receiver = new ArgumentWrappers.ArgumentWrapper(kKBQqJKq39.DeclaringType, location).Resolve(options);
+                receiver = new ArgumentWrappers.ArgumentWrapper(methodGroup.DeclaringType, location).Resolve(options);
             }
             arguments.InsertAt(0, new Ast.ListItem(receiver));
             return new Rendering.SequenceBuilder(target as NameExpressions.NamedNode, arguments, false, location).Resolve(options);

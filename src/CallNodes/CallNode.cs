@@ -83,7 +83,7 @@ namespace CallNodes
 					writer.Emit(OpCodes.Brfalse, failed);
 					writer.Emit(OpCodes.Dup);
 					writer.Emit(OpCodes.Unbox_Any, probeType);
-					binding.PsMaMgmpL6J(writer);
+					binding.EmitStore(writer);
 					writer.MarkLabel(failed);
 				}
 				writer.Emit(OpCodes.Ldnull);

@@ -268,11 +268,11 @@ namespace CallSites
         protected override void EmitInstructions(ILWriter writer)
         {
             collection.Emit(writer);
-            copy.PsMaMgmpL6J(writer);
+            copy.EmitStore(writer);
             if (counter != null)
             {
                 writer.Emit(OpCodes.Ldc_I4_0);
-                counter.PsMaMgmpL6J(writer);
+                counter.EmitStore(writer);
             }
             if (dispose != null)
             {
@@ -288,7 +288,7 @@ namespace CallSites
             writer.Emit(OpCodes.Br, test);
             writer.MarkLabel(loop);
             current.Emit(writer);
-            variable.PsMaMgmpL6J(writer);
+            variable.EmitStore(writer);
             GetBody().Generate(writer);
             writer.MarkLabel(writer.ContinueLabel);
             if (counter != null)
@@ -297,7 +297,7 @@ namespace CallSites
                 counter.EmitLoad(writer, false);
                 writer.Emit(OpCodes.Ldc_I4_1);
                 writer.Emit(OpCodes.Add);
-                counter.PsMaMgmpL6J(writer);
+                counter.EmitStore(writer);
                 writer.MarkLabel(test);
                 counter.EmitLoad(writer, false);
                 copy.EmitLoad(writer, false);
@@ -322,7 +322,7 @@ namespace CallSites
             {
                 copy.EmitLoad(writer, false);
                 writer.Emit(OpCodes.Isinst, disposable.Type);
-                disposable.PsMaMgmpL6J(writer);
+                disposable.EmitStore(writer);
                 disposable.EmitLoad(writer, false);
                 writer.Emit(OpCodes.Brfalse, done);
             }

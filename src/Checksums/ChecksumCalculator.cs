@@ -19,7 +19,7 @@ namespace Checksums
 	public class ChecksumCalculator : MemberModel.CacheBackend
 	{
 		// The field spec member lookups find (a ValueHolder for constants).
-		public ModelFields.CallbackHandle ygQk5B3QK1;
+		public ModelFields.CallbackHandle FieldSpec;
 
 		public FieldBuilder uowkVyfRrC;
 
@@ -27,7 +27,7 @@ namespace Checksums
 		public ExpressionModel.Expression2 hPHkrQkWYt;
 
 		// Further declarators of the same declaration (int a, b;), null when there is one.
-		public List<KOXnEBKewMiGJULmyJa.Descriptor> v0LkbGPlTi;
+		public List<KOXnEBKewMiGJULmyJa.Descriptor> ExtraDeclarators;
 
 		protected readonly Syntax.ExpressionNode typeExpression;
 
@@ -60,8 +60,8 @@ namespace Checksums
 
 		protected ModelFields.CallbackHandle spec
 		{
-			get { return ygQk5B3QK1; }
-			set { ygQk5B3QK1 = value; }
+			get { return FieldSpec; }
+			set { FieldSpec = value; }
 		}
 
 		protected ExpressionModel.Expression2 initialValue
@@ -137,7 +137,7 @@ namespace Checksums
 
 		public ModelFields.CallbackHandle GetSpec()
 		{
-			return ygQk5B3QK1;
+			return FieldSpec;
 		}
 
 		public ExpressionModel.Expression2 GetInitializer()
@@ -158,7 +158,7 @@ namespace Checksums
 		// The field's spec (what emitters and member lookups take), under the name generated code reads it by.
 		public ModelFields.CallbackHandle LuJkl1YVWf()
 		{
-			return ygQk5B3QK1;
+			return FieldSpec;
 		}
 
 		public FieldInfo GetField()
@@ -169,7 +169,7 @@ namespace Checksums
 		// The field spec member lookups and emitters use.
 		public ModelFields.CallbackHandle GetFieldHandle()
 		{
-			return ygQk5B3QK1;
+			return FieldSpec;
 		}
 
 		// A field has no accessor body of its own.
@@ -262,12 +262,12 @@ namespace Checksums
 				uowkVyfRrC = ContainingType.Builder.DefineField(name, LihWrgMHvn.TypeFromHandle(), GetFieldAttributes());
 			}
 			// The spec that accesses of the field emit and lookups find.
-			if (ygQk5B3QK1 == null)
+			if (FieldSpec == null)
 			{
-				ygQk5B3QK1 = new ModelFields.CallbackHandle(ContainingType.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
+				FieldSpec = new ModelFields.CallbackHandle(ContainingType.kweelg6FpS(), this, LihWrgMHvn, uowkVyfRrC, modifiers);
 				// Filed under the field's name, which lookups of the name find it by.
-				ygQk5B3QK1.SetName(name);
-				ContainingType.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
+				FieldSpec.SetName(name);
+				ContainingType.nXfeu6NeXF().U4y4lqZM1tn(FieldSpec);
 			}
 			return true;
 		}
@@ -334,11 +334,11 @@ namespace Checksums
 		/// </summary>
 		public void xPAAADhlRP(KOXnEBKewMiGJULmyJa.Descriptor declarator)
 		{
-			if (v0LkbGPlTi == null)
+			if (ExtraDeclarators == null)
 			{
-				v0LkbGPlTi = new List<KOXnEBKewMiGJULmyJa.Descriptor>(2);
+				ExtraDeclarators = new List<KOXnEBKewMiGJULmyJa.Descriptor>(2);
 			}
-			v0LkbGPlTi.Add(declarator);
+			ExtraDeclarators.Add(declarator);
 		}
 	}
 }

@@ -3,9 +3,9 @@
  * conversions): the child items are the operation's arguments. Resolving gives the node the
  * dynamic type (unless a subclass set another) and builds, through the subclass, the expression
  * that creates the run-time binder (a call of a binder factory method with the lookup flags, the
- * names and argument descriptions); it is kept in cM4IuD0pC8. Render (value) and ApplyFlags (for
+ * names and argument descriptions); it is kept in binderExpression. Render (value) and ApplyFlags (for
  * effect) emit the call: a call site is created over the binder, and its target delegate is
- * invoked with the site and the arguments. KOgI2I83dG holds the lookup flags passed to the binder
+ * invoked with the site and the arguments. BinderFlags holds the lookup flags passed to the binder
  * factory as its first argument.
  */
 using System.Reflection.Emit;
@@ -20,8 +20,8 @@ namespace Compilation
 	public abstract class Annotation : Expression2
 	{
 		private NodeList arguments;
-		public LookupFlags KOgI2I83dG;
-		protected Expression2 cM4IuD0pC8;
+		public LookupFlags BinderFlags;
+		protected Expression2 binderExpression;
 
 		protected Annotation()
 		{
@@ -33,7 +33,7 @@ namespace Compilation
 		}
 
 		// The child items.
-		public NodeList TPlIKUj5DC()
+		public NodeList GetArguments()
 		{
 			return arguments;
 		}
@@ -66,7 +66,7 @@ namespace Compilation
 		}
 
 		// The helper method called name, looked up as a simple name at loc.
-		protected static Expression2 Gp7IqZikvg(string name, SourceLocation loc)
+		protected static Expression2 CreateHelperReference(string name, SourceLocation loc)
 		{
 			return new Resolvers.ScopedResolver(name, loc);
 		}
@@ -89,15 +89,15 @@ namespace Compilation
 			}
 			state = EmitState.Value;
 			Expression2 binder = CreateCallSiteBinder(options, arguments);
-			cM4IuD0pC8 = binder == null ? null : binder.Resolve(options);
-			return cM4IuD0pC8 == null ? null : this;
+			binderExpression = binder == null ? null : binder.Resolve(options);
+			return binderExpression == null ? null : this;
 		}
 
 		// Emits the call of the operation over the binder that built creates: for its value, or
 		// for effect only (the site's delegate then returns nothing). The site is a
 		// System.Runtime.CompilerServices.CallSite<D>, D taking the site, then each argument
 		// (dynamic ones as object, ref and out ones by reference), and returning the node's type.
-		protected void shPInST9jI(ILWriter writer, Expression2 built, NodeList items, bool discard)
+		protected void EmitDynamicCall(ILWriter writer, Expression2 built, NodeList items, bool discard)
 		{
 			if (built == null)
 			{
@@ -131,12 +131,12 @@ namespace Compilation
 
 		public virtual void Render(ILWriter writer)
 		{
-			shPInST9jI(writer, cM4IuD0pC8, arguments, false);
+			EmitDynamicCall(writer, binderExpression, arguments, false);
 		}
 
 		public virtual void ApplyFlags(ILWriter writer)
 		{
-			shPInST9jI(writer, cM4IuD0pC8, arguments, true);
+			EmitDynamicCall(writer, binderExpression, arguments, true);
 		}
 
 		public override void Emit(ILWriter writer)
@@ -174,7 +174,7 @@ namespace Compilation
 			// The flags given, with those the annotation has taken since (a result discarded).
 			public override void Emit(ILWriter writer)
 			{
-				writer.EmitInt((int)(flags | owner.KOgI2I83dG));
+				writer.EmitInt((int)(flags | owner.BinderFlags));
 			}
 		}
 	}

@@ -47,7 +47,7 @@ namespace CompilationContexts
             return coreTypes;
         }
 
-        public Diagnostics.Reporting.DispatchQueue rt1nCyjQKH()
+        public Diagnostics.Reporting.DispatchQueue GetCompilerSettings()
         {
             return settings;
         }

@@ -90,7 +90,7 @@ namespace Components
         /// <summary>
         /// Whether the field is static, so no instance is needed.
         /// </summary>
-        public bool OgWao7RXJB2()
+        public bool HasNoInstance()
         {
             return VjNfUrHync == null;
         }

@@ -53,7 +53,7 @@ namespace ConditionalNodes
         /// <summary>
         /// Whether type arguments were written after the name.
         /// </summary>
-        public bool sZqa6tEHJ9N()
+        public bool HasTypeArguments()
         {
             return typeArguments != null;
         }
@@ -61,7 +61,7 @@ namespace ConditionalNodes
         /// <summary>
         /// Reports that the type has no member of that name; the report carries the name.
         /// </summary>
-        public virtual void FgVaMvr9F5l(OptionSet options, TypeInfo type, string memberName)
+        public virtual void ReportMissingMember(OptionSet options, TypeInfo type, string memberName)
         {
             options.GetSiblingCursor().Report(117, location, memberName);
         }
@@ -87,7 +87,7 @@ namespace ConditionalNodes
                 TypeInfo nested = MemberTables.BindingContext.FindNestedType(leftScope.Type, name, typeArguments == null ? 0 : typeArguments.Count, false);
                 if (nested == null)
                 {
-                    FgVaMvr9F5l(context as OptionSet ?? new OptionSet(context), leftScope.Type, name);
+                    ReportMissingMember(context as OptionSet ?? new OptionSet(context), leftScope.Type, name);
                     return null;
                 }
                 return new Rewriting.PassthroughNode(nested, location);
@@ -161,7 +161,7 @@ namespace ConditionalNodes
         /// Looks the name up (the step a call takes for its target, and the value step): in a
         /// namespace the name is a type or namespace; on a type or a value it is a member of that
         /// type (LookupMember), completed for the left side (Comparer.Finish) and given the written
-        /// type arguments. A member that is not found is reported (FgVaMvr9F5l) and gives the
+        /// type arguments. A member that is not found is reported (ReportMissingMember) and gives the
         /// shared error operand.
         /// </summary>
         public override Expression2 Resolve(OptionSet options, ExpressionFlags flags)
@@ -179,7 +179,7 @@ namespace ConditionalNodes
             Expression2 member = LookupMember(options, false, exprType, name, lookupArity, flags, location);
             if (member == null)
             {
-                FgVaMvr9F5l(options, exprType, name);
+                ReportMissingMember(options, exprType, name);
                 return global::Emit.Operands.Identity.IdentityOperand.Instance;
             }
             MemberExpressions.Comparer found = member as MemberExpressions.Comparer;

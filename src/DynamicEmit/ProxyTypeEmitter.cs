@@ -60,22 +60,22 @@ namespace DynamicEmit
             }
 
             uowkVyfRrC = ContainingType.jkIg5r5MKl.DefineField(ynqkdDrjl4(), zceao9qtbu6().gBeaq8ieWFT(), attributes);
-            ygQk5B3QK1 = new ValueHolder(ContainingType.kweelg6FpS(), this, zceao9qtbu6(), uowkVyfRrC, gFT8yvuNrQ(), hPHkrQkWYt);
-            ContainingType.nXfeu6NeXF().U4y4lqZM1tn(ygQk5B3QK1);
+            FieldSpec = new ValueHolder(ContainingType.kweelg6FpS(), this, zceao9qtbu6(), uowkVyfRrC, gFT8yvuNrQ(), hPHkrQkWYt);
+            ContainingType.nXfeu6NeXF().U4y4lqZM1tn(FieldSpec);
             if ((attributes & FieldAttributes.InitOnly) != 0)
             {
                 // Only InitOnly fields, which here means decimals, need a stage that assigns the
                 // value when the type initialises.
-                ContainingType.V5RZZ0yZya().wgnZGRCa14(this, new CompositeStage(this, hPHkrQkWYt, irVa6s446EH()));
+                ContainingType.GetPrimaryPart().AddFieldInitializer(this, new CompositeStage(this, hPHkrQkWYt, irVa6s446EH()));
             }
 
-            if (v0LkbGPlTi == null)
+            if (ExtraDeclarators == null)
             {
                 return true;
             }
 
             PassthroughNode passthrough = new PassthroughNode(zceao9qtbu6(), uNqWwtTFyI().m7vyGV3LWM());
-            foreach (Descriptor descriptor in v0LkbGPlTi)
+            foreach (Descriptor descriptor in ExtraDeclarators)
             {
                 // Each extra descriptor gets its own emitter that shares the same type node.
                 // Virtual is cleared from its modifiers, its reference is renamed to the
@@ -84,7 +84,7 @@ namespace DynamicEmit
                 emitter.hPHkrQkWYt = descriptor.GetInitializer();
                 ((NamedReference)emitter.hPHkrQkWYt).Name = descriptor.GetName().zrD8sYEBXN;
                 emitter.DefineMembers();
-                ContainingType.V5RZZ0yZya().YcEePfJ7lW().Add((CacheBackend)emitter);
+                ContainingType.GetPrimaryPart().YcEePfJ7lW().Add((CacheBackend)emitter);
             }
             return true;
         }
@@ -93,7 +93,7 @@ namespace DynamicEmit
         public void ApplyHolderTransform()
         {
             OptionSet options = new OptionSet((VisitContext)this);
-            ((ValueHolder)ygQk5B3QK1).Resolve(options);
+            ((ValueHolder)FieldSpec).Resolve(options);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -102,7 +102,7 @@ namespace DynamicEmit
             // Expects the holder to be resolved to a ValueNode already, which AfterEmit ensures. A
             // decimal is passed on together with the field and the source location, because
             // SetConstant cannot store it.
-            ValueNode value = ((ValueHolder)ygQk5B3QK1).Value as ValueNode;
+            ValueNode value = ((ValueHolder)FieldSpec).Value as ValueNode;
             if (value.Type.TypeCode() == FieldDescriptor.FieldTypeCode.Decimal)
             {
                 WQja61UN5vD().e4Y45ycTSXG().DecimalConstantEmitter.ApplyDecimalConstantToField(uowkVyfRrC, (decimal)value.GetValue(), value.m7vyGV3LWM());

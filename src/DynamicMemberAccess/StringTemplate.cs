@@ -29,14 +29,14 @@ namespace DynamicMemberAccess
       protected override Expression2 BuildElements(OptionSet options, NodeList arguments, bool isDeferred)
       {
          NodeList items = new NodeList(4);
-         items.Add(new ListItem(new Annotation.BinderFlagsArgument(KOgI2I83dG, this)));
+         items.Add(new ListItem(new Annotation.BinderFlagsArgument(BinderFlags, this)));
          items.Add(new ListItem(new StringLiteral(options.GetSelection(), text, fVQyfuNfgR)));
          items.Add(new ListItem(new ArgumentWrapper(options.GetDocumentRange(), fVQyfuNfgR)));
          items.Add(new ListItem(new ExpressionRewriter(arguments.ToExpression(options), fVQyfuNfgR)));
          // A caller that passes false is still treated as deferred when lookup flag 128 is set on
          // this node.
-         isDeferred |= (KOgI2I83dG & (LookupFlags)128) != 0;
-         return new BindingNode(Gp7IqZikvg(isDeferred ? StringTable.XXj41KveaYT(80524) : StringTable.XXj41KveaYT(80502), fVQyfuNfgR), items);
+         isDeferred |= (BinderFlags & (LookupFlags)128) != 0;
+         return new BindingNode(CreateHelperReference(isDeferred ? StringTable.XXj41KveaYT(80524) : StringTable.XXj41KveaYT(80502), fVQyfuNfgR), items);
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]
@@ -47,7 +47,7 @@ namespace DynamicMemberAccess
          // leaves.
          if (!options.HasAll((OptionSet.OptionFlags)65536))
          {
-            isNested = IsLeaf() || TPlIKUj5DC()[0].Ni55uFF5BU.IsLeaf();
+            isNested = IsLeaf() || GetArguments()[0].Ni55uFF5BU.IsLeaf();
          }
          return base.Resolve(options);
       }

@@ -2,7 +2,7 @@
  * Base for nodes that turn their children plus one extra value into a built expression and then
  * emit it. loJaMpadeK8 receives the value, builds and caches the element list and expression when
  * the options allow it, and marks the emit state. Render, ApplyFlags and RenderDeferred then pass
- * the cached expression to a shared emit helper, except that when cM4IuD0pC8 is set, Render and
+ * the cached expression to a shared emit helper, except that when binderExpression is set, Render and
  * ApplyFlags leave the work to the base class.
  */
 using System.Runtime.CompilerServices;
@@ -52,8 +52,8 @@ namespace Elements
       {
          // Copies the children in order and puts the value last; for example, three children give
          // a list of four with the value at index 3.
-         NodeList list = new NodeList(TPlIKUj5DC().Count + 1);
-         list.AppendList(TPlIKUj5DC());
+         NodeList list = new NodeList(GetArguments().Count + 1);
+         list.AppendList(GetArguments());
          list.Add(new ListItem(value));
          return list;
       }
@@ -81,31 +81,31 @@ namespace Elements
       [MethodImpl(MethodImplOptions.NoInlining)]
       public override void Render(ILWriter writer)
       {
-         if (cM4IuD0pC8 != null)
+         if (binderExpression != null)
          {
             base.Render(writer);
             return;
          }
          // Render passes false and ApplyFlags passes true as the last argument; both emit the
          // children alone, while RenderDeferred passes the cached list that also holds the value.
-         shPInST9jI(writer, builtExpression, TPlIKUj5DC(), false);
+         EmitDynamicCall(writer, builtExpression, GetArguments(), false);
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]
       public override void ApplyFlags(ILWriter writer)
       {
-         if (cM4IuD0pC8 != null)
+         if (binderExpression != null)
          {
             base.ApplyFlags(writer);
             return;
          }
-         shPInST9jI(writer, builtExpression, TPlIKUj5DC(), true);
+         EmitDynamicCall(writer, builtExpression, GetArguments(), true);
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void RenderDeferred(ILWriter writer, Expression2 value, bool isDeferred, bool force)
       {
-         shPInST9jI(writer, builtExpression, elements, !isDeferred);
+         EmitDynamicCall(writer, builtExpression, elements, !isDeferred);
       }
    }
 }

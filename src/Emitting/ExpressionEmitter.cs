@@ -66,7 +66,7 @@ namespace Emitting
 			// Members are converted with the same options before rewriting.
 			list.Add(new ListItem(new ExpressionRewriter(members.ToExpression(options), fVQyfuNfgR)));
 
-			return new BindingNode(Gp7IqZikvg(StringTable.XXj41KveaYT(80650), fVQyfuNfgR), list);
+			return new BindingNode(CreateHelperReference(StringTable.XXj41KveaYT(80650), fVQyfuNfgR), list);
 		}
 	}
 }

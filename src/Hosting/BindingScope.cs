@@ -142,7 +142,7 @@ namespace Hosting
         /// Completion names: the namespaces and types of the declared namespace and of each one
         /// enclosing it, the aliases, then those of the enclosing scope.
         /// </summary>
-        public override void u6BaovDYhPX(string prefix, List<string> results)
+        public override void CollectCompletionNames(string prefix, List<string> results)
         {
             for (LookupScope scope = declared; scope != null; scope = scope.b3j4DLKedSG())
             {
@@ -159,7 +159,7 @@ namespace Hosting
             }
             CacheBackend outer = bvn4rfvTZuU as CacheBackend;
             if (outer != null)
-                outer.u6BaovDYhPX(prefix, results);
+                outer.CollectCompletionNames(prefix, results);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace ImportedEvents
         /// <summary>
         /// Links the field that stores the event's delegate.
         /// </summary>
-        public void Xhg4XPA8LPO(ModelFields.CallbackHandle field)
+        public void SetBackingField(ModelFields.CallbackHandle field)
         {
             backingField = field;
         }

@@ -1,7 +1,7 @@
 /*
  * Increment or decrement of a variable (++x, --x, x++, x--): Kind bit 1 selects decrement, bit 2
  * the postfix form. Resolving the operation (ResolveOperation) checks that the operand is a numeric
- * value and takes its type; the operation itself (m3MaqkO4pcM) adds or subtracts one from the
+ * value and takes its type; the operation itself (EmitAddOrSubtractOne) adds or subtracts one from the
  * value on the stack, and the emit stores the result through the operand as an assignment does.
  * Lifted (nullable) forms override both around the unwrapped value.
  */
@@ -145,14 +145,14 @@ namespace IncrementOperators
 					writer.Emit(OpCodes.Dup);
 					old.Store(writer);
 				}
-				node.m3MaqkO4pcM(writer);
+				node.EmitAddOrSubtractOne(writer);
 			}
 		}
 
 		// Adds or subtracts one, in the operand type's width, from the value on the stack; a
 		// result of a type narrower than int is converted back to that type. In a checked context
 		// an integer step that leaves the type's range throws OverflowException.
-		protected virtual void m3MaqkO4pcM(ILWriter writer)
+		protected virtual void EmitAddOrSubtractOne(ILWriter writer)
 		{
 			bool isChecked = writer.HasFlag(Flags.BitFlags.EmitFlag.Checked);
 			switch (stepType.TypeCode())

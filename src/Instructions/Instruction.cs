@@ -107,7 +107,7 @@ namespace Instructions
 			if (binding != null)
 			{
 				binding.Emit(writer);
-				binding.PsMaMgmpL6J(writer);
+				binding.EmitStore(writer);
 			}
 			else
 			{
@@ -151,7 +151,7 @@ namespace Instructions
 			if (binding != null)
 			{
 				binding.Emit(writer);
-				binding.PsMaMgmpL6J(writer);
+				binding.EmitStore(writer);
 			}
 			else
 			{

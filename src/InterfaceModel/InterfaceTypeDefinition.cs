@@ -29,9 +29,9 @@ namespace InterfaceModel
             // while the return skips it.
             while (true)
             {
-                if (attribute.AttributeType != registry.AttributeSlot20) break;
+                if (attribute.AttributeType != registry.ComImportAttribute) break;
 
-                if (NameChecker.Contains(registry.AttributeSlot13))
+                if (NameChecker.Contains(registry.GuidAttribute))
                 {
                     break;
                 }

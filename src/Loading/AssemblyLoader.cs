@@ -86,11 +86,11 @@ namespace Loading
             }
             foreach (Type type in imported)
             {
-                Me744hPfMvP(type);
+                AttachBaseTypes(type);
             }
         }
 
-        public AssemblyHandles.AssemblyHandle sbE44KLScna(Assembly assembly)
+        public AssemblyHandles.AssemblyHandle ImportAssembly(Assembly assembly)
         {
             AssemblyHandles.AssemblyHandle handle;
             if (!assemblies.TryGetValue(assembly, out handle))
@@ -105,7 +105,7 @@ namespace Loading
         /// The model type of a reflected type: arrays, pointers, by-reference and constructed
         /// generic types are built over their imported parts; any other type is imported once.
         /// </summary>
-        public TypeInfo GxG44xrI9t0(Type type)
+        public TypeInfo ImportType(Type type)
         {
             if (type == null)
             {
@@ -118,15 +118,15 @@ namespace Loading
             }
             if (type.IsByRef)
             {
-                return ByRefTypeProxies.ByRefTypeProxy.GetOrCreateByRef(module, GxG44xrI9t0(type.GetElementType()));
+                return ByRefTypeProxies.ByRefTypeProxy.GetOrCreateByRef(module, ImportType(type.GetElementType()));
             }
             if (type.IsPointer)
             {
-                return PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(module, GxG44xrI9t0(type.GetElementType()));
+                return PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(module, ImportType(type.GetElementType()));
             }
             if (type.IsArray)
             {
-                return ArrayTypeProxies.ArrayTypeProxy.GetOrCreateArrayTypeProxy(module, GxG44xrI9t0(type.GetElementType()), type.GetArrayRank());
+                return ArrayTypeProxies.ArrayTypeProxy.GetOrCreateArrayTypeProxy(module, ImportType(type.GetElementType()), type.GetArrayRank());
             }
             if (type.IsGenericType && !type.IsGenericTypeDefinition)
             {
@@ -134,9 +134,9 @@ namespace Loading
                 TypeInfo[] imported = new TypeInfo[arguments.Length];
                 for (int i = 0; i < arguments.Length; i++)
                 {
-                    imported[i] = GxG44xrI9t0(arguments[i]);
+                    imported[i] = ImportType(arguments[i]);
                 }
-                return GxG44xrI9t0(type.GetGenericTypeDefinition()).MakeGeneric(module, imported);
+                return ImportType(type.GetGenericTypeDefinition()).MakeGeneric(module, imported);
             }
             if (type.IsGenericParameter)
             {
@@ -145,15 +145,15 @@ namespace Loading
                 types.Add(type, parameter);
                 return parameter;
             }
-            info = CreateType(type, type.DeclaringType == null ? null : GxG44xrI9t0(type.DeclaringType));
-            Me744hPfMvP(type);
+            info = CreateType(type, type.DeclaringType == null ? null : ImportType(type.DeclaringType));
+            AttachBaseTypes(type);
             return info;
         }
 
         /// <summary>
         /// Private members are left out of imports.
         /// </summary>
-        public bool ydJ44I3ca8Z()
+        public bool IgnoresPrivateMembers()
         {
             return true;
         }
@@ -167,18 +167,18 @@ namespace Loading
         /// <summary>
         /// Attaches the base type and interfaces of a type filed before.
         /// </summary>
-        public void Me744hPfMvP(Type nestedType)
+        public void AttachBaseTypes(Type nestedType)
         {
             if (!incomplete.Remove(nestedType))
             {
                 return;
             }
             TypeInfo info = types[nestedType];
-            info.Attach(GxG44xrI9t0(nestedType.BaseType));
+            info.Attach(ImportType(nestedType.BaseType));
             new TypeMapping.ReflectedType(nestedType, patchInfo).CollectInterfaces(info);
         }
 
-        public ArrayNode RoG44FRxLTB(MethodBase method, TypeInfo declaringType)
+        public ArrayNode ImportMethod(MethodBase method, TypeInfo declaringType)
         {
             ModelMethods.AttributeBuilderSource result = new ModelMethods.AttributeBuilderSource();
             result.Kind = TypeKind.Method;
@@ -194,7 +194,7 @@ namespace Loading
                 modifiers |= ModifierFlags.ModifierFlags.VIRTUAL;
             result.SetModifiers(modifiers);
             MethodInfo info = method as MethodInfo;
-            result.SetElementType(info != null ? GxG44xrI9t0(info.ReturnType) : GxG44xrI9t0(typeof(void)));
+            result.SetElementType(info != null ? ImportType(info.ReturnType) : ImportType(typeof(void)));
             if (method.IsGenericMethodDefinition)
             {
                 result.SetArity(method.GetGenericArguments().Length);
@@ -210,25 +210,25 @@ namespace Loading
                 else if (parameters[i].IsDefined(typeof(ParamArrayAttribute), false))
                     kind = ParameterDeclarations.Argument.BindingKind.PARAMS;
                 arguments[i] = new GeneratedParameters.ArgumentInfo(parameters[i].Name, kind, parameters[i].HasDefaultValue ? parameters[i].RawDefaultValue : null);
-                parameterTypes[i] = GxG44xrI9t0(parameters[i].ParameterType);
+                parameterTypes[i] = ImportType(parameters[i].ParameterType);
             }
             result.SetParameters(new Signatures.MethodSignature(arguments, parameterTypes));
             return result;
         }
 
-        public ImportedEvents.ImportedEvent zMD44BvlypJ(EventInfo eventInfo, TypeInfo declaringType, ModelMethods.AttributeBuilderSource adder, ModelMethods.AttributeBuilderSource remover)
+        public ImportedEvents.ImportedEvent ImportEvent(EventInfo eventInfo, TypeInfo declaringType, ModelMethods.AttributeBuilderSource adder, ModelMethods.AttributeBuilderSource remover)
         {
             ImportedEvents.ImportedEvent result = new ImportedEvents.ImportedEvent(eventInfo, declaringType, adder, remover);
-            result.SetElementType(GxG44xrI9t0(eventInfo.EventHandlerType));
+            result.SetElementType(ImportType(eventInfo.EventHandlerType));
             return result;
         }
 
         /// <summary>
         /// Private fields are declined, as private members are left out.
         /// </summary>
-        public ArrayNode v8G44H9up9h(FieldInfo field, TypeInfo declaringType)
+        public ArrayNode ImportField(FieldInfo field, TypeInfo declaringType)
         {
-            if (field.IsPrivate && ydJ44I3ca8Z())
+            if (field.IsPrivate && IgnoresPrivateMembers())
             {
                 return null;
             }
@@ -237,15 +237,15 @@ namespace Loading
                 modifiers |= ModifierFlags.ModifierFlags.STATIC;
             if (field.IsInitOnly)
                 modifiers |= ModifierFlags.ModifierFlags.READONLY;
-            ModelFields.CallbackHandle result = new ModelFields.CallbackHandle(declaringType, null, GxG44xrI9t0(field.FieldType), field, modifiers);
+            ModelFields.CallbackHandle result = new ModelFields.CallbackHandle(declaringType, null, ImportType(field.FieldType), field, modifiers);
             result.Kind = TypeKind.Field;
             result.SetName(field.Name);
             return result;
         }
 
-        public ArrayNode SFA4462Lwic(PropertyInfo property, TypeInfo declaringType, ModelMethods.AttributeBuilderSource getter, ModelMethods.AttributeBuilderSource setter)
+        public ArrayNode ImportProperty(PropertyInfo property, TypeInfo declaringType, ModelMethods.AttributeBuilderSource getter, ModelMethods.AttributeBuilderSource setter)
         {
-            ModelProperties.PropertyDefinition result = new ModelProperties.PropertyDefinition(property, declaringType, GxG44xrI9t0(property.PropertyType), getter, setter);
+            ModelProperties.PropertyDefinition result = new ModelProperties.PropertyDefinition(property, declaringType, ImportType(property.PropertyType), getter, setter);
             result.Kind = TypeKind.Property;
             result.SetName(property.Name);
             return result;
@@ -253,7 +253,7 @@ namespace Loading
 
         /// <summary>
         /// Files a type (a built-in one under its core-type descriptor) without its bases, which
-        /// Me744hPfMvP attaches.
+        /// AttachBaseTypes attaches.
         /// </summary>
         private TypeInfo CreateType(Type type, TypeInfo declaringType)
         {
@@ -451,12 +451,12 @@ namespace Loading
         private void FillCoreTypes(Assembly library)
         {
             CoreTypes core = module.G7lnXCPPq9();
-            core.IEnumerableType = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerable).FullName));
-            core.IEnumeratorType = GxG44xrI9t0(library.GetType(typeof(System.Collections.IEnumerator).FullName));
-            core.ActionType = GxG44xrI9t0(library.GetType(typeof(Action).FullName));
-            core.FuncType = GxG44xrI9t0(library.GetType(typeof(Func<>).FullName));
+            core.IEnumerableType = ImportType(library.GetType(typeof(System.Collections.IEnumerable).FullName));
+            core.IEnumeratorType = ImportType(library.GetType(typeof(System.Collections.IEnumerator).FullName));
+            core.ActionType = ImportType(library.GetType(typeof(Action).FullName));
+            core.FuncType = ImportType(library.GetType(typeof(Func<>).FullName));
             Pipeline.Stages.PipelineStage stage = module.GetStage();
-            stage.StageNodeAe = GxG44xrI9t0(library.GetType(typeof(Exception).FullName));
+            stage.StageNodeAe = ImportType(library.GetType(typeof(Exception).FullName));
             // The type of null and dynamic are the compiler's own; dynamic is object at run time.
             stage.NullType = new FieldDescriptor(TypeKind.InternalCompilerType, string.Empty, string.Empty, FieldTypeCode.Null);
             FieldDescriptor dynamicType = new FieldDescriptor(TypeKind.InternalCompilerType, string.Empty, string.Empty, FieldTypeCode.Dynamic);
@@ -490,7 +490,7 @@ namespace Loading
             MethodInfo compareExchange = interlocked == null || int32 == null ? null : interlocked.GetMethod(nameof(System.Threading.Interlocked.CompareExchange), new Type[] { int32.MakeByRefType(), int32, int32 });
             if (compareExchange != null)
             {
-                module.fR0457L91DA().InterlockedCompareExchange.Set((ModelMethods.AttributeBuilderSource)RoG44FRxLTB(compareExchange, GxG44xrI9t0(interlocked)));
+                module.fR0457L91DA().InterlockedCompareExchange.Set((ModelMethods.AttributeBuilderSource)ImportMethod(compareExchange, ImportType(interlocked)));
             }
             // The constructors a decimal constant is built with: from an int, from a long, and
             // from its parts (three words, the sign and the scale).
@@ -502,14 +502,14 @@ namespace Loading
                 ConstructorInfo constructor = decimalType.GetConstructor(decimalParts[i]);
                 if (constructor != null)
                 {
-                    decimalConstructors[i].Set((ModelMethods.AttributeBuilderSource)RoG44FRxLTB(constructor, stage.Decimal));
+                    decimalConstructors[i].Set((ModelMethods.AttributeBuilderSource)ImportMethod(constructor, stage.Decimal));
                 }
             }
             // The Dispose that a using statement calls on release.
             MethodInfo dispose = library.GetType(typeof(IDisposable).FullName).GetMethod(nameof(IDisposable.Dispose), Type.EmptyTypes);
             if (dispose != null)
             {
-                module.fR0457L91DA().Dispose.Set((ModelMethods.AttributeBuilderSource)RoG44FRxLTB(dispose, stage.ReleaseType));
+                module.fR0457L91DA().Dispose.Set((ModelMethods.AttributeBuilderSource)ImportMethod(dispose, stage.ReleaseType));
             }
         }
 

@@ -393,12 +393,12 @@ namespace MemberModel
         /// simple-name completion): a member passes on to what declares it, and type containers
         /// and namespace parts add their own names.
         /// </summary>
-        public virtual void u6BaovDYhPX(string prefix, System.Collections.Generic.List<string> results)
+        public virtual void CollectCompletionNames(string prefix, System.Collections.Generic.List<string> results)
         {
             CacheBackend outer = (CacheBackend)ContainingType ?? Parent;
             if (outer != null && outer != this)
             {
-                outer.u6BaovDYhPX(prefix, results);
+                outer.CollectCompletionNames(prefix, results);
             }
         }
 

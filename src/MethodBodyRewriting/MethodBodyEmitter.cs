@@ -75,7 +75,7 @@ namespace MethodBodyRewriting {
         public void EmitBody(ILWriter writer) {
             BindingNode binding = BindingNode.eqK4FW5CtKA(writer.lSmFKBJ91s().WQja61UN5vD().G7lnXCPPq9().avJ4KWbGwd5, Context, m7vyGV3LWM(), false);
             writer.ba6WeNMeoi(binding.Type);
-            binding.PsMaMgmpL6J(writer);
+            binding.EmitStore(writer);
             writer.W8fWkdmrPt();
             writer.lsMWEnLGYY(-1);
             // Stfld pops an object reference and a value left by the preceding writes and stores

@@ -137,7 +137,7 @@ namespace MethodDeclarations
         /// Emits the method. A method without a body (delegate members, extern methods) is
         /// implemented by the runtime; kinds with bodies override this to write their IL.
         /// </summary>
-        public virtual void opPaoHAa3kZ()
+        public virtual void EmitMethodBody()
         {
             ApplyPendingFlags();
             // The parameters get their names and attributes on the builder.
@@ -202,7 +202,7 @@ namespace MethodDeclarations
             return builder;
         }
 
-        public void yZG4wcXRZbY()
+        public void MarkSlot09Attribute()
         {
             hasSlot09Attribute = true;
         }
@@ -342,7 +342,7 @@ namespace MethodDeclarations
         /// <summary>
         /// Defines the MethodBuilder on the declaring type's builder; false when the checks fail.
         /// </summary>
-        public virtual bool iQYaoXkXj2g()
+        public virtual bool DefineBuilder()
         {
             if (!LoadState() || !ShouldEmit() || !MarkSpecialName())
             {

@@ -147,12 +147,12 @@ namespace ModuleCompilation
 
         public CompilerSettings GetOptions()
         {
-            return rt1nCyjQKH();
+            return GetCompilerSettings();
         }
 
         public Diagnostics.Reporting.DispatchQueue GetSettings()
         {
-            return rt1nCyjQKH();
+            return GetCompilerSettings();
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace ModuleCompilation
         /// </summary>
         public CompilerSettings GetFrame()
         {
-            return rt1nCyjQKH();
+            return GetCompilerSettings();
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace NativeInterop
             base.WriteDefinition(attribute, constructor, data, registry);
             // Only the attribute in slot 48 gets the CharSet handling; any other attribute is only
             // emitted by the base call.
-            if (attribute.AttributeType != registry.AttributeSlot48) return;
+            if (attribute.AttributeType != registry.StructLayoutAttribute) return;
             var value = attribute.GetNamedValue(Messages.StringTable.GetString(16492));
             if (value == null) return;
 
@@ -125,8 +125,8 @@ namespace NativeInterop
 
         public override void ApplyMethodSettings()
         {
-            if ((GetModifiers() & ModifierFlags.ModifierFlags.READONLY) != 0) GetModule().GetPredefinedAttributes().AttributeSlot44.ApplyToType(Builder);
-            if ((GetModifiers() & ModifierFlags.ModifierFlags.REF) != 0) GetModule().GetPredefinedAttributes().AttributeSlot45.ApplyToType(Builder);
+            if ((GetModifiers() & ModifierFlags.ModifierFlags.READONLY) != 0) GetModule().GetPredefinedAttributes().IsReadOnlyAttribute.ApplyToType(Builder);
+            if ((GetModifiers() & ModifierFlags.ModifierFlags.REF) != 0) GetModule().GetPredefinedAttributes().IsByRefLikeAttribute.ApplyToType(Builder);
             CheckStructCycles();
             base.ApplyMethodSettings();
         }

@@ -22,7 +22,7 @@ namespace Navigation {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public NodeView FindRoot() {
-			{for(TypeContainers.ArrayType node = this; node != null; node = node.HIY8SilY7q)if(node.NraaoRYj7Nw() != null)return node as NodeView;}
+			{for(TypeContainers.ArrayType node = this; node != null; node = node.EnclosingContainer)if(node.NraaoRYj7Nw() != null)return node as NodeView;}
 			return null;
 		}
 

@@ -18,7 +18,7 @@ namespace PrefixCompletion
         public string Prefix;
 
         /// <summary>
-        /// Passes Prefix and an empty list to u6BaovDYhPX on the string table. It then removes
+        /// Passes Prefix and an empty list to CollectCompletionNames on the string table. It then removes
         /// duplicates from whatever the list holds, cuts Prefix off each entry, and throws
         /// MultiMessageException carrying Prefix and those remainders, so it never returns
         /// normally.
@@ -27,7 +27,7 @@ namespace PrefixCompletion
         protected override Expression2 GetCompletions(OptionSet options)
         {
             var list = new List<string>();
-            options.GetStringTable().u6BaovDYhPX(Prefix, list);
+            options.GetStringTable().CollectCompletionNames(Prefix, list);
             throw new MultiMessageException(Prefix,
                 list.Distinct().Select(new Func<string, string>(StripPrefix)).ToArray());
         }

@@ -33,7 +33,7 @@ namespace PropertyDeclarations
         /// </summary>
         public override bool Define()
         {
-            if (!base.Define() || Get == null || !Get.iQYaoXkXj2g())
+            if (!base.Define() || Get == null || !Get.DefineBuilder())
             {
                 return false;
             }

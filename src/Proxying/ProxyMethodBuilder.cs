@@ -32,7 +32,7 @@ namespace Proxying
 				StringTable.XXj41KveaYT(80708) + index.ToString(StringTable.XXj41KveaYT(4042)),
 				null,
 				location);
-			method.iQYaoXkXj2g();
+			method.DefineBuilder();
 			PAHZsbK4vS(method);
 			return method.LuJkl1YVWf();
 		}

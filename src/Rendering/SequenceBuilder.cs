@@ -44,7 +44,7 @@ namespace Rendering
       [MethodImpl(MethodImplOptions.NoInlining)]
       public static SequenceBuilder Create(object target, object arguments, SourceLocation location)
       {
-         return new SequenceBuilder((NamedNode)target, (NodeList)arguments, false, location) { KOgI2I83dG = (LookupFlags)4 };
+         return new SequenceBuilder((NamedNode)target, (NodeList)arguments, false, location) { BinderFlags = (LookupFlags)4 };
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]
@@ -105,7 +105,7 @@ namespace Rendering
             body = new CallNode(new ConditionalNode((Expression2)Annotation.lZgIjbs656(fVQyfuNfgR), StringTable.XXj41KveaYT(7880), fVQyfuNfgR), new CompiledBlock(0, fVQyfuNfgR), fVQyfuNfgR);
          }
          items.Add(new ListItem(body));
-         return new BindingNode(Gp7IqZikvg(hasName ? StringTable.XXj41KveaYT(80474) : StringTable.XXj41KveaYT(40266), fVQyfuNfgR), items);
+         return new BindingNode(CreateHelperReference(hasName ? StringTable.XXj41KveaYT(80474) : StringTable.XXj41KveaYT(40266), fVQyfuNfgR), items);
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]
@@ -113,7 +113,7 @@ namespace Rendering
       {
          // The flag is set before the base call so the base writer sees it, and it stays set on
          // the node afterwards.
-         KOgI2I83dG |= (LookupFlags)256;
+         BinderFlags |= (LookupFlags)256;
          base.ApplyFlags(writer);
       }
 

@@ -68,7 +68,7 @@ namespace Reporting
             {
                 AttributeModel.BindingOptions constructor = DefineDefaultConstructor(true);
                 constructor.IiRWVZ13Q6(new Targets.AttributeTarget(this, Signatures.MethodSignature.Empty, GetLocation(), 0));
-                if (!constructor.iQYaoXkXj2g())
+                if (!constructor.DefineBuilder())
                 {
                     return false;
                 }

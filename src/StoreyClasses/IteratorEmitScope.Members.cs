@@ -21,7 +21,7 @@ namespace StoreyClasses
             ((MemberModel.CacheBackend)this).Parent = host;
             ContainingType = host;
             // Nested in the declaring type, whose names it sees.
-            HIY8SilY7q = host;
+            EnclosingContainer = host;
             module = host.WQja61UN5vD();
             diagnostics = host.Tkx8iTinMg();
             location = owner.Method.irVa6s446EH();

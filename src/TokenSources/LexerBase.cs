@@ -10,12 +10,12 @@ namespace TokenSources
         /// <summary>
         /// True while input is left to be read.
         /// </summary>
-        bool FVUa6EU2NbJ();
+        bool HasMoreInput();
 
         /// <summary>
         /// Reads the next token and gives its code.
         /// </summary>
-        int nG7a6xTK3Hc();
+        int NextToken();
 
         /// <summary>
         /// The value of the token read last.

@@ -49,7 +49,7 @@ namespace TypeCheckSamples {
                 _ when IsNamedValueType(val) => false,
                 GenericParamRef paramRef => !paramRef.IsRef && !paramRef.xUAa6fyjsqF(),
                 Binding.Binder _ => true,
-                ComponentBase component => component.OgWao7RXJB2() || component.VjNfUrHync is BoundSymbol,
+                ComponentBase component => component.HasNoInstance() || component.VjNfUrHync is BoundSymbol,
                 _ => false
             };
         }

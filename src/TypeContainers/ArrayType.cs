@@ -2,7 +2,7 @@
  * Base of declared type containers (classes, structs, interfaces and the nested types they
  * hold): it keeps the TypeBuilder, the declared bases, the member nodes in declaration order and
  * the enclosing container, and answers the name lookups code inside it makes (VisitContext).
- * Partial declarations point at their primary part through V5RZZ0yZya().
+ * Partial declarations point at their primary part through GetPrimaryPart().
  */
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -26,7 +26,7 @@ namespace TypeContainers
 		public TypeInfo Parent;
 
 		// The enclosing container, null at the top of a module.
-		public ArrayType HIY8SilY7q;
+		public ArrayType EnclosingContainer;
 
 		protected ArrayType primary;
 
@@ -119,7 +119,7 @@ namespace TypeContainers
 		// Field initializers, run by the constructors in declaration order.
 		protected List<Pipeline.CompositeStage> initializers;
 
-		public void wgnZGRCa14(CacheBackend member, Pipeline.CompositeStage initializer)
+		public void AddFieldInitializer(CacheBackend member, Pipeline.CompositeStage initializer)
 		{
 			if (initializers == null)
 			{
@@ -128,7 +128,7 @@ namespace TypeContainers
 			initializers.Add(initializer);
 		}
 
-		// The field initializers wgnZGRCa14 gathered; null when there are none.
+		// The field initializers AddFieldInitializer gathered; null when there are none.
 		public List<Pipeline.CompositeStage> GetInitializers()
 		{
 			return initializers;
@@ -136,7 +136,7 @@ namespace TypeContainers
 
 		public ArrayType GetPartialContainer()
 		{
-			return V5RZZ0yZya();
+			return GetPrimaryPart();
 		}
 
 		public bool HasInstanceFields()
@@ -229,13 +229,13 @@ namespace TypeContainers
 		}
 
 		// The primary part of a partial declaration; the container itself otherwise.
-		public ArrayType V5RZZ0yZya()
+		public ArrayType GetPrimaryPart()
 		{
 			return primary ?? this;
 		}
 
 		// True for a secondary part of a partial declaration, which defers to its primary part.
-		public bool WPWeh8w8sV()
+		public bool IsSecondaryPart()
 		{
 			return primary != null && primary != this;
 		}
@@ -243,7 +243,7 @@ namespace TypeContainers
 		// True inside a generic type declaration.
 		public bool IsGenericContext()
 		{
-			return typeParameters != null || (HIY8SilY7q != null && HIY8SilY7q.IsGenericContext());
+			return typeParameters != null || (EnclosingContainer != null && EnclosingContainer.IsGenericContext());
 		}
 
 		// The type the declaration stands for, where its nested types are looked up first (as the
@@ -343,22 +343,22 @@ namespace TypeContainers
 
 		public override MethodDispatch.CallContext LookupEntry(string name, int arity)
 		{
-			return HIY8SilY7q != null ? HIY8SilY7q.LookupEntry(name, arity) : null;
+			return EnclosingContainer != null ? EnclosingContainer.LookupEntry(name, arity) : null;
 		}
 
 		public override Syntax.ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)
 		{
-			return HIY8SilY7q != null ? HIY8SilY7q.EvaluateQuery(name, arity, kind, location) : null;
+			return EnclosingContainer != null ? EnclosingContainer.EvaluateQuery(name, arity, kind, location) : null;
 		}
 
 		public override Syntax.ExpressionNode FindByName(string name)
 		{
-			return HIY8SilY7q != null ? HIY8SilY7q.FindByName(name) : null;
+			return EnclosingContainer != null ? EnclosingContainer.FindByName(name) : null;
 		}
 
 		// Completion names: the members declared here, the static members of the base types,
 		// then those of what encloses the type.
-		public override void u6BaovDYhPX(string prefix, List<string> results)
+		public override void CollectCompletionNames(string prefix, List<string> results)
 		{
 			foreach (CacheBackend node in childNodes)
 			{
@@ -380,13 +380,13 @@ namespace TypeContainers
 					}
 				}
 			}
-			if (HIY8SilY7q != null)
+			if (EnclosingContainer != null)
 			{
-				HIY8SilY7q.u6BaovDYhPX(prefix, results);
+				EnclosingContainer.CollectCompletionNames(prefix, results);
 			}
 			else
 			{
-				base.u6BaovDYhPX(prefix, results);
+				base.CollectCompletionNames(prefix, results);
 			}
 		}
 
@@ -401,7 +401,7 @@ namespace TypeContainers
 		/// <summary>
 		/// A type declared in this container.
 		/// </summary>
-		public void G2baMz8i3NU(ArrayType type)
+		public void AddDeclaredType(ArrayType type)
 		{
 			AddMember(type);
 		}

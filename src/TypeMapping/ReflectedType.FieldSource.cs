@@ -70,7 +70,7 @@ namespace TypeMapping
             TreeNode[] nodes = new TreeNode[parameters.Length];
             for (int i = 0; i < parameters.Length; i++)
             {
-                nodes[i] = this.typeResolver.GxG44xrI9t0(parameters[i]) as TreeNode;
+                nodes[i] = this.typeResolver.ImportType(parameters[i]) as TreeNode;
             }
             return nodes;
         }
@@ -81,7 +81,7 @@ namespace TypeMapping
             ModelTypes.TypeInfo[] result = new ModelTypes.TypeInfo[interfaces.Length];
             for (int i = 0; i < interfaces.Length; i++)
             {
-                result[i] = this.typeResolver.GxG44xrI9t0(interfaces[i]);
+                result[i] = this.typeResolver.ImportType(interfaces[i]);
             }
             return result;
         }

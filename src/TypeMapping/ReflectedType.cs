@@ -37,7 +37,7 @@ namespace TypeMapping
         {
             // Maps the reflection assembly of the type's module to the resolver's assembly object;
             // IJGaoQrjje9 repeats the same lookup.
-            return this.typeResolver.sbE44KLScna(this.member.Module.Assembly);
+            return this.typeResolver.ImportAssembly(this.member.Module.Assembly);
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialNameAttribute]
@@ -133,9 +133,9 @@ namespace TypeMapping
             for(int i = 0;i < interfaces.Length;i++)
             {
                 System.Type interfaceType = interfaces[i];
-                // Each interface goes through the resolver's GxG44xrI9t0 mapping before
+                // Each interface goes through the resolver's ImportType mapping before
                 // JmHaqcaPcqO adds it to the target, one call per interface.
-                target.JmHaqcaPcqO(this.typeResolver.GxG44xrI9t0(interfaceType));
+                target.JmHaqcaPcqO(this.typeResolver.ImportType(interfaceType));
             }
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -207,7 +207,7 @@ namespace TypeMapping
             {
                 this.LoadAttributes();
             }
-            return this.attributeCache.U6k4JFLmlox;
+            return this.attributeCache.DeclaringType;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ModelTypes.TypeInfo GetElementType()
@@ -216,7 +216,7 @@ namespace TypeMapping
             {
                 this.LoadAttributes();
             }
-            return this.attributeCache.HnD4JWCn0hE;
+            return this.attributeCache.ElementType;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public string GetLookupName()
@@ -225,7 +225,7 @@ namespace TypeMapping
             {
                 this.LoadAttributes();
             }
-            return this.attributeCache.UPR4JehaZgh;
+            return this.attributeCache.DefaultMemberName;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public System.AttributeUsageAttribute GetAttributeUsage(ComparisonSupport.CustomAttributeBase attribute)
@@ -234,22 +234,22 @@ namespace TypeMapping
             {
                 this.LoadAttributes();
             }
-            return this.attributeCache.P4A4JXuVfN7;
+            return this.attributeCache.AttributeUsage;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         bool TypeDefinitions.FieldSource.IJGaoQrjje9(AssemblyHandles.AssemblyHandle assembly)
         {
             // Returns true when the given assembly is this type's own assembly object, tested with
             // == first, or when GrantsInternalsAccessTo on the own assembly accepts it.
-            AssemblyHandles.AssemblyHandle own = this.typeResolver.sbE44KLScna(this.member.Module.Assembly);
+            AssemblyHandles.AssemblyHandle own = this.typeResolver.ImportAssembly(this.member.Module.Assembly);
             return own == assembly || own.GrantsInternalsAccessTo(assembly);
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void LoadMembers(ModelTypes.TypeInfo typeInfo, bool nestedOnly, ref MemberTables.BindingContext context)
         {
-            // When typeInfo.TG50xXI5Fb() and the resolver flag ydJ44I3ca8Z both hold, context is
+            // When typeInfo.TG50xXI5Fb() and the resolver flag IgnoresPrivateMembers both hold, context is
             // replaced by the shared Empty value and no member is read.
-            if(typeInfo.TG50xXI5Fb() && this.typeResolver.ydJ44I3ca8Z())
+            if(typeInfo.TG50xXI5Fb() && this.typeResolver.IgnoresPrivateMembers())
             {
                 context = MemberTables.BindingContext.Empty;
                 return;
@@ -286,9 +286,9 @@ namespace TypeMapping
                         continue;
                     }
                     System.Type nestedType = (System.Type)allMembers[i];
-                    // Private nested types are skipped under the resolver flag ydJ44I3ca8Z; the
+                    // Private nested types are skipped under the resolver flag IgnoresPrivateMembers; the
                     // second loop repeats this test, so both loops cover the same set of types.
-                    if((nestedType.Attributes & System.Reflection.TypeAttributes.VisibilityMask) == System.Reflection.TypeAttributes.NestedPrivate && this.typeResolver.ydJ44I3ca8Z())
+                    if((nestedType.Attributes & System.Reflection.TypeAttributes.VisibilityMask) == System.Reflection.TypeAttributes.NestedPrivate && this.typeResolver.IgnoresPrivateMembers())
                     {
                         continue;
                     }
@@ -309,7 +309,7 @@ namespace TypeMapping
                     }
                     context.dEs4lM6TlW7(nestedEntity);
                 }
-                // Second pass: Me744hPfMvP runs on each nested type only after the first loop has
+                // Second pass: AttachBaseTypes runs on each nested type only after the first loop has
                 // added every nested entity to the context.
                 for(int i = 0;i < allMembers.Length;i++)
                 {
@@ -318,11 +318,11 @@ namespace TypeMapping
                         continue;
                     }
                     System.Type nestedType = (System.Type)allMembers[i];
-                    if((nestedType.Attributes & System.Reflection.TypeAttributes.VisibilityMask) == System.Reflection.TypeAttributes.NestedPrivate && this.typeResolver.ydJ44I3ca8Z())
+                    if((nestedType.Attributes & System.Reflection.TypeAttributes.VisibilityMask) == System.Reflection.TypeAttributes.NestedPrivate && this.typeResolver.IgnoresPrivateMembers())
                     {
                         continue;
                     }
-                    this.typeResolver.Me744hPfMvP(nestedType);
+                    this.typeResolver.AttachBaseTypes(nestedType);
                 }
             }
             // When typeInfo.PsY4ast5FQX() holds, its existing children are added to the context as
@@ -363,7 +363,7 @@ namespace TypeMapping
                     // PatchInfo.HasAttributeNamed test.
                     if((attributes & System.Reflection.MethodAttributes.MemberAccessMask) == System.Reflection.MethodAttributes.Private)
                     {
-                        if(this.typeResolver.ydJ44I3ca8Z())
+                        if(this.typeResolver.IgnoresPrivateMembers())
                         {
                             continue;
                         }
@@ -379,7 +379,7 @@ namespace TypeMapping
                             continue;
                         }
                     }
-                    entity = this.typeResolver.RoG44FRxLTB(method, typeInfo);
+                    entity = this.typeResolver.ImportMethod(method, typeInfo);
                     // Only entities of kind Method for which op70gVYNOR() is false are recorded as
                     // possible accessors. Every built method or constructor entity still reaches
                     // the context check at the end of the loop.
@@ -421,10 +421,10 @@ namespace TypeMapping
                     {
                         continue;
                     }
-                    ImportedEvents.ImportedEvent eventEntity = this.typeResolver.zMD44BvlypJ(eventInfo, typeInfo, adder, remover);
+                    ImportedEvents.ImportedEvent eventEntity = this.typeResolver.ImportEvent(eventInfo, typeInfo, adder, remover);
                     // Unless the resolver flag is set, the event waits in pendingEvents to be
                     // paired with a field of the same name later in the pass.
-                    if(!this.typeResolver.ydJ44I3ca8Z())
+                    if(!this.typeResolver.IgnoresPrivateMembers())
                     {
                         if(pendingEvents == null)
                         {
@@ -437,7 +437,7 @@ namespace TypeMapping
                 else if(memberType == System.Reflection.MemberTypes.Field)
                 {
                     System.Reflection.FieldInfo field = (System.Reflection.FieldInfo)memberInfo;
-                    entity = this.typeResolver.v8G44H9up9h(field, typeInfo);
+                    entity = this.typeResolver.ImportField(field, typeInfo);
                     // The resolver may decline a field by returning null, in which case nothing is
                     // added for it.
                     if(entity == null)
@@ -445,7 +445,7 @@ namespace TypeMapping
                         continue;
                     }
                     // Example: pending event "Clicked" and field "Clicked". The field entity is
-                    // attached through Xhg4XPA8LPO, the event leaves the list, and the field is
+                    // attached through SetBackingField, the event leaves the list, and the field is
                     // not added to the context. Each event takes at most one field, and only a
                     // field listed after the event can match.
                     if(pendingEvents != null)
@@ -458,7 +458,7 @@ namespace TypeMapping
                             {
                                 // The field entity must be a ModelFields.CallbackHandle,
                                 // or this cast throws.
-                                pendingEvent.Xhg4XPA8LPO((ModelFields.CallbackHandle)entity);
+                                pendingEvent.SetBackingField((ModelFields.CallbackHandle)entity);
                                 pendingEvents.RemoveAt(n);
                                 linked = true;
                                 break;
@@ -498,7 +498,7 @@ namespace TypeMapping
                     }
                     try
                     {
-                        entity = this.typeResolver.SFA4462Lwic(property, typeInfo, getter, setter);
+                        entity = this.typeResolver.ImportProperty(property, typeInfo, getter, setter);
                     }
                     catch(System.Exception ex)
                     {

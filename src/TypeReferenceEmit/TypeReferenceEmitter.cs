@@ -346,7 +346,7 @@ namespace ConstantEmit
         public override void WriteDefinition(EmitSupport.EmitContext a, AttributeBuilderSource b, byte[] c, AttributeRegistry e)
         {
             // The report does not stop the write, and execution continues below.
-            if (a.swqH7Nq0Kw == e.AttributeSlot10)
+            if (a.swqH7Nq0Kw == e.CLSCompliantAttribute)
             {
                 cache.WQja61UN5vD().O2unWMou62().ct44BWC4fBr(3023, 1, a.aWkHFdRt6I(), StringTable.XXj41KveaYT(153576));
             }

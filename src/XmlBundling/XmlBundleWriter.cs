@@ -846,7 +846,7 @@ namespace XmlBundling
 		public XmlBundleWriter(EmitContext context)
 		{
 			_context = context;
-			_scriptContext = new EmitContext(context.GetModuleBuilder(), context.GetCompiledAssembly(), context.GetDiagnosticSink(), context.rt1nCyjQKH());
+			_scriptContext = new EmitContext(context.GetModuleBuilder(), context.GetCompiledAssembly(), context.GetDiagnosticSink(), context.GetCompilerSettings());
 			_scriptContext.SetDocumentation(this);
 			_document = new XmlDocument();
 			_document.PreserveWhitespace = false;

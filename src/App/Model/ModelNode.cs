@@ -2,7 +2,7 @@
  * Builds a console model node that adds a bound expression to its control tree when its controls
  * are built. It resolves the member named by DefaultName on the current type and places the
  * expression under an expanded header node and body node in X2C4wJpbE90, then defers to the base
- * class. Operand processing sends one attribute slot to yZG4wcXRZbY and passes every other slot to
+ * class. Operand processing sends one attribute slot to MarkSlot09Attribute and passes every other slot to
  * the base. A pending flag triggers cjtaocVBZgf, and releasing resources can clear X2C4wJpbE90.
  */
 using System.Runtime.CompilerServices;
@@ -51,10 +51,10 @@ namespace App.Model
         public override void WriteDefinition(EmitSupport.EmitContext a, ModelMethods.AttributeBuilderSource b, byte[] c, AttributeEmission.AttributeRegistry e)
         {
             // Only the slot equal to e.AttributeSlot09 is handled here; any other slot goes to the
-            // base and returns early, so yZG4wcXRZbY never runs for it.
+            // base and returns early, so MarkSlot09Attribute never runs for it.
             if (a.swqH7Nq0Kw != e.AttributeSlot09)
                 { base.WriteDefinition(a, b, c, e); return; }
-            yZG4wcXRZbY();
+            MarkSlot09Attribute();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -74,20 +74,20 @@ namespace App.Model
             // cleared only when the chained WriteMetadataOnly check holds.
             base.ShouldEmit();
 
-            if (WQja61UN5vD().rt1nCyjQKH().WriteMetadataOnly)
+            if (WQja61UN5vD().GetCompilerSettings().WriteMetadataOnly)
                 X2C4wJpbE90 = null;
             return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void opPaoHAa3kZ()
+        public override void EmitMethodBody()
         {
-            ModelTypes.TypeInfo typeInfo = ContainingType.V5RZZ0yZya().QeJe7AMrSK();
+            ModelTypes.TypeInfo typeInfo = ContainingType.GetPrimaryPart().QeJe7AMrSK();
             // If the type info or WOTagagJ3bF() is null, no node is added and only the base
             // controls are built.
             if (typeInfo == null || WOTagagJ3bF() == null)
             {
-                base.opPaoHAa3kZ();
+                base.EmitMethodBody();
                 return;
             }
 
@@ -113,7 +113,7 @@ namespace App.Model
             X2C4wJpbE90.uMi4CpfNZOP(new EmitNode(header, body, irVa6s446EH()), header);
 
             // The base controls are built after the new node is added.
-            base.opPaoHAa3kZ();
+            base.EmitMethodBody();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -37,36 +37,36 @@ namespace Attributes.Base
     public class AttributeCache
     {
         /// <summary>Declaring type.</summary>
-        public readonly ModelTypes.TypeInfo U6k4JFLmlox;
+        public readonly ModelTypes.TypeInfo DeclaringType;
         /// <summary>Element type of an array, pointer or by-reference type.</summary>
-        public readonly ModelTypes.TypeInfo HnD4JWCn0hE;
+        public readonly ModelTypes.TypeInfo ElementType;
         /// <summary>Name that indexer lookups use (DefaultMemberAttribute).</summary>
-        public readonly string UPR4JehaZgh;
+        public readonly string DefaultMemberName;
         /// <summary>AttributeUsage of an attribute class.</summary>
-        public readonly System.AttributeUsageAttribute P4A4JXuVfN7;
+        public readonly System.AttributeUsageAttribute AttributeUsage;
 
         public AttributeCache(System.Reflection.MemberInfo member, IMemberImporter importer)
         {
             if (member.DeclaringType != null)
             {
-                U6k4JFLmlox = importer.GxG44xrI9t0(member.DeclaringType);
+                DeclaringType = importer.ImportType(member.DeclaringType);
             }
             System.Type type = member as System.Type;
             if (type != null && type.HasElementType)
             {
-                HnD4JWCn0hE = importer.GxG44xrI9t0(type.GetElementType());
+                ElementType = importer.ImportType(type.GetElementType());
             }
             foreach (System.Reflection.CustomAttributeData data in System.Reflection.CustomAttributeData.GetCustomAttributes(member))
             {
                 if (data.AttributeType == typeof(System.Reflection.DefaultMemberAttribute) && data.ConstructorArguments.Count == 1)
                 {
-                    UPR4JehaZgh = data.ConstructorArguments[0].Value as string;
+                    DefaultMemberName = data.ConstructorArguments[0].Value as string;
                 }
             }
             object[] usage = member.GetCustomAttributes(typeof(System.AttributeUsageAttribute), false);
             if (usage.Length != 0)
             {
-                P4A4JXuVfN7 = (System.AttributeUsageAttribute)usage[0];
+                AttributeUsage = (System.AttributeUsageAttribute)usage[0];
             }
         }
     }
@@ -77,17 +77,17 @@ namespace Attributes.Base
     public interface IMemberImporter
     {
         /// <summary>The model's handle on a reflected assembly.</summary>
-        AssemblyHandles.AssemblyHandle sbE44KLScna(System.Reflection.Assembly assembly);
+        AssemblyHandles.AssemblyHandle ImportAssembly(System.Reflection.Assembly assembly);
         /// <summary>The model type of a reflected type.</summary>
-        ModelTypes.TypeInfo GxG44xrI9t0(System.Type type);
+        ModelTypes.TypeInfo ImportType(System.Type type);
         /// <summary>True when private members are left out of imports.</summary>
-        bool ydJ44I3ca8Z();
+        bool IgnoresPrivateMembers();
         ModelMembers.ArrayNode v3x44nn6tv7(System.Type nestedType, ModelTypes.TypeInfo declaringType);
         /// <summary>Completes the import of a nested type registered before.</summary>
-        void Me744hPfMvP(System.Type nestedType);
-        ModelMembers.ArrayNode RoG44FRxLTB(System.Reflection.MethodBase method, ModelTypes.TypeInfo declaringType);
-        ImportedEvents.ImportedEvent zMD44BvlypJ(System.Reflection.EventInfo eventInfo, ModelTypes.TypeInfo declaringType, ModelMethods.AttributeBuilderSource adder, ModelMethods.AttributeBuilderSource remover);
-        ModelMembers.ArrayNode v8G44H9up9h(System.Reflection.FieldInfo field, ModelTypes.TypeInfo declaringType);
-        ModelMembers.ArrayNode SFA4462Lwic(System.Reflection.PropertyInfo property, ModelTypes.TypeInfo declaringType, ModelMethods.AttributeBuilderSource getter, ModelMethods.AttributeBuilderSource setter);
+        void AttachBaseTypes(System.Type nestedType);
+        ModelMembers.ArrayNode ImportMethod(System.Reflection.MethodBase method, ModelTypes.TypeInfo declaringType);
+        ImportedEvents.ImportedEvent ImportEvent(System.Reflection.EventInfo eventInfo, ModelTypes.TypeInfo declaringType, ModelMethods.AttributeBuilderSource adder, ModelMethods.AttributeBuilderSource remover);
+        ModelMembers.ArrayNode ImportField(System.Reflection.FieldInfo field, ModelTypes.TypeInfo declaringType);
+        ModelMembers.ArrayNode ImportProperty(System.Reflection.PropertyInfo property, ModelTypes.TypeInfo declaringType, ModelMethods.AttributeBuilderSource getter, ModelMethods.AttributeBuilderSource setter);
     }
 }

@@ -138,7 +138,7 @@ namespace Compiler.Core {
 
             public ErrorReporter(Expression2 a, string b, TypeGroup c, SourceLocation e) : base(a, b, c, e) { }
 
-            public override void FgVaMvr9F5l(OptionSet a, TypeInfo b, string c) {
+            public override void ReportMissingMember(OptionSet a, TypeInfo b, string c) {
                 // Reports error 1935 and passes the name c as its argument.
                 a.GetSiblingCursor().QtI4BKvky1N(1935, fVQyfuNfgR, StringTable.XXj41KveaYT(202260), c);
             }
@@ -148,11 +148,11 @@ namespace Compiler.Core {
 
             public ValueWrapper(ErrorReporter a, NodeList b) : base(a, b) { }
 
-            protected override ExpressionNode hUAaqC2RF6k(OptionSet a) {
+            protected override ExpressionNode ResolveOverload(OptionSet a) {
                 // The QueryScope flag is set only for the rewrite, because disposing the scope at
                 // the end of the using block ends it.
                 using (OptionSet.FlagScope b = a.Set(OptionSet.OptionFlags.QueryScope)) {
-                    return kKBQqJKq39.RewriteNode(a, ref cqYQno7o0E, this, CollectionNode.ResolutionFlags.None);
+                    return methodGroup.RewriteNode(a, ref argumentList, this, CollectionNode.ResolutionFlags.None);
                 }
             }
 
@@ -163,10 +163,10 @@ namespace Compiler.Core {
             }
 
             bool CollectionNode.IExpressionVisitor.L2Pa6QuuGP9(OptionSet a, ArrayNode b, ArrayNode c) {
-                ProxyInterceptor e = kKBQqJKq39 as ProxyInterceptor;
+                ProxyInterceptor e = methodGroup as ProxyInterceptor;
                 // The node named in the error is the interceptor's current node when one is
                 // present, and the plain node otherwise.
-                Expression2 i = e == null ? kKBQqJKq39.VjNfUrHync : e.CurrentNode;
+                Expression2 i = e == null ? methodGroup.VjNfUrHync : e.CurrentNode;
 
                 a.GetSiblingCursor().BbP4BXOnDa0(b);
                 a.GetSiblingCursor().BbP4BXOnDa0(c);
@@ -187,7 +187,7 @@ namespace Compiler.Core {
             bool CollectionNode.IExpressionVisitor.PPva6o2hSif(OptionSet a, ArrayNode b) {
                 TypeInfo c = ((AttributeBuilderSource)b).KQba6DhrOSg().GetLastParameterType();
                 if (c != null) {
-                    ListItem e = cqYQno7o0E[0];
+                    ListItem e = argumentList[0];
 
                     // For a generic, open target, type arguments are inferred from the
                     // first item. The target is rebuilt from its original definition only when
@@ -210,7 +210,7 @@ namespace Compiler.Core {
                 // One specific name gets error 1943, which is given the first item. Every other
                 // name gets error 1942, which is given its lowercase form and its original form.
                 if (b.NdwaPBBGKFe() == StringTable.XXj41KveaYT(203086)) {
-                    a.GetSiblingCursor().QtI4BKvky1N(1943, fVQyfuNfgR, StringTable.XXj41KveaYT(203110), cqYQno7o0E[0].v0n5WZxuy8());
+                    a.GetSiblingCursor().QtI4BKvky1N(1943, fVQyfuNfgR, StringTable.XXj41KveaYT(203110), argumentList[0].DescribeForMessages());
                 } else {
                     a.GetSiblingCursor().h494BMUOpMm(1942, fVQyfuNfgR, StringTable.XXj41KveaYT(203326), b.NdwaPBBGKFe().ToLowerInvariant(), b.NdwaPBBGKFe());
                 }

@@ -33,7 +33,7 @@ namespace Compiler.Emit {
             return c;
         }
 
-        protected override void m3MaqkO4pcM(ILWriter a) {
+        protected override void EmitAddOrSubtractOne(ILWriter a) {
             Label b = a.uDvWhPOw7a();
             Label c = a.uDvWhPOw7a();
 
@@ -50,9 +50,9 @@ namespace Compiler.Emit {
             i = new MethodCallEmitter();
             i.receiver = e;
             i.EmitCore(a, BindingHelpers.CastToMember(Operand.Type), null, false, null);
-            e.xIgrv7ZGxZ(a);
+            e.EmitAddress(a);
 
-            base.m3MaqkO4pcM(a);
+            base.EmitAddOrSubtractOne(a);
 
             // The value left by base emission is passed to the saved type's constructor, and then
             // control jumps past the other branch.

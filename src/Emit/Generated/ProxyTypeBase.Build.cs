@@ -26,7 +26,7 @@ namespace Emit.Generated
 				typeName += "`" + typeParameters.Count;
 			}
 			// The container the parser declared the type in: a type, or a namespace part.
-			TypeContainers.ArrayType container = HIY8SilY7q;
+			TypeContainers.ArrayType container = EnclosingContainer;
 			ProxyTypeBase outer = container as ProxyTypeBase;
 			if (outer != null && outer.Builder != null)
 			{
@@ -159,7 +159,7 @@ namespace Emit.Generated
 			foreach (MemberModel.CacheBackend member in childNodes)
 			{
 				MethodDeclarations.DescriptorBase method = member as MethodDeclarations.DescriptorBase;
-				if (method != null && method.rFA4wTAJSrr() == null && !method.iQYaoXkXj2g())
+				if (method != null && method.rFA4wTAJSrr() == null && !method.DefineBuilder())
 				{
 					membersDefinedResult = false;
 				}
@@ -174,12 +174,12 @@ namespace Emit.Generated
 				MethodDeclarations.DescriptorBase method = member as MethodDeclarations.DescriptorBase;
 				if (method != null && method.rFA4wTAJSrr() != null)
 				{
-					method.opPaoHAa3kZ();
+					method.EmitMethodBody();
 				}
 				AttributeModel.BindingOptions constructor = member as AttributeModel.BindingOptions;
-				if (constructor != null && constructor.Qt04VdaBpyx != null)
+				if (constructor != null && constructor.ConstructorBuilder != null)
 				{
-					constructor.opPaoHAa3kZ();
+					constructor.EmitMethodBody();
 				}
 				// A constant's value is resolved and written into its field.
 				Checksums.ChecksumCalculator field = member as Checksums.ChecksumCalculator;
@@ -192,7 +192,7 @@ namespace Emit.Generated
 				PropertyDeclarationBases.CodeLengthSet property = member as PropertyDeclarationBases.CodeLengthSet;
 				if (property != null && property.Get != null && property.Get.rFA4wTAJSrr() != null)
 				{
-					property.Get.opPaoHAa3kZ();
+					property.Get.EmitMethodBody();
 				}
 			}
 			CompleteBuild();

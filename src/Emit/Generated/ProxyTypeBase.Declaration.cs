@@ -24,7 +24,7 @@ namespace Emit.Generated
 
 		protected ProxyTypeBase(ArrayType owner, ModifierFlags.ModifierFlags modifiers, CacheOptions name, ItemCollection attributes)
 		{
-			HIY8SilY7q = owner;
+			EnclosingContainer = owner;
 			if (owner != null)
 			{
 				module = owner.GetOwner();

@@ -61,12 +61,12 @@ namespace Emit.Generated
 
 			public ModelTypes.TypeInfo GetDocumentRange()
 			{
-				return wrapped.V5RZZ0yZya().GetBaseType();
+				return wrapped.GetPrimaryPart().GetBaseType();
 			}
 
 			public TypeEmit.TypeParameterSet GetSourceSpan()
 			{
-				return wrapped.V5RZZ0yZya().GetMemberTable();
+				return wrapped.GetPrimaryPart().GetMemberTable();
 			}
 
 			public MemberModel.CacheBackend GetStringTable()
@@ -192,8 +192,8 @@ namespace Emit.Generated
 
 		public override void Accept(ModuleArchive.ModuleArchive2 gcx)
 		{
-			// When WPWeh8w8sV() is true the visitor stops here and childNodes are not visited.
-			if (WPWeh8w8sV())
+			// When IsSecondaryPart() is true the visitor stops here and childNodes are not visited.
+			if (IsSecondaryPart())
 				return;
 
 			foreach (MemberModel.CacheBackend node in childNodes)
@@ -202,10 +202,10 @@ namespace Emit.Generated
 
 		public override bool IsResolved()
 		{
-			// When WPWeh8w8sV() is true, resolution is taken from V5RZZ0yZya() instead of the base
+			// When IsSecondaryPart() is true, resolution is taken from GetPrimaryPart() instead of the base
 			// implementation.
-			if (WPWeh8w8sV())
-				return V5RZZ0yZya().IsResolved();
+			if (IsSecondaryPart())
+				return GetPrimaryPart().IsResolved();
 
 			return base.IsResolved();
 		}
@@ -220,7 +220,7 @@ namespace Emit.Generated
 		{
 			// Searches the member list and one level of nested members, comparing each by
 			// reference to the symbol's QrtW4sVE6j.
-			ModelTypes.TypeInfo[] members = V5RZZ0yZya().OCkexVVWaS();
+			ModelTypes.TypeInfo[] members = GetPrimaryPart().OCkexVVWaS();
 
 			if (members != null)
 			{
@@ -347,7 +347,7 @@ namespace Emit.Generated
 
 					// The container the type is declared in (an enclosing type, a namespace part
 					// with its usings) answers next; the module answers for a type in none.
-					symbol = HIY8SilY7q != null ? HIY8SilY7q.EvaluateQuery(name, paramCount, relationship, context) : ModuleRegistry.FindMember(name, paramCount, relationship, context);
+					symbol = EnclosingContainer != null ? EnclosingContainer.EvaluateQuery(name, paramCount, relationship, context) : ModuleRegistry.FindMember(name, paramCount, relationship, context);
 
 					if (version != WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y())
 					{
@@ -366,11 +366,11 @@ namespace Emit.Generated
 		}
 
 		/// <summary>
-		/// Builds the member from V5RZZ0yZya().GetBaseType(), passing false as the last argument.
+		/// Builds the member from GetPrimaryPart().GetBaseType(), passing false as the last argument.
 		/// </summary>
 		private ModelTypes.TypeInfo CreateRuntimeMember(string name, int paramCount)
 		{
-			return MemberTables.BindingContext.FindNestedType(V5RZZ0yZya().GetBaseType(), name, paramCount, false);
+			return MemberTables.BindingContext.FindNestedType(GetPrimaryPart().GetBaseType(), name, paramCount, false);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -193,7 +193,7 @@ namespace Emit.Generated
 		protected virtual TypeAttributes GetTypeAttributes()
 		{
 			bool isPublic = (modifiers & ModifierFlags.ModifierFlags.PUBLIC) != 0;
-			if (GetDeclaringType() == null && !(HIY8SilY7q is ProxyTypeBase))
+			if (GetDeclaringType() == null && !(EnclosingContainer is ProxyTypeBase))
 			{
 				return isPublic ? TypeAttributes.Public : TypeAttributes.NotPublic;
 			}

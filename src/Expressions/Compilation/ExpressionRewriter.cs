@@ -90,7 +90,7 @@ namespace Expressions.Compilation
             /// </summary>
             public void CompleteBuild()
             {
-                iQYaoXkXj2g();
+                DefineBuilder();
             }
 
             /// <summary>

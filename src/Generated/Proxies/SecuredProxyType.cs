@@ -118,7 +118,7 @@ namespace Generated.Proxies {
             // The constructor is set up before any parameter or return type check, so it exists
             // even when this method returns false.
             constructorOptions = new AttributeModel.BindingOptions(this, AttributeModel.BindingOptions.bBN4VDSnwgN, ModifierFlags.ModifierFlags.PUBLIC, null, constructorSignature, irVa6s446EH());
-            constructorOptions.iQYaoXkXj2g();
+            constructorOptions.DefineBuilder();
 
             Signatures.MethodSignature invokeSignature = signature;
             // A failed modifier binding stops the build before any types are checked.
@@ -153,7 +153,7 @@ namespace Generated.Proxies {
             y258TWXZKX();
             // The return type is rejected only when both its own check and the option flag hold;
             // kqm4wRnXY1m receives the reporter for the message.
-            if (returnType.SEo4aokW5gO() && WQja61UN5vD().rt1nCyjQKH().StdLib) {
+            if (returnType.SEo4aokW5gO() && WQja61UN5vD().GetCompilerSettings().StdLib) {
                 MethodDeclarations.DescriptorBase.kqm4wRnXY1m(irVa6s446EH(), returnType, Tkx8iTinMg());
                 return false;
             }
@@ -163,7 +163,7 @@ namespace Generated.Proxies {
             // Public and virtual, with the return type wrapped as a node and the original
             // signature reused unchanged.
             invokeMethod = new GeneratedMethods.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new MemberNames.CacheOptions(ProxyMethodName), invokeSignature, (ItemRegistry.ItemCollection)null);
-            invokeMethod.iQYaoXkXj2g();
+            invokeMethod.DefineBuilder();
             // The returned node is shared so that the end method gets the same return type as the
             // invoke method.
             if (!OmitsAsyncMethods()) {
@@ -206,7 +206,7 @@ namespace Generated.Proxies {
             }, new ModelTypes.TypeInfo[] {asyncCallbackSymbol.GetTarget(), WQja61UN5vD().G7lnXCPPq9().StageNodeA});
             // Returns the async-result symbol's type.
             beginInvokeMethod = new GeneratedMethods.MethodBody(this, (Syntax.ExpressionNode)new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(73696)), beginSignature, (ItemRegistry.ItemCollection)null);
-            beginInvokeMethod.iQYaoXkXj2g();
+            beginInvokeMethod.DefineBuilder();
 
             // Only parameters whose binding kind intersects RefOutMask become end parameters; for
             // (int a, ref string b), byRefCount is 1 and only b is kept.
@@ -240,7 +240,7 @@ namespace Generated.Proxies {
             endSignature = Signatures.MethodSignature.CreateWithModifier(WQja61UN5vD(), endSignature, false, new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73722), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH()), asyncResultSymbol.GetTarget());
             // Shares returnNode with the invoke method, so both return the same type.
             endInvokeMethod = new GeneratedMethods.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(73738)), endSignature, (ItemRegistry.ItemCollection)null);
-            endInvokeMethod.iQYaoXkXj2g();
+            endInvokeMethod.DefineBuilder();
         }
 
         public override void CompleteBuild() {
@@ -249,16 +249,16 @@ namespace Generated.Proxies {
             if ((PendingWork & (MemberModel.CacheBackend.PendingWorkFlags)16) != 0) {
                 return;
             }
-            invokeMethod.opPaoHAa3kZ();
+            invokeMethod.EmitMethodBody();
             if (beginInvokeMethod == null) {
                 return;
             }
-            // Begin and end get IiRWVZ13Q6(null) before their own opPaoHAa3kZ call; the invoke
+            // Begin and end get IiRWVZ13Q6(null) before their own EmitMethodBody call; the invoke
             // method gets no such step.
             beginInvokeMethod.IiRWVZ13Q6(null);
             endInvokeMethod.IiRWVZ13Q6(null);
-            beginInvokeMethod.opPaoHAa3kZ();
-            endInvokeMethod.opPaoHAa3kZ();
+            beginInvokeMethod.EmitMethodBody();
+            endInvokeMethod.EmitMethodBody();
         }
 
         public override void ApplyMethodSettings() {
@@ -281,7 +281,7 @@ namespace Generated.Proxies {
                 } else if (type.Fyf4aKG1S52()) {
                     GetCursor().e4Y45ycTSXG().StringEmitter.ApplyParameterAttributes(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
                 } else if ((object)type is CachedByRefTypeProxies.CachedByRefTypeProxy) {
-                    GetCursor().e4Y45ycTSXG().AttributeSlot44.ApplyToParameter(GetConstantWriter().CurrentBuilder());
+                    GetCursor().e4Y45ycTSXG().IsReadOnlyAttribute.ApplyToParameter(GetConstantWriter().CurrentBuilder());
                 }
                 if (type.hOd4ahUSikJ()) {
                     GetCursor().e4Y45ycTSXG().ModuleEmitter.ApplyParameterAttributes(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
@@ -291,8 +291,8 @@ namespace Generated.Proxies {
 
             // Runtime implementation means the runtime supplies these method bodies, so no IL is
             // emitted for the constructor, invoke, begin or end methods.
-            constructorOptions.BYdag5B9DMN().DVH49PioloY(this, constructorOptions.Qt04VdaBpyx);
-            constructorOptions.Qt04VdaBpyx.SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
+            constructorOptions.BYdag5B9DMN().DVH49PioloY(this, constructorOptions.ConstructorBuilder);
+            constructorOptions.ConstructorBuilder.SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
             signature.EmitParameterTypes(this);
             // The invoke builder is configured with the signature only after EmitParameterTypes
             // has run.
@@ -362,7 +362,7 @@ namespace Generated.Proxies {
             }
             // Under access mode 1, distinct references are never treated as equivalent. The cast
             // requires context to be an OptionSet.
-            if (((Data.Options.OptionSet)context).GetCursor().WQja61UN5vD().rt1nCyjQKH().LanguageLevel == (AccessModes.AccessMode)1) {
+            if (((Data.Options.OptionSet)context).GetCursor().WQja61UN5vD().GetCompilerSettings().LanguageLevel == (AccessModes.AccessMode)1) {
                 return false;
             }
             // Reaching this line means the references differ, so when both types pass ftl4aUBG524

@@ -59,7 +59,7 @@ namespace IL.Resolution
                 Value = resolver.Name();
                 // When this settings value is below 6, a diagnostic is reported at this node's
                 // location, but the name is still used.
-                if ((int)options.GetCursor().WQja61UN5vD().rt1nCyjQKH().LanguageLevel < 6)
+                if ((int)options.GetCursor().WQja61UN5vD().GetCompilerSettings().LanguageLevel < 6)
                 {
                     options.GetSiblingCursor().BIf4BrTKSsW(options.GetCursor().WQja61UN5vD(), m7vyGV3LWM(), StringTable.XXj41KveaYT(43462));
                 }
@@ -94,7 +94,7 @@ namespace IL.Resolution
             if (resolved == null)
                 return false;
 
-            if ((int)options.GetCursor().WQja61UN5vD().rt1nCyjQKH().LanguageLevel < 6)
+            if ((int)options.GetCursor().WQja61UN5vD().GetCompilerSettings().LanguageLevel < 6)
             {
                 options.GetSiblingCursor().BIf4BrTKSsW(options.GetCursor().WQja61UN5vD(), m7vyGV3LWM(), StringTable.XXj41KveaYT(43462));
             }
@@ -114,8 +114,8 @@ namespace IL.Resolution
             }
 
             // Error 8082 is reported at the operand's location when its chain cannot be named or
-            // the node's own sZqa6tEHJ9N check returns true.
-            if (!IsValidOperand(conditional.HdopUnUqoE()) || conditional.sZqa6tEHJ9N())
+            // the node's own HasTypeArguments check returns true.
+            if (!IsValidOperand(conditional.HdopUnUqoE()) || conditional.HasTypeArguments())
             {
                 options.GetSiblingCursor().t754Bqt9pBo(8082, operand.m7vyGV3LWM(), StringTable.XXj41KveaYT(43588));
                 return false;
@@ -151,7 +151,7 @@ namespace IL.Resolution
             if (template != null)
             {
                 // Only the first element is checked, and indexing assumes the list is not empty.
-                return IsValidOperand(template.TPlIKUj5DC()[0].Ni55uFF5BU);
+                return IsValidOperand(template.GetArguments()[0].Ni55uFF5BU);
             }
 
             // Any other operand is valid only as one of these four node kinds; null and every

@@ -46,7 +46,7 @@ namespace Interception.Emit
 
             // False by default, so the attribute is skipped unless resolution set the flag.
             if (emitParamArrayAttribute)
-                registry.AttributeSlot01.ApplyToParameter(builder);
+                registry.ParamArrayAttribute.ApplyToParameter(builder);
         }
     }
 }

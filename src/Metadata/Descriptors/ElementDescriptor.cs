@@ -84,12 +84,12 @@ namespace Metadata.Descriptors
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void WriteDefinition(EmitContext context, AttributeBuilderSource source, byte[] data, AttributeEmission.AttributeRegistry registry)
         {
-            // When the attribute in the context equals the registry's ninth slot, yZG4wcXRZbY
+            // When the attribute in the context equals the registry's ninth slot, MarkSlot09Attribute
             // handles it and the base rewrite is skipped entirely. All other attributes go through
             // the base implementation.
             if (CustomAttributeBase.op_Equality(context.swqH7Nq0Kw, registry.AttributeSlot09))
             {
-                this.yZG4wcXRZbY();
+                this.MarkSlot09Attribute();
                 return;
             }
 
@@ -122,11 +122,11 @@ namespace Metadata.Descriptors
                 // to those modifiers.
                 if (this.X2C4wJpbE90.dop46H9dQRZ())
                 {
-                    OwnerType.CreateIterator(this, this.ContainingType.V5RZZ0yZya(), this.gFT8yvuNrQ());
+                    OwnerType.CreateIterator(this, this.ContainingType.GetPrimaryPart(), this.gFT8yvuNrQ());
                     this.SetModifiers(this.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);
                 }
 
-                if (this.WQja61UN5vD().rt1nCyjQKH().WriteMetadataOnly)
+                if (this.WQja61UN5vD().GetCompilerSettings().WriteMetadataOnly)
                 {
                     this.X2C4wJpbE90 = null;
                 }
@@ -143,7 +143,7 @@ namespace Metadata.Descriptors
                 this.ContainingType.nXfeu6NeXF().AddAlias(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)25), this.vxx4w4plOsk);
             }
 
-            TypeInfo declaringType = this.ContainingType.V5RZZ0yZya().Ao0aM9IOQbc();
+            TypeInfo declaringType = this.ContainingType.GetPrimaryPart().Ao0aM9IOQbc();
             TypeInfo returnType = this.zceao9qtbu6();
             // Index 0 is read unconditionally, so every operator reaching this point must have at
             // least one parameter.

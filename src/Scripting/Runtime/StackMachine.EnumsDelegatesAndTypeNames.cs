@@ -100,7 +100,7 @@ namespace Scripting.Runtime
             {
                 // Recording happens only after ValidateField, so a cached builder always carries
                 // an already validated field.
-                builder.AxsaoBtjPp8(Wlwcbp0TAf().XnqTvLnRM9());
+                builder.AxsaoBtjPp8(Wlwcbp0TAf().TakeDocumentationComment());
                 Wlwcbp0TAf().SetScope(default(WriteMode));
             }
             result = builder;
@@ -113,7 +113,7 @@ namespace Scripting.Runtime
             tokenSource.Line++;
             if (isCached)
             {
-                keyName = Wlwcbp0TAf().XnqTvLnRM9();
+                keyName = Wlwcbp0TAf().TakeDocumentationComment();
                 // Switches to WriteMode 1 and remembers keyName; the builder steps later reset the
                 // scope to the default mode.
                 Wlwcbp0TAf().SetScope((WriteMode)1);
@@ -151,7 +151,7 @@ namespace Scripting.Runtime
             ((ProxyType)(object)TypeBuilderRef).ValidateField(builder);
             if (isCached)
             {
-                builder.AxsaoBtjPp8(Wlwcbp0TAf().XnqTvLnRM9());
+                builder.AxsaoBtjPp8(Wlwcbp0TAf().TakeDocumentationComment());
                 Wlwcbp0TAf().SetScope(default(WriteMode));
             }
             result = builder;
@@ -168,7 +168,7 @@ namespace Scripting.Runtime
             // Members are resolved against the proxy, which is then registered with Owner and kept
             // in matchFinder for WriteItems to finish.
             signature.ResolveMembers(proxy);
-            Owner.G2baMz8i3NU(proxy);
+            Owner.AddDeclaredType(proxy);
             matchFinder = proxy;
             tokenSource.SetReady(true);
         }
@@ -178,7 +178,7 @@ namespace Scripting.Runtime
         {
             if (isCached)
             {
-                matchFinder.AxsaoBtjPp8(Wlwcbp0TAf().XnqTvLnRM9());
+                matchFinder.AxsaoBtjPp8(Wlwcbp0TAf().TakeDocumentationComment());
                 Wlwcbp0TAf().SetScope(default(WriteMode));
             }
             // A null list in slot -2 means there is nothing to merge, so SOwaoGvhu1h is skipped.

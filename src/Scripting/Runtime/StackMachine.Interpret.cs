@@ -110,12 +110,12 @@ namespace Scripting.Runtime
                     int rule = literalTable[currentState];
                     if (rule == 0)
                     {
-                        // The token is read only when none is pending. When FVUa6EU2NbJ returns
+                        // The token is read only when none is pending. When HasMoreInput returns
                         // false, the code becomes 0, which the recovery and acceptance checks
                         // treat as the end of tokens.
                         if (depth < 0)
                         {
-                            depth = lexer.FVUa6EU2NbJ() ? lexer.nG7a6xTK3Hc() : 0;
+                            depth = lexer.HasMoreInput() ? lexer.NextToken() : 0;
                         }
                         // Shift lookup: ExtraBits gives this state's base offset into the packed
                         // ReverseMap and CheckTable arrays, and the token code is added to it.
@@ -2969,7 +2969,7 @@ namespace Scripting.Runtime
                         // reductions. It is read here so the end test has a real token code.
                         if (depth < 0)
                         {
-                            depth = lexer.FVUa6EU2NbJ() ? lexer.nG7a6xTK3Hc() : 0;
+                            depth = lexer.HasMoreInput() ? lexer.NextToken() : 0;
                         }
                         // Returns only once the lexer reports no further token (code 0). Otherwise
                         // the break pushes state 7 and parsing goes on.

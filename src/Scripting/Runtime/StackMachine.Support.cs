@@ -45,7 +45,7 @@ namespace Scripting.Runtime
             currentScope = file;
             MetadataBuilder = file.GetOwner();
             Resolver = MetadataBuilder;
-            Options2 = Resolver.rt1nCyjQKH();
+            Options2 = Resolver.GetCompilerSettings();
             accessMode = Options2.Version;
             // Documentation comments are gathered only when a documentation file is written.
             isCached = Options2.DocumentationFile != null;
@@ -158,7 +158,7 @@ namespace Scripting.Runtime
         /// </summary>
         private string QoCsorrMD6()
         {
-            return tokenSource.XnqTvLnRM9();
+            return tokenSource.TakeDocumentationComment();
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace Scripting.Runtime
         /// </summary>
         private void PD2sm3RiDR(ProxyTypeBase type, object unused)
         {
-            Owner.G2baMz8i3NU(type);
+            Owner.AddDeclaredType(type);
             Owner = TypeBuilderRef = type;
         }
 
@@ -178,7 +178,7 @@ namespace Scripting.Runtime
         private ProxyTypeBase PopCurrentType()
         {
             ProxyTypeBase closed = TypeBuilderRef;
-            Owner = closed.HIY8SilY7q;
+            Owner = closed.EnclosingContainer;
             TypeBuilderRef = Owner as ProxyTypeBase;
             return closed;
         }

@@ -30,8 +30,8 @@ namespace DevConsoleLoader.Tests.CompileCommand
             DocumentTree.ResourceNode file = new DocumentTree.ResourceNode(module, "a.cs");
             module.AddMember(file);
             Reporting.ReportSink outer = new Reporting.ReportSink(file, new MemberNames.CacheOptions("Outer"), ModifierFlags.ModifierFlags.PUBLIC, null);
-            file.G2baMz8i3NU(outer);
-            outer.G2baMz8i3NU(new Reporting.ReportSink(outer, new MemberNames.CacheOptions("Inner"), ModifierFlags.ModifierFlags.PUBLIC, null));
+            file.AddDeclaredType(outer);
+            outer.AddDeclaredType(new Reporting.ReportSink(outer, new MemberNames.CacheOptions("Inner"), ModifierFlags.ModifierFlags.PUBLIC, null));
 
             Assert.True(new CommandExecutor(binder).Build(module, assembly, output));
             Assembly saved = Assembly.Load(File.ReadAllBytes(output));

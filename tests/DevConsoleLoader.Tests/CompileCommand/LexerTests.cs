@@ -24,7 +24,7 @@ namespace DevConsoleLoader.Tests.CompileCommand
             lexer.Line = block;
             List<KeyValuePair<int, object>> tokens = new List<KeyValuePair<int, object>>();
             int code;
-            while (lexer.FVUa6EU2NbJ() && (code = lexer.nG7a6xTK3Hc()) != 257)
+            while (lexer.HasMoreInput() && (code = lexer.NextToken()) != 257)
                 tokens.Add(new KeyValuePair<int, object>(code, lexer.value()));
             return tokens;
         }

@@ -72,7 +72,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             resolver.RegisterReferences(module);
             OptionSet options = new OptionSet(module);
             Pipeline.Stages.PipelineStage stage = module.GetStage();
-            TypeInfo builderType = resolver.GetLoader().GxG44xrI9t0(typeof(System.Text.StringBuilder));
+            TypeInfo builderType = resolver.GetLoader().ImportType(typeof(System.Text.StringBuilder));
             // b[0] = 'J', then b[1] through the StringBuilder's indexer.
             Expression2 store = new Indexing.IndexNode(Element(builderType, new Int32Literals.Int32Constant(stage.Int32, 0, SourceLocation.Null)), new CharLiterals.CharConstant(stage, 'J', SourceLocation.Null), SourceLocation.Null).Resolve(options);
             Expression2 load = Element(builderType, new Int32Literals.Int32Constant(stage.Int32, 1, SourceLocation.Null)).Resolve(options);
@@ -117,7 +117,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ElementAccessTests).Assembly.Location });
             resolver.RegisterReferences(module);
             TypeInfo intType = module.GetStage().Int32;
-            TypeInfo enumerable = resolver.GetLoader().GxG44xrI9t0(typeof(System.Linq.Enumerable));
+            TypeInfo enumerable = resolver.GetLoader().ImportType(typeof(System.Linq.Enumerable));
             ModelMembers.ArrayNode repeat = MemberTables.BindingContext.FindMember(enumerable, new MemberFilters.FieldAccess("Repeat", 1, Kind.Method, null, null), Bindings.BindingMode.Default);
             NodeList arguments = new NodeList(2);
             arguments.Add(new ListItem(new Int32Literals.Int32Constant(intType, 5, SourceLocation.Null)));

@@ -41,7 +41,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
 
         TypeInfo Import(Type type)
         {
-            return resolver.GetLoader().GxG44xrI9t0(type);
+            return resolver.GetLoader().ImportType(type);
         }
 
         static NodeList Arguments(params Expression2[] values)

@@ -23,7 +23,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
             resolver.RegisterReferences(module);
-            Expression2 type = new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(typeof(System.Text.StringBuilder)), at);
+            Expression2 type = new Rewriting.PassthroughNode(resolver.GetLoader().ImportType(typeof(System.Text.StringBuilder)), at);
             QueryExpressions.ExpressionList members = new QueryExpressions.ExpressionList(new List<Expression2> { new MemberInitializers.FieldAssignment("Capacity", new Int32Literals.Int32Constant(module.GetStage().Int32, 100, at), at) }, at);
             Expression2 creation = new InitializedCreations.TreeRewriter(type, null, members, at).Resolve(new OptionSet(module));
 
@@ -44,7 +44,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
             resolver.RegisterReferences(module);
-            Expression2 creation = new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(typeof(DateTime)), SourceLocation.Null), null, SourceLocation.Null).Resolve(new OptionSet(module));
+            Expression2 creation = new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(resolver.GetLoader().ImportType(typeof(DateTime)), SourceLocation.Null), null, SourceLocation.Null).Resolve(new OptionSet(module));
             Assert.Empty(listener.Codes);
             Assert.Equal(default(DateTime), Compile<object, DateTime>(creation)(null));
         }

@@ -72,7 +72,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             Listener listener = new Listener();
             OptionSet options = Options(listener);
             Loading.AssemblyLoader loader = new AssemblyResolution.AssemblyResolver((ModuleCompilation.EmitContext)options.GetCursor().GetModule(), new string[0]).GetLoader();
-            TypeInfo builder = loader.GxG44xrI9t0(typeof(System.Text.StringBuilder)), day = loader.GxG44xrI9t0(typeof(DayOfWeek));
+            TypeInfo builder = loader.ImportType(typeof(System.Text.StringBuilder)), day = loader.ImportType(typeof(DayOfWeek));
             Func<System.Text.StringBuilder, bool> notNull = Compile<System.Text.StringBuilder, bool>(new BinaryExpression(Op.Inequality, new Argument(builder), new Diagnostics.DiagnosticWriter(SourceLocation.Null)).Resolve(options));
             Func<DayOfWeek, bool> before = Compile<DayOfWeek, bool>(new BinaryExpression(Op.LessThan, new Argument(day), new Argument(day)).Resolve(options));
             Assert.Empty(listener.Codes);

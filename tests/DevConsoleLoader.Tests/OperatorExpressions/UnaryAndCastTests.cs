@@ -96,13 +96,13 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
         [Fact]
         public void EnumAndUserDefinedConversionsAreEmittedAndRun()
         {
-            TypeInfo day = resolver.GetLoader().GxG44xrI9t0(typeof(DayOfWeek));
+            TypeInfo day = resolver.GetLoader().ImportType(typeof(DayOfWeek));
             Expression2 toEnum = new CallResolver(new Argument(day), new Argument(stage.Long), SourceLocation.Null).Resolve(options);
             Assert.Same(day, toEnum.Type);
             Assert.Equal(DayOfWeek.Wednesday, Compile<long, DayOfWeek>(toEnum)(3L));
             Assert.Equal(5, Compile<DayOfWeek, byte>(new CallResolver(new Argument(stage.Byte), new Argument(day), SourceLocation.Null).Resolve(options))(DayOfWeek.Friday));
             // (long)meters calls the operator that gives an int, then widens it.
-            Expression2 toLong = new CallResolver(new Argument(stage.Long), new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(Meters))), SourceLocation.Null).Resolve(options);
+            Expression2 toLong = new CallResolver(new Argument(stage.Long), new Argument(resolver.GetLoader().ImportType(typeof(Meters))), SourceLocation.Null).Resolve(options);
             Assert.Equal(42L, Compile<Meters, long>(toLong)(new Meters { Value = 42 }));
         }
 
@@ -234,7 +234,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
         {
             // m.Value = n; m.Value++; return m.Value;
             Visitation.EmitContext context = new Visitation.EmitContext(options.Inner, null, null);
-            BindingNodes.BindingNode m = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "m", SourceLocation.Null) { Type = resolver.GetLoader().GxG44xrI9t0(typeof(Meters)) };
+            BindingNodes.BindingNode m = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "m", SourceLocation.Null) { Type = resolver.GetLoader().ImportType(typeof(Meters)) };
             Func<Expression2> value = () => new ConditionalNodes.ConditionalNode(m.CreateReference(context, SourceLocation.Null), "Value", SourceLocation.Null);
             CodeModel.CodeNode body = new Statements.CompositeStatement(new Statements.CompositeStatement(
                 new Wrappers.ValueWrapper(new Indexing.IndexNode(value(), new Argument(stage.Int32), SourceLocation.Null)),
@@ -252,7 +252,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             // a[0].Value = 7 for an array of a struct type
             Compilation.NodeList index = new Compilation.NodeList(1);
             index.Add(new Ast.ListItem(Int(0)));
-            Expression2 element = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(Meters[]))), index, SourceLocation.Null);
+            Expression2 element = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().ImportType(typeof(Meters[]))), index, SourceLocation.Null);
             Expression2 store = new Indexing.IndexNode(new ConditionalNodes.ConditionalNode(element, "Value", SourceLocation.Null), Int(7), SourceLocation.Null).Resolve(options);
             Meters[] array = new Meters[1];
             Assert.Equal(7, Compile<Meters[], int>(store)(array));
@@ -265,7 +265,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             // checked(++a[0]) for a byte array
             Compilation.NodeList index = new Compilation.NodeList(1);
             index.Add(new Ast.ListItem(Int(0)));
-            Expression2 element = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(byte[]))), index, SourceLocation.Null);
+            Expression2 element = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().ImportType(typeof(byte[]))), index, SourceLocation.Null);
             Func<byte[], byte> run = Compile<byte[], byte>(new Conversions.ConversionNode(new IncrementOperators.NumericNode(IncrementOperators.NumericNode.NumericKind.Zero, element, SourceLocation.Null), SourceLocation.Null).Resolve(options));
             byte[] array = { 5 };
             Assert.Equal(6, run(array));
@@ -274,7 +274,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             // --d[0] for an array of an enum, in its underlying type
             Compilation.NodeList first = new Compilation.NodeList(1);
             first.Add(new Ast.ListItem(Int(0)));
-            Expression2 day = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().GxG44xrI9t0(typeof(DayOfWeek[]))), first, SourceLocation.Null);
+            Expression2 day = new App.Lookup.ProxyNode(new Argument(resolver.GetLoader().ImportType(typeof(DayOfWeek[]))), first, SourceLocation.Null);
             Assert.Equal(DayOfWeek.Monday, Compile<DayOfWeek[], DayOfWeek>(new IncrementOperators.NumericNode(IncrementOperators.NumericNode.NumericKind.One, day, SourceLocation.Null).Resolve(options))(new[] { DayOfWeek.Tuesday }));
         }
 
@@ -296,7 +296,7 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
         public void IncrementAndCompoundAssignmentEvaluateTheInstanceOnce()
         {
             // t.Self().Value++, t.Self().Value += 5, t.Self().Values[0] += 5, t.Self().Items[0] += 5
-            TypeInfo tally = resolver.GetLoader().GxG44xrI9t0(typeof(Tally));
+            TypeInfo tally = resolver.GetLoader().ImportType(typeof(Tally));
             Func<string, Expression2> member = name => new ConditionalNodes.ConditionalNode(new Bindings.BindingNode(new ConditionalNodes.ConditionalNode(new Argument(tally), "Self", SourceLocation.Null), new Compilation.NodeList(0)), name, SourceLocation.Null);
             Func<string, Expression2> element = name =>
             {

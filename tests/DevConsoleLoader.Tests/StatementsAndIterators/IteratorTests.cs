@@ -35,9 +35,9 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
 
         Iterator MakeIterator(Type returnType, ParameterDeclarations.Argument.BindingKind parameterKind = 0, Type parameterType = null)
         {
-            TypeInfo type = loader.GxG44xrI9t0(returnType);
+            TypeInfo type = loader.ImportType(returnType);
             Syntax.ExpressionNode typeNode = new Rewriting.PassthroughNode(type, Context.SourceLocation.Null);
-            TypeInfo valueType = loader.GxG44xrI9t0(parameterType ?? returnType);
+            TypeInfo valueType = loader.ImportType(parameterType ?? returnType);
             Signatures.MethodSignature parameters = new Signatures.MethodSignature(
                 new SignatureParameters.TypeReference[] { new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(valueType, Context.SourceLocation.Null), "value", parameterKind, null, Context.SourceLocation.Null) },
                 new[] { valueType });
@@ -65,11 +65,11 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         {
             Iterator enumerable = MakeIterator(typeof(IEnumerable<string>));
             Assert.True(enumerable.IsEnumerable);
-            Assert.Same(loader.GxG44xrI9t0(typeof(string)), enumerable.ElementType);
+            Assert.Same(loader.ImportType(typeof(string)), enumerable.ElementType);
             Assert.Contains(enumerable.Storey, holder.GetChildren());
             Iterator enumerator = MakeIterator(typeof(IEnumerator));
             Assert.False(enumerator.IsEnumerable);
-            Assert.Same(loader.GxG44xrI9t0(typeof(object)), enumerator.ElementType);
+            Assert.Same(loader.ImportType(typeof(object)), enumerator.ElementType);
             Assert.Empty(listener.Codes);
 
             Assert.Null(MakeIterator(typeof(List<string>)));
@@ -171,7 +171,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         [Fact]
         public void AsyncStateMachineFindsNoBuilderMembersByHiddenNames()
         {
-            TypeInfo task = loader.GxG44xrI9t0(typeof(System.Threading.Tasks.Task));
+            TypeInfo task = loader.ImportType(typeof(System.Threading.Tasks.Task));
             GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, new Rewriting.PassthroughNode(task, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("Run"), Signatures.MethodSignature.Empty, null);
             Hosting.EmitterHost body = new Hosting.EmitterHost(null, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0);
             Assert.NotNull(body.Rebind(new Data.Options.OptionSet(method), holder.WQja61UN5vD(), Signatures.MethodSignature.Empty, task, null, Context.SourceLocation.Null));
@@ -199,8 +199,8 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             storey.Emit();
             // The iterator method itself makes the iterator and returns it.
             MethodDeclarations.DescriptorBase method = iterator.Method;
-            Assert.True(method.iQYaoXkXj2g());
-            method.opPaoHAa3kZ();
+            Assert.True(method.DefineBuilder());
+            method.EmitMethodBody();
             Assert.Empty(listener.Codes);
             storey.CloseContainer();
             holder.CloseContainer();

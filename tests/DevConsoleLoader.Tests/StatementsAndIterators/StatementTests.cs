@@ -138,7 +138,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             // foreach (int x in (IEnumerable)items): GetEnumerator, MoveNext and Current unboxed to
             // int, and the enumerator disposed as the IDisposable it turns out to be when run.
             sum = Local("sum", intType);
-            Func<System.Collections.IEnumerable, int> enumerable = Compile<System.Collections.IEnumerable>(sum, SumEach(new Argument(loader.GxG44xrI9t0(typeof(System.Collections.IEnumerable))), sum, new Rewriting.PassthroughNode(intType, SourceLocation.Null)));
+            Func<System.Collections.IEnumerable, int> enumerable = Compile<System.Collections.IEnumerable>(sum, SumEach(new Argument(loader.ImportType(typeof(System.Collections.IEnumerable))), sum, new Rewriting.PassthroughNode(intType, SourceLocation.Null)));
             Tracked items = new Tracked();
             Assert.Equal(10, enumerable(items));
             Assert.True(items.Disposed);
@@ -273,14 +273,14 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         {
             Holder holder = new Holder(module);
             holder.CreateContainer(moduleBuilder);
-            TypeInfo argType = loader.GxG44xrI9t0(typeof(TArg));
+            TypeInfo argType = loader.ImportType(typeof(TArg));
             Signatures.MethodSignature parameters = new Signatures.MethodSignature(new SignatureParameters.TypeReference[] { new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(argType, SourceLocation.Null), "value", 0, null, SourceLocation.Null) }, new[] { argType });
-            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, new Rewriting.PassthroughNode(loader.GxG44xrI9t0(typeof(TResult)), SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new MemberNames.CacheOptions("M"), parameters, null);
+            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, new Rewriting.PassthroughNode(loader.ImportType(typeof(TResult)), SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.STATIC, new MemberNames.CacheOptions("M"), parameters, null);
             Targets.AttributeTarget body = new Targets.AttributeTarget(holder, parameters, SourceLocation.Null, 0);
             fill(body);
             method.vWDagmd6Acw(body);
-            Assert.True(method.iQYaoXkXj2g());
-            method.opPaoHAa3kZ();
+            Assert.True(method.DefineBuilder());
+            method.EmitMethodBody();
             if (listener.Codes.Count > 0)
                 return null;
             holder.CloseContainer();
@@ -447,7 +447,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
                 {
                     EmitNodes.EmitNodeType handler = Block(body, Return(Int(1)));
                     Instructions.Instruction filtered = new Instructions.Instruction(handler, SourceLocation.Null);
-                    filtered.SetExpression(new Rewriting.PassthroughNode(loader.GxG44xrI9t0(typeof(ArgumentException)), SourceLocation.Null));
+                    filtered.SetExpression(new Rewriting.PassthroughNode(loader.ImportType(typeof(ArgumentException)), SourceLocation.Null));
                     BindingNode e = new BindingNode(handler, "e", SourceLocation.Null);
                     handler.ReportError(e);
                     filtered.AddBinding(e);

@@ -36,7 +36,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
 
         Syntax.ExpressionNode TypeOf(Type type)
         {
-            return new Rewriting.PassthroughNode(resolver.GetLoader().GxG44xrI9t0(type), Context.SourceLocation.Null);
+            return new Rewriting.PassthroughNode(resolver.GetLoader().ImportType(type), Context.SourceLocation.Null);
         }
 
         Type Build(string type)
@@ -52,7 +52,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         public void EnumMembersGetTheirValues()
         {
             Emission.ProxyType declared = new Emission.ProxyType(file, TypeOf(typeof(byte)), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("E"), null);
-            file.G2baMz8i3NU(declared);
+            file.AddDeclaredType(declared);
             foreach (string member in new[] { "A", "B", "C" })
             {
                 EnumMemberDeclarations.ProxyBuilder builder = new EnumMemberDeclarations.ProxyBuilder(declared, new MemberNames.CacheOptions(member), null);
@@ -76,7 +76,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
                 new Argument(TypeOf(typeof(int)), "y", Argument.BindingKind.REF, null, Context.SourceLocation.Null) });
             Generated.Proxies.SecuredProxyType declared = new Generated.Proxies.SecuredProxyType(file, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("D"), parameters, null);
             parameters.ResolveMembers(declared);
-            file.G2baMz8i3NU(declared);
+            file.AddDeclaredType(declared);
             MethodInfo[] methods = Build("D").GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
             Assert.Equal(3, methods.Length);
             foreach (MethodInfo method in methods)
@@ -91,7 +91,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
             Reporting.ReportSink declared = new Reporting.ReportSink(file, new MemberNames.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC | modifiers, null);
             if (baseType != null)
                 declared.ursaoWikHEO(new System.Collections.Generic.List<Syntax.ExpressionNode> { baseType });
-            file.G2baMz8i3NU(declared);
+            file.AddDeclaredType(declared);
             return declared;
         }
 
@@ -156,7 +156,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         public void GenericTypesAndMethodsTakeTheirTypeParameters()
         {
             Reporting.ReportSink declared = new Reporting.ReportSink(file, new MemberNames.CacheOptions("G", TypeParameters("T"), Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, null);
-            file.G2baMz8i3NU(declared);
+            file.AddDeclaredType(declared);
             foreach (string[] names in new[] { new[] { "Id", "T", "x" }, new[] { "Pass", "U", "u" } })
             {
                 Signatures.MethodSignature parameters = new Signatures.MethodSignature(new Argument[] { new Argument((Syntax.ExpressionNode)Name(names[1]), names[2], Argument.BindingKind.NONE, null, Context.SourceLocation.Null) });
@@ -194,7 +194,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         public void DeclaredTypesAndConstantsAreFoundByName()
         {
             Emission.ProxyType declared = new Emission.ProxyType(file, null, ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("E"), null);
-            file.G2baMz8i3NU(declared);
+            file.AddDeclaredType(declared);
             foreach (string member in new[] { "A", "B" })
                 declared.ValidateField(new EnumMemberDeclarations.ProxyBuilder(declared, new MemberNames.CacheOptions(member), null));
             Reporting.ReportSink holder = Class("K", null);
@@ -218,7 +218,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         public void NestedTypesOverridesAndExplicitImplementationsAreBound()
         {
             Reporting.ReportSink outer = Class("O", null);
-            outer.G2baMz8i3NU(new Reporting.ReportSink(outer, new MemberNames.CacheOptions("In"), ModifierFlags.ModifierFlags.PUBLIC, null));
+            outer.AddDeclaredType(new Reporting.ReportSink(outer, new MemberNames.CacheOptions("In"), ModifierFlags.ModifierFlags.PUBLIC, null));
             Method(outer, "Make", typeof(object), ModifierFlags.ModifierFlags.STATIC, new CodeWrapping.CallEmitter(Name("In"), null, Context.SourceLocation.Null));
             Reporting.ReportSink a = Class("A", null, ModifierFlags.ModifierFlags.ABSTRACT);
             GeneratedMethods.MethodBody abstractV = new GeneratedMethods.MethodBody(a, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.ABSTRACT, new MemberNames.CacheOptions("V"), Signatures.MethodSignature.Empty, null);
@@ -243,9 +243,9 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         public void TypesOfANamespaceFindEachOtherBySimpleName()
         {
             Hosting.BindingScope scope = new Hosting.BindingScope(new MemberNames.CacheOptions("N"), file);
-            file.G2baMz8i3NU(scope);
+            file.AddDeclaredType(scope);
             foreach (string name in new[] { "K", "P" })
-                scope.G2baMz8i3NU(new Reporting.ReportSink(scope, new MemberNames.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC, null));
+                scope.AddDeclaredType(new Reporting.ReportSink(scope, new MemberNames.CacheOptions(name), ModifierFlags.ModifierFlags.PUBLIC, null));
             Method((Reporting.ReportSink)scope.GetMembers()[1], "Make", typeof(object), ModifierFlags.ModifierFlags.STATIC, new CodeWrapping.CallEmitter(Name("K"), null, Context.SourceLocation.Null));
             Assert.Equal("N.K", Build("N.P").GetMethod("Make").Invoke(null, null).GetType().FullName);
         }

@@ -37,8 +37,8 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
             if (value != null)
                 body.AppendChild(new ReturnStatements.EmitterBlockBase(value, Context.SourceLocation.Null));
             method.vWDagmd6Acw(body);
-            Assert.True(method.iQYaoXkXj2g());
-            method.opPaoHAa3kZ();
+            Assert.True(method.DefineBuilder());
+            method.EmitMethodBody();
         }
 
         Type Close()
@@ -51,7 +51,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         [Fact]
         public void ParamsMethodIsDefinedAndEmitted()
         {
-            TypeInfo array = resolver.GetLoader().GxG44xrI9t0(typeof(int[]));
+            TypeInfo array = resolver.GetLoader().ImportType(typeof(int[]));
             Define("Take", module.GetStage().Void, new Signatures.MethodSignature(
                 new SignatureParameters.TypeReference[] { new Interception.Emit.MethodOverrideEmitter(new Rewriting.PassthroughNode(array, Context.SourceLocation.Null), "values", null, Context.SourceLocation.Null) }), null);
             ParameterInfo values = Close().GetMethod("Take").GetParameters()[0];

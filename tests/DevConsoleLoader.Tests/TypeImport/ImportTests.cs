@@ -53,7 +53,7 @@ namespace DevConsoleLoader.Tests.TypeImport
         public void ReflectedTypeMemberIsFound()
         {
             AssemblyLoader loader = new AssemblyLoader(Module(new Listener()));
-            TypeInfo list = loader.GxG44xrI9t0(typeof(List<>));
+            TypeInfo list = loader.ImportType(typeof(List<>));
             Assert.Equal(1, list.ahua6BB3Rod());
             ModelMembers.ArrayNode add = MemberTables.BindingContext.FindMember(list, new MemberFilters.FieldAccess("Add", 0, MemberKinds.TypeKind.Method, null, null), Bindings.BindingMode.Default);
             Assert.Same(list, add.GetDeclaringType());
@@ -68,16 +68,16 @@ namespace DevConsoleLoader.Tests.TypeImport
         {
             ModuleCompilation.EmitContext module = Module(new Listener());
             AssemblyLoader loader = new AssemblyLoader(module);
-            TypeInfo intType = loader.GxG44xrI9t0(typeof(int));
-            TypeInfo stringType = loader.GxG44xrI9t0(typeof(string));
+            TypeInfo intType = loader.ImportType(typeof(int));
+            TypeInfo stringType = loader.ImportType(typeof(string));
 
-            TypeInfo keyed = loader.GxG44xrI9t0(typeof(KeyedCollection<,>)).MakeGeneric(module, new[] { stringType, intType });
-            Assert.Same(loader.GxG44xrI9t0(typeof(Collection<int>)), keyed.GetBaseType());
+            TypeInfo keyed = loader.ImportType(typeof(KeyedCollection<,>)).MakeGeneric(module, new[] { stringType, intType });
+            Assert.Same(loader.ImportType(typeof(Collection<int>)), keyed.GetBaseType());
 
-            TypeInfo listOfInt = loader.GxG44xrI9t0(typeof(List<>)).MakeGeneric(module, new[] { intType });
-            Assert.Contains(loader.GxG44xrI9t0(typeof(IList<int>)), listOfInt.GetChildren());
+            TypeInfo listOfInt = loader.ImportType(typeof(List<>)).MakeGeneric(module, new[] { intType });
+            Assert.Contains(loader.ImportType(typeof(IList<int>)), listOfInt.GetChildren());
 
-            TypeInfo node = loader.GxG44xrI9t0(typeof(Node<>)).MakeGeneric(module, new[] { intType });
+            TypeInfo node = loader.ImportType(typeof(Node<>)).MakeGeneric(module, new[] { intType });
             Assert.Same(node, node.GetBaseType().GetTypeArguments()[0]);
         }
 
@@ -88,7 +88,7 @@ namespace DevConsoleLoader.Tests.TypeImport
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ImportTests).Assembly.Location });
             resolver.RegisterReferences(module);
             TypeInfo intType = module.GetStage().Int32;
-            TypeInfo listOfInt = resolver.GetLoader().GxG44xrI9t0(typeof(List<int>));
+            TypeInfo listOfInt = resolver.GetLoader().ImportType(typeof(List<int>));
             ModelMembers.ArrayNode count = MemberTables.BindingContext.FindMember(listOfInt, new MemberFilters.FieldAccess("get_Count", 0, MemberKinds.TypeKind.Method, null, null), Bindings.BindingMode.Default);
             Assert.Same(listOfInt, count.GetDeclaringType());
             Assert.Same(typeof(List<int>), ((ModelMethods.AttributeBuilderSource)count).GetMethodInfo().DeclaringType);
