@@ -1,7 +1,7 @@
 /*
  * Models an interface declaration whose emitted type always carries the Abstract and Interface
- * flags. When the attribute in slot 20 is written, it is emitted only if NameChecker contains slot
- * 13; otherwise a missing GUID is reported and the attribute is dropped. After the base member
+ * flags. When the ComImport attribute is written, it is emitted only if NameChecker contains the
+ * Guid attribute; otherwise a missing GUID is reported and the attribute is dropped. After the base member
  * validation passes, each base interface that is not CLS compliant draws warning 3027 at level 1.
  */
 namespace InterfaceModel

@@ -41,7 +41,7 @@ namespace NativeInterop
         public override void WriteDefinition(EmitSupport.EmitContext attribute, ModelMethods.AttributeBuilderSource constructor, byte[] data, AttributeEmission.AttributeRegistry registry)
         {
             base.WriteDefinition(attribute, constructor, data, registry);
-            // Only the attribute in slot 48 gets the CharSet handling; any other attribute is only
+            // Only the StructLayout attribute gets the CharSet handling; any other attribute is only
             // emitted by the base call.
             if (attribute.AttributeType != registry.StructLayoutAttribute) return;
             var value = attribute.GetNamedValue(Messages.StringTable.GetString(16492));
