@@ -253,7 +253,7 @@ namespace ComparisonSupport
         {
             if (AttributeType != null) return true;
             if (!TryResolve()) return false;
-            AttributeType = (AttributeBuilderSource)BindingContext.FindMember(resolved, FieldAccess.mLQ4leCUtB8(MethodSignature.Empty), BindingMode.Constructor);
+            AttributeType = (AttributeBuilderSource)BindingContext.FindMember(resolved, FieldAccess.Constructor(MethodSignature.Empty), BindingMode.Constructor);
             return AttributeType != null;
         }
     }

@@ -53,9 +53,9 @@ namespace BinaryNodes
 			ValueNode constant = condition as ValueNode;
 			if (constant != null)
 			{
-				// UUZa6r7sQ6w is still called on the writer before the chosen branch, and no label
+				// MarkSequencePoint is still called on the writer before the chosen branch, and no label
 				// is marked on this path.
-				constant.UUZa6r7sQ6w(writer);
+				constant.MarkSequencePoint(writer);
 				if (constant.IsExactType())
 				{
 					if (Secondary != null)
@@ -101,9 +101,9 @@ namespace BinaryNodes
 			// snapshot intact.
 			BitVector saved = new BitVector(matchContext.XfGx0tocVM());
 			matchContext.RaqxKuqFAg(matchContext.rZdxTKFttQ());
-			Dictionary<CodeNode, List<BitVector>> branches = matchContext.I49xMfAWWI();
+			Dictionary<CodeNode, List<BitVector>> branches = matchContext.GetBranches();
 			bool result = Primary.Match(matchContext);
-			matchContext.B4jxuUImLx(branches);
+			matchContext.StoreBranches(branches);
 			if (Secondary == null)
 			{
 				ValueNode constant = condition as ValueNode;
@@ -129,13 +129,13 @@ namespace BinaryNodes
 			{
 				matchContext.XYlxcEBB2V(saved);
 				result = Secondary.Match(matchContext);
-				matchContext.B4jxuUImLx(branches);
+				matchContext.StoreBranches(branches);
 				return result;
 			}
 			BitVector afterPrimary = matchContext.zAjxsieKkt();
 			matchContext.XYlxcEBB2V(saved);
 			result &= Secondary.Match(matchContext);
-			matchContext.B4jxuUImLx(branches);
+			matchContext.StoreBranches(branches);
 			// When Primary is active, the vector stays as Secondary left it. Otherwise it becomes
 			// afterPrimary if Secondary stops or is active, and the intersection of both branches
 			// if not.

@@ -53,7 +53,7 @@ namespace BinaryNodes
             LookupScope scope;
             if (alias == Default)
             {
-                scope = context.GetCursor().GetGlobalNamespace().GM24DvPV06m(string.Empty, false);
+                scope = context.GetCursor().GetGlobalNamespace().GetNamespace(string.Empty, false);
             }
             else
             {
@@ -62,7 +62,7 @@ namespace BinaryNodes
             }
             if (scope == null)
                 return null;
-            return scope.iVw4DfbZ4Zp(context, Name(), arity, BindingKind.Any, location);
+            return scope.LookupTypeOrNamespace(context, Name(), arity, BindingKind.Any, location);
         }
 
         public override ExpressionModel.Expression2 Resolve(Data.Options.OptionSet options, ExpressionModel.Expression2.ExpressionFlags flags)

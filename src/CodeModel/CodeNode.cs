@@ -68,10 +68,10 @@ namespace CodeModel
 			// A stopped node clears the context flag and checks its own body, and a LayoutNode
 			// always checks its body. Any other node returns true, and it reaches the report below
 			// only when it is not a no-op and neither Target.yBk431dWj5J() nor
-			// matchContext.mr9xSNJiVI() holds.
+			// matchContext.IsUnreachableReported() holds.
 			if (isStopped)
 			{
-				matchContext.M8Ixoq7dvU(false);
+				matchContext.SetUnreachableReported(false);
 				return TryMatch(matchContext);
 			}
 			if (this is LayoutNode)
@@ -86,14 +86,14 @@ namespace CodeModel
 			{
 				return true;
 			}
-			if (matchContext.mr9xSNJiVI())
+			if (matchContext.IsUnreachableReported())
 			{
 				return true;
 			}
 			// Reports diagnostic 162 with argument 2 and then sets the context flag, but the node
 			// still counts as matched.
 			matchContext.XeFxtNhMdZ().ct44BWC4fBr(162, 2, Target, Messages.StringTable.XXj41KveaYT(185060));
-			matchContext.M8Ixoq7dvU(true);
+			matchContext.SetUnreachableReported(true);
 			return true;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

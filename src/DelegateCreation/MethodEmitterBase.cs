@@ -398,7 +398,7 @@ namespace DelegateCreation
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool OverloadResolution.CollectionNode.IExpressionVisitor.L2Pa6QuuGP9(
+        bool OverloadResolution.CollectionNode.IExpressionVisitor.AmbiguousCandidates(
             Data.Options.OptionSet options,
             ModelMembers.ArrayNode best,
             ModelMembers.ArrayNode ambiguous)
@@ -409,7 +409,7 @@ namespace DelegateCreation
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool OverloadResolution.CollectionNode.IExpressionVisitor.jNDa6P162NW(
+        bool OverloadResolution.CollectionNode.IExpressionVisitor.ArgumentMismatch(
             Data.Options.OptionSet options,
             ModelMembers.ArrayNode best,
             Ast.ListItem argument, int index)
@@ -421,7 +421,7 @@ namespace DelegateCreation
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool OverloadResolution.CollectionNode.IExpressionVisitor.dCWa6M96cDU(
+        bool OverloadResolution.CollectionNode.IExpressionVisitor.NoArgumentMatch(
             Data.Options.OptionSet options,
             ModelMembers.ArrayNode best)
         {
@@ -430,7 +430,7 @@ namespace DelegateCreation
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool OverloadResolution.CollectionNode.IExpressionVisitor.PPva6o2hSif(
+        bool OverloadResolution.CollectionNode.IExpressionVisitor.TypeInferenceFailed(
             Data.Options.OptionSet options,
             ModelMembers.ArrayNode best)
         {

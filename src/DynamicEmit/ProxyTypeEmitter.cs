@@ -46,7 +46,7 @@ namespace DynamicEmit
 
             // Static is always set, and the remaining attribute bits are derived from this
             // member's modifier flags.
-            FieldAttributes attributes = FieldAttributes.Static | FieldAccessMapping.FieldAccessMapper.GNR4VoOQlt9(gFT8yvuNrQ());
+            FieldAttributes attributes = FieldAttributes.Static | FieldAccessMapping.FieldAccessMapper.GetFieldAccessAttributes(gFT8yvuNrQ());
             // Decimal cannot be stored as a metadata literal, so a decimal becomes a static
             // read-only field set while the type initialises, and every other type becomes a
             // literal constant.
@@ -80,9 +80,9 @@ namespace DynamicEmit
                 // Each extra descriptor gets its own emitter that shares the same type node.
                 // Virtual is cleared from its modifiers, its reference is renamed to the
                 // descriptor's name, and it is defined and added to the list straight away.
-                ProxyTypeEmitter emitter = new ProxyTypeEmitter(ContainingType, passthrough, gFT8yvuNrQ() & ~ModifierFlags.ModifierFlags.Virtual, new CacheOptions(descriptor.GetName().zrD8sYEBXN, descriptor.GetName().wPE8chgu44), YtjaM8i0P6B());
+                ProxyTypeEmitter emitter = new ProxyTypeEmitter(ContainingType, passthrough, gFT8yvuNrQ() & ~ModifierFlags.ModifierFlags.Virtual, new CacheOptions(descriptor.GetName().Value, descriptor.GetName().Location), YtjaM8i0P6B());
                 emitter.hPHkrQkWYt = descriptor.GetInitializer();
-                ((NamedReference)emitter.hPHkrQkWYt).Name = descriptor.GetName().zrD8sYEBXN;
+                ((NamedReference)emitter.hPHkrQkWYt).Name = descriptor.GetName().Value;
                 emitter.DefineMembers();
                 ContainingType.GetPrimaryPart().YcEePfJ7lW().Add((CacheBackend)emitter);
             }

@@ -139,7 +139,7 @@ namespace EmitSupport
                     emitted[first].Add(this);
                 }
             }
-            ModelMethods.AttributeBuilderSource constructor = MemberTables.BindingContext.Lookup(AttributeType, MemberFilters.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(TypeInfo.EmptyTypes)), Bindings.BindingMode.DeclaredOnly) as ModelMethods.AttributeBuilderSource;
+            ModelMethods.AttributeBuilderSource constructor = MemberTables.BindingContext.Lookup(AttributeType, MemberFilters.FieldAccess.Constructor(Signatures.MethodSignature.CreateFromTypes(TypeInfo.EmptyTypes)), Bindings.BindingMode.DeclaredOnly) as ModelMethods.AttributeBuilderSource;
             LAGbpMl7ehLMrm3ihES.CustomAttributeTarget target = owner as LAGbpMl7ehLMrm3ihES.CustomAttributeTarget;
             if (constructor == null || target == null)
             {

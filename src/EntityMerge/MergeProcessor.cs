@@ -228,7 +228,7 @@ namespace EntityMerge
                     if (!target.JmHaqcaPcqO(resolved))
                     {
                         context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
-                            Messages.StringTable.XXj41KveaYT(128628), resolved.GetDiagnosticText(), span.zrD8sYEBXN);
+                            Messages.StringTable.XXj41KveaYT(128628), resolved.GetDiagnosticText(), span.Value);
                     }
 
                     hasInterface = true;
@@ -247,7 +247,7 @@ namespace EntityMerge
                     else if (collected.Contains(node))
                     {
                         context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
-                            Messages.StringTable.XXj41KveaYT(128628), resolved.GetDiagnosticText(), span.zrD8sYEBXN);
+                            Messages.StringTable.XXj41KveaYT(128628), resolved.GetDiagnosticText(), span.Value);
                         continue;
                     }
 

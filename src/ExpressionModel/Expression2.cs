@@ -173,7 +173,7 @@ namespace ExpressionModel
 		public virtual Expression2 RewriteChildren(OptionSet options) { throw new NotSupportedException(Messages.StringTable.Get(14504)); }
 
 		// A constant's value when the node folds to one, else null.
-		public virtual Dynamic.Conversion.ValueNode VA3yX5L32G(OptionSet options) { return Resolve(options) as Dynamic.Conversion.ValueNode; }
+		public virtual Dynamic.Conversion.ValueNode ResolveToConstant(OptionSet options) { return Resolve(options) as Dynamic.Conversion.ValueNode; }
 
 		// A call of the expression-tree factory method name with args (the VisitCallSite form of a node), resolved.
 		protected Expression2 CreateCall(OptionSet options, string name, Compilation.NodeList args)
@@ -311,7 +311,7 @@ namespace ExpressionModel
 		}
 		public void Po0a6cHg1KP(ILWriter writer, Label label, bool onTrue) { EmitBranch(writer, label, onTrue); }
 		// Records the node's location as a sequence point (a constant condition emits nothing else).
-		public void UUZa6r7sQ6w(ILWriter writer) { writer.MarkSequencePoint(location); }
+		public void MarkSequencePoint(ILWriter writer) { writer.MarkSequencePoint(location); }
 		public virtual Expression2 Analyze(ILWriter writer) { return Simplify(writer); }
 		public virtual Expression2 Simplify(ILWriter writer) { return Unwrap(writer); }
 		public virtual Expression2 Unwrap(ILWriter writer) { return Reduce(writer); }
@@ -573,7 +573,7 @@ namespace ExpressionModel
 		}
 
 		// The same owner error reported through the options (a block that needs an unsafe context inside such an owner).
-		public static void t9wyhRGnKn(OptionSet options, SourceLocation loc)
+		public static void ReportOwnerError(OptionSet options, SourceLocation loc)
 		{
 			ReportOwnerError(options.GetSiblingCursor(), loc);
 		}

@@ -8,7 +8,7 @@ namespace FieldAccessMapping
 {
     public static class FieldAccessMapper
     {
-        public static FieldAttributes GNR4VoOQlt9(ModifierFlags.ModifierFlags modifiers)
+        public static FieldAttributes GetFieldAccessAttributes(ModifierFlags.ModifierFlags modifiers)
         {
             switch (modifiers & ModifierFlags.ModifierFlags.AccessibilityMask)
             {

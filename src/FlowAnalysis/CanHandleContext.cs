@@ -167,9 +167,9 @@ namespace FlowAnalysis
 
         // Branch bookkeeping of the code-node matcher: the vectors that each branch target
         // receives, the vector before and after the primary branch, and whether a match is running.
-        public Dictionary<CodeNode, List<BitVector>> I49xMfAWWI() { return branches; }
+        public Dictionary<CodeNode, List<BitVector>> GetBranches() { return branches; }
 
-        public void B4jxuUImLx(Dictionary<CodeNode, List<BitVector>> value)
+        public void StoreBranches(Dictionary<CodeNode, List<BitVector>> value)
         {
             foreach (KeyValuePair<CodeNode, List<BitVector>> entry in value)
                 branches[entry.Key] = entry.Value;
@@ -180,8 +180,8 @@ namespace FlowAnalysis
         public void XYlxcEBB2V(BitVector value) { state = value; }
         public BitVector rZdxTKFttQ() { return savedVector; }
         public void RaqxKuqFAg(BitVector value) { savedVector = value; }
-        public bool mr9xSNJiVI() { return matching; }
-        public void M8Ixoq7dvU(bool value) { matching = value; }
+        public bool IsUnreachableReported() { return matching; }
+        public void SetUnreachableReported(bool value) { matching = value; }
         public Sinks.DiagnosticSink XeFxtNhMdZ() { return GetSiblingCursor(); }
 
         public Hosting.EmitterHost GetHost() { return host; }

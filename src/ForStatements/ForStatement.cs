@@ -94,7 +94,7 @@ namespace ForStatements
             if (neverRuns)
             {
                 // A false condition leaves only the initializer.
-                Condition.UUZa6r7sQ6w(writer);
+                Condition.MarkSequencePoint(writer);
                 return;
             }
             Label continueLabel = writer.ContinueLabel;
@@ -117,7 +117,7 @@ namespace ForStatements
             {
                 if (Condition != null)
                 {
-                    Condition.UUZa6r7sQ6w(writer);
+                    Condition.MarkSequencePoint(writer);
                 }
                 writer.Emit(OpCodes.Br, loop);
             }

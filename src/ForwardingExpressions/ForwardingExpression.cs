@@ -1,6 +1,6 @@
 /*
  * The base of nodes that stand for another expression and work through it (an interpolation
- * placeholder, a deferred call target): it keeps the wrapped expression (Qs2frgl8h5, handed out by
+ * placeholder, a deferred call target): it keeps the wrapped expression (wrappedExpression, handed out by
  * GetWrappedExpression()) and its location, and a clone gets its own copy of the wrapped expression.
  * Resolving resolves the wrapped expression and takes its type and state (ResolveDeferred, the
  * step the subclasses extend); emitting emits it (EmitDeferred); its expression-tree form is the
@@ -13,17 +13,17 @@ namespace ForwardingExpressions
 {
     public abstract class ForwardingExpression : Expression2
     {
-        protected Expression2 Qs2frgl8h5;
+        protected Expression2 wrappedExpression;
 
         protected ForwardingExpression(Expression2 expression)
         {
-            Qs2frgl8h5 = expression;
+            wrappedExpression = expression;
             location = expression.GetLocation();
         }
 
         public Expression2 GetWrappedExpression()
         {
-            return Qs2frgl8h5;
+            return wrappedExpression;
         }
 
         protected override Expression2 ParseTemplate(Data.Options.OptionSet options)
@@ -33,13 +33,13 @@ namespace ForwardingExpressions
 
         protected virtual Expression2 ResolveDeferred(Data.Options.OptionSet options)
         {
-            Qs2frgl8h5 = Qs2frgl8h5.Resolve(options);
-            if (Qs2frgl8h5 == null)
+            wrappedExpression = wrappedExpression.Resolve(options);
+            if (wrappedExpression == null)
             {
                 return null;
             }
-            type = Qs2frgl8h5.Type;
-            NODyITWjuS = Qs2frgl8h5.NODyITWjuS;
+            type = wrappedExpression.Type;
+            NODyITWjuS = wrappedExpression.NODyITWjuS;
             return this;
         }
 
@@ -50,17 +50,17 @@ namespace ForwardingExpressions
 
         public virtual void EmitDeferred(ILWriting.ILWriter writer)
         {
-            Qs2frgl8h5.Emit(writer);
+            wrappedExpression.Emit(writer);
         }
 
         public override Expression2 VisitCallSite(Data.Options.OptionSet options)
         {
-            return Qs2frgl8h5.VisitCallSite(options);
+            return wrappedExpression.VisitCallSite(options);
         }
 
         public override bool IsNullLiteral()
         {
-            return Qs2frgl8h5.IsNullLiteral();
+            return wrappedExpression.IsNullLiteral();
         }
 
         protected override void TransformChildren(CloneContext context, Expression2 target)
@@ -70,7 +70,7 @@ namespace ForwardingExpressions
 
         protected virtual void Transform(CloneContext context, Expression2 target)
         {
-            ((ForwardingExpression)target).Qs2frgl8h5 = Qs2frgl8h5.QYLa6n1wXyt(context);
+            ((ForwardingExpression)target).wrappedExpression = wrappedExpression.QYLa6n1wXyt(context);
         }
     }
 }

@@ -86,7 +86,7 @@ namespace Hosting
         /// </summary>
         public ExpressionNode LookupType(string typeName)
         {
-            ExpressionNode found = declared.iVw4DfbZ4Zp(this, typeName, 0, BindingKind.Type, SourceLocation.None);
+            ExpressionNode found = declared.LookupTypeOrNamespace(this, typeName, 0, BindingKind.Type, SourceLocation.None);
             return found ?? E6P4r2tftTg(typeName);
         }
 
@@ -125,9 +125,9 @@ namespace Hosting
         /// </summary>
         public override ExpressionNode EvaluateQuery(string lookupName, int arity, BindingKind kind, SourceLocation location)
         {
-            ExpressionNode found = declared.iVw4DfbZ4Zp(this, lookupName, arity, kind, location) ?? E6P4r2tftTg(lookupName);
-            for (LookupScope parent = declared.b3j4DLKedSG(); found == null && parent != null; parent = parent.b3j4DLKedSG())
-                found = parent.iVw4DfbZ4Zp(this, lookupName, arity, kind, location);
+            ExpressionNode found = declared.LookupTypeOrNamespace(this, lookupName, arity, kind, location) ?? E6P4r2tftTg(lookupName);
+            for (LookupScope parent = declared.GetParent(); found == null && parent != null; parent = parent.GetParent())
+                found = parent.LookupTypeOrNamespace(this, lookupName, arity, kind, location);
             if (found != null || bvn4rfvTZuU == null)
                 return found;
             return bvn4rfvTZuU.EvaluateQuery(lookupName, arity, kind, location);
@@ -144,7 +144,7 @@ namespace Hosting
         /// </summary>
         public override void CollectCompletionNames(string prefix, List<string> results)
         {
-            for (LookupScope scope = declared; scope != null; scope = scope.b3j4DLKedSG())
+            for (LookupScope scope = declared; scope != null; scope = scope.GetParent())
             {
                 foreach (string childName in scope.GetNames())
                 {
@@ -195,7 +195,7 @@ namespace Hosting
         /// A namespace part nested in parent, declaring the namespace name below parent's.
         /// </summary>
         public BindingScope(CacheOptions name, BindingScope parent)
-            : this(parent.Host(), parent.declared.GM24DvPV06m(name.ToString(), true), name, parent)
+            : this(parent.Host(), parent.declared.GetNamespace(name.ToString(), true), name, parent)
         {
         }
 

@@ -133,11 +133,11 @@ namespace Interception {
         }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool OverloadResolution.CollectionNode.IExpressionVisitor.L2Pa6QuuGP9(Data.Options.OptionSet options, ModelMembers.ArrayNode source,
+		bool OverloadResolution.CollectionNode.IExpressionVisitor.AmbiguousCandidates(Data.Options.OptionSet options, ModelMembers.ArrayNode source,
 		                                                                      ModelMembers.ArrayNode destination) { return false; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool OverloadResolution.CollectionNode.IExpressionVisitor.jNDa6P162NW(Data.Options.OptionSet options, ModelMembers.ArrayNode method, Ast.ListItem argument, int reason) {
+		bool OverloadResolution.CollectionNode.IExpressionVisitor.ArgumentMismatch(Data.Options.OptionSet options, ModelMembers.ArrayNode method, Ast.ListItem argument, int reason) {
 			options.GetSiblingCursor().MarkUsed(method);
 
 			// A nonzero reason gives error 1928. Zero gives 1929, which also names the method's
@@ -152,9 +152,9 @@ namespace Interception {
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool OverloadResolution.CollectionNode.IExpressionVisitor.dCWa6M96cDU(Data.Options.OptionSet options, ModelMembers.ArrayNode method) { return false; }
+		bool OverloadResolution.CollectionNode.IExpressionVisitor.NoArgumentMatch(Data.Options.OptionSet options, ModelMembers.ArrayNode method) { return false; }
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool OverloadResolution.CollectionNode.IExpressionVisitor.PPva6o2hSif(Data.Options.OptionSet options, ModelMembers.ArrayNode method) { return false; }
+		bool OverloadResolution.CollectionNode.IExpressionVisitor.TypeInferenceFailed(Data.Options.OptionSet options, ModelMembers.ArrayNode method) { return false; }
 	}
 }

@@ -58,21 +58,21 @@ namespace LazyBindings
             {
                 ModelTypes.TypeInfo[] typeArguments = typeArgumentsFactory.Invoke();
                 // A Field-kind access gets only the first type argument and a null handle. Other
-                // kinds get a MethodSignature built from all type arguments and keep mGp4lNDFCPg.
-                if (access.Atr4lFXmici == MemberKinds.TypeKind.Field)
-                    this.access = new MemberFilters.FieldAccess(access.Nui4lWqrBrP, this.access.bsy4l67jcbJ, this.access.Atr4lFXmici, (ParameterLists.ContextHandle)null,
+                // kinds get a MethodSignature built from all type arguments and keep MemberType.
+                if (access.Kinds == MemberKinds.TypeKind.Field)
+                    this.access = new MemberFilters.FieldAccess(access.Name, this.access.Arity, this.access.Kinds, (ParameterLists.ContextHandle)null,
                         typeArguments[0]);
                 else
-                    this.access = new MemberFilters.FieldAccess(access.Nui4lWqrBrP, this.access.bsy4l67jcbJ, this.access.Atr4lFXmici,
-                        Signatures.MethodSignature.CreateFromTypes(typeArguments), this.access.mGp4lNDFCPg);
+                    this.access = new MemberFilters.FieldAccess(access.Name, this.access.Arity, this.access.Kinds,
+                        Signatures.MethodSignature.CreateFromTypes(typeArguments), this.access.MemberType);
             }
 
             // Binding uses mode 2; the as cast yields null when the result is not a TNode.
             this.node = MemberTables.BindingContext.FindMember(this.target, this.access, (Bindings.BindingMode)2) as TNode;
                 if (this.node == null)
                     return null;
-                // SNd0JRjn3N must accept the context, otherwise the caller gets null.
-                if (!this.node.SNd0JRjn3N(context))
+                // IsUsableFrom must accept the context, otherwise the caller gets null.
+                if (!this.node.IsUsableFrom(context))
                 {
                     this.node = null;
                     return null;
@@ -90,14 +90,14 @@ namespace LazyBindings
             if (target == null && symbol.GetOrResolveTarget() == null)
                 return null;
             if (this.typeArgumentsFactory != null)
-                access = new MemberFilters.FieldAccess(access.Nui4lWqrBrP, access.bsy4l67jcbJ, access.Atr4lFXmici,
-                    Signatures.MethodSignature.CreateFromTypes(this.typeArgumentsFactory.Invoke()), access.mGp4lNDFCPg);
+                access = new MemberFilters.FieldAccess(access.Name, access.Arity, access.Kinds,
+                    Signatures.MethodSignature.CreateFromTypes(this.typeArgumentsFactory.Invoke()), access.MemberType);
             String signature = null;
-            // The signature text stays null when the access carries no dLI4lCdp2hS.
-            if (this.access.dLI4lCdp2hS != null)
-                signature = this.access.dLI4lCdp2hS.Ve74bLaDPPq();
+            // The signature text stays null when the access carries no Signature.
+            if (this.access.Signature != null)
+                signature = this.access.Signature.Ve74bLaDPPq();
             context.WQja61UN5vD().O2unWMou62().V744BhMujCt(656, location, Messages.StringTable.XXj41KveaYT(200630), new string[] { target.GetDiagnosticText(),
-                access.Nui4lWqrBrP, signature });
+                access.Name, signature });
             return null;
         }
 

@@ -81,7 +81,7 @@ namespace Loading
                     continue;
                 }
                 TypeInfo info = CreateType(type, null);
-                root.GM24DvPV06m(type.Namespace, true).AddType(info);
+                root.GetNamespace(type.Namespace, true).AddType(info);
                 imported.Add(type);
             }
             foreach (Type type in imported)

@@ -22,7 +22,7 @@ namespace MemberDeclarations
         /// <summary>
         /// The model member that stands for this declaration once it is defined.
         /// </summary>
-        public ModelMembers.ArrayNode QrtW4sVE6j;
+        public ModelMembers.ArrayNode ModelMember;
         protected TypeInfo declaringType;
         protected bool isGlobal;
         protected TypeEmit.TypeParameterSet genericArguments;
@@ -147,7 +147,7 @@ namespace MemberDeclarations
 
         public virtual void Detach()
         {
-            QrtW4sVE6j = null;
+            ModelMember = null;
         }
 
         public virtual void Register()
@@ -201,7 +201,7 @@ namespace MemberDeclarations
         /// </summary>
         protected void ReportMismatch(object member, object type)
         {
-            QrtW4sVE6j = null;
+            ModelMember = null;
         }
 
         /// <summary>

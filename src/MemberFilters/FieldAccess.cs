@@ -1,8 +1,8 @@
 /*
- * What a member lookup asks for: a name (Nui4lWqrBrP), an arity (bsy4l67jcbJ), the kinds of
- * member that qualify (Atr4lFXmici), the signature the caller has at hand (dLI4lCdp2hS) and the
- * member's type (mGp4lNDFCPg: a field's type, a method's return type). A null name or
- * signature, a negative arity or kind 0 accepts any. mLQ4leCUtB8 asks for a constructor,
+ * What a member lookup asks for: a name (Name), an arity (Arity), the kinds of
+ * member that qualify (Kinds), the signature the caller has at hand (Signature) and the
+ * member's type (MemberType: a field's type, a method's return type). A null name or
+ * signature, a negative arity or kind 0 accepts any. Constructor asks for a constructor,
  * iFc4lgsVNYH and Method for a method by name, Property and Field for a property or field by
  * name.
  */
@@ -14,14 +14,14 @@ namespace MemberFilters
 {
     public class FieldAccess
     {
-        public readonly string Nui4lWqrBrP;
-        public readonly int bsy4l67jcbJ;
-        public readonly TypeKind Atr4lFXmici;
-        public readonly TypeInfo mGp4lNDFCPg;
+        public readonly string Name;
+        public readonly int Arity;
+        public readonly TypeKind Kinds;
+        public readonly TypeInfo MemberType;
         /// <summary>
         /// The signature the caller has at hand, or null.
         /// </summary>
-        public readonly ParameterLists.ContextHandle dLI4lCdp2hS;
+        public readonly ParameterLists.ContextHandle Signature;
 
         /// <summary>
         /// Set for constructor lookups, which match by being constructors rather than by name.
@@ -30,11 +30,11 @@ namespace MemberFilters
 
         public FieldAccess(string name, int arity, TypeKind kinds, object signature, TypeInfo type)
         {
-            Nui4lWqrBrP = name;
-            bsy4l67jcbJ = arity;
-            Atr4lFXmici = kinds;
-            dLI4lCdp2hS = signature as ParameterLists.ContextHandle;
-            mGp4lNDFCPg = type;
+            Name = name;
+            Arity = arity;
+            Kinds = kinds;
+            Signature = signature as ParameterLists.ContextHandle;
+            MemberType = type;
         }
 
         private FieldAccess(object signature) : this(null, 0, TypeKind.Method, signature, null)
@@ -42,7 +42,7 @@ namespace MemberFilters
             forConstructor = true;
         }
 
-        public static FieldAccess mLQ4leCUtB8(object signature)
+        public static FieldAccess Constructor(object signature)
         {
             return new FieldAccess(signature);
         }
@@ -76,31 +76,31 @@ namespace MemberFilters
         {
             if (member == null)
                 return false;
-            if (dLI4lCdp2hS != null && !HasSignature(member))
+            if (Signature != null && !HasSignature(member))
                 return false;
             if (forConstructor)
             {
                 ModelMethods.AttributeBuilderSource method = member as ModelMethods.AttributeBuilderSource;
                 return method != null && method.GetMetaInfo() is System.Reflection.ConstructorInfo;
             }
-            if (Nui4lWqrBrP != null && member.GetName() != Nui4lWqrBrP)
+            if (Name != null && member.GetName() != Name)
                 return false;
-            if (bsy4l67jcbJ >= 0 && member.Flags() != bsy4l67jcbJ)
+            if (Arity >= 0 && member.Flags() != Arity)
                 return false;
-            return Atr4lFXmici == 0 || (member.Kind & Atr4lFXmici) != 0;
+            return Kinds == 0 || (member.Kind & Kinds) != 0;
         }
 
         /// <summary>
-        /// Whether the member has as many parameters as dLI4lCdp2hS and, where both types are
+        /// Whether the member has as many parameters as Signature and, where both types are
         /// known, the same type at each position.
         /// </summary>
         private bool HasSignature(ArrayNode member)
         {
             IAttributeSource source = member as IAttributeSource;
             ParameterLists.ContextHandle parameters = source == null ? null : source.GetContext();
-            if (parameters == null || parameters.GetCount() != dLI4lCdp2hS.GetCount())
+            if (parameters == null || parameters.GetCount() != Signature.GetCount())
                 return false;
-            TypeInfo[] wanted = dLI4lCdp2hS.GetTypes();
+            TypeInfo[] wanted = Signature.GetTypes();
             TypeInfo[] actual = parameters.GetTypes();
             if (wanted == null || actual == null)
                 return true;
@@ -114,6 +114,6 @@ namespace MemberFilters
             return true;
         }
 
-        public static FieldAccess ForParameters(object signature) => mLQ4leCUtB8(signature);
+        public static FieldAccess ForParameters(object signature) => Constructor(signature);
     }
 }

@@ -10,26 +10,26 @@ namespace MemberInitializers
 	public class FieldAssignment : StatementExpressions.BaseHandler
 	{
 		// The member name.
-		public readonly string eSKAwR1ypD;
+		public readonly string MemberName;
 
 		private Expression2 value;
 
 		public FieldAssignment(string name, Expression2 value, SourceLocation location)
 		{
-			eSKAwR1ypD = name;
+			MemberName = name;
 			this.value = value;
 			this.location = location;
 		}
 
 		// An indexer element ([key] = value) rather than a named member; named here.
-		public bool YFCA3j4YHg()
+		public bool IsIndexerElement()
 		{
 			return false;
 		}
 
 		public override Expression2 Resolve(OptionSet options)
 		{
-			Expression2 target = new ConditionalNodes.ConditionalNode(options.Sink, eSKAwR1ypD, location);
+			Expression2 target = new ConditionalNodes.ConditionalNode(options.Sink, MemberName, location);
 			return new Indexing.IndexNode(target, value, location).Resolve(options);
 		}
 	}

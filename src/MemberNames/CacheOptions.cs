@@ -112,7 +112,7 @@ namespace MemberNames
 		/// <summary>
 		/// The name that stands where the parser recovered from a missing one.
 		/// </summary>
-		public static readonly CacheOptions ULU8hMV5rU = new CacheOptions(string.Empty);
+		public static readonly CacheOptions MissingName = new CacheOptions(string.Empty);
 
 		public SourceLocation SHg8PiHvFy
 		{
@@ -122,7 +122,7 @@ namespace MemberNames
 		/// <summary>
 		/// Whether type parameters were written with the name.
 		/// </summary>
-		public bool hAj8j8l7oE()
+		public bool HasTypeParameters()
 		{
 			return TypeParameters != null;
 		}
@@ -139,7 +139,7 @@ namespace MemberNames
 		/// The metadata name of name with the given type parameters: the name, and for a generic name the
 		/// arity after the CLR's arity mark.
 		/// </summary>
-		public static string uXJ86LkVg4(string name, TypeParameterSet typeParameters)
+		public static string GetMetadataName(string name, TypeParameterSet typeParameters)
 		{
 			return typeParameters == null ? name : name + "`" + typeParameters.Count;
 		}

@@ -137,7 +137,7 @@ namespace MemberTables
             bool declaredOnly = (mode & (BindingMode.Declared | BindingMode.DeclaredOnly | BindingMode.Constructor)) != 0;
             for (TypeInfo current = (TypeInfo)type; current != null; current = declaredOnly ? null : current.GetBaseType())
             {
-                IList<ArrayNode> candidates = access.Nui4lWqrBrP != null ? Of(current).Find(access.Nui4lWqrBrP) : Of(current).GetAll();
+                IList<ArrayNode> candidates = access.Name != null ? Of(current).Find(access.Name) : Of(current).GetAll();
                 if (candidates == null)
                     continue;
                 foreach (ArrayNode member in candidates)

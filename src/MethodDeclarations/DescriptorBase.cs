@@ -335,7 +335,7 @@ namespace MethodDeclarations
         /// </summary>
         protected virtual ModelMembers.ArrayNode ResolveOwner(out ModelMembers.ArrayNode owner, ref bool handled)
         {
-            owner = IsExplicitImpl ? QrtW4sVE6j : null;
+            owner = IsExplicitImpl ? ModelMember : null;
             return owner;
         }
 

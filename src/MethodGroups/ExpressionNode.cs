@@ -191,7 +191,7 @@ namespace MethodGroups
 		{
 			CollectionNode resolver = new CollectionNode(WithTypeArguments(options, GetMethods(queriedType) ?? candidates), mode, location);
 			resolver.Handler = visitor;
-			AttributeBuilderSource chosen = resolver.FQ27TVtGEc<AttributeBuilderSource>(options, ref arguments);
+			AttributeBuilderSource chosen = resolver.ResolveOverload<AttributeBuilderSource>(options, ref arguments);
 			if (chosen == null)
 			{
 				ExpressionNode child = CreateChild(options);

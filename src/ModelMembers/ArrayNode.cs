@@ -134,7 +134,7 @@ namespace ModelMembers
         /// True when the member may be used from context (a VisitContext or a type): anything
         /// not private, and private members only from inside their declaring type.
         /// </summary>
-        public bool SNd0JRjn3N(object context)
+        public bool IsUsableFrom(object context)
         {
             if ((modifiers & ModifierFlags.ModifierFlags.PRIVATE) == 0)
             {

@@ -426,7 +426,7 @@ namespace ModuleCompilation
         /// </summary>
         public Syntax.ExpressionNode FindMember(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)
         {
-            return rootNamespace.iVw4DfbZ4Zp(this, name, arity, kind, location);
+            return rootNamespace.LookupTypeOrNamespace(this, name, arity, kind, location);
         }
 
         public override Syntax.ExpressionNode EvaluateQuery(string name, int arity, Lookup.BindingKind kind, Context.SourceLocation location)

@@ -132,7 +132,7 @@ namespace NamespaceExpressions
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ExpressionNode Wrap(VisitContext context, string name, int arity, BindingKind kind, SourceLocation loc)
 		{
-			return inner.iVw4DfbZ4Zp(context, name, arity, kind, loc);
+			return inner.LookupTypeOrNamespace(context, name, arity, kind, loc);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

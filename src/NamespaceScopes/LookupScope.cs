@@ -49,7 +49,7 @@ namespace NamespaceScopes
         /// <summary>
         /// The enclosing scope, null for the root.
         /// </summary>
-        public LookupScope b3j4DLKedSG()
+        public LookupScope GetParent()
         {
             return parent;
         }
@@ -58,7 +58,7 @@ namespace NamespaceScopes
         /// The namespace of that dotted name below this one; with create, missing levels are made
         /// on the way, otherwise a missing level gives null. An empty name is this namespace.
         /// </summary>
-        public LookupScope GM24DvPV06m(string dottedName, bool create)
+        public LookupScope GetNamespace(string dottedName, bool create)
         {
             LookupScope scope = this;
             if (string.IsNullOrEmpty(dottedName))
@@ -86,7 +86,7 @@ namespace NamespaceScopes
         /// <summary>
         /// Every type declared here under the name, whatever its arity; null when there is none.
         /// </summary>
-        public IList<TypeInfo> lup4DIsd3RB(string typeName)
+        public IList<TypeInfo> GetTypesByName(string typeName)
         {
             IList<TypeInfo> list;
             return types.TryGetValue(typeName, out list) ? list : null;
@@ -115,7 +115,7 @@ namespace NamespaceScopes
         /// A type wins over a namespace of the same name; a namespace is only found without type
         /// arguments.
         /// </summary>
-        public virtual ExpressionNode iVw4DfbZ4Zp(VisitContext context, string childName, int arity, BindingKind kind, SourceLocation location)
+        public virtual ExpressionNode LookupTypeOrNamespace(VisitContext context, string childName, int arity, BindingKind kind, SourceLocation location)
         {
             TypeInfo type = LookupType(context, childName, arity, kind, location);
             if (type != null)
@@ -131,7 +131,7 @@ namespace NamespaceScopes
         /// </summary>
         public virtual ExpressionNode GetCompletions(VisitContext context, string prefix, int arity, BindingKind kind, SourceLocation location)
         {
-            return iVw4DfbZ4Zp(context, prefix, arity, kind, location);
+            return LookupTypeOrNamespace(context, prefix, arity, kind, location);
         }
 
         public virtual LookupScope GetCompetionInfo(VisitContext context, string prefix, int arity)

@@ -37,13 +37,13 @@ namespace OverloadResolution
 		// Receives resolution failures; each method returns true when it has reported the failure.
 		public interface IExpressionVisitor
 		{
-			bool L2Pa6QuuGP9(OptionSet options, ArrayNode best, ArrayNode ambiguous);
+			bool AmbiguousCandidates(OptionSet options, ArrayNode best, ArrayNode ambiguous);
 
-			bool jNDa6P162NW(OptionSet options, ArrayNode best, ListItem argument, int index);
+			bool ArgumentMismatch(OptionSet options, ArrayNode best, ListItem argument, int index);
 
-			bool dCWa6M96cDU(OptionSet options, ArrayNode best);
+			bool NoArgumentMatch(OptionSet options, ArrayNode best);
 
-			bool PPva6o2hSif(OptionSet options, ArrayNode best);
+			bool TypeInferenceFailed(OptionSet options, ArrayNode best);
 		}
 
 		// Filters candidates by the instance they are called on.
@@ -86,15 +86,15 @@ namespace OverloadResolution
 
 		public ArrayNode Resolve(OptionSet options, ref NodeList arguments)
 		{
-			return FQ27TVtGEc<ArrayNode>(options, ref arguments);
+			return ResolveOverload<ArrayNode>(options, ref arguments);
 		}
 
 		public T BindArguments<T>(OptionSet options, ref NodeList arguments) where T : ArrayNode
 		{
-			return FQ27TVtGEc<T>(options, ref arguments);
+			return ResolveOverload<T>(options, ref arguments);
 		}
 
-		public T FQ27TVtGEc<T>(OptionSet options, ref NodeList arguments) where T : ArrayNode
+		public T ResolveOverload<T>(OptionSet options, ref NodeList arguments) where T : ArrayNode
 		{
 			int count = arguments == null ? 0 : arguments.Count;
 			T best = null;
@@ -180,7 +180,7 @@ namespace OverloadResolution
 				}
 				return null;
 			}
-			if (ambiguous != null && !probing && (Handler == null || !Handler.L2Pa6QuuGP9(options, best, ambiguous)))
+			if (ambiguous != null && !probing && (Handler == null || !Handler.AmbiguousCandidates(options, best, ambiguous)))
 			{
 				options.GetSiblingCursor().Report(121, location, "{0} {1}", best.Describe(), ambiguous.Describe());
 			}
@@ -389,7 +389,7 @@ namespace OverloadResolution
 				{
 					if (IsByReference(arguments[i]) ? !types[i].IsByRef() || (object)arguments[i].Type != (object)types[i].GetElementType() : !BindingSupport.ExpressionBuilder.CanConvertTo(options, arguments[i].Expr, types[i]))
 					{
-						if (Handler == null || !Handler.jNDa6P162NW(options, nearest, arguments[i], i))
+						if (Handler == null || !Handler.ArgumentMismatch(options, nearest, arguments[i], i))
 						{
 							options.GetSiblingCursor().Report(1503, arguments[i].Expr.GetLocation(), "{0}", nearest.Describe());
 						}
@@ -398,7 +398,7 @@ namespace OverloadResolution
 				}
 			}
 			ArrayNode first = candidates.Count > 0 ? candidates[0] : null;
-			if (Handler == null || !Handler.dCWa6M96cDU(options, first))
+			if (Handler == null || !Handler.NoArgumentMatch(options, first))
 			{
 				options.GetSiblingCursor().Report(1501, location, "{0}", first == null ? string.Empty : first.Describe());
 			}

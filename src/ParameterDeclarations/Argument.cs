@@ -51,8 +51,8 @@ namespace ParameterDeclarations
         /// <summary>
         /// The default value stored by SetDefaultValue, and the index it was last read for.
         /// </summary>
-        protected TypeInfo iAp4bvKZo69;
-        protected int lHF4bykSdM6;
+        protected TypeInfo defaultValue;
+        protected int defaultValuePosition;
 
         public Argument(ExpressionNode type, string name, BindingKind kind, ItemCollection attributes, SourceLocation location)
         {
@@ -216,8 +216,8 @@ namespace ParameterDeclarations
 
         public virtual TypeInfo GetDefaultValue(VisitContext context, int position)
         {
-            lHF4bykSdM6 = position;
-            return iAp4bvKZo69;
+            defaultValuePosition = position;
+            return defaultValue;
         }
 
         /// <summary>

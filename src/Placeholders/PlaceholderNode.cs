@@ -56,8 +56,8 @@ namespace Placeholders
         protected override void Transform(TreeCloning.CloneContext context, ExpressionModel.Expression2 target)
         {
             PlaceholderNode copy = (PlaceholderNode)target;
-            // Qs2frgl8h5 is always cloned, while the inner node is cloned only when present.
-            copy.Qs2frgl8h5 = Qs2frgl8h5.QYLa6n1wXyt(context);
+            // wrappedExpression is always cloned, while the inner node is cloned only when present.
+            copy.wrappedExpression = wrappedExpression.QYLa6n1wXyt(context);
             if (GetInnerNode() != null)
             {
                 copy.SetInnerNode(GetInnerNode().QYLa6n1wXyt(context));
@@ -89,7 +89,7 @@ namespace Placeholders
         {
             // The alignment must reduce to a constant. If there is no constant value, or none
             // remains after conversion to the VNT4qQLZ6ef type, the result is null.
-            Dynamic.Conversion.ValueNode value = GetInnerNode().VA3yX5L32G(options);
+            Dynamic.Conversion.ValueNode value = GetInnerNode().ResolveToConstant(options);
             if (value == null)
             {
                 return null;

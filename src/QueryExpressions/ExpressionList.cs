@@ -123,16 +123,16 @@ namespace QueryExpressions {
 						matched = true;
 					} else {
 						list = new List<string>(expressions.Count);
-						if (!assignment.YFCA3j4YHg()) {
-							list.Add(assignment.eSKAwR1ypD);
+						if (!assignment.IsIndexerElement()) {
+							list.Add(assignment.MemberName);
 						}
 					}
 				} else if (matched == (assignment == null)) {
-					if (!matched && !assignment.YFCA3j4YHg()) {
-						if (list.Contains(assignment.eSKAwR1ypD)) {
-							context.GetSiblingCursor().QtI4BKvky1N(1912, assignment.m7vyGV3LWM(), Messages.StringTable.XXj41KveaYT(123078), assignment.eSKAwR1ypD);
+					if (!matched && !assignment.IsIndexerElement()) {
+						if (list.Contains(assignment.MemberName)) {
+							context.GetSiblingCursor().QtI4BKvky1N(1912, assignment.m7vyGV3LWM(), Messages.StringTable.XXj41KveaYT(123078), assignment.MemberName);
 						} else {
-							list.Add(assignment.eSKAwR1ypD);
+							list.Add(assignment.MemberName);
 						}
 					}
 				} else {

@@ -15,7 +15,7 @@ namespace ReflectionHelpers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static ModelMethods.AttributeBuilderSource CastToExpression(object a)
 		{
-			return (ModelMethods.AttributeBuilderSource)MemberTables.BindingContext.FindMember(a, MemberFilters.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new ModelTypes.TypeInfo[]
+			return (ModelMethods.AttributeBuilderSource)MemberTables.BindingContext.FindMember(a, MemberFilters.FieldAccess.Constructor(Signatures.MethodSignature.CreateFromTypes(new ModelTypes.TypeInfo[]
 			{
 				GetFirstArgument(a)
 			})), Bindings.BindingMode.Exact);

@@ -43,7 +43,7 @@ namespace Signatures
 		/// <summary>
 		/// The same for a method or constructor builder of a generated type.
 		/// </summary>
-		public void DVH49PioloY(object owner, System.Reflection.MethodBase builder)
+		public void DefineParametersOnBuilder(object owner, System.Reflection.MethodBase builder)
 		{
 			DefineParameters((MemberContexts.VisitContext)owner, builder);
 		}

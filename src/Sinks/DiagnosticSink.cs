@@ -77,7 +77,7 @@ namespace Sinks
         /// The record of what has been reported once already (for reports made only the first
         /// time something is met).
         /// </summary>
-        public ReportedSet DMZ4Byk8w17() => reported;
+        public ReportedSet GetReportedSet() => reported;
 
         private readonly ReportedSet reported = new ReportedSet();
 
@@ -88,7 +88,7 @@ namespace Sinks
             /// <summary>
             /// True when the item was met before; the first meeting records it and answers false.
             /// </summary>
-            public bool ye34Z3Nq0oM(object item)
+            public bool SeenBefore(object item)
             {
                 return !seen.Add(item);
             }
@@ -161,7 +161,7 @@ namespace Sinks
         // Errors without a location.
         public void ReportGeneral(int code, string format, params object[] args) => ErrorCore(code, SourceLocation.None, format, args);
         public void aDJ4B20NUDw(int code, string format, params object[] args) => ErrorCore(code, SourceLocation.None, format, args);
-        public void kVh4BHu6ncu(SourceLocation location, string text) => ErrorCore(UncodedReport, location, text, null);
+        public void ReportUncodedError(SourceLocation location, string text) => ErrorCore(UncodedReport, location, text, null);
 
         // Warnings: those written without a level count as level 1.
         public void ReportError(int code, int level, SourceLocation location, string format, params object[] args) => WarningCore(code, level, location, format, args);
@@ -179,7 +179,7 @@ namespace Sinks
         public void ReportFormatted(int code, int level, SourceLocation location, string format, params object[] args) => WarningCore(code, level, location, format, args);
         public void ct44BWC4fBr(int code, int level, SourceLocation location, string format, params object[] args) => WarningCore(code, level, location, format, args);
         public void ltw4BFKZkYI(int code, int level, SourceLocation location, string format, params object[] args) => WarningCore(code, level, location, format, args);
-        public void l2L4BjtXqZw(int code, int level, string format, params object[] args) => WarningCore(code, level, SourceLocation.None, format, args);
+        public void ReportGeneralWarning(int code, int level, string format, params object[] args) => WarningCore(code, level, SourceLocation.None, format, args);
 
         /// <summary>
         /// A warning raised against a scope (the warning-level settings' owner); its text names it.

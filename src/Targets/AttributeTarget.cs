@@ -90,7 +90,7 @@ namespace Targets
         /// <summary>
         /// Adds a built node under its header node (or under the body itself without one).
         /// </summary>
-        public void uMi4CpfNZOP(CodeModel.CodeNode node, LayoutNode header)
+        public void AddUnderHeader(CodeModel.CodeNode node, LayoutNode header)
         {
             (header ?? this).GetChildren().Add(node);
         }
@@ -99,7 +99,7 @@ namespace Targets
         /// True when the body contains yield, so the member is an iterator: a yield statement marks
         /// the body's state modified when it is read.
         /// </summary>
-        public bool dop46H9dQRZ()
+        public bool IsIterator()
         {
             return IsModified();
         }

@@ -218,7 +218,7 @@ namespace Templating
             // null result as no match.
             IList<ModelMembers.ArrayNode> members = MemberTables.BindingContext.rhx4luc0fgd(options.GetSelection().FUE4Kln6Co9, Messages.StringTable.XXj41KveaYT(123816), true);
             OverloadResolution.CollectionNode resolver = new OverloadResolution.CollectionNode(members, OverloadResolution.CollectionNode.ResolutionFlags.rTq3jqSFlA, fVQyfuNfgR);
-            return resolver.FQ27TVtGEc<ModelMethods.AttributeBuilderSource>(options, ref arguments);
+            return resolver.ResolveOverload<ModelMethods.AttributeBuilderSource>(options, ref arguments);
         }
     }
 }

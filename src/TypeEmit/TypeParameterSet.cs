@@ -178,7 +178,7 @@ namespace TypeEmit
 				{
 					continue;
 				}
-				a.WQja61UN5vD().O2unWMou62().kVh4BHu6ncu(this[c].otqaoqdLy6d().irVa6s446EH(), "No deeded parameter named");
+				a.WQja61UN5vD().O2unWMou62().ReportUncodedError(this[c].otqaoqdLy6d().irVa6s446EH(), "No deeded parameter named");
 				// Each mismatch yields two messages; the second, 761, names the method and the
 				// inherited parameter.
 				a.WQja61UN5vD().O2unWMou62().h494BMUOpMm(761, a.irVa6s446EH(), StringTable.XXj41KveaYT(131278), a.GetName(), inherited[c].GetName());

@@ -147,9 +147,9 @@ namespace TypeMapping
             for(int i = 0;i < bindings.Count;i++)
             {
                 ModelTypes.TypeInfo type = bindings[i].Type;
-                // Bindings whose type source passes the sink's ye34Z3Nq0oM check are skipped
+                // Bindings whose type source passes the sink's SeenBefore check are skipped
                 // without a report.
-                if(!sink.DMZ4Byk8w17().ye34Z3Nq0oM(type.AMN4uXapeNY()))
+                if(!sink.GetReportedSet().SeenBefore(type.AMN4uXapeNY()))
                 {
                     string typeName = type.GetName();
                     ModelMembers.ArrayNode target = bindings[i].GetTarget();

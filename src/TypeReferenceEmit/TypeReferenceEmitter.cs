@@ -157,7 +157,7 @@ namespace LocalEmit
         }
 
         /// <summary>
-        /// The span's zrD8sYEBXN text is the lookup key. A hit becomes a BindingNode, which
+        /// The span's Value text is the lookup key. A hit becomes a BindingNode, which
         /// TypeReferenceEmitter treats as valid. A miss reports code 430 with that key and leaves
         /// Pending unchanged.
         /// </summary>
@@ -165,13 +165,13 @@ namespace LocalEmit
         {
             TreeNode b;
 
-            if ((b = a.Host().GetExternAliasNamespace(this.Span().zrD8sYEBXN)) != null)
+            if ((b = a.Host().GetExternAliasNamespace(this.Span().Value)) != null)
             {
                 this.Pending = new BindingNode(b, this.Location());
                 return;
             }
 
-            a.Host().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(430, this.Location(), StringTable.XXj41KveaYT(153374), this.Span().zrD8sYEBXN);
+            a.Host().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(430, this.Location(), StringTable.XXj41KveaYT(153374), this.Span().Value);
         }
     }
 }
@@ -244,7 +244,7 @@ namespace FallbackEmit
             /// </summary>
             public ExpressionNode EvaluateQuery(string a, int b, Lookup.BindingKind c, SourceLocation e)
             {
-                ExpressionNode i = scope.jIR4rGykQyc().iVw4DfbZ4Zp(scope, a, b, c, e);
+                ExpressionNode i = scope.jIR4rGykQyc().LookupTypeOrNamespace(scope, a, b, c, e);
                 if (i != null)
                     return i;
 
@@ -255,18 +255,18 @@ namespace FallbackEmit
                 if (scope.KyJ8v4JUUG() == null)
                     return null;
 
-                // Two chains advance in lockstep. s follows VNC81qbyLr and o follows b3j4DLKedSG,
+                // Two chains advance in lockstep. s follows VNC81qbyLr and o follows GetParent,
                 // and each o is queried with this wrapper. If s has two links, o is queried at
                 // most twice.
-                NamespaceScopes.LookupScope o = scope.jIR4rGykQyc().b3j4DLKedSG();
+                NamespaceScopes.LookupScope o = scope.jIR4rGykQyc().GetParent();
                 MemberNames.CacheOptions s = scope.KyJ8v4JUUG().VNC81qbyLr;
                 while (s != null)
                 {
-                    if ((i = o.iVw4DfbZ4Zp(this, a, b, c, e)) != null)
+                    if ((i = o.LookupTypeOrNamespace(this, a, b, c, e)) != null)
                         return i;
 
                     s = s.VNC81qbyLr;
-                    o = o.b3j4DLKedSG();
+                    o = o.GetParent();
                 }
 
                 // This is the last resort. It yields null when bvn4rfvTZuU is null.
@@ -389,18 +389,18 @@ namespace DefaultValueEmit
 
         /// <summary>
         /// With no stored value, this throws ConfigurationException, formatted with NdwaPBBGKFe().
-        /// Otherwise it records b in lHF4bykSdM6 and returns the stored value, so b is recorded
+        /// Otherwise it records b in defaultValuePosition and returns the stored value, so b is recorded
         /// only on success.
         /// </summary>
         public override TypeInfo GetDefaultValue(VisitContext a, int b)
         {
-            if (this.iAp4bvKZo69 == null)
+            if (this.defaultValue == null)
             {
                 throw new ConfigurationException(StringTable.XXj41KveaYT(153788), new object[] { this.NdwaPBBGKFe() });
             }
 
-            this.lHF4bykSdM6 = b;
-            return this.iAp4bvKZo69;
+            this.defaultValuePosition = b;
+            return this.defaultValue;
             }
 
         /// <summary>
@@ -408,7 +408,7 @@ namespace DefaultValueEmit
         /// </summary>
         public void SetDefaultValue(TypeInfo a)
         {
-            this.iAp4bvKZo69 = a;
+            this.defaultValue = a;
         }
     }
 }

@@ -80,12 +80,12 @@ namespace WellKnownTypeLookups
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ModelTypes.TypeInfo ResolveTarget(object context, MemberKinds.TypeKind kind, object namespaceName, object name, int arity, bool createNamespace, bool reportErrors)
         {
-            NamespaceScopes.LookupScope scope = ((ModuleCompilation.EmitContext)context).GetGlobalNamespace().GM24DvPV06m((String)namespaceName, createNamespace);
+            NamespaceScopes.LookupScope scope = ((ModuleCompilation.EmitContext)context).GetGlobalNamespace().GetNamespace((String)namespaceName, createNamespace);
             IList<ModelTypes.TypeInfo> candidates = null;
             // Candidates stay null when the scope or its entry for the name is missing, which
             // gives a code 518 report and a null result.
             if (scope != null)
-                candidates = scope.lup4DIsd3RB((String)name);
+                candidates = scope.GetTypesByName((String)name);
             if (candidates == null)
             {
                 if (reportErrors)
@@ -135,7 +135,7 @@ namespace WellKnownTypeLookups
 
                 ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(previous);
                 ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(candidate);
-                ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().l2L4BjtXqZw(1685, 1, Messages.StringTable.XXj41KveaYT(200182), new string[] { (String)namespaceName, (String)name, fileName });
+                ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().ReportGeneralWarning(1685, 1, Messages.StringTable.XXj41KveaYT(200182), new string[] { (String)namespaceName, (String)name, fileName });
                 // Only the first ambiguity is reported: later candidates are never examined, and a
                 // non-null best is still returned.
                 break;

@@ -52,7 +52,7 @@ namespace App.Conditions
 			if (this.neverRuns)
 			{
 				// neverRuns marks only the constant condition's place and emits no body or labels.
-				this.Handler.UUZa6r7sQ6w(a);
+				this.Handler.MarkSequencePoint(a);
 				return;
 			}
 			Label label = a.ContinueLabel;
@@ -68,7 +68,7 @@ namespace App.Conditions
 					a.Emit(OpCodes.Nop);
 				}
 				// A constant condition leaves no value: only its place is marked.
-				this.Handler.UUZa6r7sQ6w(a);
+				this.Handler.MarkSequencePoint(a);
 				this.GetBody().Generate(a);
 				a.Emit(OpCodes.Br, a.ContinueLabel);
 			}

@@ -110,7 +110,7 @@ namespace App.Model
 
             // The header is passed twice, once inside the EmitNode and once as the second
             // argument.
-            X2C4wJpbE90.uMi4CpfNZOP(new EmitNode(header, body, irVa6s446EH()), header);
+            X2C4wJpbE90.AddUnderHeader(new EmitNode(header, body, irVa6s446EH()), header);
 
             // The base controls are built after the new node is added.
             base.EmitMethodBody();

@@ -1,6 +1,6 @@
 /*
  * Wraps one layout node and sends generation, matching and transforming straight to RetryTarget.
- * Only the applicability check changes state. It may first call t9wyhRGnKn with the context and
+ * Only the applicability check changes state. It may first call ReportOwnerError with the context and
  * Target, then sets an option flag for the length of the wrapped check.
  */
 using ILWriting;
@@ -18,11 +18,11 @@ namespace App.Retrying
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override bool CanApply(Visitation.EmitContext a)
         {
-            // The t9wyhRGnKn call runs only when AsTargetNode returns a node, and always before
+            // The ReportOwnerError call runs only when AsTargetNode returns a node, and always before
             // the flag is set.
             if (a.AsTargetNode() != null)
             {
-                ExpressionModel.Expression2.t9wyhRGnKn(a, Target);
+                ExpressionModel.Expression2.ReportOwnerError(a, Target);
             }
             // Set takes no value argument here; the returned scope is disposed after
             // RetryTarget.CanApply returns.

@@ -54,7 +54,7 @@ namespace App.Rewriting
 			if (valueNode != null)
 			{
 				bool flag = !valueNode.IsExactType();
-				this.Handler.UUZa6r7sQ6w(a);
+				this.Handler.MarkSequencePoint(a);
 				// When IsExactType is false, the condition's place is marked (a constant leaves
 				// no value) and then an unconditional branch to the top follows.
 				if (flag)

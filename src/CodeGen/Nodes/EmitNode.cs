@@ -193,7 +193,7 @@ namespace CodeGen.Nodes
         {
             // Looks only at members declared on containerType whose signature is a void pointer
             // followed by an int.
-            constructorSource = MemberTables.BindingContext.Lookup(containerType, MemberFilters.FieldAccess.mLQ4leCUtB8(Signatures.MethodSignature.CreateFromTypes(new ModelTypes.TypeInfo[]
+            constructorSource = MemberTables.BindingContext.Lookup(containerType, MemberFilters.FieldAccess.Constructor(Signatures.MethodSignature.CreateFromTypes(new ModelTypes.TypeInfo[]
             {
                 PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(options.GetCursor(), options.GetCursor().GetCompiler().GetBuiltinTypes().VoidType),
                 options.GetCursor().GetCompiler().GetBuiltinTypes().IntType

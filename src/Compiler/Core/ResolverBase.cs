@@ -162,7 +162,7 @@ namespace Compiler.Core {
                 return null;
             }
 
-            bool CollectionNode.IExpressionVisitor.L2Pa6QuuGP9(OptionSet a, ArrayNode b, ArrayNode c) {
+            bool CollectionNode.IExpressionVisitor.AmbiguousCandidates(OptionSet a, ArrayNode b, ArrayNode c) {
                 ProxyInterceptor e = methodGroup as ProxyInterceptor;
                 // The node named in the error is the interceptor's current node when one is
                 // present, and the plain node otherwise.
@@ -176,15 +176,15 @@ namespace Compiler.Core {
                 return true;
             }
 
-            bool CollectionNode.IExpressionVisitor.jNDa6P162NW(OptionSet a, ArrayNode b, ListItem c, int e) {
+            bool CollectionNode.IExpressionVisitor.ArgumentMismatch(OptionSet a, ArrayNode b, ListItem c, int e) {
                 return false;
             }
 
-            bool CollectionNode.IExpressionVisitor.dCWa6M96cDU(OptionSet a, ArrayNode b) {
+            bool CollectionNode.IExpressionVisitor.NoArgumentMatch(OptionSet a, ArrayNode b) {
                 return false;
             }
 
-            bool CollectionNode.IExpressionVisitor.PPva6o2hSif(OptionSet a, ArrayNode b) {
+            bool CollectionNode.IExpressionVisitor.TypeInferenceFailed(OptionSet a, ArrayNode b) {
                 TypeInfo c = ((AttributeBuilderSource)b).KQba6DhrOSg().GetLastParameterType();
                 if (c != null) {
                     ListItem e = argumentList[0];

@@ -219,7 +219,7 @@ namespace Emit.Generated
 		public bool ContainsMember(MemberDeclarations.AttributeSpec symbol)
 		{
 			// Searches the member list and one level of nested members, comparing each by
-			// reference to the symbol's QrtW4sVE6j.
+			// reference to the symbol's ModelMember.
 			ModelTypes.TypeInfo[] members = GetPrimaryPart().OCkexVVWaS();
 
 			if (members != null)
@@ -227,7 +227,7 @@ namespace Emit.Generated
 				// Is it in this type; a member?
 				foreach (ModelTypes.TypeInfo member in members)
 				{
-					if (member == symbol.QrtW4sVE6j)
+					if (member == symbol.ModelMember)
 					{
 						return true;
 					}
@@ -243,7 +243,7 @@ namespace Emit.Generated
 					{
 						foreach (ModelTypes.TypeInfo nestedMember in nested)
 						{
-							if (nestedMember == symbol.QrtW4sVE6j)
+							if (nestedMember == symbol.ModelMember)
 							{
 								return true;
 							}
@@ -252,15 +252,15 @@ namespace Emit.Generated
 				}
 			}
 
-			// Reached only when no match was found. The symbol's QrtW4sVE6j is passed to
+			// Reached only when no match was found. The symbol's ModelMember is passed to
 			// BbP4BXOnDa0, then error 540 is reported with both symbols' GetDiagnosticText() values.
-			this.Tkx8iTinMg().BbP4BXOnDa0(symbol.QrtW4sVE6j);
+			this.Tkx8iTinMg().BbP4BXOnDa0(symbol.ModelMember);
 
 			this.Tkx8iTinMg().h494BMUOpMm(540,
 				symbol.irVa6s446EH(),
 				"Cyclic dependency involving",
 				symbol.GetDiagnosticText(),
-				symbol.QrtW4sVE6j.GetDiagnosticText()
+				symbol.ModelMember.GetDiagnosticText()
 			);
 
 			return false;
@@ -331,11 +331,11 @@ namespace Emit.Generated
 
 			if (symbol == null)
 			{
-				// If the base type yields a member, it is used when SNd0JRjn3N(this) accepts it or
+				// If the base type yields a member, it is used when IsUsableFrom(this) accepts it or
 				// the binding is Direct. Otherwise the registry is asked.
 				ModelTypes.TypeInfo member = CreateRuntimeMember(name, paramCount);
 
-				if (member != null && (member.SNd0JRjn3N(this) || relationship == Lookup.BindingKind.Direct))
+				if (member != null && (member.IsUsableFrom(this) || relationship == Lookup.BindingKind.Direct))
 				{
 					symbol = new Rewriting.PassthroughNode(member, global::Context.SourceLocation.gtw43pt4v0B);
 				}

@@ -291,20 +291,20 @@ namespace Generated.Proxies {
 
             // Runtime implementation means the runtime supplies these method bodies, so no IL is
             // emitted for the constructor, invoke, begin or end methods.
-            constructorOptions.BYdag5B9DMN().DVH49PioloY(this, constructorOptions.ConstructorBuilder);
+            constructorOptions.BYdag5B9DMN().DefineParametersOnBuilder(this, constructorOptions.ConstructorBuilder);
             constructorOptions.ConstructorBuilder.SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
             signature.EmitParameterTypes(this);
             // The invoke builder is configured with the signature only after EmitParameterTypes
             // has run.
-            signature.DVH49PioloY(this, invokeMethod.rFA4wTAJSrr());
+            signature.DefineParametersOnBuilder(this, invokeMethod.rFA4wTAJSrr());
             invokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
             // No async methods were defined, so only the constructor and invoke method are
             // configured.
             if (beginInvokeMethod == null) {
                 return;
             }
-            beginInvokeMethod.BYdag5B9DMN().DVH49PioloY(this, beginInvokeMethod.rFA4wTAJSrr());
-            endInvokeMethod.BYdag5B9DMN().DVH49PioloY(this, endInvokeMethod.rFA4wTAJSrr());
+            beginInvokeMethod.BYdag5B9DMN().DefineParametersOnBuilder(this, beginInvokeMethod.rFA4wTAJSrr());
+            endInvokeMethod.BYdag5B9DMN().DefineParametersOnBuilder(this, endInvokeMethod.rFA4wTAJSrr());
             beginInvokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
             endInvokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
         }
@@ -340,8 +340,8 @@ namespace Generated.Proxies {
         }
 
         public static ModelMethods.AttributeBuilderSource ToRuntimeHandle(object target) {
-            // Binds target with mode 2, using the field access from mLQ4leCUtB8(null).
-            return (ModelMethods.AttributeBuilderSource)(object)MemberTables.BindingContext.FindMember(target, MemberFilters.FieldAccess.mLQ4leCUtB8(null), (Bindings.BindingMode)2);
+            // Binds target with mode 2, using the field access from Constructor(null).
+            return (ModelMethods.AttributeBuilderSource)(object)MemberTables.BindingContext.FindMember(target, MemberFilters.FieldAccess.Constructor(null), (Bindings.BindingMode)2);
         }
 
         public static ModelMethods.AttributeBuilderSource InvokeNamedMember(object target) {

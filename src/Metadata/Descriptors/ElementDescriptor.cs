@@ -117,10 +117,10 @@ namespace Metadata.Descriptors
 
             if (this.X2C4wJpbE90 != null)
             {
-                // When dop46H9dQRZ holds, the declaring type is notified through
+                // When IsIterator holds, the declaring type is notified through
                 // OwnerType.CreateIterator with the current modifiers. DEBUGGER_HIDDEN is then added
                 // to those modifiers.
-                if (this.X2C4wJpbE90.dop46H9dQRZ())
+                if (this.X2C4wJpbE90.IsIterator())
                 {
                     OwnerType.CreateIterator(this, this.ContainingType.GetPrimaryPart(), this.gFT8yvuNrQ());
                     this.SetModifiers(this.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);

@@ -177,7 +177,7 @@ namespace Nodes.Sequence
                 stuff.Source().EmitIl (writer);
             }
 
-            value = BindingContext.FindMember (gQSyyqMeb0, FieldAccess.mLQ4leCUtB8 (null), BindingMode.DeclaredOnly | BindingMode.InstanceOnly) as AttributeBuilderSource;
+            value = BindingContext.FindMember (gQSyyqMeb0, FieldAccess.Constructor (null), BindingMode.DeclaredOnly | BindingMode.InstanceOnly) as AttributeBuilderSource;
             writer.RoPW0xsPgn (System.Reflection.Emit.OpCodes.Newobj, value);
         }
 

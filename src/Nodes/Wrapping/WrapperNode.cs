@@ -80,7 +80,7 @@ namespace Nodes.Wrapping
 
             // Newobj takes the pushed values as arguments in order, so the stack order must match
             // the looked-up member's parameter order.
-            value = BindingContext.FindMember (gQSyyqMeb0, FieldAccess.mLQ4leCUtB8 (null), BindingMode.DeclaredOnly | BindingMode.InstanceOnly) as AttributeBuilderSource;
+            value = BindingContext.FindMember (gQSyyqMeb0, FieldAccess.Constructor (null), BindingMode.DeclaredOnly | BindingMode.InstanceOnly) as AttributeBuilderSource;
             writer.RoPW0xsPgn (OpCodes.Newobj, value);
         }
     }

@@ -69,7 +69,7 @@ namespace Scripting.Runtime
         /// </summary>
         internal static ModelTypes.TypeInfo TypedReferenceType(Data.Options.OptionSet options, Context.SourceLocation location)
         {
-            NamespaceScopes.LookupScope system = options.GetCursor().GetGlobalNamespace().GM24DvPV06m(typeof(System.TypedReference).Namespace, false);
+            NamespaceScopes.LookupScope system = options.GetCursor().GetGlobalNamespace().GetNamespace(typeof(System.TypedReference).Namespace, false);
             ModelTypes.TypeInfo found = system == null ? null : system.LookupType(options, typeof(System.TypedReference).Name, 0, Lookup.BindingKind.Default, location);
             if (found == null)
             {

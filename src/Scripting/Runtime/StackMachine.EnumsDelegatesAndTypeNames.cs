@@ -36,15 +36,15 @@ namespace Scripting.Runtime
             // Slot layout for this step: -6 items, -5 modifiers, -3 cache options, -2 expression;
             // slots -4 and -1 are not read.
             CacheOptions options = (CacheOptions)operandStack[-3 + stackTop];
-            // When hAj8j8l7oE reports a problem, diagnostic 1675 is raised at SHg8PiHvFy, but the
+            // When HasTypeParameters reports a problem, diagnostic 1675 is raised at SHg8PiHvFy, but the
             // proxy type is still built below, so parsing continues past the error.
-            if (options.hAj8j8l7oE())
+            if (options.HasTypeParameters())
             {
                 diagnostics.t754Bqt9pBo(1675, options.SHg8PiHvFy, Messages.StringTable.XXj41KveaYT(53888));
             }
-            // The node is handed to PD2sm3RiDR with a null second argument instead of being stored
+            // The node is handed to PushCurrentType with a null second argument instead of being stored
             // in result, so this step leaves result unchanged.
-            PD2sm3RiDR(new ProxyType(Owner, (ExpressionNode)operandStack[-2 + stackTop], (ModifierFlags.ModifierFlags)operandStack[-5 + stackTop], options, (ItemCollection)operandStack[-6 + stackTop]), null);
+            PushCurrentType(new ProxyType(Owner, (ExpressionNode)operandStack[-2 + stackTop], (ModifierFlags.ModifierFlags)operandStack[-5 + stackTop], options, (ItemCollection)operandStack[-6 + stackTop]), null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -133,9 +133,9 @@ namespace Scripting.Runtime
             ((ProxyType)(object)TypeBuilderRef).ValidateField(builder);
             if (isCached)
             {
-                // Unlike the sibling builders, this path records QoCsorrMD6 and does not reset the
+                // Unlike the sibling builders, this path records TakeDocumentationComment and does not reset the
                 // writer scope.
-                builder.AxsaoBtjPp8(QoCsorrMD6());
+                builder.AxsaoBtjPp8(TakeDocumentationComment());
             }
             result = builder;
         }
@@ -314,7 +314,7 @@ namespace Scripting.Runtime
             // placed at SHg8PiHvFy. This step never changes result.
             if (options.P9a8uqBte9 != null)
             {
-                GE5sAeEnSL(options.SHg8PiHvFy, string.Format(Messages.StringTable.XXj41KveaYT(54010), (object)options.BvP8Ngd2Yt()));
+                ReportUncodedError(options.SHg8PiHvFy, string.Format(Messages.StringTable.XXj41KveaYT(54010), (object)options.BvP8Ngd2Yt()));
             }
         }
     }

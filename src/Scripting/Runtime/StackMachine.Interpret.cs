@@ -173,13 +173,13 @@ namespace Scripting.Runtime
                         else if (errorFlag >= 0 && errorFlag <= 2)
                         {
                             // This is reached with errorFlag 0, 1 or 2. Only a fresh error (0)
-                            // records the failing state in omncAOp8uh and may throw
+                            // records the failing state in errorState and may throw
                             // EmptyCompilationException for token code 0 or IndentLevel. A value
                             // of 1 or 2 means the error came soon after a previous one, so it goes
                             // straight to recovery.
                             if (errorFlag == 0)
                             {
-                                omncAOp8uh = currentState;
+                                errorState = currentState;
                                 if (depth == 0 || depth == IndentLevel)
                                 {
                                     throw new Compilation.Errors.Defaults.EmptyCompilationException();

@@ -227,7 +227,7 @@ namespace Scripting.Runtime
             // Collects the distinct names of the expected symbols and skips one marker name. It
             // also notes whether symbol 424 and one particular name occur, because both together
             // drop an entry.
-            int[] symbols = BuildSymbolIndex(omncAOp8uh);
+            int[] symbols = BuildSymbolIndex(errorState);
             List<string> names = new List<string>(symbols.Length);
             bool hasAlternative = false;
             bool hasSpecial = false;

@@ -30,7 +30,7 @@ namespace Scripting.Runtime
         /// The state the last fresh syntax error was met in; BuildMessage lists the tokens it
         /// would have taken.
         /// </summary>
-        private int omncAOp8uh;
+        private int errorState;
 
         /// <summary>
         /// A parser over one source: reader gives its text, file is the source's top scope (the
@@ -148,15 +148,15 @@ namespace Scripting.Runtime
             diagnostics.Report(1525, location, string.Empty);
         }
 
-        private void GE5sAeEnSL(SourceLocation location, string text)
+        private void ReportUncodedError(SourceLocation location, string text)
         {
-            diagnostics.kVh4BHu6ncu(location, text);
+            diagnostics.ReportUncodedError(location, text);
         }
 
         /// <summary>
         /// The documentation text the tokenizer gathered for the declaration being built.
         /// </summary>
-        private string QoCsorrMD6()
+        private string TakeDocumentationComment()
         {
             return tokenSource.TakeDocumentationComment();
         }
@@ -165,7 +165,7 @@ namespace Scripting.Runtime
         /// Opens a declared type: it becomes a member of the current container and the container
         /// that the following members go to.
         /// </summary>
-        private void PD2sm3RiDR(ProxyTypeBase type, object unused)
+        private void PushCurrentType(ProxyTypeBase type, object unused)
         {
             Owner.AddDeclaredType(type);
             Owner = TypeBuilderRef = type;
@@ -188,7 +188,7 @@ namespace Scripting.Runtime
             return PopCurrentType();
         }
     
-        private void RegisterMember(ProxyTypeBase declaration, object unused) => PD2sm3RiDR(declaration, unused);
+        private void RegisterMember(ProxyTypeBase declaration, object unused) => PushCurrentType(declaration, unused);
 
         /// <summary>
         /// A token value taken as it is (PassThrough under the names these reductions use).

@@ -151,9 +151,9 @@ namespace Scripting.Runtime
 			{
 				this.ReportError(this.depth);
 			}
-			// On both branches, result is a CallNode with the shared ULU8hMV5rU options and no
+			// On both branches, result is a CallNode with the shared MissingName options and no
 			// collection or resolver.
-			this.result = new CallNode(CacheOptions.ULU8hMV5rU, (ItemCollection)null, (TypeParameterVariance.Resolver)null);
+			this.result = new CallNode(CacheOptions.MissingName, (ItemCollection)null, (TypeParameterVariance.Resolver)null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -290,8 +290,8 @@ namespace Scripting.Runtime
 		private void CreateNamedResult()
 		{
 			ArgumentSpec spec = (ArgumentSpec)this.operandStack[-1 + this.stackTop];
-			// The top slot is not read, and uXJ86LkVg4 receives null as its second argument.
-			this.result = new PrefixCompletionSource(CacheOptions.uXJ86LkVg4(spec.Value, null), spec.G1OReIexya());
+			// The top slot is not read, and GetMetadataName receives null as its second argument.
+			this.result = new PrefixCompletionSource(CacheOptions.GetMetadataName(spec.Value, null), spec.G1OReIexya());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

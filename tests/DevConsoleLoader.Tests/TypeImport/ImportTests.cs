@@ -33,7 +33,7 @@ namespace DevConsoleLoader.Tests.TypeImport
             Assert.Equal(Code.Int32, stage.Int32.TypeCode());
             Assert.Same(typeof(int), stage.Int32.GetClrType());
             Assert.Same(stage.Object, stage.Int32.GetBaseType().GetBaseType());
-            Assert.Same(stage.String, module.GetGlobalNamespace().GM24DvPV06m(typeof(string).Namespace, false).LookupType(null, typeof(string).Name, 0, Lookup.BindingKind.Default, Context.SourceLocation.None));
+            Assert.Same(stage.String, module.GetGlobalNamespace().GetNamespace(typeof(string).Namespace, false).LookupType(null, typeof(string).Name, 0, Lookup.BindingKind.Default, Context.SourceLocation.None));
             Assert.Equal(1, module.G7lnXCPPq9().GetNullableType().ahua6BB3Rod());
             Assert.Contains(typeof(ImportTests).Assembly, module.GetReferencedAssemblies());
             Assert.Empty(listener.Codes);
