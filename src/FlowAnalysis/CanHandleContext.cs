@@ -48,7 +48,7 @@ namespace FlowAnalysis
         private BitVector flags;
         private BitVector savedFlags;
         private bool unreachable;
-        private bool matching;
+        private bool unreachableReported;
         private readonly CanHandleContext owner;
         private readonly HashSet<object> assignedSymbols = new HashSet<object>();
         private readonly Dictionary<CodeNode, List<BitVector>> branches = new Dictionary<CodeNode, List<BitVector>>();
@@ -166,7 +166,8 @@ namespace FlowAnalysis
         }
 
         // Branch bookkeeping of the code-node matcher: the vectors that each branch target
-        // receives, the vector before and after the primary branch, and whether a match is running.
+        // receives, the vector before and after the primary branch, and whether unreachable code
+        // was reported (162).
         public Dictionary<CodeNode, List<BitVector>> GetBranches() { return branches; }
 
         public void StoreBranches(Dictionary<CodeNode, List<BitVector>> value)
@@ -180,8 +181,8 @@ namespace FlowAnalysis
         public void XYlxcEBB2V(BitVector value) { state = value; }
         public BitVector rZdxTKFttQ() { return savedVector; }
         public void RaqxKuqFAg(BitVector value) { savedVector = value; }
-        public bool IsUnreachableReported() { return matching; }
-        public void SetUnreachableReported(bool value) { matching = value; }
+        public bool IsUnreachableReported() { return unreachableReported; }
+        public void SetUnreachableReported(bool value) { unreachableReported = value; }
         public Sinks.DiagnosticSink XeFxtNhMdZ() { return GetSiblingCursor(); }
 
         public Hosting.EmitterHost GetHost() { return host; }
