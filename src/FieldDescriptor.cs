@@ -46,7 +46,7 @@ public sealed partial class FieldDescriptor : ModelTypes.TypeInfo
     /// Inclusive test on enum order, so any code declared between Boolean and Double counts; a
     /// value that is not a TypeInfo makes the cast throw.
     /// </summary>
-    public static bool IsTypeCodeUpTo12(object value)
+    public static bool IsPrimitiveType(object value)
     {
         FieldTypeCode code = ((ModelTypes.TypeInfo)value).TypeCode();
         return code >= FieldTypeCode.Boolean && code <= FieldTypeCode.Double;
@@ -55,7 +55,7 @@ public sealed partial class FieldDescriptor : ModelTypes.TypeInfo
     /// <summary>
     /// Same test with the upper bound widened to Decimal.
     /// </summary>
-    public static bool IsTypeCodeUpTo13(object value)
+    public static bool IsSimpleType(object value)
     {
         FieldTypeCode code = ((ModelTypes.TypeInfo)value).TypeCode();
         return code >= FieldTypeCode.Boolean && code <= FieldTypeCode.Decimal;

@@ -158,9 +158,9 @@ namespace AssetPackaging
 				return false;
 			}
 			EntryKey entry = spans[index - 1];
-			// The location lies inside that span only if its tu343vaqKUO value is below the span
+			// The location lies inside that span only if its GetRow value is below the span
 			// end's.
-			return location.tu343vaqKUO() < entry.End.tu343vaqKUO();
+			return location.GetRow() < entry.End.GetRow();
 		}
 
 		public void AddSpan(SourceLocation start, SourceLocation end)
@@ -197,7 +197,7 @@ namespace AssetPackaging
 		}
 
 		/// <summary>
-		/// Orders spans by start only, comparing tu343vaqKUO first and IZs43ypnZE0 to break ties;
+		/// Orders spans by start only, comparing GetRow first and GetColumn to break ties;
 		/// End takes no part in ordering.
 		/// </summary>
 		private struct EntryKey : IComparable<EntryKey>
@@ -215,12 +215,12 @@ namespace AssetPackaging
 
 			public int CompareTo(EntryKey other)
 			{
-				int line = Start.tu343vaqKUO();
-				if (line != other.Start.tu343vaqKUO())
+				int line = Start.GetRow();
+				if (line != other.Start.GetRow())
 				{
-					return line.CompareTo(other.Start.tu343vaqKUO());
+					return line.CompareTo(other.Start.GetRow());
 				}
-				return Start.IZs43ypnZE0().CompareTo(other.Start.IZs43ypnZE0());
+				return Start.GetColumn().CompareTo(other.Start.GetColumn());
 			}
 
 			public override string ToString()

@@ -30,7 +30,7 @@ namespace AttributeModel
 
         public Signatures.MethodSignature GetParameters()
         {
-            return vxx4w4plOsk;
+            return Parameters;
         }
 
         public new bool IsStatic()
@@ -47,14 +47,14 @@ namespace AttributeModel
         {
             // The default constructor a class makes for itself runs its base class's parameterless
             // constructor; other constructors without a body (a delegate's) are the runtime's.
-            if (X2C4wJpbE90 == null && ContainingType.Kind == MemberKinds.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
+            if (Body == null && ContainingType.Kind == MemberKinds.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
             {
                 ILGenerator generator = ConstructorBuilder.GetILGenerator();
                 generator.Emit(OpCodes.Ldarg_0);
                 generator.Emit(OpCodes.Call, GetBaseConstructor());
                 generator.Emit(OpCodes.Ret);
             }
-            else if (X2C4wJpbE90 == null)
+            else if (Body == null)
             {
                 ConstructorBuilder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }
@@ -70,16 +70,16 @@ namespace AttributeModel
         /// </summary>
         private void EmitBody()
         {
-            if (vxx4w4plOsk != null)
+            if (Parameters != null)
             {
-                vxx4w4plOsk.DefineParameters(this, ConstructorBuilder);
+                Parameters.DefineParameters(this, ConstructorBuilder);
             }
-            Visitation.EmitContext context = new Visitation.EmitContext(this, X2C4wJpbE90, WQja61UN5vD().GetStage().Void);
-            if (!X2C4wJpbE90.Resolve(context, null))
+            Visitation.EmitContext context = new Visitation.EmitContext(this, Body, FindModule().GetStage().Void);
+            if (!Body.Resolve(context, null))
             {
                 return;
             }
-            X2C4wJpbE90.VisitNode(default(Reachability.ExpressionNode));
+            Body.VisitNode(default(Reachability.ExpressionNode));
             ILWriting.ILWriter writer = CreateBuilder(ConstructorBuilder.GetILGenerator(), CreateTreeBuilder());
             if (ContainingType.Kind == MemberKinds.TypeKind.Class && !IsStatic() && ContainingType.Owner != null)
             {
@@ -98,7 +98,7 @@ namespace AttributeModel
                     }
                 }
             }
-            X2C4wJpbE90.Emit(writer);
+            Body.Emit(writer);
             writer.MarkReturnLabel();
             writer.Emit(OpCodes.Ret);
         }
@@ -146,9 +146,9 @@ namespace AttributeModel
                 return false;
             }
 
-            System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
+            System.Type[] clrTypes = Parameters.GetSystemTypes();
 
-            ConstructorBuilder = ContainingType.Builder.DefineConstructor(uyaW3PZh3w | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
+            ConstructorBuilder = ContainingType.Builder.DefineConstructor(methodAttributes | MethodAttributes.SpecialName | MethodAttributes.RTSpecialName, CallingConventions.Standard, clrTypes);
             spec.SetInfo(ConstructorBuilder);
             spec.SetDeclaringType(ContainingType.Parent);
             spec.SetModifiers(modifiers);

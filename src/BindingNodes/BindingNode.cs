@@ -270,7 +270,7 @@ namespace BindingNodes
             slot = writer.DeclareLocal(Type);
             // In an iterator's MoveNext the value lives in a field of the iterator class, kept
             // across yields; the slot then only carries a stored value under `this`.
-            IteratorMethods.OwnerType iterator = writer.sxKFAu1xoA as IteratorMethods.OwnerType;
+            IteratorMethods.OwnerType iterator = writer.IteratorScope as IteratorMethods.OwnerType;
             if (iterator != null)
                 hoisted = iterator.Storey.HoistLocal(name, Type);
         }

@@ -246,7 +246,7 @@ namespace Checksums
 			TypeInfo type = LihWrgMHvn;
 			if (type.RequiresCheck())
 			{
-				Check(location, name, type, Tkx8iTinMg());
+				Check(location, name, type, FindDiagnosticSink());
 			}
 			return true;
 		}

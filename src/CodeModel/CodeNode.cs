@@ -31,13 +31,13 @@ namespace CodeModel
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public virtual void Generate(ILWriting.ILWriter writer)
 		{
-			// KgMWXJiaHy receives Target before the body is written, and HP4WSw3nNu follows only
-			// when ye2FRrfnfB() is non-null afterwards.
+			// KgMWXJiaHy receives Target before the body is written, and CloseStatement follows only
+			// when GetOpenStatement() is non-null afterwards.
 			writer.KgMWXJiaHy(Target);
 			EmitBody(writer);
-			if (writer.ye2FRrfnfB() != null)
+			if (writer.GetOpenStatement() != null)
 			{
-				writer.HP4WSw3nNu();
+				writer.CloseStatement();
 			}
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -67,7 +67,7 @@ namespace CodeModel
 		{
 			// A stopped node clears the context flag and checks its own body, and a LayoutNode
 			// always checks its body. Any other node returns true, and it reaches the report below
-			// only when it is not a no-op and neither Target.yBk431dWj5J() nor
+			// only when it is not a no-op and neither Target.IsNone() nor
 			// matchContext.IsUnreachableReported() holds.
 			if (isStopped)
 			{
@@ -82,7 +82,7 @@ namespace CodeModel
 			{
 				return true;
 			}
-			if (Target.yBk431dWj5J())
+			if (Target.IsNone())
 			{
 				return true;
 			}

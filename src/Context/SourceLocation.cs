@@ -55,17 +55,17 @@ namespace Context
         /// <summary>
         /// The row.
         /// </summary>
-        public int tu343vaqKUO() => row;
+        public int GetRow() => row;
 
         /// <summary>
         /// The column.
         /// </summary>
-        public int IZs43ypnZE0() => column;
+        public int GetColumn() => column;
 
         /// <summary>
         /// True for the "no location" value.
         /// </summary>
-        public bool yBk431dWj5J() => file == 0 && row == 0 && column == 0;
+        public bool IsNone() => file == 0 && row == 0 && column == 0;
 
         public string GetPath() => file > 0 && file < files.Count ? files[file] : null;
 
@@ -91,7 +91,7 @@ namespace Context
 
         public override string ToString()
         {
-            if (yBk431dWj5J())
+            if (IsNone())
                 return string.Empty;
             return (GetFileName() ?? string.Empty) + "(" + row + "," + column + ")";
         }

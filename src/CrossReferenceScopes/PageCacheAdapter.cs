@@ -85,6 +85,6 @@ namespace CrossReferenceScopes
 
         public ExpressionNode FindByName(string name) => this.backend.FindByName(name);
 
-        public EmitContext HhBaotKT1xM() => this.backend.GetState();
+        public EmitContext GetCompilationContext() => this.backend.GetState();
     }
 }

@@ -53,7 +53,7 @@ namespace Cursors
 		}
 
 		// Collects bounds from an argument expression passed for a parameter of the given type.
-		public void TD8444EfWhO(object options, ExpressionModel.Expression2 argument, TypeInfo parameterType)
+		public void AddArgumentBounds(object options, ExpressionModel.Expression2 argument, TypeInfo parameterType)
 		{
 			AddBounds(argument.Type, parameterType);
 		}

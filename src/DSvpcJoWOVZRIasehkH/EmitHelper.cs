@@ -1,6 +1,6 @@
 /*
  * An indexer declaration: a property reached with arguments, so besides its accessors it has a
- * parameter list (pgr4X8ntQfu). All indexers of a type share one metadata name.
+ * parameter list (GetIndexerParameters). All indexers of a type share one metadata name.
  */
 namespace DSvpcJoWOVZRIasehkH
 {
@@ -11,7 +11,7 @@ namespace DSvpcJoWOVZRIasehkH
         /// <summary>
         /// The indexer's parameters.
         /// </summary>
-        public Signatures.MethodSignature pgr4X8ntQfu()
+        public Signatures.MethodSignature GetIndexerParameters()
         {
             return parameters;
         }

@@ -39,9 +39,9 @@ namespace DynamicEmit
             {
                 return false;
             }
-            if (!LihWrgMHvn.fij4aGQFCBX())
+            if (!LihWrgMHvn.CanBeConstant())
             {
-                ReportField(LihWrgMHvn, irVa6s446EH(), Tkx8iTinMg());
+                ReportField(LihWrgMHvn, irVa6s446EH(), FindDiagnosticSink());
             }
 
             // Static is always set, and the remaining attribute bits are derived from this
@@ -105,7 +105,7 @@ namespace DynamicEmit
             ValueNode value = ((ValueHolder)FieldSpec).Value as ValueNode;
             if (value.Type.TypeCode() == FieldDescriptor.FieldTypeCode.Decimal)
             {
-                WQja61UN5vD().e4Y45ycTSXG().DecimalConstantEmitter.ApplyDecimalConstantToField(uowkVyfRrC, (decimal)value.GetValue(), value.m7vyGV3LWM());
+                FindModule().e4Y45ycTSXG().DecimalConstantEmitter.ApplyDecimalConstantToField(uowkVyfRrC, (decimal)value.GetValue(), value.m7vyGV3LWM());
             }
             else
             {

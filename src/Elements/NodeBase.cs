@@ -1,6 +1,6 @@
 /*
  * Base for nodes that turn their children plus one extra value into a built expression and then
- * emit it. loJaMpadeK8 receives the value, builds and caches the element list and expression when
+ * emit it. BindAssignmentTarget receives the value, builds and caches the element list and expression when
  * the options allow it, and marks the emit state. Render, ApplyFlags and RenderDeferred then pass
  * the cached expression to a shared emit helper, except that when binderExpression is set, Render and
  * ApplyFlags leave the work to the base class.
@@ -20,7 +20,7 @@ namespace Elements
    internal abstract class NodeBase : Annotation, IVisitable, IStateTracked
    {
       /// <summary>
-      /// Both fields stay null until loJaMpadeK8 builds them, so the emit paths below pass null
+      /// Both fields stay null until BindAssignmentTarget builds them, so the emit paths below pass null
       /// until then.
       /// </summary>
       private Expression2 builtExpression;
@@ -59,12 +59,12 @@ namespace Elements
       }
 
       [MethodImpl(MethodImplOptions.NoInlining)]
-      public override Expression2 loJaMpadeK8(OptionSet options, Expression2 value)
+      public override Expression2 BindAssignmentTarget(OptionSet options, Expression2 value)
       {
          // The shared ProxyOperand is handed this node instead, and no expression is returned.
          if (ReferenceEquals(value, OperandBase.ProxyOperand))
          {
-            value.loJaMpadeK8(options, this);
+            value.BindAssignmentTarget(options, this);
             return null;
          }
          if (mfjI6PIW9c(options))

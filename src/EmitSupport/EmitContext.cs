@@ -31,7 +31,7 @@ namespace EmitSupport
         /// <summary>
         /// The declaration kind the attribute is applied to (ReturnValue for a return: target).
         /// </summary>
-        public System.AttributeTargets JNRHTe3QXm;
+        public System.AttributeTargets TargetKind;
 
         /// <summary>
         /// The attribute class, compared with the predefined attribute slots.
@@ -184,7 +184,7 @@ namespace EmitSupport
         /// A security attribute is valid only with its SecurityAction as first argument; this one
         /// carries no arguments, so a security attribute draws error 7048 and none is valid.
         /// </summary>
-        public bool XoX9mFyYpX()
+        public bool ValidateSecurityAttribute()
         {
             if (IsSecurityAttribute())
             {
@@ -203,9 +203,9 @@ namespace EmitSupport
 
         /// <summary>
         /// Adds the permission of a valid security attribute to the set of its action; no
-        /// attribute without arguments is valid (XoX9mFyYpX), so this is never reached.
+        /// attribute without arguments is valid (ValidateSecurityAttribute), so this is never reached.
         /// </summary>
-        public void gokHlqX6ni(ModelMethods.AttributeBuilderSource constructor, ref System.Collections.Generic.Dictionary<System.Security.Permissions.SecurityAction, System.Security.PermissionSet> permissions)
+        public void AddSecurityPermission(ModelMethods.AttributeBuilderSource constructor, ref System.Collections.Generic.Dictionary<System.Security.Permissions.SecurityAction, System.Security.PermissionSet> permissions)
         {
             throw new System.InvalidOperationException(AttributeType.GetName());
         }
@@ -213,7 +213,7 @@ namespace EmitSupport
         /// <summary>
         /// Error 7070: a security attribute on a declaration that takes none.
         /// </summary>
-        public void FiH9yOPZns()
+        public void ReportMisplacedSecurityAttribute()
         {
             GetDiagnostics().Error(7070, location, "{0}", AttributeType.GetName());
         }
@@ -221,7 +221,7 @@ namespace EmitSupport
         /// <summary>
         /// Error 1970: the dynamic marker attribute written in source.
         /// </summary>
-        public void qaU986TSEQ()
+        public void ReportExplicitDynamicAttribute()
         {
             GetDiagnostics().Error(1970, location, "{0}", AttributeType.GetName());
         }

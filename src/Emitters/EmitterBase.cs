@@ -17,7 +17,7 @@ namespace Emitters
 	public abstract class EmitterBase : Expressions.Compilation.ExpressionRewriter
 	{
 		protected readonly ProxyTypeBase ProxyType;
-		protected Label q7T4dynqqgM;
+		protected Label ReturnLabel;
 
 		protected EmitterBase(EmitterHost host, ProxyTypeBase proxyType, TypeInfo returnType) : base(host, returnType, proxyType.GetLocation())
 		{
@@ -64,15 +64,15 @@ namespace Emitters
 			return operand;
 		}
 
-		// The state machine the body is moved into (its state field is z1W4dI3k67Y.GetStateField()).
-		protected Scopes.EmitScope z1W4dI3k67Y
+		// The state machine the body is moved into (its state field is StateMachine.GetStateField()).
+		protected Scopes.EmitScope StateMachine
 		{
 			get { return GetTarget() as Scopes.EmitScope; }
 		}
 
 		public Label GetReturnLabel()
 		{
-			return q7T4dynqqgM;
+			return ReturnLabel;
 		}
 	}
 }

@@ -68,7 +68,7 @@ namespace EntityMerge
             // an InvalidCastException is thrown.
             if (((TreeModel.TreeNode)node).IsSelected() && ((ModelTypes.TypeInfo)baseType).dLo4u4liC63())
             {
-                ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62().V744BhMujCt(455, loc, Messages.StringTable.XXj41KveaYT(128230),
+                ((LAGbpMl7ehLMrm3ihES.BindingContext)context).GetCompilationContext().FindModule().O2unWMou62().V744BhMujCt(455, loc, Messages.StringTable.XXj41KveaYT(128230),
                     new string[]
                     {
                         ((ModelMembers.ArrayNode)node).NdwaPBBGKFe(),
@@ -117,7 +117,7 @@ namespace EntityMerge
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void ReportMismatch(object context, object node, object first, object second, Context.SourceLocation loc)
         {
-            ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62().V744BhMujCt(455, loc, Messages.StringTable.XXj41KveaYT(128230),
+            ((LAGbpMl7ehLMrm3ihES.BindingContext)context).GetCompilationContext().FindModule().O2unWMou62().V744BhMujCt(455, loc, Messages.StringTable.XXj41KveaYT(128230),
                 new string[]
                 {
                     ((ModelMembers.ArrayNode)node).NdwaPBBGKFe(),
@@ -177,7 +177,7 @@ namespace EntityMerge
             bool hasInterface = false;
             // Seeds the target with NiO4qtMor7T before any entry is looked at. Accepted entries
             // are later passed to the same method.
-            target.jXoagfuD5O1(context.GetCursor().WQja61UN5vD().G7lnXCPPq9().NiO4qtMor7T);
+            target.jXoagfuD5O1(context.GetCursor().FindModule().G7lnXCPPq9().NiO4qtMor7T);
 
             for (var index = 0; index < entries.Count; index++)
             {
@@ -189,7 +189,7 @@ namespace EntityMerge
                     target.sXezJP93up(target.Flags() | ((SpecialConstraints.PlaceholderVisitor)(object)entry).Handler());
                     if (target.IsExpanded())
                     {
-                        target.jXoagfuD5O1(context.GetCursor().WQja61UN5vD().G7lnXCPPq9().pBA4qUbktL1);
+                        target.jXoagfuD5O1(context.GetCursor().FindModule().G7lnXCPPq9().pBA4qUbktL1);
                     }
 
                     entries[index] = null;
@@ -207,7 +207,7 @@ namespace EntityMerge
                 // is above zero.
                 if (resolved.ahua6BB3Rod() > 0 && ((TypeResolution.ConstructedType)(object)resolved).ContainsUnresolvedType())
                 {
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(1968, entry.m7vyGV3LWM(),
+                    context.GetCursor().FindModule().O2unWMou62().QtI4BKvky1N(1968, entry.m7vyGV3LWM(),
                         Messages.StringTable.XXj41KveaYT(128372), resolved.GetDiagnosticText());
                     continue;
                 }
@@ -216,8 +216,8 @@ namespace EntityMerge
                 // uses the processor's location, not the entry's.
                 if (!context.GetStringTable().HasConsistentAccessibility(resolved))
                 {
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(resolved);
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(703, location,
+                    context.GetCursor().FindModule().O2unWMou62().BbP4BXOnDa0(resolved);
+                    context.GetCursor().FindModule().O2unWMou62().h494BMUOpMm(703, location,
                         Messages.StringTable.XXj41KveaYT(128466), resolved.GetDiagnosticText(), context.GetName());
                 }
 
@@ -227,7 +227,7 @@ namespace EntityMerge
                 {
                     if (!target.JmHaqcaPcqO(resolved))
                     {
-                        context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
+                        context.GetCursor().FindModule().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(128628), resolved.GetDiagnosticText(), span.Value);
                     }
 
@@ -246,23 +246,23 @@ namespace EntityMerge
                     }
                     else if (collected.Contains(node))
                     {
-                        context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
+                        context.GetCursor().FindModule().O2unWMou62().h494BMUOpMm(405, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(128628), resolved.GetDiagnosticText(), span.Value);
                         continue;
                     }
 
-                    if (owner.jgDorbutA7())
+                    if (owner.IsVariant())
                     {
                         // ~0 sets every EmitFlags bit.
                         TypeParameterVariance.Resolver.Resolve(resolved, ~(VarianceAndAddressFlags.EmitFlags)0, context);
                     }
 
-                    // A node whose AMN4uXapeNY() is a CallNode that fails DQxo3YafGO reports 454
+                    // A node whose AMN4uXapeNY() is a CallNode that fails HasAcyclicConstraints reports 454
                     // and is not collected.
                     TypeParameterDeclarations.CallNode call = node.AMN4uXapeNY() as TypeParameterDeclarations.CallNode;
-                    if (call != null && !call.DQxo3YafGO(context))
+                    if (call != null && !call.HasAcyclicConstraints(context))
                     {
-                        context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(454, entry.m7vyGV3LWM(),
+                        context.GetCursor().FindModule().O2unWMou62().h494BMUOpMm(454, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(128734), node.GetName(), owner.GetDiagnosticText());
                         continue;
                     }
@@ -315,7 +315,7 @@ namespace EntityMerge
                     // Expanded nodes report 456 and are left out of the collected list.
                     if (node.IsExpanded())
                     {
-                        context.GetCursor().WQja61UN5vD().O2unWMou62().h494BMUOpMm(456, entry.m7vyGV3LWM(),
+                        context.GetCursor().FindModule().O2unWMou62().h494BMUOpMm(456, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(128850), node.GetName(), owner.GetDiagnosticText());
                         continue;
                     }
@@ -326,13 +326,13 @@ namespace EntityMerge
 
                 if (hasInterface || target.IsActive())
                 {
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(406, entry.m7vyGV3LWM(),
+                    context.GetCursor().FindModule().O2unWMou62().QtI4BKvky1N(406, entry.m7vyGV3LWM(),
                         Messages.StringTable.XXj41KveaYT(129046), resolved.GetDiagnosticText());
                 }
 
                 if (target.IsExpanded() || target.IsSelected())
                 {
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(450, entry.m7vyGV3LWM(),
+                    context.GetCursor().FindModule().O2unWMou62().QtI4BKvky1N(450, entry.m7vyGV3LWM(),
                         Messages.StringTable.XXj41KveaYT(129346), resolved.GetDiagnosticText());
                 }
 
@@ -347,12 +347,12 @@ namespace EntityMerge
                     case FieldDescriptor.FieldTypeCode.Delegate:
                     case FieldDescriptor.FieldTypeCode.MulticastDelegate:
                     case FieldDescriptor.FieldTypeCode.Array:
-                        context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(702, entry.m7vyGV3LWM(),
+                        context.GetCursor().FindModule().O2unWMou62().QtI4BKvky1N(702, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(129518), resolved.GetDiagnosticText());
                         continue;
 
                     case FieldDescriptor.FieldTypeCode.Dynamic:
-                        context.GetCursor().WQja61UN5vD().O2unWMou62().t754Bqt9pBo(1967, entry.m7vyGV3LWM(),
+                        context.GetCursor().FindModule().O2unWMou62().t754Bqt9pBo(1967, entry.m7vyGV3LWM(),
                             Messages.StringTable.XXj41KveaYT(129606));
                         continue;
                 }
@@ -360,7 +360,7 @@ namespace EntityMerge
                 // Reports 701 at the processor's location, not the entry's, and skips the type.
                 if (resolved.ln84ak3yTuK() || !resolved.YlP4aRMsmrR())
                 {
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(701, location,
+                    context.GetCursor().FindModule().O2unWMou62().QtI4BKvky1N(701, location,
                         Messages.StringTable.XXj41KveaYT(129688), resolved.GetDiagnosticText());
                     continue;
                 }
@@ -368,7 +368,7 @@ namespace EntityMerge
                 // Reports 717, but the type is still added below.
                 if (resolved.Cwo0KLkCE7())
                 {
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(717, entry.m7vyGV3LWM(),
+                    context.GetCursor().FindModule().O2unWMou62().QtI4BKvky1N(717, entry.m7vyGV3LWM(),
                         Messages.StringTable.XXj41KveaYT(129904), resolved.GetDiagnosticText());
                 }
 

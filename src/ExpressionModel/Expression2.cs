@@ -232,8 +232,8 @@ namespace ExpressionModel
 		public virtual Expression2 EvaluateAssign(OptionSet options, Expression2 value) { return Rebind(options, value); }
 		public virtual Expression2 Rebind(OptionSet options, Expression2 value) { return Resolve(options, value); }
 		public virtual Expression2 Resolve(OptionSet options, Expression2 value) { return Substitute(options, value); }
-		public virtual Expression2 Substitute(OptionSet options, Expression2 value) { return loJaMpadeK8(options, value); }
-		public virtual Expression2 loJaMpadeK8(OptionSet options, Expression2 value) { return NhRaqjhvliq(options, value); }
+		public virtual Expression2 Substitute(OptionSet options, Expression2 value) { return BindAssignmentTarget(options, value); }
+		public virtual Expression2 BindAssignmentTarget(OptionSet options, Expression2 value) { return NhRaqjhvliq(options, value); }
 		protected virtual Expression2 NhRaqjhvliq(OptionSet options, Expression2 value) { return RewriteNode(options, value); }
 		protected virtual Expression2 RewriteNode(OptionSet options, Expression2 value) { return Rewrite(options, value); }
 		public virtual Expression2 Rewrite(OptionSet options, Expression2 value) { return null; }

@@ -1,6 +1,6 @@
 /*
  * Binds a binary operator node by sorting its operand types into groups. Operands that pass
- * IsTypeCodeUpTo12, either directly or as a nullable's first argument, go through a comparability
+ * IsPrimitiveType, either directly or as a nullable's first argument, go through a comparability
  * check. Custom types go to ResolveBinding. Other types try user operators, then numeric
  * comparison/bitwise or addition/subtraction rewrites, then string operations. Equality operators
  * end in ResolveMember, and everything else falls back to element lists from the options. Several
@@ -38,8 +38,8 @@ namespace ExpressionRewriting
 
 			// Both sides must qualify; for example, int with int? enters this branch, while int
 			// with string goes to the else branch.
-			if ((FieldDescriptor.IsTypeCodeUpTo12(leftType) || (leftType.IsNullable() && FieldDescriptor.IsTypeCodeUpTo12(BindingHelpers.GetFirstArgument(leftType))))
-				&& (FieldDescriptor.IsTypeCodeUpTo12(rightType) || (rightType.IsNullable() && FieldDescriptor.IsTypeCodeUpTo12(BindingHelpers.GetFirstArgument(rightType)))))
+			if ((FieldDescriptor.IsPrimitiveType(leftType) || (leftType.IsNullable() && FieldDescriptor.IsPrimitiveType(BindingHelpers.GetFirstArgument(leftType))))
+				&& (FieldDescriptor.IsPrimitiveType(rightType) || (rightType.IsNullable() && FieldDescriptor.IsPrimitiveType(BindingHelpers.GetFirstArgument(rightType)))))
 			{
 				// Shift operators skip the comparability check and leave primitiveOperands false.
 				if ((operatorKind & BinaryOperator.ShiftMask) == 0)
@@ -50,7 +50,7 @@ namespace ExpressionRewriting
 					}
 					// True only when neither side is nullable; a nullable pair still continues,
 					// and it later gets a second fallback with default elements.
-					primitiveOperands = FieldDescriptor.IsTypeCodeUpTo12(leftType) && FieldDescriptor.IsTypeCodeUpTo12(rightType);
+					primitiveOperands = FieldDescriptor.IsPrimitiveType(leftType) && FieldDescriptor.IsPrimitiveType(rightType);
 				}
 			}
 			else

@@ -61,11 +61,11 @@ namespace ExpressionWrappers
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public override ExpressionModel.Expression2 loJaMpadeK8(Data.Options.OptionSet a, ExpressionModel.Expression2 b)
+		public override ExpressionModel.Expression2 BindAssignmentTarget(Data.Options.OptionSet a, ExpressionModel.Expression2 b)
 		{
 			// Replaces the inner node but returns the wrapper itself, so callers keep referring to
 			// the same wrapper.
-			inner = inner.loJaMpadeK8(a, b);
+			inner = inner.BindAssignmentTarget(a, b);
 			return this;
 		}
 

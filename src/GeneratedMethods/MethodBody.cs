@@ -27,7 +27,7 @@ namespace GeneratedMethods
             : base(owner, returnType, modifiers, name, signature, attributes)
         {
             returnTypeExpression = returnType;
-            X2C4wJpbE90 = new AttributeTarget(owner, signature, name.GetLocation(), (LayoutNode.NodeFlags)0);
+            Body = new AttributeTarget(owner, signature, name.GetLocation(), (LayoutNode.NodeFlags)0);
         }
 
         /// <summary>
@@ -35,8 +35,8 @@ namespace GeneratedMethods
         /// </summary>
         public MethodSignature Signature
         {
-            get { return vxx4w4plOsk; }
-            set { vxx4w4plOsk = value; }
+            get { return Parameters; }
+            set { Parameters = value; }
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace GeneratedMethods
 
         public AttributeTarget GetBody()
         {
-            return X2C4wJpbE90;
+            return Body;
         }
 
         /// <summary>
@@ -58,12 +58,12 @@ namespace GeneratedMethods
         /// </summary>
         public void SetParameters(AttributeTarget block)
         {
-            IiRWVZ13Q6(block);
+            SetBody(block);
         }
 
         public MethodSignature GetParameters()
         {
-            return vxx4w4plOsk;
+            return Parameters;
         }
 
         /// <summary>

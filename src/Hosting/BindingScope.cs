@@ -28,7 +28,7 @@ namespace Hosting
         /// <summary>
         /// The scope this one is nested in; null at the top of a file.
         /// </summary>
-        public readonly VisitContext bvn4rfvTZuU;
+        public readonly VisitContext EnclosingScope;
 
         public BindingScope(ModuleCompilation.EmitContext host, LookupScope declared, CacheOptions name, VisitContext parent)
         {
@@ -37,7 +37,7 @@ namespace Hosting
             diagnostics = host == null ? null : host.GetDiagnosticSink();
             this.declared = declared;
             this.name = name;
-            bvn4rfvTZuU = parent;
+            EnclosingScope = parent;
         }
 
         public ModuleCompilation.EmitContext Host()
@@ -58,7 +58,7 @@ namespace Hosting
         /// <summary>
         /// The namespace that this part of the file declares.
         /// </summary>
-        public LookupScope jIR4rGykQyc()
+        public LookupScope GetDeclaredNamespace()
         {
             return declared;
         }
@@ -66,7 +66,7 @@ namespace Hosting
         /// <summary>
         /// The declared namespace name; each link names one more enclosing level.
         /// </summary>
-        public CacheOptions KyJ8v4JUUG()
+        public CacheOptions GetDeclaredName()
         {
             return name;
         }
@@ -74,7 +74,7 @@ namespace Hosting
         /// <summary>
         /// The target of a using alias of that name; null when there is none.
         /// </summary>
-        public ExpressionNode E6P4r2tftTg(string alias)
+        public ExpressionNode LookupAlias(string alias)
         {
             ExpressionNode target;
             return aliases.TryGetValue(alias, out target) ? target : null;
@@ -87,7 +87,7 @@ namespace Hosting
         public ExpressionNode LookupType(string typeName)
         {
             ExpressionNode found = declared.LookupTypeOrNamespace(this, typeName, 0, BindingKind.Type, SourceLocation.None);
-            return found ?? E6P4r2tftTg(typeName);
+            return found ?? LookupAlias(typeName);
         }
 
         /// <summary>
@@ -125,12 +125,12 @@ namespace Hosting
         /// </summary>
         public override ExpressionNode EvaluateQuery(string lookupName, int arity, BindingKind kind, SourceLocation location)
         {
-            ExpressionNode found = declared.LookupTypeOrNamespace(this, lookupName, arity, kind, location) ?? E6P4r2tftTg(lookupName);
+            ExpressionNode found = declared.LookupTypeOrNamespace(this, lookupName, arity, kind, location) ?? LookupAlias(lookupName);
             for (LookupScope parent = declared.GetParent(); found == null && parent != null; parent = parent.GetParent())
                 found = parent.LookupTypeOrNamespace(this, lookupName, arity, kind, location);
-            if (found != null || bvn4rfvTZuU == null)
+            if (found != null || EnclosingScope == null)
                 return found;
-            return bvn4rfvTZuU.EvaluateQuery(lookupName, arity, kind, location);
+            return EnclosingScope.EvaluateQuery(lookupName, arity, kind, location);
         }
 
         public override ExpressionNode FindByName(string typeName)
@@ -157,7 +157,7 @@ namespace Hosting
                 if (alias.StartsWith(prefix, System.StringComparison.Ordinal))
                     results.Add(alias);
             }
-            CacheBackend outer = bvn4rfvTZuU as CacheBackend;
+            CacheBackend outer = EnclosingScope as CacheBackend;
             if (outer != null)
                 outer.CollectCompletionNames(prefix, results);
         }
@@ -204,7 +204,7 @@ namespace Hosting
         /// </summary>
         public new BindingScope Parent
         {
-            get { return bvn4rfvTZuU as BindingScope; }
+            get { return EnclosingScope as BindingScope; }
         }
 
         public void AddChild(BindingScope child)

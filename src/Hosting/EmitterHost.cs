@@ -414,7 +414,7 @@ namespace Hosting
 			scope = stateMachine;
 			MethodBodyRewriting.MethodBodyEmitter initializer = new MethodBodyRewriting.MethodBodyEmitter(this, stateMachine, voidType);
 			EmitterHost body = new EmitterHost(Parent, Signature, location, LayoutNode.NodeFlags.Expanded);
-			body.Il14Nqq4Afi(true);
+			body.SetAsync(true);
 			body.AppendChild(new Wrappers.ValueWrapper(initializer, location));
 			return body;
 		}
@@ -445,7 +445,7 @@ namespace Hosting
 		/// <summary>
 		/// Marks the body as an async one (an async anonymous method or lambda).
 		/// </summary>
-		public void Il14Nqq4Afi(bool value)
+		public void SetAsync(bool value)
 		{
 			isAsync = value;
 		}

@@ -109,8 +109,8 @@ namespace ILWeaving
 			_awaiterFields = new Dictionary<ModelTypes.TypeInfo, List<AttributeRecords.AccessorMethod>>();
 			((MemberModel.CacheBackend)this).Parent = host;
 			ContainingType = host;
-			module = host.WQja61UN5vD();
-			diagnostics = host.Tkx8iTinMg();
+			module = host.FindModule();
+			diagnostics = host.FindDiagnosticSink();
 			location = block.Target;
 			name = "<" + host.GetName() + ">" + (count++).ToString(System.Globalization.CultureInfo.InvariantCulture);
 			modifiers = ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.COMPILER_GENERATED;

@@ -51,7 +51,7 @@ namespace ILWriting
         /// <summary>
         /// The iterator scope whose body is being emitted, set just before it emits.
         /// </summary>
-        public object sxKFAu1xoA;
+        public object IteratorScope;
 
         /// <summary>
         /// The block host being emitted, whose target (the compiler-made class of a lambda or
@@ -135,7 +135,7 @@ namespace ILWriting
         /// </summary>
         public ModuleCompilation.EmitContext GetModule()
         {
-            return method.WQja61UN5vD();
+            return method.FindModule();
         }
 
         public ModuleCompilation.EmitContext GetEmitContext()
@@ -722,7 +722,7 @@ namespace ILWriting
 
         private IteratorMethods.OwnerType Iterator
         {
-            get { return sxKFAu1xoA as IteratorMethods.OwnerType; }
+            get { return IteratorScope as IteratorMethods.OwnerType; }
         }
 
         public void w2BWxHEPCH()
@@ -826,7 +826,7 @@ namespace ILWriting
         /// <summary>
         /// The statement opened by KgMWXJiaHy that is still open, or null.
         /// </summary>
-        public object ye2FRrfnfB()
+        public object GetOpenStatement()
         {
             return openStatement;
         }
@@ -834,7 +834,7 @@ namespace ILWriting
         /// <summary>
         /// Closes the open statement.
         /// </summary>
-        public void HP4WSw3nNu()
+        public void CloseStatement()
         {
             openStatement = null;
         }

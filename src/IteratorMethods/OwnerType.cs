@@ -49,12 +49,12 @@ namespace IteratorMethods
             }
             ModelTypes.TypeInfo elementType;
             bool isEnumerable;
-            if (!CheckType(returnType, method.WQja61UN5vD().G7lnXCPPq9(), out elementType, out isEnumerable))
+            if (!CheckType(returnType, method.FindModule().G7lnXCPPq9(), out elementType, out isEnumerable))
             {
-                method.Tkx8iTinMg().Error(1624, method.irVa6s446EH(), "{0} {1}", method.GetName(), returnType.ToDisplayString());
+                method.FindDiagnosticSink().Error(1624, method.irVa6s446EH(), "{0} {1}", method.GetName(), returnType.ToDisplayString());
                 return null;
             }
-            Signatures.MethodSignature parameters = method.vxx4w4plOsk;
+            Signatures.MethodSignature parameters = method.Parameters;
             if (parameters != null)
             {
                 for (int i = 0; i < parameters.GetCount(); i++)
@@ -63,19 +63,19 @@ namespace IteratorMethods
                     Context.SourceLocation location = parameter != null ? parameter.GetLocation() : method.irVa6s446EH();
                     if ((parameters.GetParameters()[i].GetModifiers() & ParameterDeclarations.Argument.BindingKind.RefOutMask) != 0)
                     {
-                        method.Tkx8iTinMg().Error(1623, location, "{0}", parameters.GetParameters()[i].GetName());
+                        method.FindDiagnosticSink().Error(1623, location, "{0}", parameters.GetParameters()[i].GetName());
                         return null;
                     }
                     if (parameters.Types != null && parameters.Types[i] != null && parameters.Types[i].IsPointer())
                     {
-                        method.Tkx8iTinMg().Error(1637, location, "{0}", parameters.GetParameters()[i].GetName());
+                        method.FindDiagnosticSink().Error(1637, location, "{0}", parameters.GetParameters()[i].GetName());
                         return null;
                     }
                 }
             }
             if ((modifiers & ModifierFlags.ModifierFlags.UNSAFE) != 0)
             {
-                method.Tkx8iTinMg().Error(1629, method.irVa6s446EH(), "{0}", method.GetName());
+                method.FindDiagnosticSink().Error(1629, method.irVa6s446EH(), "{0}", method.GetName());
             }
             OwnerType iterator = new OwnerType(method, modifiers);
             iterator.ElementType = elementType;
@@ -83,13 +83,13 @@ namespace IteratorMethods
             Emit.Generated.ProxyTypeBase host = container as Emit.Generated.ProxyTypeBase ?? method.ContainingType;
             // The body moves into the iterator class's MoveNext; the method itself makes the
             // iterator and returns it.
-            iterator.Body = method.X2C4wJpbE90;
+            iterator.Body = method.Body;
             iterator.Storey = new StoreyClasses.IteratorEmitScope(iterator, host);
             host.YcEePfJ7lW().Add(iterator.Storey);
             if (iterator.Body != null)
             {
-                method.X2C4wJpbE90 = new Targets.AttributeTarget(method.ContainingType, method.vxx4w4plOsk, method.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
-                method.X2C4wJpbE90.AppendChild(new StartStatement(iterator, method.irVa6s446EH()));
+                method.Body = new Targets.AttributeTarget(method.ContainingType, method.Parameters, method.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
+                method.Body.AppendChild(new StartStatement(iterator, method.irVa6s446EH()));
             }
             return iterator;
         }
@@ -232,7 +232,7 @@ namespace IteratorMethods
         /// </summary>
         public void EmitResumeStart(ILWriting.ILWriter writer)
         {
-            writer.sxKFAu1xoA = this;
+            writer.IteratorScope = this;
             moveNext = writer;
             ResumePoints = new System.Collections.Generic.List<Label>();
             resumeRegions = new System.Collections.Generic.List<Region[]>();
@@ -303,7 +303,7 @@ namespace IteratorMethods
         /// </summary>
         public static void EmitYieldBreak(ILWriting.ILWriter writer)
         {
-            OwnerType iterator = writer.sxKFAu1xoA as OwnerType;
+            OwnerType iterator = writer.IteratorScope as OwnerType;
             if (iterator != null && ReferenceEquals(writer, iterator.moveNext) && iterator.regions.Count > 0)
             {
                 writer.Emit(OpCodes.Leave, iterator.answerFalse);
@@ -438,7 +438,7 @@ namespace IteratorMethods
             writer.lsMWEnLGYY(1);
             writer.NQlW8PKqL2(OpCodes.Stfld, Storey.WriteAccessor().LuJkl1YVWf());
             writer.W8fWkdmrPt();
-            writer.Emit(OpCodes.Call, Storey.ResumeMethod.rFA4wTAJSrr());
+            writer.Emit(OpCodes.Call, Storey.ResumeMethod.GetMethodBuilder());
             writer.Emit(OpCodes.Pop);
         }
     }

@@ -96,7 +96,7 @@ namespace LazyBindings
             // The signature text stays null when the access carries no Signature.
             if (this.access.Signature != null)
                 signature = this.access.Signature.Ve74bLaDPPq();
-            context.WQja61UN5vD().O2unWMou62().V744BhMujCt(656, location, Messages.StringTable.XXj41KveaYT(200630), new string[] { target.GetDiagnosticText(),
+            context.FindModule().O2unWMou62().V744BhMujCt(656, location, Messages.StringTable.XXj41KveaYT(200630), new string[] { target.GetDiagnosticText(),
                 access.Name, signature });
             return null;
         }

@@ -12,7 +12,7 @@ namespace MemberContexts
             return context.EvaluateQuery(name, arity, kind, location);
         }
 
-        public static ModuleCompilation.EmitContext HhBaotKT1xM(this VisitContext context)
+        public static ModuleCompilation.EmitContext GetCompilationContext(this VisitContext context)
         {
             return context.GetCursor();
         }

@@ -160,7 +160,7 @@ namespace MemberDeclarations
         /// </summary>
         public Sinks.DiagnosticSink GetLog()
         {
-            return Tkx8iTinMg();
+            return FindDiagnosticSink();
         }
 
         // A member is looked up in like its declaring type, except that its own type parameters
@@ -207,7 +207,7 @@ namespace MemberDeclarations
         /// <summary>
         /// The name the member is declared with.
         /// </summary>
-        public MemberNames.CacheOptions KyJ8v4JUUG()
+        public MemberNames.CacheOptions GetDeclaredName()
         {
             return memberName;
         }

@@ -65,10 +65,10 @@ namespace MemberModel
         protected ModuleCompilation.EmitContext module;
         protected Sinks.DiagnosticSink diagnostics;
 
-        public ModuleCompilation.EmitContext WQja61UN5vD()
+        public ModuleCompilation.EmitContext FindModule()
         {
             CacheBackend outer = Outer();
-            return module == null && outer != null ? outer.WQja61UN5vD() : module;
+            return module == null && outer != null ? outer.FindModule() : module;
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace MemberModel
         /// </summary>
         public ModuleCompilation.EmitContext ModuleRegistry
         {
-            get { return WQja61UN5vD(); }
+            get { return FindModule(); }
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace MemberModel
         /// </summary>
         public CompilationContexts.Binder GetBinder()
         {
-            return WQja61UN5vD();
+            return FindModule();
         }
 
         /// <summary>
@@ -102,33 +102,33 @@ namespace MemberModel
         /// </summary>
         public ModuleCompilation.EmitContext GetOptions()
         {
-            return WQja61UN5vD().GetScope();
+            return FindModule().GetScope();
         }
 
         public ModuleCompilation.PredefinedMembers fR0457L91DA()
         {
-            return WQja61UN5vD().fR0457L91DA();
+            return FindModule().fR0457L91DA();
         }
 
         public ModuleCompilation.EmitContext GetState()
         {
-            return WQja61UN5vD();
+            return FindModule();
         }
 
         public ModuleCompilation.EmitContext GetTypeSystem()
         {
-            return WQja61UN5vD();
+            return FindModule();
         }
 
-        public Sinks.DiagnosticSink Tkx8iTinMg()
+        public Sinks.DiagnosticSink FindDiagnosticSink()
         {
             CacheBackend outer = Outer();
-            return diagnostics == null && outer != null ? outer.Tkx8iTinMg() : diagnostics;
+            return diagnostics == null && outer != null ? outer.FindDiagnosticSink() : diagnostics;
         }
 
         public Sinks.DiagnosticSink GetDiagnostics()
         {
-            return Tkx8iTinMg();
+            return FindDiagnosticSink();
         }
 
         public TypeInfo zceao9qtbu6()
@@ -202,7 +202,7 @@ namespace MemberModel
 
         public virtual ModuleCompilation.EmitContext GetCursor()
         {
-            return WQja61UN5vD();
+            return FindModule();
         }
 
         public virtual MethodDispatch.CallContext LookupEntry(string name, int arity)
@@ -303,7 +303,7 @@ namespace MemberModel
         /// <summary>
         /// Records that the member's signature has been checked.
         /// </summary>
-        public void y258TWXZKX()
+        public void MarkSignatureChecked()
         {
             PendingWork &= ~PendingWorkFlags.Pending;
         }
@@ -407,7 +407,7 @@ namespace MemberModel
         /// </summary>
         public ModuleCompilation.EmitContext GetSession()
         {
-            return WQja61UN5vD();
+            return FindModule();
         }
 
         /// <summary>

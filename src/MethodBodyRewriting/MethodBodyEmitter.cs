@@ -73,17 +73,17 @@ namespace MethodBodyRewriting {
         }
 
         public void EmitBody(ILWriter writer) {
-            BindingNode binding = BindingNode.eqK4FW5CtKA(writer.lSmFKBJ91s().WQja61UN5vD().G7lnXCPPq9().avJ4KWbGwd5, Context, m7vyGV3LWM(), false);
+            BindingNode binding = BindingNode.eqK4FW5CtKA(writer.lSmFKBJ91s().FindModule().G7lnXCPPq9().avJ4KWbGwd5, Context, m7vyGV3LWM(), false);
             writer.ba6WeNMeoi(binding.Type);
             binding.EmitStore(writer);
             writer.W8fWkdmrPt();
             writer.lsMWEnLGYY(-1);
             // Stfld pops an object reference and a value left by the preceding writes and stores
             // the value in the field.
-            writer.NQlW8PKqL2(OpCodes.Stfld, z1W4dI3k67Y.GetStateField().LuJkl1YVWf());
+            writer.NQlW8PKqL2(OpCodes.Stfld, StateMachine.GetStateField().LuJkl1YVWf());
             ((TypeEmitter)GetTarget()).EmitSetException(writer, new ArgumentBinding(binding, m7vyGV3LWM()));
             // Leave exits the protected region and empties the evaluation stack.
-            writer.u2OWRnvA47(OpCodes.Leave, q7T4dynqqgM);
+            writer.u2OWRnvA47(OpCodes.Leave, ReturnLabel);
             writer.w2BWxHEPCH();
         }
 

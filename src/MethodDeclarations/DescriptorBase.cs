@@ -15,7 +15,7 @@ namespace MethodDeclarations
         /// <summary>
         /// The body; null for declarations without one.
         /// </summary>
-        public Targets.AttributeTarget X2C4wJpbE90;
+        public Targets.AttributeTarget Body;
 
         /// <summary>
         /// The return type as written.
@@ -25,12 +25,12 @@ namespace MethodDeclarations
         /// <summary>
         /// The parameters.
         /// </summary>
-        public Signatures.MethodSignature vxx4w4plOsk;
+        public Signatures.MethodSignature Parameters;
 
         /// <summary>
         /// Filled by MarkSpecialName; kinds add their own bits after the base call.
         /// </summary>
-        protected MethodAttributes uyaW3PZh3w;
+        protected MethodAttributes methodAttributes;
 
         protected MethodBuilder builder;
 
@@ -54,7 +54,7 @@ namespace MethodDeclarations
             : base(owner, returnType, modifiers, 0, name, attributes)
         {
             this.returnTypeSyntax = returnType;
-            this.vxx4w4plOsk = parameters;
+            this.Parameters = parameters;
             SetHandler(attributes);
             this.cacheOptions = name;
             this.spec = new ModelMethods.AttributeBuilderSource(this, parameters);
@@ -65,15 +65,15 @@ namespace MethodDeclarations
         /// <summary>
         /// The parameter types, in order.
         /// </summary>
-        public TypeInfo[] VRw4lzBsH2y()
+        public TypeInfo[] GetParameterTypes()
         {
-            return vxx4w4plOsk.vDN49BcqYP9();
+            return Parameters.vDN49BcqYP9();
         }
 
         /// <summary>
         /// The resolved return type.
         /// </summary>
-        public TypeInfo Oc2agu0sYeb()
+        public TypeInfo GetReturnType()
         {
             return zceao9qtbu6();
         }
@@ -81,9 +81,9 @@ namespace MethodDeclarations
         /// <summary>
         /// The parameters.
         /// </summary>
-        public Signatures.MethodSignature BYdag5B9DMN()
+        public Signatures.MethodSignature GetSignature()
         {
-            return vxx4w4plOsk;
+            return Parameters;
         }
 
         /// <summary>
@@ -97,17 +97,17 @@ namespace MethodDeclarations
         /// <summary>
         /// Replaces the body; null leaves the method without one.
         /// </summary>
-        public void IiRWVZ13Q6(Targets.AttributeTarget block)
+        public void SetBody(Targets.AttributeTarget block)
         {
-            X2C4wJpbE90 = block;
+            Body = block;
         }
 
         /// <summary>
-        /// The body, as IiRWVZ13Q6 set it.
+        /// The body, as SetBody set it.
         /// </summary>
-        public Targets.AttributeTarget WOTagagJ3bF()
+        public Targets.AttributeTarget GetBodyBlock()
         {
-            return X2C4wJpbE90;
+            return Body;
         }
 
         /// <summary>
@@ -117,20 +117,20 @@ namespace MethodDeclarations
         /// </summary>
         public void cjtaocVBZgf()
         {
-            foreach (TypeInfo parameterType in VRw4lzBsH2y())
+            foreach (TypeInfo parameterType in GetParameterTypes())
             {
                 if (!HasConsistentAccessibility(parameterType))
                 {
-                    Tkx8iTinMg().BbP4BXOnDa0(parameterType);
-                    Tkx8iTinMg().Error(51, irVa6s446EH(), "{0} {1}", parameterType.MapName(), GetName());
+                    FindDiagnosticSink().BbP4BXOnDa0(parameterType);
+                    FindDiagnosticSink().Error(51, irVa6s446EH(), "{0} {1}", parameterType.MapName(), GetName());
                 }
             }
             if (!HasConsistentAccessibility(LihWrgMHvn))
             {
-                Tkx8iTinMg().BbP4BXOnDa0(LihWrgMHvn);
-                Tkx8iTinMg().Error(50, irVa6s446EH(), "{0} {1}", LihWrgMHvn.MapName(), GetName());
+                FindDiagnosticSink().BbP4BXOnDa0(LihWrgMHvn);
+                FindDiagnosticSink().Error(50, irVa6s446EH(), "{0} {1}", LihWrgMHvn.MapName(), GetName());
             }
-            y258TWXZKX();
+            MarkSignatureChecked();
         }
 
         /// <summary>
@@ -141,18 +141,18 @@ namespace MethodDeclarations
         {
             ApplyPendingFlags();
             // The parameters get their names and attributes on the builder.
-            if (builder != null && vxx4w4plOsk != null)
+            if (builder != null && Parameters != null)
             {
-                vxx4w4plOsk.DefineParameters(this, builder);
+                Parameters.DefineParameters(this, builder);
             }
-            if (X2C4wJpbE90 == null && (uyaW3PZh3w & MethodAttributes.Abstract) == 0)
+            if (Body == null && (methodAttributes & MethodAttributes.Abstract) == 0)
             {
                 builder.SetImplementationFlags(MethodImplAttributes.Runtime | MethodImplAttributes.Managed);
             }
             // The body is resolved against the method, its reachability is worked out (as a
             // lambda's body is: the statements that end control record it for their emission), and
             // it is written into its builder; a void body whose end is reached returns there.
-            Targets.AttributeTarget block = X2C4wJpbE90;
+            Targets.AttributeTarget block = Body;
             if (block != null && builder != null)
             {
                 Visitation.EmitContext context = new Visitation.EmitContext(this, block, zceao9qtbu6());
@@ -175,14 +175,14 @@ namespace MethodDeclarations
         /// </summary>
         public virtual ILWriting.ILWriter CreateBuilder(System.Reflection.Emit.ILGenerator generator, TreeBuilding.TreeBuilder tree)
         {
-            return new ILWriting.ILWriter(this, generator, vxx4w4plOsk, tree);
+            return new ILWriting.ILWriter(this, generator, Parameters, tree);
         }
 
         /// <summary>
         /// Refuses a return type that may not be returned: the type is recorded as the related
         /// symbol and the error is reported; the caller then leaves the declaration undefined.
         /// </summary>
-        public static void kqm4wRnXY1m(Context.SourceLocation location, TypeInfo returnType, Sinks.DiagnosticSink sink)
+        public static void ReportBadReturnType(Context.SourceLocation location, TypeInfo returnType, Sinks.DiagnosticSink sink)
         {
             sink.BbP4BXOnDa0(returnType);
             sink.Error(1599, location, "{0}", returnType.MapName());
@@ -194,10 +194,10 @@ namespace MethodDeclarations
         /// </summary>
         public bool IsPartialDefinition()
         {
-            return X2C4wJpbE90 == null && (modifiers & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.EXTERN)) == 0;
+            return Body == null && (modifiers & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.EXTERN)) == 0;
         }
 
-        public MethodBuilder rFA4wTAJSrr()
+        public MethodBuilder GetMethodBuilder()
         {
             return builder;
         }
@@ -253,7 +253,7 @@ namespace MethodDeclarations
         /// </summary>
         protected bool BindParameters()
         {
-            return vxx4w4plOsk == null || vxx4w4plOsk.TryBindModifiers(this);
+            return Parameters == null || Parameters.TryBindModifiers(this);
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace MethodDeclarations
         }
 
         /// <summary>
-        /// Computes uyaW3PZh3w from the modifiers; false when the declaration cannot be emitted.
+        /// Computes methodAttributes from the modifiers; false when the declaration cannot be emitted.
         /// </summary>
         protected virtual bool MarkSpecialName()
         {
@@ -325,7 +325,7 @@ namespace MethodDeclarations
                 result |= MethodAttributes.Final;
             }
 
-            uyaW3PZh3w = result;
+            methodAttributes = result;
             return true;
         }
 
@@ -353,14 +353,14 @@ namespace MethodDeclarations
             {
                 // A generic method's parameters become the builder's before its signature, which
                 // may use them, is set.
-                builder = ContainingType.Builder.DefineMethod(GetName(), uyaW3PZh3w);
+                builder = ContainingType.Builder.DefineMethod(GetName(), methodAttributes);
                 genericArguments.BindGenericParameters(builder.DefineGenericParameters(genericArguments.GetNames()));
             }
-            System.Type[] clrTypes = vxx4w4plOsk.GetSystemTypes();
+            System.Type[] clrTypes = Parameters.GetSystemTypes();
             MethodInfo implemented = FindImplementedMember(clrTypes);
             if (builder == null)
             {
-                builder = ContainingType.Builder.DefineMethod(GetName(), uyaW3PZh3w, zceao9qtbu6().GetSystemType(), clrTypes);
+                builder = ContainingType.Builder.DefineMethod(GetName(), methodAttributes, zceao9qtbu6().GetSystemType(), clrTypes);
             }
             else
             {
@@ -383,11 +383,11 @@ namespace MethodDeclarations
         }
     
         /// <summary>
-        /// Gives the method its body (IiRWVZ13Q6 under the name the generated members use).
+        /// Gives the method its body (SetBody under the name the generated members use).
         /// </summary>
         public void vWDagmd6Acw(Targets.AttributeTarget block)
         {
-            IiRWVZ13Q6(block);
+            SetBody(block);
         }
 
         /// <summary>
@@ -432,12 +432,12 @@ namespace MethodDeclarations
             }
             if ((modifiers & ModifierFlags.ModifierFlags.OVERRIDE) == 0)
             {
-                uyaW3PZh3w |= MethodAttributes.NewSlot;
+                methodAttributes |= MethodAttributes.NewSlot;
             }
-            uyaW3PZh3w |= MethodAttributes.Virtual | MethodAttributes.HideBySig;
+            methodAttributes |= MethodAttributes.Virtual | MethodAttributes.HideBySig;
             if ((modifiers & (ModifierFlags.ModifierFlags.ABSTRACT | ModifierFlags.ModifierFlags.VIRTUAL | ModifierFlags.ModifierFlags.OVERRIDE)) == 0)
             {
-                uyaW3PZh3w |= MethodAttributes.Final;
+                methodAttributes |= MethodAttributes.Final;
             }
             return implemented;
         }

@@ -42,7 +42,7 @@ namespace MethodGroups
 
 		// The candidates under the name a group filled in late sets them by; the only candidate
 		// is the chosen one until overload resolution runs.
-		protected IList<ArrayNode> bmw7Fv8KqS
+		protected IList<ArrayNode> Candidates
 		{
 			get { return candidates; }
 			set

@@ -239,7 +239,7 @@ namespace ModelTypes
             return op70gVYNOR();
         }
 
-        public bool yV14aQ008KN()
+        public bool IsNestedType()
         {
             return GetDeclaringType() != null;
         }
@@ -274,7 +274,7 @@ namespace ModelTypes
 
         public TreeModel.TreeNode[] GetParameters()
         {
-            return source != null ? source.EwJaoAW9YEo() : TreeModel.TreeNode.EmptyNodes;
+            return source != null ? source.GetDeclaredTypeParameters() : TreeModel.TreeNode.EmptyNodes;
         }
 
         public int GetParameterCount()
@@ -473,7 +473,7 @@ namespace ModelTypes
         /// <summary>
         /// Substitutes the signature's arguments into the type arguments.
         /// </summary>
-        public TypeInfo Uc9aqt7erKB(object signature)
+        public TypeInfo SubstituteTypeArguments(object signature)
         {
             if (!(signature is Metadata.Signatures.MethodSignature) || typeArguments.Length == 0)
             {
@@ -558,14 +558,14 @@ namespace ModelTypes
             }
         }
 
-        public TreeModel.TreeNode[] EwJaoAW9YEo()
+        public TreeModel.TreeNode[] GetDeclaredTypeParameters()
         {
-            return source == null ? TreeModel.TreeNode.EmptyNodes : source.EwJaoAW9YEo();
+            return source == null ? TreeModel.TreeNode.EmptyNodes : source.GetDeclaredTypeParameters();
         }
 
-        public bool f56aoKfHBtL()
+        public bool IsComImport()
         {
-            return source != null && source.f56aoKfHBtL();
+            return source != null && source.IsComImport();
         }
 
         public bool I2Zaox1gQlR()
@@ -588,19 +588,19 @@ namespace ModelTypes
             return source == null ? null : source.Assembly();
         }
 
-        public bool IJGaoQrjje9(AssemblyHandles.AssemblyHandle assembly)
+        public bool IsInternalsVisibleTo(AssemblyHandles.AssemblyHandle assembly)
         {
-            return source != null && source.IJGaoQrjje9(assembly);
+            return source != null && source.IsInternalsVisibleTo(assembly);
         }
 
-        public bool xKaa6NSYxL8()
+        public bool IsCompiledFromSource()
         {
-            return source != null && source.xKaa6NSYxL8();
+            return source != null && source.IsCompiledFromSource();
         }
 
-        public object OUAaoEJemg7()
+        public object GetOrigin()
         {
-            return source == null ? null : source.OUAaoEJemg7();
+            return source == null ? null : source.GetOrigin();
         }
 
         public IList<TypeInfo> GetInterfaces()
@@ -610,7 +610,7 @@ namespace ModelTypes
 
         public TreeModel.TreeNode[] GetTypeParameters()
         {
-            return EwJaoAW9YEo();
+            return GetDeclaredTypeParameters();
         }
 
         public TypeInfo GetBuilderType()
@@ -988,7 +988,7 @@ namespace ModelTypes
         /// </summary>
         public bool IsImportedInterface()
         {
-            return IsInterface() && f56aoKfHBtL();
+            return IsInterface() && IsComImport();
         }
 
         /// <summary>
@@ -1101,7 +1101,7 @@ namespace ModelTypes
             return this is Forwarding.ForwardingDescriptor;
         }
 
-        public bool SEo4aokW5gO()
+        public bool IsVoid()
         {
             return Kind == TypeKind.Void;
         }
@@ -1154,7 +1154,7 @@ namespace ModelTypes
             return IsTuple();
         }
 
-        public bool hOd4ahUSikJ()
+        public bool IsOrContainsDynamic()
         {
             return IsDynamic() || ContainsDynamic();
         }
@@ -1200,7 +1200,7 @@ namespace ModelTypes
         /// A type whose value can be a compile-time constant: numbers, bool, char, string,
         /// enums, and reference types (null).
         /// </summary>
-        public bool fij4aGQFCBX()
+        public bool CanBeConstant()
         {
             return IsNumeric() || IsEnum() || IsString() || TypeCode() == FieldDescriptor.FieldTypeCode.Boolean || IsReferenceType(this);
         }
@@ -1266,7 +1266,7 @@ namespace ModelTypes
             return type != null && type.Kind != TypeKind.InternalCompilerType;
         }
 
-        public static bool wcG4aCyqQFe(object type)
+        public static bool IsValueTypeInfo(object type)
         {
             return type is TypeInfo && ((TypeInfo)type).IsValueType();
         }

@@ -2,7 +2,7 @@
  * The module being compiled: the dynamic module its types are emitted into, the assembly it
  * stands for, its root namespace, and the caches of the array, by-ref and pointer type proxies
  * built for it (one proxy per element type, or per element type and rank). Every declaration of
- * the compilation reaches it through WQja61UN5vD(); it is its own module.
+ * the compilation reaches it through FindModule(); it is its own module.
  */
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -61,7 +61,7 @@ namespace ModuleCompilation
             aliasNamespaces[globalRoot.GetLabel()] = globalRoot;
         }
 
-        public EmitContext HhBaotKT1xM()
+        public EmitContext GetCompilationContext()
         {
             return this;
         }

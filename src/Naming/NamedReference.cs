@@ -76,7 +76,7 @@ namespace Naming
             }
             else
             {
-                owner.WQja61UN5vD().O2unWMou62().QtI4BKvky1N(110, eFdfHgXVif.m7vyGV3LWM(), StringTable.XXj41KveaYT(42766), Describe());
+                owner.FindModule().O2unWMou62().QtI4BKvky1N(110, eFdfHgXVif.m7vyGV3LWM(), StringTable.XXj41KveaYT(42766), Describe());
                 eFdfHgXVif = null;
             }
             resolving = false;
@@ -94,7 +94,7 @@ namespace Naming
                 {
                     // The error that is reported depends on the owner type check and on whether
                     // the expression was a value.
-                    if (TypeInfo.wcG4aCyqQFe(owner.zceao9qtbu6()))
+                    if (TypeInfo.IsValueTypeInfo(owner.zceao9qtbu6()))
                     {
                         P18ISWOI38(options, owner.zceao9qtbu6(), eFdfHgXVif.m7vyGV3LWM(), Describe());
                     }

@@ -71,7 +71,7 @@ namespace ObsoleteTypeChecks
             {
                 member = ((MemberContexts.VisitContext)context).GetStringTable();
             }
-            return member == null ? null : member.Tkx8iTinMg();
+            return member == null ? null : member.FindDiagnosticSink();
         }
     }
 }

@@ -96,7 +96,7 @@ namespace ParameterDeclarations
         {
             if (ResolvedType == null || ResolvedType.IsClsCompliant())
                 return;
-            Sinks.DiagnosticSink sink = context.GetStringTable() == null ? null : context.GetStringTable().Tkx8iTinMg();
+            Sinks.DiagnosticSink sink = context.GetStringTable() == null ? null : context.GetStringTable().FindDiagnosticSink();
             if (sink != null)
                 sink.ReportWarning(3001, 1, location, "{0}", ResolvedType.GetFullName());
         }

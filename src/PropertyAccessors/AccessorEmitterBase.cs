@@ -2,7 +2,7 @@
  * Emits a property's accessor methods on a generated type and extends the base access check.
  * EmitAccessorBody takes the name and signature from a source when one is given. Otherwise it
  * derives them from the prefix, where a leading 's' marks a setter with a trailing value
- * parameter, and passes the resulting member to Tkx8iTinMg().
+ * parameter, and passes the resulting member to FindDiagnosticSink().
  */
 using System;
 using System.Runtime.CompilerServices;
@@ -44,11 +44,11 @@ namespace PropertyAccessors
             else
             {
                 name = prefix + tYOgkbDfED();
-                // When pnegz459GQ is set, the VNC81qbyLr value of KyJ8v4JUUG() and a table string
+                // When pnegz459GQ is set, the VNC81qbyLr value of GetDeclaredName() and a table string
                 // are put in front of the name.
                 if (pnegz459GQ)
                 {
-                    name = string.Concat(KyJ8v4JUUG().VNC81qbyLr, Messages.StringTable.XXj41KveaYT(25006),
+                    name = string.Concat(GetDeclaredName().VNC81qbyLr, Messages.StringTable.XXj41KveaYT(25006),
                         name);
                 }
 
@@ -56,7 +56,7 @@ namespace PropertyAccessors
                 // is rebuilt from it.
                 if (this is DSvpcJoWOVZRIasehkH.EmitHelper)
                 {
-                    signature = ((DSvpcJoWOVZRIasehkH.EmitHelper)(object)this).pgr4X8ntQfu();
+                    signature = ((DSvpcJoWOVZRIasehkH.EmitHelper)(object)this).GetIndexerParameters();
                     if (prefix[0] == 's')
                     {
                         // With a helper signature of two parameters, both arrays get length 3:
@@ -90,11 +90,11 @@ namespace PropertyAccessors
             member = MemberTables.BindingContext.FindMember(ContainingType.kweelg6FpS(),
                 new MemberFilters.FieldAccess(name, 0, MemberKinds.TypeKind.Method, signature,
                     null), (BindingsNamespace.BindingMode)10);
-            // Only a non-null member is handed to Tkx8iTinMg() and then reported with code 82.
+            // Only a non-null member is handed to FindDiagnosticSink() and then reported with code 82.
             if (member != null)
             {
-                Tkx8iTinMg().BbP4BXOnDa0(member);
-                Tkx8iTinMg().QtI4BKvky1N(82, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(140712),
+                FindDiagnosticSink().BbP4BXOnDa0(member);
+                FindDiagnosticSink().QtI4BKvky1N(82, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(140712),
                     member.GetDiagnosticText());
             }
         }
@@ -111,7 +111,7 @@ namespace PropertyAccessors
             // check; only a failing base check returns false.
             if (!zceao9qtbu6().ojL0dB1h9b())
             {
-                Tkx8iTinMg().ltw4BFKZkYI(3003, 1, irVa6s446EH(),
+                FindDiagnosticSink().ltw4BFKZkYI(3003, 1, irVa6s446EH(),
                     Messages.StringTable.XXj41KveaYT(126234),
                     GetDiagnosticText());
             }

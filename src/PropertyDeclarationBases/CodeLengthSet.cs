@@ -36,10 +36,10 @@ namespace PropertyDeclarationBases
             public GetAccessor(CodeLengthSet property, ModifierFlags.ModifierFlags modifiers, ItemRegistry.ItemCollection attributes, Context.SourceLocation location)
                 : base(property.ContainingType, property.typeExpression, modifiers | (property.GetModifiers() & ~ModifierFlags.ModifierFlags.AccessibilityMask) | ((modifiers & ModifierFlags.ModifierFlags.AccessibilityMask) != 0 ? 0 : property.GetModifiers() & ModifierFlags.ModifierFlags.AccessibilityMask), new MemberNames.CacheOptions("get_" + property.GetName(), location), Signatures.MethodSignature.Empty, attributes)
             {
-                X2C4wJpbE90 = new Targets.AttributeTarget(property.ContainingType, Signatures.MethodSignature.Empty, location, 0);
+                Body = new Targets.AttributeTarget(property.ContainingType, Signatures.MethodSignature.Empty, location, 0);
                 // The getter implements the interface accessor where the property implements the
                 // interface's property.
-                explicitInterface = property.KyJ8v4JUUG() == null ? null : property.KyJ8v4JUUG().ExplicitInterface;
+                explicitInterface = property.GetDeclaredName() == null ? null : property.GetDeclaredName().ExplicitInterface;
                 IsExplicitImpl = explicitInterface != null;
             }
         }

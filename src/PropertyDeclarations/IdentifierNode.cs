@@ -39,7 +39,7 @@ namespace PropertyDeclarations
             }
             LihWrgMHvn = Get.zceao9qtbu6();
             builder = ContainingType.Builder.DefineProperty(GetName(), PropertyAttributes.None, LihWrgMHvn.GetSystemType(), System.Type.EmptyTypes);
-            builder.SetGetMethod(Get.rFA4wTAJSrr());
+            builder.SetGetMethod(Get.GetMethodBuilder());
             return true;
         }
     }

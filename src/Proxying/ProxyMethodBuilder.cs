@@ -22,8 +22,8 @@ namespace Proxying
 		{
 			// The counter is read and then incremented: with the counter at 3, this proxy gets
 			// suffix 3 and the next gets 4.
-			int index = GamgC2Lv2b;
-			GamgC2Lv2b = index + 1;
+			int index = ProxyMethodCount;
+			ProxyMethodCount = index + 1;
 
 			AccessorMethod method = new NodeView.HostRule(
 				this,

@@ -67,7 +67,7 @@ namespace Reporting
             if (GetInitializers() != null && !HasConstructor(true))
             {
                 AttributeModel.BindingOptions constructor = DefineDefaultConstructor(true);
-                constructor.IiRWVZ13Q6(new Targets.AttributeTarget(this, Signatures.MethodSignature.Empty, GetLocation(), 0));
+                constructor.SetBody(new Targets.AttributeTarget(this, Signatures.MethodSignature.Empty, GetLocation(), 0));
                 if (!constructor.DefineBuilder())
                 {
                     return false;

@@ -69,9 +69,9 @@ namespace ScopeEmission
 		{
 			writer.KgMWXJiaHy(Target);
 			VisitNode(writer);
-			if (writer.ye2FRrfnfB() != null)
+			if (writer.GetOpenStatement() != null)
 			{
-				writer.HP4WSw3nNu();
+				writer.CloseStatement();
 			}
 		}
 

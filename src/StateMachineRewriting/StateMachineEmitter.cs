@@ -20,7 +20,7 @@ namespace StateMachineRewriting
 			: base(host, returnType, modifiers | ModifierFlags.ModifierFlags.COMPILER_GENERATED, name, Signatures.MethodSignature.Empty, null)
 		{
 			this.emitter = emitter;
-			X2C4wJpbE90 = new Targets.AttributeTarget(host, Signatures.MethodSignature.Empty, name.GetLocation(), blockFlags);
+			Body = new Targets.AttributeTarget(host, Signatures.MethodSignature.Empty, name.GetLocation(), blockFlags);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -22,15 +22,15 @@ namespace StoreyClasses
             ContainingType = host;
             // Nested in the declaring type, whose names it sees.
             EnclosingContainer = host;
-            module = host.WQja61UN5vD();
-            diagnostics = host.Tkx8iTinMg();
+            module = host.FindModule();
+            diagnostics = host.FindDiagnosticSink();
             location = owner.Method.irVa6s446EH();
             name = "<" + owner.Method.GetName() + ">" + (count++).ToString(System.Globalization.CultureInfo.InvariantCulture);
             modifiers = ModifierFlags.ModifierFlags.PRIVATE | ModifierFlags.ModifierFlags.COMPILER_GENERATED;
             ownerMethod = owner.Method as GeneratedMethods.MethodBody;
             // Each parameter of the iterator method is kept in a field of the class, which the
             // body (run by MoveNext) reads instead of the argument.
-            Signatures.MethodSignature parameters = owner.Method.vxx4w4plOsk;
+            Signatures.MethodSignature parameters = owner.Method.Parameters;
             if (parameters != null && parameters.GetCount() > 0 && owner.Body != null)
             {
                 kWYwQysWoj = new List<ParameterBinding.ParameterHandler>(parameters.GetCount());
@@ -78,10 +78,10 @@ namespace StoreyClasses
         private partial class InitializerBuilder
         {
             public InitializerBuilder(IteratorEmitScope host)
-                : base(host, null, new Rewriting.PassthroughNode(host.WQja61UN5vD().G7lnXCPPq9().HkO4KD7DopU, host.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN, new MemberNames.CacheOptions(DisposeName(host), host.irVa6s446EH()), (App.Tree.LayoutNode.NodeFlags)0)
+                : base(host, null, new Rewriting.PassthroughNode(host.FindModule().G7lnXCPPq9().HkO4KD7DopU, host.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN, new MemberNames.CacheOptions(DisposeName(host), host.irVa6s446EH()), (App.Tree.LayoutNode.NodeFlags)0)
             {
                 host.YcEePfJ7lW().Add((MemberModel.CacheBackend)this);
-                X2C4wJpbE90.AppendChild(new InitializerBody(host.owner, host.irVa6s446EH()));
+                Body.AppendChild(new InitializerBody(host.owner, host.irVa6s446EH()));
             }
 
             /// <summary>
@@ -169,15 +169,15 @@ namespace StoreyClasses
         private sealed class ResumeBuilder : StateMachineRewriting.StateMachineEmitter
         {
             public ResumeBuilder(IteratorEmitScope host)
-                : base(host, null, new Rewriting.PassthroughNode(host.WQja61UN5vD().G7lnXCPPq9().TkN4K4He9Ca, host.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions(nameof(System.Collections.IEnumerator.MoveNext), host.irVa6s446EH()), (App.Tree.LayoutNode.NodeFlags)0)
+                : base(host, null, new Rewriting.PassthroughNode(host.FindModule().G7lnXCPPq9().TkN4K4He9Ca, host.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions(nameof(System.Collections.IEnumerator.MoveNext), host.irVa6s446EH()), (App.Tree.LayoutNode.NodeFlags)0)
             {
                 host.YcEePfJ7lW().Add((MemberModel.CacheBackend)this);
-                X2C4wJpbE90.AppendChild(new ResumeEdge(host.owner, true, host.irVa6s446EH()));
+                Body.AppendChild(new ResumeEdge(host.owner, true, host.irVa6s446EH()));
                 if (host.owner.Body != null)
                 {
-                    X2C4wJpbE90.AppendChild(host.owner.Body);
+                    Body.AppendChild(host.owner.Body);
                 }
-                X2C4wJpbE90.AppendChild(new ResumeEdge(host.owner, false, host.irVa6s446EH()));
+                Body.AppendChild(new ResumeEdge(host.owner, false, host.irVa6s446EH()));
             }
         }
 

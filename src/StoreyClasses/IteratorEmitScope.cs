@@ -99,7 +99,7 @@ namespace StoreyClasses
             // generic enumerator.
             if (this.owner.IsEnumerable)
             {
-                list.Add((ModelTypes.TypeInfo) this.WQja61UN5vD().G7lnXCPPq9().IEnumerableType);
+                list.Add((ModelTypes.TypeInfo) this.FindModule().G7lnXCPPq9().IEnumerableType);
                 // If this symbol fails to resolve, the generic enumerable is silently left out and
                 // genericEnumerableType stays null.
                 if (this.GetCursor().LUD45EsaD0V().GenericIEnumerableType.TryResolve())
@@ -108,8 +108,8 @@ namespace StoreyClasses
                     list.Add(this.genericEnumerableType);
                 }
             }
-            list.Add((ModelTypes.TypeInfo) this.WQja61UN5vD().G7lnXCPPq9().IEnumeratorType);
-            list.Add((ModelTypes.TypeInfo) this.WQja61UN5vD().G7lnXCPPq9().h6S4KXpChm4);
+            list.Add((ModelTypes.TypeInfo) this.FindModule().G7lnXCPPq9().IEnumeratorType);
+            list.Add((ModelTypes.TypeInfo) this.FindModule().G7lnXCPPq9().h6S4KXpChm4);
             WellKnownTypeLookups.LazySymbol enumeratorSymbol = this.GetCursor().LUD45EsaD0V().GenericIEnumeratorType;
             if (enumeratorSymbol.TryResolve())
             {
@@ -119,7 +119,7 @@ namespace StoreyClasses
             // No base-type expression is returned. Owner is set instead to the same type that the
             // untyped Current property returns.
             baseType = null;
-            this.Owner = this.WQja61UN5vD().G7lnXCPPq9().NiO4qtMor7T;
+            this.Owner = this.FindModule().G7lnXCPPq9().NiO4qtMor7T;
             return list.ToArray();
         }
 
@@ -129,7 +129,7 @@ namespace StoreyClasses
             // Both accessors must exist before AddCurrentProperty runs, because each getter reads
             // the current-value field through ReadAccessor.
             this.currentAccessor = this.AddCompilerGeneratedField(Messages.StringTable.XXj41KveaYT(136274), this.elementTypeNode);
-            this.stateAccessor = this.AddCompilerGeneratedField(Messages.StringTable.XXj41KveaYT(136294), new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().TkN4K4He9Ca, this.irVa6s446EH()));
+            this.stateAccessor = this.AddCompilerGeneratedField(Messages.StringTable.XXj41KveaYT(136294), new Rewriting.PassthroughNode(this.FindModule().G7lnXCPPq9().TkN4K4He9Ca, this.irVa6s446EH()));
             if (this.owner.IsEnumerable && (this.kWYwQysWoj != null))
             {
                 // Copies are only made for enumerable owners. Each enabled parameter gets a new
@@ -161,13 +161,13 @@ namespace StoreyClasses
             this.AddResetMethod();
             if (this.owner.IsEnumerable)
             {
-                Syntax.ExpressionNode interfaceType = new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().IEnumerableType, this.irVa6s446EH());
+                Syntax.ExpressionNode interfaceType = new Rewriting.PassthroughNode(this.FindModule().G7lnXCPPq9().IEnumerableType, this.irVa6s446EH());
                 MemberNames.CacheOptions name = new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(136328), (TypeEmit.TypeParameterSet) null, interfaceType, Context.SourceLocation.gtw43pt4v0B);
                 // Without a generic enumerator there is a single untyped GetEnumerator, and it
                 // carries the instance-creating AccessorBody itself.
                 if (this.genericEnumeratorType == null)
                 {
-                    this.YcEePfJ7lW().Add((MemberModel.CacheBackend) AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH()), name));
+                    this.YcEePfJ7lW().Add((MemberModel.CacheBackend) AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.FindModule().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH()), name));
                 }
                 else
                 {
@@ -179,7 +179,7 @@ namespace StoreyClasses
                     MemberNames.CacheOptions genericName = new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(136328), (TypeEmit.TypeParameterSet) null, interfaceType, Context.SourceLocation.gtw43pt4v0B);
                     AccessorBuilder genericMethod = AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.genericEnumeratorType, this.irVa6s446EH()), genericName);
                     ReturnStatements.EmitterBlockBase forward = new ReturnStatements.EmitterBlockBase(new Bindings.BindingNode(new FieldReader(genericMethod, this.irVa6s446EH()), null), this.irVa6s446EH());
-                    AccessorBuilder method = AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH()), name, forward);
+                    AccessorBuilder method = AccessorBuilder.Create(this, new Rewriting.PassthroughNode(this.FindModule().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH()), name, forward);
                     this.YcEePfJ7lW().Add((MemberModel.CacheBackend) method);
                     this.YcEePfJ7lW().Add((MemberModel.CacheBackend) genericMethod);
                 }
@@ -203,13 +203,13 @@ namespace StoreyClasses
             }
             else
             {
-                interfaceType = new Rewriting.PassthroughNode(this.GetCursor().WQja61UN5vD().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH());
-                propertyType = new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().NiO4qtMor7T, this.irVa6s446EH());
+                interfaceType = new Rewriting.PassthroughNode(this.GetCursor().FindModule().G7lnXCPPq9().IEnumeratorType, this.irVa6s446EH());
+                propertyType = new Rewriting.PassthroughNode(this.FindModule().G7lnXCPPq9().NiO4qtMor7T, this.irVa6s446EH());
             }
             MemberNames.CacheOptions name = new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(136358), (TypeEmit.TypeParameterSet) null, interfaceType, this.irVa6s446EH());
             // The getter is an empty generated block whose only statement is built from a
             // FieldWriter on the current-value accessor.
-            Targets.AttributeTarget getterBody = new Targets.AttributeTarget(this.WQja61UN5vD(), Signatures.MethodSignature.Empty, this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
+            Targets.AttributeTarget getterBody = new Targets.AttributeTarget(this.FindModule(), Signatures.MethodSignature.Empty, this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit);
             getterBody.AppendChild(new ReturnStatements.EmitterBlockBase(new FieldWriter(this.ReadAccessor(), this.irVa6s446EH()), this.irVa6s446EH()));
             // The property and its getter are flagged compiler-generated, and the property is also
             // flagged debugger-hidden.
@@ -224,15 +224,15 @@ namespace StoreyClasses
         {
             // Public, parameterless method returning HkO4KD7DopU. It is registered before its body
             // is attached.
-            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody((Emit.Generated.ProxyTypeBase) this, (Syntax.ExpressionNode) new Rewriting.PassthroughNode(this.WQja61UN5vD().G7lnXCPPq9().HkO4KD7DopU, this.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN, new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(136376), this.irVa6s446EH()), Signatures.MethodSignature.Empty, (ItemRegistry.ItemCollection) null);
+            GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody((Emit.Generated.ProxyTypeBase) this, (Syntax.ExpressionNode) new Rewriting.PassthroughNode(this.FindModule().G7lnXCPPq9().HkO4KD7DopU, this.irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.COMPILER_GENERATED | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN, new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(136376), this.irVa6s446EH()), Signatures.MethodSignature.Empty, (ItemRegistry.ItemCollection) null);
             this.YcEePfJ7lW().Add((MemberModel.CacheBackend) method);
-            method.vWDagmd6Acw(new Targets.AttributeTarget(this.WQja61UN5vD(), method.BYdag5B9DMN(), this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit));
+            method.vWDagmd6Acw(new Targets.AttributeTarget(this.FindModule(), method.GetSignature(), this.irVa6s446EH(), App.Tree.LayoutNode.NodeFlags.Generated | App.Tree.LayoutNode.NodeFlags.Implicit));
             // If the NotSupportedExceptionType type cannot be resolved, the body stays empty. Otherwise its only
             // statement wraps a parameterless construction of that type.
             ModelTypes.TypeInfo thrownType = this.GetCursor().LUD45EsaD0V().NotSupportedExceptionType.GetOrResolveTarget();
             if (thrownType != null)
             {
-                method.WOTagagJ3bF().AppendChild(new Throws.ThrowNode(new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(thrownType, this.irVa6s446EH()), null, this.irVa6s446EH()), this.irVa6s446EH()));
+                method.GetBodyBlock().AppendChild(new Throws.ThrowNode(new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(thrownType, this.irVa6s446EH()), null, this.irVa6s446EH()), this.irVa6s446EH()));
             }
         }
 
@@ -274,7 +274,7 @@ namespace StoreyClasses
                 {
                     body = new IteratorEmitScope.AccessorBuilder.AccessorBody((IteratorEmitScope) host, builder);
                 }
-                builder.X2C4wJpbE90.AppendChild((CodeModel.CodeNode) body);
+                builder.Body.AppendChild((CodeModel.CodeNode) body);
                 return builder;
             }
 
@@ -428,9 +428,9 @@ namespace StoreyClasses
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 protected override void EmitBody(ILWriting.ILWriter writer)
                 {
-                    // The writer's sxKFAu1xoA is pointed at the owner before the owner emits, so
+                    // The writer's IteratorScope is pointed at the owner before the owner emits, so
                     // emission happens with this owner set on the writer.
-                    writer.sxKFAu1xoA = this.owner;
+                    writer.IteratorScope = this.owner;
                     this.owner.EmitDispose(writer);
                 }
             }
@@ -445,7 +445,7 @@ namespace StoreyClasses
             {
                 // Before base resolution, this fills the argument list, target type and visitor
                 // from the wrapped method. The order matters because the base reads these values.
-                this.bmw7Fv8KqS = new List<ModelMembers.ArrayNode>(1) { (ModelMembers.ArrayNode) this.method.erJagXtyxlC() };
+                this.Candidates = new List<ModelMembers.ArrayNode>(1) { (ModelMembers.ArrayNode) this.method.erJagXtyxlC() };
                 this.gQSyyqMeb0 = this.method.ContainingType.kweelg6FpS();
                 this.VjNfUrHync = new App.Visiting.PassThroughVisitor(this.gQSyyqMeb0, this.m7vyGV3LWM());
                 return base.ResolveParameters(options);

@@ -203,7 +203,7 @@ namespace StructuralComparers
 				}
 				TypeInfo[] left = ((TypeInfo)a).NFsaqdRo0Bn();
 				TypeInfo[] right = ((TypeInfo)b).NFsaqdRo0Bn();
-				TreeNode[] nodes = source.EwJaoAW9YEo();
+				TreeNode[] nodes = source.GetDeclaredTypeParameters();
 				if (!((TypeInfo)a).PsY4ast5FQX() && !((TypeInfo)a).WTF4a0F8WJY())
 				{
 					return false;
@@ -254,9 +254,9 @@ namespace StructuralComparers
 							return false;
 						}
 					}
-					// Matching continues along tAK0lwYG05 only while yV14aQ008KN holds on both
+					// Matching continues along tAK0lwYG05 only while IsNestedType holds on both
 					// sides.
-					if (!((TypeInfo)a).yV14aQ008KN() || !((TypeInfo)b).yV14aQ008KN())
+					if (!((TypeInfo)a).IsNestedType() || !((TypeInfo)b).IsNestedType())
 					{
 						return true;
 					}

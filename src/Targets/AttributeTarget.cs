@@ -37,7 +37,7 @@ namespace Targets
             }
             if (member != null)
             {
-                reporter = member.Tkx8iTinMg();
+                reporter = member.FindDiagnosticSink();
             }
         }
 

@@ -134,8 +134,8 @@ namespace TypeAnalysis
 			{
 				type = ((ForwardingDescriptor)type).Inner();
 			}
-			((CacheBackend)backend).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0((ArrayNode)type);
-			((CacheBackend)backend).WQja61UN5vD().O2unWMou62().QtI4BKvky1N(208, location, StringTable.XXj41KveaYT(200802), ((ArrayNode)type).GetDiagnosticText());
+			((CacheBackend)backend).FindModule().O2unWMou62().BbP4BXOnDa0((ArrayNode)type);
+			((CacheBackend)backend).FindModule().O2unWMou62().QtI4BKvky1N(208, location, StringTable.XXj41KveaYT(200802), ((ArrayNode)type).GetDiagnosticText());
 			// False is returned after reporting code 208 for the unwrapped node.
 			return false;
 		}

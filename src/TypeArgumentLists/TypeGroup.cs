@@ -107,7 +107,7 @@ namespace TypeArgumentLists
             slots = new TypeInfo[count];
             // This value is read before the loop and compared after it, so any change to it during
             // member resolution discards the slots even when every member produced a type.
-            int errorCount = context.GetCursor().WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y();
+            int errorCount = context.GetCursor().FindModule().O2unWMou62().Qia4B8Hr96Y();
             for (int num = 0; num < count; num++)
             {
                 TypeInfo resolved = members[num].Resolve(context, false);
@@ -121,17 +121,17 @@ namespace TypeArgumentLists
                 slots[num] = resolved;
                 if (resolved.Cwo0KLkCE7())
                 {
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(718, members[num].m7vyGV3LWM(), StringTable.XXj41KveaYT(130812), resolved.GetName());
+                    context.GetCursor().FindModule().O2unWMou62().QtI4BKvky1N(718, members[num].m7vyGV3LWM(), StringTable.XXj41KveaYT(130812), resolved.GetName());
                     result = false;
                 }
                 // Both checks run, so a single member can yield both message 718 and message 306.
-                if (resolved.phl4aLGA6Do() || resolved.SEo4aokW5gO() || resolved.YsL4afBaQvT())
+                if (resolved.phl4aLGA6Do() || resolved.IsVoid() || resolved.YsL4afBaQvT())
                 {
-                    context.GetCursor().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(306, members[num].m7vyGV3LWM(), StringTable.XXj41KveaYT(130930), resolved.GetName());
+                    context.GetCursor().FindModule().O2unWMou62().QtI4BKvky1N(306, members[num].m7vyGV3LWM(), StringTable.XXj41KveaYT(130930), resolved.GetName());
                     result = false;
                 }
             }
-            if (!result || errorCount != context.GetCursor().WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y())
+            if (!result || errorCount != context.GetCursor().FindModule().O2unWMou62().Qia4B8Hr96Y())
             {
                 // If result is true but the count changed, the method still returns true while
                 // slots stays null, so callers must check Slots before using it.

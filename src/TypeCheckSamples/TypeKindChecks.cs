@@ -27,9 +27,9 @@ namespace TypeCheckSamples {
             ModelTypes.TypeInfo type = ((ExpressionModel.Expression2)val).Type;
 
             // Only a non-BoundSymbol can take the first arm, and only when ftl4aUBG524 and
-            // wcG4aCyqQFe both hold; every other case returns f9T4udSJOdC for the type.
+            // IsValueTypeInfo both hold; every other case returns f9T4udSJOdC for the type.
             return type switch {
-                _ when type.ftl4aUBG524() && !(val is BoundSymbol) && ModelTypes.TypeInfo.wcG4aCyqQFe(type) => true,
+                _ when type.ftl4aUBG524() && !(val is BoundSymbol) && ModelTypes.TypeInfo.IsValueTypeInfo(type) => true,
                 _ => type.f9T4udSJOdC()
             };
         }

@@ -17,7 +17,7 @@ namespace TypeDefinitions
         bool IsSealed();
         bool IsAbstract();
         /// <summary>Declared as an imported (ComImport) type.</summary>
-        bool f56aoKfHBtL();
+        bool IsComImport();
         bool I2Zaox1gQlR();
         bool UnjaosJJmqj();
         bool sfSaoLNIOUS();
@@ -26,7 +26,7 @@ namespace TypeDefinitions
         /// <summary>The declared type parameters.</summary>
         TreeNode[] Arguments();
         /// <summary>The type parameters the declaration introduces.</summary>
-        TreeNode[] EwJaoAW9YEo();
+        TreeNode[] GetDeclaredTypeParameters();
         TypeInfo Parent();
         TypeInfo ElementType();
         string FullName();
@@ -36,11 +36,11 @@ namespace TypeDefinitions
         void Bind(TypeInfo target, bool strict, ref MemberTables.BindingContext context);
         AssemblyHandles.AssemblyHandle Assembly();
         /// <summary>Whether the given assembly sees the definition's internals.</summary>
-        bool IJGaoQrjje9(AssemblyHandles.AssemblyHandle assembly);
+        bool IsInternalsVisibleTo(AssemblyHandles.AssemblyHandle assembly);
         /// <summary>True for a definition compiled from source, false for an imported one.</summary>
-        bool xKaa6NSYxL8();
+        bool IsCompiledFromSource();
         /// <summary>The module or assembly reader the definition comes from.</summary>
-        object OUAaoEJemg7();
+        object GetOrigin();
         /// <summary>The interfaces the definition declares.</summary>
         System.Collections.Generic.IList<TypeInfo> GetInterfaces();
         /// <summary>The type parameters, as the declaration lists them.</summary>

@@ -76,18 +76,18 @@ namespace TypeEmit
 				// Each type receives its index shifted by parentOffset: with parentOffset 2, three
 				// parameters pass 2, 3 and 4.
 				argumentTypes[i].VXroRmk60F(i + parentOffset);
-				if (parameter.qXCoHtMJ7G() == 0)
+				if (parameter.GetVariance() == 0)
 				{
 					continue;
 				}
-				// A nonzero qXCoHtMJ7G result passes without a message only when the declaring
+				// A nonzero GetVariance result passes without a message only when the declaring
 				// type is an interface or a delegate; otherwise message 1960 is reported and the
 				// loop goes on.
 				if (declaringType != null && (declaringType.EXT02dbFP2 == TypeKind.Interface || declaringType.EXT02dbFP2 == TypeKind.Delegate))
 				{
 					continue;
 				}
-				parent.WQja61UN5vD().O2unWMou62().t754Bqt9pBo(1960, parameter.irVa6s446EH(), StringTable.XXj41KveaYT(131134));
+				parent.FindModule().O2unWMou62().t754Bqt9pBo(1960, parameter.irVa6s446EH(), StringTable.XXj41KveaYT(131134));
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace TypeEmit
 			{
 				// The builder index comes from the argument type rather than from i, and
 				// argumentTypes is null until Create has run.
-				parameters[i].CeIoYp8eu0(builders[argumentTypes[i].sCyockryal()]);
+				parameters[i].SetBuilder(builders[argumentTypes[i].sCyockryal()]);
 			}
 		}
 
@@ -178,28 +178,28 @@ namespace TypeEmit
 				{
 					continue;
 				}
-				a.WQja61UN5vD().O2unWMou62().ReportUncodedError(this[c].otqaoqdLy6d().irVa6s446EH(), "No deeded parameter named");
+				a.FindModule().O2unWMou62().ReportUncodedError(this[c].GetDeclaration().irVa6s446EH(), "No deeded parameter named");
 				// Each mismatch yields two messages; the second, 761, names the method and the
 				// inherited parameter.
-				a.WQja61UN5vD().O2unWMou62().h494BMUOpMm(761, a.irVa6s446EH(), StringTable.XXj41KveaYT(131278), a.GetName(), inherited[c].GetName());
+				a.FindModule().O2unWMou62().h494BMUOpMm(761, a.irVa6s446EH(), StringTable.XXj41KveaYT(131278), a.GetName(), inherited[c].GetName());
 			}
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void EmitMembers(ProxyTypeBase a)
 		{
-			TypeParameterSet baseParameters = a.KyJ8v4JUUG().P9a8uqBte9;
+			TypeParameterSet baseParameters = a.GetDeclaredName().P9a8uqBte9;
 			for (int c = 0; c < Count; c++)
 			{
 				CallNode parameter = parameters[c];
 				// A true result skips the parameter; otherwise two messages follow, and the
 				// second, 265, names this type and the parameter.
-				if (parameter.EY9SS4PGph(a, baseParameters[c]))
+				if (parameter.AgreesWithInherited(a, baseParameters[c]))
 				{
 					continue;
 				}
-				a.WQja61UN5vD().O2unWMou62().d674BBhS6IS(this[c].otqaoqdLy6d());
-				a.WQja61UN5vD().O2unWMou62()
+				a.FindModule().O2unWMou62().d674BBhS6IS(this[c].GetDeclaration());
+				a.FindModule().O2unWMou62()
 					.h494BMUOpMm(265, a.irVa6s446EH(), StringTable.XXj41KveaYT(131464), a.GetName(), parameter.GetName());
 			}
 		}

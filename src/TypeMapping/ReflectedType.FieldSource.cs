@@ -53,13 +53,13 @@ namespace TypeMapping
 
         TreeNode[] FieldSource.Arguments()
         {
-            return ((FieldSource)this).EwJaoAW9YEo();
+            return ((FieldSource)this).GetDeclaredTypeParameters();
         }
 
         /// <summary>
         /// The type's own generic parameters as the importer models them.
         /// </summary>
-        TreeNode[] FieldSource.EwJaoAW9YEo()
+        TreeNode[] FieldSource.GetDeclaredTypeParameters()
         {
             Type type = ReflectedSystemType();
             if (!type.IsGenericTypeDefinition)
@@ -88,7 +88,7 @@ namespace TypeMapping
 
         TreeNode[] FieldSource.GetTypeParameters()
         {
-            return ((FieldSource)this).EwJaoAW9YEo();
+            return ((FieldSource)this).GetDeclaredTypeParameters();
         }
 
         /// <summary>
@@ -117,12 +117,12 @@ namespace TypeMapping
         /// <summary>
         /// Reflected types are imported, never compiled from source.
         /// </summary>
-        bool FieldSource.xKaa6NSYxL8()
+        bool FieldSource.IsCompiledFromSource()
         {
             return false;
         }
 
-        object FieldSource.OUAaoEJemg7()
+        object FieldSource.GetOrigin()
         {
             return Assembly();
         }

@@ -36,12 +36,12 @@ namespace TypeMapping
         public AssemblyHandles.AssemblyHandle Assembly()
         {
             // Maps the reflection assembly of the type's module to the resolver's assembly object;
-            // IJGaoQrjje9 repeats the same lookup.
+            // IsInternalsVisibleTo repeats the same lookup.
             return this.typeResolver.ImportAssembly(this.member.Module.Assembly);
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialNameAttribute]
-        bool TypeDefinitions.FieldSource.f56aoKfHBtL()
+        bool TypeDefinitions.FieldSource.IsComImport()
         {
             // Type.IsImport is true when the type carries ComImportAttribute.
             return ((System.Type)this.member).IsImport;
@@ -143,7 +143,7 @@ namespace TypeMapping
         {
             // The context must be a LAGbpMl7ehLMrm3ihES.BindingContext, or this cast throws before
             // any binding is examined; the sink is reached through a chain of calls on it.
-            Sinks.DiagnosticSink sink = ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().WQja61UN5vD().O2unWMou62();
+            Sinks.DiagnosticSink sink = ((LAGbpMl7ehLMrm3ihES.BindingContext)context).GetCompilationContext().FindModule().O2unWMou62();
             for(int i = 0;i < bindings.Count;i++)
             {
                 ModelTypes.TypeInfo type = bindings[i].Type;
@@ -164,7 +164,7 @@ namespace TypeMapping
                     // the type name. Otherwise eqfaMkQOdMB on the assembly and UnjaosJJmqj on the
                     // source choose among 1070, 12, 731 and 7069, and each of these also receives
                     // the assembly's GetFullName text.
-                    if(source.Assembly() == ((LAGbpMl7ehLMrm3ihES.BindingContext)context).HhBaotKT1xM().GetCompiledAssembly())
+                    if(source.Assembly() == ((LAGbpMl7ehLMrm3ihES.BindingContext)context).GetCompilationContext().GetCompiledAssembly())
                     {
                         sink.QtI4BKvky1N(1683, location, Messages.StringTable.XXj41KveaYT(134472), typeName);
                     }
@@ -237,7 +237,7 @@ namespace TypeMapping
             return this.attributeCache.AttributeUsage;
         }
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        bool TypeDefinitions.FieldSource.IJGaoQrjje9(AssemblyHandles.AssemblyHandle assembly)
+        bool TypeDefinitions.FieldSource.IsInternalsVisibleTo(AssemblyHandles.AssemblyHandle assembly)
         {
             // Returns true when the given assembly is this type's own assembly object, tested with
             // == first, or when GrantsInternalsAccessTo on the own assembly accepts it.

@@ -41,7 +41,7 @@ namespace TypeParameterDeclarations
             return new CallNode(name, location, variance, constraints);
         }
 
-        public int qXCoHtMJ7G()
+        public int GetVariance()
         {
             return variance;
         }
@@ -49,7 +49,7 @@ namespace TypeParameterDeclarations
         /// <summary>
         /// True for a covariant or contravariant parameter, whose uses need checking.
         /// </summary>
-        public bool jgDorbutA7()
+        public bool IsVariant()
         {
             return variance != 0;
         }
@@ -57,7 +57,7 @@ namespace TypeParameterDeclarations
         /// <summary>
         /// False when the parameter's constraints lead back to itself.
         /// </summary>
-        public bool DQxo3YafGO(MemberContexts.VisitContext context)
+        public bool HasAcyclicConstraints(MemberContexts.VisitContext context)
         {
             return Type == null || !Type.LinksContain(Type);
         }
@@ -70,7 +70,7 @@ namespace TypeParameterDeclarations
         /// <summary>
         /// The declaration itself, where diagnostics about it point.
         /// </summary>
-        public MemberModel.CacheBackend otqaoqdLy6d()
+        public MemberModel.CacheBackend GetDeclaration()
         {
             return this;
         }
@@ -88,7 +88,7 @@ namespace TypeParameterDeclarations
             Parent = (object)parent as MemberModel.CacheBackend;
         }
 
-        public void CeIoYp8eu0(GenericTypeParameterBuilder value)
+        public void SetBuilder(GenericTypeParameterBuilder value)
         {
             builder = value;
             // Uses of the parameter in signatures and bodies stand for its builder.
@@ -101,7 +101,7 @@ namespace TypeParameterDeclarations
         /// <summary>
         /// True when the parameter agrees with the one it redeclares (same variance).
         /// </summary>
-        public bool EY9SS4PGph(Emit.Generated.ProxyTypeBase owner, CallNode inherited)
+        public bool AgreesWithInherited(Emit.Generated.ProxyTypeBase owner, CallNode inherited)
         {
             return inherited == null || inherited.variance == variance;
         }
@@ -116,7 +116,7 @@ namespace TypeParameterDeclarations
             {
                 return;
             }
-            Sinks.DiagnosticSink sink = Tkx8iTinMg();
+            Sinks.DiagnosticSink sink = FindDiagnosticSink();
             if (sink != null)
             {
                 sink.d674BBhS6IS(this);
@@ -185,7 +185,7 @@ namespace TypeParameterDeclarations
             return false;
         }
 
-        bool TypeDefinitions.FieldSource.f56aoKfHBtL()
+        bool TypeDefinitions.FieldSource.IsComImport()
         {
             return false;
         }
@@ -208,14 +208,14 @@ namespace TypeParameterDeclarations
         /// <summary>
         /// Declared in source, never imported.
         /// </summary>
-        bool TypeDefinitions.FieldSource.xKaa6NSYxL8()
+        bool TypeDefinitions.FieldSource.IsCompiledFromSource()
         {
             return true;
         }
 
-        object TypeDefinitions.FieldSource.OUAaoEJemg7()
+        object TypeDefinitions.FieldSource.GetOrigin()
         {
-            return WQja61UN5vD();
+            return FindModule();
         }
 
         string TypeDefinitions.FieldSource.Suffix()
@@ -233,7 +233,7 @@ namespace TypeParameterDeclarations
             return TreeNode.EmptyNodes;
         }
 
-        TreeNode[] TypeDefinitions.FieldSource.EwJaoAW9YEo()
+        TreeNode[] TypeDefinitions.FieldSource.GetDeclaredTypeParameters()
         {
             return TreeNode.EmptyNodes;
         }
@@ -294,7 +294,7 @@ namespace TypeParameterDeclarations
             return null;
         }
 
-        bool TypeDefinitions.FieldSource.IJGaoQrjje9(AssemblyHandles.AssemblyHandle assembly)
+        bool TypeDefinitions.FieldSource.IsInternalsVisibleTo(AssemblyHandles.AssemblyHandle assembly)
         {
             return false;
         }

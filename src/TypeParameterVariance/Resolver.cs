@@ -51,7 +51,7 @@ namespace TypeParameterVariance
                     return EmitFlags.None;
                 return Resolve(proxy.Inner(), flags, context);
             }
-            TreeModel.TreeNode[] nodes = type.Declaration().EwJaoAW9YEo();
+            TreeModel.TreeNode[] nodes = type.Declaration().GetDeclaredTypeParameters();
             ModelTypes.TypeInfo[] children = TypeAnalysis.TypeHelpers.GetChildren(source);
             for (int index = 0; index < children.Length; ++index)
             {

@@ -49,7 +49,7 @@ namespace FallbackEmit
                 return false;
             }
 
-            public ModuleCompilation.EmitContext HhBaotKT1xM()
+            public ModuleCompilation.EmitContext GetCompilationContext()
             {
                 return GetCursor();
             }

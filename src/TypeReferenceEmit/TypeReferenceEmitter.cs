@@ -51,7 +51,7 @@ namespace TypeReferenceEmit
             // first, then Pending is cleared, so PendingItem reports null afterwards.
             if (this.Pending != null)
             {
-                Binder e = a.Host().WQja61UN5vD();
+                Binder e = a.Host().FindModule();
                 TypeInfo b = this.Pending.Type;
                 this.Pending = null;
                 // The rejected type goes to BbP4BXOnDa0 before the report, whose last argument is
@@ -84,7 +84,7 @@ namespace ItemEmit
                 return;
             }
 
-            a.Host().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(7007, this.Location(), StringTable.XXj41KveaYT(153112), b.Describe());
+            a.Host().FindModule().O2unWMou62().QtI4BKvky1N(7007, this.Location(), StringTable.XXj41KveaYT(153112), b.Describe());
         }
     }
 }
@@ -171,7 +171,7 @@ namespace LocalEmit
                 return;
             }
 
-            a.Host().WQja61UN5vD().O2unWMou62().QtI4BKvky1N(430, this.Location(), StringTable.XXj41KveaYT(153374), this.Span().Value);
+            a.Host().FindModule().O2unWMou62().QtI4BKvky1N(430, this.Location(), StringTable.XXj41KveaYT(153374), this.Span().Value);
         }
     }
 }
@@ -239,27 +239,27 @@ namespace FallbackEmit
             }
 
             /// <summary>
-            /// The order of checks is: jIR4rGykQyc's lookup, then E6P4r2tftTg, then the enclosing
-            /// chain, then bvn4rfvTZuU. The first non-null result wins.
+            /// The order of checks is: GetDeclaredNamespace's lookup, then LookupAlias, then the enclosing
+            /// chain, then EnclosingScope. The first non-null result wins.
             /// </summary>
             public ExpressionNode EvaluateQuery(string a, int b, Lookup.BindingKind c, SourceLocation e)
             {
-                ExpressionNode i = scope.jIR4rGykQyc().LookupTypeOrNamespace(scope, a, b, c, e);
+                ExpressionNode i = scope.GetDeclaredNamespace().LookupTypeOrNamespace(scope, a, b, c, e);
                 if (i != null)
                     return i;
 
-                i = scope.E6P4r2tftTg(a);
+                i = scope.LookupAlias(a);
                 if (i != null)
                     return i;
 
-                if (scope.KyJ8v4JUUG() == null)
+                if (scope.GetDeclaredName() == null)
                     return null;
 
                 // Two chains advance in lockstep. s follows VNC81qbyLr and o follows GetParent,
                 // and each o is queried with this wrapper. If s has two links, o is queried at
                 // most twice.
-                NamespaceScopes.LookupScope o = scope.jIR4rGykQyc().GetParent();
-                MemberNames.CacheOptions s = scope.KyJ8v4JUUG().VNC81qbyLr;
+                NamespaceScopes.LookupScope o = scope.GetDeclaredNamespace().GetParent();
+                MemberNames.CacheOptions s = scope.GetDeclaredName().VNC81qbyLr;
                 while (s != null)
                 {
                     if ((i = o.LookupTypeOrNamespace(this, a, b, c, e)) != null)
@@ -269,8 +269,8 @@ namespace FallbackEmit
                     o = o.GetParent();
                 }
 
-                // This is the last resort. It yields null when bvn4rfvTZuU is null.
-                return scope.bvn4rfvTZuU?.EvaluateQuery(a, b, c, e);
+                // This is the last resort. It yields null when EnclosingScope is null.
+                return scope.EnclosingScope?.EvaluateQuery(a, b, c, e);
             }
 
             public ExpressionNode FindByName(string a)
@@ -294,13 +294,13 @@ namespace AttributeEmit
         {
             if (a.ymFHueRwvt())
             {
-                a.FiH9yOPZns();
+                a.ReportMisplacedSecurityAttribute();
                 return;
             }
 
             if (a.swqH7Nq0Kw == e.ModuleEmitter)
             {
-                a.qaU986TSEQ();
+                a.ReportExplicitDynamicAttribute();
                 return;
             }
 
@@ -348,7 +348,7 @@ namespace ConstantEmit
             // The report does not stop the write, and execution continues below.
             if (a.swqH7Nq0Kw == e.CLSCompliantAttribute)
             {
-                cache.WQja61UN5vD().O2unWMou62().ct44BWC4fBr(3023, 1, a.aWkHFdRt6I(), StringTable.XXj41KveaYT(153576));
+                cache.FindModule().O2unWMou62().ct44BWC4fBr(3023, 1, a.aWkHFdRt6I(), StringTable.XXj41KveaYT(153576));
             }
 
             // Without a builder, the base call is skipped so that SetCustomAttribute is never

@@ -28,7 +28,7 @@ namespace ValidatingModel
 		{
 			if (!quiet)
 			{
-				context.HhBaotKT1xM().WQja61UN5vD().O2unWMou62()
+				context.GetCompilationContext().FindModule().O2unWMou62()
 					.t754Bqt9pBo(7003, this.location, StringTable.XXj41KveaYT(131032));
 			}
 			return true;

@@ -89,7 +89,7 @@ namespace WellKnownTypeLookups
             if (candidates == null)
             {
                 if (reportErrors)
-                    ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().aDJ4B20NUDw(518, Messages.StringTable.XXj41KveaYT(200066), (String)namespaceName, (String)name);
+                    ((MemberModel.CacheBackend)context).FindModule().O2unWMou62().aDJ4B20NUDw(518, Messages.StringTable.XXj41KveaYT(200066), (String)namespaceName, (String)name);
                 return null;
             }
 
@@ -109,9 +109,9 @@ namespace WellKnownTypeLookups
                 if (candidate.ahua6BB3Rod() != arity)
                     continue;
 
-                // INTERNAL candidates that fail the IJGaoQrjje9 check against the context count as
+                // INTERNAL candidates that fail the IsInternalsVisibleTo check against the context count as
                 // no match.
-                if ((candidate.kTV0r8li2E() & ModifierFlags.ModifierFlags.INTERNAL) != 0 && !candidate.AMN4uXapeNY().IJGaoQrjje9(((ModuleCompilation.EmitContext)context).GetCompiledAssembly()))
+                if ((candidate.kTV0r8li2E() & ModifierFlags.ModifierFlags.INTERNAL) != 0 && !candidate.AMN4uXapeNY().IsInternalsVisibleTo(((ModuleCompilation.EmitContext)context).GetCompiledAssembly()))
                     continue;
 
                 if (best == null)
@@ -121,21 +121,21 @@ namespace WellKnownTypeLookups
                 }
 
                 // A second passing candidate makes the lookup ambiguous; best moves to it only
-                // when the current best's xKaa6NSYxL8() is false and the candidate's OUAaoEJemg7()
+                // when the current best's IsCompiledFromSource() is false and the candidate's GetOrigin()
                 // equals the context's.
                 ModelTypes.TypeInfo previous = best;
-                if (!best.AMN4uXapeNY().xKaa6NSYxL8() && ((MemberModel.CacheBackend)context).WQja61UN5vD().G7lnXCPPq9().NiO4qtMor7T.AMN4uXapeNY().OUAaoEJemg7() == candidate.AMN4uXapeNY().OUAaoEJemg7())
+                if (!best.AMN4uXapeNY().IsCompiledFromSource() && ((MemberModel.CacheBackend)context).FindModule().G7lnXCPPq9().NiO4qtMor7T.AMN4uXapeNY().GetOrigin() == candidate.AMN4uXapeNY().GetOrigin())
                     best = candidate;
 
                 String fileName;
                 if ((object)best.AMN4uXapeNY() is MemberModel.CacheBackend)
                     fileName = ((MemberModel.CacheBackend)(object)best.AMN4uXapeNY()).irVa6s446EH().VCl43c056hp();
                 else
-                    fileName = Path.GetFileName(((AssemblyHandles.AssemblyHandle)(object)best.AMN4uXapeNY().OUAaoEJemg7()).Location());
+                    fileName = Path.GetFileName(((AssemblyHandles.AssemblyHandle)(object)best.AMN4uXapeNY().GetOrigin()).Location());
 
-                ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(previous);
-                ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(candidate);
-                ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().ReportGeneralWarning(1685, 1, Messages.StringTable.XXj41KveaYT(200182), new string[] { (String)namespaceName, (String)name, fileName });
+                ((MemberModel.CacheBackend)context).FindModule().O2unWMou62().BbP4BXOnDa0(previous);
+                ((MemberModel.CacheBackend)context).FindModule().O2unWMou62().BbP4BXOnDa0(candidate);
+                ((MemberModel.CacheBackend)context).FindModule().O2unWMou62().ReportGeneralWarning(1685, 1, Messages.StringTable.XXj41KveaYT(200182), new string[] { (String)namespaceName, (String)name, fileName });
                 // Only the first ambiguity is reported: later candidates are never examined, and a
                 // non-null best is still returned.
                 break;
@@ -149,7 +149,7 @@ namespace WellKnownTypeLookups
                 // its irVa6s446EH() location, or at gtw43pt4v0B with the candidate attached.
                 if (first.EXT02dbFP2 == MemberKinds.TypeKind.MissingType)
                 {
-                    ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().aDJ4B20NUDw(518, Messages.StringTable.XXj41KveaYT(200354), (String)namespaceName, (String)name);
+                    ((MemberModel.CacheBackend)context).FindModule().O2unWMou62().aDJ4B20NUDw(518, Messages.StringTable.XXj41KveaYT(200354), (String)namespaceName, (String)name);
                 }
                 else
                 {
@@ -161,9 +161,9 @@ namespace WellKnownTypeLookups
                     else
                     {
                         location = Context.SourceLocation.gtw43pt4v0B;
-                        ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().BbP4BXOnDa0(first);
+                        ((MemberModel.CacheBackend)context).FindModule().O2unWMou62().BbP4BXOnDa0(first);
                     }
-                    ((MemberModel.CacheBackend)context).WQja61UN5vD().O2unWMou62().h494BMUOpMm(520, location, Messages.StringTable.XXj41KveaYT(200516), (String)namespaceName, (String)name);
+                    ((MemberModel.CacheBackend)context).FindModule().O2unWMou62().h494BMUOpMm(520, location, Messages.StringTable.XXj41KveaYT(200516), (String)namespaceName, (String)name);
                 }
             }
 

@@ -1,9 +1,9 @@
 /*
  * Builds a console model node that adds a bound expression to its control tree when its controls
  * are built. It resolves the member named by DefaultName on the current type and places the
- * expression under an expanded header node and body node in X2C4wJpbE90, then defers to the base
+ * expression under an expanded header node and body node in Body, then defers to the base
  * class. Operand processing sends one attribute slot to MarkSlot09Attribute and passes every other slot to
- * the base. A pending flag triggers cjtaocVBZgf, and releasing resources can clear X2C4wJpbE90.
+ * the base. A pending flag triggers cjtaocVBZgf, and releasing resources can clear Body.
  */
 using System.Runtime.CompilerServices;
 using App.Tree;
@@ -70,12 +70,12 @@ namespace App.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool ShouldEmit()
         {
-            // The base result is ignored and this override always reports true; X2C4wJpbE90 is
+            // The base result is ignored and this override always reports true; Body is
             // cleared only when the chained WriteMetadataOnly check holds.
             base.ShouldEmit();
 
-            if (WQja61UN5vD().GetCompilerSettings().WriteMetadataOnly)
-                X2C4wJpbE90 = null;
+            if (FindModule().GetCompilerSettings().WriteMetadataOnly)
+                Body = null;
             return true;
         }
 
@@ -83,9 +83,9 @@ namespace App.Model
         public override void EmitMethodBody()
         {
             ModelTypes.TypeInfo typeInfo = ContainingType.GetPrimaryPart().QeJe7AMrSK();
-            // If the type info or WOTagagJ3bF() is null, no node is added and only the base
+            // If the type info or GetBodyBlock() is null, no node is added and only the base
             // controls are built.
-            if (typeInfo == null || WOTagagJ3bF() == null)
+            if (typeInfo == null || GetBodyBlock() == null)
             {
                 base.EmitMethodBody();
                 return;
@@ -100,17 +100,17 @@ namespace App.Model
             expression.VjNfUrHync = new ExpressionEmitter(
                     typeInfo, irVa6s446EH());
 
-            // The header takes its key and text from X2C4wJpbE90, while the body uses
+            // The header takes its key and text from Body, while the body uses
             // irVa6s446EH() for both; each is expanded so its content shows at once.
-            EmitNodeType header = new EmitNodeType((LayoutNode) X2C4wJpbE90, X2C4wJpbE90.Key, X2C4wJpbE90.Text);
+            EmitNodeType header = new EmitNodeType((LayoutNode) Body, Body.Key, Body.Text);
             header.SetExpanded(true);
-            EmitNodeType body = new EmitNodeType((LayoutNode) X2C4wJpbE90, irVa6s446EH(), irVa6s446EH());
+            EmitNodeType body = new EmitNodeType((LayoutNode) Body, irVa6s446EH(), irVa6s446EH());
             body.SetExpanded(true);
             body.AppendChild(new ValueWrapper(new BindingNode(expression, new NodeList(0)), Context.SourceLocation.gtw43pt4v0B));
 
             // The header is passed twice, once inside the EmitNode and once as the second
             // argument.
-            X2C4wJpbE90.AddUnderHeader(new EmitNode(header, body, irVa6s446EH()), header);
+            Body.AddUnderHeader(new EmitNode(header, body, irVa6s446EH()), header);
 
             // The base controls are built after the new node is added.
             base.EmitMethodBody();
@@ -118,13 +118,13 @@ namespace App.Model
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string Describe()
-            { return ContainingType.GetDiagnosticText() + Messages.StringTable.XXj41KveaYT(147904) + ContainingType.KyJ8v4JUUG().S4Y8a7J9gE + Messages.StringTable.XXj41KveaYT(147912); }
+            { return ContainingType.GetDiagnosticText() + Messages.StringTable.XXj41KveaYT(147904) + ContainingType.GetDeclaredName().S4Y8a7J9gE + Messages.StringTable.XXj41KveaYT(147912); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override bool LoadState()
         {
             // Copies HkO4KD7DopU into LihWrgMHvn and always returns true.
-            LihWrgMHvn = WQja61UN5vD().G7lnXCPPq9().HkO4KD7DopU;
+            LihWrgMHvn = FindModule().G7lnXCPPq9().HkO4KD7DopU;
             return true;
         }
 

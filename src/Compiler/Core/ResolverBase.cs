@@ -194,7 +194,7 @@ namespace Compiler.Core {
                     // inference succeeds.
                     if (TypeHelpers.IsGenericKind(c) && ConstructedType.IsOpenType(c)) {
                         FieldCursor i = new FieldCursor(c.GetTypeArguments());
-                        i.TD8444EfWhO(a, e.Ni55uFF5BU, c);
+                        i.AddArgumentBounds(a, e.Ni55uFF5BU, c);
                         if (i.MDV4YUNO9RH(a))
                             c = c.GetOriginalDefinition().dGa4axsCx65(a, i.kZS44dS23hO());
                     }

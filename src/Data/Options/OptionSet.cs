@@ -37,7 +37,7 @@ namespace Data.Options
         public bool HasChildren() => this.GetCursor().GetScope().HasChildren();
         public bool IsImmediate() => !this.IsDeferred();
         public ModuleCompilation.EmitContext GetCursor() => this.Inner.GetCursor();
-        public ModuleCompilation.EmitContext HhBaotKT1xM() => this.GetCursor();
+        public ModuleCompilation.EmitContext GetCompilationContext() => this.GetCursor();
         public Sinks.DiagnosticSink GetSiblingCursor() => this.GetCursor().GetScope().GetDiagnosticSink();
 
         /// <summary>

@@ -394,13 +394,13 @@ namespace DevConsoleLoader.MainMenu
             GUI.color = prefsEnabled ? Color.green : Color.white;
             if (GUILayout.Button(StringTable.XXj41KveaYT(2086)))
             {
-                // Before destroying the existing component, calls its cuIInl2No method.
+                // Before destroying the existing component, calls its SaveAndClear method.
                 if (prefsEnabled)
                 {
                     PrefsComponent prefs = Loader.Load.GetComponent<PrefsComponent>();
                     if (prefs != null)
                     {
-                        prefs.cuIInl2No();
+                        prefs.SaveAndClear();
                         Destroy(prefs);
                     }
                 }

@@ -1,7 +1,7 @@
 /*
  * The menu's prefs component: shows the game's PlayerPrefs, read from where the engine keeps them
  * (through FileBasedPrefs' enumeration of the registry key), as KeyValue pairs in a window; Refresh
- * reads them again. cuIInl2No, which Menu calls before it destroys the component, saves the
+ * reads them again. SaveAndClear, which Menu calls before it destroys the component, saves the
  * PlayerPrefs and lets the list go.
  */
 using System.Collections.Generic;
@@ -30,7 +30,7 @@ namespace DevConsoleLoader.MainMenu
             }
         }
 
-        public void cuIInl2No()
+        public void SaveAndClear()
         {
             PlayerPrefs.Save();
             prefs.Clear();

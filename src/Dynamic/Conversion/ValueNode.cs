@@ -114,11 +114,11 @@ namespace Dynamic.Conversion
         public override void Generate(OptionSet a, TypeInfo b, bool c)
         {
             // Only a wrapper node takes this path, and only when c is false, its own type is not
-            // Double, and both b and NodeType pass FieldDescriptor.IsTypeCodeUpTo13. It then
+            // Double, and both b and NodeType pass FieldDescriptor.IsSimpleType. It then
             // reports a type mismatch and skips base.Generate. Every other case uses the base
             // behaviour.
             if (!c && IsWrapper() && NodeType.TypeCode() != FieldDescriptor.FieldTypeCode.Double
-                && FieldDescriptor.IsTypeCodeUpTo13(b) && FieldDescriptor.IsTypeCodeUpTo13(NodeType))
+                && FieldDescriptor.IsSimpleType(b) && FieldDescriptor.IsSimpleType(NodeType))
             {
                 a.GetSiblingCursor().Report(31, Location, "Type mis-match.  Got value '{0}' but expected type '{1}'", FormatValue(), b.MapName());
                 return;

@@ -159,7 +159,7 @@ namespace Emit.Generated
 			foreach (MemberModel.CacheBackend member in childNodes)
 			{
 				MethodDeclarations.DescriptorBase method = member as MethodDeclarations.DescriptorBase;
-				if (method != null && method.rFA4wTAJSrr() == null && !method.DefineBuilder())
+				if (method != null && method.GetMethodBuilder() == null && !method.DefineBuilder())
 				{
 					membersDefinedResult = false;
 				}
@@ -172,7 +172,7 @@ namespace Emit.Generated
 			foreach (MemberModel.CacheBackend member in childNodes)
 			{
 				MethodDeclarations.DescriptorBase method = member as MethodDeclarations.DescriptorBase;
-				if (method != null && method.rFA4wTAJSrr() != null)
+				if (method != null && method.GetMethodBuilder() != null)
 				{
 					method.EmitMethodBody();
 				}
@@ -190,7 +190,7 @@ namespace Emit.Generated
 				}
 				// A property's accessor is written with the methods.
 				PropertyDeclarationBases.CodeLengthSet property = member as PropertyDeclarationBases.CodeLengthSet;
-				if (property != null && property.Get != null && property.Get.rFA4wTAJSrr() != null)
+				if (property != null && property.Get != null && property.Get.GetMethodBuilder() != null)
 				{
 					property.Get.EmitMethodBody();
 				}

@@ -41,9 +41,9 @@ namespace Emit.Generated
 			Parent = CreateTypeInfo(null);
 			// A type declared in a namespace part is found by its name there.
 			Hosting.BindingScope scope = owner as Hosting.BindingScope;
-			if (scope != null && scope.jIR4rGykQyc() != null)
+			if (scope != null && scope.GetDeclaredNamespace() != null)
 			{
-				scope.jIR4rGykQyc().AddType(Parent);
+				scope.GetDeclaredNamespace().AddType(Parent);
 			}
 		}
 

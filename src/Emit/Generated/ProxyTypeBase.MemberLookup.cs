@@ -56,7 +56,7 @@ namespace Emit.Generated
 
 			public CompilationContexts.Binder GetContext()
 			{
-				return wrapped.WQja61UN5vD();
+				return wrapped.FindModule();
 			}
 
 			public ModelTypes.TypeInfo GetDocumentRange()
@@ -94,7 +94,7 @@ namespace Emit.Generated
 				return wrapped.GetOwner();
 			}
 
-			public ModuleCompilation.EmitContext HhBaotKT1xM()
+			public ModuleCompilation.EmitContext GetCompilationContext()
 			{
 				return GetCursor();
 			}
@@ -210,7 +210,7 @@ namespace Emit.Generated
 			return base.IsResolved();
 		}
 
-		bool TypeDefinitions.FieldSource.IJGaoQrjje9(AssemblyHandles.AssemblyHandle target)
+		bool TypeDefinitions.FieldSource.IsInternalsVisibleTo(AssemblyHandles.AssemblyHandle target)
 		{
 			return GetOwner().GetCompiledAssembly() == target;
 		}
@@ -254,9 +254,9 @@ namespace Emit.Generated
 
 			// Reached only when no match was found. The symbol's ModelMember is passed to
 			// BbP4BXOnDa0, then error 540 is reported with both symbols' GetDiagnosticText() values.
-			this.Tkx8iTinMg().BbP4BXOnDa0(symbol.ModelMember);
+			this.FindDiagnosticSink().BbP4BXOnDa0(symbol.ModelMember);
 
-			this.Tkx8iTinMg().h494BMUOpMm(540,
+			this.FindDiagnosticSink().h494BMUOpMm(540,
 				symbol.irVa6s446EH(),
 				"Cyclic dependency involving",
 				symbol.GetDiagnosticText(),
@@ -343,13 +343,13 @@ namespace Emit.Generated
 				{
 					// The value is read before and after the registry lookup. If it changed, the
 					// result is returned without being cached.
-					int version = WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y();
+					int version = FindModule().O2unWMou62().Qia4B8Hr96Y();
 
 					// The container the type is declared in (an enclosing type, a namespace part
 					// with its usings) answers next; the module answers for a type in none.
 					symbol = EnclosingContainer != null ? EnclosingContainer.EvaluateQuery(name, paramCount, relationship, context) : ModuleRegistry.FindMember(name, paramCount, relationship, context);
 
-					if (version != WQja61UN5vD().O2unWMou62().Qia4B8Hr96Y())
+					if (version != FindModule().O2unWMou62().Qia4B8Hr96Y())
 					{
 						return symbol;
 					}

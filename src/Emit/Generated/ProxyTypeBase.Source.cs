@@ -36,7 +36,7 @@ namespace Emit.Generated
 		/// <summary>
 		/// ComImport is never set on a compiled declaration.
 		/// </summary>
-		bool FieldSource.f56aoKfHBtL()
+		bool FieldSource.IsComImport()
 		{
 			return false;
 		}
@@ -71,7 +71,7 @@ namespace Emit.Generated
 			return null;
 		}
 
-		TreeNode[] FieldSource.EwJaoAW9YEo()
+		TreeNode[] FieldSource.GetDeclaredTypeParameters()
 		{
 			return null;
 		}
@@ -136,7 +136,7 @@ namespace Emit.Generated
 		/// <summary>
 		/// Compiled from source.
 		/// </summary>
-		bool FieldSource.xKaa6NSYxL8()
+		bool FieldSource.IsCompiledFromSource()
 		{
 			return true;
 		}
@@ -144,7 +144,7 @@ namespace Emit.Generated
 		/// <summary>
 		/// A compiled declaration has no module reader behind it.
 		/// </summary>
-		object FieldSource.OUAaoEJemg7()
+		object FieldSource.GetOrigin()
 		{
 			return null;
 		}

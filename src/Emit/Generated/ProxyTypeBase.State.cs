@@ -46,12 +46,12 @@ namespace Emit.Generated
 		/// <summary>
 		/// The number the next proxy method made on this type takes for its name.
 		/// </summary>
-		public int GamgC2Lv2b;
+		public int ProxyMethodCount;
 
 		/// <summary>
 		/// The declared name of this type with its type parameters and location.
 		/// </summary>
-		public MemberNames.CacheOptions KyJ8v4JUUG()
+		public MemberNames.CacheOptions GetDeclaredName()
 		{
 			return new MemberNames.CacheOptions(name, typeParameters, location);
 		}

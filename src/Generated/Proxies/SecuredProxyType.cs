@@ -82,14 +82,14 @@ namespace Generated.Proxies {
         public override void WriteDefinition(EmitSupport.EmitContext context, ModelMethods.AttributeBuilderSource source, byte[] data, AttributeEmission.AttributeRegistry registry) {
             // Return-value attributes go to the constant writer, which is tied to the invoke
             // method's builder; this must not run before CanEmitMembers sets invokeMethod.
-            if (context.JNRHTe3QXm == System.AttributeTargets.ReturnValue) {
+            if (context.TargetKind == System.AttributeTargets.ReturnValue) {
                 GetConstantWriter().WriteDefinition(context, source, data, registry);
                 return;
             }
-            if (context.XoX9mFyYpX()) {
+            if (context.ValidateSecurityAttribute()) {
                 // Passed by ref so the callee can create or extend the dictionary across several
                 // calls.
-                context.gokHlqX6ni(source, ref declarativeSecurity);
+                context.AddSecurityPermission(source, ref declarativeSecurity);
                 return;
             }
             base.WriteDefinition(context, source, data, registry);
@@ -102,13 +102,13 @@ namespace Generated.Proxies {
         private ConstantEmit.ConstantAttributeWriter GetConstantWriter() {
             // Created once on first use and reused afterwards, so every later write targets the
             // same invoke-method builder.
-            return constantWriter ?? (constantWriter = new ConstantEmit.ConstantAttributeWriter(this, invokeMethod.rFA4wTAJSrr(), irVa6s446EH()));
+            return constantWriter ?? (constantWriter = new ConstantEmit.ConstantAttributeWriter(this, invokeMethod.GetMethodBuilder(), irVa6s446EH()));
         }
 
         protected override bool CanEmitMembers() {
             // The pipeline stage supplies the two constructor parameter types and the extra begin
             // parameter type.
-            ModuleCompilation.CoreTypes stage = WQja61UN5vD().G7lnXCPPq9();
+            ModuleCompilation.CoreTypes stage = FindModule().G7lnXCPPq9();
             ParameterDeclarations.Argument[] constructorArguments = new ParameterDeclarations.Argument[] {
                 new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(stage.StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH()),
                 new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(stage.StageNodeAa, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(19080), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH())
@@ -134,8 +134,8 @@ namespace Generated.Proxies {
                 if (HasConsistentAccessibility(parameterType)) {
                     continue;
                 }
-                Tkx8iTinMg().BbP4BXOnDa0(parameterType);
-                Tkx8iTinMg().h494BMUOpMm(59, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(73422), parameterType.MapName(), GetName());
+                FindDiagnosticSink().BbP4BXOnDa0(parameterType);
+                FindDiagnosticSink().h494BMUOpMm(59, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(73422), parameterType.MapName(), GetName());
             }
 
             // A null result ends the build without any message from this method.
@@ -146,15 +146,15 @@ namespace Generated.Proxies {
             // An invalid return type is reported with code 58 and, unlike parameters, fails the
             // build.
             if (!HasConsistentAccessibility(returnType)) {
-                Tkx8iTinMg().BbP4BXOnDa0(returnType);
-                Tkx8iTinMg().t754Bqt9pBo(58, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(38906) + returnType.MapName() + Messages.StringTable.XXj41KveaYT(73600) + GetName() + Messages.StringTable.XXj41KveaYT(29008));
+                FindDiagnosticSink().BbP4BXOnDa0(returnType);
+                FindDiagnosticSink().t754Bqt9pBo(58, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(38906) + returnType.MapName() + Messages.StringTable.XXj41KveaYT(73600) + GetName() + Messages.StringTable.XXj41KveaYT(29008));
                 return false;
             }
-            y258TWXZKX();
+            MarkSignatureChecked();
             // The return type is rejected only when both its own check and the option flag hold;
-            // kqm4wRnXY1m receives the reporter for the message.
-            if (returnType.SEo4aokW5gO() && WQja61UN5vD().GetCompilerSettings().StdLib) {
-                MethodDeclarations.DescriptorBase.kqm4wRnXY1m(irVa6s446EH(), returnType, Tkx8iTinMg());
+            // ReportBadReturnType receives the reporter for the message.
+            if (returnType.IsVoid() && FindModule().GetCompilerSettings().StdLib) {
+                MethodDeclarations.DescriptorBase.ReportBadReturnType(irVa6s446EH(), returnType, FindDiagnosticSink());
                 return false;
             }
 
@@ -200,10 +200,10 @@ namespace Generated.Proxies {
             // Two arguments are added to the copied parameters: one typed by the callback symbol
             // and one typed by the stage's StageNodeA. For (int a, ref string b) the begin method
             // therefore has four parameters.
-            beginSignature = Signatures.MethodSignature.CreateWithArguments(WQja61UN5vD(), beginSignature, false, new ParameterDeclarations.Argument[] {
+            beginSignature = Signatures.MethodSignature.CreateWithArguments(FindModule(), beginSignature, false, new ParameterDeclarations.Argument[] {
                 new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(asyncCallbackSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73676), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH()),
-                new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(WQja61UN5vD().G7lnXCPPq9().StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH())
-            }, new ModelTypes.TypeInfo[] {asyncCallbackSymbol.GetTarget(), WQja61UN5vD().G7lnXCPPq9().StageNodeA});
+                new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(FindModule().G7lnXCPPq9().StageNodeA, irVa6s446EH()), Messages.StringTable.XXj41KveaYT(41682), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH())
+            }, new ModelTypes.TypeInfo[] {asyncCallbackSymbol.GetTarget(), FindModule().G7lnXCPPq9().StageNodeA});
             // Returns the async-result symbol's type.
             beginInvokeMethod = new GeneratedMethods.MethodBody(this, (Syntax.ExpressionNode)new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(73696)), beginSignature, (ItemRegistry.ItemCollection)null);
             beginInvokeMethod.DefineBuilder();
@@ -237,7 +237,7 @@ namespace Generated.Proxies {
             }
             // One argument typed by the async-result symbol is added to the kept by-ref
             // parameters.
-            endSignature = Signatures.MethodSignature.CreateWithModifier(WQja61UN5vD(), endSignature, false, new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73722), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH()), asyncResultSymbol.GetTarget());
+            endSignature = Signatures.MethodSignature.CreateWithModifier(FindModule(), endSignature, false, new ParameterDeclarations.Argument(new Rewriting.PassthroughNode(asyncResultSymbol.GetTarget(), irVa6s446EH()), Messages.StringTable.XXj41KveaYT(73722), ParameterDeclarations.Argument.BindingKind.NONE, null, irVa6s446EH()), asyncResultSymbol.GetTarget());
             // Shares returnNode with the invoke method, so both return the same type.
             endInvokeMethod = new GeneratedMethods.MethodBody(this, (Syntax.ExpressionNode)returnNode, ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.VIRTUAL, new MemberNames.CacheOptions(Messages.StringTable.XXj41KveaYT(73738)), endSignature, (ItemRegistry.ItemCollection)null);
             endInvokeMethod.DefineBuilder();
@@ -253,10 +253,10 @@ namespace Generated.Proxies {
             if (beginInvokeMethod == null) {
                 return;
             }
-            // Begin and end get IiRWVZ13Q6(null) before their own EmitMethodBody call; the invoke
+            // Begin and end get SetBody(null) before their own EmitMethodBody call; the invoke
             // method gets no such step.
-            beginInvokeMethod.IiRWVZ13Q6(null);
-            endInvokeMethod.IiRWVZ13Q6(null);
+            beginInvokeMethod.SetBody(null);
+            endInvokeMethod.SetBody(null);
             beginInvokeMethod.EmitMethodBody();
             endInvokeMethod.EmitMethodBody();
         }
@@ -273,7 +273,7 @@ namespace Generated.Proxies {
 
             ModelTypes.TypeInfo type = typeExpression.Type;
             if (type != null) {
-                // At most one of these three branches runs, tried in this order; the hOd4ahUSikJ
+                // At most one of these three branches runs, tried in this order; the IsOrContainsDynamic
                 // check below is independent of them. Each uses the constant writer's builder,
                 // creating the writer if needed.
                 if (type.TypeCode() == (FieldDescriptor.FieldTypeCode)17) {
@@ -283,7 +283,7 @@ namespace Generated.Proxies {
                 } else if ((object)type is CachedByRefTypeProxies.CachedByRefTypeProxy) {
                     GetCursor().e4Y45ycTSXG().IsReadOnlyAttribute.ApplyToParameter(GetConstantWriter().CurrentBuilder());
                 }
-                if (type.hOd4ahUSikJ()) {
+                if (type.IsOrContainsDynamic()) {
                     GetCursor().e4Y45ycTSXG().ModuleEmitter.ApplyParameterAttributes(GetConstantWriter().CurrentBuilder(), type, irVa6s446EH());
                 }
                 ObsoleteTypeChecks.ValueWriter.CheckObsoleteType(this, typeExpression.Type, typeExpression.m7vyGV3LWM());
@@ -291,28 +291,28 @@ namespace Generated.Proxies {
 
             // Runtime implementation means the runtime supplies these method bodies, so no IL is
             // emitted for the constructor, invoke, begin or end methods.
-            constructorOptions.BYdag5B9DMN().DefineParametersOnBuilder(this, constructorOptions.ConstructorBuilder);
+            constructorOptions.GetSignature().DefineParametersOnBuilder(this, constructorOptions.ConstructorBuilder);
             constructorOptions.ConstructorBuilder.SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
             signature.EmitParameterTypes(this);
             // The invoke builder is configured with the signature only after EmitParameterTypes
             // has run.
-            signature.DefineParametersOnBuilder(this, invokeMethod.rFA4wTAJSrr());
-            invokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
+            signature.DefineParametersOnBuilder(this, invokeMethod.GetMethodBuilder());
+            invokeMethod.GetMethodBuilder().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
             // No async methods were defined, so only the constructor and invoke method are
             // configured.
             if (beginInvokeMethod == null) {
                 return;
             }
-            beginInvokeMethod.BYdag5B9DMN().DefineParametersOnBuilder(this, beginInvokeMethod.rFA4wTAJSrr());
-            endInvokeMethod.BYdag5B9DMN().DefineParametersOnBuilder(this, endInvokeMethod.rFA4wTAJSrr());
-            beginInvokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
-            endInvokeMethod.rFA4wTAJSrr().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
+            beginInvokeMethod.GetSignature().DefineParametersOnBuilder(this, beginInvokeMethod.GetMethodBuilder());
+            endInvokeMethod.GetSignature().DefineParametersOnBuilder(this, endInvokeMethod.GetMethodBuilder());
+            beginInvokeMethod.GetMethodBuilder().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
+            endInvokeMethod.GetMethodBuilder().SetImplementationFlags(System.Reflection.MethodImplAttributes.Runtime);
         }
 
         protected override ModelTypes.TypeInfo[] GetInterfaces(out Syntax.ExpressionNode enclosing) {
             // The owner always comes from the stage's StageNodeT, and no enclosing expression or
             // types are returned.
-            Owner = WQja61UN5vD().G7lnXCPPq9().StageNodeT;
+            Owner = FindModule().G7lnXCPPq9().StageNodeT;
             enclosing = null;
             return null;
         }
@@ -334,7 +334,7 @@ namespace Generated.Proxies {
             // A failed check reports diagnostic 3002 but still returns true, so it never fails
             // validation.
             if (!invokeMethod.zceao9qtbu6().ojL0dB1h9b()) {
-                Tkx8iTinMg().ltw4BFKZkYI(3002, 1, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(73760), GetName());
+                FindDiagnosticSink().ltw4BFKZkYI(3002, 1, irVa6s446EH(), Messages.StringTable.XXj41KveaYT(73760), GetName());
             }
             return true;
         }
@@ -362,7 +362,7 @@ namespace Generated.Proxies {
             }
             // Under access mode 1, distinct references are never treated as equivalent. The cast
             // requires context to be an OptionSet.
-            if (((Data.Options.OptionSet)context).GetCursor().WQja61UN5vD().GetCompilerSettings().LanguageLevel == (AccessModes.AccessMode)1) {
+            if (((Data.Options.OptionSet)context).GetCursor().FindModule().GetCompilerSettings().LanguageLevel == (AccessModes.AccessMode)1) {
                 return false;
             }
             // Reaching this line means the references differ, so when both types pass ftl4aUBG524

@@ -59,9 +59,9 @@ namespace IL.Resolution
                 Value = resolver.Name();
                 // When this settings value is below 6, a diagnostic is reported at this node's
                 // location, but the name is still used.
-                if ((int)options.GetCursor().WQja61UN5vD().GetCompilerSettings().LanguageLevel < 6)
+                if ((int)options.GetCursor().FindModule().GetCompilerSettings().LanguageLevel < 6)
                 {
-                    options.GetSiblingCursor().BIf4BrTKSsW(options.GetCursor().WQja61UN5vD(), m7vyGV3LWM(), StringTable.XXj41KveaYT(43462));
+                    options.GetSiblingCursor().BIf4BrTKSsW(options.GetCursor().FindModule(), m7vyGV3LWM(), StringTable.XXj41KveaYT(43462));
                 }
 
                 Comparer resolvedComparer = resolver.Resolve(options, Expression2.ExpressionFlags.AllowGroup | Expression2.ExpressionFlags.AllowType) as Comparer;
@@ -94,9 +94,9 @@ namespace IL.Resolution
             if (resolved == null)
                 return false;
 
-            if ((int)options.GetCursor().WQja61UN5vD().GetCompilerSettings().LanguageLevel < 6)
+            if ((int)options.GetCursor().FindModule().GetCompilerSettings().LanguageLevel < 6)
             {
-                options.GetSiblingCursor().BIf4BrTKSsW(options.GetCursor().WQja61UN5vD(), m7vyGV3LWM(), StringTable.XXj41KveaYT(43462));
+                options.GetSiblingCursor().BIf4BrTKSsW(options.GetCursor().FindModule(), m7vyGV3LWM(), StringTable.XXj41KveaYT(43462));
             }
 
             // Binary forms are rejected with error 8083, after the settings-based diagnostic above

@@ -78,7 +78,7 @@ namespace IL.Strings
             // An empty string is loaded from a static field only when the flag in the writer's
             // settings is set and the writer's current type is not the string type. If the field
             // lookup returns null, it falls through to Ldstr.
-            if (Value.Length == 0 && writer.lSmFKBJ91s().WQja61UN5vD().GetCompilerSettings().Optimize)
+            if (Value.Length == 0 && writer.lSmFKBJ91s().FindModule().GetCompilerSettings().Optimize)
             {
                 FieldDescriptor stringType = writer.OOvFdisVTf().FUE4Kln6Co9;
                 if (!ReferenceEquals(writer.P22F5KW3Rs(), stringType))

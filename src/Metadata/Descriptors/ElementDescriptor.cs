@@ -105,7 +105,7 @@ namespace Metadata.Descriptors
             // checks still run and can report more.
             if ((this.gFT8yvuNrQ() & publicStatic) != publicStatic)
             {
-                this.Tkx8iTinMg().QtI4BKvky1N(558, this.irVa6s446EH(), StringTable.XXj41KveaYT(148268), this.FormatDetails());
+                this.FindDiagnosticSink().QtI4BKvky1N(558, this.irVa6s446EH(), StringTable.XXj41KveaYT(148268), this.FormatDetails());
             }
 
             // Only after the base checks pass are the operator-specific rules applied. A base
@@ -115,20 +115,20 @@ namespace Metadata.Descriptors
                 return false;
             }
 
-            if (this.X2C4wJpbE90 != null)
+            if (this.Body != null)
             {
                 // When IsIterator holds, the declaring type is notified through
                 // OwnerType.CreateIterator with the current modifiers. DEBUGGER_HIDDEN is then added
                 // to those modifiers.
-                if (this.X2C4wJpbE90.IsIterator())
+                if (this.Body.IsIterator())
                 {
                     OwnerType.CreateIterator(this, this.ContainingType.GetPrimaryPart(), this.gFT8yvuNrQ());
                     this.SetModifiers(this.gFT8yvuNrQ() | ModifierFlags.ModifierFlags.DEBUGGER_HIDDEN);
                 }
 
-                if (this.WQja61UN5vD().GetCompilerSettings().WriteMetadataOnly)
+                if (this.FindModule().GetCompilerSettings().WriteMetadataOnly)
                 {
-                    this.X2C4wJpbE90 = null;
+                    this.Body = null;
                 }
             }
 
@@ -136,18 +136,18 @@ namespace Metadata.Descriptors
             // so both members of the pair can find each other.
             if (this.Kind == (ElementDescriptor.NodeKind)25)
             {
-                this.ContainingType.nXfeu6NeXF().AddAlias(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)24), this.vxx4w4plOsk);
+                this.ContainingType.nXfeu6NeXF().AddAlias(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)24), this.Parameters);
             }
             else if (this.Kind == (ElementDescriptor.NodeKind)24)
             {
-                this.ContainingType.nXfeu6NeXF().AddAlias(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)25), this.vxx4w4plOsk);
+                this.ContainingType.nXfeu6NeXF().AddAlias(this, ElementDescriptor.GetAlias((ElementDescriptor.NodeKind)25), this.Parameters);
             }
 
             TypeInfo declaringType = this.ContainingType.GetPrimaryPart().Ao0aM9IOQbc();
             TypeInfo returnType = this.zceao9qtbu6();
             // Index 0 is read unconditionally, so every operator reaching this point must have at
             // least one parameter.
-            TypeInfo firstParameterType = this.VRw4lzBsH2y()[0];
+            TypeInfo firstParameterType = this.GetParameterTypes()[0];
             TypeInfo firstOperand = firstParameterType;
             // When jZFaqeHDRq0 holds, the comparisons use the type's first generic argument
             // instead. For example, a parameter wrapping the declaring type counts as the
@@ -169,7 +169,7 @@ namespace Metadata.Descriptors
                 // declaring type itself.
                 if (ReferenceEquals(firstOperand, returnOperand) && ReferenceEquals(firstOperand, declaringType))
                 {
-                    this.Tkx8iTinMg().t754Bqt9pBo(555, this.irVa6s446EH(), StringTable.XXj41KveaYT(148396));
+                    this.FindDiagnosticSink().t754Bqt9pBo(555, this.irVa6s446EH(), StringTable.XXj41KveaYT(148396));
                     return false;
                 }
 
@@ -187,7 +187,7 @@ namespace Metadata.Descriptors
                 }
                 else
                 {
-                    this.Tkx8iTinMg().t754Bqt9pBo(556, this.irVa6s446EH(), StringTable.XXj41KveaYT(148624));
+                    this.FindDiagnosticSink().t754Bqt9pBo(556, this.irVa6s446EH(), StringTable.XXj41KveaYT(148624));
                     return false;
                 }
 
@@ -195,13 +195,13 @@ namespace Metadata.Descriptors
                 // PsY4ast5FQX gives 552.
                 if (otherType.TypeCode() == (FieldDescriptor.FieldTypeCode)17)
                 {
-                    this.Tkx8iTinMg().QtI4BKvky1N(1964, this.irVa6s446EH(), StringTable.XXj41KveaYT(148760), this.FormatDetails());
+                    this.FindDiagnosticSink().QtI4BKvky1N(1964, this.irVa6s446EH(), StringTable.XXj41KveaYT(148760), this.FormatDetails());
                     return false;
                 }
 
                 if (otherType.PsY4ast5FQX())
                 {
-                    this.Tkx8iTinMg().QtI4BKvky1N(552, this.irVa6s446EH(), StringTable.XXj41KveaYT(148908), this.FormatDetails());
+                    this.FindDiagnosticSink().QtI4BKvky1N(552, this.irVa6s446EH(), StringTable.XXj41KveaYT(148908), this.FormatDetails());
                     return false;
                 }
 
@@ -216,13 +216,13 @@ namespace Metadata.Descriptors
                 // 553; with otherType first and false, it reports 554.
                 if (TypeInfo.euk4aFneaEN(declaringType, otherType, true))
                 {
-                    this.Tkx8iTinMg().QtI4BKvky1N(553, this.irVa6s446EH(), StringTable.XXj41KveaYT(149058), this.FormatDetails());
+                    this.FindDiagnosticSink().QtI4BKvky1N(553, this.irVa6s446EH(), StringTable.XXj41KveaYT(149058), this.FormatDetails());
                     return false;
                 }
 
                 if (TypeInfo.euk4aFneaEN(otherType, declaringType, false))
                 {
-                    this.Tkx8iTinMg().QtI4BKvky1N(554, this.irVa6s446EH(), StringTable.XXj41KveaYT(149198), this.FormatDetails());
+                    this.FindDiagnosticSink().QtI4BKvky1N(554, this.irVa6s446EH(), StringTable.XXj41KveaYT(149198), this.FormatDetails());
                     return false;
                 }
 
@@ -232,20 +232,20 @@ namespace Metadata.Descriptors
             if (this.Kind == (ElementDescriptor.NodeKind)16 || this.Kind == (ElementDescriptor.NodeKind)17)
             {
                 // Kinds 16 and 17 require the first parameter to be exactly the declaring type,
-                // with no unwrapping. The second parameter's type, read through vxx4w4plOsk, must
+                // with no unwrapping. The second parameter's type, read through Parameters, must
                 // have type code 7. Anything else reports 564.
-                if (ReferenceEquals(firstParameterType, declaringType) && this.vxx4w4plOsk.vDN49BcqYP9()[1].TypeCode() == (FieldDescriptor.FieldTypeCode)7)
+                if (ReferenceEquals(firstParameterType, declaringType) && this.Parameters.vDN49BcqYP9()[1].TypeCode() == (FieldDescriptor.FieldTypeCode)7)
                 {
                     return true;
                 }
 
-                this.Tkx8iTinMg().t754Bqt9pBo(564, this.irVa6s446EH(), StringTable.XXj41KveaYT(149344));
+                this.FindDiagnosticSink().t754Bqt9pBo(564, this.irVa6s446EH(), StringTable.XXj41KveaYT(149344));
                 return false;
             }
 
-            // A count of 1 from vxx4w4plOsk selects the single-operand rules. Any other count
+            // A count of 1 from Parameters selects the single-operand rules. Any other count
             // falls through to the two-operand check at the end.
-            if (this.vxx4w4plOsk.iqp494qclif() == 1)
+            if (this.Parameters.iqp494qclif() == 1)
             {
                 if (this.Kind == (ElementDescriptor.NodeKind)2 || this.Kind == (ElementDescriptor.NodeKind)3)
                 {
@@ -255,13 +255,13 @@ namespace Metadata.Descriptors
                     // kinds.
                     if (!ReferenceEquals(returnType, declaringType) && !TypeInfo.euk4aFneaEN(returnType, declaringType, false))
                     {
-                        this.Tkx8iTinMg().t754Bqt9pBo(448, this.irVa6s446EH(), StringTable.XXj41KveaYT(149620));
+                        this.FindDiagnosticSink().t754Bqt9pBo(448, this.irVa6s446EH(), StringTable.XXj41KveaYT(149620));
                         return false;
                     }
 
                     if (!ReferenceEquals(firstParameterType, declaringType))
                     {
-                        this.Tkx8iTinMg().t754Bqt9pBo(559, this.irVa6s446EH(), StringTable.XXj41KveaYT(149826));
+                        this.FindDiagnosticSink().t754Bqt9pBo(559, this.irVa6s446EH(), StringTable.XXj41KveaYT(149826));
                         return false;
                     }
                 }
@@ -270,7 +270,7 @@ namespace Metadata.Descriptors
                 // Otherwise 562 is reported.
                 if (!ReferenceEquals(firstOperand, declaringType))
                 {
-                    this.Tkx8iTinMg().t754Bqt9pBo(562, this.irVa6s446EH(), StringTable.XXj41KveaYT(149966));
+                    this.FindDiagnosticSink().t754Bqt9pBo(562, this.irVa6s446EH(), StringTable.XXj41KveaYT(149966));
                     return false;
                 }
 
@@ -278,7 +278,7 @@ namespace Metadata.Descriptors
                 // Other single-operand kinds are accepted here.
                 if ((this.Kind == (ElementDescriptor.NodeKind)4 || this.Kind == (ElementDescriptor.NodeKind)5) && returnType.TypeCode() != (FieldDescriptor.FieldTypeCode)1)
                 {
-                    this.Tkx8iTinMg().t754Bqt9pBo(215, this.irVa6s446EH(), StringTable.XXj41KveaYT(150102));
+                    this.FindDiagnosticSink().t754Bqt9pBo(215, this.irVa6s446EH(), StringTable.XXj41KveaYT(150102));
                     return false;
                 }
 
@@ -293,7 +293,7 @@ namespace Metadata.Descriptors
                 return true;
             }
 
-            TypeInfo secondOperand = this.VRw4lzBsH2y()[1];
+            TypeInfo secondOperand = this.GetParameterTypes()[1];
             if (secondOperand.jZFaqeHDRq0())
             {
                 secondOperand = BindingHelpers.GetFirstArgument(secondOperand);
@@ -305,7 +305,7 @@ namespace Metadata.Descriptors
             }
 
             // Neither operand matched, so diagnostic 563 is reported.
-            this.Tkx8iTinMg().t754Bqt9pBo(563, this.irVa6s446EH(), StringTable.XXj41KveaYT(150214));
+            this.FindDiagnosticSink().t754Bqt9pBo(563, this.irVa6s446EH(), StringTable.XXj41KveaYT(150214));
             return false;
         }
 
@@ -313,7 +313,7 @@ namespace Metadata.Descriptors
         protected override bool MarkSpecialName()
         {
             // The flags are added only when the base step succeeds. A base failure leaves
-            // uyaW3PZh3w unchanged and returns false.
+            // methodAttributes unchanged and returns false.
             bool flag = !base.MarkSpecialName();
             bool result;
             if (flag)
@@ -324,7 +324,7 @@ namespace Metadata.Descriptors
             {
                 // SpecialName and HideBySig are ORed in, so flags already set by the base call are
                 // kept.
-                this.uyaW3PZh3w |= System.Reflection.MethodAttributes.SpecialName | System.Reflection.MethodAttributes.HideBySig;
+                this.methodAttributes |= System.Reflection.MethodAttributes.SpecialName | System.Reflection.MethodAttributes.HideBySig;
                 result = true;
             }
 
@@ -461,11 +461,11 @@ namespace Metadata.Descriptors
         {
             string text = base.DescribeSignature();
             // Only kinds 24 and 25 add extra text: the string from row 1's name key, followed by
-            // ITwao3EdAre of Oc2agu0sYeb.
+            // ITwao3EdAre of GetReturnType.
             bool flag = this.Kind == (ElementDescriptor.NodeKind)24 || this.Kind == (ElementDescriptor.NodeKind)25;
             if (flag)
             {
-                text = text + StringTable.XXj41KveaYT(42464) + this.Oc2agu0sYeb().ITwao3EdAre();
+                text = text + StringTable.XXj41KveaYT(42464) + this.GetReturnType().ITwao3EdAre();
             }
 
             return text;
@@ -487,9 +487,9 @@ namespace Metadata.Descriptors
                 stringBuilder.AppendFormat(StringTable.XXj41KveaYT(150358), this.ContainingType.GetDiagnosticText(), ElementDescriptor.GetName(this.Kind), (this.LihWrgMHvn == null) ? this.returnTypeSyntax.GetDiagnosticText() : this.LihWrgMHvn.GetDiagnosticText());
             }
 
-            // The text from vxx4w4plOsk.Ve74bLaDPPq is always appended after the formatted prefix.
+            // The text from Parameters.Ve74bLaDPPq is always appended after the formatted prefix.
             // ShouldEmit passes this result into diagnostics 558, 1964, 552, 553 and 554.
-            stringBuilder.Append(this.vxx4w4plOsk.Ve74bLaDPPq());
+            stringBuilder.Append(this.Parameters.Ve74bLaDPPq());
             return stringBuilder.ToString();
         }
     }

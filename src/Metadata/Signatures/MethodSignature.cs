@@ -3,7 +3,7 @@
  * types with a per-instance cache. MethodSignature pairs each type parameter with the type
  * argument at the same index. ResolveType walks a type recursively. It swaps matching parameter
  * nodes for their arguments and rebuilds array, pointer, by-ref and generic types around the
- * results. TypeImporter memoizes Uc9aqt7erKB results per type and maps parameters to arguments
+ * results. TypeImporter memoizes SubstituteTypeArguments results per type and maps parameters to arguments
  * through either of its two parameter stores. ImportTypes returns its input array when nothing
  * changed, so callers can detect "no change" by reference.
  */
@@ -77,11 +77,11 @@ namespace Metadata.Signatures
                 // other forwarding kind throws.
                 ArrayTypeProxies.ArrayTypeProxy array = forwarding as ArrayTypeProxies.ArrayTypeProxy;
                 if (array != null)
-                    return ArrayTypeProxies.ArrayTypeProxy.GetOrCreateArrayTypeProxy(owner.HhBaotKT1xM(), inner, array.GetRank());
+                    return ArrayTypeProxies.ArrayTypeProxy.GetOrCreateArrayTypeProxy(owner.GetCompilationContext(), inner, array.GetRank());
                 if (forwarding is PointerTypeProxies.PointerTypeProxy)
-                    return PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(owner.HhBaotKT1xM(), inner);
+                    return PointerTypeProxies.PointerTypeProxy.GetOrCreatePointer(owner.GetCompilationContext(), inner);
                 if (forwarding is ByRefTypeProxies.ByRefTypeProxy)
-                    return ByRefTypeProxies.ByRefTypeProxy.GetOrCreateByRef(owner.HhBaotKT1xM(), inner);
+                    return ByRefTypeProxies.ByRefTypeProxy.GetOrCreateByRef(owner.GetCompilationContext(), inner);
                 throw new NotSupportedException();
             }
 
@@ -89,17 +89,17 @@ namespace Metadata.Signatures
             if (type.EXT02dbFP2 == MemberKinds.TypeKind.MissingType)
                 return type;
 
-            if (type.yV14aQ008KN())
+            if (type.IsNestedType())
             {
                 // The declaring type is resolved first, then the type is looked up again on it
                 // through FindNestedType with its NdwaPBBGKFe and ahua6BB3Rod values.
                 ModelTypes.TypeInfo declaringType = ResolveType(type.tAK0lwYG05());
                 ModelTypes.TypeInfo[] arguments = type.NFsaqdRo0Bn();
                 // With no explicit arguments but a positive ahua6BB3Rod, the parameter nodes from
-                // AMN4uXapeNY().EwJaoAW9YEo() are used as arguments, so the resolve loop below can
+                // AMN4uXapeNY().GetDeclaredTypeParameters() are used as arguments, so the resolve loop below can
                 // map them to this signature's arguments.
                 if (arguments.Length == 0 && type.ahua6BB3Rod() > 0)
-                    arguments = type.AMN4uXapeNY().EwJaoAW9YEo();
+                    arguments = type.AMN4uXapeNY().GetDeclaredTypeParameters();
                 type = MemberTables.BindingContext.FindNestedType(declaringType, type.NdwaPBBGKFe(), type.ahua6BB3Rod(), false);
                 if (arguments.Length == 0)
                     return type;
@@ -125,7 +125,7 @@ namespace Metadata.Signatures
             }
             else
             {
-                TreeModel.TreeNode[] parameters = type.AMN4uXapeNY().EwJaoAW9YEo();
+                TreeModel.TreeNode[] parameters = type.AMN4uXapeNY().GetDeclaredTypeParameters();
                 for (int i = 0; i < parameters.Length; i++) substituted[i] = MapParameter(parameters[i]);
             }
             return type.dGa4axsCx65(owner, substituted);
@@ -188,8 +188,8 @@ namespace Metadata.Importers
             // A type seen before returns the cached result, so repeated imports give the same
             // object.
             if (imported != null && imported.TryGetValue(type, out result)) return result;
-            // Passes this importer to the type, letting Uc9aqt7erKB call back into these methods.
-            result = type.Uc9aqt7erKB(this);
+            // Passes this importer to the type, letting SubstituteTypeArguments call back into these methods.
+            result = type.SubstituteTypeArguments(this);
             if (imported == null) imported = new Dictionary<ModelTypes.TypeInfo, ModelTypes.TypeInfo>();
             imported.Add(type, result);
             return result;

@@ -21,7 +21,7 @@ namespace Scripting.Runtime
         /// </summary>
         public void Complete(Targets.AttributeTarget body)
         {
-            IiRWVZ13Q6(body);
+            SetBody(body);
         }
 
         /// <summary>

@@ -137,7 +137,7 @@ namespace Scripting.Runtime
         {
             if (isHeaderRead)
             {
-                host.Il14Nqq4Afi(true);
+                host.SetAsync(true);
             }
             checksumState.Host = host;
             // The inner member's binder is captured before the outer state is popped back, so the
@@ -167,7 +167,7 @@ namespace Scripting.Runtime
         private void LogDiagnostic(int errorId, int code, string detail)
         {
             // AllowTrailing is cleared even when the code is suppressed below. Code 259 is never
-            // reported, and 423 is skipped when the current location's IZs43ypnZE0() is 0.
+            // reported, and 423 is skipped when the current location's GetColumn() is 0.
             Wlwcbp0TAf().AllowTrailing = false;
             if (code == 259)
             {
@@ -176,7 +176,7 @@ namespace Scripting.Runtime
             if (code == 423)
             {
                 SourceLocation current = tokenSource.wKcTofT3h4();
-                if (current.IZs43ypnZE0() == 0)
+                if (current.GetColumn() == 0)
                 {
                     return;
                 }

@@ -54,7 +54,7 @@ namespace Scripting.Runtime
 
         protected override void EmitBody(ILWriter writer)
         {
-            ((IteratorMethods.OwnerType)writer.sxKFAu1xoA).EmitYieldReturn(writer, operand);
+            ((IteratorMethods.OwnerType)writer.IteratorScope).EmitYieldReturn(writer, operand);
         }
 
         protected override void CopyTo(CloneContext cloneContext, CodeNode target)

@@ -96,11 +96,11 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             List<MemberModel.CacheBackend> members = storey.GetMembers();
             Assert.Equal(10, members.Count);
             Assert.IsType<AttributeModel.BindingOptions>(members[8]);
-            Assert.Equal(typeof(bool), ((GeneratedMethods.MethodBody)members[9]).rFA4wTAJSrr().ReturnType);
+            Assert.Equal(typeof(bool), ((GeneratedMethods.MethodBody)members[9]).GetMethodBuilder().ReturnType);
             Assert.Equal(new[] { typeof(IEnumerator<string>), typeof(string), typeof(bool), typeof(int) }, new[] { members[0], members[1], members[2], members[7] }.Select(m => ((Checksums.ChecksumCalculator)m).GetFieldInfo().FieldType));
-            Assert.Equal(new[] { typeof(string), typeof(object) }, members.GetRange(3, 2).Select(m => ((PropertyDeclarations.IdentifierNode)m).Get.rFA4wTAJSrr().ReturnType));
+            Assert.Equal(new[] { typeof(string), typeof(object) }, members.GetRange(3, 2).Select(m => ((PropertyDeclarations.IdentifierNode)m).Get.GetMethodBuilder().ReturnType));
             Assert.Equal(nameof(IDisposable.Dispose), members[5].GetName());
-            Assert.Equal(typeof(void), ((GeneratedMethods.MethodBody)members[6]).rFA4wTAJSrr().ReturnType);
+            Assert.Equal(typeof(void), ((GeneratedMethods.MethodBody)members[6]).GetMethodBuilder().ReturnType);
             storey.Emit();
             Assert.Empty(listener.Codes);
             storey.CloseContainer();
@@ -114,7 +114,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         {
             Iterator iterator = MakeIterator(typeof(IEnumerator<string>));
             Targets.AttributeTarget body = iterator.Body;
-            Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
+            Pipeline.Stages.PipelineStage stage = holder.FindModule().GetStage();
             BindingNodes.BindingNode local = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "x", Context.SourceLocation.Null) { Type = stage.String };
             body.AppendChild(new Wrappers.ValueWrapper(new Indexing.IndexNode(local.CreateReference(null, Context.SourceLocation.Null), new Literals.String.StringLiteral(stage, "b", Context.SourceLocation.Null), Context.SourceLocation.Null)));
             body.AppendChild(new Scripting.Runtime.StatusCheckNode(new Literals.String.StringLiteral(stage, "a", Context.SourceLocation.Null), Context.SourceLocation.Null));
@@ -139,7 +139,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
         public void IteratorResumesInsideTryAndRunsItsFinallyOnLeavingOrDispose()
         {
             Iterator iterator = MakeIterator(typeof(IEnumerator<string>));
-            Pipeline.Stages.PipelineStage stage = holder.WQja61UN5vD().GetStage();
+            Pipeline.Stages.PipelineStage stage = holder.FindModule().GetStage();
             Func<string, ExpressionModel.Expression2> text = value => new Literals.String.StringLiteral(stage, value, Context.SourceLocation.Null);
             BindingNodes.BindingNode local = new BindingNodes.BindingNode((App.Tree.LayoutNode)null, "x", Context.SourceLocation.Null) { Type = stage.String };
             EmitNodes.EmitNodeType cleanup = new EmitNodes.EmitNodeType(null, Context.SourceLocation.Null, Context.SourceLocation.Null);
@@ -174,7 +174,7 @@ namespace DevConsoleLoader.Tests.StatementsAndIterators
             TypeInfo task = loader.ImportType(typeof(System.Threading.Tasks.Task));
             GeneratedMethods.MethodBody method = new GeneratedMethods.MethodBody(holder, new Rewriting.PassthroughNode(task, Context.SourceLocation.Null), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("Run"), Signatures.MethodSignature.Empty, null);
             Hosting.EmitterHost body = new Hosting.EmitterHost(null, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0);
-            Assert.NotNull(body.Rebind(new Data.Options.OptionSet(method), holder.WQja61UN5vD(), Signatures.MethodSignature.Empty, task, null, Context.SourceLocation.Null));
+            Assert.NotNull(body.Rebind(new Data.Options.OptionSet(method), holder.FindModule(), Signatures.MethodSignature.Empty, task, null, Context.SourceLocation.Null));
             Scopes.EmitScope stateMachine = holder.GetChildren().OfType<ILWeaving.TypeEmitter>().Single();
             stateMachine.CreateContainer(moduleBuilder);
             stateMachine.DefineContainer();

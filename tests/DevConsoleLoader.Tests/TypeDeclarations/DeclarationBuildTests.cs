@@ -127,7 +127,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
         {
             Reporting.ReportSink declared = Class("K", null);
             AttributeModel.BindingOptions constructor = new AttributeModel.BindingOptions(declared, AttributeModel.BindingOptions.ConstructorName, ModifierFlags.ModifierFlags.PUBLIC, null, Signatures.MethodSignature.Empty, Context.SourceLocation.Null);
-            constructor.IiRWVZ13Q6(new Targets.AttributeTarget(declared, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0));
+            constructor.SetBody(new Targets.AttributeTarget(declared, Signatures.MethodSignature.Empty, Context.SourceLocation.Null, 0));
             declared.AddMember(constructor);
             DynamicEmit.ProxyTypeEmitter constant = new DynamicEmit.ProxyTypeEmitter(declared, TypeOf(typeof(decimal)), ModifierFlags.ModifierFlags.PUBLIC, new MemberNames.CacheOptions("M"), null);
             constant.SetInitializer(new IL.Constants.DecimalConstant(module.GetStage(), 1.5m, Context.SourceLocation.Null));
@@ -222,7 +222,7 @@ namespace DevConsoleLoader.Tests.TypeDeclarations
             Method(outer, "Make", typeof(object), ModifierFlags.ModifierFlags.STATIC, new CodeWrapping.CallEmitter(Name("In"), null, Context.SourceLocation.Null));
             Reporting.ReportSink a = Class("A", null, ModifierFlags.ModifierFlags.ABSTRACT);
             GeneratedMethods.MethodBody abstractV = new GeneratedMethods.MethodBody(a, TypeOf(typeof(int)), ModifierFlags.ModifierFlags.PUBLIC | ModifierFlags.ModifierFlags.ABSTRACT, new MemberNames.CacheOptions("V"), Signatures.MethodSignature.Empty, null);
-            abstractV.IiRWVZ13Q6(null);
+            abstractV.SetBody(null);
             a.AddMember(abstractV);
             Reporting.ReportSink b = Class("B", (Syntax.ExpressionNode)Name("A"));
             b.GetDeclaredBases().Add(TypeOf(typeof(ICloneable)));
