@@ -2,8 +2,9 @@
  * The stand-in engine's player loop, which the host (stubs/GameHost) and the tests drive. It keeps
  * the live GameObjects, takes the host's input for the next frame (a key press, a button click,
  * typed text) and runs a frame: Start for behaviours not yet started, Update, then one OnGUI pass
- * as a Layout event, then the destructions queued during the frame (OnDisable, OnDestroy). Every
- * window, control, log line and engine change of a frame is recorded as a line of text.
+ * (a MouseUp event when a click is pending, else a Repaint event), then the destructions queued
+ * during the frame (OnDisable, OnDestroy). Every window, control, log line and engine change of a
+ * frame is recorded as a line of text.
  */
 using System;
 using System.Collections.Generic;
@@ -90,7 +91,7 @@ namespace UnityEngine
                     Send(b, "Update");
                 }
             }
-            Event.current = new Event { type = EventType.Layout };
+            Event.current = new Event { type = clicks.Count > 0 ? EventType.MouseUp : EventType.Repaint };
             foreach (MonoBehaviour b in behaviours)
             {
                 if (b.started && Runs(b))

@@ -19,7 +19,7 @@ namespace UnityEngine
 
     public sealed class Event
     {
-        /// <summary>Set by GameLoop for the one OnGUI pass of each frame, which is a Layout pass.</summary>
+        /// <summary>Set by GameLoop for the one OnGUI pass of each frame: MouseUp for a click, else Repaint.</summary>
         public static Event current { get; internal set; }
 
         public EventType type { get; set; }

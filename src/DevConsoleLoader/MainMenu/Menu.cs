@@ -152,13 +152,6 @@ namespace DevConsoleLoader.MainMenu
                 return;
             }
 
-            // Windows are registered only during the Layout event; every other event type returns
-            // here before any window call.
-            if (Event.current.type != EventType.Layout)
-            {
-                return;
-            }
-
             GUI.backgroundColor = Color.black;
             GUIStyle guiStyle = new GUIStyle(GUI.skin.window);
             guiStyle.normal.textColor = Color.green;
