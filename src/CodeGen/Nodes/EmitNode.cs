@@ -127,14 +127,15 @@ namespace CodeGen.Nodes
             int size = FieldDescriptor.GetByteSize(elementType);
             countExpression.EmitIl(writer);
 
-            bool duplicated = false;
-            // The count is duplicated only when a constructor is bound and IsReferenceKind is
-            // false for it, so the count expression is evaluated once. Otherwise the count is
-            // emitted again after localloc.
+            System.Reflection.Emit.LocalBuilder countLocal = null;
+            // The count is kept in a temporary only when a constructor is bound and IsReferenceKind
+            // is false for it, so the count expression is evaluated once and loaded after localloc,
+            // above the pointer. Otherwise the count is emitted again after localloc.
             if (constructorSource != null && !TypeCheckSamples.TypeKindChecks.IsReferenceKind(countExpression))
             {
                 writer.Emit(System.Reflection.Emit.OpCodes.Dup);
-                duplicated = true;
+                countLocal = writer.DeclareLocal(countExpression.Type);
+                writer.Emit(System.Reflection.Emit.OpCodes.Stloc, countLocal);
             }
 
             if (size != 0)
@@ -155,9 +156,14 @@ namespace CodeGen.Nodes
                 return;
             }
 
-            if (!duplicated)
+            if (countLocal == null)
             {
                 countExpression.EmitIl(writer);
+            }
+            else
+            {
+                writer.Emit(System.Reflection.Emit.OpCodes.Ldloc, countLocal);
+                writer.ReleaseLocal(countLocal, countExpression.Type);
             }
 
             writer.EmitWithMember(System.Reflection.Emit.OpCodes.Newobj, constructorSource);

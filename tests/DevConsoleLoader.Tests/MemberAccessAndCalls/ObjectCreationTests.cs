@@ -1,6 +1,7 @@
 // Object creation with an initializer (TreeRewriter): new StringBuilder { Capacity = 100 } resolved,
 // emitted into a DynamicMethod and run gives the new object with its member set; a struct created
-// without arguments (CallEmitter) is zeroed.
+// without arguments (CallEmitter) is zeroed; a stack allocation (EmitNode) handed to a container's
+// (void*, int) constructor passes the pointer, then the count.
 using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
@@ -13,8 +14,31 @@ using static DevConsoleLoader.Tests.CompilerTestSupport;
 
 namespace DevConsoleLoader.Tests.MemberAccessAndCalls
 {
+    public unsafe struct StackBuffer
+    {
+        public readonly int Count;
+        public readonly bool HasPointer;
+
+        public StackBuffer(void* pointer, int count)
+        {
+            HasPointer = pointer != null;
+            Count = count;
+        }
+    }
+
     public class ObjectCreationTests
     {
+        // The count of a stack allocation: the method's argument, which EmitNode emits with EmitIl.
+        class Count : Argument
+        {
+            public Count(ModelTypes.TypeInfo type) : base(type) { }
+
+            public override void EmitIl(ILWriter writer)
+            {
+                writer.Emit(OpCodes.Ldarg_0);
+            }
+        }
+
         [Fact]
         public void InitializerSetsTheMemberOfTheCreatedObject()
         {
@@ -47,6 +71,22 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             Expression2 creation = new CodeWrapping.CallEmitter(new Rewriting.PassthroughNode(resolver.GetLoader().ImportType(typeof(DateTime)), SourceLocation.Null), null, SourceLocation.Null).Resolve(new OptionSet(module));
             Assert.Empty(listener.Codes);
             Assert.Equal(default(DateTime), Compile<object, DateTime>(creation)(null));
+        }
+
+        [Fact]
+        public void StackAllocationIsHandedToAContainersConstructor()
+        {
+            Listener listener = new Listener();
+            ModuleCompilation.EmitContext module = new ModuleCompilation.EmitContext(null, null, new Sinks.DiagnosticSink(listener));
+            AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
+            resolver.RegisterReferences(module);
+            OptionSet options = new OptionSet(module);
+            CodeGen.Nodes.EmitNode allocation = new CodeGen.Nodes.EmitNode(new Rewriting.PassthroughNode(module.GetStage().Int32, SourceLocation.Null), new Count(module.GetStage().Int32), SourceLocation.Null);
+            Assert.Same(allocation, allocation.Resolve(options));
+            Assert.True(allocation.TryBindConstructor(options, resolver.GetLoader().ImportType(typeof(StackBuffer))));
+            StackBuffer buffer = Compile<int, StackBuffer>(allocation)(5);
+            Assert.Equal(5, buffer.Count);
+            Assert.True(buffer.HasPointer);
         }
     }
 }
