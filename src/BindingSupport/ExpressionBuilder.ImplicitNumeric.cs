@@ -37,12 +37,11 @@ namespace BindingSupport
             switch (((ModelTypes.TypeInfo)sourceType).TypeCode())
             {
                 case FieldTypeCode.Char:
-                    // Char targets split three ways: the 16-bit and 32-bit integers get no opcode,
+                    // Char targets split three ways: UInt16 and the 32-bit integers get no opcode,
                     // the 64-bit integers and floats get one width opcode, and Decimal gets a
-                    // ConvertNode. Any other target, Byte or SByte included, returns null.
+                    // ConvertNode. Any other target, Int16, Byte or SByte included, returns null.
                     switch (((ModelTypes.TypeInfo)targetType).TypeCode())
                     {
-                        case FieldTypeCode.Int16:
                         case FieldTypeCode.UInt16:
                         case FieldTypeCode.Int32:
                         case FieldTypeCode.UInt32:
@@ -142,11 +141,11 @@ namespace BindingSupport
                             return null;
                     }
                 case FieldTypeCode.Byte:
-                    // Byte values 0 to 255 fit every target in the shared case below, so UInt16,
-                    // Int32 and UInt32 take the BindingFactory path with no opcode. Int16 is not
-                    // listed and falls to null.
+                    // Byte values 0 to 255 fit every target in the shared case below, so Int16,
+                    // UInt16, Int32 and UInt32 take the BindingFactory path with no opcode.
                     switch (((ModelTypes.TypeInfo)targetType).TypeCode())
                     {
+                        case FieldTypeCode.Int16:
                         case FieldTypeCode.UInt16:
                         case FieldTypeCode.Int32:
                         case FieldTypeCode.UInt32:

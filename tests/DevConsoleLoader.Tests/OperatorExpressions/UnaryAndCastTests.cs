@@ -3,7 +3,7 @@
 // that has none, the is operator, increments standing as statements on a struct variable's field,
 // a struct array element's field set, a checked increment, an enum decremented, the target's
 // instance evaluated once by an increment and compound assignments, the implicit conversions of
-// constants and null, and the element type of new[] { .. }: each built through the compiler's
+// constants, null and numeric values, and the element type of new[] { .. }: each built through the compiler's
 // nodes, emitted into a DynamicMethod and run where it emits.
 using System;
 using System.Reflection.Emit;
@@ -325,6 +325,17 @@ namespace DevConsoleLoader.Tests.OperatorExpressions
             Assert.Empty(listener.Codes);
             new Conversions.ConversionNode(new CallResolver(new Argument(stage.Byte), Int(300), SourceLocation.Null), SourceLocation.Null).Resolve(options);
             Assert.Equal(new[] { 221 }, listener.Codes.ToArray());
+        }
+
+        [Fact]
+        public void ValuesConvertImplicitlyOnlyToTypesThatHoldEveryValue()
+        {
+            // short s = b; for a byte b, while short t = c; for a char c is reported.
+            Func<byte, short> widened = Compile<byte, short>(BindingSupport.ExpressionBuilder.Convert(options, new Argument(stage.Byte), stage.Short, SourceLocation.Null));
+            Assert.Equal((short)200, widened(200));
+            Assert.Empty(listener.Codes);
+            Assert.Null(BindingSupport.ExpressionBuilder.Convert(options, new Argument(stage.Char), stage.Short, SourceLocation.Null));
+            Assert.NotEmpty(listener.Codes);
         }
 
         [Fact]
