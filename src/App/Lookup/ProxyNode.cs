@@ -62,16 +62,11 @@ namespace App.Lookup
 
         private Expression2 Resolve(OptionSet options, bool deferredMode)
         {
-            // The Deferred option is on only while Inner is evaluated and is turned off again
-            // straight after. So the continuation, binding and enumerator steps below see it off.
-            if (deferredMode)
+            // In deferred mode the Deferred option is on while Inner is evaluated. Afterwards it is
+            // as the caller had it, so the steps below see the caller's setting.
+            using (options.SetFlags(OptionSet.OptionFlags.Deferred, deferredMode || options.IsDeferred()))
             {
-                options.Set(OptionSet.OptionFlags.Deferred);
-            }
-            Inner = Inner.Evaluate(options);
-            if (deferredMode)
-            {
-                options.SetFlags(OptionSet.OptionFlags.Deferred, false);
+                Inner = Inner.Evaluate(options);
             }
             if (Inner == null)
             {

@@ -1,4 +1,5 @@
-// Array elements read and written through the element access node, values boxed and unboxed,
+// Array elements read and written through the element access node (a strict one resolved again in a
+// deferred caller leaves the caller's option on), values boxed and unboxed,
 // a reference cast checked at run time, and a call of a generic method whose type argument is
 // inferred: each built through the compiler's nodes, emitted into a DynamicMethod and run.
 using System;
@@ -62,6 +63,16 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             Assert.Equal(30, run(array));
             Assert.Equal(new[] { 10, 7, 30 }, array);
             Assert.Throws<IndexOutOfRangeException>(() => run(new int[2]));
+            // A strict element turns deferred; resolved again inside a deferred caller, it leaves
+            // the caller's Deferred option on.
+            ProxyNode strict = Element(new ArrayTypeProxy(null, StringType, 1), new Int32Literals.Int32Constant(IntType, 0, SourceLocation.Null));
+            strict.Strict = true;
+            strict.Resolve(options);
+            using (options.Set(OptionSet.OptionFlags.Deferred))
+            {
+                strict.Resolve(options);
+                Assert.True(options.IsDeferred());
+            }
         }
 
         [Fact]
