@@ -31,7 +31,7 @@ namespace DevConsoleLoader.Tests
                 Type = type;
             }
 
-            public override void Emit(ILWriter writer)
+            public override void EmitIl(ILWriter writer)
             {
                 writer.Emit(OpCodes.Ldarg_0);
             }

@@ -28,17 +28,6 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
 
     public class ObjectCreationTests
     {
-        // The count of a stack allocation: the method's argument, which EmitNode emits with EmitIl.
-        class Count : Argument
-        {
-            public Count(ModelTypes.TypeInfo type) : base(type) { }
-
-            public override void EmitIl(ILWriter writer)
-            {
-                writer.Emit(OpCodes.Ldarg_0);
-            }
-        }
-
         [Fact]
         public void InitializerSetsTheMemberOfTheCreatedObject()
         {
@@ -81,7 +70,7 @@ namespace DevConsoleLoader.Tests.MemberAccessAndCalls
             AssemblyResolution.AssemblyResolver resolver = new AssemblyResolution.AssemblyResolver(module, new[] { typeof(ObjectCreationTests).Assembly.Location });
             resolver.RegisterReferences(module);
             OptionSet options = new OptionSet(module);
-            CodeGen.Nodes.EmitNode allocation = new CodeGen.Nodes.EmitNode(new Rewriting.PassthroughNode(module.GetStage().Int32, SourceLocation.Null), new Count(module.GetStage().Int32), SourceLocation.Null);
+            CodeGen.Nodes.EmitNode allocation = new CodeGen.Nodes.EmitNode(new Rewriting.PassthroughNode(module.GetStage().Int32, SourceLocation.Null), new Argument(module.GetStage().Int32), SourceLocation.Null);
             Assert.Same(allocation, allocation.Resolve(options));
             Assert.True(allocation.TryBindConstructor(options, resolver.GetLoader().ImportType(typeof(StackBuffer))));
             StackBuffer buffer = Compile<int, StackBuffer>(allocation)(5);

@@ -3,8 +3,8 @@
 // that has none, the is operator, increments standing as statements on a struct variable's field,
 // a struct array element's field set, a checked increment, an enum decremented, the target's
 // instance evaluated once by an increment and compound assignments, the implicit conversions of
-// constants, null and numeric values, and the element type of new[] { .. }: each built through the compiler's
-// nodes, emitted into a DynamicMethod and run where it emits.
+// constants, null and numeric values, and the element type of new[] { .. }: each built through the
+// compiler's nodes, emitted into a DynamicMethod and run where it emits.
 using System;
 using System.Reflection.Emit;
 using CallResolution;
